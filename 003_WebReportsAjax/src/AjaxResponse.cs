@@ -1,0 +1,8 @@
+namespace WebReports.Ajax
+{
+    internal class AjaxResponse
+    {
+        public object value;
+        public bool isError;
+    }
+}

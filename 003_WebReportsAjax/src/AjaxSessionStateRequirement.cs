@@ -1,0 +1,9 @@
+namespace WebReports.Ajax
+{
+    public enum AjaxSessionStateRequirement : int
+    {
+        None,
+        Read,
+        ReadWrite
+    }
+}

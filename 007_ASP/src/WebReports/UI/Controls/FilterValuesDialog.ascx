@@ -1,0 +1,5 @@
+<%@ Control Language="C#" Inherits="WebReports.UI.Controls.FilterValuesDialog" EnableViewState="false" %>
+<%@ Register TagPrefix="wr" TagName="FilterValuesCtrl" Src="~/FilterValuesCtrl.ascx" %>
+<div id="MainDiv" runat="server" class="wrDialogMainDiv wrFilterValuesDialogMainDiv">
+	<wr:FilterValuesCtrl ID="FilterValuesCtrl" runat="server" />
+</div>

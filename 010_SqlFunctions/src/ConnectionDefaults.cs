@@ -1,0 +1,12 @@
+using System.Data.Common;
+using EvdeFen.Sql;
+
+namespace SqlFunctions
+{
+    internal class ConnectionDefaults
+    {
+        public ConnectionDefaults()
+        {
+        }
+    }
+}

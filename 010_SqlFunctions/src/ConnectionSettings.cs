@@ -1,0 +1,14 @@
+namespace SqlFunctions
+{
+	
+	/// <summary>
+	/// Has no members and only a default constructor.
+	/// </summary>
+	internal class ConnectionSettings
+	{
+		public ConnectionSettings()
+			: base()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace SqlFunctions {
+    /// <summary>
+    /// Has no members other than a parameterless constructor.
+    /// </summary>
+    internal class FirebirdSchemaHelper {
+        public FirebirdSchemaHelper() {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SqlFunctions
+{
+    internal sealed class FlagState
+    {
+        public bool Enabled = false;
+    }
+}

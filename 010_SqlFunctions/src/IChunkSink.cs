@@ -1,0 +1,14 @@
+namespace SqlFunctions
+{
+    /// <summary>
+    /// Raises status, details and data.
+    /// </summary>
+    internal interface IChunkSink
+    {
+        void RaiseStatus(int code, string message);
+
+        void RaiseDetails(string name, string type, string source, string target);
+
+        void RaiseData(string name, string type, string source, byte[] data);
+    }
+}

@@ -1,0 +1,10 @@
+namespace SqlFunctions
+{
+    /// <summary>
+    /// Frees whatever resources the implementing object holds.
+    /// </summary>
+    internal interface ICleanable
+    {
+        void Release();
+    }
+}

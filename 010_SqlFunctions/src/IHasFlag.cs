@@ -1,0 +1,10 @@
+namespace SqlFunctions
+{
+	/// <summary>
+	/// Reports a single boolean state.
+	/// </summary>
+	internal interface IHasFlag
+	{
+        bool HasFlag();
+	}
+}

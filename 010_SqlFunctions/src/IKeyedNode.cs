@@ -1,0 +1,10 @@
+namespace SqlFunctions
+{
+    /// <summary>
+    /// Gives a node's key as raw bytes.
+    /// </summary>
+    internal interface IKeyedNode
+    {
+        byte[] GetKey();
+    }
+}

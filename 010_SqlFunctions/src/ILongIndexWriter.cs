@@ -1,0 +1,13 @@
+namespace SqlFunctions
+{
+    /// <summary>
+    /// Reports status and progress, with the byte count as a long.
+    /// </summary>
+    internal interface ILongIndexWriter
+    {
+
+        void RaiseStatus(int code, string message);
+
+        void RaiseProgress(long bytes, int percent);
+    }
+}

@@ -1,0 +1,10 @@
+namespace SqlFunctions
+{
+    /// <summary>
+    /// Gives the curve domain parameters.
+    /// </summary>
+    internal interface IPathNodeFactory
+    {
+        EcDomainParameters GetCurve();
+    }
+}

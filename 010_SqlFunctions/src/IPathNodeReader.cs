@@ -1,0 +1,10 @@
+namespace SqlFunctions
+{
+    /// <summary>
+    /// Exposes a public value.
+    /// </summary>
+    internal interface IPathNodeReader : IPathNodeSource, AsymmetricKey, IKeyedNode
+    {
+        BigNumber GetPublicValue();
+    }
+}

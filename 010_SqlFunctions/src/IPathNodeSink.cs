@@ -1,0 +1,10 @@
+namespace SqlFunctions
+{
+    /// <summary>
+    /// Exposes a private value.
+    /// </summary>
+    internal interface IPathNodeSink : IPathNodeSource, IPrivateKey, IKeyedNode
+    {
+        BigNumber GetPrivateValue();
+    }
+}

@@ -1,0 +1,10 @@
+namespace SqlFunctions
+{
+    /// <summary>
+    /// Gives a row count.
+    /// </summary>
+    internal interface IRowCounter
+    {
+        int GetCount();
+    }
+}

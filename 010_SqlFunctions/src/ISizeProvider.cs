@@ -1,0 +1,10 @@
+namespace SqlFunctions
+{
+    /// <summary>
+    /// Gives the total size in bytes.
+    /// </summary>
+    internal interface ISizeProvider
+    {
+        long GetTotalBytes();
+    }
+}

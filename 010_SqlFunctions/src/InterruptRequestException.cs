@@ -1,0 +1,9 @@
+using System;
+
+namespace SqlFunctions
+{
+    internal class InterruptRequestException : System.Exception
+    {
+        public InterruptRequestException() { }
+    }
+}

@@ -1,0 +1,13 @@
+namespace SqlFunctions
+{
+	/// <summary>
+	/// Has no members and only a default constructor.
+	/// </summary>
+	internal class ParseSettings
+	{
+		public ParseSettings()
+			: base()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace SqlFunctions
+{
+	/// <summary>
+	/// Empty type with no members or behaviour of its own.
+	/// </summary>
+	internal class PlaceholderType
+	{
+	}
+}

@@ -1,0 +1,48 @@
+using EvdeFen.Sql;
+
+namespace SqlFunctions {
+	internal sealed class PrecisionFormula : FormulaBase {
+		private ResultDataType resultType;
+		
+		public override object Evaluate(FormulaEvaluationContext ctx, IResultSet rs) {
+			// Missing or unparsable values become -1.
+			int precision = StringUtil.sv((string) SchemaDefinitions.GetValueByName(rs, "NumericPrecision", 16), -1);
+			int dataType = StringUtil.sv((string) SchemaDefinitions.GetValueByName(rs, "DataType", 16), -1);
+			
+			// A negative precision yields null whatever the data type.
+			if (precision <= -1) {
+				return null;
+			}
+
+			// Only the listed codes report precision; every other code yields null.
+			switch (dataType) {
+				case 2:
+				case 7:
+				case 8:
+				case 10:
+				case 11:
+				case 12:
+				case 15:
+				case 21:
+					return precision;
+					
+				case 3:
+				case 4:
+				case 5:
+				case 6:
+				case 9:
+					return null;
+			}
+
+			return null;
+		}
+		
+		public override ResultDataType GetResultDataType(FormulaEvaluationContext ctx) {
+			// Built lazily once and cached for later calls.
+			if (resultType == null) {
+				resultType = SchemaDefinitions.CreateResultType(ctx, 11);
+			}
+			return resultType;
+		}
+	}
+}

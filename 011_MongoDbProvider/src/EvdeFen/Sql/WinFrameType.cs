@@ -1,0 +1,11 @@
+namespace EvdeFen.Sql
+{
+    /// <summary>
+    /// ROWS is the default frame type because it comes first.
+    /// </summary>
+    public enum WinFrameType
+    {
+         ROWS,
+         RANGE
+    }
+}

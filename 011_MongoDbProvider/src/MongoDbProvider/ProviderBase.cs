@@ -1,0 +1,11 @@
+namespace MongoDbProvider;
+
+using System.Data.CData.MongoDB;
+
+internal interface ProviderBase
+{
+    /// <summary>
+    /// Returns property metadata as a flat string array.
+    /// </summary>
+    string[] GetPropertyMetadata();
+}

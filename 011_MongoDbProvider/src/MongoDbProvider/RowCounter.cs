@@ -1,0 +1,11 @@
+namespace MongoDbProvider;
+
+using System.Data.CData.MongoDB;
+
+internal interface RowCounter
+{
+    /// <summary>
+    /// Returns an identifier as an int.
+    /// </summary>
+    int GetId();
+}

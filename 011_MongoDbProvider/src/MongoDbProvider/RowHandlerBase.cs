@@ -1,0 +1,6 @@
+namespace MongoDbProvider {
+    internal class RowHandlerBase {
+        public virtual void Handle(MongoDbConnection2 connection) {
+        }
+    }
+}

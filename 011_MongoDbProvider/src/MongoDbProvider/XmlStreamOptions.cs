@@ -1,0 +1,12 @@
+namespace MongoDbProvider
+{
+	/// <summary>
+	/// Has no members besides the default constructor.
+	/// </summary>
+	internal class XmlStreamOptions
+	{
+		public XmlStreamOptions()
+		{
+		}
+	}
+}

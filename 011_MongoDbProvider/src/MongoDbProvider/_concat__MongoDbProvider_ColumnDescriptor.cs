@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal struct ColumnDescriptor { public string Name; public string Label; public string TypeName; public int Size; public System.Type DataType; public string Description; } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IAttributeMapper { System.Attribute FilterAttribute(System.Attribute attribute); } }

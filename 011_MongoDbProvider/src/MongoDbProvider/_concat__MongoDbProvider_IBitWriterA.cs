@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IBitWriterA { void SetCompressed(bool compressed); void WriteBytes(byte[] buffer, int offset, int count); void WriteByte(int value); void Flush(); void Finish(); void WriteString(string value); bool TryWriteString(string value); void Reset(); bool IsEmpty(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IBufferSource { Asn1Integer GetBufferValue(); } }

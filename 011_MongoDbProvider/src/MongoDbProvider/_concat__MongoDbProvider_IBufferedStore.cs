@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IBufferedStore : IKeyHandle, IBinarySource, IBufferSource { Asn1Integer GetStoredValue(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IChainedList : IOrderedList, System.Collections.Generic.IList<IObjectNode>, System.Collections.Generic.ICollection<IObjectNode>, System.Collections.Generic.IEnumerable<IObjectNode>, System.Collections.IEnumerable, IObjectNode { bool IsDescending(); IChainedList CloneList(bool deep); } }

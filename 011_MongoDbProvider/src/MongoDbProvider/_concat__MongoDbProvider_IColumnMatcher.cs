@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IColumnMatcher { bool Matches(EvdeFen.Sql.SqlColumn left, EvdeFen.Sql.SqlColumn right); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IConfigReader { string GetName(); ISettingsReader GetSettings(); IStringBuilderX GetBuilder(); IListProvider GetList(); string GetPath(); bool IsLoaded(); bool Contains(string name); string GetValue(string name); } }

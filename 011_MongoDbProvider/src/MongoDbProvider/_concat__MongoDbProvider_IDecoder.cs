@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IDecoder { string Decode(ResultRow row, string[] names); string GetName(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IDescriber { string GetSchemaDescription(); void HandleCreateSchema(ISymbolTable table); } }

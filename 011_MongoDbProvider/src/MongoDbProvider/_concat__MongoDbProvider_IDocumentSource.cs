@@ -1,0 +1,1 @@
+namespace MongoDbProvider { public interface IDocumentSource { ItemList<string> ListSchemas(); string GetSchemaByName(string name); } }

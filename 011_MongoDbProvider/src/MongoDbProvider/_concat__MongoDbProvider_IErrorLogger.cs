@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IErrorLogger { void WriteLogMessage(string message, int level); void WriteLogException(System.Exception exception, int level); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IExpressionComparer { bool AreEqual(EvdeFen.Sql.SqlExpression left, EvdeFen.Sql.SqlExpression right); EvdeFen.Sql.SqlExpression Merge(EvdeFen.Sql.SqlExpression left, EvdeFen.Sql.SqlExpression right); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IFieldProvider { IRecordReader GetReader(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IFieldSource { IValueSource GetValueSource(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IGroupMap : IMap<IChainedList, IGroupedRows> { void Add(IChainedList key, IGroupedRows rows); IGroupedRows Find(IChainedList key); bool IsEmpty(); void AddKeys(ItemList<IChainedList> keys); } }

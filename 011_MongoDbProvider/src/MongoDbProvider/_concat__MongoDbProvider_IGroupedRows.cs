@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IGroupedRows : IRowList, System.Collections.Generic.IList<IObjectNode>, System.Collections.Generic.ICollection<IObjectNode>, System.Collections.Generic.IEnumerable<IObjectNode>, System.Collections.IEnumerable { bool IsClosed(); void Close(); IChainedList GetKey(); } }

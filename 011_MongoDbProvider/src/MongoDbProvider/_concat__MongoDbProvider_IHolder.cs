@@ -1,0 +1,1 @@
+namespace MongoDbProvider { public interface IHolder { object GetValue(); bool HasValue(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IIndexProvider : CertificateContext, IBytesProvider, IChildProvider { BigNumberDigits GetIndexValue(); } }

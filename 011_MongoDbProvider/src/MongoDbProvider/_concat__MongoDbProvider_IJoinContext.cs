@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IJoinContext : IJoinNode, IColumnNode, ICollectionBase, IObjectNode { void AddRow(IRowList row, int index, bool matched); bool HasMatches(); bool IsComplete(); IRowList GetCurrentRow(); } }

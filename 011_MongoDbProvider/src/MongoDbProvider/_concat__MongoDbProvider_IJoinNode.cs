@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IJoinNode : IColumnNode, ICollectionBase, IObjectNode { bool IsOuterJoin(); bool IsLeftJoin(); } }

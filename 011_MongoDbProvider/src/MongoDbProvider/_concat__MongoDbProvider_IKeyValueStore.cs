@@ -1,0 +1,1 @@
+namespace MongoDbProvider { public interface IKeyValueStore { string ReadToken2(string key); void WriteToken2(string key, string value); void AcquireLock2(string key, int timeout); void ReleaseLock2(string key); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ILabelSetter { void SetToken(string token); } }

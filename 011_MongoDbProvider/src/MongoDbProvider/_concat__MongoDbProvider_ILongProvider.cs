@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ILongProvider { long GetValue(); } }

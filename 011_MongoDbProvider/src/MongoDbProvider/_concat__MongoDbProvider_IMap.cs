@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IMap<TKey, TValue> { void Replace(TKey key, TValue value); TValue Lookup(TKey key); System.Collections.Generic.ICollection<TValue> GetValues(); System.Collections.Generic.ICollection<TKey> GetKeys(); void Clear(); } }

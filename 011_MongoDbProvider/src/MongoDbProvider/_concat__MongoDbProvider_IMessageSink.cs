@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IMessageSink { void OnMessage(string message); void OnWarning(string message); void OnProgress(int percent, string message); void OnStart(string name); void OnFinish(string name); void Begin(); void End(); } }

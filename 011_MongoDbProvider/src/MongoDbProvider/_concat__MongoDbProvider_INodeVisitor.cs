@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface INodeVisitor { void Enter(ISymbolTable table); void Leave(ISymbolTable table); } }

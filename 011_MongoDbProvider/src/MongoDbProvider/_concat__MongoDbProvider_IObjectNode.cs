@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IObjectNode { object GetObject(); void SetObject(object value); void MergeObject(object value); bool IsNull(); int CompareTo(IObjectNode other); int GetHashValue(); int GetSize(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IOrderedList : System.Collections.Generic.IList<IObjectNode>, System.Collections.Generic.ICollection<IObjectNode>, System.Collections.Generic.IEnumerable<IObjectNode>, System.Collections.IEnumerable, IObjectNode { int GetWidth(); IObjectNode GetItem(int index); void Append(IObjectNode item); int CompareList(IOrderedList other); } }

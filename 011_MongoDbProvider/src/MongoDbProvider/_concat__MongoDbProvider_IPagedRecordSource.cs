@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IPagedRecordSource : IStreamSource, IPrivateKeyParams, IBinarySource, IBufferSource { Asn1Integer GetComponent1(); Asn1Integer GetComponent2(); Asn1Integer GetComponent3(); Asn1Integer GetComponent4(); Asn1Integer GetComponent5(); Asn1Integer GetComponent6(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IParentProvider : KeyContainer, IBytesProvider, IChildProvider { ParentKey GetParent(); } }

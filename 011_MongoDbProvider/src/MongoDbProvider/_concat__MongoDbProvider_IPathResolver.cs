@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IPathResolver { string Localize(string path, string culture); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IPlanVisitor { void Visit(PlanNode node); } }

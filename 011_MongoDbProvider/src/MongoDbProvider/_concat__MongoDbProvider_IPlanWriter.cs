@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IPlanWriter : ReadyCallback { void Start(RequestState state); void Fail(RequestState state, ResolverException error); void Complete(RequestState state); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IProfileReader { ProfileData Read(); void Apply(RequestState state); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IQueryProvider { bool HasNextDocument(); ElementNode NextDocument(); } }

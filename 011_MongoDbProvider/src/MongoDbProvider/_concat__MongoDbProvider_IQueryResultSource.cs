@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IQueryResultSource : IKeyHandle, IBinarySource, IResultProvider { ICurvePoint GetPoint(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IQueryRewriter { EvdeFen.Sql.SQLQuery[] Rewrite(MongoDbConnection2 connection, EvdeFen.Sql.SQLQuery query); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IRawWriter { void OnEntryData(byte[] data, string name, long position, int length); void OnFilesPrepared(string[] files, bool[] flags); void OnExtractError(string name, int code, int index, string message, bool[] flags); void OnEntryStarted(int index, bool[] flags); void OnEntryCompleted(int index); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IReadableStore : IPrivateKeyParams, IBinarySource, IResultProvider { Asn1Integer GetPrivateValue(); } }

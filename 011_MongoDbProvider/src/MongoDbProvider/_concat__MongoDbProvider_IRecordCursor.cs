@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IRecordCursor { bool Advance(); object GetFieldValue(int index); int GetRowCount(); void ReleaseAll(); bool NextChunk(); bool SeekWithinChunk(int index); bool RewindToFirst(); } }

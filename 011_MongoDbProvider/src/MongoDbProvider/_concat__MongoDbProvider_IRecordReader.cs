@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IRecordReader { BigNumberDigits GetFirstValue(); BigNumberDigits GetSecondValue(); BigNumberDigits GetThirdValue(); } }

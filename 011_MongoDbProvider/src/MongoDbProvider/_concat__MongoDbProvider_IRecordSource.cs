@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IRecordSource : IFieldSource, IPrivateKeyParams, IBinarySource { Asn1Integer GetRecordValue(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IRecordTransfer { void Begin(RequestState state, IRecordBinder binder); void End(RequestState state, IRecordBinder binder); void Fail(RequestState state, IRecordBinder binder, ResolverException error); } }

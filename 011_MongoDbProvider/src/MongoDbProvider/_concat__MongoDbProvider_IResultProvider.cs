@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IResultProvider { CurveParameters GetCurve(); } }

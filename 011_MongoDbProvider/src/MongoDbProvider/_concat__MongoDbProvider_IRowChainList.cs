@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IRowChainList : IRowList, System.Collections.Generic.IList<IObjectNode>, System.Collections.Generic.ICollection<IObjectNode>, System.Collections.Generic.IEnumerable<IObjectNode>, System.Collections.IEnumerable { void Reset(); IRowList GetHead(); void Link(IRowList row); int GetHashCode(); int GetLength(); } }

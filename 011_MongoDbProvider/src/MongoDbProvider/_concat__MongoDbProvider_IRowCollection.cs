@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IRowCollection { void CloseInner(); bool AdvanceQuery(); string GetCurrentToken(); ItemList<ResultRow> Fetch(); ItemList<ResultRow> GetPendingRows(); TableMetadata GetInfo(); System.Exception GetError(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IRowSet { void Initialize(int columnCount, string[] columnNames); IStatementRow AcquirePage(); void PublishPage(IStatementRow page); IRowAccessor WaitForPage(int index); void RecyclePage(IStatementRow page); void Reset(); } }

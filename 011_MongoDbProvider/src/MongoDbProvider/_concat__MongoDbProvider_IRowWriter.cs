@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IRowWriter { void WriteRows(int index, ItemList<ResultRow> rows); } }

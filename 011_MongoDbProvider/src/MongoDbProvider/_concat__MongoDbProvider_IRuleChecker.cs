@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IRuleChecker { bool Check(FileSession session, string rule); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ISchemaProvider : ISourceD, CertificateContext, IBytesProvider, IValueProvider { BigNumberDigits GetComponent1(); BigNumberDigits GetComponent2(); BigNumberDigits GetComponent3(); BigNumberDigits GetComponent4(); BigNumberDigits GetComponent5(); BigNumberDigits GetComponent6(); } }

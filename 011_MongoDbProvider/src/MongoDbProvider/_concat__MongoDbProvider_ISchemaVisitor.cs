@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ISchemaVisitor { void Visit(ResultRow row); } }

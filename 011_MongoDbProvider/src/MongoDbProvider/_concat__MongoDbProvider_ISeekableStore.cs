@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ISeekableStore : IFieldSource, IKeyHandle, IBinarySource { Asn1Integer GetPublicValue(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ISink { void Serialize(ElementNode node); object GetResult(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ISortedRowList : IRowList, System.Collections.Generic.IList<IObjectNode>, System.Collections.Generic.ICollection<IObjectNode>, System.Collections.Generic.IEnumerable<IObjectNode>, System.Collections.IEnumerable { int CompareRows(ISortedRowList other); ISortedRowList CloneSorted(); void Merge(ISortedRowList other); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ISourceA : IFieldProvider, CertificateContext, IBytesProvider { BigNumberDigits GetPublicValue(); } }

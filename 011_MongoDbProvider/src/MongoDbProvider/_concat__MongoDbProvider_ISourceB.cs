@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ISourceB : IFieldProvider, KeyContainer, IBytesProvider { BigNumberDigits GetPrivateValue(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ISourceC : KeyContainer, IBytesProvider, IValueProvider { BigNumberDigits GetPrivateValue(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ISourceD : CertificateContext, IBytesProvider, IValueProvider { BigNumberDigits GetPublicValue(); } }

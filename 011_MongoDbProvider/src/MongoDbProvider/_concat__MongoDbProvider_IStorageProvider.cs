@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IStorageProvider { System.IO.Stream OpenRead(string path, string name, bool shared); System.IO.Stream OpenWrite(string path, string name, bool append); void Rename(string source, string target); void Delete(string path); void CreateDirectory(string path); string GetFullPath(string path); long GetLength(string path); } }

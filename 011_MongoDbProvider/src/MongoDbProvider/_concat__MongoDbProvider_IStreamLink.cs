@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IStreamLink : IByteWriter { void SetTarget(IByteWriter target); } }

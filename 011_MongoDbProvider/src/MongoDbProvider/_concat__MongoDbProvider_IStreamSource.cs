@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IStreamSource : IPrivateKeyParams, IBinarySource, IBufferSource { Asn1Integer GetStreamValue(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { public interface ITableSource { TypedHashtable<string, string> GetManifestAttributes(); ItemList<string> GetFileList(); string GetSignerThumbprint(bool refresh); string ReadProfileText(string name, bool required); void DeleteTempPackage(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ITextBuilder { string Build(string[] names, string[] values); string GetText(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ITextWriter { void LogError(int code, string message); } }

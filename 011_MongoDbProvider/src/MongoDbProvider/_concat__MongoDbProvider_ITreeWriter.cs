@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ITreeWriter { void SetValue(string value); void OnEnd(); void HandleValue(string value); void OnLocation(int line, string text); void OnString(string value); void OnProperty(string name); void OnStart(); void HandleStart(string name); } }

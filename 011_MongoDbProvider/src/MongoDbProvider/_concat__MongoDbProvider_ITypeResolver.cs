@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface ITypeResolver { System.Type ResolveType(string name); object CreateInstance(string name); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IValueHolder { object GetUserState(); void SetUserState(object state); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IValueSetter { void SetValue(string value); } }

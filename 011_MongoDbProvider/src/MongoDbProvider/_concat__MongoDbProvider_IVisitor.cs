@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IVisitor { void Visit(VisitContext context); } }

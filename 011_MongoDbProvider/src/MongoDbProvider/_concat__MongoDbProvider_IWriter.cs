@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IWriter { void WriteError(int code, string message); void WriteText(string text); void WriteComment(string text); void WriteName(string name); void WriteValue(string value); void WriteRaw(string text); void Begin(); void End(); } }

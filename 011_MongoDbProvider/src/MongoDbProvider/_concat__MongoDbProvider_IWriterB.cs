@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IWriterB : IRawWriter { void OnFilesListed(int count, string[] files); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal interface IWriterD : IStreamWriterB { void WriteStatus(int code, string text); void WriteLine(string name, int line, string text); void WriteBytes(byte[] data, bool last); void WriteError(int code, string message); void WriteInfo(int code, string message); void Reset(); } }

@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal delegate void NodeVisitHandler(RequestState state); }

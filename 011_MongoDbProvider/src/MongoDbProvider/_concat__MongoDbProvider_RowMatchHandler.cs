@@ -1,0 +1,1 @@
+namespace MongoDbProvider { internal delegate bool RowMatchHandler(ResolverException error, RequestState state); }

@@ -1,0 +1,9 @@
+namespace RedshiftProvider
+{
+	internal class Placeholder
+	{
+		public Placeholder()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace SqlFunctions
+{
+    /// <summary>
+    /// A type with no members.
+    /// </summary>
+    internal class EmptyContext
+    {
+    }
+}

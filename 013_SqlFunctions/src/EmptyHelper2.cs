@@ -1,0 +1,6 @@
+#pragma warning disable 109
+namespace SqlFunctions {
+    internal class EmptyHelper2 
+    {
+    }
+}

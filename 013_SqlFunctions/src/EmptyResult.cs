@@ -1,0 +1,7 @@
+namespace SqlFunctions {
+
+    internal sealed class EmptyResult
+    {
+      public EmptyResult() {}
+    }
+}

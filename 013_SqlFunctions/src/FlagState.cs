@@ -1,0 +1,12 @@
+namespace SqlFunctions
+{
+    internal sealed class FlagState
+    {
+        
+        public bool IsSet = false;
+        
+        public FlagState()
+        {
+        }
+    }
+}

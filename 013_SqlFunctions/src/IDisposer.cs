@@ -1,0 +1,8 @@
+namespace SqlFunctions {
+  /// <summary>
+  /// Releases resources.
+  /// </summary>
+  internal interface IDisposer {
+    void Dispose2();
+  }
+}

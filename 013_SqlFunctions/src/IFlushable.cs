@@ -1,0 +1,8 @@
+namespace SqlFunctions {
+  /// <summary>
+  /// Pushes pending output.
+  /// </summary>
+  internal interface IFlushable {
+    void Flush();
+  }
+}

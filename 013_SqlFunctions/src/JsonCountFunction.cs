@@ -1,0 +1,72 @@
+using System;
+using System.Collections;
+
+namespace SqlFunctions
+{
+	/// <summary>
+	/// Arguments convert with an empty-string default here, unlike the other JSON aggregates that
+	/// use null.
+	/// </summary>
+	internal class JsonCountFunction : ArgumentCheckedFunctionBase
+	{
+		public JsonCountFunction() : base("JSON_COUNT", 11, 1, 2)
+		{
+		}
+
+		public override object Evaluate(object[] a)
+		{
+			this.ValidateArgs(a);
+			string[] array = new string[a.Length];
+			for (int i = 0; i < a.Length; i++)
+			{
+				object obj = a[i];
+				array[i] = ArgumentCheckedFunctionBase.ValueConverter.ll(obj, "");
+			}
+			// With fewer than two arguments the result is null, so a lone JSON document is never
+			// counted.
+			bool flag = array.Length < 2;
+			object result;
+			if (flag)
+			{
+				result = null;
+			}
+			else
+			{
+				bool flag2 = array[0] == null;
+				if (flag2)
+				{
+					result = null;
+				}
+				else
+				{
+					ObjectList values = JsonSumFunction.ExpandJsonPaths(array);
+					int num = 0;
+					IEnumerator enumerator = values.GetEnumerator();
+					try
+					{
+						while (enumerator.MoveNext())
+						{
+							object value = enumerator.Current;
+							bool flag3 = value != null;
+							if (flag3)
+							{
+								num++;
+							}
+						}
+					}
+					finally
+					{
+						IDisposable disposable = enumerator as IDisposable;
+						bool flag4 = disposable != null;
+						if (flag4)
+						{
+							disposable.Dispose();
+						}
+					}
+					result = num;
+				}
+			}
+			return result;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace SqlFunctions {
+
+    /// <summary>
+    /// Alias registered under LESSTHAN that keeps all behaviour of IsLessFormatter.
+    /// </summary>
+    internal class LessThanFormatter : IsLessFormatter {
+
+    }
+
+}

@@ -1,0 +1,17 @@
+namespace SqlFunctions
+{
+	internal sealed class MariaDbProvider : MySqlProviderBase
+	{
+		/// <inheritdoc/>
+		public override string GetDefaultConnectionName()
+		{
+			return "org.mariadb.jdbc.Driver";
+		}
+
+		/// <inheritdoc/>
+		protected internal override DataProviderBase ResolveAlias()
+		{
+			return new MariaDbProvider();
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace SqlFunctions
+{
+  /// <summary>
+  /// Declares no members.
+  /// </summary>
+  internal class PathTracker
+  {
+  }
+}

@@ -1,0 +1,6 @@
+namespace SqlFunctions {
+  /// <summary>
+  /// Callback run for each row's request context.
+  /// </summary>
+  internal delegate void RowHandler(RequestContext context);
+}

@@ -1,0 +1,7 @@
+namespace SqlFunctions
+{
+    internal class StaticOnlyHolder
+    {
+        private StaticOnlyHolder() { }
+    }
+}

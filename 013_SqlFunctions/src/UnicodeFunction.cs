@@ -1,0 +1,16 @@
+using System.Data.Common;
+
+namespace SqlFunctions {
+    /// <summary>
+    /// Returns the UTF-16 code unit of the first character; a null argument yields 0.
+    /// </summary>
+    class UnicodeFunction : ArgumentCheckedFunctionBase {
+        public UnicodeFunction() : base("UNICODE", 11, 1, 1) { }
+        public override object Evaluate(object[] args) {
+            ValidateArgs(args);
+            if (IsNullValue(args[0]))
+                return 0;
+            return (int)(ArgumentCheckedFunctionBase.SharedMarker.ToStringValue(args[0], null)[0]);
+        }
+    }
+}

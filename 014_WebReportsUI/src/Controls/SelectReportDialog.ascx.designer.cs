@@ -1,0 +1,6 @@
+namespace WebReports.UI.Controls {
+
+  public partial class SelectReportDialog {
+    protected ReportsCtrl ReportInfoCtrl;
+  }
+}

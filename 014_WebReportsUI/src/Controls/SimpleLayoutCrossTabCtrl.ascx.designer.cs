@@ -1,0 +1,7 @@
+namespace WebReports.UI.Controls
+{
+    public partial class SimpleLayoutCrossTabCtrl
+    {
+        protected CrossTabDesignCtrl CrossTabDesignCtrl;
+    }
+}

@@ -1,0 +1,48 @@
+namespace WebReports.Rest
+{
+    using System;
+    using System.Text;
+    using System.Web;
+    using System.Web.Mvc;
+    using Newtonsoft.Json;
+
+    public class JsonResult : ActionResult
+    {
+        public JsonResult()
+        {
+            ContentType = "application/json";
+            ContentEncoding = Encoding.Default;
+            Data = null;
+        }
+
+        public string ContentType { get; set; }
+
+        public Encoding ContentEncoding { get; set; }
+
+        public object Data { get; set; }
+
+        public JsonRequestBehavior JsonRequestBehavior { get; set; }
+
+        public int MaxJsonLength { get; set; }
+
+        public override void ExecuteResult(ControllerContext context)
+        {
+            if (context == null)
+            {
+                throw new ArgumentNullException("context");
+            }
+
+            HttpResponseBase response = context.HttpContext.Response;
+
+            response.ContentType = ContentType;
+            response.ContentEncoding = ContentEncoding;
+
+
+            if (Data != null)
+            {
+                HttpRequestBase request = context.HttpContext.Request;
+                response.Write(Serializer.Serialize(Data, Serializer.SerializationType.Json));
+            }
+        }
+    }
+}
