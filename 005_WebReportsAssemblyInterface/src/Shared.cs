@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 
-namespace WebReports.AssemblyInterface {
+namespace WebReports.AssemblyInterfaceShared {
 	/// <summary>
 	/// Snapshot of a reflected method kept as plain fields so it can cross a serialization
 	/// boundary; a MethodInfo itself is not copied, only its name, return type, visibility, static
