@@ -5,16 +5,23 @@ namespace WebReports.Ajax
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
     public class AjaxMethodAttribute : Attribute
     {
-        private AjaxSessionStateRequirement sessionStateRequirement;
+        public AjaxSessionStateRequirement sessionStateRequirement = AjaxSessionStateRequirement.ReadWrite;
         private bool useAsyncHttpHandler;
         private bool isAdminOnly;
 
-        public AjaxMethodAttribute(AjaxSessionStateRequirement sessionStateRequirement, bool useAsyncHttpHandler = false, bool isAdminOnly = false)
+        public AjaxMethodAttribute()
+        {
+        }
+
+        public AjaxMethodAttribute(AjaxSessionStateRequirement sessionStateRequirement, bool useAsyncHttpHandler = false, bool isAdminOnly = false,
+            bool fudgeRequest = false, bool isSessionRequired = false, bool autoHandleError = true, bool pageInfoRequired = false)
         {
             this.sessionStateRequirement = sessionStateRequirement;
             this.isAdminOnly = isAdminOnly;
             this.useAsyncHttpHandler = useAsyncHttpHandler;
         }
+
+        public bool GenerateOnError { get; set; }
 
         internal AjaxSessionStateRequirement SessionStateRequirement { get { return this.sessionStateRequirement; } }
         internal bool UseAsyncHttpHandler { get { return this.useAsyncHttpHandler; } }

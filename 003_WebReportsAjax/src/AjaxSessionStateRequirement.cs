@@ -4,6 +4,18 @@ namespace WebReports.Ajax
     {
         None,
         Read,
-        ReadWrite
+        ReadWrite,
+        // the other names the callbacks use for the same three kinds of access
+        ReadOnly = Read,
+        RequiresReadOnly = Read,
+        ReadonlySessionRequired = Read,
+        Required = ReadWrite,
+        WriteRequired = ReadWrite,
+        WriteAccess = ReadWrite,
+        RequiresWrite = ReadWrite,
+        RequiresSessionReadWrite = ReadWrite,
+        ReadWriteRequiresSession = ReadWrite,
+        RequireExclusive = ReadWrite,
+        RequiresExclusive = ReadWrite
     }
 }

@@ -1,0 +1,32 @@
+using System;
+using System.Web;
+
+namespace WebReports.Api.Common
+{
+    /// <summary>
+    /// The PageInfo of a UI session, kept in the ASP.NET session under its session number; the client names
+    /// it by the "SessionNum" setting of an AJAX call or the "sn" request parameter.
+    /// </summary>
+    public static partial class SessionVar
+    {
+        public static PageInfo GetPageInfo(bool allowSessionEnd = false)
+        {
+            HttpContext context = HttpContext.Current;
+            string sessionNum = Settings.GetValue("SessionNum") as string ?? context?.Request.Params["sn"];
+            PageInfo pageInfo = context?.Session != null && sessionNum != null ? context.Session[sessionNum] as PageInfo : null;
+            if (pageInfo == null && !allowSessionEnd)
+                throw new Exception("Session expired or not found: " + sessionNum);
+            return pageInfo;
+        }
+
+        public static void SetPageInfo(PageInfo pageInfo)
+        {
+            HttpContext.Current.Session[pageInfo.SessionNum] = pageInfo;
+        }
+
+        public static void DeletePageInfo(string sessionNum)
+        {
+            HttpContext.Current?.Session?.Remove(sessionNum);
+        }
+    }
+}

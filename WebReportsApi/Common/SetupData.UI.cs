@@ -1,0 +1,10 @@
+using WebReports.Api.Programmability;
+
+namespace WebReports.Api.Common
+{
+    public partial class SetupData
+    {
+        public bool IsAdmin { get; set; }
+        public ServerEventCollection ServerEvents { get; set; } = new ServerEventCollection();
+    }
+}
