@@ -34,6 +34,8 @@ namespace WebReports.Ajax
             catch (Exception e)
             {
                 AjaxProcessor.WriteResponseError(context, e);
+                // the error body is the whole response: no handler runs after it
+                context.ApplicationInstance.CompleteRequest();
                 handler = null;
             }
 

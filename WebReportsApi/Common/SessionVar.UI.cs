@@ -9,6 +9,8 @@ namespace WebReports.Api.Common
     /// </summary>
     public static partial class SessionVar
     {
+        private const string SessionDataSuffix = ":SessionData";
+
         public static PageInfo GetPageInfo(bool allowSessionEnd = false)
         {
             HttpContext context = HttpContext.Current;
@@ -19,14 +21,21 @@ namespace WebReports.Api.Common
             return pageInfo;
         }
 
-        public static void SetPageInfo(PageInfo pageInfo)
+        public static void SetPageInfo(PageInfo pageInfo, SessionData sessionData = null)
         {
             HttpContext.Current.Session[pageInfo.SessionNum] = pageInfo;
+            HttpContext.Current.Session[pageInfo.SessionNum + SessionDataSuffix] = sessionData ?? new SessionData();
+        }
+
+        public static SessionData GetSessionData(string sessionNum)
+        {
+            return HttpContext.Current?.Session?[sessionNum + SessionDataSuffix] as SessionData;
         }
 
         public static void DeletePageInfo(string sessionNum)
         {
             HttpContext.Current?.Session?.Remove(sessionNum);
+            HttpContext.Current?.Session?.Remove(sessionNum + SessionDataSuffix);
         }
     }
 }

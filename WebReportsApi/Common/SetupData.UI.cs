@@ -4,6 +4,7 @@ namespace WebReports.Api.Common
 {
     public partial class SetupData
     {
+        public string ConfigFn { get; set; }
         public bool IsAdmin { get; set; }
         public ServerEventCollection ServerEvents { get; set; } = new ServerEventCollection();
     }

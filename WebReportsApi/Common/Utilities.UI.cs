@@ -13,6 +13,35 @@ namespace WebReports.Api.Common
             return string.IsNullOrEmpty(text) ? text : ScriptTagRegex.Replace(text, "");
         }
 
+        /// <summary>The web site's folder (the program's folder outside a site), with subPath appended.</summary>
+        public static string GetApplicationDir(string subPath)
+        {
+            string root = System.Web.Hosting.HostingEnvironment.IsHosted ? System.Web.HttpRuntime.AppDomainAppPath : AppDomain.CurrentDomain.BaseDirectory;
+            return System.IO.Path.Combine(root, subPath ?? "");
+        }
+
+        /// <summary>Whether the client reached the site over HTTPS, directly or through a proxy that says so.</summary>
+        public static bool IsUserConnectedViaHttps(string xForwardedProto, string forwarded, bool isSecureConnection)
+        {
+            return isSecureConnection
+                || string.Equals(xForwardedProto?.Split(',')[0].Trim(), "https", StringComparison.OrdinalIgnoreCase)
+                || (forwarded != null && Regex.IsMatch(forwarded, @"proto=""?https\b", RegexOptions.IgnoreCase));
+        }
+
+        /// <summary>Matches text against a pattern where * stands for any run of characters (case-insensitive).</summary>
+        public static bool IsWildcardMatch(string pattern, string text)
+        {
+            return Regex.IsMatch(text ?? "", "^" + Regex.Escape(pattern ?? "").Replace("\\*", ".*") + "$", RegexOptions.IgnoreCase);
+        }
+
+        /// <summary>
+        /// This engine holds no Syncfusion library (its exports use other packages), so no licence key
+        /// is registered.
+        /// </summary>
+        public static void InitializeSyncfusionLicense()
+        {
+        }
+
         /// <summary>The engine's version.</summary>
         public static Version GetVersion()
         {

@@ -148,9 +148,6 @@ namespace ASP
         {
             base.FrameworkInitialize();
             BuildControlTree();
-            // This is set after the tree is built. Children whose ValidateRequestMode is left at
-            // Inherit take the page's Disabled setting.
-            ValidateRequestMode = ValidateRequestMode.Disabled;
         }
     }
 }

@@ -145,7 +145,6 @@ namespace ASP
 			this.AddWrappedFileDependencies(global::ASP.apistatus_aspx.@__fileDependencies);
 			// Request validation is disabled for this page, so posted input is not screened for
 			// markup.
-			this.ValidateRequestMode = global::System.Web.UI.ValidateRequestMode.Disabled;
 		}
 		
 		[global::System.Diagnostics.DebuggerNonUserCode()]

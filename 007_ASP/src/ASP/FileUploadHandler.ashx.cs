@@ -34,9 +34,6 @@ namespace ASP
 			base.FrameworkInitialize();
 			__BuildControlTree(this);
 			base.AddWrappedFileDependencies(__fileDependencies);
-			// This is set after the tree is built. Request validation is then off for this page,
-			// so posted values are not screened by ASP.NET.
-			ValidateRequestMode = System.Web.UI.ValidateRequestMode.Disabled;
 		}
 
 		[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

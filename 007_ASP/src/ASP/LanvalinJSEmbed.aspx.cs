@@ -150,7 +150,6 @@ namespace ASP
 			this.AddWrappedFileDependencies(global::ASP.exagojsembed_aspx.@__fileDependencies);
 			// Request validation is disabled, so markup in posted values reaches the page
 			// unchecked.
-			this.ValidateRequestMode = global::System.Web.UI.ValidateRequestMode.Disabled;
 		}
 		
 		[global::System.Diagnostics.DebuggerNonUserCode()]

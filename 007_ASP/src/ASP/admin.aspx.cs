@@ -196,7 +196,6 @@ namespace ASP {
             // field is filled in the constructor.
             this.AddWrappedFileDependencies(global::ASP.admin_aspx.@__fileDependencies);
             // Request validation mode is set after the control tree and dependencies are in place.
-            this.ValidateRequestMode = System.Web.UI.ValidateRequestMode.Disabled;
         }
         
         /// <summary>

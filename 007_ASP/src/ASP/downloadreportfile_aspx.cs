@@ -122,7 +122,6 @@ namespace ASP {
             // Registers the .aspx file as a dependency, so changing that file invalidates the
             // cached page class.
             this.AddWrappedFileDependencies(downloadreportfile_aspx.__fileDependencies);
-            this.ValidateRequestMode = System.Web.UI.ValidateRequestMode.Disabled;
         }
         
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]

@@ -162,7 +162,6 @@ namespace ASP {
             // The dependencies are added after the tree is built, which links changes in any
             // listed file to this page's cached build.
             this.AddWrappedFileDependencies(exagohome_aspx.@__fileDependencies);
-            this.ValidateRequestMode = System.Web.UI.ValidateRequestMode.Disabled;
         }
         
         [System.Diagnostics.DebuggerNonUserCode()]

@@ -67,7 +67,8 @@ namespace WebReports.UI.Controls
                 }
             }
 
-            AppRelativeVirtualPath = "~/";
+            // a page path in the root (not "~/" itself: Mono finds no directory for that)
+            AppRelativeVirtualPath = "~/ControlLoader.aspx";
             EnableViewState = false;
             // Keys are type names matched while walking base types; only Label maps to a value,
             // and the lookup uses the key alone.
