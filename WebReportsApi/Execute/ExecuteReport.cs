@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using System.Web;
+using WebReports.Api.Common;
+using WebReports.Api.Export;
+using WebReports.Api.Reports;
+
+namespace WebReports.Api.Execute
+{
+    /// <summary>
+    /// One run of a report: check it, build and run its query, lay out the rows and write the output of the
+    /// export type under the temp folder (DownloadFn).
+    /// </summary>
+    public partial class ExecuteReport : IExecution
+    {
+        private readonly PageInfo pageInfo;
+        private readonly Report report;
+        private readonly ParameterCollection parameters;
+        private readonly object sync = new object();
+        private ExecuteStatusData status = new ExecuteStatusData { phase = ExecutionPhase.Queued, isExecuting = true };
+        private DbCommand command;
+        private volatile bool cancelled;
+
+        public ExecuteReport(PageInfo pageInfo, Report report, wrExportType exportType, bool isTest)
+            : this(pageInfo, Guid.NewGuid(), report, exportType, isTest, false) { }
+
+        public ExecuteReport(PageInfo pageInfo, Guid id, Report report, wrExportType exportType, bool isTest, bool isReExecute)
+        {
+            this.pageInfo = pageInfo;
+            this.report = report;
+            Id = id;
+            ExportType = exportType == wrExportType.Default || exportType == wrExportType.None ? report.ExecExportType : exportType;
+        }
+
+        /// <param name="filterStr">The client's filter string; the filters the report holds are used.</param>
+        public ExecuteReport(PageInfo pageInfo, Report report, wrExportType exportType, ParameterCollection parameters, string filterStr, string groupFilterStr)
+            : this(pageInfo, report, exportType, false)
+        {
+            this.parameters = parameters;
+        }
+
+        /// <param name="filters">Filters with the values to run with; they replace the report's.</param>
+        /// <param name="newFilters">Filters the caller added to the report; they stay.</param>
+        public ExecuteReport(PageInfo pageInfo, Report report, wrExportType exportType, ParameterCollection parameters, ReportFilterCollection filters, ReportFilterCollection newFilters = null)
+            : this(pageInfo, report, exportType, false)
+        {
+            this.parameters = parameters;
+            if (filters != null && filters != report.Filters)
+            {
+                var added = newFilters == null ? new List<Filter>() : report.Filters.Where(newFilters.Contains).ToList();
+                report.Filters = new ReportFilterCollection();
+                report.Filters.AddRange(filters.Concat(added.Except(filters)));
+            }
+        }
+
+        public Guid Id { get; private set; }
+        public string Name { get { return report.Name; } }
+        public ReportObject ReportObject { get { return report; } }
+        public wrExportType ExportType { get; set; }
+        public string DownloadFn { get; private set; }
+        /// <summary>The laid-out rows of the finished run.</summary>
+        public ReportOutput Output { get; private set; }
+
+        public ExecuteStatusData GetStatus()
+        {
+            lock (sync) return new ExecuteStatusData { phase = status.phase, isExecuting = status.isExecuting, msg = status.msg, rowCnt = status.rowCnt, pageCnt = status.pageCnt, exportType = ExportType.ToString() };
+        }
+
+        private void SetPhase(ExecutionPhase phase, string msg = null)
+        {
+            lock (sync)
+            {
+                status.phase = phase;
+                status.msg = msg;
+                status.isExecuting = phase < ExecutionPhase.Transmit;
+            }
+        }
+
+        /// <summary>The report's mistakes that stop a run: filters short of values, fields not written Entity.Column, bad formulas.</summary>
+        public List<ReportValidationError> Validate()
+        {
+            report.ReportExecuteInit();
+            foreach (var f in report.Filters.Where(f => !f.HasEnoughValues))
+                report.ValidationErrors.Add(new ReportValidationError(ReportErrorType.FilterMissingValue, "Filter on " + f.FilterText + " has no value."));
+            foreach (var field in ReportQuery.GetReportFields(report).Where(f => f.IndexOf('.') <= 0))
+                report.ValidationErrors.Add(new ReportValidationError(ReportErrorType.InvalidCellField, "Field '" + field + "' is not written as DataObject.Column."));
+            foreach (var cell in report.Rows.SelectMany(r => r.Cells).Where(c => c.Type == CellType.Formula))
+            {
+                var formula = new CellFormula(cell.Text);
+                if (formula.HasSyntaxError) report.ValidationErrors.Add(new ReportValidationError(ReportErrorType.InvalidFormula, formula.SyntaxError));
+            }
+            if (report.ValidationErrors.Count > 0) report.ExecuteReturnValue = wrExecuteReturnValue.ValidationError;
+            return report.ValidationErrors;
+        }
+
+        public void Execute()
+        {
+            try
+            {
+                SetPhase(ExecutionPhase.Initialize);
+                if (Validate().Count > 0)
+                {
+                    SetPhase(ExecutionPhase.Error, string.Join(" ", report.ValidationErrors.Select(e => e.Message)));
+                    return;
+                }
+                SetPhase(ExecutionPhase.Query);
+                var query = ReportQuery.Build(pageInfo, report, parameters);
+                report.DataSources = new[] { query.DataSource.Name };
+                var data = query.Run(c => { command = c; if (cancelled) c.Cancel(); });
+                if (cancelled) throw new OperationCanceledException();
+                SetPhase(ExecutionPhase.Process);
+                Output = ReportOutput.Render(report, query.Fields, data);
+                lock (sync) status.rowCnt = Output.DataRowCount;
+                SetPhase(ExecutionPhase.Export);
+                WriteOutput();
+                report.ExecuteReturnValue = wrExecuteReturnValue.Success;
+                SetPhase(ExecutionPhase.Transmit);
+            }
+            catch (Exception e)
+            {
+                report.ExecuteReturnValue = cancelled ? wrExecuteReturnValue.Cancelled : wrExecuteReturnValue.Error;
+                SetPhase(cancelled ? ExecutionPhase.Cancelled : ExecutionPhase.Error, cancelled ? "Cancelled" : e.Message);
+            }
+        }
+
+        private void WriteOutput()
+        {
+            var dir = string.IsNullOrEmpty(pageInfo.SetupData.TempPath) ? Path.GetTempPath() : pageInfo.SetupData.TempPath;
+            Directory.CreateDirectory(dir);
+            DownloadFn = Path.Combine(dir, Id + "." + GetDownloadExt(ExportType, report.TemplateType, pageInfo));
+            switch (ExportType)
+            {
+                case wrExportType.Csv: FileExporter.WriteCsv(Output, DownloadFn); break;
+                case wrExportType.Json: FileExporter.WriteJson(report, Output, DownloadFn); break;
+                case wrExportType.Excel: FileExporter.WriteExcel(report, Output, DownloadFn); break;
+                case wrExportType.Pdf: case wrExportType.PdfSnapshot: FileExporter.WritePdf(report, Output, DownloadFn); break;
+                case wrExportType.Rtf: case wrExportType.Word: FileExporter.WriteRtf(Output, DownloadFn); break;
+                case wrExportType.External: break;
+                default:
+                    HtmlExporter.Write(report, Output, DownloadFn);
+                    lock (sync) status.pageCnt = HtmlExporter.GetPageCount(this);
+                    break;
+            }
+        }
+
+        /// <summary>Runs the report once and throws when it fails.</summary>
+        public void TestExecute()
+        {
+            Execute();
+            var s = GetStatus();
+            if (s.phase != ExecutionPhase.Transmit) throw new Exception(s.msg);
+        }
+
+        /// <summary>The output bytes of the finished run, null when it did not finish.</summary>
+        public byte[] GetOutputBytes()
+        {
+            return GetStatus().phase == ExecutionPhase.Transmit && DownloadFn != null && File.Exists(DownloadFn) ? File.ReadAllBytes(DownloadFn) : null;
+        }
+
+        public void Cancel()
+        {
+            cancelled = true;
+            var c = command;
+            if (c != null) try { c.Cancel(); } catch (Exception) { }
+        }
+
+        /// <summary>Sends the output file of a finished run to the current web response (in-session mode).</summary>
+        public void Transmit(PageInfo pageInfo)
+        {
+            var context = HttpContext.Current;
+            if (context == null || GetStatus().phase != ExecutionPhase.Transmit || ExportType == wrExportType.Html || DownloadFn == null) return;
+            var fileName = report.BaseName + Path.GetExtension(DownloadFn);
+            context.Response.AppendHeader("Content-Disposition", "attachment;filename*=UTF-8''" + Uri.EscapeDataString(fileName));
+            context.Response.ContentType = "application/" + Path.GetExtension(DownloadFn).Substring(1);
+            context.Response.TransmitFile(DownloadFn);
+        }
+
+        public static string GetDownloadExt(wrExportType exportType, string templateType, PageInfo pageInfo)
+        {
+            switch (exportType)
+            {
+                case wrExportType.Pdf: case wrExportType.PdfSnapshot: return "pdf";
+                case wrExportType.Excel: return "xlsx";
+                case wrExportType.Csv: return "csv";
+                case wrExportType.Json: return "json";
+                case wrExportType.Rtf: case wrExportType.Word: return "rtf";
+                default: return "htm";
+            }
+        }
+    }
+}

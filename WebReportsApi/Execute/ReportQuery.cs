@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using WebReports.Api.Common;
+using WebReports.Api.Data;
+using WebReports.Api.Reports;
+
+namespace WebReports.Api.Execute
+{
+    /// <summary>
+    /// The select statement of a report: the fields its cells, filters and sorts use, from its data objects
+    /// joined by the setup's joins, filtered (values as parameters) and sorted; and the run of it.
+    /// </summary>
+    public partial class ReportQuery
+    {
+        public DataSource DataSource { get; private set; }
+        public string Sql { get; private set; }
+        /// <summary>Selected fields (Entity.Column), in column order of the result rows.</summary>
+        public List<string> Fields { get; } = new List<string>();
+        public List<KeyValuePair<string, object>> Values { get; } = new List<KeyValuePair<string, object>>();
+
+        private string open = "\"", close = "\"";
+        private string paramPrefix = "@";
+
+        /// <summary>Fields a report reads, Entity.Column, in order of first use.</summary>
+        public static List<string> GetReportFields(Report report)
+        {
+            var fields = new List<string>();
+            Action<string> add = f => { f = (f ?? "").Trim().TrimStart('[', '{').TrimEnd(']', '}'); if (f != "" && !fields.Contains(f)) fields.Add(f); };
+            foreach (var cell in report.Rows.SelectMany(r => r.Cells))
+            {
+                if (cell.Type == CellType.Data) add(cell.Text);
+                else if (cell.Type == CellType.Formula) new CellFormula(cell.Text).Fields.ForEach(add);
+            }
+            report.Filters.ForEach(f => add(f.FilterText));
+            report.Sorts.ForEach(s => add(s.SortText));
+            return fields;
+        }
+
+        public static ReportQuery Build(PageInfo pageInfo, Report report, ParameterCollection parameters)
+        {
+            var q = new ReportQuery();
+            var setup = pageInfo.SetupData;
+            q.Fields.AddRange(GetReportFields(report));
+            if (q.Fields.Count == 0) throw new Exception("The report uses no data fields.");
+            var entities = new List<Entity>();
+            foreach (var f in q.Fields)
+            {
+                var entity = setup.Entities.GetEntity(Split(f)[0], true);
+                if (!entities.Contains(entity)) entities.Add(entity);
+            }
+            q.DataSource = setup.DataSources.GetItem(entities[0].DataSourceId);
+            if (q.DataSource == null) throw new Exception("Unknown data source " + entities[0].DataSourceId + " of data object " + entities[0].Name);
+            if (entities.Any(e => e.DataSourceId != q.DataSource.Id)) throw new Exception("The report's data objects lie in more than one data source.");
+            switch ((q.DataSource.DbType ?? "").ToLowerInvariant())
+            {
+                case "mysql": q.open = q.close = "`"; break;
+                case "mssql": q.open = "["; q.close = "]"; break;
+                case "odbc": q.paramPrefix = "?"; break;
+                case "oracle": q.paramPrefix = ":"; break;
+            }
+
+            var sql = new StringBuilder("SELECT ");
+            sql.Append(string.Join(", ", q.Fields.Select(q.Column)));
+            sql.Append(" FROM ").Append(q.Source(entities[0]));
+            var joined = new List<Entity> { entities[0] };
+            while (joined.Count < entities.Count)
+            {
+                var found = false;
+                foreach (var join in setup.Joins)
+                {
+                    var from = entities.Find(e => Eq(e.Name, join.EntityFromName));
+                    var to = entities.Find(e => Eq(e.Name, join.EntityToName));
+                    if (from == null || to == null || joined.Contains(from) == joined.Contains(to)) continue;
+                    var type = join.Type;
+                    if (!joined.Contains(from))
+                    {
+                        var t = from; from = to; to = t;
+                        type = type == JoinType.LeftOuter ? JoinType.RightOuter : type == JoinType.RightOuter ? JoinType.LeftOuter : type;
+                    }
+                    sql.Append(type == JoinType.LeftOuter ? " LEFT OUTER JOIN " : type == JoinType.RightOuter ? " RIGHT OUTER JOIN " : type == JoinType.FullOuter ? " FULL OUTER JOIN " : " INNER JOIN ");
+                    sql.Append(q.Source(to)).Append(" ON ");
+                    sql.Append(string.Join(" AND ", join.JoinColumns.Select(c => q.Column(c.FromColumn.EntityName + "." + c.FromColumn.KeyName) + " = " + q.Column(c.ToColumn.EntityName + "." + c.ToColumn.KeyName))));
+                    joined.Add(to);
+                    found = true;
+                }
+                if (!found) throw new Exception("No join links " + string.Join(", ", entities.Except(joined).Select(e => e.Name)) + " to " + entities[0].Name + ".");
+            }
+
+            var where = new StringBuilder();
+            foreach (var filter in report.Filters)
+            {
+                if (where.Length > 0) where.Append(filter.AndFlag ? " AND " : " OR ");
+                where.Append('(', filter.GroupStartCnt).Append(q.Condition(filter, parameters)).Append(')', filter.GroupEndCnt);
+            }
+            if (where.Length > 0) sql.Append(" WHERE ").Append(where);
+            if (report.Sorts.Count > 0)
+                sql.Append(" ORDER BY ").Append(string.Join(", ", report.Sorts.Select(s => q.Column(s.SortText) + (s.AscendingFlag ? " ASC" : " DESC"))));
+            q.Sql = sql.ToString();
+            return q;
+        }
+
+        private static bool Eq(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
+
+        private static string[] Split(string field)
+        {
+            var i = field.IndexOf('.');
+            if (i <= 0) throw new Exception("Field '" + field + "' is not written as DataObject.Column.");
+            return new[] { field.Substring(0, i), field.Substring(i + 1) };
+        }
+
+        private string Quote(string name) { return string.Join(".", name.Split('.').Select(p => open + p + close)); }
+
+        private string Column(string field)
+        {
+            var p = Split(field.Trim().TrimStart('[', '{').TrimEnd(']', '}'));
+            return open + p[0] + close + "." + open + p[1] + close;
+        }
+
+        private string Source(Entity e)
+        {
+            return (string.IsNullOrWhiteSpace(e.SqlStmt) ? Quote(e.DbName) : "(" + e.SqlStmt + ")") + " " + open + e.Name + close;
+        }
+
+        private string AddValue(Filter filter, string text, ParameterCollection parameters)
+        {
+            if (text != null && text.Length > 2 && text.StartsWith("@") && text.EndsWith("@"))
+            {
+                var p = parameters == null ? null : parameters.Find(x => Eq(x.Name, text.Trim('@')));
+                if (p == null) throw new Exception("No value for parameter " + text);
+                text = p.Value;
+            }
+            object value = text;
+            var inv = CultureInfo.InvariantCulture;
+            switch ((wrDataType)filter.DataType)
+            {
+                case wrDataType.Integer: value = long.Parse(text, inv); break;
+                case wrDataType.Numeric: case wrDataType.Float: case wrDataType.Decimal: value = decimal.Parse(text, inv); break;
+                case wrDataType.Date: case wrDataType.DateTime: value = DateTime.Parse(text, inv); break;
+                case wrDataType.Boolean: value = text == "1" || Eq(text, "true"); break;
+                case wrDataType.Guid: value = new Guid(text); break;
+            }
+            var name = "p" + Values.Count;
+            Values.Add(new KeyValuePair<string, object>(name, value));
+            return paramPrefix == "?" ? "?" : paramPrefix + name;
+        }
+
+        private string Condition(Filter f, ParameterCollection parameters)
+        {
+            var col = Column(f.FilterText);
+            var vals = f.Values.Where(v => v != null && v != "").ToList();
+            Func<string, string> like = pattern => AddValueRaw(pattern.Replace("{0}", EscapeLike(Resolve(vals[0], parameters))));
+            switch (f.Operator)
+            {
+                case wrFilterOperator.NotEqualTo: return col + " <> " + AddValue(f, vals[0], parameters);
+                case wrFilterOperator.GreaterThan: return col + " > " + AddValue(f, vals[0], parameters);
+                case wrFilterOperator.GreaterThanOrEqualTo: return col + " >= " + AddValue(f, vals[0], parameters);
+                case wrFilterOperator.LessThan: return col + " < " + AddValue(f, vals[0], parameters);
+                case wrFilterOperator.LessThanOrEqualTo: return col + " <= " + AddValue(f, vals[0], parameters);
+                case wrFilterOperator.Between: return col + " BETWEEN " + AddValue(f, vals[0], parameters) + " AND " + AddValue(f, vals[1], parameters);
+                case wrFilterOperator.NotBetween: return col + " NOT BETWEEN " + AddValue(f, vals[0], parameters) + " AND " + AddValue(f, vals[1], parameters);
+                case wrFilterOperator.OneOf: return col + " IN (" + string.Join(", ", vals.Select(v => AddValue(f, v, parameters))) + ")";
+                case wrFilterOperator.NotOneOf: return col + " NOT IN (" + string.Join(", ", vals.Select(v => AddValue(f, v, parameters))) + ")";
+                case wrFilterOperator.StartsWith: return col + " LIKE " + like("{0}%");
+                case wrFilterOperator.NotStartsWith: return col + " NOT LIKE " + like("{0}%");
+                case wrFilterOperator.EndsWith: return col + " LIKE " + like("%{0}");
+                case wrFilterOperator.NotEndsWith: return col + " NOT LIKE " + like("%{0}");
+                case wrFilterOperator.Contains: return col + " LIKE " + like("%{0}%");
+                case wrFilterOperator.NotContains: return col + " NOT LIKE " + like("%{0}%");
+                default: return col + " = " + AddValue(f, vals[0], parameters);
+            }
+        }
+
+        private static string Resolve(string text, ParameterCollection parameters)
+        {
+            var p = text.Length > 2 && text.StartsWith("@") && text.EndsWith("@") && parameters != null ? parameters.Find(x => Eq(x.Name, text.Trim('@'))) : null;
+            return p == null ? text : p.Value;
+        }
+
+        private static string EscapeLike(string s) { return s.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_"); }
+
+        private string AddValueRaw(string value)
+        {
+            var name = "p" + Values.Count;
+            Values.Add(new KeyValuePair<string, object>(name, value));
+            return paramPrefix == "?" ? "?" : paramPrefix + name;
+        }
+
+        /// <summary>The statement with its values written in, for showing to the report designer.</summary>
+        public string SqlWithValues()
+        {
+            var sql = Sql;
+            foreach (var v in Values.AsEnumerable().Reverse())
+                sql = sql.Replace(paramPrefix + v.Key, v.Value is string || v.Value is DateTime ? "'" + Convert.ToString(v.Value, CultureInfo.InvariantCulture).Replace("'", "''") + "'" : Convert.ToString(v.Value, CultureInfo.InvariantCulture));
+            return sql;
+        }
+
+        /// <summary>Opens a connection to the data source by its type.</summary>
+        public static DbConnection Open(DataSource dataSource)
+        {
+            DbConnection conn;
+            switch ((dataSource.DbType ?? "").ToLowerInvariant())
+            {
+                case "postgres": conn = new Npgsql.NpgsqlConnection(dataSource.DataConnStr); break;
+                case "mysql": conn = new MySqlConnector.MySqlConnection(dataSource.DataConnStr); break;
+                case "mssql": conn = new System.Data.SqlClient.SqlConnection(dataSource.DataConnStr); break;
+                case "odbc": conn = new System.Data.Odbc.OdbcConnection(dataSource.DataConnStr); break;
+                case "sqlite":
+                    var type = Type.GetType("Mono.Data.Sqlite.SqliteConnection, Mono.Data.Sqlite", true);
+                    conn = (DbConnection)Activator.CreateInstance(type, dataSource.DataConnStr);
+                    break;
+                default: throw new NotSupportedException("No database provider for data source type '" + dataSource.DbType + "' here.");
+            }
+            conn.Open();
+            return conn;
+        }
+
+        /// <summary>Runs the statement; onCommand receives the running command so that a cancel can stop it.</summary>
+        public List<object[]> Run(Action<DbCommand> onCommand)
+        {
+            var rows = new List<object[]>();
+            using (var conn = Open(DataSource))
+            using (var cmd = conn.CreateCommand())
+            {
+                cmd.CommandText = Sql;
+                foreach (var v in Values)
+                {
+                    var p = cmd.CreateParameter();
+                    p.ParameterName = paramPrefix == "?" ? v.Key : paramPrefix + v.Key;
+                    p.Value = v.Value;
+                    cmd.Parameters.Add(p);
+                }
+                if (onCommand != null) onCommand(cmd);
+                using (var reader = cmd.ExecuteReader())
+                    while (reader.Read())
+                    {
+                        var row = new object[reader.FieldCount];
+                        reader.GetValues(row);
+                        rows.Add(row);
+                    }
+            }
+            return rows;
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using WebReports.Api.Common;
+
+namespace WebReports.Api.Reports
+{
+    /// <summary>
+    /// A report filter: a field ("Entity.Column") compared by an operator with one or more values. A value
+    /// written @Name@ takes the run's parameter of that name. AndFlag joins it to the previous filter with AND
+    /// (else OR); GroupStartCnt/GroupEndCnt open and close parentheses around it.
+    /// </summary>
+    public partial class Filter
+    {
+        private PageInfo pageInfo;
+
+        public Filter(PageInfo pageInfo) { this.pageInfo = pageInfo; }
+        public Filter(PageInfo pageInfo, int dataType) : this(pageInfo) { DataType = dataType; }
+        public Filter(PageInfo pageInfo, string filterText) : this(pageInfo) { FilterText = filterText; }
+
+        public string FilterText { get; set; }
+        public wrFilterOperator Operator { get; set; }
+        public int DataType { get; set; }
+        public List<string> Values { get; set; } = new List<string>();
+        public bool Prompt { get; set; }
+        public bool AndFlag { get; set; } = true;
+        public int GroupStartCnt { get; set; }
+        public int GroupEndCnt { get; set; }
+
+        public string Value
+        {
+            get { return Values.FirstOrDefault(); }
+            set { Values = new List<string> { value }; }
+        }
+
+        public bool AddValue(string value)
+        {
+            Values.Add(value);
+            return true;
+        }
+
+        /// <summary>How many values the operator takes: 2 for the between operators, any (at least 1) for the lists.</summary>
+        public bool HasEnoughValues
+        {
+            get
+            {
+                var n = Values.Count(v => v != null && v != "");
+                return Operator == wrFilterOperator.Between || Operator == wrFilterOperator.NotBetween ? n == 2 : n >= 1;
+            }
+        }
+
+        internal XElement ToXml()
+        {
+            return new XElement("Filter", new XAttribute("FilterText", FilterText ?? ""), new XAttribute("Operator", Operator),
+                new XAttribute("DataType", DataType), new XAttribute("Prompt", Prompt), new XAttribute("AndFlag", AndFlag),
+                new XAttribute("GroupStartCnt", GroupStartCnt), new XAttribute("GroupEndCnt", GroupEndCnt),
+                Values.Select(v => new XElement("Value", v)));
+        }
+
+        internal static Filter FromXml(PageInfo pageInfo, XElement e)
+        {
+            return new Filter(pageInfo, (string)e.Attribute("FilterText"))
+            {
+                Operator = ReportObject.Enum<wrFilterOperator>(e, "Operator"),
+                DataType = (int?)e.Attribute("DataType") ?? 0,
+                Prompt = (bool?)e.Attribute("Prompt") ?? false,
+                AndFlag = (bool?)e.Attribute("AndFlag") ?? true,
+                GroupStartCnt = (int?)e.Attribute("GroupStartCnt") ?? 0,
+                GroupEndCnt = (int?)e.Attribute("GroupEndCnt") ?? 0,
+                Values = e.Elements("Value").Select(v => v.Value).ToList()
+            };
+        }
+    }
+
+    public partial class ReportFilterCollection : List<Filter> { }
+
+    /// <summary>A sort on a field ("Entity.Column"). Groups break on sorted fields, in sort order.</summary>
+    public partial class Sort
+    {
+        private PageInfo pageInfo;
+
+        public Sort(PageInfo pageInfo) { this.pageInfo = pageInfo; }
+
+        public Sort(PageInfo pageInfo, string sortText, bool ascendingFlag) : this(pageInfo)
+        {
+            SortText = sortText;
+            AscendingFlag = ascendingFlag;
+        }
+
+        public string SortText { get; set; }
+        public bool AscendingFlag { get; set; } = true;
+    }
+
+    public partial class SortCollection : List<Sort> { }
+}

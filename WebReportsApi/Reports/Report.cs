@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using WebReports.Api.Common;
+using WebReports.Api.Execute;
+
+namespace WebReports.Api.Reports
+{
+    public enum wrExecuteReturnValue { Success = 0, ValidationError = 1, Error = 2, Cancelled = 3 }
+
+    public enum ReportErrorType { FilterMissingValue, InvalidFilterField, InvalidSortField, InvalidCellField, NoDataFields, InvalidFormula }
+
+    public partial class ReportValidationError
+    {
+        public ReportValidationError(ReportErrorType type, string message)
+        {
+            ReportErrorType = type;
+            Message = message;
+        }
+
+        public ReportErrorType ReportErrorType { get; private set; }
+        public string Message { get; private set; }
+    }
+
+    public enum CellType { Text, Data, Formula }
+
+    /// <summary>
+    /// A layout cell. Data cells hold a field ("Entity.Column"); in a group or report footer with SumFlag they
+    /// show the field's aggregate (AggFunction: Sum, Count, Avg, Min, Max) over the group's rows. Formula cells
+    /// hold a CellFormula. Text cells show their text.
+    /// </summary>
+    public partial class Cell
+    {
+        public CellType Type { get; set; }
+        public string Text { get; set; }
+        public bool SumFlag { get; set; }
+        public string AggFunction { get; set; }
+        /// <summary>.NET format string for the value, e.g. N2 or yyyy-MM-dd.</summary>
+        public string Format { get; set; }
+        public bool IsData { get { return Type == CellType.Data; } }
+        public bool IsFormula { get { return Type == CellType.Formula; } }
+    }
+
+    /// <summary>A layout row of a section: Report Header, Page Header, Group Header, Detail, Group Footer, Page Footer, Report Footer.</summary>
+    public partial class Row
+    {
+        public string SectionType { get; set; } = "Detail";
+        /// <summary>The sorted field a group header or footer breaks on.</summary>
+        public string GroupBreakName { get; set; }
+        public bool SuppressFlag { get; set; }
+        public List<Cell> Cells { get; set; } = new List<Cell>();
+    }
+
+    public partial class RowCollection : List<Row> { }
+
+    /// <summary>An advanced (banded) report: rows of cells in sections, filters, sorts and groups.</summary>
+    public partial class Report : ReportObject
+    {
+        public Report(PageInfo pageInfo) : base(pageInfo) { }
+
+        public ReportFilterCollection Filters { get; set; } = new ReportFilterCollection();
+        public SortCollection Sorts { get; set; } = new SortCollection();
+        public RowCollection Rows { get; set; } = new RowCollection();
+        /// <summary>Body rows on one html page.</summary>
+        public int RowsPerPage { get; set; } = 50;
+        /// <summary>Names of the data sources the run statements go to, one per GetExecuteSql statement.</summary>
+        public string[] DataSources { get; set; }
+        public List<ReportValidationError> ValidationErrors { get; } = new List<ReportValidationError>();
+        public wrExecuteReturnValue ExecuteReturnValue { get; set; }
+        public string TemplateType { get; set; }
+        public bool OpenNewWindow { get; set; }
+        public bool ShowStatus { get; set; }
+        public bool MetOrExceededDbRowLimit { get; set; }
+
+        /// <summary>Clears the outcome of an earlier run.</summary>
+        public void ReportExecuteInit()
+        {
+            ValidationErrors.Clear();
+            ExecuteReturnValue = wrExecuteReturnValue.Success;
+        }
+
+        /// <summary>The run's SQL, one statement per data source; parameter values are shown inline when asked.</summary>
+        public string[] GetExecuteSql(bool showValues)
+        {
+            var query = ReportQuery.Build(pageInfo, this, null);
+            DataSources = new[] { query.DataSource.Name };
+            return new[] { showValues ? query.SqlWithValues() : query.Sql };
+        }
+
+        public string GetExecuteHtml() { return System.Text.Encoding.UTF8.GetString(Run(wrExportType.Html) ?? new byte[0]); }
+        public string GetExecuteCsv() { return System.Text.Encoding.UTF8.GetString(Run(wrExportType.Csv) ?? new byte[0]); }
+        public string GetExecuteJson() { return System.Text.Encoding.UTF8.GetString(Run(wrExportType.Json) ?? new byte[0]); }
+        /// <summary>Runs the report to its own export type and returns the file bytes, or null when it fails.</summary>
+        public byte[] GetExecuteData() { return Run(ExecExportType); }
+
+        private byte[] Run(wrExportType type)
+        {
+            var execution = new ExecuteReport(pageInfo, this, type, true);
+            execution.Execute();
+            return execution.GetOutputBytes();
+        }
+
+        public override XElement ToXml()
+        {
+            var e = base.ToXml();
+            e.Add(new XAttribute("RowsPerPage", RowsPerPage),
+                new XElement("Filters", Filters.Select(f => f.ToXml())),
+                new XElement("Sorts", Sorts.Select(s => new XElement("Sort", new XAttribute("SortText", s.SortText ?? ""), new XAttribute("AscendingFlag", s.AscendingFlag)))),
+                new XElement("Rows", Rows.Select(r => new XElement("Row", new XAttribute("SectionType", r.SectionType ?? ""),
+                    new XAttribute("GroupBreakName", r.GroupBreakName ?? ""), new XAttribute("SuppressFlag", r.SuppressFlag),
+                    r.Cells.Select(c => new XElement("Cell", new XAttribute("Type", c.Type), new XAttribute("Text", c.Text ?? ""),
+                        new XAttribute("SumFlag", c.SumFlag), new XAttribute("AggFunction", c.AggFunction ?? ""), new XAttribute("Format", c.Format ?? "")))))));
+            return e;
+        }
+
+        public override void LoadXml(XElement e)
+        {
+            base.LoadXml(e);
+            RowsPerPage = (int?)e.Attribute("RowsPerPage") ?? 50;
+            Filters.AddRange(e.Elements("Filters").Elements("Filter").Select(f => Filter.FromXml(pageInfo, f)));
+            Sorts.AddRange(e.Elements("Sorts").Elements("Sort").Select(s => new Sort(pageInfo, (string)s.Attribute("SortText"), (bool?)s.Attribute("AscendingFlag") ?? true)));
+            Rows.AddRange(e.Elements("Rows").Elements("Row").Select(r => new Row
+            {
+                SectionType = (string)r.Attribute("SectionType"),
+                GroupBreakName = NullIfEmpty((string)r.Attribute("GroupBreakName")),
+                SuppressFlag = (bool?)r.Attribute("SuppressFlag") ?? false,
+                Cells = r.Elements("Cell").Select(c => new Cell
+                {
+                    Type = Enum<CellType>(c, "Type"),
+                    Text = (string)c.Attribute("Text"),
+                    SumFlag = (bool?)c.Attribute("SumFlag") ?? false,
+                    AggFunction = NullIfEmpty((string)c.Attribute("AggFunction")),
+                    Format = NullIfEmpty((string)c.Attribute("Format"))
+                }).ToList()
+            }));
+        }
+
+        private static string NullIfEmpty(string s) { return string.IsNullOrEmpty(s) ? null : s; }
+    }
+}
