@@ -19,7 +19,7 @@ namespace JalsaRex
         private int maxBrowsers;
         private string baseHtml;
         private string chromeBin;
-        private List<Browser> loadedBrowsers = new List<Browser>();
+        private List<IBrowser> loadedBrowsers = new List<IBrowser>();
         private Stack<PageWithConsole> availablePages = new Stack<PageWithConsole>();
         private Queue<TaskCompletionSource<PageWithConsole>> pageWaitQueue = new Queue<TaskCompletionSource<PageWithConsole>>();
         /// <summary>
@@ -142,7 +142,7 @@ namespace JalsaRex
             {
                 try
                 {
-                    Browser browser = await this.LoadBrowser();
+                    IBrowser browser = await this.LoadBrowser();
                     PageWithConsole newPage = await this.LoadPageFromBrowser(browser);
                     // A new page enters the pool the same way a returned one does, so a caller
                     // already queued receives it straight away.
@@ -157,9 +157,9 @@ namespace JalsaRex
             }
         }
 
-        private async Task<Browser> LoadBrowser()
+        private async Task<IBrowser> LoadBrowser()
         {
-            Browser browser;
+            IBrowser browser;
 
             LaunchOptions options = new LaunchOptions
             {
@@ -178,9 +178,9 @@ namespace JalsaRex
             return browser;
         }
 
-        private async Task<PageWithConsole> LoadPageFromBrowser(Browser browser)
+        private async Task<PageWithConsole> LoadPageFromBrowser(IBrowser browser)
         {
-            Page[] pages = await browser.PagesAsync();
+            IPage[] pages = await browser.PagesAsync();
             PageWithConsole newPage = new PageWithConsole(pages[0]);
 
             // The navigation timeout is set one millisecond above the default timeout, 30002
@@ -212,7 +212,7 @@ namespace JalsaRex
                     this.loadedBrowsers.Remove(pageWithConsole.Page.Browser);
                 }
                 pageWithConsole.Page.Browser.Dispose();
-                Browser browser = await this.LoadBrowser();
+                IBrowser browser = await this.LoadBrowser();
                 return await this.LoadPageFromBrowser(browser);
             }
 
@@ -308,7 +308,7 @@ namespace JalsaRex
                 throw Exceptions[0];
             }
             PageWithConsole pageWithConsole = await this.getPage();
-            Page page = pageWithConsole.Page;
+            IPage page = pageWithConsole.Page;
 
             await page.SetViewportAsync(new ViewPortOptions
             {
@@ -386,12 +386,12 @@ namespace JalsaRex
             private StringBuilder console = new StringBuilder();
             private StringBuilder error = new StringBuilder();
 
-            public Page Page { get; private set; }
+            public IPage Page { get; private set; }
 
             public bool HasMessage { get; private set; }
             public bool HasError { get; private set; }
 
-            public PageWithConsole(Page page)
+            public PageWithConsole(IPage page)
             {
                 this.Page = page;
 
