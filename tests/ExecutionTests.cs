@@ -113,6 +113,19 @@ namespace WebReports.Tests
             Assert.Contains("nosuch", execution.GetStatus().msg);
             Assert.Throws<Exception>(() => execution.TestExecute());
 
+            // a cancelled run stops its query
+            pageInfo.SetupData.Entities.Add(new Entity { Name = "Slow", SqlStmt = "SELECT 1 AS x FROM pg_sleep(20)", DataSourceId = 1 });
+            report = new Report(pageInfo) { Rows = { new Row { Cells = { new Cell { Type = CellType.Data, Text = "Slow.x" } } } } };
+            var slow = new ExecuteReport(pageInfo, report, wrExportType.Html, false);
+            ExecutionManager.ExecuteAsync(pageInfo, slow);
+            while (slow.GetStatus().phase < ExecutionPhase.Query) Thread.Sleep(20);
+            Thread.Sleep(300);
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            slow.Cancel();
+            while (slow.GetStatus().isExecuting) Thread.Sleep(20);
+            Assert.Equal(ExecutionPhase.Cancelled, slow.GetStatus().phase);
+            Assert.True(watch.ElapsedMilliseconds < 10000);
+
             // a data source that does not answer
             pageInfo.SetupData.DataSources[0].DataConnStr = "Host=127.0.0.1;Port=1;Database=wrtest;Username=wrtest;Password=wrtest;Timeout=3";
             report = MakeReport(pageInfo);

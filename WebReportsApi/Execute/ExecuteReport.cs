@@ -79,37 +79,25 @@ namespace WebReports.Api.Execute
             }
         }
 
-        /// <summary>The report's mistakes that stop a run: filters short of values, fields not written Entity.Column, bad formulas.</summary>
-        public List<ReportValidationError> Validate()
-        {
-            report.ReportExecuteInit();
-            foreach (var f in report.Filters.Where(f => !f.HasEnoughValues))
-                report.ValidationErrors.Add(new ReportValidationError(ReportErrorType.FilterMissingValue, "Filter on " + f.FilterText + " has no value."));
-            foreach (var field in ReportQuery.GetReportFields(report).Where(f => f.IndexOf('.') <= 0))
-                report.ValidationErrors.Add(new ReportValidationError(ReportErrorType.InvalidCellField, "Field '" + field + "' is not written as DataObject.Column."));
-            foreach (var cell in report.Rows.SelectMany(r => r.Cells).Where(c => c.Type == CellType.Formula))
-            {
-                var formula = new CellFormula(cell.Text);
-                if (formula.HasSyntaxError) report.ValidationErrors.Add(new ReportValidationError(ReportErrorType.InvalidFormula, formula.SyntaxError));
-            }
-            if (report.ValidationErrors.Count > 0) report.ExecuteReturnValue = wrExecuteReturnValue.ValidationError;
-            return report.ValidationErrors;
-        }
-
         public void Execute()
         {
             try
             {
                 SetPhase(ExecutionPhase.Initialize);
-                if (Validate().Count > 0)
+                report.ReportExecuteInit();
+                if (report.ValidationErrors.Count > 0)
                 {
+                    report.ExecuteReturnValue = wrExecuteReturnValue.ValidationError;
                     SetPhase(ExecutionPhase.Error, string.Join(" ", report.ValidationErrors.Select(e => e.Message)));
                     return;
                 }
                 SetPhase(ExecutionPhase.Query);
                 var query = ReportQuery.Build(pageInfo, report, parameters);
                 report.DataSources = new[] { query.DataSource.Name };
-                var data = query.Run(c => { command = c; if (cancelled) c.Cancel(); });
+                var limit = report.RangeEnd > report.RangeStart && report.RangeStart > 0 ? report.RangeEnd - report.RangeStart : 0;
+                var data = query.Run(c => { command = c; if (cancelled) c.Cancel(); }, Math.Max(0, report.RangeStart - 1), limit);
+                report.MetOrExceededDbRowLimit = limit > 0 && data.Count > limit;
+                if (report.MetOrExceededDbRowLimit) data.RemoveAt(limit);
                 if (cancelled) throw new OperationCanceledException();
                 SetPhase(ExecutionPhase.Process);
                 Output = ReportOutput.Render(report, query.Fields, data);

@@ -218,8 +218,11 @@ namespace WebReports.Api.Execute
             return conn;
         }
 
-        /// <summary>Runs the statement; onCommand receives the running command so that a cancel can stop it.</summary>
-        public List<object[]> Run(Action<DbCommand> onCommand)
+        /// <summary>
+        /// Runs the statement; onCommand receives the running command so that a cancel can stop it. With a
+        /// limit, rows from skip on are read up to one past the limit (so the caller sees that more exist).
+        /// </summary>
+        public List<object[]> Run(Action<DbCommand> onCommand, int skip = 0, int limit = 0)
         {
             var rows = new List<object[]>();
             using (var conn = Open(DataSource))
@@ -235,8 +238,9 @@ namespace WebReports.Api.Execute
                 }
                 if (onCommand != null) onCommand(cmd);
                 using (var reader = cmd.ExecuteReader())
-                    while (reader.Read())
+                    for (int n = 0; reader.Read() && (limit == 0 || rows.Count <= limit); n++)
                     {
+                        if (n < skip) continue;
                         var row = new object[reader.FieldCount];
                         reader.GetValues(row);
                         rows.Add(row);

@@ -66,18 +66,43 @@ namespace WebReports.Api.Reports
         public int RowsPerPage { get; set; } = 50;
         /// <summary>Names of the data sources the run statements go to, one per GetExecuteSql statement.</summary>
         public string[] DataSources { get; set; }
-        public List<ReportValidationError> ValidationErrors { get; } = new List<ReportValidationError>();
+        private List<ReportValidationError> validationErrors;
+        /// <summary>The report's mistakes that stop a run, checked on first use after ReportExecuteInit.</summary>
+        public List<ReportValidationError> ValidationErrors { get { return validationErrors ?? Validate(); } }
         public wrExecuteReturnValue ExecuteReturnValue { get; set; }
         public string TemplateType { get; set; }
         public bool OpenNewWindow { get; set; }
         public bool ShowStatus { get; set; }
+        /// <summary>Set by a run limited to RangeStart..RangeEnd when the data had more rows.</summary>
         public bool MetOrExceededDbRowLimit { get; set; }
+        public bool IsResumable { get; set; }
+        public int RowRangeLimit { get; set; }
+        public int DbRowLimitCounter { get; set; }
+        public bool SimulatePdf { get; set; }
+        public bool ShowGrid { get; set; }
+        public bool FitToPageWidth { get; set; }
 
         /// <summary>Clears the outcome of an earlier run.</summary>
         public void ReportExecuteInit()
         {
-            ValidationErrors.Clear();
+            validationErrors = null;
             ExecuteReturnValue = wrExecuteReturnValue.Success;
+        }
+
+        /// <summary>Checks the filters (enough values), the fields (written Entity.Column) and the cell formulas.</summary>
+        private List<ReportValidationError> Validate()
+        {
+            validationErrors = new List<ReportValidationError>();
+            foreach (var f in Filters.Where(f => !f.HasEnoughValues))
+                validationErrors.Add(new ReportValidationError(ReportErrorType.FilterMissingValue, "Filter on " + f.FilterText + " has no value."));
+            foreach (var field in ReportQuery.GetReportFields(this).Where(f => f.IndexOf('.') <= 0))
+                validationErrors.Add(new ReportValidationError(ReportErrorType.InvalidCellField, "Field '" + field + "' is not written as DataObject.Column."));
+            foreach (var cell in Rows.SelectMany(r => r.Cells).Where(c => c.Type == CellType.Formula))
+            {
+                var formula = new CellFormula(cell.Text);
+                if (formula.HasSyntaxError) validationErrors.Add(new ReportValidationError(ReportErrorType.InvalidFormula, formula.SyntaxError));
+            }
+            return validationErrors;
         }
 
         /// <summary>The run's SQL, one statement per data source; parameter values are shown inline when asked.</summary>
@@ -88,17 +113,24 @@ namespace WebReports.Api.Reports
             return new[] { showValues ? query.SqlWithValues() : query.Sql };
         }
 
-        public string GetExecuteHtml() { return System.Text.Encoding.UTF8.GetString(Run(wrExportType.Html) ?? new byte[0]); }
-        public string GetExecuteCsv() { return System.Text.Encoding.UTF8.GetString(Run(wrExportType.Csv) ?? new byte[0]); }
-        public string GetExecuteJson() { return System.Text.Encoding.UTF8.GetString(Run(wrExportType.Json) ?? new byte[0]); }
-        /// <summary>Runs the report to its own export type and returns the file bytes, or null when it fails.</summary>
-        public byte[] GetExecuteData() { return Run(ExecExportType); }
+        /// <summary>Runs the report to html (all pages), csv or json; throws when the run fails.</summary>
+        public string GetExecuteHtml() { return RunText(wrExportType.Html); }
+        public string GetExecuteCsv() { return RunText(wrExportType.Csv); }
+        public string GetExecuteJson() { return RunText(wrExportType.Json); }
 
-        private byte[] Run(wrExportType type)
+        /// <summary>Runs the report to its own export type and returns the file bytes, or null when it fails (see ExecuteReturnValue).</summary>
+        public byte[] GetExecuteData()
         {
-            var execution = new ExecuteReport(pageInfo, this, type, true);
+            var execution = new ExecuteReport(pageInfo, this, ExecExportType, true);
             execution.Execute();
             return execution.GetOutputBytes();
+        }
+
+        private string RunText(wrExportType type)
+        {
+            var execution = new ExecuteReport(pageInfo, this, type, true);
+            execution.TestExecute();
+            return System.Text.Encoding.UTF8.GetString(execution.GetOutputBytes());
         }
 
         public override XElement ToXml()
