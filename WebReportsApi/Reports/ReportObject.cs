@@ -44,6 +44,12 @@ namespace WebReports.Api.Reports
             return ToXml().ToString(SaveOptions.DisableFormatting);
         }
 
+        /// <summary>The report's file form (its stored XML), as a report download holds it.</summary>
+        public string SerializeData(bool forClient, bool full)
+        {
+            return GetOuterXml();
+        }
+
         public string GetClientSideData(bool full = false)
         {
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(GetOuterXml()));
