@@ -13,6 +13,7 @@ su postgres -c "psql -tAc \"SELECT 1 FROM pg_database WHERE datname='wrtest'\"" 
 PGPASSWORD=wrtest psql -h 127.0.0.1 -U wrtest -d wrtest -q -v ON_ERROR_STOP=1 -f seed.sql >/dev/null 2>&1
 
 if ! mysqladmin ping >/dev/null 2>&1; then
+  mkdir -p /run/mysqld && chown mysql: /run/mysqld
   (service mariadb start || (mysqld_safe --bind-address=127.0.0.1 >/dev/null 2>&1 &)) >/dev/null 2>&1
   for i in $(seq 30); do mysqladmin ping >/dev/null 2>&1 && break; sleep 1; done
 fi

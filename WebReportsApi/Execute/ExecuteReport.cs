@@ -31,6 +31,7 @@ namespace WebReports.Api.Execute
         {
             this.pageInfo = pageInfo;
             this.report = report;
+            report.ExecFilters = null;
             Id = id;
             ExportType = exportType == wrExportType.Default || exportType == wrExportType.None ? report.ExecExportType : exportType;
         }
@@ -42,17 +43,16 @@ namespace WebReports.Api.Execute
             this.parameters = parameters;
         }
 
-        /// <param name="filters">Filters with the values to run with; they replace the report's.</param>
-        /// <param name="newFilters">Filters the caller added to the report; they stay.</param>
+        /// <param name="filters">Filters with the values to run with, in place of the report's.</param>
+        /// <param name="newFilters">Filters the caller added to the report; they are run too.</param>
         public ExecuteReport(PageInfo pageInfo, Report report, wrExportType exportType, ParameterCollection parameters, ReportFilterCollection filters, ReportFilterCollection newFilters = null)
             : this(pageInfo, report, exportType, false)
         {
             this.parameters = parameters;
             if (filters != null && filters != report.Filters)
             {
-                var added = newFilters == null ? new List<Filter>() : report.Filters.Where(newFilters.Contains).ToList();
-                report.Filters = new ReportFilterCollection();
-                report.Filters.AddRange(filters.Concat(added.Except(filters)));
+                report.ExecFilters = new ReportFilterCollection();
+                report.ExecFilters.AddRange(filters.Concat((newFilters ?? new ReportFilterCollection()).Except(filters)));
             }
         }
 

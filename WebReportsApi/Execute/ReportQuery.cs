@@ -35,7 +35,7 @@ namespace WebReports.Api.Execute
                 if (cell.Type == CellType.Data) add(cell.Text);
                 else if (cell.Type == CellType.Formula) new CellFormula(cell.Text).Fields.ForEach(add);
             }
-            report.Filters.ForEach(f => add(f.FilterText));
+            (report.ExecFilters ?? report.Filters).ForEach(f => add(f.FilterText));
             report.Sorts.ForEach(s => add(s.SortText));
             return fields;
         }
@@ -91,7 +91,7 @@ namespace WebReports.Api.Execute
             }
 
             var where = new StringBuilder();
-            foreach (var filter in report.Filters)
+            foreach (var filter in report.ExecFilters ?? report.Filters)
             {
                 if (where.Length > 0) where.Append(filter.AndFlag ? " AND " : " OR ");
                 where.Append('(', filter.GroupStartCnt).Append(q.Condition(filter, parameters)).Append(')', filter.GroupEndCnt);

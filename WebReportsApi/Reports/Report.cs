@@ -60,6 +60,8 @@ namespace WebReports.Api.Reports
         public Report(PageInfo pageInfo) : base(pageInfo) { }
 
         public ReportFilterCollection Filters { get; set; } = new ReportFilterCollection();
+        /// <summary>The filters a run uses, with the values given for it; null: the report's Filters.</summary>
+        public ReportFilterCollection ExecFilters { get; set; }
         public SortCollection Sorts { get; set; } = new SortCollection();
         public RowCollection Rows { get; set; } = new RowCollection();
         /// <summary>Body rows on one html page.</summary>
@@ -93,7 +95,7 @@ namespace WebReports.Api.Reports
         private List<ReportValidationError> Validate()
         {
             validationErrors = new List<ReportValidationError>();
-            foreach (var f in Filters.Where(f => !f.HasEnoughValues))
+            foreach (var f in (ExecFilters ?? Filters).Where(f => !f.HasEnoughValues))
                 validationErrors.Add(new ReportValidationError(ReportErrorType.FilterMissingValue, "Filter on " + f.FilterText + " has no value."));
             foreach (var field in ReportQuery.GetReportFields(this).Where(f => f.IndexOf('.') <= 0))
                 validationErrors.Add(new ReportValidationError(ReportErrorType.InvalidCellField, "Field '" + field + "' is not written as DataObject.Column."));
