@@ -66,7 +66,7 @@ namespace WebReports.Api.Execute
 
         public ExecuteStatusData GetStatus()
         {
-            lock (sync) return new ExecuteStatusData { phase = status.phase, isExecuting = status.isExecuting, msg = status.msg, rowCnt = status.rowCnt, pageCnt = status.pageCnt, exportType = ExportType.ToString() };
+            lock (sync) return new ExecuteStatusData { phase = status.phase, isExecuting = status.isExecuting, msg = status.msg, rowCnt = status.rowCnt, pageCnt = status.pageCnt };
         }
 
         private void SetPhase(ExecutionPhase phase, string msg = null)

@@ -16,7 +16,6 @@ namespace WebReports.Api.Execute
         public string msg;
         public int rowCnt;
         public int pageCnt;
-        public string exportType;
     }
 
     /// <summary>A report run that the ExecutionManager holds: started in the background, polled, cancelled, sent.</summary>
