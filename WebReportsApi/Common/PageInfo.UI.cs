@@ -4,13 +4,17 @@ namespace WebReports.Api.Common
 {
     public partial class PageInfo
     {
+        public PageInfo()
+        {
+        }
+
         public PageInfo(bool isTemporary, bool loadDefaults, bool isApi)
         {
             SessionNum = isTemporary ? null : Guid.NewGuid().ToString("N");
+            SetupData = new SetupData();
         }
 
         public string SessionNum { get; set; }
-        public SetupData SetupData { get; set; } = new SetupData();
         public LanguageDictionary LanguageDict { get; set; }
 
         /// <summary>Opens the session on Config/&lt;configFn&gt; in the given language (empty: the configured one).</summary>
