@@ -64,7 +64,7 @@ namespace WebReports.Api.Common
         }
 
         /// <summary>The entry for key; a missing one gives the key itself as text when textFallback is set, else empty text.</summary>
-        public LanguageInfo GetInfo(string key, bool textFallback)
+        public LanguageInfo GetInfo(string key, bool textFallback = true)
         {
             LanguageInfo info;
             if (key != null && Dict.TryGetValue(key, out info))

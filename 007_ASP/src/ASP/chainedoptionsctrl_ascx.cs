@@ -23,11 +23,11 @@ namespace ASP {
         /// <summary>
         /// ApplicationInstance property.
         /// </summary>
-        protected global::global_asax ApplicationInstance {
+        protected global::ASP.global_asax ApplicationInstance {
             get {
                 // This cast assumes the running application class is global_asax. Any other type
                 // throws an exception when the property is read.
-                return ((global::global_asax)(this.Context.ApplicationInstance));
+                return ((global::ASP.global_asax)(this.Context.ApplicationInstance));
             }
         }
         

@@ -36,9 +36,9 @@ namespace ASP {
         /// <summary>
         ///ApplicationInstance 的强模型声明。
         ///</summary>
-        protected global::global_asax ApplicationInstance {
+        protected global::ASP.global_asax ApplicationInstance {
             get {
-                return ((global::global_asax)(this.Context.ApplicationInstance));
+                return ((global::ASP.global_asax)(this.Context.ApplicationInstance));
             }
         }
         

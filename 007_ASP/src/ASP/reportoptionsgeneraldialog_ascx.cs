@@ -41,11 +41,11 @@ namespace ASP {
         /// <summary>
         ///ApplicationInstance 的强模型声明。
         ///</summary>
-        protected global::global_asax ApplicationInstance {
+        protected global::ASP.global_asax ApplicationInstance {
             get {
                 // The cast throws InvalidCastException unless the running application object is a
                 // global_asax. Like Profile, it needs a live request context.
-                return ((global::global_asax)(this.Context.ApplicationInstance));
+                return ((global::ASP.global_asax)(this.Context.ApplicationInstance));
             }
         }
         

@@ -48,7 +48,8 @@ namespace WebReports.UI.Controls
     {
         Context,
         Slim,
-        Custom
+        Custom,
+        Active, List, Link, Form, FilterParameter
     }
 
     /// <summary>
@@ -56,6 +57,7 @@ namespace WebReports.UI.Controls
     /// </summary>
     public enum SplitterCollapse
     {
+        None = -1,
         First,
         Second
     }

@@ -2,7 +2,6 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using WebReports.Api.Common;
-using types;
 using System.Web.UI.HtmlControls;
 using WebReports.Ajax;
 

@@ -497,7 +497,7 @@ namespace WebReports.UI.Controls
         /// whether anything matched.
         /// </summary>
         [AjaxMethod]
-        public static Ajax.ResponseContent SearchReports(string searchText)
+        public static ResponseContent SearchReports(string searchText)
         {
             PageInfo pageInfo = SessionVar.GetPageInfo();
             ControlLoader ctrlLoader = new ControlLoader(pageInfo);

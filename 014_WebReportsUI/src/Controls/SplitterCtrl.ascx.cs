@@ -1,7 +1,6 @@
 using System;
 using System.Web.UI;
 
-using WebReports.UI.Attributes;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Collections.Generic;

@@ -9,9 +9,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Interface;
 
-using WebReports.Ajax.Logic.Common;
 
 namespace WebReports.UI.Controls
 {

@@ -44,7 +44,7 @@ namespace WebReports.UI.Controls
         protected HtmlGenericControl SearchBoxContainer;
         protected HtmlInputText SearchBox;
         protected HtmlImage SearchBoxClearButton;
-        protected HtmlGenericControl SearchBoxModeButton;
+        protected HtmlImage SearchBoxModeButton;
         protected HtmlImage SearchBoxSearchButton;
         protected HtmlGenericControl TreeHeader;
         protected HtmlGenericControl TreeHeaderLbl;

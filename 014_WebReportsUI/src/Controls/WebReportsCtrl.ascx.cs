@@ -1,19 +1,52 @@
 using System;
+using System.Web;
+using System.Web.UI.HtmlControls;
 using WebReports.Api.Common;
 
 namespace WebReports.UI.Controls
 {
     /// <summary>
     /// The application's home control (~/WebReportsCtrl.ascx, on LanvalinHome.aspx, ApiHome.aspx and
-    /// LanvalinJSEmbed.aspx): joins the session the API opened ("sn") or opens one from the configuration file.
+    /// LanvalinJSEmbed.aspx): joins the session the API opened ("sn") or opens one from the configuration file,
+    /// then shows the report library beside the main tabs (Getting Started first).
     /// </summary>
     public class WebReportsCtrl : WebReportsAppInit
     {
         private static readonly Logger logger = Log.GetLogger("Lanvalin Logger");
 
+        protected HtmlGenericControl wrWebReportsContainer;
+        protected SplitterCtrl MainSplitter;
+        protected TabCtrl MainTabCtrl;
+        protected GettingStartedCtrl GettingStartedCtrl;
+        protected FileUploadCtrl ReportUploadCtrl;
+
         protected void Page_Load(object sender, EventArgs e)
         {
-            Intialize();
+            try
+            {
+                Intialize();
+
+                bool isIE9 = (HttpContext.Current.Request.UserAgent ?? "").ToLower().Contains("msie 9");
+                if (!pageInfo.SetupData.General.UseSVGForAppIcons || isIE9)
+                    wrWebReportsContainer.Attributes["class"] += " wrNoSVG";
+
+                PopupMenuCtrl tabMenu = new PopupMenuCtrl();
+                tabMenu.ID = "TabMenu";
+                tabMenu.OnClick = "Utilities.TabCtrl.TabMenu_ItemClick";
+                tabMenu.PageInfo = pageInfo;
+                tabMenu.AddItem(new PopupMenuItem("CloseTabMenuItem", "close"), null);
+                tabMenu.AddItem(new PopupMenuItem("CloseOtherTabsMenuItem", "closeallbut"), null);
+                Controls.Add(tabMenu);
+            }
+            catch (WrUnauthorizedException)
+            {
+                UIUtilities.RegisterPageError(this, "UnauthorizedMsg", null, false);
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex);
+                UIUtilities.RegisterPageError(this, "GeneralErrorMsg", ex);
+            }
         }
 
         protected override bool CreateSession()
@@ -27,6 +60,18 @@ namespace WebReports.UI.Controls
                 logger.DebugFormat("Created SessionNum: {0}", pageInfo.SessionNum);
             }
             return true;
+        }
+
+        protected override void LoadData()
+        {
+            MainTabCtrl.PageInfo = pageInfo;
+            ReportUploadCtrl.PageInfo = pageInfo;
+            wrWebReportsContainer.Attributes["data-sessionnum"] = pageInfo.SessionNum;
+        }
+
+        protected override void LoadJavascript()
+        {
+            UIUtilities.RegisterJavascriptResource(this, new string[] { "WebReportsCtrl", "DynamicScrollBar", "RippleButtonCtrl" }, true);
         }
     }
 }

@@ -14,9 +14,9 @@ namespace WebReports.UI.Controls
         private const string ScriptResourceUrl = "WrScriptResource.axd?s={0}";
         private static int uniqueId;
 
-        public static void RegisterJavascriptResource(Control ctrl, string scriptName)
+        public static void RegisterJavascriptResource(Control ctrl, string scriptName, bool registerInPage = true)
         {
-            RegisterJavascriptResource(ctrl, new string[] { scriptName }, true);
+            RegisterJavascriptResource(ctrl, new string[] { scriptName }, registerInPage);
         }
 
         public static void RegisterJavascriptResource(Control ctrl, string[] scriptNames)
@@ -64,6 +64,28 @@ namespace WebReports.UI.Controls
         public static string GetUniqueIdPrefix()
         {
             return "wr" + Interlocked.Increment(ref uniqueId).ToString("x");
+        }
+
+        /// <summary>
+        /// Shows an error in place of the control's content: the language text of messageId, with the
+        /// exception's message when showErrorDetail is set.
+        /// </summary>
+        public static void RegisterPageError(Control ctrl, string messageId, Exception ex = null, bool showErrorDetail = false)
+        {
+            string text;
+            try
+            {
+                text = LanguageDictionary.GetLanguageInfo(messageId, true).Html;
+            }
+            catch (Exception)
+            {
+                text = messageId;
+            }
+            var error = new System.Web.UI.HtmlControls.HtmlGenericControl("div");
+            error.Attributes["class"] = "wrPageError";
+            error.InnerHtml = text + (showErrorDetail && ex != null ? "<pre>" + HttpUtility.HtmlEncode(ex.Message) + "</pre>" : "");
+            ctrl.Controls.Clear();
+            ctrl.Controls.Add(error);
         }
 
         /// <summary>A query string parameter of the current request.</summary>
