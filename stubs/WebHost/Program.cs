@@ -116,8 +116,7 @@ namespace WebHost
 
         public override string MapPath(string virtualPath)
         {
-            string relative = virtualPath.StartsWith("/") ? virtualPath.Substring(1) : virtualPath;
-            return Path.Combine(HttpRuntime.AppDomainAppPath, relative.Replace('/', Path.DirectorySeparatorChar));
+            return Path.Combine(HttpRuntime.AppDomainAppPath, virtualPath.TrimStart('/').Replace('/', Path.DirectorySeparatorChar));
         }
 
         public override string GetKnownRequestHeader(int index) { return request.Headers[GetKnownRequestHeaderName(index)]; }
