@@ -18,16 +18,26 @@ public class UiSiteTests : IClassFixture<UiSiteHost>
     }
 
     [Fact]
-    public void AjaxCallRunsTheAjaxMethodAndReturnsItsValue()
+    public void HomePageShowsTheMainLayout()
     {
-        JObject response = JObject.Parse(site.Ajax("Controls.JavascriptRequireCtrl.LoadCallback",
-            "[{\"className\":\"string\",\"isArray\":true,\"value\":\"[\\\"ReportsCtrl\\\",\\\"TreeCtrl\\\"]\"}," + Settings + "]"));
+        string html = site.Get("LanvalinHome.aspx");
+        Assert.Contains("id=\"WebReportsCtrl_MainSplitter_SplitterContainer\"", html);
+        Assert.Contains("data-key=\"start\"", html); // the Getting Started tab
+        Assert.Contains("WrScriptResource.axd?s=WebReportsCtrl", html);
+    }
+
+    [Fact]
+    public void AjaxCallLoadsAControlWithItsLanguageText()
+    {
+        JObject response = JObject.Parse(site.Ajax("Controls.GettingStartedCtrl.LoadCallback", "[{\"value\":\"wrStart\"},{\"value\":\"\"}," + Settings + "]"));
         Assert.False((bool)response["isError"]);
-        Assert.Equal(new[] { "ReportsCtrl", "TreeCtrl" }, response["value"]["SrcScripts"].ToObject<string[]>());
+        Assert.Matches("^<div id=\"wr[0-9a-f]+_wrStart\"></div>$", (string)response["value"]["Html"]);
+        Assert.Equal("Getting Started", (string)response["value"]["LanguageData"]["Html"]);
+        Assert.Equal("TabHomeSelected.png", (string)response["value"]["ImageName"]);
     }
 
     [Theory]
-    [InlineData("Controls.JavascriptRequireCtrl.NoSuchMethod")]
+    [InlineData("Controls.GettingStartedCtrl.NoSuchMethod")]
     [InlineData("NoSuchClass.LoadCallback")]
     public void UnknownClassOrMethodGivesTheErrorBody(string call)
     {
