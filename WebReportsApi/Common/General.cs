@@ -1,0 +1,190 @@
+using WebReports.Api;
+using System.Xml.Serialization;
+
+namespace WebReports.Api.Common
+{
+    /// <summary>A database type's provider and the schemas its object lists read from.</summary>
+    public partial class ProviderSettings
+    {
+        public string Provider { get; set; }
+        public string TableSchema { get; set; }
+        public string ViewSchema { get; set; }
+        public string FunctionSchema { get; set; }
+        public string ProcedureSchema { get; set; }
+    }
+
+    /// <summary>The general settings of a setup config (the admin console's General page and SetGeneralProperty).</summary>
+    public partial class General
+    {
+        public ProviderSettings DB2 { get; set; } = new ProviderSettings();
+        public ProviderSettings Informix { get; set; } = new ProviderSettings();
+        public ProviderSettings MsSql { get; set; } = new ProviderSettings();
+        public ProviderSettings MySql { get; set; } = new ProviderSettings();
+        public ProviderSettings ODBC { get; set; } = new ProviderSettings();
+        public ProviderSettings Oracle { get; set; } = new ProviderSettings();
+        public ProviderSettings Postgres { get; set; } = new ProviderSettings();
+        public bool AreDateFunctionsLoaded { get; set; }
+        public bool AreFormulaFunctionsLoaded { get; set; }
+        public string VersionNumber { get; set; }
+        public string UserId { get; set; }
+        public string Password { get; set; }
+        public string ReportPath { get; set; }
+        public bool AllowHomeDirect { get; set; }
+        public bool AllowHtmlOutput { get; set; }
+        public bool AllowExcelOutput { get; set; }
+        public bool AllowPdfOutput { get; set; }
+        public bool AllowRtfOutput { get; set; }
+        public bool AllowCsvOutput { get; set; }
+        public bool WriteBOMtoCsv { get; set; }
+        public wrExportType DefaultOutputType { get; set; }
+        public bool IsWriteLog { get; set; }
+        public string LoggingLevel { get; set; }
+        public string CustomCode { get; set; }
+        public string DateFormat { get; set; }
+        public string TimeFormat { get; set; }
+        public string DateTimeFormat { get; set; }
+        public wrDateTimeTreatedAs DateTimeTreatedAs { get; set; }
+        public bool IsReadFilterValues { get; set; }
+        public int DbTimeout { get; set; }
+        public int DbRowLimit { get; set; }
+        public string CallTypeParamName { get; set; }
+        public string ColumnParamName { get; set; }
+        public string FilterParamName { get; set; }
+        public string FullFilterParamName { get; set; }
+        public string SortParamName { get; set; }
+        public string DataCategoryParamName { get; set; }
+        public string ObjectIdParamName { get; set; }
+        public string DbRowLimitParamName { get; set; }
+        public string DbRowRangeStartParamName { get; set; }
+        public string DbRowRangeEndParamName { get; set; }
+        public bool IsShowGrid { get; set; }
+        public bool IsDebugging { get; set; }
+        public string DebugExtractionPassword { get; set; }
+        public string RESTKey { get; set; }
+        public bool IsShowPdfTemplate { get; set; }
+        public bool IsDashboardPromptAtExecution { get; set; }
+        public bool IsDashboardShowUrlItemButton { get; set; }
+        public bool IsVisualizationShowKeyword { get; set; }
+        public bool IsShowChartWizard { get; set; }
+        public bool IsShowMapWizard { get; set; }
+        public bool IsShowGoogleMapWizard { get; set; }
+        public bool IsShowGaugeWizard { get; set; }
+        public string MapTermsSignature { get; set; }
+        public bool IsShowLinkReport { get; set; }
+        public bool IsShowLinkReportFields { get; set; }
+        public bool IsShowLinkReportFormula { get; set; }
+        public bool IsShowLinkAction { get; set; }
+        public bool IsShowInsertImage { get; set; }
+        public string ExpirationDateStr { get; set; }
+        public bool IsHtmlPaging { get; set; }
+        public int WindowHeight { get; set; }
+        public int WindowWidth { get; set; }
+        public string SeparatorSymbol { get; set; }
+        public string CurrencySymbol { get; set; }
+        public string DecimalSymbol { get; set; }
+        public bool IsDataMapping { get; set; }
+        public bool IsShowJoinFields { get; set; }
+        public bool IsDetectJoinedObjects { get; set; }
+        public string TempPath { get; set; }
+        public string TempCloudService { get; set; }
+        public bool IsShowScheduleReports { get; set; }
+        public bool IsShowScheduleReportsManager { get; set; }
+        public wrScheduleManagerViewLevel ScheduleManagerViewLevel { get; set; }
+        public bool IsShowScheduleReportsEmail { get; set; }
+        public string ScheduleRemotingHost { get; set; }
+        public string SynchronousRemotingHost { get; set; }
+        public string SchedulerQueueService { get; set; }
+        public string ReportScheduleEmailSubject { get; set; }
+        public string ReportScheduleEmailBody { get; set; }
+        public bool IsRenewSession { get; set; }
+        public string PasswordRequirement { get; set; }
+        public bool IsExecuteRemotely { get; set; }
+        public int MaxTempFileAge { get; set; }
+        public bool AllowExecuteNewFilters { get; set; }
+        public string ExternalInterface { get; set; }
+        public int DecimalPlaces { get; set; }
+        public string ChartColors { get; set; }
+        public string GeochartMapKey { get; set; }
+        public string MapColors { get; set; }
+        public string GoogleMapColors { get; set; }
+        public string GoogleMapJSAPIKey { get; set; }
+        public string GoogleMapGeocodeAPIKey { get; set; }
+        public string GaugeColors { get; set; }
+        public bool IsShowGroupFilters { get; set; }
+        public bool IsShowTopN { get; set; }
+        public bool IsShowJoinsWindow { get; set; }
+        public bool IsShowAdvancedJoins { get; set; }
+        public bool IsShowComplexJoins { get; set; }
+        public bool IsShowCategoryAlias { get; set; }
+        public bool IsShowEventsWindow { get; set; }
+        public bool IsShowSQLWindow { get; set; }
+        public bool IsShowReportParametersWindow { get; set; }
+        public bool IsShowCrosstabReports { get; set; }
+        public bool IsShowCrosstabWizard { get; set; }
+        public bool IsShowDashboardReports { get; set; }
+        public bool IsShowChainedReports { get; set; }
+        public bool IsShowExpressViews { get; set; }
+        public wrTutorialAvailability IsShowTutorialExpressView { get; set; }
+        public wrTutorialAvailability IsShowTipsExpressView { get; set; }
+        public bool IsAllowExpressViewLiveEdit { get; set; }
+        public DataFieldsDisplay ExpressViewDataFieldsDisplay { get; set; }
+        public wrExpressViewJoinAlgorithm ExpressviewJoinAlgorithm { get; set; }
+        public bool IsShowDashboardExistingVisualizationReportButton { get; set; }
+        public wrDataFieldsSearchMode DataFieldsSearchMode { get; set; }
+        public bool IsUseSampleDataForDashboardVisualizationDesign { get; set; }
+        public bool IsDashboardPromptKeywordByDefault { get; set; }
+        public bool IsShowExpressReports { get; set; }
+        public bool IsShowExpressReportsGrouping { get; set; }
+        public bool IsShowExpressReportsFormulaButton { get; set; }
+        public bool IsShowExpressReportsStylingToolbar { get; set; }
+        public bool IsShowExpressReportsThemes { get; set; }
+        public bool IsShowAdvancedReports { get; set; }
+        public bool IsShowGroupHeadersFormulaButton { get; set; }
+        public bool IsAllowReportCustomSQLObjects { get; set; }
+        public string ExcludeDataSourcesReportCustomSQL { get; set; }
+        public bool IsSilentDashboardRefresh { get; set; }
+        public int MinTileWidth { get; set; }
+        public int MinDesktopWidth { get; set; }
+        public bool IsOneCategoryLimit { get; set; }
+        public bool IsAggregateRecordLevel { get; set; }
+        public bool IsCacheServices { get; set; }
+        public string SchedulerRecipientWindow { get; set; }
+        public bool IsSchedulerShowReplyTo { get; set; }
+        public string FilterExecutionWindow { get; set; }
+        public bool IsShowIeDownloadButton { get; set; }
+        public bool IsDeleteSchedulesUponReportDeletion { get; set; }
+        public bool AllowMultipleSessions { get; set; }
+        public bool IsShowScheduleNoEndDate { get; set; }
+        public bool IsShowScheduleIntradayRecurrence { get; set; }
+        public string TempUrl { get; set; }
+        public wrUserPreferenceStorage UserPreferenceStorage { get; set; }
+        public bool UserStartupReportOverwriteGettingStarted { get; set; }
+        public int UserStartupReportMaxNum { get; set; }
+        public wrExcelExportTarget ExcelExportTarget { get; set; }
+        public bool AllowDependantFilters { get; set; }
+        public wrLinkedReportDisplay LinkedReportDisplay { get; set; }
+        public string LoadImageFuncParamPrefix { get; set; }
+        public string LanguageFile { get; set; }
+        public bool IsShowHelp { get; set; }
+        public string CustomHelpSource { get; set; }
+        public bool IsEmailScheduledReports { get; set; }
+        public bool IsEnableBatchReports { get; set; }
+        public bool IsShowScheduleDeliveryTypeOptions { get; set; }
+        public bool IsUseSecureRemotingChannel { get; set; }
+        public bool IsShowTemplateUploadButton { get; set; }
+        public int CrossTabMaximumFields { get; set; }
+        public bool IsShowExportsInTab { get; set; }
+        public wrUiManagedShowType IsShowHtmlToolbar { get; set; }
+        public bool IsEnableScheduling { get; set; }
+        public bool IsShowFilterDescription { get; set; }
+        public wrFilterExecutionWindow DefaultFilterExecutionWindow { get; set; }
+        public bool IsChangeableFilterExecutionWindow { get; set; }
+        public bool IgnoreInaccessibleReportFolders { get; set; }
+        public wrSchemaAccessType SchemaAccessType { get; set; }
+        public decimal ServerTimeZoneOffset { get; set; }
+        public bool IsShowEnhancedTooltips { get; set; }
+        public bool IsSaveOnExecute { get; set; }
+        public string ClientTimeZoneName { get; set; }
+        public bool IsShowReportUploadDownloadOptions { get; set; }
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Xml.Serialization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace WebReports.Api.Common
+{
+    /// <summary>JSON as the engine writes and reads it (Json.NET).</summary>
+    public static partial class Json
+    {
+        public static string Serialize(object value) { return JsonConvert.SerializeObject(value); }
+
+        /// <param name="isStrict">when false, members of the text that the type lacks are ignored</param>
+        public static object Deserialize(string json, Type type, bool isStrict = false)
+        {
+            var settings = new JsonSerializerSettings { MissingMemberHandling = isStrict ? MissingMemberHandling.Error : MissingMemberHandling.Ignore };
+            object value = JsonConvert.DeserializeObject(json, type, settings);
+            return type == typeof(object[][]) ? Plain(value) : value;
+        }
+
+        public static T Deserialize<T>(string json) { return (T)Deserialize(json, typeof(T)); }
+
+        /// <summary>Turns the JToken values Json.NET leaves in object arrays into plain .NET values.</summary>
+        static object Plain(object value)
+        {
+            var arr = value as object[][];
+            if (arr != null)
+            {
+                foreach (object[] row in arr)
+                    for (int i = 0; row != null && i < row.Length; i++)
+                        row[i] = Plain(row[i]);
+                return arr;
+            }
+            var jarr = value as JArray;
+            if (jarr != null)
+                return jarr.ToObject<string[]>();
+            var jval = value as JValue;
+            return jval != null ? jval.Value : value;
+        }
+    }
+
+    /// <summary>Serializes to and from JSON (Json.NET) or XML (XmlSerializer).</summary>
+    public static partial class Serializer
+    {
+        public static string Serialize(object value, bool isXml)
+        {
+            if (!isXml)
+                return Json.Serialize(value);
+            var sb = new StringBuilder();
+            using (var writer = new StringWriter(sb))
+                new XmlSerializer(value.GetType()).Serialize(writer, value);
+            return sb.ToString();
+        }
+
+        public static object Deserialize(string text, Type type, bool isXml)
+        {
+            if (!isXml)
+                return Json.Deserialize(text, type);
+            using (var reader = new StringReader(text))
+                return new XmlSerializer(type).Deserialize(reader);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace WebReports.Api.Common
+{
+    /// <summary>Output format of a report execution. The upper-case and prefixed names are older spellings of the same values.</summary>
+    public enum wrExportType
+    {
+        Default = 0, Html = 1, Pdf = 2, Excel = 3, Csv = 4, Rtf = 5, Json = 6, Word = 7, External = 8,
+        ExpressViewChart = 9, FHTM = 10, Etl = 11, PdfSnapshot = 12, None = 13,
+        Empty = Default, HTML = Html, PDF = Pdf, wrExportTypePdf = Pdf, CSV = Csv, RTF = Rtf, JSON = Json
+    }
+
+    /// <summary>Kind of a stored report object.</summary>
+    public enum wrReportType { Advanced = 0, Simple = 1, ExpressView = 2, Chained = 3, Dashboard = 4, Composite = 5 }
+
+    /// <summary>Data type of a field or filter value.</summary>
+    public enum wrDataType { String = 0, Integer = 1, Numeric = 2, Float = 3, Decimal = 4, Date = 5, DateTime = 6, Boolean = 7, Guid = 8 }
+}

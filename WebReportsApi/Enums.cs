@@ -1,0 +1,19 @@
+namespace WebReports.Api
+{
+    /// <summary>What the web UI does when an Api session opens it.</summary>
+    public enum wrApiAction { Home = 0, NewReport = 1, EditReport = 2, ExecuteReport = 3, Admin = 4, ExpressView = 5, Dashboard = 6, Chained = 7, NewExpressView = 8, NewDashboard = 9 }
+    public enum wrDateTimeTreatedAs { DateTime = 0, Date = 1 }
+    public enum wrScheduleManagerViewLevel { User = 0, Role = 1, All = 2 }
+    public enum wrTutorialAvailability { Never = 0, FirstTime = 1, Always = 2 }
+    public enum DataFieldsDisplay { Tree = 0, List = 1 }
+    public enum wrExpressViewJoinAlgorithm { Default = 0, Shortest = 1 }
+    public enum wrDataFieldsSearchMode { None = 0, Search = 1, Filter = 2 }
+    public enum wrUserPreferenceStorage { Cookie = 0, ServerEvent = 1 }
+    public enum wrExcelExportTarget { Xlsx = 0, Xls = 1 }
+    public enum wrLinkedReportDisplay { SameWindow = 0, NewWindow = 1, Popup = 2 }
+    public enum wrUiManagedShowType { Show = 0, Hide = 1, UiManaged = 2 }
+    public enum wrFilterExecutionWindow { Inline = 0, Popup = 1 }
+    public enum wrSchemaAccessType { All = 0, Listed = 1 }
+    public enum wrCacheVisibility { User = 0, Role = 1, All = 2 }
+    public enum wrCloudServiceType { Local = 0, Azure = 1, AmazonS3 = 2 }
+}

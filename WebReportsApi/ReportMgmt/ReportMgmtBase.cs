@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using WebReports.Api.Common;
+
+namespace WebReports.Api.ReportMgmt
+{
+    /// <summary>
+    /// The report store: folders and report files (*.wr) under a report path. GetObject gives the file-system
+    /// store of a setup's report path; folder and report names are paths relative to it ("Sales/2024").
+    /// </summary>
+    public partial class ReportMgmtBase
+    {
+        public const string ReportFileExtension = ".wr";
+
+        protected PageInfo pageInfo;
+
+        public ReportMgmtBase(PageInfo pageInfo, string reportPath)
+        {
+            this.pageInfo = pageInfo;
+            RootPath = reportPath;
+        }
+
+        /// <summary>The store of reportPath (relative to the engine folder), or of the setup's report path when null.</summary>
+        public static ReportMgmtBase GetObject(PageInfo pageInfo, string reportPath = null)
+        {
+            SetupData setup = pageInfo.SetupData;
+            string path = string.IsNullOrWhiteSpace(reportPath) ? setup.ReportPath
+                : Path.IsPathRooted(reportPath) || setup.AppPath == null ? reportPath : Path.Combine(setup.AppPath, reportPath);
+            Directory.CreateDirectory(path);
+            return new ReportMgmtBase(pageInfo, path);
+        }
+
+        public string RootPath { get; private set; }
+
+        /// <summary>The full path of a folder or report name; names that leave the store are refused.</summary>
+        public string GetFullPath(string name)
+        {
+            string rel = (name ?? "").Replace('\\', '/').Trim('/');
+            if (rel == ".")
+                rel = "";
+            string full = Path.GetFullPath(Path.Combine(RootPath, rel));
+            string root = Path.GetFullPath(RootPath).TrimEnd(Path.DirectorySeparatorChar);
+            if (full != root && !full.StartsWith(root + Path.DirectorySeparatorChar))
+                throw new ArgumentException("Invalid folder or report name: " + name);
+            return full;
+        }
+
+        public bool ExistFolder(string folderName)
+        {
+            return Directory.Exists(GetFullPath(folderName));
+        }
+
+        /// <summary>Adds folder name under parentName ("" or "." for the root).</summary>
+        public void AddFolder(string parentName, string name)
+        {
+            if (string.IsNullOrWhiteSpace(name) || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
+                throw new ArgumentException("Invalid folder name: " + name);
+            if (!ExistFolder(parentName))
+                throw new DirectoryNotFoundException("Folder '" + parentName + "' does not exist.");
+            Directory.CreateDirectory(Path.Combine(GetFullPath(parentName), name));
+        }
+
+        /// <summary>Renames a folder; newName is a name within the same parent.</summary>
+        public void RenameFolder(string oldName, string newName)
+        {
+            string from = GetFullPath(oldName);
+            string to = Path.Combine(Path.GetDirectoryName(from), Path.GetFileName(newName.Replace('\\', '/').TrimEnd('/')));
+            if (Directory.Exists(to))
+                throw new IOException("Folder '" + newName + "' already exists.");
+            Directory.Move(from, to);
+        }
+
+        public void DeleteFolder(string folderName)
+        {
+            string path = GetFullPath(folderName);
+            if (path == Path.GetFullPath(RootPath).TrimEnd(Path.DirectorySeparatorChar))
+                throw new ArgumentException("The root folder cannot be deleted.");
+            Directory.Delete(path, true);
+        }
+
+        public bool IsReadOnly(string folderName)
+        {
+            return (new DirectoryInfo(GetFullPath(folderName)).Attributes & FileAttributes.ReadOnly) != 0;
+        }
+
+        public string GetReportFile(string reportName)
+        {
+            return GetFullPath(reportName) + ReportFileExtension;
+        }
+
+        public bool ExistReport(string reportName)
+        {
+            return File.Exists(GetReportFile(reportName));
+        }
+
+        /// <summary>The stored XML of a report, null when there is none.</summary>
+        public string GetReportXml(string reportName)
+        {
+            string fn = GetReportFile(reportName);
+            return File.Exists(fn) ? File.ReadAllText(fn) : null;
+        }
+
+        public void SaveReportXml(string reportName, string xml)
+        {
+            string fn = GetReportFile(reportName);
+            Directory.CreateDirectory(Path.GetDirectoryName(fn));
+            File.WriteAllText(fn, xml);
+        }
+
+        public void DeleteReport(string reportName)
+        {
+            File.Delete(GetReportFile(reportName));
+        }
+
+        /// <summary>
+        /// The folder tree with its reports: &lt;reportlist&gt;&lt;entity&gt;&lt;name/&gt;&lt;leaf_flag/&gt;&lt;readonly_flag/&gt;&lt;type/&gt;&lt;user/&gt;
+        /// [child entities]&lt;/entity&gt;...&lt;/reportlist&gt;; a report's type is its root element's ReportType.
+        /// </summary>
+        public string GetReportListXml()
+        {
+            return new XElement("reportlist", ListEntities(new DirectoryInfo(RootPath))).ToString(SaveOptions.DisableFormatting);
+        }
+
+        static object[] ListEntities(DirectoryInfo dir)
+        {
+            var folders = dir.GetDirectories().OrderBy(d => d.Name, StringComparer.OrdinalIgnoreCase)
+                .Select(d => Node(d.Name, false, (d.Attributes & FileAttributes.ReadOnly) != 0, "folder", ListEntities(d)));
+            var reports = dir.GetFiles("*" + ReportFileExtension).OrderBy(f => f.Name, StringComparer.OrdinalIgnoreCase)
+                .Select(f => Node(Path.GetFileNameWithoutExtension(f.Name), true, f.IsReadOnly, ReportTypeOf(f.FullName), null));
+            return folders.Concat(reports).ToArray();
+        }
+
+        static XElement Node(string name, bool leaf, bool readOnly, string type, object[] children)
+        {
+            return new XElement("entity", new XElement("name", name), new XElement("leaf_flag", leaf ? "true" : "false"),
+                new XElement("readonly_flag", readOnly ? "true" : "false"), new XElement("type", type), new XElement("user", ""), children);
+        }
+
+        static string ReportTypeOf(string fn)
+        {
+            try { return (string)XElement.Load(fn).Attribute("ReportType") ?? ""; }
+            catch (Exception) { return ""; }
+        }
+    }
+}

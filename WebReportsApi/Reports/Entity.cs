@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
+using WebReports.Api.Common;
+
+namespace WebReports.Api.Reports
+{
+    public enum DataType { String, Integer, Int64, Decimal, Double, Currency, Date, DateTime, Time, Boolean, GlobalBinary, Uuid, Image }
+    public enum FilterableType { Yes = 0, Partial = 1, NotFilterable = 2, No = NotFilterable }
+    public enum ConditionalBoolean { Inherit = 0, True = 1, False = 2 }
+    public enum EntityColumnSource { Physical = 0, Calculated = 1, UserDefinedSQL = 2 }
+    public enum JoinExpressionType { Undefined = 0, InnerJoin = 1, Value = 2, Literal = 3, Expression = 4, SubQuery = 5 }
+
+    /// <summary>A data object: a table, view, function, procedure or SQL statement of a data source.</summary>
+    public partial class Entity
+    {
+        /// <summary>The data object's identifier (its db name unless given).</summary>
+        [XmlAttribute] public string Id { get; set; }
+        /// <summary>The name users see (mnemonic).</summary>
+        [XmlAttribute] public string Name { get; set; }
+        public string DbName { get; set; }
+        public string Schema { get; set; }
+        public wrSchemaAccessType SchemaAccessType { get; set; }
+        public string Category { get; set; }
+        public int DataSourceId { get; set; }
+        /// <summary>table, view, function, procedure, sql, websvc, assembly, xmltable, mdx.</summary>
+        public string ObjectType { get; set; } = "table";
+        public string SqlStmt { get; set; }
+        public List<KeyColumn> KeyColumns { get; set; } = new List<KeyColumn>();
+        public EntityParameterCollection Parameters { get; set; } = new EntityParameterCollection();
+        public TenantCollection Tenants { get; set; } = new TenantCollection();
+        public EntityColumnMetadataCollection ColumnMetadatas { get; set; } = new EntityColumnMetadataCollection();
+
+        public string FilterDbName { get; set; }
+        public string FilterDataSourceId { get; set; }
+        public string FilterObjectType { get; set; }
+        public string FilterSchema { get; set; }
+        public string FilterSqlStmt { get; set; }
+        [XmlIgnore] public bool HasFilterData { get { return !string.IsNullOrEmpty(FilterDbName) || !string.IsNullOrEmpty(FilterSqlStmt); } }
+
+        /// <summary>The columns the data object has in its data source, read once (see Entity.Columns loader).</summary>
+        [XmlIgnore] public List<EntityColumn> Columns
+        {
+            get { return columns ?? (columns = ColumnLoader == null ? new List<EntityColumn>() : ColumnLoader(this)); }
+            set { columns = value; }
+        }
+        List<EntityColumn> columns;
+
+        /// <summary>Reads a data object's columns from its data source; set by the part that can reach the source.</summary>
+        public static Func<Entity, List<EntityColumn>> ColumnLoader;
+
+        public EntityColumn GetColumnByActualName(string actualName)
+        {
+            return Columns.FirstOrDefault(c => string.Equals(c.ActualName, actualName, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+
+    /// <summary>A column of a data object as its data source gives it.</summary>
+    public partial class EntityColumn
+    {
+        public string ActualName { get; set; }
+        public string Name { get; set; }
+        public DataType DataTypeEnum { get; set; }
+    }
+
+    /// <summary>What the admin sets over a column: alias, type, visibility, filtering, description, formula.</summary>
+    public partial class EntityColumnMetadata
+    {
+        public EntityColumnMetadata() { }
+        public EntityColumnMetadata(string columnName) { ColumnName = columnName; }
+
+        [XmlAttribute] public string ColumnName { get; set; }
+        public string MnemonicName { get; set; }
+        public string ColumnType { get; set; }
+        public string ColumnValue { get; set; }
+        public string ColumnDescription { get; set; }
+        public EntityColumnSource ColumnSource { get; set; }
+        public string SortAndGroupByFormula { get; set; }
+        public FilterableType IsFilterable { get; set; }
+        public ConditionalBoolean IsVisible { get; set; }
+
+        /// <summary>True when the metadata changes anything about the column.</summary>
+        [XmlIgnore] public bool HasOverride
+        {
+            get
+            {
+                return !string.IsNullOrEmpty(MnemonicName) || !string.IsNullOrEmpty(ColumnType) || !string.IsNullOrEmpty(ColumnValue)
+                    || !string.IsNullOrEmpty(ColumnDescription) || !string.IsNullOrEmpty(SortAndGroupByFormula)
+                    || ColumnSource != EntityColumnSource.Physical || IsFilterable != FilterableType.Yes || IsVisible != ConditionalBoolean.Inherit;
+            }
+        }
+    }
+
+    public partial class EntityColumnMetadataCollection : List<EntityColumnMetadata>
+    {
+        public EntityColumnMetadata GetMetadata(string columnName, bool create)
+        {
+            var m = Find(x => string.Equals(x.ColumnName, columnName, StringComparison.OrdinalIgnoreCase));
+            if (m == null && create)
+                Add(m = new EntityColumnMetadata(columnName));
+            return m;
+        }
+
+        public void Remove(string columnName)
+        {
+            RemoveAll(x => string.Equals(x.ColumnName, columnName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public void SetColumnAlias(string columnName, string alias)
+        {
+            GetMetadata(columnName, true).MnemonicName = alias;
+        }
+    }
+
+    /// <summary>A key column of a data object, the side of a join it takes part in.</summary>
+    public partial class KeyColumn
+    {
+        public KeyColumn() { }
+        public KeyColumn(string entityName, string keyName, JoinExpressionType expressionType)
+        {
+            EntityName = entityName;
+            KeyName = keyName;
+            ExpressionType = expressionType;
+        }
+
+        [XmlAttribute] public string EntityName { get; set; }
+        [XmlAttribute] public string KeyName { get; set; }
+        [XmlAttribute] public JoinExpressionType ExpressionType { get; set; }
+    }
+
+    /// <summary>A parameter a data object takes (by parameter id).</summary>
+    public partial class EntityParameter
+    {
+        [XmlAttribute] public string Id { get; set; }
+    }
+
+    public partial class EntityParameterCollection : List<EntityParameter>
+    {
+        public void Add(string parameterId) { Add(new EntityParameter { Id = parameterId }); }
+    }
+
+    /// <summary>A tenant column: rows are limited to the value of a parameter.</summary>
+    public partial class Tenant
+    {
+        [XmlAttribute] public string EntityName { get; set; }
+        [XmlAttribute] public string ColumnName { get; set; }
+        [XmlAttribute] public string ParameterId { get; set; }
+    }
+
+    public partial class TenantCollection : List<Tenant>
+    {
+        public void Add(string entityName, string columnName, string parameterId)
+        {
+            Add(new Tenant { EntityName = entityName, ColumnName = columnName, ParameterId = parameterId });
+        }
+    }
+
+    /// <summary>Finds, creates and removes the data objects of a setup.</summary>
+    public partial class EntityObjectManager : List<Entity>
+    {
+        public Entity GetById(string id)
+        {
+            return id == null ? null : Find(e => string.Equals(e.Id, id, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>By name (mnemonic) or id, and by db name as well when byDbName is set.</summary>
+        public Entity GetEntity(string name, bool throwIfMissing = false, bool byDbName = false)
+        {
+            var e = Find(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase)) ?? GetById(name);
+            if (e == null && byDbName)
+                e = Find(x => string.Equals(x.DbName, name, StringComparison.OrdinalIgnoreCase));
+            if (e == null && throwIfMissing)
+                throw new Exception("Data object '" + name + "' does not exist.");
+            return e;
+        }
+
+        public bool ExistsName(string name)
+        {
+            return GetEntity(name) != null;
+        }
+
+        /// <summary>The name users see of the data object with this id (or name); the argument itself when there is none.</summary>
+        public string GetMnemonicFromId(string id)
+        {
+            var e = GetEntity(id, false, true);
+            return e == null ? id : e.Name;
+        }
+
+        /// <summary>Adds a new data object under the given name (also its id until one is set).</summary>
+        public Entity NewEntity(string name)
+        {
+            var e = new Entity { Id = name, Name = name };
+            Add(e);
+            return e;
+        }
+
+        /// <summary>Every column of every data object, as "Name.Column".</summary>
+        public List<string> EntityColumns
+        {
+            get { return this.SelectMany(e => e.Columns.Select(c => e.Name + "." + c.ActualName)).ToList(); }
+        }
+    }
+
+    public partial class EntityCollection : EntityObjectManager { }
+}
