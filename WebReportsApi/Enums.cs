@@ -16,4 +16,6 @@ namespace WebReports.Api
     public enum wrSchemaAccessType { All = 0, Listed = 1 }
     public enum wrCacheVisibility { User = 0, Role = 1, All = 2 }
     public enum wrCloudServiceType { Local = 0, Azure = 1, AmazonS3 = 2 }
+    /// <summary>Data type of a parameter or a data object column.</summary>
+    public enum DataType { String, Integer, Int64, Decimal, Double, Currency, Date, DateTime, Time, Boolean, GlobalBinary, Uuid, Image }
 }

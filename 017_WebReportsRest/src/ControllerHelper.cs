@@ -15,6 +15,11 @@ namespace WebReports.Rest
         /// </summary>
         /// <param name="obj"></param>
         /// <returns></returns>
+        public static ActionResult GetReturnData<T>(T obj)
+        {
+            return GetReturnData((object)obj);
+        }
+
         public static ActionResult GetReturnData(object obj)
         {
             RESTErrorHandler errorHandler = new RESTErrorHandler();

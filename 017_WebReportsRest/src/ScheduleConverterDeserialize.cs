@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Web;
 using System.Reflection;
-using WebReports.Rest.Support;
 using WebReports.Rest;
 using WebReports.Rest.Services.V1;
 

@@ -5,10 +5,7 @@ using System.Data;
 using System.IO;
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Setup;
-using WebReports.Api.Setup.Config;
 using System.Web.Mvc;
-using WebReports.Api.Setup.Config.Definition;
 using Newtonsoft.Json;
 
 namespace WebReports.Rest

@@ -178,9 +178,9 @@ namespace WebReports.Rest
         /// <param name="url"></param>
         /// <param name="httpVerb"></param>
         /// <param name="payload"></param>
-        /// <param name="UseBatch"></param>
+        /// <param name="callFromBatch"></param>
         /// <returns></returns>
-        public static object ExecuteAction(string serviceName, string url, string httpVerb, Dictionary<string, object> payload, bool UseBatch = true, WebReports.Api.Api api = null)
+        public static object ExecuteAction(string serviceName, string url, string httpVerb, Dictionary<string, object> payload, bool callFromBatch = true, WebReports.Api.Api api = null)
         {
             Dictionary<string, object> namedParameters = new Dictionary<string, object>();
             // add api object if instantiated
@@ -213,7 +213,7 @@ namespace WebReports.Rest
                     namedParameters.Add("payload", payload);
                 }
 
-                string selectKey = string.Format("{0}_{1}{2}_{3}", serviceName.ToUpper(), actionName, UseBatch ? "_Batch" : null, httpVerb.ToUpper());
+                string selectKey = string.Format("{0}_{1}{2}_{3}", serviceName.ToUpper(), actionName, callFromBatch ? "_Batch" : null, httpVerb.ToUpper());
 
                 if (actionNameDictionary.ContainsKey(selectKey))
                 {

@@ -16,6 +16,8 @@ namespace WebReports.Api.Common
     /// <summary>The general settings of a setup config (the admin console's General page and SetGeneralProperty).</summary>
     public partial class General
     {
+        /// <summary>The role named here is the session's active one and cannot be deleted.</summary>
+        public string ActiveRoleId { get; set; }
         public ProviderSettings DB2 { get; set; } = new ProviderSettings();
         public ProviderSettings Informix { get; set; } = new ProviderSettings();
         public ProviderSettings MsSql { get; set; } = new ProviderSettings();

@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Text;
-using System.Xml.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -38,28 +35,6 @@ namespace WebReports.Api.Common
                 return jarr.ToObject<string[]>();
             var jval = value as JValue;
             return jval != null ? jval.Value : value;
-        }
-    }
-
-    /// <summary>Serializes to and from JSON (Json.NET) or XML (XmlSerializer).</summary>
-    public static partial class Serializer
-    {
-        public static string Serialize(object value, bool isXml)
-        {
-            if (!isXml)
-                return Json.Serialize(value);
-            var sb = new StringBuilder();
-            using (var writer = new StringWriter(sb))
-                new XmlSerializer(value.GetType()).Serialize(writer, value);
-            return sb.ToString();
-        }
-
-        public static object Deserialize(string text, Type type, bool isXml)
-        {
-            if (!isXml)
-                return Json.Deserialize(text, type);
-            using (var reader = new StringReader(text))
-                return new XmlSerializer(type).Deserialize(reader);
         }
     }
 }

@@ -6,7 +6,6 @@ using WebReports.Api.Common;
 
 namespace WebReports.Api.Reports
 {
-    public enum DataType { String, Integer, Int64, Decimal, Double, Currency, Date, DateTime, Time, Boolean, GlobalBinary, Uuid, Image }
     public enum FilterableType { Yes = 0, Partial = 1, NotFilterable = 2, No = NotFilterable }
     public enum ConditionalBoolean { Inherit = 0, True = 1, False = 2 }
     public enum EntityColumnSource { Physical = 0, Calculated = 1, UserDefinedSQL = 2 }
@@ -33,7 +32,7 @@ namespace WebReports.Api.Reports
         public EntityColumnMetadataCollection ColumnMetadatas { get; set; } = new EntityColumnMetadataCollection();
 
         public string FilterDbName { get; set; }
-        public string FilterDataSourceId { get; set; }
+        public int FilterDataSourceId { get; set; }
         public string FilterObjectType { get; set; }
         public string FilterSchema { get; set; }
         public string FilterSqlStmt { get; set; }

@@ -174,7 +174,7 @@ namespace WebReports.Rest.Services
                 RESTResponse.IndicateBadStatus();
             }
 
-            return Support.ControllerHelper.GetReturnData(batchResponse);
+            return ControllerHelper.GetReturnData(batchResponse);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace WebReports.Rest.Services
 
             RESTResponse.IndicateOk();
 
-            return Support.ControllerHelper.GetReturnData(dataSources);
+            return ControllerHelper.GetReturnData(dataSources);
         }
 
 
@@ -53,7 +53,7 @@ namespace WebReports.Rest.Services
             
             RESTResponse.IndicateCreated(ServiceName, new[] { restDataSource.Id });
 
-            return Support.ControllerHelper.GetReturnData(restDataSource);
+            return ControllerHelper.GetReturnData(restDataSource);
         }
 
 
@@ -101,7 +101,7 @@ namespace WebReports.Rest.Services
                 RESTResponse.IndicateOk();
             }
 
-            return Support.ControllerHelper.GetReturnData(bulk);
+            return ControllerHelper.GetReturnData(bulk);
         }
 
         [ActionNameAttribute("DSHandlerID")]
@@ -112,7 +112,7 @@ namespace WebReports.Rest.Services
 
             RESTResponse.IndicateOk();
 
-            return Support.ControllerHelper.GetReturnData(restDs);
+            return ControllerHelper.GetReturnData(restDs);
         }
 
 

@@ -5,8 +5,6 @@ using System.Web.Mvc;
 using WebReports.Api;
 using WebReports.Api.Reports;
 using WebReports.Rest.Services.Accessors;
-using WebReports.Rest.Services.Controllers;
-using WebReports.Rest.Services.Filters;
 
 namespace WebReports.Rest.Services
 {

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Entities;
 using WebReports.Api.Reports;
-using WebReports.Html;
 using WebReports.Rest.Services.Accessors;
-using WebReports.Api.DataManager;
-using WebReports.Elements.ReportItems;
 
 namespace WebReports.Rest.Services
 {
@@ -107,6 +103,12 @@ namespace WebReports.Rest.Services
         /// Column and metadata are looked up by actual name. Either may come back null when the id
         /// matches nothing; what the lookups return on a miss is decided outside this file.
         /// </summary>
+        protected override bool DeleteApiResource(Entity apiBase, string id, bool isAuthorized)
+        {
+            // Fields are the data object's columns; no route deletes one.
+            throw new LanvalinRestException(LanvalinRestExceptionId.MethodNotAllowed, "Fields cannot be deleted.");
+        }
+
         protected override EntityColumnPackage GetApiResource(Entity apiBase, string id, bool isAuthorized)
         {
             //return a package that contains the entity, the entity column, and the field metadata

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Web;
 using System.Web.Mvc;
-using Lanvalin.REST;
 using WebReports.Api;
 namespace WebReports.Rest.Services
 {
@@ -64,7 +63,7 @@ namespace WebReports.Rest.Services
             return pr;
         }
 
-        [AcceptVerbs(HttpVerbs.Patch | HttpVerbs.Put)]
+        [AcceptVerbs("PATCH", "PUT")]
         [ActionName("SettingsSpecificProperty")]
         public ActionResult SetPropertyValue(string id, PropertyResource resource, string sid)
         {
@@ -74,7 +73,7 @@ namespace WebReports.Rest.Services
             return RESTResponse.IndicateNoContent();
         }
 
-        [AcceptVerbs(HttpVerbs.Patch | HttpVerbs.Put)]
+        [AcceptVerbs("PATCH", "PUT")]
         [ActionName("SettingsSpecificProperty_Batch")]
         public PropertyResource SetPropertyValue(string id, PropertyResource resource, Api api)
         {
@@ -87,7 +86,7 @@ namespace WebReports.Rest.Services
         }
 
 
-        [AcceptVerbs(HttpVerbs.Patch)]
+        [AcceptVerbs("PATCH")]
         [ActionName("SettingsHandler")]
         public ActionResult PatchSettings(string sid, SettingsResource restSettings)
         {
@@ -96,7 +95,7 @@ namespace WebReports.Rest.Services
             return new HttpStatusCodeResult(204);
         }
 
-        [AcceptVerbs(HttpVerbs.Patch)]
+        [AcceptVerbs("PATCH")]
         [ActionName("SettingsHandler_Batch")]
         public SettingsResource PatchSettings(Api api, SettingsResource restSettings)
         {

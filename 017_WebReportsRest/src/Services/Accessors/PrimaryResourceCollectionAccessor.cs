@@ -55,12 +55,12 @@ namespace WebReports.Rest.Services.Accessors
         }
 
         /// <summary>
-        /// sidExists is passed to EnforceAuthorization, so the caller chooses how a missing session
+        /// isBatch is passed to EnforceAuthorization, so the caller chooses how a missing session
         /// is treated.
         /// </summary>
-        public TClientResource AuthCreateResource(Api.Api api, TClientResource clientResource, bool sidExists = true )
+        public TClientResource AuthCreateResource(Api.Api api, TClientResource clientResource, bool isBatch = true )
         {
-            Authorization.EnforceAuthorization(api, sidExists);
+            Authorization.EnforceAuthorization(api, isBatch);
             var result = CreateResource(api, clientResource, true);
             // When DeferRestSaveData is set, the caller must call SaveData itself. A null api gets
             // past this test, and SaveData is then called on null.
@@ -121,7 +121,7 @@ namespace WebReports.Rest.Services.Accessors
             return GetResource(api, id, true);
         }
 
-        public void AuthSaveResource(string sid, string id, TClientResource clientResource, bool isComplete)
+        public void AuthSaveResource(string sid, string id, TClientResource clientResource, bool isComplete = true)
         {
             var api = AuthCreateApi(sid);
             SaveResource(api, id, clientResource, isComplete, true);
@@ -135,12 +135,12 @@ namespace WebReports.Rest.Services.Accessors
         /// <summary>
         /// Takes a caller-owned Api and never saves; the caller must call SaveData.
         /// </summary>
-        public void AuthSaveResource(Api.Api api, string id, TClientResource clientResource, bool isComplete)
+        public void AuthSaveResource(Api.Api api, string id, TClientResource clientResource, bool isComplete = true)
         {
             SaveResource(api, id, clientResource, isComplete, true);
         }
 
-        public TClientResource AuthSaveGetResource(string sid, string id, TClientResource clientResource, bool isComplete)
+        public TClientResource AuthSaveGetResource(string sid, string id, TClientResource clientResource, bool isComplete = false)
         {
             var api = AuthCreateApi(sid);
             SaveResource(api, id, clientResource, isComplete, true);
@@ -153,7 +153,7 @@ namespace WebReports.Rest.Services.Accessors
             return GetResource(api, id, true);
         }
 
-        public TClientResource AuthSaveGetResource(Api.Api api, string id, TClientResource clientResource, bool isComplete)
+        public TClientResource AuthSaveGetResource(Api.Api api, string id, TClientResource clientResource, bool isComplete = false)
         {
             SaveResource(api, id, clientResource, isComplete, true);
             // No SaveData here; the result is read from unsaved in-memory state, and persisting it

@@ -157,7 +157,7 @@ namespace WebReports.Rest.Services.Accessors
             return GetResource(baseApiResource, id, true);
         }
 
-        public void AuthSaveResource(string sid, string bid, string id, TClientResource clientResource, bool isComplete)
+        public void AuthSaveResource(string sid, string bid, string id, TClientResource clientResource, bool isComplete = true)
         {
             var api = AuthCreateApi(sid);
             var baseApiResource = GetBaseApiResource(api, bid);
@@ -174,7 +174,7 @@ namespace WebReports.Rest.Services.Accessors
 
         }
 
-        public void AuthSaveResource(Api.Api api, string bid, string id, TClientResource clientResource, bool isComplete)
+        public void AuthSaveResource(Api.Api api, string bid, string id, TClientResource clientResource, bool isComplete = true)
         {
             var baseApiResource = GetBaseApiResource(api, bid);
             if (baseApiResource == null)
