@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.Services;
 using System.Web.Services.Protocols;
-using WebReports.Api.Widgets;
-using WebReports.Api.Utils;
 
 namespace WebServiceApi
 {

@@ -1,7 +1,6 @@
 using System;
 using WebReports.Api.Data;
 
-using WebReports.Api.Data.MetaData;
 
 using WebReports.Api;
 

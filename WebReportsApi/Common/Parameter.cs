@@ -13,6 +13,8 @@ namespace WebReports.Api.Common
         public Parameter(string id) { Id = id; }
 
         [XmlAttribute] public string Id { get; set; }
+        /// <summary>The id, as filters name it (@Name@).</summary>
+        [XmlIgnore] public string Name { get { return Id; } set { Id = value; } }
         public DataType DataType { get; set; }
         public string PromptText { get; set; }
         public string Value { get; set; }

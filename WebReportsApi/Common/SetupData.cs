@@ -45,7 +45,8 @@ namespace WebReports.Api.Common
         [XmlIgnore] public string AppPath { get { return RawData.appPath; } }
         /// <summary>The full path of the config file.</summary>
         [XmlIgnore] public string DerivedConfigFn { get { return ConfigPath(RawData.appPath, RawData.configFn); } }
-        [XmlIgnore] public string TempPath { get { return SubPath(General.TempPath, "Temp"); } }
+        [XmlIgnore] public string TempPath { get { return tempPath ?? SubPath(General.TempPath, "Temp"); } set { tempPath = value; } }
+        string tempPath;
         [XmlIgnore] public string ExportPath { get { return SubPath(null, "Temp"); } }
         [XmlIgnore] public string BinPath { get { return SubPath(null, "bin"); } }
         /// <summary>The report store's root: General.ReportPath, relative to the engine folder, "Reports" by default.</summary>
