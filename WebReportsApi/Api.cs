@@ -28,6 +28,8 @@ namespace WebReports.Api
             public bool ShowTabs;
             public string WebReportsBaseUrl;
             public SetupData SetupData;
+            /// <summary>The active report's XML.</summary>
+            public string ActiveReport;
         }
 
         static readonly XmlSerializer sessionSerializer = new XmlSerializer(typeof(SessionData));
@@ -39,7 +41,9 @@ namespace WebReports.Api
         public Api(PageInfo pageInfo)
         {
             PageInfo = pageInfo;
+            AppPath = pageInfo.SetupData.AppPath;
             Id = NewId();
+            SetupData.ApiId = Id;
         }
 
         /// <summary>A new session over the config configFn (default WebReports.xml) under appPath/Config.</summary>
@@ -76,6 +80,10 @@ namespace WebReports.Api
         public string WebReportsBaseUrl { get; set; }
 
         public SetupData SetupData { get { return PageInfo.SetupData; } }
+        public ReportObjectFactory ReportObjectFactory { get { return PageInfo.ReportObjectFactory; } }
+        /// <summary>The url that opens the web UI on this session.</summary>
+        public string AppUrl { get { return (WebReportsBaseUrl ?? "").TrimEnd('/') + "/" + GetUrlParamString(DefaultWebPage); } }
+        public const string DefaultWebPage = "WebReports.aspx";
         public General General { get { return SetupData.General; } }
         public EntityCollection Entities { get { return SetupData.Entities; } }
         public JoinCollection Joins { get { return SetupData.Joins; } }
@@ -102,7 +110,8 @@ namespace WebReports.Api
             var data = new SessionData
             {
                 ConfigFn = SetupData.RawData.configFn, Action = Action, DefaultFolderName = DefaultFolderName,
-                DefaultReportName = DefaultReportName, ShowTabs = ShowTabs, WebReportsBaseUrl = WebReportsBaseUrl, SetupData = SetupData
+                DefaultReportName = DefaultReportName, ShowTabs = ShowTabs, WebReportsBaseUrl = WebReportsBaseUrl, SetupData = SetupData,
+                ActiveReport = ReportObjectFactory.Active == null ? null : ReportObjectFactory.Active.GetOuterXml()
             };
             string fn = SetupData.ApiFile(Id);
             Directory.CreateDirectory(Path.GetDirectoryName(fn));
@@ -128,7 +137,7 @@ namespace WebReports.Api
 
         void Load(string appPath, string apiId, bool isWebServiceApi)
         {
-            AppPath = appPath;
+            AppPath = appPath = SetupData.ResolveAppPath(appPath);
             Exception = null;
             var probe = new SetupData { RawData = new SetupRawData { appPath = appPath } };
             if (string.IsNullOrWhiteSpace(apiId) || apiId.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || !File.Exists(probe.ApiFile(apiId)))
@@ -148,6 +157,8 @@ namespace WebReports.Api
             data.SetupData.RawData = new SetupRawData { appPath = appPath, configFn = data.ConfigFn };
             data.SetupData.ApiId = apiId;
             PageInfo = new PageInfo(true, isWebServiceApi, false) { SetupData = data.SetupData };
+            if (data.ActiveReport != null)
+                ReportObjectFactory.Active = ReportObject.FromXml(PageInfo, data.ActiveReport);
         }
 
         /// <summary>The key a caller gives to open the web UI on this session: a hash of the id and the config's REST key.</summary>

@@ -1,7 +1,7 @@
 namespace WebReports.Api
 {
     /// <summary>What the web UI does when an Api session opens it.</summary>
-    public enum wrApiAction { Home = 0, NewReport = 1, EditReport = 2, ExecuteReport = 3, Admin = 4, ExpressView = 5, Dashboard = 6, Chained = 7, NewExpressView = 8, NewDashboard = 9 }
+    public enum wrApiAction { LanvalinHome = 0, NewReport = 1, EditReport = 2, RunReport = 3, View = 4, Analyze = 5, AJAX = 6 }
     public enum wrDateTimeTreatedAs { DateTime = 0, Date = 1 }
     public enum wrScheduleManagerViewLevel { User = 0, Role = 1, All = 2 }
     public enum wrTutorialAvailability { Never = 0, FirstTime = 1, Always = 2 }

@@ -54,13 +54,13 @@ namespace WebReports.Rest
             string[] splitHeader = authHeader.Split(' ');
             if (splitHeader.Length == 2)
             {
-                if (splitHeader[0].ToLower() != "exagokey" && splitHeader[0].ToLower() != "basic" && splitHeader[0].ToLower() != "debug")
+                if (splitHeader[0].ToLower() != "lanvalinkey" && splitHeader[0].ToLower() != "basic" && splitHeader[0].ToLower() != "debug")
                 {
                     errorHandler.LogSilentError("Authorization", "Client provided an invalid Authorization header. Valid authorization schemes are LanvalinKey and Basic - provide one of these in the Authorization header.");
                 }
                 switch (splitHeader[0].ToLower())
                 {
-                    case "exagokey":
+                    case "lanvalinkey":
                         if (IsValidLanvalinKeyAuthorization(authUser, authRESTKey, splitHeader[1], sidExists))
                         {
                             return true;

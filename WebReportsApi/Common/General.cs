@@ -49,6 +49,7 @@ namespace WebReports.Api.Common
         public bool IsReadFilterValues { get; set; }
         public int DbTimeout { get; set; }
         public int DbRowLimit { get; set; }
+        public int VisualizationDbRowLimit { get; set; }
         public string CallTypeParamName { get; set; }
         public string ColumnParamName { get; set; }
         public string FilterParamName { get; set; }

@@ -37,6 +37,9 @@ namespace WebReports.Api.Common
             set { setupData = value; if (value != null) value.PageInfo = this; }
         }
 
+        ReportObjectFactory reportObjectFactory;
+        public ReportObjectFactory ReportObjectFactory { get { return reportObjectFactory ?? (reportObjectFactory = new ReportObjectFactory(this)); } }
+
         public string GetMnemonicFromId(string entityId)
         {
             return SetupData.Entities.GetMnemonicFromId(entityId);

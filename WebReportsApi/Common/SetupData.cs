@@ -27,7 +27,8 @@ namespace WebReports.Api.Common
         public General General { get; set; } = new General();
         public DataSourceCollection DataSources { get { dataSources.Entities = Entities; return dataSources; } set { dataSources = value; } }
         DataSourceCollection dataSources = new DataSourceCollection();
-        public EntityCollection Entities { get; set; } = new EntityCollection();
+        public EntityCollection Entities { get { entities.ForEach(e => e.Setup = this); return entities; } set { entities = value; } }
+        EntityCollection entities = new EntityCollection();
         public JoinCollection Joins { get; set; } = new JoinCollection();
         public ParameterCollection Parameters { get; set; } = new ParameterCollection();
         public RoleCollection Roles { get; set; } = new RoleCollection();
@@ -58,6 +59,14 @@ namespace WebReports.Api.Common
             return Path.IsPathRooted(p) || RawData.appPath == null ? p : Path.Combine(RawData.appPath, p);
         }
 
+        /// <summary>A relative engine folder is taken from the web application's root (or the working folder).</summary>
+        public static string ResolveAppPath(string appPath)
+        {
+            if (string.IsNullOrEmpty(appPath) || Path.IsPathRooted(appPath))
+                return appPath;
+            return Path.GetFullPath(Path.Combine(System.Web.HttpRuntime.AppDomainAppPath ?? Environment.CurrentDirectory, appPath));
+        }
+
         public static string ConfigPath(string appPath, string configFn)
         {
             return Path.Combine(appPath ?? "", "Config", string.IsNullOrWhiteSpace(configFn) ? DefaultConfigFn : configFn);
@@ -68,6 +77,7 @@ namespace WebReports.Api.Common
         /// <summary>Reads the config file configFn (default WebReports.xml) under appPath/Config.</summary>
         public static SetupData Load(string appPath, string configFn)
         {
+            appPath = ResolveAppPath(appPath);
             string fn = ConfigPath(appPath, configFn);
             if (!File.Exists(fn))
                 throw new FileNotFoundException("Setup config not found: " + fn, fn);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.Linq;
 using System.Xml.Serialization;
 using WebReports.Api.Common;
@@ -38,16 +39,48 @@ namespace WebReports.Api.Reports
         public string FilterSqlStmt { get; set; }
         [XmlIgnore] public bool HasFilterData { get { return !string.IsNullOrEmpty(FilterDbName) || !string.IsNullOrEmpty(FilterSqlStmt); } }
 
-        /// <summary>The columns the data object has in its data source, read once (see Entity.Columns loader).</summary>
+        /// <summary>The setup the data object belongs to (set when read through SetupData.Entities).</summary>
+        [XmlIgnore] public SetupData Setup { get; set; }
+
+        /// <summary>The columns the data object has in its data source, read once from an empty select of it.</summary>
         [XmlIgnore] public List<EntityColumn> Columns
         {
-            get { return columns ?? (columns = ColumnLoader == null ? new List<EntityColumn>() : ColumnLoader(this)); }
+            get { return columns ?? (columns = ReadColumns()); }
             set { columns = value; }
         }
         List<EntityColumn> columns;
 
-        /// <summary>Reads a data object's columns from its data source; set by the part that can reach the source.</summary>
-        public static Func<Entity, List<EntityColumn>> ColumnLoader;
+        List<EntityColumn> ReadColumns()
+        {
+            var list = new List<EntityColumn>();
+            var dataSource = Setup == null ? null : Setup.DataSources.GetItem(DataSourceId);
+            if (dataSource == null)
+                return list;
+            string from = ObjectType == "sql" ? "(" + SqlStmt + ") t" : string.IsNullOrEmpty(Schema) || DbName.Contains(".") ? DbName : Schema + "." + DbName;
+            using (DbConnection conn = Execute.ReportQuery.Open(dataSource))
+            using (DbCommand cmd = conn.CreateCommand())
+            {
+                cmd.CommandText = "SELECT * FROM " + from + " WHERE 1=0";
+                using (DbDataReader reader = cmd.ExecuteReader())
+                    for (int i = 0; i < reader.FieldCount; i++)
+                        list.Add(new EntityColumn { ActualName = reader.GetName(i), Name = reader.GetName(i), DataTypeEnum = DataTypeOf(reader.GetFieldType(i)) });
+            }
+            return list;
+        }
+
+        static DataType DataTypeOf(Type t)
+        {
+            switch (Type.GetTypeCode(t))
+            {
+                case TypeCode.Byte: case TypeCode.Int16: case TypeCode.Int32: case TypeCode.Int64: case TypeCode.SByte:
+                case TypeCode.UInt16: case TypeCode.UInt32: case TypeCode.UInt64: return DataType.Int64;
+                case TypeCode.Decimal: return DataType.Decimal;
+                case TypeCode.Single: case TypeCode.Double: return DataType.Double;
+                case TypeCode.Boolean: return DataType.Boolean;
+                case TypeCode.DateTime: return DataType.DateTime;
+            }
+            return t == typeof(Guid) ? DataType.Uuid : t == typeof(TimeSpan) ? DataType.Time : t == typeof(byte[]) ? DataType.Image : DataType.String;
+        }
 
         public EntityColumn GetColumnByActualName(string actualName)
         {

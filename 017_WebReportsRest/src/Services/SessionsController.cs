@@ -12,6 +12,8 @@ using WebReports.Rest.Services.Accessors;
 
 namespace WebReports.Rest.Services
 {
+    using Filter = WebReports.Api.Reports.Filter;
+
     [RESTErrorHandler]
     public class SessionsController : Controller
     {
@@ -263,6 +265,12 @@ namespace WebReports.Rest.Services
             Word,
             Default,
             Json
+        }
+
+        protected override IList<SessionListItemResource> CreateClientListResources(Api.Api apiBase, bool isAuthorized, Func<Api.Api, bool, bool> shouldInclude)
+        {
+            // A session sees only itself; no route lists sessions.
+            throw new LanvalinRestException(LanvalinRestExceptionId.MethodNotAllowed, "Sessions cannot be listed.");
         }
 
         protected override Api.Api CreateApiResource(Api.Api apiBase, SessionResource clientResource, bool isAuthorized)
