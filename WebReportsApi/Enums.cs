@@ -17,5 +17,5 @@ namespace WebReports.Api
     public enum wrCacheVisibility { User = 0, Role = 1, All = 2 }
     public enum wrCloudServiceType { Local = 0, Azure = 1, AmazonS3 = 2 }
     /// <summary>Data type of a parameter or a data object column.</summary>
-    public enum DataType { String, Integer, Int64, Decimal, Double, Currency, Date, DateTime, Time, Boolean, GlobalBinary, Uuid, Image }
+    public enum DataType { String = 0, Date = 1, Integer = 2, Time = 3, Numeric = 4, Float = 5, Decimal = 6, Uuid = 7, Guid = Uuid, DateTime = 8, Int64 = 10, Double = 11, Currency = 12, Boolean = 13, GlobalBinary = 14, Image = 15 }
 }

@@ -27,7 +27,7 @@ namespace WebServiceApi
         {
             try
             {
-                Api api = GetApiObject(apiId);
+                global::WebReports.Api.Api api = GetApiObject(apiId);
                 api.Action = (wrApiAction)action;
                 api.DefaultFolderName = defaultFolderName;
                 api.ShowTabs = showTabs;
@@ -46,7 +46,7 @@ namespace WebServiceApi
         {
             try
             {
-                Api api = GetApiObject(apiId);
+                global::WebReports.Api.Api api = GetApiObject(apiId);
                 api.DefaultReportName = defaultReportName;
                 api.SaveData(false);
                 return true;
@@ -63,7 +63,7 @@ namespace WebServiceApi
         {
             try
             {
-                Api api = GetApiObject(apiId);
+                global::WebReports.Api.Api api = GetApiObject(apiId);
                 return api.GetUrlParamString(webPageName, showErrorDetail);
             }
             catch (Exception ex)
@@ -79,7 +79,7 @@ namespace WebServiceApi
         {
             try
             {
-                Api api = GetApiObject(apiId);
+                global::WebReports.Api.Api api = GetApiObject(apiId);
                 return api.GetApiKey();
             }
             catch (Exception ex)
@@ -94,16 +94,16 @@ namespace WebServiceApi
 
 
 
-        public static Api GetApiObject( string apiId )
+        public static global::WebReports.Api.Api GetApiObject( string apiId )
         {
             return GetApiObject(null, apiId, false);
         }
 
-        public static Api GetApiObject(string configFn, string apiId, bool isInitialize)
+        public static global::WebReports.Api.Api GetApiObject(string configFn, string apiId, bool isInitialize)
         {
             if (AppPath == null)
             { // if first time user, get initial values from config file
-                string configFn2 = System.Web.HttpContext.Current.Server.MapPath("Config") + "\\WebReportsApi.xml";
+                string configFn2 = Path.Combine(System.Web.HttpContext.Current.Server.MapPath("~/Config"), "WebReportsApi.xml");
                 System.Data.DataSet ds = new System.Data.DataSet();
                 ds.ReadXml(configFn2);
                 System.Data.DataRow dr = ds.Tables["webreportsapi"].Rows[0];
@@ -112,10 +112,10 @@ namespace WebServiceApi
                 IsThrowExceptionOnError = Convert.ToBoolean(dr["throwexceptiononerror"]);
             }
 
-            Api api = null;
+            global::WebReports.Api.Api api = null;
             if (isInitialize)
             {
-                api = new Api(AppPath, configFn, null, true);
+                api = new global::WebReports.Api.Api(AppPath, configFn, null, true);
             }
             else if (ApiDict.ContainsKey(apiId))
             {
@@ -127,7 +127,7 @@ namespace WebServiceApi
                 {
                     throw new Exception("apiId is null or empty");
                 }
-                api = new Api();
+                api = new global::WebReports.Api.Api();
                 api.LoadFromWebServiceApi(AppPath, apiId);
             }
             if (api == null)
@@ -163,7 +163,7 @@ namespace WebServiceApi
         {
             try
             {
-                Api api = GetApiObject(apiId);
+                global::WebReports.Api.Api api = GetApiObject(apiId);
                 General gen = api.General;
                 switch (propertyName)
                 {
@@ -241,7 +241,7 @@ namespace WebServiceApi
                         gen.DbRowLimit = Int32.Parse(propertyValue);
                         break;
                     case "visualizationdbrowlimit":
-                        gen.DbRowLimit = Int32.Parse(propertyValue);
+                        gen.VisualizationDbRowLimit = Int32.Parse(propertyValue);
                         break;
 
                     case "mssqlprovider":
@@ -831,7 +831,7 @@ namespace WebServiceApi
 
                     if (methodName.StartsWith("InitializeApi"))
                     {
-                        Api newApi = GetApiObject(parameters.Length > 0 ? parameters[0] as string : null, null, true);
+                        global::WebReports.Api.Api newApi = GetApiObject(parameters.Length > 0 ? parameters[0] as string : null, null, true);
                         apiId = newApi.UrlData;
                         ApiDict.Add(apiId, newApi);
                         res.Add(apiId);
@@ -841,7 +841,7 @@ namespace WebServiceApi
                         if (apiId == null)
                         {
                             apiId = parameters[0] as string;
-                            Api existingApi = GetApiObject(apiId);
+                            global::WebReports.Api.Api existingApi = GetApiObject(apiId);
                             ApiDict.Add(apiId, existingApi);
                         }
                         else
@@ -894,7 +894,7 @@ namespace WebServiceApi
             {
                 try
                 {
-                    string logFn = System.Web.HttpContext.Current.Server.MapPath("Config") + "\\WebReportsApiLog.txt";
+                    string logFn = Path.Combine(System.Web.HttpContext.Current.Server.MapPath("~/Config"), "WebReportsApiLog.txt");
                     StreamWriter sw = new StreamWriter(logFn, true);
                     sw.WriteLine(DateTime.Now.ToString() + ":  " + (msg.Replace("\n", "; ")));
                     sw.Flush();
@@ -917,7 +917,7 @@ namespace WebServiceApi
 
         public static bool IsThrowExceptionOnError = false;
 
-        public static Dictionary<string, Api> ApiDict = new Dictionary<string, Api>();
+        public static Dictionary<string, global::WebReports.Api.Api> ApiDict = new Dictionary<string, global::WebReports.Api.Api>();
 
 
        

@@ -14,7 +14,7 @@ namespace WebServiceApi
         {
             try
             {
-                Api api = WsApi.GetApiObject(apiId);
+                global::WebReports.Api.Api api = WsApi.GetApiObject(apiId);
                 DataSource ds = GetDataSource(api, dataSourceName);
                 ds.DataConnStr = dataConnStr;
 
@@ -33,7 +33,7 @@ namespace WebServiceApi
         {
             try
             {
-                Api api = WsApi.GetApiObject(apiId);
+                global::WebReports.Api.Api api = WsApi.GetApiObject(apiId);
                 api.DataSources.AddXmlType(xml, categoryNames);
                 api.SaveData(false);
                 return true;
@@ -45,7 +45,7 @@ namespace WebServiceApi
             }
         }
 
-        private static DataSource GetDataSource(Api api, string dataSourceName)
+        private static DataSource GetDataSource(global::WebReports.Api.Api api, string dataSourceName)
         {
             DataSource ds = api.DataSources.GetDataSource(dataSourceName);
             if (ds == null)

@@ -78,7 +78,7 @@ namespace WebServiceApi
 
                 WebReports.Api.Common.Parameter oParameter = parameterManager.NewParameter(parameterId);
                 oParameter.Value = parameterValue;
-                oParameter.DataType = dataType;
+                oParameter.DataType = (DataType)dataType;
                 oParameter.IsHidden = isHidden;
                 oParameter.PromptText = promptText;
 

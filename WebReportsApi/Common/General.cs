@@ -90,6 +90,7 @@ namespace WebReports.Api.Common
         public bool IsDetectJoinedObjects { get; set; }
         public string TempPath { get; set; }
         public string TempCloudService { get; set; }
+        public wrCloudServiceType TempCloudServiceType { get; set; }
         public bool IsShowScheduleReports { get; set; }
         public bool IsShowScheduleReportsManager { get; set; }
         public wrScheduleManagerViewLevel ScheduleManagerViewLevel { get; set; }

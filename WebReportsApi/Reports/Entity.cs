@@ -27,7 +27,7 @@ namespace WebReports.Api.Reports
         /// <summary>table, view, function, procedure, sql, websvc, assembly, xmltable, mdx.</summary>
         public string ObjectType { get; set; } = "table";
         public string SqlStmt { get; set; }
-        public List<KeyColumn> KeyColumns { get; set; } = new List<KeyColumn>();
+        public KeyColumnCollection KeyColumns { get; set; } = new KeyColumnCollection();
         public EntityParameterCollection Parameters { get; set; } = new EntityParameterCollection();
         public TenantCollection Tenants { get; set; } = new TenantCollection();
         public EntityColumnMetadataCollection ColumnMetadatas { get; set; } = new EntityColumnMetadataCollection();
@@ -159,6 +159,11 @@ namespace WebReports.Api.Reports
         [XmlAttribute] public string EntityName { get; set; }
         [XmlAttribute] public string KeyName { get; set; }
         [XmlAttribute] public JoinExpressionType ExpressionType { get; set; }
+    }
+
+    public partial class KeyColumnCollection : List<KeyColumn>
+    {
+        public void Add(string entityName, string keyName) { Add(new KeyColumn(entityName, keyName, JoinExpressionType.InnerJoin)); }
     }
 
     /// <summary>A parameter a data object takes (by parameter id).</summary>

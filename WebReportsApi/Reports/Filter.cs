@@ -92,5 +92,5 @@ namespace WebReports.Api.Reports
         public bool AscendingFlag { get; set; } = true;
     }
 
-    public partial class SortCollection : List<Sort> { }
+    public partial class SortCollection : ReportSortCollection { }
 }

@@ -1,11 +1,18 @@
 using System;
+using System.Collections.Generic;
 using WebReports.Api.Common;
 
 namespace WebReports.Api.Reports
 {
-    // Members the REST sessions and report sorts call on a report's sorts.
-    public partial class SortCollection
+    /// <summary>A report's sorts (Report.Sorts is one): found by sort text, new ones made by NewSort.</summary>
+    public partial class ReportSortCollection : List<Sort>
     {
+        public ReportSortCollection() { }
+
+        public ReportSortCollection(PageInfo pageInfo) { this.pageInfo = pageInfo; }
+
+        PageInfo pageInfo;
+
         /// <summary>The sort on this sort text, or null.</summary>
         public Sort GetSort(string sortText)
         {
@@ -13,12 +20,6 @@ namespace WebReports.Api.Reports
         }
 
         /// <summary>A new sort, not yet in the collection.</summary>
-        public Sort NewSort() { return new Sort(PageInfo.Active); }
-    }
-
-    /// <summary>A report's sorts as a client sees them.</summary>
-    public partial class ReportSortCollection : SortCollection
-    {
-        public ReportSortCollection(PageInfo pageInfo) { }
+        public Sort NewSort() { return new Sort(pageInfo ?? PageInfo.Active); }
     }
 }

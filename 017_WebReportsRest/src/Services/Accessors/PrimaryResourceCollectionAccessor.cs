@@ -97,14 +97,14 @@ namespace WebReports.Rest.Services.Accessors
             return result;
         }
 
-        public TClientResource AuthGetResource(string sid, string id)
+        public TClientResource AuthGetResource(string sid, string id = null)
         {
             var api = AuthCreateApi(sid);
             return GetResource(api, id, true);
 
         }
 
-        public TClientResource AuthGetResource(Api.Api api, string id)
+        public TClientResource AuthGetResource(Api.Api api, string id = null)
         {
             return GetResource(api, id, true);
         }
@@ -179,7 +179,7 @@ namespace WebReports.Rest.Services.Accessors
 
 
 
-        public void AuthDeleteResource(string sid, string id)
+        public void AuthDeleteResource(string sid, string id = null)
         {
             var api = AuthCreateApi(sid);
             DeleteResource(api, id, true);
@@ -193,7 +193,7 @@ namespace WebReports.Rest.Services.Accessors
             }
         }
 
-        public void AuthDeleteResource(Api.Api api, string id)
+        public void AuthDeleteResource(Api.Api api, string id = null)
         {
             DeleteResource(api, id, true);
         }

@@ -1,0 +1,1 @@
+<%@ Application Inherits="WebServiceApi.Global" Language="C#" %>

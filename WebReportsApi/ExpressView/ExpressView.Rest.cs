@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using WebReports.Api.Common;
+using WebReports.Api.Reports;
+
+namespace WebReports.Api.ExpressView
+{
+    /// <summary>A filter of an ExpressView: field, designer operator text and values.</summary>
+    public partial class ExpressViewFilter
+    {
+        public string FilterText { get; set; }
+        public string Operator { get; set; }
+        public string[] Values { get; set; }
+    }
+
+    // The members the REST sessions use on an ExpressView: its "all" (and-ed) and "any" (or-ed) filters.
+    public partial class ExpressView : ReportObject
+    {
+        public ExpressView(PageInfo pageInfo) : base(pageInfo) { }
+
+        public List<ExpressViewFilter> AllFilters { get; set; } = new List<ExpressViewFilter>();
+        public List<ExpressViewFilter> AnyFilters { get; set; } = new List<ExpressViewFilter>();
+    }
+}
+
+namespace WebReports.Api.ExpressView
+{
+    /// <summary>How an ExpressView's Excel and Csv exports treat its groups.</summary>
+    public partial class ExpressViewExportSettings
+    {
+        public bool FlattenGroupsInExcelAndCsv { get; set; }
+        public bool UseGroupColors { get; set; }
+        public bool StyleCellsInExcel { get; set; } = true;
+    }
+
+    public partial class ExpressView
+    {
+        public ExpressViewExportSettings ExportSettings { get; set; } = new ExpressViewExportSettings();
+    }
+
+    public partial class ExpressViewConverterOptions
+    {
+        public bool FlattenGroups { get; set; }
+        public bool IncludeAllAggTypes { get; set; }
+        public bool IncludeColumnHeaderText { get; set; }
+        public bool IncludePageHeader { get; set; }
+        public bool IncludeTotalsText { get; set; }
+        public bool PadSectionsWithBlankRows { get; set; }
+        public bool UseGroupColors { get; set; }
+    }
+
+    /// <summary>Turns an ExpressView into an advanced report to run it.</summary>
+    public static partial class ExpressViewConverter
+    {
+        /// <summary>The report carries the ExpressView's export type and its filters: the "all" ones and-ed, the "any" ones or-ed.</summary>
+        public static Report ConvertToAdvancedReport(PageInfo pageInfo, ExpressView expressView, ExpressViewConverterOptions options, bool forExecution)
+        {
+            var report = new Report(pageInfo) { Name = expressView.Name, Id = expressView.Id, ExportType = expressView.ExportType };
+            foreach (var f in expressView.AllFilters)
+                report.Filters.Add(Convert(pageInfo, f, true));
+            foreach (var f in expressView.AnyFilters)
+                report.Filters.Add(Convert(pageInfo, f, false));
+            return report;
+        }
+
+        static Filter Convert(PageInfo pageInfo, ExpressViewFilter f, bool andFlag)
+        {
+            return new Filter(pageInfo, f.FilterText)
+            {
+                Operator = Filter.FilterOperatorEnum(f.Operator), AndFlag = andFlag, Values = new List<string>(f.Values ?? new string[0])
+            };
+        }
+    }
+}
