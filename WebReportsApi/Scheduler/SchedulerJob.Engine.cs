@@ -1,0 +1,58 @@
+using WebReports.Api.Common;
+using WebReports.Api.Reports;
+
+namespace WebReports.Api.Scheduler
+{
+    /// <summary>Where a job meets the report engine: taking the active report, loading it back, running it.</summary>
+    public partial class SchedulerJob
+    {
+        private static string GetActiveReportXml(PageInfo pageInfo)
+        {
+            var active = pageInfo == null ? null : pageInfo.ReportObjectFactory.Active;
+            return active == null ? null : active.GetOuterXml();
+        }
+
+        private static string GetActiveReportId(PageInfo pageInfo)
+        {
+            var active = pageInfo == null ? null : pageInfo.ReportObjectFactory.Active;
+            return active == null ? null : active.Id;
+        }
+
+        /// <summary>A new schedule carries the active report's name.</summary>
+        internal static void FillFromPageInfo(PageInfo pageInfo, ReportScheduleInfo info)
+        {
+            var active = pageInfo == null ? null : pageInfo.ReportObjectFactory.Active;
+            if (active != null) info.ReportName = active.Name;
+        }
+
+        private void LoadReport()
+        {
+            pageInfo.ReportObjectFactory.Active = ReportObject.FromXml(pageInfo, ReportXml);
+        }
+
+        /// <summary>Puts the parameter values stored with the job back on the active report.</summary>
+        public void UpdateExecParameterValues()
+        {
+            if (ReportXml != null && pageInfo != null) LoadReport();
+        }
+
+        /// <summary>Runs the job's report to its export type; gives the file bytes and extension.</summary>
+        internal byte[] RunReport(out string extension)
+        {
+            var report = ReportObject.FromXml(pageInfo, ReportXml) as Report;
+            if (report == null) throw new System.InvalidOperationException("The job holds no report to run.");
+            switch (report.ExecExportType)
+            {
+                case wrExportType.Pdf: extension = "pdf"; break;
+                case wrExportType.Excel: extension = "xlsx"; break;
+                case wrExportType.Csv: extension = "csv"; break;
+                case wrExportType.Json: extension = "json"; break;
+                case wrExportType.Rtf: case wrExportType.Word: extension = "rtf"; break;
+                default: extension = "html"; break;
+            }
+            var data = report.GetExecuteData();
+            if (data == null) throw new System.InvalidOperationException("The report '" + report.Name + "' did not run.");
+            return data;
+        }
+    }
+}
