@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Threading;
 using NodaTime;
 using WebReports.Api.Common;
+using WebReports.Api.Data;
 using WebReports.Api.Reports;
 using WebReports.Api.Scheduler;
 using Xunit;
@@ -15,7 +16,19 @@ namespace WebReports.Tests
 {
     public class SchedulerTests
     {
-        private const string ReportXml = "<Report Name=\"Sales\\Monthly\" Id=\"r1\" ExportType=\"Csv\"><Rows><Row><Cell Type=\"Text\" Text=\"Region\" /><Cell Type=\"Text\" Text=\"Total\" /></Row></Rows></Report>";
+        /// <summary>The web side's page: a PostgreSQL data source (tests/services.sh) and a customer list report as the active report.</summary>
+        private static PageInfo WebPage(int port)
+        {
+            var pageInfo = new PageInfo { SetupData = new SetupData() };
+            pageInfo.SetupData.General.ScheduleRemotingHost = "127.0.0.1:" + port;
+            pageInfo.SetupData.DataSources.Add(new DataSource { Id = 1, Name = "Sales", DbType = "postgres", DataConnStr = "Host=127.0.0.1;Port=5432;Database=wrtest;Username=wrtest;Password=wrtest" });
+            pageInfo.SetupData.Entities.Add(new Entity { Name = "Customers", DbName = "customers", DataSourceId = 1 });
+            var report = new Report(pageInfo) { Name = "Sales\\Customers", Id = "r1", ExportType = wrExportType.Csv };
+            report.Rows.Add(new Row { SectionType = "Page Header", Cells = { new Cell { Text = "Customer", Type = CellType.Text } } });
+            report.Rows.Add(new Row { SectionType = "Detail", Cells = { new Cell { Text = "Customers.name", Type = CellType.Data } } });
+            pageInfo.ReportObjectFactory.Active = report;
+            return pageInfo;
+        }
 
         private static int FreePort()
         {
@@ -87,9 +100,7 @@ namespace WebReports.Tests
             try
             {
                 // The web side: the active report is scheduled once, now, with its output mailed.
-                var pageInfo = new PageInfo(false, true, false);
-                pageInfo.SetupData.General.ScheduleRemotingHost = "127.0.0.1:" + port;
-                pageInfo.ReportObjectFactory.Active = ReportObject.FromXml(pageInfo, ReportXml);
+                var pageInfo = WebPage(port);
                 var scheduler = new ReportScheduler(pageInfo, false);
                 scheduler.TestConnection();
                 var now = new ReportSchedule(pageInfo);
@@ -104,9 +115,20 @@ namespace WebReports.Tests
                 var done = WaitFor(() => scheduler.GetJobList(out var errors)[0].Single(j => j.JobId.ToString() == onceId), j => j.Status == JobStatus.Completed || j.Status == JobStatus.Error);
                 Assert.Equal(JobStatus.Completed, done.Status);
                 Assert.Equal(1, done.ExecuteCount);
-                Assert.Contains("Region,Total", File.ReadAllText(done.OutputFile));
+                Assert.Contains("Alder", File.ReadAllText(done.OutputFile));
                 var mail = WaitFor(() => Directory.GetFiles(Path.Combine(Path.GetTempPath(), "mail" + port)), f => f.Length > 0);
                 Assert.Contains("Subject: Monthly sales", File.ReadAllText(mail.Single()));
+
+                // A report that cannot run leaves the job in error, with the reason.
+                var broken = new ReportSchedule(pageInfo);
+                pageInfo.ReportObjectFactory.Active = new Report(pageInfo) { Name = "Broken", Rows = { new Row { Cells = { new Cell { Text = "Nowhere.col", Type = CellType.Data } } } } };
+                broken.CreateScheduleInfo(Info.RecurrencePatternType.Once, true).IsImmediate = true;
+                scheduler.AddReport(broken, out string brokenId, out hostIdx);
+                var failed = WaitFor(() => scheduler.GetJobList(out var errors)[0].Single(j => j.JobId.ToString() == brokenId), j => j.Status != JobStatus.Scheduled && j.Status != JobStatus.Executing);
+                Assert.Equal(JobStatus.Error, failed.Status);
+                Assert.NotNull(failed.LastError);
+                scheduler.KillJob(hostIdx, failed.JobId);
+                pageInfo = WebPage(port);
 
                 // A weekly job stays across a restart, with its next run.
                 var weekly = new ReportSchedule(pageInfo);
@@ -126,7 +148,7 @@ namespace WebReports.Tests
                 Assert.Equal(before.NextExecuteDate, kept.NextExecuteDate);
                 var job = new SchedulerJob(pageInfo);
                 job.LoadXml(scheduler.GetJobInfoXml(hostIdx, weeklyId), true, false);
-                Assert.Equal("Sales\\Monthly", job.ReportName);
+                Assert.Equal("Sales\\Customers", job.ReportName);
                 Assert.Equal("r1", pageInfo.ReportObjectFactory.Active.Id);
 
                 // Flush drops the finished job; kill removes the other; an unknown id and a bad recurrence are refused.
@@ -152,7 +174,7 @@ namespace WebReports.Tests
         [Fact]
         public void HostDownIsReportedPerHost()
         {
-            var pageInfo = new PageInfo(false, true, false);
+            var pageInfo = new PageInfo { SetupData = new SetupData() };
             pageInfo.SetupData.General.ScheduleRemotingHost = "127.0.0.1:" + FreePort();
             var lists = new ReportScheduler(pageInfo).GetJobList(out var errors);
             Assert.Single(lists);

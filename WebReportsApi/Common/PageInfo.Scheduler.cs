@@ -6,9 +6,6 @@ namespace WebReports.Api.Common
     // active report.
     public partial class PageInfo
     {
-        public PageInfo(bool a, bool b, bool c) { }
-
-        public SetupData SetupData { get; set; } = new SetupData();
         public ReportObjectFactory ReportObjectFactory { get; } = new ReportObjectFactory();
         public Report Report { get { return ReportObjectFactory.Active as Report; } }
     }

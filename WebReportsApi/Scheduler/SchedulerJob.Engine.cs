@@ -1,3 +1,5 @@
+using System.IO;
+using System.Xml.Serialization;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
 
@@ -6,6 +8,27 @@ namespace WebReports.Api.Scheduler
     /// <summary>Where a job meets the report engine: taking the active report, loading it back, running it.</summary>
     public partial class SchedulerJob
     {
+        private static readonly XmlSerializer configSerializer = new XmlSerializer(typeof(SetupData), new XmlRootAttribute("config"));
+
+        /// <summary>The web side's setup (data sources, data objects, joins...) as the job's "config" element, so the host runs the report against it.</summary>
+        private static string GetConfigXml(PageInfo pageInfo)
+        {
+            if (pageInfo == null || pageInfo.SetupData == null) return null;
+            using (var w = new StringWriter())
+            {
+                configSerializer.Serialize(w, pageInfo.SetupData);
+                return w.ToString();
+            }
+        }
+
+        /// <summary>A PageInfo on the job's own setup, writing its temporary files under tempPath.</summary>
+        internal static PageInfo CreateRunPageInfo(string configXml, string tempPath)
+        {
+            var setup = configXml == null ? new SetupData() : (SetupData)configSerializer.Deserialize(new StringReader(configXml));
+            setup.TempPath = tempPath;
+            return new PageInfo { SetupData = setup };
+        }
+
         private static string GetActiveReportXml(PageInfo pageInfo)
         {
             var active = pageInfo == null ? null : pageInfo.ReportObjectFactory.Active;

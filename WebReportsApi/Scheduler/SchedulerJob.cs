@@ -25,6 +25,8 @@ namespace WebReports.Api.Scheduler
         public int HostIdx { get; set; }
         /// <summary>The stored XML of the report the job runs.</summary>
         public string ReportXml { get; set; }
+        /// <summary>The setup the job was made under (its "config" element).</summary>
+        public string ConfigXml { get; set; }
         public string ReportName { get { return ScheduleInfo == null ? null : ScheduleInfo.ReportName; } }
 
         /// <summary>Takes the schedule and the PageInfo's active report; a new job gets its JobInfo from the schedule.</summary>
@@ -32,6 +34,7 @@ namespace WebReports.Api.Scheduler
         {
             ScheduleInfo = schedule.ScheduleInfo;
             ReportXml = GetActiveReportXml(pageInfo) ?? ReportXml;
+            ConfigXml = GetConfigXml(pageInfo) ?? ConfigXml;
             JobInfo = jobInfo ?? new JobInfo();
             JobInfo.Name = ScheduleInfo.ScheduleName;
             JobInfo.JobType = ScheduleInfo.SchedulerJobType;
@@ -52,6 +55,8 @@ namespace WebReports.Api.Scheduler
             if (version != null) ScheduleInfo.Version = version.Value;
             var report = root.Element("report");
             ReportXml = report == null || !report.HasElements ? null : report.Elements().First().ToString(SaveOptions.DisableFormatting);
+            var config = root.Element("config");
+            ConfigXml = config == null ? null : config.ToString(SaveOptions.DisableFormatting);
             if (loadReport && ReportXml != null && pageInfo != null) LoadReport();
         }
 
@@ -59,7 +64,8 @@ namespace WebReports.Api.Scheduler
         {
             return new XElement("webreports", new XAttribute("version", ScheduleInfo.Version),
                 JobInfo.ToXml(), ScheduleInfo.ToXml(),
-                new XElement("report", ReportXml == null ? null : XElement.Parse(ReportXml))).ToString(SaveOptions.DisableFormatting);
+                new XElement("report", ReportXml == null ? null : XElement.Parse(ReportXml)),
+                ConfigXml == null ? null : XElement.Parse(ConfigXml)).ToString(SaveOptions.DisableFormatting);
         }
 
         /// <summary>A user may edit a cache schedule whose visibility is no wider than the level allowed to them.</summary>

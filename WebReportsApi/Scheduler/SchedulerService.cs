@@ -245,7 +245,7 @@ namespace WebReports.Api.Scheduler
             log.InfoFormat("Running job {0} '{1}'", info.JobId, info.Name);
             try
             {
-                var run = new SchedulerJob(new PageInfo(false, true, false));
+                var run = new SchedulerJob(SchedulerJob.CreateRunPageInfo(job.ConfigXml, Path.Combine(OutputPath, "temp")));
                 run.LoadXml(job.GetXml(), false, false);
                 byte[] data = run.RunReport(out string ext);
                 info.PercentComplete = 50;
