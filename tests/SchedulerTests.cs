@@ -151,6 +151,24 @@ namespace WebReports.Tests
                 Assert.Equal("Sales\\Customers", job.ReportName);
                 Assert.Equal("r1", pageInfo.ReportObjectFactory.Active.Id);
 
+                // Run now fires the weekly job once and keeps it scheduled; an update keeps its id and run count.
+                scheduler.ExecuteScheduledJobImmediate(hostIdx, kept.JobId);
+                var ran = WaitFor(() => scheduler.GetJobList(out var e5)[0].Single(j => j.JobId == kept.JobId), j => j.ExecuteCount == 1 && j.Status == JobStatus.Scheduled);
+                Assert.Equal(before.NextExecuteDate, ran.NextExecuteDate);
+                Assert.Equal(WebReports.Api.Execute.ExecutionPhase.Queued, scheduler.GetJobStatus(hostIdx, kept.JobId).phase);
+                var daily = new ReportSchedule(pageInfo);
+                daily.CreateScheduleInfo("Daily", true).ScheduleName = "Every day";
+                scheduler.UpdateSchedule(hostIdx, weeklyId, daily);
+                job.LoadXml(scheduler.GetJobInfoXml(hostIdx, weeklyId), false, false);
+                Assert.Equal(Info.RecurrencePatternType.Daily, job.ScheduleInfo.RecurrencePattern);
+                Assert.Equal(1, job.JobInfo.ExecuteCount);
+
+                // The monitoring service reads the host's statistics and the audit of what ran.
+                var host = new ReportSchedulerServiceInterface(pageInfo, "127.0.0.1:" + port).GetAllHosts().Single();
+                var audit = host.GetHostAudit(false);
+                Assert.Single(audit["SystemStatistics"].Tables[0].Select("type = 'JobCount'"));
+                Assert.Contains(audit["Audit"].Tables[0].Rows.Cast<System.Data.DataRow>(), r => (string)r["transactionType"] == "ExecuteJob");
+
                 // Flush drops the finished job; kill removes the other; an unknown id and a bad recurrence are refused.
                 scheduler.Flush();
                 Assert.Equal(new[] { weeklyId }, scheduler.GetJobList(out var e3)[0].Select(j => j.JobId.ToString()));
