@@ -1,0 +1,81 @@
+using System.IO;
+using System.Xml.Serialization;
+using WebReports.Api.Common;
+using WebReports.Api.Reports;
+
+namespace WebReports.Api.Scheduler
+{
+    /// <summary>Where a job meets the report engine: taking the active report, loading it back, running it.</summary>
+    public partial class SchedulerJob
+    {
+        private static readonly XmlSerializer configSerializer = new XmlSerializer(typeof(SetupData), new XmlRootAttribute("config"));
+
+        /// <summary>The web side's setup (data sources, data objects, joins...) as the job's "config" element, so the host runs the report against it.</summary>
+        private static string GetConfigXml(PageInfo pageInfo)
+        {
+            if (pageInfo == null || pageInfo.SetupData == null) return null;
+            using (var w = new StringWriter())
+            {
+                configSerializer.Serialize(w, pageInfo.SetupData);
+                return w.ToString();
+            }
+        }
+
+        /// <summary>A PageInfo on the job's own setup, writing its temporary files under tempPath.</summary>
+        internal static PageInfo CreateRunPageInfo(string configXml, string tempPath)
+        {
+            var setup = configXml == null ? new SetupData() : (SetupData)configSerializer.Deserialize(new StringReader(configXml));
+            setup.TempPath = tempPath;
+            return new PageInfo { SetupData = setup };
+        }
+
+        private static string GetActiveReportXml(PageInfo pageInfo)
+        {
+            var active = pageInfo == null ? null : pageInfo.ReportObjectFactory.Active;
+            return active == null ? null : active.GetOuterXml();
+        }
+
+        private static string GetActiveReportId(PageInfo pageInfo)
+        {
+            var active = pageInfo == null ? null : pageInfo.ReportObjectFactory.Active;
+            return active == null ? null : active.Id;
+        }
+
+        /// <summary>A new schedule carries the active report's name.</summary>
+        internal static void FillFromPageInfo(PageInfo pageInfo, ReportScheduleInfo info)
+        {
+            var active = pageInfo == null ? null : pageInfo.ReportObjectFactory.Active;
+            if (active != null) info.ReportName = active.Name;
+        }
+
+        private void LoadReport()
+        {
+            pageInfo.ReportObjectFactory.Active = ReportObject.FromXml(pageInfo, ReportXml);
+        }
+
+        /// <summary>Puts the parameter values stored with the job back on the active report.</summary>
+        public void UpdateExecParameterValues()
+        {
+            if (ReportXml != null && pageInfo != null) LoadReport();
+        }
+
+        /// <summary>Runs the job's report to its export type; gives the file bytes and extension.</summary>
+        internal byte[] RunReport(out string extension)
+        {
+            var report = ReportObject.FromXml(pageInfo, ReportXml) as Report;
+            if (report == null) throw new System.InvalidOperationException("The job holds no report to run.");
+            switch (report.ExecExportType)
+            {
+                case wrExportType.Pdf: extension = "pdf"; break;
+                case wrExportType.Excel: extension = "xlsx"; break;
+                case wrExportType.Csv: extension = "csv"; break;
+                case wrExportType.Json: extension = "json"; break;
+                case wrExportType.Rtf: case wrExportType.Word: extension = "rtf"; break;
+                default: extension = "html"; break;
+            }
+            var data = report.GetExecuteData();
+            if (data == null) throw new System.InvalidOperationException("The report '" + report.Name + "' did not run.");
+            return data;
+        }
+    }
+}
