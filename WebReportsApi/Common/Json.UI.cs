@@ -1,4 +1,3 @@
-using System;
 using System.Web;
 using Newtonsoft.Json;
 
@@ -13,21 +12,11 @@ namespace WebReports.Api.Common
             XmlUTF8
         }
 
-        /// <param name="typeInfo">write .NET type names so Deserialize(..., true) restores the same types</param>
-        public static string Serialize(object value, bool typeInfo = false, Encoding encoding = Encoding.None)
+        /// <param name="typeInfo">write .NET type names, so that the same types are read back</param>
+        public static string Serialize(object value, bool typeInfo, Encoding encoding = Encoding.None)
         {
-            string json = JsonConvert.SerializeObject(value, Settings(typeInfo));
+            string json = JsonConvert.SerializeObject(value, new JsonSerializerSettings { TypeNameHandling = typeInfo ? TypeNameHandling.Auto : TypeNameHandling.None });
             return encoding == Encoding.XmlUTF8 ? HttpUtility.HtmlAttributeEncode(json) : json;
-        }
-
-        public static object Deserialize(string json, Type type, bool typeInfo = false)
-        {
-            return JsonConvert.DeserializeObject(json, type, Settings(typeInfo));
-        }
-
-        private static JsonSerializerSettings Settings(bool typeInfo)
-        {
-            return new JsonSerializerSettings { TypeNameHandling = typeInfo ? TypeNameHandling.Auto : TypeNameHandling.None };
         }
     }
 }

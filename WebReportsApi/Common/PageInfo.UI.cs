@@ -1,26 +1,13 @@
-using System;
-
 namespace WebReports.Api.Common
 {
     public partial class PageInfo
     {
-        public PageInfo()
-        {
-        }
-
-        public PageInfo(bool isTemporary, bool loadDefaults, bool isApi)
-        {
-            SessionNum = isTemporary ? null : Guid.NewGuid().ToString("N");
-            SetupData = new SetupData();
-        }
-
-        public string SessionNum { get; set; }
         public LanguageDictionary LanguageDict { get; set; }
 
-        /// <summary>Opens the session on Config/&lt;configFn&gt; in the given language (empty: the configured one).</summary>
+        /// <summary>Opens the web UI's session on Config/&lt;configFn&gt; of the site, in the given language (empty: the request's).</summary>
         public SessionData LoadFromConfig(string configFn, string languageFile)
         {
-            SetupData.ConfigFn = configFn;
+            LoadSetup(Utilities.GetApplicationDir(""), configFn);
             LanguageDict = new LanguageDictionary(languageFile, System.Web.HttpContext.Current);
             Settings.SetValue("Language", LanguageDict.Language);
             return new SessionData();
@@ -29,8 +16,10 @@ namespace WebReports.Api.Common
         /// <summary>Opens an admin session (error detail shown) on the configuration file.</summary>
         public SessionData LoadFromAdmin(string configFn, string languageFile)
         {
+            SessionData sessionData = LoadFromConfig(configFn, languageFile);
             SetupData.IsAdmin = true;
-            return LoadFromConfig(configFn, languageFile);
+            SetupData.ShowErrorDetail = true;
+            return sessionData;
         }
     }
 }

@@ -1,13 +1,12 @@
-using WebReports.Api.Programmability;
+using System.Xml.Serialization;
 
 namespace WebReports.Api.Common
 {
     public partial class SetupData
     {
-        public string ConfigFn { get; set; }
-        public General General { get; set; } = new General();
-        public wrReportDesignerMode ReportDesignerMode { get; set; }
-        public bool IsAdmin { get; set; }
-        public ServerEventCollection ServerEvents { get; set; } = new ServerEventCollection();
+        /// <summary>A session of the admin console.</summary>
+        [XmlIgnore] public bool IsAdmin { get; set; }
+        /// <summary>Which designer the session works in.</summary>
+        [XmlIgnore] public wrReportDesignerMode ReportDesignerMode { get; set; }
     }
 }

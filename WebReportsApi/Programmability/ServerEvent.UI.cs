@@ -1,16 +1,18 @@
 using System.Reflection;
+using System.Xml.Serialization;
 
 namespace WebReports.Api.Programmability
 {
-    /// <summary>A configured server event: a static method run at one of the ServerEventType points.</summary>
     public partial class ServerEvent
     {
-        public ServerEventType EventType;
-        public MethodInfo Method;
+        /// <summary>The point where this event runs.</summary>
+        [XmlAttribute] public ServerEventType EventType { get; set; }
+        /// <summary>The static method the event's code compiles to.</summary>
+        [XmlIgnore] public MethodInfo Method { get; set; }
 
         public object Execute(object[] args)
         {
-            return Method.Invoke(null, args);
+            return Method == null ? null : Method.Invoke(null, args);
         }
     }
 }
