@@ -13,7 +13,7 @@ namespace WebReports.Api
     public enum wrLinkedReportDisplay { SameWindow = 0, NewWindow = 1, Popup = 2 }
     public enum wrUiManagedShowType { Show = 0, Hide = 1, UiManaged = 2 }
     public enum wrFilterExecutionWindow { Inline = 0, Popup = 1 }
-    public enum wrSchemaAccessType { All = 0, Listed = 1 }
+    public enum wrSchemaAccessType { All = 0, Listed = 1, Default = 2, Datasource = 3, DataSource = Datasource, Metadata = 4, METADATA = Metadata, NONE = 5 }
     public enum wrCacheVisibility { User = 0, Company = 1, Global = 2 }
     public enum wrCloudServiceType { Local = 0, Azure = 1, AmazonS3 = 2 }
     /// <summary>Data type of a parameter or a data object column.</summary>

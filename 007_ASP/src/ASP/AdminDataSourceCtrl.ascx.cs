@@ -63,9 +63,9 @@ public class admindatasourcectrl_ascx : WebReports.UI.Controls.AdminDataSourceCt
 		adminwrappedinputctrl_ascx schemaInput = CreateWrappedInput("SchemaNameInput");
 		SchemaNameInput = schemaInput;
 
-		SourceTypeDD = new HtmlSelect();
-		SourceTypeDD.ID = "SourceTypeDD";
-		SourceTypeDD.Attributes["class"] = "wrSelect1 wrAdminFullWidthDD";
+		SourceTypeWrapper = new HtmlTableCell();
+		SourceTypeWrapper.ID = "SourceTypeWrapper";
+		SourceTypeWrapper.Attributes["class"] = "wrAdminTableCell  wrAdminDDWrapper";
 
 		admincheckabletextinputctrl_ascx connectionInput = new admincheckabletextinputctrl_ascx();
 		ConnectionString = connectionInput;
@@ -95,11 +95,11 @@ public class admindatasourcectrl_ascx : WebReports.UI.Controls.AdminDataSourceCt
 		parser.AddParsedSubObject(nameInput);
 		parser.AddParsedSubObject(new LiteralControl(RowEndNextLabelStart));
 		parser.AddParsedSubObject(SourceTypeLbl);
-		parser.AddParsedSubObject(new LiteralControl("</td>\r\n                    <td class=\"wrAdminTableCell  wrAdminDDWrapper\">\r\n\t\t\t\t\t\t"));
-		parser.AddParsedSubObject(SourceTypeDD);
+		parser.AddParsedSubObject(new LiteralControl("</td>\r\n                    "));
+		parser.AddParsedSubObject(SourceTypeWrapper);
 		// OdbcDelimiterRow is written as literal markup, so its id is rendered exactly as typed
 		// and is not prefixed by a naming container.
-		parser.AddParsedSubObject(new LiteralControl("\r\n\t\t\t\t\t</td>\r\n                </tr>\t\t\t\t\t\r\n\t\t\t\t<tr class=\"wrAdminTableRow\" id=\"OdbcDelimiterRow\">\r\n                    <td class=\"wrAdminTableCell wrAdminLabelCell\">"));
+		parser.AddParsedSubObject(new LiteralControl("\r\n                </tr>\t\t\t\t\t\r\n\t\t\t\t<tr class=\"wrAdminTableRow\" id=\"OdbcDelimiterRow\">\r\n                    <td class=\"wrAdminTableCell wrAdminLabelCell\">"));
 		parser.AddParsedSubObject(OdbcDelimiterLbl);
 		parser.AddParsedSubObject(new LiteralControl(InputCellStart));
 		parser.AddParsedSubObject(delimiterInput);

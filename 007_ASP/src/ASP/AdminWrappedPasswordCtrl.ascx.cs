@@ -44,15 +44,15 @@ namespace ASP
 			((global::System.Web.UI.IAttributeAccessor)(__ctrl)).SetAttribute("class", "wrAdminWrappedInputInnerDiv wrAdminWrappedPwdInnerDiv");
 			global::System.Web.UI.IParserAccessor __parser = ((global::System.Web.UI.IParserAccessor)(__ctrl));
 			__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n\t\t"));
-			System.Web.UI.HtmlControls.HtmlInputText __ctrl1 = this.__BuildControlWrappedInput();
+			System.Web.UI.HtmlControls.HtmlInputPassword __ctrl1 = this.__BuildControlWrappedInput();
 			__parser.AddParsedSubObject(__ctrl1);
 			__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n\t"));
 			return __ctrl;
 		}
 
-		private System.Web.UI.HtmlControls.HtmlInputText __BuildControlWrappedInput()
+		private System.Web.UI.HtmlControls.HtmlInputPassword __BuildControlWrappedInput()
 		{
-			System.Web.UI.HtmlControls.HtmlInputText __ctrl = new global::System.Web.UI.HtmlControls.HtmlInputText();
+			System.Web.UI.HtmlControls.HtmlInputPassword __ctrl = new global::System.Web.UI.HtmlControls.HtmlInputPassword();
 			this.WrappedInput = __ctrl;
 			__ctrl.ID = "WrappedInput";
 			((global::System.Web.UI.IAttributeAccessor)(__ctrl)).SetAttribute("type", "text");

@@ -16,6 +16,7 @@ namespace ASP {
     /// DropDownCtrl base class.
     /// </summary>
     public class dropdownctrl_ascx : WebReports.UI.Controls.DropDownCtrl {
+        protected System.Web.UI.HtmlControls.HtmlSelect DropDownSelect;
         
         private static bool @__initialized;
         

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using WebReports.Api.Common;
-using WebReports.Api.Wrap;
 
 namespace WebReports.UI.Client
 {

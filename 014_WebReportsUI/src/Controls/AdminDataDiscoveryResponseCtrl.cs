@@ -5,7 +5,6 @@ using System.Web.UI;
 using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
-using WebReports.Api.Serialization;
 using WebReports.Api.Reports;
 using WebReports.UI.Client;
 

@@ -433,25 +433,25 @@ namespace WebReports.UI.Controls
             metadataParcel.IsVisibleStr = "True";
             // The client reads these strings as three states: "True" means visible, "" means not
             // visible, and "False" means conditional.
-            if (columnMetadata.IsVisible == Api.Common.ConditionalBoolean.False)
+            if (columnMetadata.IsVisible == Api.Reports.ConditionalBoolean.False)
             {
                 metadataParcel.IsVisibleStr = "";
             }
-            else if (columnMetadata.IsVisible == Api.Common.ConditionalBoolean.Conditional)
+            else if (columnMetadata.IsVisible == Api.Reports.ConditionalBoolean.Conditional)
             {
                 metadataParcel.IsVisibleStr = "False";
             }
 
             // None becomes an empty string; any other value is sent as its lowercase enum name.
-            metadataParcel.IsFilterableStr = columnMetadata.IsFilterable == Api.Common.FilterableType.None ? "" : columnMetadata.IsFilterable.ToString().ToLower();
+            metadataParcel.IsFilterableStr = columnMetadata.IsFilterable == Api.Reports.FilterableType.None ? "" : columnMetadata.IsFilterable.ToString().ToLower();
             
             metadataParcel.IsSortableStr = "True";
             // Uses the same three-state strings as IsVisibleStr.
-            if (columnMetadata.IsSortable == Api.Common.ConditionalBoolean.False)
+            if (columnMetadata.IsSortable == Api.Reports.ConditionalBoolean.False)
             {
                 metadataParcel.IsSortableStr = "";
             }
-            else if (columnMetadata.IsSortable == Api.Common.ConditionalBoolean.Conditional)
+            else if (columnMetadata.IsSortable == Api.Reports.ConditionalBoolean.Conditional)
             {
                 metadataParcel.IsSortableStr = "False";
             }

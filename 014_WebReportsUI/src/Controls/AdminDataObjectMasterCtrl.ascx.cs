@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using Ajax;
+using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.Api.Common.Constants;
 using WebReports.UI.Callbacks;

@@ -7,9 +7,6 @@ using System.Web.UI.HtmlControls;
 using WebReports.Api.Common;
 using WebReports.Ajax;
 using WebReports.Api.Data;
-using WebReports.Api.Data.Webservice;
-using WebReports.Api.Data.File;
-using WebReports.Api.Db;
 
 namespace WebReports.UI.Controls
 {

@@ -29,7 +29,7 @@ namespace WebReports.UI.Controls
             firstColumn.Key = "parameters";
             firstColumn.Template.TemplateType = HtmlTableColumnTemplateType.Dropdown;
             firstColumn.Resizable = true;
-            foreach (Parameter param in pageInfo.SetupData.Parameters)
+            foreach (WebReports.Api.Common.Parameter param in pageInfo.SetupData.Parameters)
             {
                 if (!param.IsInternal)
                 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
-using WebReports.Api.Db;
 using WebReports.Api.Reports;
 using WebReports.UI.Callbacks.Data;
 

@@ -37,7 +37,7 @@ namespace WebReports.UI.Controls
             secondColumn.Template.TemplateType = HtmlTableColumnTemplateType.Dropdown;
             secondColumn.Id = "AdminObjectsTenantParameters";
             secondColumn.Key = "parameters";
-            foreach (Parameter param in pageInfo.SetupData.Parameters)
+            foreach (WebReports.Api.Common.Parameter param in pageInfo.SetupData.Parameters)
             {
                 if (!param.IsInternal)
                 {

@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 using WebReports.Api.Common;
 using WebReports.Ajax;
 using WebReports.Api.Data;
-using WebReports.Api.Db;
 
 namespace WebReports.UI.Controls
 {

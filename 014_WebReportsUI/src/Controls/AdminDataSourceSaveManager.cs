@@ -1,5 +1,6 @@
 using WebReports.Api.Common;
 using WebReports.Api.Data;
+using WebReports.Api.Programmability;
 using WebReports.Api.Reports;
 using WebReports.UI.Callbacks.Data;
 using System.Collections.Generic;

@@ -367,7 +367,7 @@ namespace WebReports.UI.Controls
         /// and xmltable entities with an unrecognised or null file type, fall back to the table
         /// icon.
         /// </summary>
-        internal static string GetObjectImageName(PageInfo pageInfo, Entity entity, string dataSourceFileType)
+        internal static string GetObjectImageName(PageInfo pageInfo, Entity entity, string dataSourceFileType = null)
         {
             if (entity.ColumnMetadatas == null || entity.ColumnMetadatas.Count == 0)
             {

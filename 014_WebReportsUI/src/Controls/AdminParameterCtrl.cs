@@ -1,5 +1,6 @@
 using WebReports.Ajax;
 using WebReports.Api.Common;
+using Constants = WebReports.Api.Common.Constants;
 using System.Linq;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;

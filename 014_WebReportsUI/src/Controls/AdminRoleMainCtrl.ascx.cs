@@ -6,9 +6,7 @@ using System.Web.UI.WebControls;
 using WebReports.Api.Common;
 using WebReports.Api.Roles;
 using WebReports.Ajax;
-using WebReports.Api.Configuration;
 using WebReports.UI.Callbacks.Data;
-using WebReports.UI.Providers.FormProvider;
 
 namespace WebReports.UI.Controls
 {

@@ -7,9 +7,7 @@ using System.Web.UI.HtmlControls;
 using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.Api.Roles;
-using WebReports.Api.Scheduling;
 using WebReports.UI.Callbacks.Data;
-using WebReports.Providers;
 
 namespace WebReports.UI.Controls
 {

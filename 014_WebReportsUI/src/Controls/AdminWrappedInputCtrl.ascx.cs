@@ -1,5 +1,4 @@
 using WebReports.Api.Common;
-using WebReports.Api.Lanvalin;
 using System;
 using System.Web;
 using System.Web.UI;

@@ -4,6 +4,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Globalization;
 using WebReports.Api.Common;
+using WebReports.Api.Reports;
 using WebReports.UI.Controls;
 
 namespace WebReports.UI.Controls

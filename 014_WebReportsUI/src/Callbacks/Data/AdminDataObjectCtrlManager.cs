@@ -3,7 +3,6 @@ using System.Data.Linq;
 using System.Linq;
 using System.Web;
 using WebReports.Api;
-using WebReports.Api.Command;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
 using WebReports.Api.Reports;

@@ -1,5 +1,4 @@
 using WebReports.Api;
-using WebReports.Api.Users;
 using WebReports.Api.Data;
 using WebReports.Api.Common;
 
