@@ -86,7 +86,7 @@ namespace WebReports.Api.Common
     }
 
     /// <summary>A grid cell: its text (HTML), value, the selected value of a dropdown, or an object for a custom control.</summary>
-    public partial class Cell
+    public partial class HtmTableCell
     {
         public HtmTableColumn Column { get; set; }
         public string Text { get; set; }
@@ -95,19 +95,19 @@ namespace WebReports.Api.Common
         public object ObjectValue { get; set; }
     }
 
-    public partial class HtmTableCellCollection : List<Cell>
+    public partial class HtmTableCellCollection : List<HtmTableCell>
     {
         /// <summary>The cell of the column with this key.</summary>
-        public Cell GetCell(string key) { return Find(c => c.Column.Key == key); }
+        public HtmTableCell GetCell(string key) { return Find(c => c.Column.Key == key); }
     }
 
-    public partial class Row
+    public partial class HtmTableRowBase
     {
         public HtmTableCellCollection Cells { get; } = new HtmTableCellCollection();
         public Dictionary<string, string> Attributes { get; } = new Dictionary<string, string>();
     }
 
-    public partial class HtmTableRow : Row { }
+    public partial class HtmTableRow : HtmTableRowBase { }
 
     public partial class HtmTableRowCollection : List<HtmTableRow>
     {
@@ -120,7 +120,7 @@ namespace WebReports.Api.Common
         {
             var row = new HtmTableRow();
             foreach (HtmTableColumn column in columns)
-                row.Cells.Add(new Cell { Column = column });
+                row.Cells.Add(new HtmTableCell { Column = column });
             Add(row);
             return row;
         }
@@ -134,7 +134,7 @@ namespace WebReports.Api.Common
     {
         public HtmTableColumnCollection Columns { get; }
         public HtmTableRowCollection Rows { get; }
-        public Row HeaderRow { get; } = new Row();
+        public HtmTableRowBase HeaderRow { get; } = new HtmTableRowBase();
         public List<string> Scripts { get; } = new List<string>();
         public string CssClass { get; set; }
         public bool HasExcelHeader { get; set; }
@@ -166,7 +166,7 @@ namespace WebReports.Api.Common
             foreach (HtmTableRow row in Rows)
             {
                 html.AppendFormat("<tr{0}>", Attrs(row.Attributes));
-                foreach (Cell cell in row.Cells)
+                foreach (HtmTableCell cell in row.Cells)
                     html.AppendFormat("<td data-key=\"{0}\">{1}</td>", cell.Column.Key, RenderCell(cell));
                 html.Append("</tr>");
             }
@@ -176,7 +176,7 @@ namespace WebReports.Api.Common
             return html.ToString();
         }
 
-        static string RenderCell(Cell cell)
+        static string RenderCell(HtmTableCell cell)
         {
             HtmlTableColumnTemplate template = cell.Column.Template;
             switch (template.TemplateType)

@@ -42,7 +42,7 @@ namespace WebReports.Api.Common
         }
     }
 
-    public partial class Cell
+    public partial class HtmTableCell
     {
         public bool Checked { get; set; }
     }

@@ -46,8 +46,8 @@ namespace WebReports.UI.Controls
                 string[] vals = HttpUtility.HtmlDecode(parcel.KeyString).Split(',');
                 foreach (string val in vals)
                 {
-                    Row row = this.KeyGrid.Rows.AddNewRow();
-                    Cell cell = row.Cells.GetCell(keyCol.Key);
+                    HtmTableRow row = this.KeyGrid.Rows.AddNewRow();
+                    HtmTableCell cell = row.Cells.GetCell(keyCol.Key);
                     cell.SelectedValue = val;
                 }
             }
