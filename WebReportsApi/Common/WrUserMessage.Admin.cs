@@ -4,21 +4,27 @@ namespace WebReports.Api.Common
 
     public partial class WrUserMessage
     {
-        /// <summary>A message by language key (its text looked up when shown), with arguments for its placeholders.</summary>
-        public WrUserMessage(string languageKey, WrUserMessageType type, params object[] args) : base(languageKey)
+        /// <summary>A message by language key; the text shown is the key's entry in the session's language, with args in its placeholders.</summary>
+        public WrUserMessage(string languageKey, WrUserMessageType type, params object[] args)
+            : base(Text(languageKey, args))
         {
             MessageType = type;
-            Args = args;
         }
 
         public WrUserMessage(string languageKey, string arg0, string arg1) : this(languageKey, WrUserMessageType.Standard, arg0, arg1) { }
 
         public WrUserMessageType MessageType { get; set; }
-        public object[] Args { get; set; }
 
         public static WrUserMessage GetMessage(string languageKey, WrUserMessageType type, params object[] args)
         {
             return new WrUserMessage(languageKey, type, args);
+        }
+
+        static string Text(string languageKey, object[] args)
+        {
+            string text = LanguageDictionary.GetLanguageInfo(languageKey).Html;
+            try { return args == null || args.Length == 0 ? text : string.Format(text, args); }
+            catch (System.FormatException) { return text; }
         }
     }
 }
