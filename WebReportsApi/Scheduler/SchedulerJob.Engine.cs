@@ -41,11 +41,18 @@ namespace WebReports.Api.Scheduler
             return active == null ? null : active.Id;
         }
 
-        /// <summary>A new schedule carries the active report's name.</summary>
+        /// <summary>A new schedule carries the active report's name, the user and company it is made for, and the client's time zone.</summary>
         internal static void FillFromPageInfo(PageInfo pageInfo, ReportScheduleInfo info)
         {
-            var active = pageInfo == null ? null : pageInfo.ReportObjectFactory.Active;
+            if (pageInfo == null) return;
+            var active = pageInfo.ReportObjectFactory.Active;
             if (active != null) info.ReportName = active.Name;
+            if (pageInfo.SetupData == null) return;
+            var user = pageInfo.SetupData.Parameters.GetParameter("userId");
+            var company = pageInfo.SetupData.Parameters.GetParameter("companyId");
+            info.UserId = user == null ? null : user.Value;
+            info.CompanyId = company == null ? null : company.Value;
+            info.ClientTimeZoneName = pageInfo.SetupData.General.ClientTimeZoneName;
         }
 
         private void LoadReport()
