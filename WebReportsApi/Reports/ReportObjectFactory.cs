@@ -17,24 +17,20 @@ namespace WebReports.Api.Reports
         /// <summary>The report the session works on, or null.</summary>
         public ReportObject Active { get; set; }
 
-        /// <summary>Reads the report stored under name (a path in the report store).</summary>
-        public ReportObject LoadFromRepository(string name, bool isDesign = false, string udfData = null, bool throwIfMissing = true)
+        /// <summary>Reads the report stored under name (a path in the report store); null when there is none.</summary>
+        public ReportObject LoadFromRepository(string name, bool isDesign = false, string udfData = null, bool isApi = false)
         {
-            string xml = ReportMgmtBase.GetObject(pageInfo).GetReportXml(name);
+            string xml = string.IsNullOrEmpty(name) ? null : ReportMgmtBase.GetObject(pageInfo).GetReportXml(name);
             if (xml == null)
-            {
-                if (throwIfMissing)
-                    throw new Exception("Report '" + name + "' does not exist.");
                 return null;
-            }
             ReportObject report = ReportObject.FromXml(pageInfo, xml);
             report.Name = name;
             return report;
         }
 
-        public ReportObject LoadFromRepository(string name, string udfData, bool throwIfMissing = true)
+        public ReportObject LoadFromRepository(string name, string udfData, bool isApi = false)
         {
-            return LoadFromRepository(name, false, udfData, throwIfMissing);
+            return LoadFromRepository(name, false, udfData, isApi);
         }
 
         public void SaveToRepository(ReportObject report)

@@ -79,10 +79,11 @@ namespace WebReports.Api.Roles
 
     public partial class FolderCollection : List<Folder>
     {
-        [XmlAttribute] public bool IncludeAll { get; set; } = true;
-        [XmlAttribute] public bool ReadOnly { get; set; }
-        [XmlAttribute] public bool AllowManagement { get; set; } = true;
-        public Folder NewFolder() { return new Folder(); }
+        [XmlIgnore] public bool IncludeAll { get; set; } = true;
+        [XmlIgnore] public bool ReadOnly { get; set; }
+        [XmlIgnore] public bool AllowManagement { get; set; } = true;
+        /// <summary>Adds a new folder.</summary>
+        public Folder NewFolder() { var f = new Folder(); Add(f); return f; }
     }
 
     /// <summary>A data object a role may use.</summary>
@@ -93,8 +94,9 @@ namespace WebReports.Api.Roles
 
     public partial class DataObjectCollection : List<DataObject>
     {
-        [XmlAttribute] public bool IncludeAll { get; set; } = true;
-        public DataObject NewDataObject() { return new DataObject(); }
+        [XmlIgnore] public bool IncludeAll { get; set; } = true;
+        /// <summary>Adds a new data object.</summary>
+        public DataObject NewDataObject() { var d = new DataObject(); Add(d); return d; }
     }
 
     /// <summary>A row filter a role puts on a data object.</summary>
@@ -106,7 +108,8 @@ namespace WebReports.Api.Roles
 
     public partial class DataObjectRowCollection : List<DataObjectRow>
     {
-        public DataObjectRow NewDataObjectRow() { return new DataObjectRow(); }
+        /// <summary>Adds a new row filter.</summary>
+        public DataObjectRow NewDataObjectRow() { var r = new DataObjectRow(); Add(r); return r; }
     }
 
     /// <summary>What a role may see: folders, data objects and the rows of them.</summary>
@@ -115,6 +118,12 @@ namespace WebReports.Api.Roles
         public FolderCollection Folders { get; set; } = new FolderCollection();
         public DataObjectCollection DataObjects { get; set; } = new DataObjectCollection();
         public DataObjectRowCollection DataObjectRows { get; set; } = new DataObjectRowCollection();
+
+        // The collections' own flags (XmlSerializer writes only a list's items); read after the lists.
+        public bool FoldersIncludeAll { get { return Folders.IncludeAll; } set { Folders.IncludeAll = value; } }
+        public bool FoldersReadOnly { get { return Folders.ReadOnly; } set { Folders.ReadOnly = value; } }
+        public bool FoldersAllowManagement { get { return Folders.AllowManagement; } set { Folders.AllowManagement = value; } }
+        public bool DataObjectsIncludeAll { get { return DataObjects.IncludeAll; } set { DataObjects.IncludeAll = value; } }
     }
 
     /// <summary>A role of a setup: its settings over the general ones and its security.</summary>

@@ -224,6 +224,11 @@ namespace WebReports.Rest.Services
 
         private void Save(ServerEventResource clientResource, ServerEvent apiResource, bool isComplete, bool isAuthorized)
         {
+            if (isComplete || clientResource.Name != null) apiResource.Name = clientResource.Name;
+            if (isComplete || clientResource.Code != null) apiResource.Code = clientResource.Code;
+            if (isComplete || clientResource.Language != null) apiResource.Language = clientResource.Language;
+            if (isComplete || clientResource.Namespaces != null) apiResource.Namespaces = clientResource.Namespaces ?? new List<string>();
+            if (isComplete || clientResource.References != null) apiResource.References = clientResource.References ?? new List<string>();
         }
 
         // create list of primary resources
