@@ -38,6 +38,25 @@ namespace WebReports.Api.Reports
             ReportMgmtBase.GetObject(pageInfo).SaveReportXml(report.Name, report.GetOuterXml());
         }
 
+        /// <summary>Removes the stored report.</summary>
+        public void Delete(string name, string udfData)
+        {
+            var store = ReportMgmtBase.GetObject(pageInfo);
+            if (!store.ExistReport(name))
+                throw new Exception("Report '" + name + "' does not exist.");
+            store.DeleteReport(name);
+        }
+
+        /// <summary>Stores a copy of the report srcName under destName.</summary>
+        public void Copy(string srcName, string destName, string udfData)
+        {
+            var store = ReportMgmtBase.GetObject(pageInfo);
+            string xml = store.GetReportXml(srcName);
+            if (xml == null)
+                throw new Exception("Report '" + srcName + "' does not exist.");
+            store.SaveReportXml(destName, xml);
+        }
+
         /// <summary>Builds a report from the client's copy of it.</summary>
         public ReportObject LoadFromData(string data)
         {
