@@ -81,6 +81,9 @@ namespace WebReports.Api
 
         public SetupData SetupData { get { return PageInfo.SetupData; } }
         public ReportObjectFactory ReportObjectFactory { get { return PageInfo.ReportObjectFactory; } }
+        Scheduler.ReportScheduler reportScheduler;
+        /// <summary>The scheduler of the session's setup (its schedule remoting hosts).</summary>
+        public Scheduler.ReportScheduler ReportScheduler { get { return reportScheduler ?? (reportScheduler = new Scheduler.ReportScheduler(PageInfo)); } }
         /// <summary>The url that opens the web UI on this session.</summary>
         public string AppUrl { get { return (WebReportsBaseUrl ?? "").TrimEnd('/') + "/" + GetUrlParamString(DefaultWebPage); } }
         public const string DefaultWebPage = "WebReports.aspx";

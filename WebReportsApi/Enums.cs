@@ -18,4 +18,6 @@ namespace WebReports.Api
     public enum wrCloudServiceType { Local = 0, Azure = 1, AmazonS3 = 2 }
     /// <summary>Data type of a parameter or a data object column.</summary>
     public enum DataType { String = 0, Date = 1, Integer = 2, Time = 3, Numeric = 4, Float = 5, Decimal = 6, Uuid = 7, Guid = Uuid, DateTime = 8, Int64 = 10, Double = 11, Currency = 12, Boolean = 13, GlobalBinary = 14, Image = 15 }
+    public enum wrSortDirection { Ascending = 0, Descending = 1 }
+    public enum wrFilterAndOrWithNext { And = 0, Or = 1 }
 }

@@ -114,24 +114,24 @@ namespace WebServiceApi
                 RouteTable.Routes.MapRoute("EntitiesID", RESTHelper.BaseUrl + "/" + EntitiesController.ServiceName + "/{id}", new { controller = "Entities", action = "EntitiesHandlerID" });
                 RouteTable.Routes.MapRoute("Entities", RESTHelper.BaseUrl + "/" + EntitiesController.ServiceName, new { controller = "Entities", action = "EntitiesHandler" });
 
-                RouteTable.Routes.MapRoute("FunctionsID", RESTHelper.BaseUrl + "/" + FunctionsController.ServiceName + "/{id}", new { controller = "Functions", action = "FunctionsHandlerID" });
-                RouteTable.Routes.MapRoute("Functions", RESTHelper.BaseUrl + "/" + FunctionsController.ServiceName, new { controller = "Functions", action = "FunctionsHandler" });
+                RouteTable.Routes.MapRoute("FunctionsID", RESTHelper.BaseUrl + "/Functions" + "/{id}", new { controller = "Functions", action = "FunctionsHandlerID" });
+                RouteTable.Routes.MapRoute("Functions", RESTHelper.BaseUrl + "/Functions", new { controller = "Functions", action = "FunctionsHandler" });
 
                 RouteTable.Routes.MapRoute("ServerEventsID", RESTHelper.BaseUrl + "/" + ServerEventsController.ServiceName + "/{id}", new { controller = "ServerEvents", action = "ServerEventsHandlerID" });
                 RouteTable.Routes.MapRoute("ServerEvents", RESTHelper.BaseUrl + "/" + ServerEventsController.ServiceName, new { controller = "ServerEvents", action = "ServerEventsHandler" });
 
                 // Flush must precede "{id}", otherwise "Flush" would be taken as a schedule id.
-                RouteTable.Routes.MapRoute("Schedules2Flush", RESTHelper.BaseUrl + "/" + SchedulesV2Controller.ServiceName + "/Flush", new { controller = "SchedulesV2", action = "SchedulesHandlerFlush" });
-                RouteTable.Routes.MapRoute("Schedules2ID", RESTHelper.BaseUrl + "/" + SchedulesV2Controller.ServiceName + "/{id}", new { controller = "SchedulesV2", action = "SchedulesHandlerID" });
-                RouteTable.Routes.MapRoute("Schedules2", RESTHelper.BaseUrl + "/" + SchedulesV2Controller.ServiceName, new { controller = "SchedulesV2", action = "SchedulesHandler" });
+                RouteTable.Routes.MapRoute("Schedules2Flush", RESTHelper.BaseUrl + "/SchedulesV2" + "/Flush", new { controller = "SchedulesV2", action = "SchedulesHandlerFlush" });
+                RouteTable.Routes.MapRoute("Schedules2ID", RESTHelper.BaseUrl + "/SchedulesV2" + "/{id}", new { controller = "SchedulesV2", action = "SchedulesHandlerID" });
+                RouteTable.Routes.MapRoute("Schedules2", RESTHelper.BaseUrl + "/SchedulesV2", new { controller = "SchedulesV2", action = "SchedulesHandler" });
 
                 // These V1 routes use the V1 controller's service name, so they must stay distinct
                 // from the V2 name to avoid two controllers claiming one URL.
-                RouteTable.Routes.MapRoute("SchedulesIDParameters", RESTHelper.BaseUrl + "/" + WebReports.Rest.Services.V1.SchedulesController.ServiceName + "/{id}/Parameters", new { controller = "Schedules", action = "SchedulesHandlerIDParameters" });
-                RouteTable.Routes.MapRoute("SchedulesIDFilters", RESTHelper.BaseUrl + "/" + WebReports.Rest.Services.V1.SchedulesController.ServiceName + "/{id}/Filters", new { controller = "Schedules", action = "SchedulesHandlerIDFilters" });
-                RouteTable.Routes.MapRoute("SchedulesFlush", RESTHelper.BaseUrl + "/" + WebReports.Rest.Services.V1.SchedulesController.ServiceName + "/Flush", new { controller = "Schedules", action = "SchedulesHandlerFlush" });
-                RouteTable.Routes.MapRoute("SchedulesID", RESTHelper.BaseUrl + "/" + WebReports.Rest.Services.V1.SchedulesController.ServiceName + "/{id}", new { controller = "Schedules", action = "SchedulesHandlerID" });
-                RouteTable.Routes.MapRoute("Schedules", RESTHelper.BaseUrl + "/" + WebReports.Rest.Services.V1.SchedulesController.ServiceName, new { controller = "Schedules", action = "SchedulesHandler" });
+                RouteTable.Routes.MapRoute("SchedulesIDParameters", RESTHelper.BaseUrl + "/Schedules" + "/{id}/Parameters", new { controller = "Schedules", action = "SchedulesHandlerIDParameters" });
+                RouteTable.Routes.MapRoute("SchedulesIDFilters", RESTHelper.BaseUrl + "/Schedules" + "/{id}/Filters", new { controller = "Schedules", action = "SchedulesHandlerIDFilters" });
+                RouteTable.Routes.MapRoute("SchedulesFlush", RESTHelper.BaseUrl + "/Schedules" + "/Flush", new { controller = "Schedules", action = "SchedulesHandlerFlush" });
+                RouteTable.Routes.MapRoute("SchedulesID", RESTHelper.BaseUrl + "/Schedules" + "/{id}", new { controller = "Schedules", action = "SchedulesHandlerID" });
+                RouteTable.Routes.MapRoute("Schedules", RESTHelper.BaseUrl + "/Schedules", new { controller = "Schedules", action = "SchedulesHandler" });
                 RouteTable.Routes.MapRoute("WSDL", RESTHelper.BaseUrl + "/wsdl", new { controller = "wsdl", action = "printWSDL" });
 
                 // Runs after every route is mapped so the action information reflects the full

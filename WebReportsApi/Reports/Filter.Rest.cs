@@ -28,6 +28,14 @@ namespace WebReports.Api.Reports
             set { GroupStartCnt = value ? 1 : 0; }
         }
 
+        /// <summary>The field, as the web service names it.</summary>
+        public string DbName { get { return FilterText; } set { FilterText = value; } }
+
+        public string ValueStr { get { return Value; } set { Value = value; } }
+
+        /// <summary>How the filter joins the next one.</summary>
+        public wrFilterAndOrWithNext AndOrWithNext { get; set; }
+
         /// <summary>The values as DataValue items; clearing them clears the filter's values.</summary>
         public DataValueCollection DataValues { get { return new DataValueCollection(Values); } }
 
@@ -40,9 +48,22 @@ namespace WebReports.Api.Reports
         }
     }
 
+    /// <summary>One value of a filter; setting it sets the filter's value.</summary>
     public partial class DataValue
     {
-        public string Value { get; set; }
+        readonly List<string> values;
+        readonly int index;
+        string value;
+
+        public DataValue() { }
+
+        internal DataValue(List<string> values, int index) { this.values = values; this.index = index; }
+
+        public string Value
+        {
+            get { return values == null ? value : values[index]; }
+            set { if (values == null) this.value = value; else values[index] = value; }
+        }
     }
 
     public partial class DataValueCollection : IEnumerable<DataValue>
@@ -54,12 +75,37 @@ namespace WebReports.Api.Reports
         public int Count { get { return values.Count; } }
         public void Clear() { values.Clear(); }
 
+        public DataValue this[int index]
+        {
+            get
+            {
+                if (index < 0 || index > values.Count)
+                    throw new ArgumentOutOfRangeException("index");
+                if (index == values.Count)
+                    values.Add(null);
+                return new DataValue(values, index);
+            }
+        }
+
         public IEnumerator<DataValue> GetEnumerator()
         {
-            foreach (string v in values)
-                yield return new DataValue { Value = v };
+            for (int i = 0; i < values.Count; i++)
+                yield return new DataValue(values, i);
         }
 
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+}
+
+namespace WebReports.Api.Reports
+{
+    // The sort direction the web service sets.
+    public partial class Sort
+    {
+        public wrSortDirection Direction
+        {
+            get { return AscendingFlag ? wrSortDirection.Ascending : wrSortDirection.Descending; }
+            set { AscendingFlag = value != wrSortDirection.Descending; }
+        }
     }
 }
