@@ -14,8 +14,18 @@ namespace WebReports.Api.Reports
 
         public ReportObjectFactory(PageInfo pageInfo) { this.pageInfo = pageInfo; }
 
-        /// <summary>The report the session works on, or null.</summary>
-        public ReportObject Active { get; set; }
+        /// <summary>The report the session works on, or null; SetupData.ActiveReportId names it.</summary>
+        public ReportObject Active
+        {
+            get { return active; }
+            set
+            {
+                active = value;
+                if (pageInfo.SetupData != null)
+                    pageInfo.SetupData.ActiveReportId = value == null ? null : string.IsNullOrEmpty(value.Id) ? value.Name : value.Id;
+            }
+        }
+        ReportObject active;
 
         /// <summary>Reads the report stored under name (a path in the report store); null when there is none.</summary>
         public ReportObject LoadFromRepository(string name, bool isDesign = false, string udfData = null, bool isApi = false)
