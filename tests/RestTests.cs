@@ -8,10 +8,10 @@ using Xunit;
 
 namespace WebReports.Tests
 {
-    /// <summary>The web service site (018) under the site host, with a stored report Sales/Orders; tests/services.sh has the data.</summary>
+    /// <summary>The web service site (sites/WebServiceApi, built from 018) under the site host, with a stored report Sales/Orders; tests/services.sh has the data.</summary>
     public sealed class WebServiceSite : IDisposable
     {
-        public readonly SiteHost Host = new SiteHost("018_WebServiceApi/site", root =>
+        public readonly SiteHost Host = new SiteHost("sites/WebServiceApi", root =>
         {
             Directory.CreateDirectory(Path.Combine(root, "Reports", "Sales"));
             File.WriteAllText(Path.Combine(root, "Reports", "Sales", "Orders.wr"), "<Report Name=\"Sales/Orders\" Id=\"r1\" ReportType=\"Advanced\" ExportType=\"Html\" />");
