@@ -16,7 +16,8 @@ namespace WebReports.Api.Reports
     public partial class Entity
     {
         /// <summary>The data object's identifier (its db name unless given).</summary>
-        [XmlAttribute] public string Id { get; set; }
+        [XmlAttribute] public string Id { get { return id ?? DbName; } set { id = value; } }
+        string id;
         /// <summary>The name users see (mnemonic).</summary>
         [XmlAttribute] public string Name { get; set; }
         public string DbName { get; set; }

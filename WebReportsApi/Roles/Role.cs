@@ -149,11 +149,11 @@ namespace WebReports.Api.Roles
             return Find(r => string.Equals(r.Id, id, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal));
         }
 
-        /// <summary>Adds a new role; with a null id it gets the next free "Role n".</summary>
+        /// <summary>Adds a new role; with a null id it gets the next free "Rolewith a null id it gets the next free "Role n"lt;nwith a null id it gets the next free "Role n"gt;".</summary>
         public Role NewRole(string id)
         {
             if (id == null)
-                for (int n = Count + 1; GetRole(id = "Role " + n) != null; n++) { }
+                for (int n = Count + 1; GetRole(id = "Role" + n) != null; n++) { }
             var role = new Role(id);
             Add(role);
             return role;
