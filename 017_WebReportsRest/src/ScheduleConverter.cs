@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using WebReports.Rest.Services;
+using WebReports.Rest.Services.V1;
 using System.Web.Script.Serialization;
 
 namespace WebReports.Rest
@@ -17,7 +17,7 @@ namespace WebReports.Rest
         {
             // The serializer uses this converter only for ScheduleResource. Nested types are not
             // listed, so they fall back to the serializer's default handling.
-            get { return new Type[] { typeof(WebReports.Rest.Services.ScheduleResource) }; }
+            get { return new Type[] { typeof(WebReports.Rest.Services.V1.ScheduleResource) }; }
         }
 
         /// <summary>
@@ -28,8 +28,8 @@ namespace WebReports.Rest
         {
             //it expects dictionary with {<pair>,<pair>,...,<pair>} form where pair is <key,value> form, 
             //and keys correspond to properties in the data type.
-            WebReports.Rest.Services.ScheduleResource s = 
-                new WebReports.Rest.Services.ScheduleResource();
+            WebReports.Rest.Services.V1.ScheduleResource s = 
+                new WebReports.Rest.Services.V1.ScheduleResource();
 
             // Keys not listed are ignored. This includes Id, Status, IsArchive and JobType, which
             // Serialize writes but this method never reads back. A field missing from the input
@@ -82,8 +82,8 @@ namespace WebReports.Rest
         public override IDictionary<string, object> Serialize(object obj, JavaScriptSerializer serializer)
         {
             // obj must be a ScheduleResource. Any other type throws InvalidCastException here.
-            WebReports.Rest.Services.ScheduleResource s = 
-                (WebReports.Rest.Services.ScheduleResource)obj;
+            WebReports.Rest.Services.V1.ScheduleResource s = 
+                (WebReports.Rest.Services.V1.ScheduleResource)obj;
 
             // Keys are added in a fixed order. Later assignments to the same key overwrite earlier
             // ones instead of adding duplicates.

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Web.Script.Serialization;
 using WebReports.Api;
+using WebReports.Api.Common;
 using WebReports.Api.Scheduler;
 using WebReports.Rest.Services.Accessors;
 namespace WebReports.Rest.Schedules

@@ -43,7 +43,7 @@ namespace WebReports.Rest.Services.V1
                 // Check if Batch Email Entity is not null, set up topology according to configuration
                 if (!string.IsNullOrEmpty(clientResource.Batch.BatchEmailEntity))
                 {
-                    if (pageInfo.SetupData.Entities.ExistsName(clientResource.Batch.BatchEmailEntity))
+                    if (!pageInfo.SetupData.Entities.ExistsName(clientResource.Batch.BatchEmailEntity))
                     {
                         throw new LanvalinRestException(LanvalinRestExceptionId.InvalidRequest, $"Error - {clientResource.Batch.BatchEmailEntity} BatchEmailEntity does not exist with that ID.");
                     }
