@@ -66,6 +66,17 @@ namespace WebReports.Tests
         }
 
         [Fact]
+        public void LanvalinKeyAuthorization()
+        {
+            // HMAC-SHA256 with the REST key over method, path, length, type, MD5, sid (none on create) and date.
+            string body = "{}", toHash = "POST\n/rest/Sessions\n" + body.Length + "\napplication/json\n\n\n\n";
+            string hash = Convert.ToBase64String(new System.Security.Cryptography.HMACSHA256(Encoding.UTF8.GetBytes("restkey")).ComputeHash(Encoding.UTF8.GetBytes(toHash)));
+            site.Rest("POST", "Sessions", body, HttpStatusCode.Created, "Authorization: LanvalinKey restuser:" + hash);
+            site.Rest("POST", "Sessions", body, HttpStatusCode.Unauthorized, "Authorization: LanvalinKey restuser:" + hash.Substring(1));
+            site.Rest("POST", "Sessions", body, HttpStatusCode.Unauthorized, "Authorization: LanvalinKey other:" + hash);
+        }
+
+        [Fact]
         public void DataSourcesListCreatePatchPutDeleteBulk()
         {
             string q = "?sid=" + site.NewSession();
