@@ -14,32 +14,57 @@ namespace WebReports.Api.Reports
 
         public ReportObjectFactory(PageInfo pageInfo) { this.pageInfo = pageInfo; }
 
-        /// <summary>The report the session works on, or null.</summary>
-        public ReportObject Active { get; set; }
-
-        /// <summary>Reads the report stored under name (a path in the report store).</summary>
-        public ReportObject LoadFromRepository(string name, bool isDesign = false, string udfData = null, bool throwIfMissing = true)
+        /// <summary>The report the session works on, or null; SetupData.ActiveReportId names it.</summary>
+        public ReportObject Active
         {
-            string xml = ReportMgmtBase.GetObject(pageInfo).GetReportXml(name);
-            if (xml == null)
+            get { return active; }
+            set
             {
-                if (throwIfMissing)
-                    throw new Exception("Report '" + name + "' does not exist.");
-                return null;
+                active = value;
+                if (pageInfo.SetupData != null)
+                    pageInfo.SetupData.ActiveReportId = value == null ? null : string.IsNullOrEmpty(value.Id) ? value.Name : value.Id;
             }
+        }
+        ReportObject active;
+
+        /// <summary>Reads the report stored under name (a path in the report store); null when there is none.</summary>
+        public ReportObject LoadFromRepository(string name, bool isDesign = false, string udfData = null, bool isApi = false)
+        {
+            string xml = string.IsNullOrEmpty(name) ? null : ReportMgmtBase.GetObject(pageInfo).GetReportXml(name);
+            if (xml == null)
+                return null;
             ReportObject report = ReportObject.FromXml(pageInfo, xml);
             report.Name = name;
             return report;
         }
 
-        public ReportObject LoadFromRepository(string name, string udfData, bool throwIfMissing = true)
+        public ReportObject LoadFromRepository(string name, string udfData, bool isApi = false)
         {
-            return LoadFromRepository(name, false, udfData, throwIfMissing);
+            return LoadFromRepository(name, false, udfData, isApi);
         }
 
         public void SaveToRepository(ReportObject report)
         {
             ReportMgmtBase.GetObject(pageInfo).SaveReportXml(report.Name, report.GetOuterXml());
+        }
+
+        /// <summary>Removes the stored report.</summary>
+        public void Delete(string name, string udfData)
+        {
+            var store = ReportMgmtBase.GetObject(pageInfo);
+            if (!store.ExistReport(name))
+                throw new Exception("Report '" + name + "' does not exist.");
+            store.DeleteReport(name);
+        }
+
+        /// <summary>Stores a copy of the report srcName under destName.</summary>
+        public void Copy(string srcName, string destName, string udfData)
+        {
+            var store = ReportMgmtBase.GetObject(pageInfo);
+            string xml = store.GetReportXml(srcName);
+            if (xml == null)
+                throw new Exception("Report '" + srcName + "' does not exist.");
+            store.SaveReportXml(destName, xml);
         }
 
         /// <summary>Builds a report from the client's copy of it.</summary>
