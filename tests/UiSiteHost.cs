@@ -12,6 +12,7 @@ public sealed class UiSiteHost : IDisposable
 {
     readonly Process process;
     public readonly string BaseUrl;
+    public readonly string SiteRoot;
     public readonly HttpClient Client;
 
     public UiSiteHost()
@@ -23,8 +24,9 @@ public sealed class UiSiteHost : IDisposable
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
+        SiteRoot = Path.Combine(root, "sites/WebReportsUI");
         var start = new ProcessStartInfo("mono", string.Format("\"{0}\" -root \"{1}\" -port {2} -address 127.0.0.1",
-            Path.Combine(root, "stubs/WebHost/bin/Debug/WebHost.exe"), Path.Combine(root, "sites/WebReportsUI"), port))
+            Path.Combine(root, "stubs/WebHost/bin/Debug/WebHost.exe"), SiteRoot, port))
         { UseShellExecute = false, RedirectStandardOutput = true };
         process = Process.Start(start);
         process.StandardOutput.ReadLine(); // "Listening on ..."

@@ -27,6 +27,18 @@ public class UiSiteTests : IClassFixture<UiSiteHost>
     }
 
     [Fact]
+    public void HomePageOpensTheApiSessionOnlyWithItsKey()
+    {
+        var api = new WebReports.Api.Api(site.SiteRoot, "WebReports.xml", null, true);
+        api.SaveData();
+        string query = api.GetUrlParamString("LanvalinHome.aspx");
+        Assert.Contains("MainSplitter", site.Get(query));
+        string refused = site.Get(query.Replace("apikey=", "apikey=x"));
+        Assert.Contains("You are not authorized to view this page.", refused);
+        Assert.DoesNotContain("MainSplitter", refused);
+    }
+
+    [Fact]
     public void AjaxCallLoadsAControlWithItsLanguageText()
     {
         JObject response = JObject.Parse(site.Ajax("Controls.GettingStartedCtrl.LoadCallback", "[{\"value\":\"wrStart\"},{\"value\":\"\"}," + Settings + "]"));

@@ -49,8 +49,24 @@ namespace WebReports.UI.Controls
             }
         }
 
+        /// <summary>
+        /// An Api session (url "api" and its "apikey", as Api.GetUrlParamString writes them), else the session
+        /// named by "sn", else a new session on the configuration file.
+        /// </summary>
         protected override bool CreateSession()
         {
+            string apiId = UIUtilities.GetUrlParam("api");
+            if (apiId != null)
+            {
+                Api.Api api = new Api.Api();
+                api.LoadFromWebServiceApi(Utilities.GetApplicationDir(""), apiId);
+                if (UIUtilities.GetUrlParam("apikey") != api.GetApiKey())
+                    throw new WrUnauthorizedException();
+                pageInfo = api.PageInfo;
+                pageInfo.LanguageDict = new LanguageDictionary(languageFile, HttpContext.Current);
+                SessionVar.SetPageInfo(pageInfo, new SessionData());
+                return true;
+            }
             pageInfo = SessionVar.GetPageInfo(true);
             if (pageInfo == null)
             {
