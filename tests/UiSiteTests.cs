@@ -1,12 +1,38 @@
+using System;
+using System.Net;
 using Newtonsoft.Json.Linq;
+using WebReports.Tests;
 using Xunit;
 
-public class UiSiteTests : IClassFixture<UiSiteHost>
+/// <summary>The built UI site (sites/WebReportsUI) served for the tests of this class.</summary>
+public sealed class UiSite : IDisposable
+{
+    public readonly SiteHost Host = new SiteHost("sites/WebReportsUI");
+
+    public string Get(string path)
+    {
+        HttpStatusCode status;
+        string body = Host.Send("GET", path, null, out status, null);
+        Assert.True(status == HttpStatusCode.OK, path + ": " + status + "\n" + body);
+        return body;
+    }
+
+    /// <summary>An AJAX call as the client sends it: POST /&lt;Class&gt;.&lt;Method&gt;.ajax with {"args":[...]}.</summary>
+    public string Ajax(string classAndMethod, string argsJson)
+    {
+        HttpStatusCode status;
+        return Host.Send("POST", classAndMethod + ".ajax", "{\"args\":" + argsJson + "}", out status);
+    }
+
+    public void Dispose() { Host.Dispose(); }
+}
+
+public class UiSiteTests : IClassFixture<UiSite>
 {
     const string Settings = "{\"className\":\"Settings\",\"value\":\"{\\\"Language\\\":\\\"en-us\\\"}\"}";
-    readonly UiSiteHost site;
+    readonly UiSite site;
 
-    public UiSiteTests(UiSiteHost site) { this.site = site; }
+    public UiSiteTests(UiSite site) { this.site = site; }
 
     [Fact]
     public void StatusPageShowsTheEngineStatus()
@@ -24,6 +50,18 @@ public class UiSiteTests : IClassFixture<UiSiteHost>
         Assert.Contains("id=\"WebReportsCtrl_MainSplitter_SplitterContainer\"", html);
         Assert.Contains("data-key=\"start\"", html); // the Getting Started tab
         Assert.Contains("WrScriptResource.axd?s=WebReportsCtrl", html);
+    }
+
+    [Fact]
+    public void HomePageOpensTheApiSessionOnlyWithItsKey()
+    {
+        var api = new WebReports.Api.Api(site.Host.Root, "WebReports.xml", null, true);
+        api.SaveData();
+        string query = api.GetUrlParamString("LanvalinHome.aspx");
+        Assert.Contains("MainSplitter", site.Get(query));
+        string refused = site.Get(query.Replace("apikey=", "apikey=x"));
+        Assert.Contains("You are not authorized to view this page.", refused);
+        Assert.DoesNotContain("MainSplitter", refused);
     }
 
     [Fact]
