@@ -8,7 +8,6 @@ namespace WebReports.Api.Reports
     {
         PageInfo pageInfo;
 
-        public DataValue() { }
 
         public DataValue(PageInfo pageInfo, int unused) { this.pageInfo = pageInfo; }
 
