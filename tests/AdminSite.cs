@@ -48,7 +48,9 @@ public sealed class AdminSite : IDisposable
             ? new JObject { ["className"] = o.Item1, ["value"] = JToken.FromObject(o.Item2).ToString() }
             : new JObject { ["value"] = a == null ? null : JToken.FromObject(a) }));
         list.Add(new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = SessionNum, ["Language"] = "en-us" }.ToString() });
-        return JObject.Parse(Send("POST", classAndMethod + ".ajax", new JObject { ["args"] = list }.ToString()));
+        string body = Send("POST", classAndMethod + ".ajax", new JObject { ["args"] = list }.ToString());
+        try { return JObject.Parse(body); }
+        catch (Newtonsoft.Json.JsonException) { throw new Exception(classAndMethod + ": " + Regex.Match(body, "<h2 class=\"exceptionMessage.*?</div>", RegexOptions.Singleline).Value); }
     }
 
     public static Tuple<string, object> Obj(string className, object value) { return Tuple.Create(className, value); }

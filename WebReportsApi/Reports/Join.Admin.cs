@@ -25,6 +25,27 @@ namespace WebReports.Api.Reports
         }
     }
 
+    public partial class JoinColumnCollection
+    {
+        /// <summary>The column pairs as "From.column|^|To.column", pairs separated by "|~|".</summary>
+        [XmlIgnore] public string DelimitedString
+        {
+            get { return string.Join("|~|", this.Select(c => c.FromColumn.EntityName + "." + c.FromColumn.KeyName + "|^|" + c.ToColumn.EntityName + "." + c.ToColumn.KeyName)); }
+            set
+            {
+                Clear();
+                if (string.IsNullOrEmpty(value))
+                    return;
+                foreach (string pair in value.Split(new[] { "|~|" }, System.StringSplitOptions.None))
+                {
+                    string[] sides = pair.Split(new[] { "|^|" }, System.StringSplitOptions.None);
+                    int from = sides[0].IndexOf('.'), to = sides[1].IndexOf('.');
+                    Add(sides[0].Substring(0, from), sides[0].Substring(from + 1), sides[1].Substring(0, to), sides[1].Substring(to + 1));
+                }
+            }
+        }
+    }
+
     public partial class EntityJoinObjectManager
     {
         public Join GetItem(string from, string to)

@@ -447,6 +447,14 @@ namespace ASP {
             global::ASP.adminwrappedinputctrl_ascx @__ctrl10;
             @__ctrl10 = this.__BuildControlValueText();
             @__parser.AddParsedSubObject(@__ctrl10);
+            // The date picker and the yes/no list show in place of the text value for date and boolean parameters.
+            this.ParameterDatePicker = new global::ASP.datetimeeditctrl_ascx();
+            this.ParameterDatePicker.InitializeAsUserControl(this.Page);
+            this.ParameterDatePicker.ID = "ParameterDatePicker";
+            @__parser.AddParsedSubObject(this.ParameterDatePicker);
+            this.ParameterBooleanValueDD = new System.Web.UI.HtmlControls.HtmlSelect();
+            this.ParameterBooleanValueDD.ID = "ParameterBooleanValueDD";
+            @__parser.AddParsedSubObject(this.ParameterBooleanValueDD);
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n\t\t    </td>\r\n        </tr>\r\n\t\t<tr class=\"wrAdminTableRow\">\r\n  " +
                     "          <td class=\"wrAdminTableCell wrAdminLabelCell\">"));
             System.Web.UI.HtmlControls.HtmlGenericControl @__ctrl11;
