@@ -32,11 +32,11 @@ namespace WebReports.Api.Common
         public string Password { get; set; }
         public string ReportPath { get; set; }
         public bool AllowHomeDirect { get; set; }
-        public bool AllowHtmlOutput { get; set; }
-        public bool AllowExcelOutput { get; set; }
-        public bool AllowPdfOutput { get; set; }
-        public bool AllowRtfOutput { get; set; }
-        public bool AllowCsvOutput { get; set; }
+        public bool AllowHtmlOutput { get; set; } = true;
+        public bool AllowExcelOutput { get; set; } = true;
+        public bool AllowPdfOutput { get; set; } = true;
+        public bool AllowRtfOutput { get; set; } = true;
+        public bool AllowCsvOutput { get; set; } = true;
         public bool WriteBOMtoCsv { get; set; }
         public wrExportType DefaultOutputType { get; set; }
         public bool IsWriteLog { get; set; }
@@ -95,8 +95,8 @@ namespace WebReports.Api.Common
         public bool IsShowScheduleReportsManager { get; set; }
         public wrScheduleManagerViewLevel ScheduleManagerViewLevel { get; set; }
         public bool IsShowScheduleReportsEmail { get; set; }
-        public string ScheduleRemotingHost { get; set; }
-        public string SynchronousRemotingHost { get; set; }
+        public string ScheduleRemotingHost { get; set; } = "";
+        public string SynchronousRemotingHost { get; set; } = "";
         public string SchedulerQueueService { get; set; }
         public string ReportScheduleEmailSubject { get; set; }
         public string ReportScheduleEmailBody { get; set; }
