@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -78,6 +79,13 @@ namespace WebReports.Api.ReportMgmt
             if (path == Path.GetFullPath(RootPath).TrimEnd(Path.DirectorySeparatorChar))
                 throw new ArgumentException("The root folder cannot be deleted.");
             Directory.Delete(path, true);
+        }
+
+        /// <summary>The report templates: the files of the Templates folder beside the report store's root.</summary>
+        public List<string> GetTemplateList()
+        {
+            string dir = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(RootPath).TrimEnd(Path.DirectorySeparatorChar)), "Templates");
+            return Directory.Exists(dir) ? Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n, StringComparer.OrdinalIgnoreCase).ToList() : new List<string>();
         }
 
         public bool IsReadOnly(string folderName)
