@@ -19,7 +19,7 @@ namespace WebReports.Api
     {
         /// <summary>What a saved session holds.</summary>
         [XmlRoot("ApiSession")]
-        public class SessionData
+        public partial class SessionData
         {
             public string ConfigFn;
             public wrApiAction Action;
