@@ -90,12 +90,9 @@ namespace Monitoring
             {
                 //Stop loop at exception and make a note in the logs and then attempt to stop the service.
                 log.ErrorFormat("Monitoring Service Error on: {0}{1} ", ex.Message, ex.StackTrace);
-                // The name matches the ServiceName set in InitializeComponent. Any exception here,
-                // such as a bad interval setting, ends the polling loop.
-                using (System.ServiceProcess.ServiceController controller = new System.ServiceProcess.ServiceController("MonitoringService"))
-                {
-                    controller.Stop();
-                }
+                // The service stops itself, whatever name the installer registered it under. Any
+                // exception here, such as a bad interval setting, ends the polling loop.
+                Stop();
             }
         }
 

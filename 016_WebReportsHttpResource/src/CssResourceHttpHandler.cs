@@ -9,10 +9,6 @@ using System.Text.RegularExpressions;
 using System.Web;
 
 using WebReports.Api.Common;
-using WebReports.Api.Db;
-using WebReports.Engine;
-using WebReports.Api.Admin.Common;
-using WebReports.Api.Security;
 
 namespace WebReports.HttpResource {
 	/// <summary>
@@ -270,7 +266,7 @@ namespace WebReports.HttpResource {
 			foreach ( string cssName in cssNames ) {
 				// Package sheets that do not exist on disk are skipped silently, so a name in a
 				// list with no matching file costs nothing.
-				string filePath = PathInfo.RemoveCookielessSessionID( context.Server.MapPath( string.Format( "Css\\{0}.css", cssName ) ) );
+				string filePath = PathInfo.RemoveCookielessSessionID( context.Server.MapPath( string.Format( "Css/{0}.css", cssName ) ) );
 				if ( File.Exists( filePath ) ) {
 					
 					string css = File.ReadAllText( filePath );
@@ -283,9 +279,9 @@ namespace WebReports.HttpResource {
 			output.Replace( "#ApplicationThemeFolder#", EscapeCssValue( cssThemeName ) );
 
 			foreach( string cf in customFiles ) {
-				if( File.Exists( context.Server.MapPath( string.Format( "Css\\{0}.css", cf ) ) ) ) {
+				if( File.Exists( context.Server.MapPath( string.Format( "Css/{0}.css", cf ) ) ) ) {
 				
-					string css = File.ReadAllText( context.Server.MapPath( string.Format( "Css\\{0}.css", cf ) ) );
+					string css = File.ReadAllText( context.Server.MapPath( string.Format( "Css/{0}.css", cf ) ) );
 					output.Append( css );
 				}
 			}

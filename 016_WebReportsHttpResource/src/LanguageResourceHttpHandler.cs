@@ -6,8 +6,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 using WebReports.Api.Common;
-using WebReports.Drawing;
-using WebReports.Api.File;
 
 namespace WebReports.HttpResource
 {

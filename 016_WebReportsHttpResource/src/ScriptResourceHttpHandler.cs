@@ -7,10 +7,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 
-using WebReports.Api.AdHoc;
 using WebReports.Api.Common;
-using WebReports.Api.Db;
-using WebReports.Api.Security;
 
 namespace WebReports.HttpResource
 {
