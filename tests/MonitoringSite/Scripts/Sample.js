@@ -1,0 +1,1 @@
+var wrSample = 1;
