@@ -69,7 +69,8 @@ namespace Xsp4Host
         }
 
         public override string GetHttpVerbName() { return context.Request.HttpMethod; }
-        public override string GetHttpVersion() { return "HTTP/" + context.Request.ProtocolVersion; }
+        // HttpListener frames the body itself, so System.Web is told HTTP/1.0 and does not chunk it.
+        public override string GetHttpVersion() { return "HTTP/1.0"; }
         public override string GetRawUrl() { return context.Request.RawUrl; }
         public override string GetRemoteAddress() { return context.Request.RemoteEndPoint.Address.ToString(); }
         public override int GetRemotePort() { return context.Request.RemoteEndPoint.Port; }
