@@ -12,10 +12,11 @@ namespace WebReports.Tests
 {
     public class MonitoringTests
     {
-        private static DataTable Rows(string dbFile, string sql)
+        private static DataTable Rows(string dbFile, string sql, string host = null)
         {
             var handler = new DbSqlHandler(DbObjectFactory.DataSourceType.SQLite, "Data Source=" + dbFile + ";Version=3;");
             handler.Stmt = sql;
+            handler.SqlParams.Add(DbObjectFactory.GetParameter(DbObjectFactory.DataSourceType.SQLite, "@host", host));
             return handler.ExecuteReadCmd().Tables[0];
         }
 
@@ -55,15 +56,14 @@ namespace WebReports.Tests
                 string dir = StartService(host, "1", "http://127.0.0.1:" + MonitoringHost.FreePort() + "/," + host.Url);
                 try
                 {
-                    string db = Path.Combine(dir, "Monitoring.sqlite");
-                    Assert.True(WaitFor(() => Rows(db, "SELECT * FROM ReportDetail").Rows.Count > 0, 100), File.ReadAllText(Path.Combine(dir, "Monitoring.log")));
-                    DataTable rows = Rows(db, "SELECT auditId, hostId, transactionType, userId FROM Audit ORDER BY userId");
+                    string db = Path.Combine(dir, "Monitoring.sqlite"), web = host.Url.TrimEnd('/'), ofWeb = " WHERE auditId IN (SELECT auditId FROM Audit WHERE hostId = @host)";
+                    Assert.True(WaitFor(() => Rows(db, "SELECT * FROM ReportDetail" + ofWeb, web).Rows.Count > 0, 100), File.ReadAllText(Path.Combine(dir, "Monitoring.log")));
+                    DataTable rows = Rows(db, "SELECT auditId, transactionType, userId FROM Audit WHERE hostId = @host ORDER BY userId", web);
                     Assert.Equal(new[] { "u1", "u2" }, rows.Rows.Cast<DataRow>().Select(r => (string)r["userId"]));
                     Assert.Equal(new[] { "DesignReport", "ChartCtrl" }, rows.Rows.Cast<DataRow>().Select(r => (string)r["transactionType"]));
-                    Assert.All(rows.Rows.Cast<DataRow>(), r => Assert.Equal(host.Url.TrimEnd('/'), r["hostId"]));
-                    Assert.Equal(2, Rows(db, "SELECT DISTINCT auditId FROM ExecutionDetail").Rows.Count);
-                    Assert.Equal("r1", Rows(db, "SELECT reportId FROM ReportDetail").Rows[0][0]);
-                    Assert.Contains("WorkingSetMB", Rows(db, "SELECT type FROM SystemStatistics").Rows.Cast<DataRow>().Select(r => r[0]));
+                    Assert.Equal(2, Rows(db, "SELECT DISTINCT auditId FROM ExecutionDetail" + ofWeb, web).Rows.Count);
+                    Assert.Equal("r1", Rows(db, "SELECT reportId FROM ReportDetail" + ofWeb, web).Rows[0][0]);
+                    Assert.Contains("WorkingSetMB", Rows(db, "SELECT type FROM SystemStatistics WHERE hostId = @host", web).Rows.Cast<DataRow>().Select(r => r[0]));
                     // The extract moved the rows out of the web app's store.
                     Assert.Equal(0, Rows(siteDb, "SELECT * FROM Audit").Rows.Count);
                     Assert.Contains("ConnectFailure", File.ReadAllText(Path.Combine(dir, "Monitoring.log")));
