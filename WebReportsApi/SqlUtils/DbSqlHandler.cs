@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
 
 namespace WebReports.Api.SqlUtils
 {
@@ -37,11 +36,12 @@ namespace WebReports.Api.SqlUtils
                 DataSet ds = new DataSet();
                 using (IDataReader reader = cmd.ExecuteReader())
                 {
-                    int i = 0;
+                    // Load moves the reader to the next result set and closes it after the last.
                     while (!reader.IsClosed)
                     {
-                        ds.Tables.Add(new DataTable("Table" + (i++ == 0 ? "" : i.ToString())));
-                        ds.Tables[ds.Tables.Count - 1].Load(reader);
+                        DataTable table = new DataTable(ds.Tables.Count == 0 ? "Table" : "Table" + ds.Tables.Count);
+                        ds.Tables.Add(table);
+                        table.Load(reader);
                     }
                 }
                 return ds;
