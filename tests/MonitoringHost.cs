@@ -1,46 +1,27 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 
 namespace WebReports.Tests
 {
-    /// <summary>The built outputs, a scratch folder, and the small site of tests/MonitoringSite served on a loopback port.</summary>
+    /// <summary>A scratch folder, the built outputs, and tests/MonitoringSite (with 016's build in its bin/) served by SiteHost.</summary>
     public sealed class MonitoringHost : IDisposable
     {
-        public static readonly string Repo = FindRepo();
         public static readonly string Configuration = Path.GetFileName(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "wrmon-" + Guid.NewGuid().ToString("N"));
-        public readonly string Site;
-        public int Port;
-        private Process server;
+        public SiteHost Site;
 
-        public MonitoringHost()
+        public string StartSite()
         {
-            Site = Path.Combine(Dir, "site");
-            Copy(Path.Combine(Repo, "tests", "MonitoringSite"), Site);
-            Copy(Path.Combine(Repo, "016_WebReportsHttpResource", "bin", Configuration), Path.Combine(Site, "bin"));
+            Site = new SiteHost("tests/MonitoringSite", root => Copy(Path.Combine(SiteHost.Repo, "016_WebReportsHttpResource", "bin", Configuration), Path.Combine(root, "bin")));
+            return Site.BaseUrl;
         }
 
-        public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
-
-        public void StartSite()
-        {
-            Port = FreePort();
-            server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --root \"{1}\" --port {2} --nonstop", Path.Combine(Repo, "stubs", "Xsp4Host", "bin", Configuration, "Xsp4Host.exe"), Site, Port)) { UseShellExecute = false, RedirectStandardOutput = true });
-            for (int i = 0; i < 100; i++)
-            {
-                try { using (var c = new TcpClient("127.0.0.1", Port)) return; }
-                catch (SocketException) { Thread.Sleep(200); }
-            }
-        }
-
-        public static HttpWebResponse Get(string url, string userAgent = "Mozilla/5.0")
+        public static HttpWebResponse Get(string url)
         {
             var request = (HttpWebRequest)WebRequest.Create(url);
-            request.UserAgent = userAgent;
+            request.UserAgent = "Mozilla/5.0";
             try { return (HttpWebResponse)request.GetResponse(); }
             catch (WebException e) when (e.Response != null) { return (HttpWebResponse)e.Response; }
         }
@@ -69,16 +50,9 @@ namespace WebReports.Tests
             }
         }
 
-        private static string FindRepo()
-        {
-            string d = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(d, "WebReports.slnx"))) d = Path.GetDirectoryName(d.TrimEnd('/'));
-            return d;
-        }
-
         public void Dispose()
         {
-            if (server != null && !server.HasExited) server.Kill();
+            Site?.Dispose();
             try { Directory.Delete(Dir, true); } catch (IOException) { }
         }
     }

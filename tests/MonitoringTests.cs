@@ -24,7 +24,7 @@ namespace WebReports.Tests
         private static string StartService(MonitoringHost host, string extraction, string webAppUri)
         {
             string dir = Path.Combine(host.Dir, "service");
-            MonitoringHost.Copy(Path.Combine(MonitoringHost.Repo, "009_Monitoring", "bin", MonitoringHost.Configuration), dir);
+            MonitoringHost.Copy(Path.Combine(SiteHost.Repo, "009_Monitoring", "bin", MonitoringHost.Configuration), dir);
             string config = Path.Combine(dir, "Monitoring.exe.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("\"60\"", "\"" + extraction + "\"").Replace("\"15\"", "\"1\"").Replace("http://127.0.0.1:8080/", webAppUri));
             Process.Start(new ProcessStartInfo("mono-service", "-l:lock Monitoring.exe") { WorkingDirectory = dir, UseShellExecute = false }).WaitForExit();
@@ -48,15 +48,14 @@ namespace WebReports.Tests
         {
             using (var host = new MonitoringHost())
             {
-                string siteDb = Path.Combine(host.Site, "Monitoring", "Monitoring.sqlite");
+                string url = host.StartSite(), siteDb = Path.Combine(host.Site.Root, "Monitoring", "Monitoring.sqlite");
                 var audit = new SystemAudit(siteDb);
                 audit.Write("DesignReport", "u1", "c1", "r1", 2);
                 audit.Write("ChartCtrl", "u2", "c1", null, -1);
-                host.StartSite();
-                string dir = StartService(host, "1", "http://127.0.0.1:" + MonitoringHost.FreePort() + "/," + host.Url);
+                string dir = StartService(host, "1", "http://127.0.0.1:" + MonitoringHost.FreePort() + "/," + url);
                 try
                 {
-                    string db = Path.Combine(dir, "Monitoring.sqlite"), web = host.Url.TrimEnd('/'), ofWeb = " WHERE auditId IN (SELECT auditId FROM Audit WHERE hostId = @host)";
+                    string db = Path.Combine(dir, "Monitoring.sqlite"), web = url.TrimEnd('/'), ofWeb = " WHERE auditId IN (SELECT auditId FROM Audit WHERE hostId = @host)";
                     Assert.True(WaitFor(() => Rows(db, "SELECT * FROM ReportDetail" + ofWeb, web).Rows.Count > 0, 100), File.ReadAllText(Path.Combine(dir, "Monitoring.log")));
                     DataTable rows = Rows(db, "SELECT auditId, transactionType, userId FROM Audit WHERE hostId = @host ORDER BY userId", web);
                     Assert.Equal(new[] { "u1", "u2" }, rows.Rows.Cast<DataRow>().Select(r => (string)r["userId"]));
@@ -93,29 +92,29 @@ namespace WebReports.Tests
         {
             using (var host = new MonitoringHost())
             {
-                host.StartSite();
-                using (var css = MonitoringHost.Get(host.Url + "WrCssResource.axd?type=WebAdmin&themeFolder=Themes/Blue"))
+                string url = host.StartSite();
+                using (var css = MonitoringHost.Get(url + "WrCssResource.axd?type=WebAdmin&themeFolder=Themes/Blue"))
                 {
                     Assert.Equal("text/css", css.ContentType.Split(';')[0]);
                     Assert.Equal(".wr-common{color:red;background:url(Themes/Blue/bg.png);}.wr-custom{margin:0;}", MonitoringHost.Text(css));
                 }
-                Assert.Equal("Error loading CSS; unable to continue properly", MonitoringHost.Text(MonitoringHost.Get(host.Url + "WrCssResource.axd?type=Other")));
+                Assert.Equal("Error loading CSS; unable to continue properly", MonitoringHost.Text(MonitoringHost.Get(url + "WrCssResource.axd?type=Other")));
 
-                Assert.Equal("var wrSample = 1;", MonitoringHost.Text(MonitoringHost.Get(host.Url + "WrScriptResource.axd?s=Sample")).Trim());
-                Assert.Equal("alert('Error loading script; unable to continue properly');", MonitoringHost.Text(MonitoringHost.Get(host.Url + "WrScriptResource.axd?s=Sample,Missing")));
+                Assert.Equal("var wrSample = 1;", MonitoringHost.Text(MonitoringHost.Get(url + "WrScriptResource.axd?s=Sample")).Trim());
+                Assert.Equal("alert('Error loading script; unable to continue properly');", MonitoringHost.Text(MonitoringHost.Get(url + "WrScriptResource.axd?s=Sample,Missing")));
 
                 string images = Path.Combine(host.Dir, "temp");
                 Directory.CreateDirectory(images);
                 File.WriteAllBytes(Path.Combine(images, "chart.png"), new byte[] { 137, 80, 78, 71, 1, 2, 3 });
                 string t = Uri.EscapeDataString(SymmetricCryptography.EncryptData(images + "/"));
-                using (var image = MonitoringHost.Get(host.Url + "WrImageResource.axd?t=" + t + "&f=" + Uri.EscapeDataString(SymmetricCryptography.EncryptData("chart.png"))))
+                using (var image = MonitoringHost.Get(url + "WrImageResource.axd?t=" + t + "&f=" + Uri.EscapeDataString(SymmetricCryptography.EncryptData("chart.png"))))
                 using (var body = new MemoryStream())
                 {
                     Assert.Equal("image/png", image.ContentType);
                     image.GetResponseStream().CopyTo(body);
                     Assert.Equal(new byte[] { 137, 80, 78, 71, 1, 2, 3 }, body.ToArray());
                 }
-                Assert.Equal("Error loading image; unable to continue properly", MonitoringHost.Text(MonitoringHost.Get(host.Url + "WrImageResource.axd?t=" + t + "&f=" + Uri.EscapeDataString(SymmetricCryptography.EncryptData("chart")))));
+                Assert.Equal("Error loading image; unable to continue properly", MonitoringHost.Text(MonitoringHost.Get(url + "WrImageResource.axd?t=" + t + "&f=" + Uri.EscapeDataString(SymmetricCryptography.EncryptData("chart")))));
             }
         }
     }
