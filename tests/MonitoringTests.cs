@@ -21,12 +21,12 @@ namespace WebReports.Tests
         }
 
         /// <summary>Starts Monitoring.exe under mono-service from a copy of its build with the given settings; returns its folder.</summary>
-        private static string StartService(MonitoringHost host, string extraction, string webAppUri)
+        private static string StartService(MonitoringHost host, string extraction, string webAppUri, string appPath = "")
         {
             string dir = Path.Combine(host.Dir, "service");
             MonitoringHost.Copy(Path.Combine(SiteHost.Repo, "009_Monitoring", "bin", MonitoringHost.Configuration), dir);
             string config = Path.Combine(dir, "Monitoring.exe.config");
-            File.WriteAllText(config, File.ReadAllText(config).Replace("\"60\"", "\"" + extraction + "\"").Replace("\"15\"", "\"1\"").Replace("http://127.0.0.1:8080/", webAppUri));
+            File.WriteAllText(config, File.ReadAllText(config).Replace("\"60\"", "\"" + extraction + "\"").Replace("\"15\"", "\"1\"").Replace("http://127.0.0.1:8080/", webAppUri).Replace("../../../sites/WebReportsUI", appPath));
             Process.Start(new ProcessStartInfo("mono-service", "-l:lock Monitoring.exe") { WorkingDirectory = dir, UseShellExecute = false }).WaitForExit();
             return dir;
         }
@@ -44,15 +44,25 @@ namespace WebReports.Tests
         }
 
         [Fact]
-        public void Service_PullsTheWebAppsAuditAndStatistics_PastAnUnreachableApp()
+        public void Service_PullsTheSchedulersAndTheWebAppsAuditAndStatistics_PastAnUnreachableApp()
         {
             using (var host = new MonitoringHost())
             {
+                // A scheduler, named by the engine config that lanvalinAppPath points at.
+                int schedulerPort = MonitoringHost.FreePort();
+                string schedulerDir = Path.Combine(host.Dir, "scheduler"), engine = Path.Combine(host.Dir, "engine");
+                Directory.CreateDirectory(schedulerDir);
+                Directory.CreateDirectory(Path.Combine(engine, "Config"));
+                File.WriteAllText(Path.Combine(schedulerDir, "eWebReportsScheduler.xml"), "<eWebReportScheduler><host>127.0.0.1</host><port>" + schedulerPort + "</port></eWebReportScheduler>");
+                File.WriteAllText(Path.Combine(engine, "Config", "WebReports.xml"), "<WebReportsConfig><General><ScheduleRemotingHost>127.0.0.1:" + schedulerPort + "</ScheduleRemotingHost><SynchronousRemotingHost /></General></WebReportsConfig>");
+                var scheduler = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(SiteHost.Repo, "001_eWebReportsScheduler", "bin", MonitoringHost.Configuration, "eWebReportsScheduler.exe") + "\" -forcenotservice") { WorkingDirectory = schedulerDir, UseShellExecute = false, RedirectStandardOutput = true });
+                scheduler.BeginOutputReadLine();
+
                 string url = host.StartSite(), siteDb = Path.Combine(host.Site.Root, "Monitoring", "Monitoring.sqlite");
                 var audit = new SystemAudit(siteDb);
                 audit.Write("DesignReport", "u1", "c1", "r1", 2);
                 audit.Write("ChartCtrl", "u2", "c1", null, -1);
-                string dir = StartService(host, "1", "http://127.0.0.1:" + MonitoringHost.FreePort() + "/," + url);
+                string dir = StartService(host, "1", "http://127.0.0.1:" + MonitoringHost.FreePort() + "/," + url, engine);
                 try
                 {
                     string db = Path.Combine(dir, "Monitoring.sqlite"), web = url.TrimEnd('/'), ofWeb = " WHERE auditId IN (SELECT auditId FROM Audit WHERE hostId = @host)";
@@ -66,8 +76,9 @@ namespace WebReports.Tests
                     // The extract moved the rows out of the web app's store.
                     Assert.Equal(0, Rows(siteDb, "SELECT * FROM Audit").Rows.Count);
                     Assert.Contains("ConnectFailure", File.ReadAllText(Path.Combine(dir, "Monitoring.log")));
+                    Assert.Contains("JobCount", Rows(db, "SELECT type FROM SystemStatistics WHERE hostId = @host", "127.0.0.1:" + schedulerPort).Rows.Cast<DataRow>().Select(r => r[0]));
                 }
-                finally { StopService(dir); }
+                finally { StopService(dir); scheduler.Kill(); }
             }
         }
 
