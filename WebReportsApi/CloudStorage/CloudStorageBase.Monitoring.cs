@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Net;
 using WebReports.Api.Common;
 
 namespace WebReports.Api.CloudStorage
@@ -13,24 +11,12 @@ namespace WebReports.Api.CloudStorage
     public partial class CloudStorageBase
     {
         /// <summary>
-        /// Fetches a temp file that another server stored: General.TempCloudService names the
-        /// shared store (an http(s) address or a folder) that holds it under its file name.
+        /// Fetches a temp file that another server stored in the cloud service General.TempCloudService names.
+        /// The cloud clients (Azure, Amazon S3) are not in this build, so this says so; a local temp file needs no call.
         /// </summary>
         public static void RetrieveTempFile(PageInfo pageInfo, string fullFilepath, CloudStoragePathType pathType, bool encrypted)
         {
-            string service = pageInfo.SetupData.General.TempCloudService.TrimEnd('/', '\\');
-            string fileName = Path.GetFileName(fullFilepath);
-            if (service.StartsWith("http", StringComparison.OrdinalIgnoreCase))
-            {
-                using (var client = new WebClient())
-                {
-                    client.DownloadFile(service + "/" + Uri.EscapeDataString(fileName), fullFilepath);
-                }
-            }
-            else
-            {
-                File.Copy(Path.Combine(service, fileName), fullFilepath);
-            }
+            throw new NotSupportedException("No cloud storage client in this build for " + pageInfo.SetupData.General.TempCloudServiceType + ": " + fullFilepath);
         }
     }
 }
