@@ -1,0 +1,22 @@
+using System;
+using WebReports.Api.Common;
+
+namespace WebReports.Api.CloudStorage
+{
+    public enum CloudStoragePathType
+    {
+        Temp
+    }
+
+    public partial class CloudStorageBase
+    {
+        /// <summary>
+        /// Fetches a temp file that another server stored in the cloud service General.TempCloudService names.
+        /// The cloud clients (Azure, Amazon S3) are not in this build, so this says so; a local temp file needs no call.
+        /// </summary>
+        public static void RetrieveTempFile(PageInfo pageInfo, string fullFilepath, CloudStoragePathType pathType, bool encrypted)
+        {
+            throw new NotSupportedException("No cloud storage client in this build for " + pageInfo.SetupData.General.TempCloudServiceType + ": " + fullFilepath);
+        }
+    }
+}
