@@ -3,6 +3,8 @@ namespace WebReports.Api.Common
     public partial class PageInfo
     {
         public LanguageDictionary LanguageDict { get; set; }
+        /// <summary>Warnings for the admin console, shown once on its next page load.</summary>
+        public System.Collections.Generic.List<string> AdminMsgs { get; } = new System.Collections.Generic.List<string>();
 
         /// <summary>Opens the web UI's session on Config/&lt;configFn&gt; of the site, in the given language (empty: the request's).</summary>
         public SessionData LoadFromConfig(string configFn, string languageFile)

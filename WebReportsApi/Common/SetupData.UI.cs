@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Xml.Serialization;
+using WebReports.Api.Data;
+using WebReports.Api.Programmability;
 
 namespace WebReports.Api.Common
 {
@@ -8,5 +11,14 @@ namespace WebReports.Api.Common
         [XmlIgnore] public bool IsAdmin { get; set; }
         /// <summary>Which designer the session works in.</summary>
         [XmlIgnore] public wrReportDesignerMode ReportDesignerMode { get; set; }
+        public ActionEventCollection ActionEvents { get; set; } = new ActionEventCollection();
+        public CustomOptionCollection CustomOptions { get; set; } = new CustomOptionCollection();
+        public List<EtlJobObject> EtlObjects { get; set; } = new List<EtlJobObject>();
+    }
+
+    public partial class SetupRawData
+    {
+        /// <summary>The folder of the configuration files.</summary>
+        public string configPath { get { return System.IO.Path.Combine(appPath ?? "", "Config"); } }
     }
 }

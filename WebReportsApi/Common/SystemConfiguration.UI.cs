@@ -18,6 +18,8 @@ namespace WebReports.Api.Common
         public static SameSiteCookiesMode SameSiteCookiesMode { get; private set; }
         public static string CorsAllowedOrigins { get; private set; }
         public static string AccessControlAllowCredentials { get; private set; }
+        /// <summary>Where configuration files are kept when not in the site's Config folder (a cloud storage path).</summary>
+        public static string ConfigPath { get; private set; }
 
         public static void Initialize()
         {
@@ -29,6 +31,7 @@ namespace WebReports.Api.Common
             SameSiteCookiesMode = System.Enum.TryParse(settings["SameSiteCookiesMode"], true, out mode) ? mode : SameSiteCookiesMode.Default;
             CorsAllowedOrigins = settings["CorsAllowedOrigins"];
             AccessControlAllowCredentials = settings["AccessControlAllowCredentials"];
+            ConfigPath = settings["ConfigPath"];
         }
     }
 

@@ -1,18 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
 
 namespace WebReports.Api.Programmability
 {
+    public enum CodeLanguage
+    {
+        CSharp,
+        VisualBasic,
+        JavaScript,
+        VB = VisualBasic,
+        VBNET = VisualBasic
+    }
+
+    /// <summary>Code the setup holds: source in a language, with the namespaces and references it needs.</summary>
+    public partial class CustomCode
+    {
+        public string ProgramCode { get; set; }
+        public CodeLanguage Language { get; set; }
+        public List<string> Namespaces { get; set; } = new List<string>();
+        public List<string> References { get; set; } = new List<string>();
+    }
+
+    /// <summary>What a server or action event runs: its own code, or FunctionName of the assembly data source DataSourceId.</summary>
+    public partial class ServerCode
+    {
+        public CustomCode CustomCode { get; set; } = new CustomCode();
+        public int DataSourceId { get; set; }
+        public string FunctionName { get; set; }
+    }
+
     public partial class ServerEvent
     {
-        /// <summary>The point where this event runs.</summary>
-        [XmlAttribute] public ServerEventType EventType { get; set; }
+        /// <summary>The global point where this event runs; none for events that reports call.</summary>
+        public ServerEventType? GlobalEventType { get; set; }
+        [XmlIgnore] public bool HasGlobalEvent { get { return GlobalEventType != null; } }
+        /// <summary>For an event in an assembly: the assembly data source and the method.</summary>
+        public int DataSourceId { get; set; }
+        public string FunctionName { get; set; }
+        /// <summary>False for events of a static (parent) configuration.</summary>
+        [XmlIgnore] public bool IsUpdatable { get; set; } = true;
         /// <summary>The static method the event's code compiles to.</summary>
         [XmlIgnore] public MethodInfo Method { get; set; }
+
+        [XmlIgnore]
+        public ServerCode ServerCode
+        {
+            get
+            {
+                CodeLanguage language;
+                Enum.TryParse(Language ?? "", true, out language);
+                return new ServerCode
+                {
+                    CustomCode = new CustomCode { ProgramCode = Code, Language = language, Namespaces = Namespaces, References = References },
+                    DataSourceId = DataSourceId,
+                    FunctionName = FunctionName
+                };
+            }
+        }
 
         public object Execute(object[] args)
         {
             return Method == null ? null : Method.Invoke(null, args);
+        }
+    }
+
+    /// <summary>An event that client actions run by name.</summary>
+    public partial class ActionEvent
+    {
+        [XmlAttribute] public int Id { get; set; }
+        [XmlAttribute] public string Name { get; set; }
+        /// <summary>Set when client actions are tied to the event.</summary>
+        public bool HasActions { get; set; }
+        public ServerCode ServerCode { get; set; } = new ServerCode();
+    }
+
+    public partial class ActionEventCollection : List<ActionEvent>
+    {
+        public List<ActionEvent> GetListSortedByName()
+        {
+            return this.OrderBy(e => e.Name, StringComparer.OrdinalIgnoreCase).ToList();
         }
     }
 }

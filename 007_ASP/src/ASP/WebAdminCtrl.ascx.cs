@@ -9,6 +9,9 @@
 		{
 			#region Web Form Designer generated code
 			private static bool __initialized;
+			protected HtmlButton AddItemBtn;
+			protected HtmlButton EditItemBtn;
+			protected HtmlButton DeleteItemBtn;
 			public webadminctrl_ascx()
 			{
 				AppRelativeVirtualPath = "~/WebAdminCtrl.ascx";
