@@ -13,13 +13,6 @@ namespace WebReports.Api.Common
             return string.IsNullOrEmpty(text) ? text : ScriptTagRegex.Replace(text, "");
         }
 
-        /// <summary>The web site's folder (the program's folder outside a site), with subPath appended.</summary>
-        public static string GetApplicationDir(string subPath)
-        {
-            string root = System.Web.Hosting.HostingEnvironment.IsHosted ? System.Web.HttpRuntime.AppDomainAppPath : AppDomain.CurrentDomain.BaseDirectory;
-            return System.IO.Path.Combine(root, subPath ?? "");
-        }
-
         /// <summary>Whether the client reached the site over HTTPS, directly or through a proxy that says so.</summary>
         public static bool IsUserConnectedViaHttps(string xForwardedProto, string forwarded, bool isSecureConnection)
         {

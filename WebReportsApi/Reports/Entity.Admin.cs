@@ -10,23 +10,16 @@ namespace WebReports.Api.Reports
     /// <summary>The data object members the admin console edits: clone source, description, inheritance flags.</summary>
     public partial class Entity
     {
-        /// <summary>Id of the data object this one is a clone of (shares its source object); empty when none.</summary>
-        public string ClonedFrom { get; set; }
         public string ObjectDescription { get; set; }
         public bool HasInheritedCategory { get; set; }
         public bool HasInheritedDescription { get; set; }
         public bool SuppressSortAndFilter { get; set; }
 
-        [XmlIgnore] public bool IsClonedEntity { get { return !string.IsNullOrEmpty(ClonedFrom); } }
         /// <summary>The category as the admin console saves it.</summary>
         [XmlIgnore] public string SaveCategory { get { return Category; } set { Category = value; } }
-        /// <summary>The db name as shown: schema-qualified when a schema is set.</summary>
-        [XmlIgnore] public string DbDisplayName { get { return string.IsNullOrEmpty(Schema) ? DbName : Schema + "." + DbName; } }
         [XmlIgnore] public List<EntityColumn> SortedColumns { get { return Columns.OrderBy(c => c.ActualName, StringComparer.OrdinalIgnoreCase).ToList(); } }
 
         public string GetEffectiveSchema() { return Schema ?? ""; }
-
-        [XmlIgnore] public bool IsUpdatable { get { return true; } }
 
         /// <summary>How the data object's columns are read: its own setting, or the general one when Default.</summary>
         public wrSchemaAccessType GetEffectiveSchemaAccessType(bool unused)

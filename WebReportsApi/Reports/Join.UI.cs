@@ -8,8 +8,8 @@ namespace WebReports.Api.Reports
         /// <summary>Comes from a static (parent) configuration: shown, not edited.</summary>
         [XmlIgnore] public bool IsStatic { get; set; }
         // The joins name their data objects by id (which is the name until an id is set).
-        [XmlIgnore] public string EntityFromId { get { return EntityFromName; } }
-        [XmlIgnore] public string EntityToId { get { return EntityToName; } }
+        [XmlIgnore] public string EntityFromId { get { return EntityFromName; } set { EntityFromName = value; } }
+        [XmlIgnore] public string EntityToId { get { return EntityToName; } set { EntityToName = value; } }
         [XmlIgnore] public string DisplayFromName { get { return EntityFromName; } }
         [XmlIgnore] public string DisplayToName { get { return EntityToName; } }
     }

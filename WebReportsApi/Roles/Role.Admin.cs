@@ -20,11 +20,3 @@ namespace WebReports.Api.Roles
         public bool IncludeReportCustomSQLObjects { get; set; }
     }
 }
-
-namespace WebReports.Api.Roles
-{
-    public partial class Role
-    {
-        [XmlIgnore] public bool IsStatic { get { return false; } }
-    }
-}
