@@ -1,19 +1,25 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 
 namespace WebReports.Api.Common
 {
-    /// <summary>AES over text the server hands out and reads back (download links, temp paths, tokens).</summary>
+    /// <summary>
+    /// AES over text that one side hands out and another reads back (links, temp paths, the
+    /// monitoring extract). The key comes from the "SymmetricKey" setting, so the web app and the
+    /// monitoring service share it through their configs; without it, from the machine name.
+    /// </summary>
     public static partial class SymmetricCryptography
     {
         private static readonly byte[] Salt = Encoding.ASCII.GetBytes("WebReports.Api.SymmetricCryptography");
 
         private static Aes CreateAes()
         {
+            string key = ConfigurationManager.AppSettings["SymmetricKey"];
             Aes aes = Aes.Create();
-            using (var kdf = new Rfc2898DeriveBytes(Environment.MachineName + "/WebReports", Salt, 1000))
+            using (var kdf = new Rfc2898DeriveBytes(string.IsNullOrEmpty(key) ? Environment.MachineName + "/WebReports" : key, Salt, 1000))
             {
                 aes.Key = kdf.GetBytes(32);
                 aes.IV = kdf.GetBytes(16);
