@@ -68,6 +68,17 @@ namespace Xsp4Host
             output = context.Response.OutputStream;
         }
 
+        // As xsp4: the path up to its first segment with an extension names the file, the rest is path info
+        // (SimpleWorkerRequest would take only the first segment, so a handler in a subfolder was not found).
+        public override string GetFilePath() { return SplitPath().Groups[1].Value; }
+        public override string GetPathInfo() { return SplitPath().Groups[2].Value; }
+        public override string GetFilePathTranslated() { return MapPath(GetFilePath()); }
+
+        private System.Text.RegularExpressions.Match SplitPath()
+        {
+            return System.Text.RegularExpressions.Regex.Match(context.Request.Url.AbsolutePath, @"^((?:.*?/[^/]*\.[^/]*(?=/|$))|.*)(.*)$");
+        }
+
         public override string GetHttpVerbName() { return context.Request.HttpMethod; }
         // HttpListener frames the body itself, so System.Web is told HTTP/1.0 and does not chunk it.
         public override string GetHttpVersion() { return "HTTP/1.0"; }
