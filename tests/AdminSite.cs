@@ -10,7 +10,16 @@ using WebReports.Tests;
 /// <summary>The UI site (a copy, see SiteHost) with a UI session opened as the home page opens it; AJAX calls carry its session.</summary>
 public sealed class AdminSite : IDisposable
 {
-    public readonly SiteHost Host = new SiteHost("sites/WebReportsUI");
+    public const string Pg = "Host=127.0.0.1;Database=wrtest;Username=wrtest;Password=wrtest";
+    /// <summary>The seed's PostgreSQL source (id 1) and its two tables as data objects.</summary>
+    public readonly SiteHost Host = new SiteHost("sites/WebReportsUI", root =>
+    {
+        string fn = Path.Combine(root, "Config/WebReports.xml");
+        File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>",
+            "<DataSources><DataSource Id=\"1\" Name=\"Seed\" DbType=\"postgres\"><DataConnStr>" + Pg + "</DataConnStr></DataSource></DataSources><Entities>" +
+            string.Concat(new[] { "customers", "orders" }.Select(t => "<Entity Id=\"" + t + "\" Name=\"" + t + "\"><DbName>" + t + "</DbName><DataSourceId>1</DataSourceId></Entity>")) +
+            "</Entities></WebReportsConfig>"));
+    });
     readonly CookieContainer cookies = new CookieContainer();
     public readonly string SessionNum;
 

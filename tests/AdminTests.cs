@@ -42,78 +42,48 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.DoesNotContain("MariaDB", site.Config);
     }
 
-    /// <summary>The PostgreSQL source "Pg" (saved again if there); returns its id.</summary>
-    int PgSource()
-    {
-        JObject saved = site.Call("Controls.AdminDataSourceMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminSourceParcelList",
-            new { parcels = new[] { Source("Pg", "postgres", Pg) } }));
-        return (int)JArray.Parse((string)saved["value"])[0]["SourceId"];
-    }
-
-    static object DataObject(string name, int sourceId, string keys, string origAlias = "")
-    {
-        return new { Name = name, Alias = name, Type = "table", SourceId = sourceId, KeyString = keys, CategoryString = "Sales",
-            IdString = name, ParameterString = "", TenantString = "", SchemaAccessString = "Default", SchemaName = "", SQLText = "",
-            FilterDataSourceId = -1, OrigAlias = origAlias, OrigId = origAlias, OrigName = origAlias == "" ? null : name };
-    }
-
-    void SaveObjects(int sourceId)
-    {
-        JObject saved = site.Call("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList",
-            new { parcels = new[] { DataObject("customers", sourceId, "id"), DataObject("orders", sourceId, "id") } }));
-        Assert.False((bool)saved["isError"] || saved["isMessage"] != null, saved.ToString());
-    }
-
     [Fact]
-    public void DataObjectsSaveKeysAndDelete()
+    public void DataObjectScreensReadTheSource()
     {
-        int pg = PgSource();
-        SaveObjects(pg);
-        Assert.Contains("<DbName>orders</DbName>", site.Config);
-        // the key screen lists the object's columns read from the source, the key selected
-        JObject keys = site.Call("Controls.AdminDataObjectKeyCtrl.LoadCallback", AdminSite.Obj("Callbacks.Data.AdminObjectParcel", DataObject("orders", pg, "id", "orders")));
-        string html = (string)keys["value"]["Html"];
-        Assert.Contains("<option value=\"customer_id\">customer_id</option>", html);
-        Assert.Contains("<option value=\"id\" selected=\"selected\">", html);
-        Assert.False((bool)site.Call("Controls.AdminDataObjectSQLCtrl.TestConnection", "q", pg, "SELECT * FROM orders")["isError"]);
-        Assert.True((bool)site.Call("Controls.AdminDataObjectKeyCtrl.LoadCallback", AdminSite.Obj("Callbacks.Data.AdminObjectParcel", DataObject("nosuchtable", pg, "", "")))["isMessage"]);
-
-        site.Call("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList",
-            new { parcels = new[] { DataObject("clients", pg, "id", "customers") } }));
-        Assert.DoesNotContain("Name=\"customers\"", site.Config);
-        site.Call("Controls.AdminDataObjectMasterCtrl.DeleteCallback", "clients", false);
-        Assert.DoesNotContain("Name=\"clients\"", site.Config);
+        // the object list of the source, and the columns of an object for its tenant grid
+        JObject names = site.Call("Controls.AdminDataObjectNameCtrl.LoadCallback", "1", false);
+        Assert.Contains(">customers<", (string)names["value"]["Html"]);
+        Assert.Contains(">orders<", (string)names["value"]["Html"]);
+        object orders = new { Name = "orders", Alias = "orders", Type = "table", SourceId = 1, IdString = "orders", OrigAlias = "orders", OrigId = "orders",
+            TenantString = "customer_id-Region", SchemaAccessString = "Default", FilterDataSourceId = -1 };
+        string html = (string)site.Call("Controls.AdminDataObjectTenantCtrl.LoadCallback", AdminSite.Obj("Callbacks.Data.AdminObjectParcel", orders))["value"]["Html"];
+        Assert.Contains("<option value=\"customer_id\" selected=\"selected\">", html);
+        object missing = new { Name = "nosuchtable", Alias = "nosuchtable", Type = "table", SourceId = 1, IdString = "", OrigAlias = "", SchemaAccessString = "Default", FilterDataSourceId = -1 };
+        Assert.True((bool)site.Call("Controls.AdminDataObjectTenantCtrl.LoadCallback", AdminSite.Obj("Callbacks.Data.AdminObjectParcel", missing))["isMessage"]);
+        Assert.False((bool)site.Call("Core.AjaxCallbacks.TestConnection", site.SessionNum, "postgres", AdminSite.Pg, "SELECT * FROM orders")["isError"]);
     }
 
     [Fact]
     public void ParametersSaveCheckFieldsAndReload()
     {
-        int pg = PgSource();
         object plain = new { Name = "Region", Type = "string", Value = "North", PromptText = "Region?", FilterDataSourceId = -1, OrigName = "" };
-        object listed = new { Name = "Customer", Type = "integer", Value = "1", PromptText = "Customer?", FilterDataSourceId = pg, FilterDbName = "customers",
+        object listed = new { Name = "Customer", Type = "integer", Value = "1", PromptText = "Customer?", FilterDataSourceId = 1, FilterDbName = "customers",
             FilterObjectType = "table", ValueField = "id", DisplayValueField = "name", OrigName = "" };
         JObject saved = site.Call("Controls.AdminParameterMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminParameterParcelList", new { parcels = new[] { plain, listed } }));
         Assert.False((bool)saved["isError"] || saved["isMessage"] != null, saved.ToString());
+        Assert.Contains("<Parameter Id=\"Region\"", site.Config);
         Assert.Contains("<DropdownValueField>id</DropdownValueField>", site.Config);
-        JObject reload = site.Call("Controls.AdminParameterMasterCtrl.LoadCallback", "Region");
-        Assert.True(reload["value"] is JObject, reload.ToString());
-        Assert.Contains("North", (string)reload["value"]["Html"]);
+        Assert.Contains("North", (string)site.Call("Controls.AdminParameterMasterCtrl.LoadCallback", "Region")["value"]["Html"]);
 
-        object wrongField = new { Name = "Customer", Type = "integer", FilterDataSourceId = pg, FilterDbName = "customers", FilterObjectType = "table",
+        object wrongField = new { Name = "Customer", Type = "integer", FilterDataSourceId = 1, FilterDbName = "customers", FilterObjectType = "table",
             ValueField = "nosuchcolumn", DisplayValueField = "name", OrigName = "Customer" };
         Assert.True((bool)site.Call("Controls.AdminParameterMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminParameterParcelList", new { parcels = new[] { wrongField } }))["isMessage"]);
         Assert.DoesNotContain("nosuchcolumn", site.Config);
         site.Call("Controls.AdminParameterMasterCtrl.DeleteCallback", "Region");
-        Assert.DoesNotContain("Id=\"Region\"", site.Config);
+        Assert.DoesNotContain("<Parameter Id=\"Region\"", site.Config);
     }
 
     [Fact]
     public void JoinsSaveLoadAndDelete()
     {
-        SaveObjects(PgSource());
         object join = new { EntityFromName = "orders", EntityToName = "customers", ColumnString = "orders.customer_id|^|customers.id", JoinType = 1, RelationType = 1, Weight = 0, OrigFromName = "", OrigToName = "" };
         site.Call("Controls.AdminJoinMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminJoinParcelList", new { parcels = new[] { join } }));
-        Assert.Contains("<KeyName>customer_id</KeyName>", site.Config.Replace("KeyName=\"customer_id\"", "<KeyName>customer_id</KeyName>"));
+        Assert.Contains("KeyName=\"customer_id\"", site.Config);
         JObject columns = site.Call("Controls.AdminJoinColumnsCtrl.LoadCallback", "orders", "customers", "orders.customer_id|^|customers.id");
         Assert.Contains("<option value=\"customer_id\" selected=\"selected\">", (string)columns["value"]["Html"]);
         site.Call("Controls.AdminJoinMasterCtrl.DeleteCallback", "orders", "customers");

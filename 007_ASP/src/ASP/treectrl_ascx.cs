@@ -219,6 +219,11 @@ namespace ASP
             @__parser.AddParsedSubObject(@__ctrl2);
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n"));
             System.Web.UI.HtmlControls.HtmlGenericControl @__ctrl3;
+            // the drag handle that resizes the tree (hidden unless Resizable)
+            this.TreeDragHandle = new System.Web.UI.HtmlControls.HtmlGenericControl("div");
+            this.TreeDragHandle.ID = "TreeDragHandle";
+            this.TreeDragHandle.Attributes["class"] = "wrTreeDragHandle";
+            @__parser.AddParsedSubObject(this.TreeDragHandle);
             @__ctrl3 = this.@__BuildControlTreeContainer();
             @__parser.AddParsedSubObject(@__ctrl3);
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n"));
