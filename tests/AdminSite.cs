@@ -11,14 +11,15 @@ using WebReports.Tests;
 public sealed class AdminSite : IDisposable
 {
     public const string Pg = "Host=127.0.0.1;Database=wrtest;Username=wrtest;Password=wrtest";
-    /// <summary>The seed's PostgreSQL source (id 1) and its two tables as data objects.</summary>
+    /// <summary>The seed's PostgreSQL source (id 1), its two tables as data objects, a role limited to one of them.</summary>
     public readonly SiteHost Host = new SiteHost("sites/WebReportsUI", root =>
     {
         string fn = Path.Combine(root, "Config/WebReports.xml");
         File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>",
             "<DataSources><DataSource Id=\"1\" Name=\"Seed\" DbType=\"postgres\"><DataConnStr>" + Pg + "</DataConnStr></DataSource></DataSources><Entities>" +
             string.Concat(new[] { "customers", "orders" }.Select(t => "<Entity Id=\"" + t + "\" Name=\"" + t + "\"><DbName>" + t + "</DbName><DataSourceId>1</DataSourceId></Entity>")) +
-            "</Entities></WebReportsConfig>"));
+            "</Entities><Roles><Role Id=\"Sales\"><Security><DataObjects><DataObject Name=\"orders\" /></DataObjects><DataObjectRows>" +
+            "<DataObjectRow ObjectName=\"orders\"><FilterString>amount &gt; 5</FilterString></DataObjectRow></DataObjectRows></Security></Role></Roles></WebReportsConfig>"));
     });
     readonly CookieContainer cookies = new CookieContainer();
     public readonly string SessionNum;

@@ -90,4 +90,14 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.DoesNotContain("customer_id", site.Config);
         Assert.True((bool)site.Call("Controls.AdminJoinMasterCtrl.DeleteCallback", "orders", "customers")["isMessage"]);
     }
+
+    [Fact]
+    public void RoleObjectsAndRowsLoad()
+    {
+        string objects = (string)site.Call("Controls.AdminRoleObjectsCtrl.LoadCallback", "Sales")["value"]["Html"];
+        Assert.Contains("<option value=\"orders\" selected=\"selected\">orders</option>", objects);
+        Assert.Contains("<option value=\"customers\">customers</option>", objects);
+        Assert.Contains("value=\"amount > 5\"", (string)site.Call("Controls.AdminRoleRowsCtrl.LoadCallback", "Sales")["value"]["Html"]);
+        Assert.True((bool)site.Call("Controls.AdminRoleObjectsCtrl.LoadCallback", "NoSuchRole")["isError"]);
+    }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Web;
@@ -196,9 +195,7 @@ namespace WebReports.Api.Common
                     control.Value = cell.Value;
                     if (cell.ObjectValue != null)
                         control.ObjectValue = cell.ObjectValue;
-                    var writer = new StringWriter();
-                    control.RenderControl(new HtmlTextWriter(writer));
-                    return writer.ToString();
+                    return control.GetCellHtml();
                 default:
                     return cell.Text ?? HttpUtility.HtmlEncode(cell.Value ?? cell.SelectedValue);
             }

@@ -6,6 +6,17 @@ namespace ASP {
     
     public class
     adminrolegeneralctrl_ascx : WebReports.UI.Controls.AdminRoleGeneralCtrl {
+        // declared by the page compiler from the markup (the code-behind does not read them)
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl AdminGeneralShowExpressReports;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl AdminGeneralShowExpressReportsFormulaButton;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl AdminGeneralShowExpressReportsGrouping;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl AdminGeneralShowExpressReportsStylingToolbar;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl AdminGeneralShowExpressReportsThemes;
+        protected global::System.Web.UI.HtmlControls.HtmlSelect ShowExpressReports;
+        protected global::System.Web.UI.HtmlControls.HtmlSelect ShowExpressReportsFormulaButton;
+        protected global::System.Web.UI.HtmlControls.HtmlSelect ShowExpressReportsGrouping;
+        protected global::System.Web.UI.HtmlControls.HtmlSelect ShowExpressReportsStylingToolbar;
+        protected global::System.Web.UI.HtmlControls.HtmlSelect ShowExpressReportsThemes;
 
         #pragma warning disable 1591
 

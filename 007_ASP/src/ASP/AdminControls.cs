@@ -1,0 +1,177 @@
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+
+namespace ASP
+{
+    /// <summary>
+    /// Builds the child trees of the admin controls whose compiled classes are missing: markup text and server
+    /// controls in order, the way the page compiler builds them.
+    /// </summary>
+    internal static class AdminMarkup
+    {
+        public static T Ctrl<T>(TemplateControl owner, string id) where T : UserControl, new()
+        {
+            var ctrl = new T();
+            ctrl.InitializeAsUserControl(owner.Page);
+            ctrl.ID = id;
+            return ctrl;
+        }
+
+        public static HtmlGenericControl Tag(string tag, string id, string text = null, string cssClass = null)
+        {
+            var ctrl = new HtmlGenericControl(tag) { ID = id };
+            if (text != null) ctrl.InnerText = text;
+            if (cssClass != null) ctrl.Attributes["class"] = cssClass;
+            return ctrl;
+        }
+
+        public static HtmlImage CloseBtn()
+        {
+            var img = new HtmlImage { ID = "CloseBtn", Src = "Images/CloseButtonSmall.png", Alt = "" };
+            img.Attributes["class"] = "wrAdminItemCloseBtn";
+            return img;
+        }
+
+        public static HtmlInputCheckBox CheckBox(string id)
+        {
+            var cb = new HtmlInputCheckBox { ID = id };
+            cb.Attributes["class"] = "wrCheckbox";
+            return cb;
+        }
+
+        /// <summary>Adds markup text (strings) and controls to parent in order.</summary>
+        public static Control Add(Control parent, params object[] parts)
+        {
+            IParserAccessor parser = parent;
+            foreach (object part in parts)
+                parser.AddParsedSubObject(part as Control ?? new LiteralControl((string)part));
+            return parent;
+        }
+
+        /// <summary>The admin master layout: the item control, then the Apply and OK buttons.</summary>
+        public static void Master(TemplateControl owner, Control item, out imagebtn_ascx apply, out imagebtn_ascx ok)
+        {
+            apply = Ctrl<imagebtn_ascx>(owner, "ApplyBtn");
+            apply.CssClass = "wrImageButton wrRippleButton wrRippleButtonBold";
+            apply.ImageName = "";
+            ok = Ctrl<imagebtn_ascx>(owner, "OkBtn");
+            ok.CssClass = "wrImageButton wrAdminOkBtn wrRippleButton";
+            ok.ImageName = "";
+            Add(owner, "<div class=\"AdminMasterOuter\" id=\"AdminMasterOuter\"><div class=\"AdminMasterInner\" id=\"AdminMasterInner\">", item,
+                "</div></div><div class=\"wrLine wrAdminOkLine\"></div><div class=\"wrAdminOkBtnDiv wrMenuButtonStrip\" style=\"left:0; right:0; text-align:center;\"><div class=\"wrInlineContainer\">",
+                apply, ok, "</div></div>");
+        }
+
+        /// <summary>A grid item: close button, title, the grid in its container and the add button.</summary>
+        public static HtmlGenericControl GridItem(TemplateControl owner, HtmlImage closeBtn, HtmlGenericControl title, gridctrl_ascx grid, imagebtn_ascx addBtn)
+        {
+            addBtn.CssClass = "wrAdminMenuAddButton";
+            addBtn.ImageName = "Add2.png";
+            var wrapper = Tag("div", "CtrlWrapper");
+            wrapper.Attributes["style"] = "position:relative; margin-bottom:10px;";
+            Add(wrapper, closeBtn, "<table class=\"wrAdminItemTable\"><tr class=\"wrAdminHeaderRow\"><td class=\"wrAdminHeaderCell\">", title,
+                "</td></tr></table><div class=\"wrAdminMenuGridContainer\">", grid, "</div>", addBtn);
+            Add(owner, wrapper);
+            return wrapper;
+        }
+    }
+
+    /// <summary>The compiled NumericEditCtrl: its base builds its markup in code.</summary>
+    public class numericeditctrl_ascx : global::WebReports.UI.Controls.NumericEditCtrl
+    {
+        public numericeditctrl_ascx() { this.AppRelativeVirtualPath = "~/NumericEditCtrl.ascx"; }
+    }
+
+    /// <summary>The compiled DateTimeEditCtrl: its base builds its markup in code.</summary>
+    public class datetimeeditctrl_ascx : global::WebReports.UI.Controls.DateTimeEditCtrl
+    {
+        public datetimeeditctrl_ascx() { this.AppRelativeVirtualPath = "~/DateTimeEditCtrl.ascx"; }
+    }
+
+    public class admindataobjectmasterctrl_ascx : global::WebReports.UI.Controls.AdminDataObjectMasterCtrl
+    {
+        public admindataobjectmasterctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminDataObjectMasterCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            this.DataObjectCtrl = AdminMarkup.Ctrl<admindataobjectctrl_ascx>(this, "DataObjectCtrl");
+            AdminMarkup.Master(this, this.DataObjectCtrl, out var apply, out var ok);
+            this.ApplyBtn = apply;
+            this.OkBtn = ok;
+        }
+    }
+
+    /// <summary>Follows AdminRoleMainCtrl.ascx.</summary>
+    public class adminrolemainctrl_ascx : global::WebReports.UI.Controls.AdminRoleMainCtrl
+    {
+        protected HtmlGenericControl AdminRoleActiveLbl;
+        protected HtmlInputCheckBox ActiveCB;
+
+        public adminrolemainctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminRoleMainCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            const string cell = "</td><td class=\"wrAdminTableCell wrAdminRoleCell\">";
+            CloseBtn = AdminMarkup.CloseBtn();
+            AdminRoleMain = AdminMarkup.Tag("span", "AdminRoleMain", "Main");
+            AdminRoleID = AdminMarkup.Tag("span", "AdminRoleID", "ID");
+            AdminRoleActiveLbl = AdminMarkup.Tag("span", "AdminRoleActiveLbl", "Active");
+            AdminRoleIncludeAllFoldersLbl = AdminMarkup.Tag("span", "AdminRoleIncludeAllFoldersLbl", "Include All Folders");
+            AdminRoleFoldersReadOnlyLbl = AdminMarkup.Tag("span", "AdminRoleFoldersReadOnlyLbl", "Folders All Read Only");
+            AdminRoleFolderMgmtLbl = AdminMarkup.Tag("span", "AdminRoleFolderMgmtLbl", "Allow Folder Mgmt");
+            AdminRoleIncludeAllObjectsLbl = AdminMarkup.Tag("span", "AdminRoleIncludeAllObjectsLbl", "Include All Data Objects");
+            IdString = AdminMarkup.Ctrl<adminwrappedinputctrl_ascx>(this, "IdString");
+            ActiveCB = AdminMarkup.CheckBox("ActiveCB");
+            AllFoldersCB = AdminMarkup.CheckBox("AllFoldersCB");
+            FoldersReadOnlyCB = AdminMarkup.CheckBox("FoldersReadOnlyCB");
+            FolderMgmtCB = AdminMarkup.CheckBox("FolderMgmtCB");
+            AllObjectsCB = AdminMarkup.CheckBox("AllObjectsCB");
+            AdminMarkup.Add(this, CloseBtn, "<table class=\"wrAdminItemTable\"><tr class=\"wrAdminHeaderRow\"><td class=\"wrAdminHeaderCell\" colspan=\"6\">", AdminRoleMain,
+                "</td></tr><tr class=\"wrAdminTableRow\"><td class=\"wrAdminTableCell wrAdminRoleMainLeftCell\">", AdminRoleID, cell, AdminRoleActiveLbl, cell,
+                AdminRoleIncludeAllFoldersLbl, cell, AdminRoleFoldersReadOnlyLbl, cell, AdminRoleFolderMgmtLbl, cell, AdminRoleIncludeAllObjectsLbl,
+                "</td></tr><tr><td class=\"wrAdminTableCell wrAdminRoleMainLeftCell\">", IdString, cell, ActiveCB, cell, AllFoldersCB, cell, FoldersReadOnlyCB,
+                cell, FolderMgmtCB, cell, AllObjectsCB, "</td></tr></table>");
+        }
+    }
+
+    public class adminrolefoldersctrl_ascx : global::WebReports.UI.Controls.AdminRoleFoldersCtrl
+    {
+        public adminrolefoldersctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminRoleFoldersCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            CtrlWrapper = AdminMarkup.GridItem(this, CloseBtn = AdminMarkup.CloseBtn(), AdminRoleFolders = AdminMarkup.Tag("span", "AdminRoleFolders", "Folders"),
+                (gridctrl_ascx)(FoldersGrid = AdminMarkup.Ctrl<gridctrl_ascx>(this, "FoldersGrid")), (imagebtn_ascx)(AddBtn = AdminMarkup.Ctrl<imagebtn_ascx>(this, "AddBtn")));
+        }
+    }
+
+    public class adminroleobjectsctrl_ascx : global::WebReports.UI.Controls.AdminRoleObjectsCtrl
+    {
+        public adminroleobjectsctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminRoleObjectsCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            CtrlWrapper = AdminMarkup.GridItem(this, CloseBtn = AdminMarkup.CloseBtn(), AdminRoleObjects = AdminMarkup.Tag("span", "AdminRoleObjects", "Data Objects"),
+                (gridctrl_ascx)(ObjectsGrid = AdminMarkup.Ctrl<gridctrl_ascx>(this, "ObjectsGrid")), (imagebtn_ascx)(AddBtn = AdminMarkup.Ctrl<imagebtn_ascx>(this, "AddBtn")));
+            IncludeCustomSQLObjectsCB = AdminMarkup.CheckBox("IncludeCustomSQLObjectsCB");
+            AdminRoleIncludeCustomSQLObjectsLbl = AdminMarkup.Tag("span", "AdminRoleIncludeCustomSQLObjectsLbl", "Include Custom SQL Objects");
+            AdminMarkup.Add(CtrlWrapper, "<div class=\"wrAdminRoleCustomSQL\">", IncludeCustomSQLObjectsCB, AdminRoleIncludeCustomSQLObjectsLbl, "</div>");
+        }
+    }
+
+    public class adminrolerowsctrl_ascx : global::WebReports.UI.Controls.AdminRoleRowsCtrl
+    {
+        public adminrolerowsctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminRoleRowsCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            CtrlWrapper = AdminMarkup.GridItem(this, CloseBtn = AdminMarkup.CloseBtn(), AdminRoleRows = AdminMarkup.Tag("span", "AdminRoleRows", "Rows"),
+                (gridctrl_ascx)(RowsGrid = AdminMarkup.Ctrl<gridctrl_ascx>(this, "RowsGrid")), (imagebtn_ascx)(AddBtn = AdminMarkup.Ctrl<imagebtn_ascx>(this, "AddBtn")));
+        }
+    }
+}
