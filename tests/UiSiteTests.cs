@@ -43,10 +43,13 @@ public class UiSiteTests : IClassFixture<UiSite>
         Assert.Contains("WrCssResource.axd?type=WebReports&amp;themeFolder=Basic", html);
     }
 
-    [Fact]
-    public void HomePageShowsTheMainLayout()
+    [Theory]
+    [InlineData("LanvalinHome.aspx")]
+    [InlineData("ApiHome.aspx")]
+    [InlineData("LanvalinJSEmbed.aspx")]
+    public void HomePagesShowTheMainLayout(string page)
     {
-        string html = site.Get("LanvalinHome.aspx");
+        string html = site.Get(page);
         Assert.Contains("id=\"WebReportsCtrl_MainSplitter_SplitterContainer\"", html);
         Assert.Contains("data-key=\"start\"", html); // the Getting Started tab
         Assert.Contains("WrScriptResource.axd?s=WebReportsCtrl", html);
