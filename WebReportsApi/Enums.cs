@@ -1,19 +1,24 @@
 namespace WebReports.Api
 {
     /// <summary>What the web UI does when an Api session opens it.</summary>
-    public enum wrApiAction { LanvalinHome = 0, NewReport = 1, EditReport = 2, RunReport = 3, View = 4, Analyze = 5, AJAX = 6 }
-    public enum wrDateTimeTreatedAs { DateTime = 0, Date = 1 }
-    public enum wrScheduleManagerViewLevel { User = 0, Role = 1, All = 2 }
-    public enum wrTutorialAvailability { Never = 0, FirstTime = 1, Always = 2 }
-    public enum DataFieldsDisplay { Tree = 0, List = 1 }
-    public enum wrExpressViewJoinAlgorithm { Default = 0, Shortest = 1 }
-    public enum wrDataFieldsSearchMode { None = 0, Search = 1, Filter = 2 }
-    public enum wrUserPreferenceStorage { Cookie = 0, ServerEvent = 1 }
+    public enum wrApiAction { LanvalinHome = 0, NewReport = 1, EditReport = 2, RunReport = 3, View = 4, Analyze = 5, AJAX_Print = 6 }
+    public enum wrDateTimeTreatedAs { AsDateTime = 0 }
+    public enum wrScheduleManagerViewLevel { UserOnly = 0, CompanyUsers = 1, ControlPanel = 2 }
+    public enum wrTutorialAvailability { Enabled = 0, Disabled = 1, EnabledAutoOff = 2, Locked = 3 }
+    public enum DataFieldsDisplay { Direct = 0, AnyPath = 1, All = 2, DirectlyJoinable = 3 }
+    public enum wrExpressViewJoinAlgorithm { Standard = 0, Legacy = 1 }
+    public enum wrDataFieldsSearchMode { OnSubmit = 0, Diabled = 1, AsYouType = 2 }
+    public enum wrUserPreferenceStorage { None = 0, Cookie = 1, LocalStorage = 2, ServerEngine = 3, ServerEvent = 4, EmbeddedFolder = 5, Metadata = 6, EnterpriseInformation = 7, SActiveDB = 8, StubEncryption = 9 }
     public enum wrExcelExportTarget { Xlsx = 0, Xls = 1 }
-    public enum wrLinkedReportDisplay { SameWindow = 0, NewWindow = 1, Popup = 2 }
-    public enum wrUiManagedShowType { Show = 0, Hide = 1, UiManaged = 2 }
-    public enum wrFilterExecutionWindow { Inline = 0, Popup = 1 }
-    public enum wrSchemaAccessType { All = 0, Listed = 1 }
+    public enum wrLinkedReportDisplay { AtCursor = 0, NewTab = 1, ScreenCenter = 2 }
+    public enum wrUiManagedShowType { Managed = 0, Hide = 1, AutoHide = 2, Toggle = 3, VisualyHide = 4 }
+    public enum wrFilterExecutionWindow
+    {
+        Default = 0, Standard = 1, Simple = 2, SimpleOp = 3, Custom = 4, Advanced = 5, Global = 6, New = 7, NewAndView = 8, Prompt = 9, Undefined = 10,
+        SimpleOperator = SimpleOp, FilterExecutionStandardWindow = Standard, FilterExecutionSimpleWindow = Simple,
+        FilterExecutionSimpleOpWindow = SimpleOp, FilterExecutionCustomWindow = Custom
+    }
+    public enum wrSchemaAccessType { Default = 0, DataSource = 1, Metadata = 2, Cached = 3, FromParent = 4, UndefinedTable = 5, NONE = 6, Datasource = DataSource, METADATA = Metadata }
     public enum wrCacheVisibility { User = 0, Company = 1, Global = 2 }
     public enum wrCloudServiceType { Local = 0, Azure = 1, AmazonS3 = 2 }
     /// <summary>Data type of a parameter or a data object column.</summary>

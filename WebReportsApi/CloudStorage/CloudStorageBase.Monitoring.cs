@@ -5,7 +5,7 @@ namespace WebReports.Api.CloudStorage
 {
     public enum CloudStoragePathType
     {
-        Temp
+        Temp, TempEncrypted, Temporary, Application
     }
 
     public partial class CloudStorageBase
