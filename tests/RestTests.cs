@@ -112,7 +112,7 @@ namespace WebReports.Tests
             var field = Rest("GET", "Entities/big/Fields/amount" + q, null, HttpStatusCode.OK);
             Assert.Equal("Amount", (string)field["Name"]);
             Assert.False((bool)field["IsVisible"]);
-            Rest("PUT", "Entities/big" + q, new { Name = "Big", DataName = "orders", DataSourceId = "1", SchemaAccessType = "All" }, HttpStatusCode.NoContent);
+            Rest("PUT", "Entities/big" + q, new { Name = "Big", DataName = "orders", DataSourceId = "1", SchemaAccessType = "Default" }, HttpStatusCode.NoContent);
             Assert.Equal("Table", (string)Rest("GET", "Entities/big" + q, null, HttpStatusCode.OK)["DataType"]);
             Rest("PUT", "Entities/big" + q, new { Name = "Big" }, HttpStatusCode.Conflict);
             Rest("DELETE", "Entities/big" + q, null, HttpStatusCode.NoContent);
