@@ -100,4 +100,17 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.Contains("value=\"amount > 5\"", (string)site.Call("Controls.AdminRoleRowsCtrl.LoadCallback", "Sales")["value"]["Html"]);
         Assert.True((bool)site.Call("Controls.AdminRoleObjectsCtrl.LoadCallback", "NoSuchRole")["isError"]);
     }
+
+    [Fact]
+    public void CustomOptionsSaveLoadAndDelete()
+    {
+        object flag = new { Id = "ShowLogo", Type = "Boolean", ItemString = "", OrigId = "" };
+        object colors = new { Id = "Colors", Type = "List", ItemString = "Red,Blue", OrigId = "" };
+        site.Call("Controls.AdminCustomOptionMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminCustomOptionParcelList", new { parcels = new[] { flag, colors } }));
+        Assert.Contains("<ListItemStr>Red,Blue</ListItemStr>", site.Config);
+        Assert.Contains("Colors", (string)site.Call("Controls.AdminCustomOptionMasterCtrl.LoadCallback", "Colors")["value"]["Html"]);
+        site.Call("Controls.AdminCustomOptionMasterCtrl.DeleteCallback", "ShowLogo");
+        Assert.DoesNotContain("ShowLogo", site.Config);
+        Assert.True((bool)site.Call("Controls.AdminCustomOptionMasterCtrl.DeleteCallback", "ShowLogo")["isMessage"]);
+    }
 }

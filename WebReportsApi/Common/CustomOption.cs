@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace WebReports.Api.Common
 {
@@ -7,6 +8,17 @@ namespace WebReports.Api.Common
     {
         /// <summary>The items of a List option, comma separated.</summary>
         public string ListItemStr { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore] public List<CustomOptionListItem> ListItems
+        {
+            get { return (ListItemStr ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(id => new CustomOptionListItem { Id = id }).ToList(); }
+        }
+    }
+
+    /// <summary>An item of a List option.</summary>
+    public partial class CustomOptionListItem
+    {
+        public string Id { get; set; }
     }
 
     public partial class CustomOptionCollection

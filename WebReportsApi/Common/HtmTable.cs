@@ -18,6 +18,9 @@ namespace WebReports.Api.Common
         UserControl, Control, WebControl, ClientPlugin
     }
 
+    /// <summary>Where a new column goes.</summary>
+    public enum ColumnCreatePosition { Last }
+
     /// <summary>What a column's cells hold besides their text: an image, or a row attribute.</summary>
     public enum HtmlTableColumnIdType { Normal, Image, RowAttribute }
 
@@ -74,6 +77,11 @@ namespace WebReports.Api.Common
             var column = new HtmTableColumn { Width = width, Key = "c" + Count };
             Add(column);
             return column;
+        }
+
+        public HtmTableColumn AddNewColumn(ColumnCreatePosition position)
+        {
+            return AddNewColumn(1);
         }
 
         public HtmTableColumn AddNewColumn(HtmlTableColumnIdType idType)
@@ -189,6 +197,7 @@ namespace WebReports.Api.Common
                             item.Value == cell.SelectedValue ? " selected=\"selected\"" : "", HttpUtility.HtmlEncode(item.Text ?? item.Value));
                     return select.Append("</select>").ToString();
                 case HtmlTableColumnTemplateType.Custom:
+                case HtmlTableColumnTemplateType.CustomTemplate:
                     var control = template.Custom.UserControl as CustomUserControl;
                     if (control == null)
                         return HttpUtility.HtmlEncode(cell.Value);
