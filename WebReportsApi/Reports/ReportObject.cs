@@ -73,7 +73,7 @@ namespace WebReports.Api.Reports
         public static ReportObject FromXml(PageInfo pageInfo, string xml)
         {
             var e = XElement.Parse(xml);
-            var obj = new Report(pageInfo);
+            var obj = Create(pageInfo, e);
             obj.LoadXml(e);
             return obj;
         }

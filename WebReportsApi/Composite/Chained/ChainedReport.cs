@@ -1,0 +1,214 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Newtonsoft.Json;
+using WebReports.Api.Common;
+using WebReports.Api.Execute;
+using WebReports.Api.Reports;
+
+namespace WebReports.Api.Composite.Chained
+{
+    public enum ReportNoDataRenderAction { CreatePageWithoutDataError = 0, CreatePageWithDataError = 1, NoPage = 2 }
+
+    public partial class ChainedMain
+    {
+        public ReportNoDataRenderAction ReportNoDataAction { get; set; }
+    }
+
+    /// <summary>A report of a chained report (or a dashboard's report tile): its name or embedded XML, and the values it runs with.</summary>
+    public partial class ReportItem
+    {
+        public ReportItem(PageInfo pageInfo) { }
+        [JsonConstructor] ReportItem() { }
+
+        public string Report { get; set; } = "";
+        public string ReportType { get; set; } = "";
+        /// <summary>The child report's XML, kept with the chained report (see EmbedChildReports).</summary>
+        public string EmbeddedReport { get; set; } = "";
+        public string UdfData { get; set; } = "";
+        public List<FilterValue> FilterValues { get; set; } = new List<FilterValue>();
+        public List<ParameterValue> ParameterValues { get; set; } = new List<ParameterValue>();
+        public List<FilterPrompt> FilterPrompts { get; set; } = new List<FilterPrompt>();
+        public List<ParameterPrompt> ParameterPrompts { get; set; } = new List<ParameterPrompt>();
+
+        /// <summary>The child report: its embedded copy when there is one, else the stored report, with the item's values applied.</summary>
+        public Report LoadReport(PageInfo pageInfo)
+        {
+            var report = (string.IsNullOrEmpty(EmbeddedReport)
+                ? pageInfo.ReportObjectFactory.LoadFromRepository(Report, UdfData)
+                : ReportObject.FromXml(pageInfo, EmbeddedReport)) as Report;
+            if (report == null)
+                throw new WrUserMessage("ChainedReportNotAdvancedMsg");
+            if (!string.IsNullOrEmpty(EmbeddedReport)) report.Name = Report;
+            CompositeReportUtils.ApplyValues(pageInfo, report, FilterValues, ParameterValues);
+            return report;
+        }
+    }
+
+
+    /// <summary>A chained report: several reports run one after the other into one output.</summary>
+    public partial class ChainedReport : ReportObject
+    {
+        public ChainedReport(PageInfo pageInfo) : base(pageInfo)
+        {
+            ReportType = wrReportType.Chained;
+            Id = Guid.NewGuid().ToString();
+            ExportType = wrExportType.Pdf;
+        }
+
+        public string Description { get; set; }
+        public ChainedMain Main { get; set; } = new ChainedMain();
+        public List<ReportItem> ReportItems { get; set; } = new List<ReportItem>();
+        public List<FilterPrompt> FilterPrompts { get; set; } = new List<FilterPrompt>();
+        public List<ParameterPrompt> ParameterPrompts { get; set; } = new List<ParameterPrompt>();
+        public bool Collate { get; set; }
+        public string CollateColumn { get; set; }
+        public bool PageBreak { get; set; } = true;
+        public bool IsReadOnly { get; set; }
+
+        /// <summary>Copies each child's stored XML into the chained report, so a scheduled run does not depend on the children staying put.</summary>
+        public void EmbedChildReports()
+        {
+            foreach (var item in ReportItems.Where(i => string.IsNullOrEmpty(i.EmbeddedReport)))
+            {
+                var child = pageInfo.ReportObjectFactory.LoadFromRepository(item.Report, item.UdfData);
+                item.EmbeddedReport = child.GetOuterXml();
+                item.ReportType = child.ReportType.ToString();
+            }
+        }
+
+        public override XElement ToXml()
+        {
+            var e = base.ToXml();
+            e.Add(new XElement("Description", Description ?? ""),
+                new XElement("Chained", JsonConvert.SerializeObject(new Stored
+                {
+                    Main = Main, ReportItems = ReportItems, FilterPrompts = FilterPrompts, ParameterPrompts = ParameterPrompts,
+                    Collate = Collate, CollateColumn = CollateColumn, PageBreak = PageBreak
+                })));
+            return e;
+        }
+
+        public override void LoadXml(XElement e)
+        {
+            base.LoadXml(e);
+            Description = (string)e.Element("Description");
+            var s = JsonConvert.DeserializeObject<Stored>((string)e.Element("Chained") ?? "{}");
+            Main = s.Main ?? new ChainedMain();
+            ReportItems = s.ReportItems ?? new List<ReportItem>();
+            FilterPrompts = s.FilterPrompts ?? new List<FilterPrompt>();
+            ParameterPrompts = s.ParameterPrompts ?? new List<ParameterPrompt>();
+            Collate = s.Collate;
+            CollateColumn = s.CollateColumn;
+            PageBreak = s.PageBreak;
+        }
+
+        class Stored
+        {
+            public ChainedMain Main;
+            public List<ReportItem> ReportItems;
+            public List<FilterPrompt> FilterPrompts;
+            public List<ParameterPrompt> ParameterPrompts;
+            public bool Collate;
+            public string CollateColumn;
+            public bool PageBreak = true;
+        }
+    }
+
+    /// <summary>
+    /// Runs a chained report: each child report in turn to the export type; html and text outputs are joined in
+    /// order (html with a page break between reports when PageBreak is set), other types keep the first child's
+    /// file. A child without rows is left out when the no-data action is NoPage.
+    /// </summary>
+    public partial class ExecuteChained : IExecution
+    {
+        readonly PageInfo pageInfo;
+        readonly ChainedReport report;
+        readonly wrExportType exportType;
+        readonly object sync = new object();
+        ExecuteStatusData status = new ExecuteStatusData { phase = ExecutionPhase.Queued, isExecuting = true };
+        volatile ExecuteReport current;
+        volatile bool cancelled;
+
+        public ExecuteChained(PageInfo pageInfo, ChainedReport report, wrExportType exportType, string udfData, string parentId)
+        {
+            this.pageInfo = pageInfo;
+            this.report = report;
+            this.exportType = exportType == wrExportType.Default || exportType == wrExportType.None ? report.ExecExportType : exportType;
+            Id = Guid.NewGuid();
+        }
+
+        public Guid Id { get; private set; }
+        public string Name { get { return report.Name; } }
+        public string DownloadFn { get; private set; }
+
+        public void Execute()
+        {
+            var parts = new List<string>();
+            int rows = 0;
+            try
+            {
+                Set(ExecutionPhase.Initialize, null);
+                if (report.ReportItems.Count == 0) throw new WrUserMessage("ChainedReportNoReportsMsg");
+                foreach (var item in report.ReportItems)
+                {
+                    if (cancelled) throw new OperationCanceledException();
+                    var child = item.LoadReport(pageInfo);
+                    Set(ExecutionPhase.Query, child.Name);
+                    current = new ExecuteReport(pageInfo, child, exportType, false);
+                    current.Execute();
+                    var s = current.GetStatus();
+                    if (s.phase != ExecutionPhase.Transmit) throw new Exception(child.Name + ": " + s.msg);
+                    rows += s.rowCnt;
+                    if (s.rowCnt == 0 && report.Main.ReportNoDataAction == ReportNoDataRenderAction.NoPage) continue;
+                    parts.Add(current.DownloadFn);
+                }
+                Set(ExecutionPhase.Export, null);
+                DownloadFn = parts.Count == 0 ? null : Join(parts);
+                lock (sync) status.rowCnt = rows;
+                Set(ExecutionPhase.Transmit, null);
+            }
+            catch (Exception e)
+            {
+                Set(cancelled ? ExecutionPhase.Cancelled : ExecutionPhase.Error, cancelled ? "Cancelled" : e.Message);
+            }
+        }
+
+        string Join(List<string> parts)
+        {
+            bool text = exportType == wrExportType.Html || exportType == wrExportType.Csv || exportType == wrExportType.Json;
+            if (!text || parts.Count == 1) return parts[0];
+            var fn = Path.Combine(Path.GetDirectoryName(parts[0]), Id + Path.GetExtension(parts[0]));
+            var sep = exportType == wrExportType.Html ? (report.PageBreak ? "<div style=\"page-break-after:always\"></div>" : "") : Environment.NewLine;
+            File.WriteAllText(fn, string.Join(sep, parts.Select(File.ReadAllText)));
+            return fn;
+        }
+
+        void Set(ExecutionPhase phase, string msg)
+        {
+            lock (sync) { status.phase = phase; status.msg = msg; status.isExecuting = phase < ExecutionPhase.Transmit; }
+        }
+
+        public ExecuteStatusData GetStatus()
+        {
+            lock (sync) return new ExecuteStatusData { phase = status.phase, isExecuting = status.isExecuting, msg = status.msg, rowCnt = status.rowCnt };
+        }
+
+        public void Cancel()
+        {
+            cancelled = true;
+            var c = current;
+            if (c != null) c.Cancel();
+        }
+
+        public void Transmit(PageInfo pageInfo) { }
+
+        /// <summary>The joined output of the finished run, null when it did not finish.</summary>
+        public byte[] GetOutputBytes()
+        {
+            return GetStatus().phase == ExecutionPhase.Transmit && DownloadFn != null ? File.ReadAllBytes(DownloadFn) : null;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Linq;
+using WebReports.Api.Common;
+using WebReports.Api.Reports;
+
+namespace WebReports.Api.Composite
+{
+    /// <summary>Applies the filter and parameter values a composite report gives a child report.</summary>
+    public static partial class CompositeReportUtils
+    {
+        /// <summary>
+        /// Each filter value replaces the values and operator of the report filter on its field (the one at
+        /// ReportFilterIndex when given); a value for a field the report does not filter on is added as a new
+        /// filter only when AddFilterWhenMissing is set. Parameter values go to the session's parameters.
+        /// </summary>
+        public static void ApplyValues(PageInfo pageInfo, Report report, List<FilterValue> filterValues, List<ParameterValue> parameterValues)
+        {
+            foreach (var value in filterValues ?? new List<FilterValue>())
+            {
+                if (!value.IsAssignedValue) continue;
+                Filter filter = value.ReportFilterIndex >= 0 && value.ReportFilterIndex < report.Filters.Count
+                    ? report.Filters[value.ReportFilterIndex]
+                    : report.Filters.FirstOrDefault(f => string.Equals(f.FilterText, value.DisplayName, System.StringComparison.OrdinalIgnoreCase));
+                if (filter == null)
+                {
+                    if (!value.AddFilterWhenMissing) continue;
+                    filter = new Filter(pageInfo, value.DisplayName);
+                    report.Filters.Add(filter);
+                }
+                filter.Operator = value.Operator;
+                filter.Values = value.Values.Select(v => v.Value ?? "").ToList();
+            }
+            foreach (var value in parameterValues ?? new List<ParameterValue>())
+            {
+                if (!value.IsAssignedValue || string.IsNullOrEmpty(value.Name)) continue;
+                var parameter = pageInfo.SetupData.Parameters.GetParameter(value.Name, true);
+                if (parameter != null) parameter.Value = value.Value;
+            }
+        }
+    }
+}

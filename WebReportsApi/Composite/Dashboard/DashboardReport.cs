@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Newtonsoft.Json;
+using WebReports.Api.Common;
+using WebReports.Api.Composite.Chained;
+using WebReports.Api.Reports;
+
+namespace WebReports.Api.Composite.Dashboard
+{
+    public partial class DashboardMain
+    {
+        public DefaultBoolean PromptAtExecution { get; set; }
+        public bool ShowReportTitleBar { get; set; } = true;
+        public string BackgroundColor { get; set; }
+    }
+
+    public partial class DashboardLayout
+    {
+        public List<DashboardEmptyItem> EmptyItems { get; set; } = new List<DashboardEmptyItem>();
+        public List<DashboardTextItem> TextItems { get; set; } = new List<DashboardTextItem>();
+        public List<DashboardAdvancedReportItem> AdvancedReportItems { get; set; } = new List<DashboardAdvancedReportItem>();
+        public List<DashboardExpressViewItem> ExpressViewItems { get; set; } = new List<DashboardExpressViewItem>();
+        public List<DashboardImageItem> ImageItems { get; set; } = new List<DashboardImageItem>();
+        public List<DashboardUrlItem> UrlItems { get; set; } = new List<DashboardUrlItem>();
+        public List<DashboardFilterItem> FilterItems { get; set; } = new List<DashboardFilterItem>();
+        public List<DashboardVisualizationItem> VisualizationItems { get; set; } = new List<DashboardVisualizationItem>();
+    }
+
+    /// <summary>
+    /// A dashboard: tiles on a canvas (reports, ExpressViews, visualizations, filters, text, images, web pages).
+    /// Stored as report XML whose Dashboard element holds the canvas, layout and parameters as JSON.
+    /// </summary>
+    public partial class DashboardReport : ReportObject
+    {
+        static readonly JsonSerializerSettings jsonSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.None, NullValueHandling = NullValueHandling.Ignore };
+
+        public DashboardReport(PageInfo pageInfo) : base(pageInfo)
+        {
+            ReportType = wrReportType.Dashboard;
+            Id = Guid.NewGuid().ToString();
+        }
+
+        public string Description { get; set; }
+        public DashboardMain Main { get; set; } = new DashboardMain();
+        public DashboardCanvasFormat CanvasFormat { get; set; } = new DashboardCanvasFormat();
+        public DashboardLayout Layout { get; set; } = new DashboardLayout();
+        public List<DashboardParameterModel> ParameterModels { get; set; } = new List<DashboardParameterModel>();
+
+        /// <summary>The dashboard's report tiles as a chained report (what the scheduler runs for it).</summary>
+        public ChainedReport ChainedReport
+        {
+            get
+            {
+                var chained = new ChainedReport(pageInfo) { Name = Name, Id = Id, ExportType = ExportType, Description = Description };
+                foreach (var item in Layout.AdvancedReportItems)
+                    chained.ReportItems.Add(new ReportItem(pageInfo) { Report = item.Report, UdfData = item.UdfData, FilterValues = item.FilterValues, ParameterValues = item.ParameterValues });
+                return chained;
+            }
+        }
+
+        /// <summary>The filter tiles that apply to tile id, as report filters (tiles without values are left out).</summary>
+        public List<Filter> GetTileFilters(int tileId)
+        {
+            return Layout.FilterItems.Where(f => f.ReportTiles.Contains(tileId)).Select(f => f.ToFilter(pageInfo)).Where(f => f != null).ToList();
+        }
+
+        /// <summary>Loads the stored report of a report tile with the tile's and the filter tiles' filters added.</summary>
+        public Report LoadTileReport(DashboardAdvancedReportItem item)
+        {
+            var report = pageInfo.ReportObjectFactory.LoadFromRepository(item.Report, item.UdfData) as Report;
+            if (report == null)
+                throw new WrUserMessage("DashboardCannotBeIncludedMsg");
+            CompositeReportUtils.ApplyValues(pageInfo, report, item.FilterValues, item.ParameterValues);
+            report.Filters.AddRange(GetTileFilters(item.Id));
+            return report;
+        }
+
+        /// <summary>Builds the advanced report that gives a visualization its data: one row per label group, values aggregated.</summary>
+        public static Report ConvertVisualizationToAdvancedReport(DashboardVisualizationConverterOptions options)
+        {
+            var pageInfo = options.PageInfo;
+            var viz = options.VisualizationItem;
+            if (viz.DataLabels.Count == 0 && viz.DataValues.Count == 0)
+                throw new WrUserMessage("DashboardVisualizationNoDataMsg");
+            var report = new Report(pageInfo) { Name = viz.Format.Title, RowsPerPage = int.MaxValue };
+            var labels = viz.DataLabels.Concat(viz.SeriesLabel == null ? new DashboardVisualizationDataObject[0] : new[] { viz.SeriesLabel }).ToList();
+            foreach (var label in labels)
+                report.Sorts.Add(new Sort(pageInfo, label.FieldText, label.Sort != DashboardVisualizationItem.DashboardVizDatObjectSort.Descending));
+            foreach (var f in viz.AdvancedVisualizationFilters)
+                report.Filters.Add(new Filter(pageInfo, f.FilterText) { Operator = f.Operator, Values = new List<string>(f.Values), Prompt = f.PromptFlag, AndFlag = f.AndFlag, GroupStartCnt = f.GroupStartCnt, GroupEndCnt = f.GroupEndCnt });
+
+            var header = new Row { SectionType = "Page Header" };
+            var body = new Row { SectionType = labels.Count == 0 ? "Report Footer" : "Group Footer", GroupBreakName = labels.Count == 0 ? null : labels.Last().FieldText };
+            foreach (var label in labels)
+            {
+                header.Cells.Add(new Cell { Type = CellType.Text, Text = label.SeriesName ?? label.FieldText });
+                body.Cells.Add(new Cell { Type = CellType.Data, Text = label.FieldText });
+            }
+            foreach (var value in viz.DataValues)
+            {
+                var agg = value.AggType == CellAggFunction.AggMethod.None ? CellAggFunction.AggMethod.Sum : value.AggType;
+                header.Cells.Add(new Cell { Type = CellType.Text, Text = value.SeriesName ?? value.FieldText });
+                body.Cells.Add(value.IsAggFormula || value.FieldText.StartsWith("=")
+                    ? new Cell { Type = CellType.Formula, Text = value.FieldText.TrimStart('=') }
+                    : new Cell { Type = CellType.Data, Text = value.FieldText, SumFlag = true, AggFunction = agg == CellAggFunction.AggMethod.CountDistinct ? "Count" : agg.ToString() });
+            }
+            report.Rows.Add(header);
+            report.Rows.Add(new Row { SectionType = "Detail", SuppressFlag = true, Cells = labels.Select(l => new Cell { Type = CellType.Data, Text = l.FieldText }).ToList() });
+            report.Rows.Add(body);
+            return report;
+        }
+
+        public override XElement ToXml()
+        {
+            var e = base.ToXml();
+            e.Add(new XElement("Description", Description ?? ""),
+                new XElement("Dashboard", JsonConvert.SerializeObject(new Stored { Main = Main, CanvasFormat = CanvasFormat, Layout = Layout, ParameterModels = ParameterModels }, jsonSettings)));
+            return e;
+        }
+
+        public override void LoadXml(XElement e)
+        {
+            base.LoadXml(e);
+            Description = (string)e.Element("Description");
+            var stored = JsonConvert.DeserializeObject<Stored>((string)e.Element("Dashboard") ?? "{}", jsonSettings);
+            Main = stored.Main ?? new DashboardMain();
+            CanvasFormat = stored.CanvasFormat ?? new DashboardCanvasFormat();
+            Layout = stored.Layout ?? new DashboardLayout();
+            ParameterModels = stored.ParameterModels ?? new List<DashboardParameterModel>();
+        }
+
+        class Stored
+        {
+            public DashboardMain Main;
+            public DashboardCanvasFormat CanvasFormat;
+            public DashboardLayout Layout;
+            public List<DashboardParameterModel> ParameterModels;
+        }
+    }
+}
