@@ -10,6 +10,7 @@ using WebReports.Api.Composite.Chained;
 using WebReports.Api.Composite.Dashboard;
 using WebReports.Api.Data;
 using WebReports.Api.Execute;
+using WebReports.Api.ExpressView;
 using WebReports.Api.Reports;
 using Xunit;
 
@@ -115,6 +116,30 @@ namespace WebReports.Tests
             var none = new ExecuteChained(pageInfo, new ChainedReport(pageInfo), wrExportType.Csv, null, null);
             none.Execute();
             Assert.Equal(ExecutionPhase.Error, none.GetStatus().phase);
+        }
+    
+        [Fact]
+        public void ExpressViewWithGroupSortAndChartSavesReopensAndRuns()
+        {
+            var pageInfo = Setup();
+            var ev = new ExpressView(pageInfo) { Name = "Sales\\By region", IncludeDetailRows = true };
+            ev.Columns.Add(new ExpressViewColumn { ColumnText = "Customers.name" });
+            ev.Columns.Add(new ExpressViewColumn { ColumnText = "Orders.amount", AggType = CellAggFunction.AggMethod.Sum });
+            ev.GroupByFields.Add(new ExpressViewGroupByField { BreakText = "Customers.region" });
+            ev.Sorts.Add(new ExpressViewSort { SortText = "Orders.amount", IsAscending = false });
+            ev.Chart = new ExpressViewChart { ChartType = "pie", LabelsFields = { new ExpressViewChartFieldObject { FieldIndex = 0 } }, ValuesFields = { new ExpressViewChartFieldObject { FieldIndex = 1, AggType = CellAggFunction.AggMethod.Sum } } };
+            ev.AllFilters.Add(new ExpressViewFilter { FilterText = "Customers.region", Operator = "NotEqualTo", Values = new[] { "East" } });
+            pageInfo.ReportObjectFactory.SaveToRepository(ev);
+
+            var reopened = Assert.IsType<ExpressView>(pageInfo.ReportObjectFactory.LoadFromRepository("Sales\\By region"));
+            Assert.Equal("pie", reopened.Chart.ChartType);
+            Assert.Equal(1, reopened.Chart.ValuesFields.Single().FieldIndex);
+            var report = ExpressViewConverter.ConvertToAdvancedReport(pageInfo, reopened, new ExpressViewConverterOptions(), true);
+            Assert.Equal(new[] { "Customers.name,Orders.amount", "North", "Cedar,40.00", "Alder,20.00", "Alder,10.50", "Cedar,2.00", ",72.50",
+                "South", "Birch,5.25", ",5.25", ",77.75" }, report.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.None).Where(l => l.Length > 0));
+
+            reopened.Columns.Clear();   // an ExpressView without columns cannot run
+            Assert.Throws<WrUserMessage>(() => ExpressViewConverter.ConvertToAdvancedReport(pageInfo, reopened, new ExpressViewConverterOptions(), true));
         }
     }
 }

@@ -15,7 +15,7 @@ namespace WebReports.Api.ExpressView
     // The members the REST sessions use on an ExpressView: its "all" (and-ed) and "any" (or-ed) filters.
     public partial class ExpressView : ReportObject
     {
-        public ExpressView(PageInfo pageInfo) : base(pageInfo) { }
+        public ExpressView(PageInfo pageInfo) : base(pageInfo) { ReportType = wrReportType.ExpressView; }
 
         public List<ExpressViewFilter> AllFilters { get; set; } = new List<ExpressViewFilter>();
         public List<ExpressViewFilter> AnyFilters { get; set; } = new List<ExpressViewFilter>();
@@ -55,6 +55,7 @@ namespace WebReports.Api.ExpressView
         public static Report ConvertToAdvancedReport(PageInfo pageInfo, ExpressView expressView, ExpressViewConverterOptions options, bool forExecution)
         {
             var report = new Report(pageInfo) { Name = expressView.Name, Id = expressView.Id, ExportType = expressView.ExportType };
+            AddLayout(pageInfo, expressView, report);
             foreach (var f in expressView.AllFilters)
                 report.Filters.Add(Convert(pageInfo, f, true));
             foreach (var f in expressView.AnyFilters)
