@@ -70,7 +70,8 @@ namespace WebReports.Api.ExpressView
             e.Add(new XElement("Description", Description ?? ""), new XElement("ExpressView", JsonConvert.SerializeObject(new Stored
             {
                 Columns = Columns, GroupByFields = GroupByFields, Sorts = Sorts, ColumnHeaderLabels = ColumnHeaderLabels, IncludeDetailRows = IncludeDetailRows,
-                Chart = Chart, AllFilters = AllFilters, AnyFilters = AnyFilters, ExportSettings = ExportSettings
+                Chart = Chart, AllFilters = AllFilters, AnyFilters = AnyFilters, ExportSettings = ExportSettings,
+                Formatting = Formatting, DataFormatting = DataFormatting, TopNFilter = TopNFilter, UseTopN = UseTopN
             })));
             return e;
         }
@@ -89,6 +90,10 @@ namespace WebReports.Api.ExpressView
             AllFilters = s.AllFilters ?? new List<ExpressViewFilter>();
             AnyFilters = s.AnyFilters ?? new List<ExpressViewFilter>();
             ExportSettings = s.ExportSettings ?? new ExpressViewExportSettings();
+            Formatting = s.Formatting ?? new ExpressViewReportFormatting();
+            DataFormatting = s.DataFormatting ?? new ExpressViewDataFormatting();
+            TopNFilter = s.TopNFilter ?? new ExpressViewTopNFilter();
+            UseTopN = s.UseTopN;
         }
 
         class Stored
@@ -101,6 +106,10 @@ namespace WebReports.Api.ExpressView
             public ExpressViewChart Chart;
             public List<ExpressViewFilter> AllFilters, AnyFilters;
             public ExpressViewExportSettings ExportSettings;
+            public ExpressViewReportFormatting Formatting;
+            public ExpressViewDataFormatting DataFormatting;
+            public ExpressViewTopNFilter TopNFilter;
+            public bool UseTopN;
         }
     }
 
