@@ -10,6 +10,7 @@ using WebReports.Api.Composite.Chained;
 using WebReports.Api.Composite.Dashboard;
 using WebReports.Api.Data;
 using WebReports.Api.Execute;
+using WebReports.Api.Maps;
 using WebReports.Api.ExpressView;
 using WebReports.Api.Reports;
 using Xunit;
@@ -21,14 +22,15 @@ namespace WebReports.Tests
     {
         static PageInfo Setup()
         {
-            var setup = new SetupData { TempPath = Path.Combine(Path.GetTempPath(), "wrexec-tests") };
+            var dir = Path.Combine(Path.GetTempPath(), "wrdash-" + Guid.NewGuid().ToString("N"));
+            var setup = new SetupData { TempPath = Path.Combine(dir, "Temp") };
             setup.DataSources.Add(new DataSource { Id = 1, Name = "Sales", DbType = "postgres", DataConnStr = "Host=127.0.0.1;Port=5432;Database=wrtest;Username=wrtest;Password=wrtest" });
             setup.Entities.Add(new Entity { Name = "Customers", DbName = "customers", DataSourceId = 1 });
             setup.Entities.Add(new Entity { Name = "Orders", DbName = "orders", DataSourceId = 1 });
             var join = new Join { EntityFromName = "Customers", EntityToName = "Orders", Type = JoinType.Inner };
             join.JoinColumns.Add(new JoinColumn { FromColumn = new KeyColumn("Customers", "id", 0), ToColumn = new KeyColumn("Orders", "customer_id", 0) });
             setup.Joins.Add(join);
-            setup.General.ReportPath = Path.Combine(Path.GetTempPath(), "wrdash-" + Guid.NewGuid().ToString("N"));
+            setup.General.ReportPath = dir;
             var pageInfo = new PageInfo { SetupData = setup };
             Directory.CreateDirectory(Path.Combine(pageInfo.SetupData.ReportPath, "Sales"));
             Save(pageInfo, "Sales\\Customers", "Customers.name", "Customers.region");
@@ -140,6 +142,42 @@ namespace WebReports.Tests
 
             reopened.Columns.Clear();   // an ExpressView without columns cannot run
             Assert.Throws<WrUserMessage>(() => ExpressViewConverter.ConvertToAdvancedReport(pageInfo, reopened, new ExpressViewConverterOptions(), true));
+        }
+    
+        [Fact]
+        public void GoogleMapLocationsAreGeocodedAndCached()
+        {
+            var pageInfo = Setup();
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            new Thread(() => Stubs.Geocoder.Main(new[] { port.ToString() })) { IsBackground = true }.Start();
+            Thread.Sleep(300);
+            pageInfo.SetupData.General.GoogleMapGeocodeUrl = "http://127.0.0.1:" + port + "/maps/api/geocode/json";
+
+            var found = GoogleMap.GoogleGeocodeRequest(pageInfo, "Chicago", "key");
+            Assert.Equal("OK", found.SearchStatus);
+            var parsed = GoogleMap.GetFullParsedGoogleGeocodeResult(pageInfo, found, "key", false, false);
+            Assert.Equal(new[] { "41.8781", "-87.6298", "Chicago", "Cook County", "Illinois", "United States" }, new[] { parsed.lat, parsed.lng, parsed.city, parsed.admin2, parsed.admin1, parsed.country });
+            Assert.Null(GoogleMap.GetFullParsedGoogleGeocodeResult(pageInfo, found, "key", true, false)); // a city is no street address
+            Assert.Equal("ZERO_RESULTS", GoogleMap.GoogleGeocodeRequest(pageInfo, "Atlantis", "key").SearchStatus);
+            Assert.Equal("REQUEST_DENIED", GoogleMap.GoogleGeocodeRequest(pageInfo, "Chicago", "").SearchStatus);
+
+            // the cache: names and results go in and come back by name, values as parameters
+            string conn = GoogleMap.SetUpSQLiteLocationDatabase(pageInfo.SetupData.MapCachePath);
+            using (var c = new System.Data.SQLite.SQLiteConnection(conn))
+            {
+                c.Open();
+                var cmd = new System.Data.SQLite.SQLiteCommand { Connection = c };
+                cmd.CommandText = "insert into mapLocations (name, placeID, lat, lng, city, zipCode, admin2, admin1, country, timeStamp) select "
+                    + GoogleMap.BuildBatchInsertString(new System.Collections.Generic.List<string> { "Chicago", "O'Hare" }, new System.Collections.Generic.List<ParsedGeocodeValues> { parsed, parsed }, ref cmd);
+                cmd.ExecuteNonQuery();
+                cmd = new System.Data.SQLite.SQLiteCommand { Connection = c };
+                cmd.CommandText = "select count(*) from mapLocations where name in (" + GoogleMap.BuildPlaceHolderString(new System.Collections.Generic.List<string> { "O'Hare", "Boston" }, ref cmd) + ")";
+                Assert.Equal(1L, cmd.ExecuteScalar());
+            }
+            Assert.Equal(new[] { "Ohio" }, GoogleMap.GetPolygons(new System.Collections.Generic.List<string> { "Ohio" }, pageInfo.SetupData.MapCachePath).Missing);
         }
     }
 }
