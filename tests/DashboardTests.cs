@@ -95,7 +95,10 @@ namespace WebReports.Tests
             var empty = new DashboardVisualizationItem { Id = 1 };
             Assert.Throws<WrUserMessage>(() => DashboardReport.ConvertVisualizationToAdvancedReport(new DashboardVisualizationConverterOptions { PageInfo = pageInfo, VisualizationItem = empty }));
             var dash = new DashboardReport(pageInfo);
-            Assert.Throws<Exception>(() => dash.LoadTileReport(new DashboardAdvancedReportItem { Report = "Sales\\NoSuchReport" }));
+            Assert.Equal("ReportNotFoundMsg", Assert.Throws<WrUserMessage>(() => dash.LoadTileReport(new DashboardAdvancedReportItem { Report = "Sales\\NoSuchReport" })).Message);
+            var chart = new DashboardAdvancedReportItem { Report = "Sales\\Chained" };
+            pageInfo.ReportObjectFactory.SaveToRepository(new ChainedReport(pageInfo) { Name = chart.Report });
+            Assert.Equal("DashboardCannotBeIncludedMsg", Assert.Throws<WrUserMessage>(() => dash.LoadTileReport(chart)).Message);
         }
 
         [Fact]

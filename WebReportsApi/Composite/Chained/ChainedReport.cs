@@ -36,9 +36,12 @@ namespace WebReports.Api.Composite.Chained
         /// <summary>The child report: its embedded copy when there is one, else the stored report, with the item's values applied.</summary>
         public Report LoadReport(PageInfo pageInfo)
         {
-            var report = (string.IsNullOrEmpty(EmbeddedReport)
+            var stored = string.IsNullOrEmpty(EmbeddedReport)
                 ? pageInfo.ReportObjectFactory.LoadFromRepository(Report, UdfData)
-                : ReportObject.FromXml(pageInfo, EmbeddedReport)) as Report;
+                : ReportObject.FromXml(pageInfo, EmbeddedReport);
+            if (stored == null)
+                throw new WrUserMessage("ReportNotFoundMsg", Report);
+            var report = stored as Report;
             if (report == null)
                 throw new WrUserMessage("ChainedReportNotAdvancedMsg");
             if (!string.IsNullOrEmpty(EmbeddedReport)) report.Name = Report;
@@ -74,6 +77,8 @@ namespace WebReports.Api.Composite.Chained
             foreach (var item in ReportItems.Where(i => string.IsNullOrEmpty(i.EmbeddedReport)))
             {
                 var child = pageInfo.ReportObjectFactory.LoadFromRepository(item.Report, item.UdfData);
+                if (child == null)
+                    throw new WrUserMessage("ReportNotFoundMsg", item.Report);
                 item.EmbeddedReport = child.GetOuterXml();
                 item.ReportType = child.ReportType.ToString();
             }

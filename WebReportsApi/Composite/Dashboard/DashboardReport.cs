@@ -69,7 +69,10 @@ namespace WebReports.Api.Composite.Dashboard
         /// <summary>Loads the stored report of a report tile with the tile's and the filter tiles' filters added.</summary>
         public Report LoadTileReport(DashboardAdvancedReportItem item)
         {
-            var report = pageInfo.ReportObjectFactory.LoadFromRepository(item.Report, item.UdfData) as Report;
+            var stored = pageInfo.ReportObjectFactory.LoadFromRepository(item.Report, item.UdfData, false);
+            if (stored == null)
+                throw new WrUserMessage("ReportNotFoundMsg", item.Report);
+            var report = stored as Report;
             if (report == null)
                 throw new WrUserMessage("DashboardCannotBeIncludedMsg");
             CompositeReportUtils.ApplyValues(pageInfo, report, item.FilterValues, item.ParameterValues);
