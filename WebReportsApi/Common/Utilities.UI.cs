@@ -34,14 +34,6 @@ namespace WebReports.Api.Common
             return Regex.IsMatch(text ?? "", "^" + Regex.Escape(pattern ?? "").Replace("\\*", ".*") + "$", RegexOptions.IgnoreCase);
         }
 
-        /// <summary>
-        /// This engine holds no Syncfusion library (its exports use other packages), so no licence key
-        /// is registered.
-        /// </summary>
-        public static void InitializeSyncfusionLicense()
-        {
-        }
-
         /// <summary>The engine's version.</summary>
         public static Version GetVersion()
         {
