@@ -48,7 +48,7 @@ namespace WebReports.Api.Execute
             {
                 foreach (var r in rows.Where(r => r.SectionType == section && (group == null || string.Equals(r.GroupBreakName, group, StringComparison.OrdinalIgnoreCase))))
                 {
-                    var outRow = new OutputRow { Section = section, Values = new object[r.Cells.Count], Formats = r.Cells.Select(c => c.Format).ToArray() };
+                    var outRow = new OutputRow { Section = section, Values = new object[r.Cells.Count], Formats = r.Cells.Select(c => (string)c.Format).ToArray() };
                     for (int i = 0; i < r.Cells.Count; i++)
                     {
                         var cell = r.Cells[i];

@@ -36,8 +36,8 @@ namespace WebReports.Api.Reports
         public string Text { get; set; }
         public bool SumFlag { get; set; }
         public string AggFunction { get; set; }
-        /// <summary>.NET format string for the value, e.g. N2 or yyyy-MM-dd.</summary>
-        public string Format { get; set; }
+        /// <summary>How the value shows; as text, a .NET format string such as N2 or yyyy-MM-dd.</summary>
+        public CellFormat Format { get; set; } = new CellFormat();
         public bool IsData { get { return Type == CellType.Data; } }
         public bool IsFormula { get { return Type == CellType.Formula; } }
     }
@@ -144,7 +144,8 @@ namespace WebReports.Api.Reports
                 new XElement("Rows", Rows.Select(r => new XElement("Row", new XAttribute("SectionType", r.SectionType ?? ""),
                     new XAttribute("GroupBreakName", r.GroupBreakName ?? ""), new XAttribute("SuppressFlag", r.SuppressFlag),
                     r.Cells.Select(c => new XElement("Cell", new XAttribute("Type", c.Type), new XAttribute("Text", c.Text ?? ""),
-                        new XAttribute("SumFlag", c.SumFlag), new XAttribute("AggFunction", c.AggFunction ?? ""), new XAttribute("Format", c.Format ?? "")))))));
+                        new XAttribute("SumFlag", c.SumFlag), new XAttribute("AggFunction", c.AggFunction ?? ""), new XAttribute("Format", (string)c.Format ?? "")))))),
+                WriteDesign());
             return e;
         }
 
@@ -168,6 +169,7 @@ namespace WebReports.Api.Reports
                     Format = NullIfEmpty((string)c.Attribute("Format"))
                 }).ToList()
             }));
+            ReadDesign(e.Element("Design"));
         }
 
         private static string NullIfEmpty(string s) { return string.IsNullOrEmpty(s) ? null : s; }

@@ -1,0 +1,130 @@
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using WebReports.Api.Common;
+
+namespace WebReports.Api.Reports
+{
+    public enum wrHorizontalAlign { Default = 0, Left = 1, Center = 2, Right = 3, Justify = 4 }
+    public enum wrVerticalAlign { Default = 0, Top = 1, Middle = 2, Bottom = 3 }
+
+    /// <summary>The look of a layout cell: font, colours, alignment and borders.</summary>
+    public partial class CellStyle
+    {
+        public enum UnderlineType { None = 0, Single = 1, Double = 2, SingleAccounting = 3, DoubleAccounting = 4 }
+
+        public string Name { get; set; } = "Arial";
+        public int Size { get; set; } = 8;
+        public bool Bold { get; set; }
+        public bool Italic { get; set; }
+        public bool Underline { get; set; }
+        public UnderlineType UnderlineStyle { get; set; }
+        public string ForegroundColor { get; set; } = "";
+        public string BackgroundColor { get; set; } = "";
+        public wrHorizontalAlign HorizontalAlign { get; set; }
+        public wrVerticalAlign VerticalAlign { get; set; }
+        public string BorderTopColor { get; set; } = "";
+        public string BorderBottomColor { get; set; } = "";
+        public string BorderLeftColor { get; set; } = "";
+        public string BorderRightColor { get; set; } = "";
+        public int BorderTopWidth { get; set; }
+        public int BorderBottomWidth { get; set; }
+        public int BorderLeftWidth { get; set; }
+        public int BorderRightWidth { get; set; }
+    }
+
+    /// <summary>Aggregate a total cell shows over its group's rows.</summary>
+    public partial class CellAggFunction
+    {
+        public enum AggMethod { None = 0, Sum = 1, Average = 2, Minimum = 3, Maximum = 4, Count = 5, DistinctCount = 6, Variance = 7, StandardDeviation = 8, Median = 9, Mode = 10, ExTextConcat = 11, Avg = Average, Min = Minimum, Max = Maximum }
+
+        /// <summary>The engine formula function of a method (Sum, Count, Avg, Min, Max); null where the formulas have none.</summary>
+        public static string FunctionName(AggMethod method)
+        {
+            switch (method)
+            {
+                case AggMethod.Sum: return "Sum";
+                case AggMethod.Average: return "Avg";
+                case AggMethod.Minimum: return "Min";
+                case AggMethod.Maximum: return "Max";
+                case AggMethod.Count: case AggMethod.DistinctCount: return "Count";
+            }
+            return null;
+        }
+    }
+
+    // What the designers keep on a cell beside what a run reads: style, spans, its place in the express layout.
+    public partial class Cell
+    {
+        public Cell() { }
+        public Cell(PageInfo pageInfo) { }
+
+        public CellStyle Style { get; set; } = new CellStyle();
+        public int ColSpan { get; set; } = 1;
+        public int RowSpan { get; set; } = 1;
+        public bool WrapTextFlag { get; set; }
+        /// <summary>Part of the express layout the cell holds (title, image, separator, number); null for others.</summary>
+        public string Role { get; set; }
+
+        /// <summary>The text as the designer shows it.</summary>
+        public string DisplayText { get { return Text ?? ""; } }
+
+        /// <summary>The data objects of the setup the cell's fields name.</summary>
+        public Entity[] Entities
+        {
+            get
+            {
+                var setup = PageInfo.Active == null ? null : PageInfo.Active.SetupData;
+                if (setup == null || Type == CellType.Text) return new Entity[0];
+                var fields = Type == CellType.Formula ? new CellFormula(Text).Fields : new System.Collections.Generic.List<string> { Text };
+                return fields.Select(f => setup.Entities.GetEntity(f.Trim('[', ']', '{', '}').Split('.')[0]))
+                    .Where(e => e != null).Distinct().ToArray();
+            }
+        }
+
+        internal XElement DesignXml(int row, int col)
+        {
+            var e = DesignXmlIo.Write(new XElement("Cell", new XAttribute("r", row), new XAttribute("c", col)), this, "ColSpan", "RowSpan", "WrapTextFlag", "Role");
+            e.Add(DesignXmlIo.Write(new XElement("Style"), Style), DesignXmlIo.Write(new XElement("Format"), Format));
+            return e;
+        }
+
+        internal void ReadDesignXml(XElement e)
+        {
+            DesignXmlIo.Read(e, this);
+            DesignXmlIo.Read(e.Element("Style"), Style);
+            if (e.Element("Format") != null) DesignXmlIo.Read(e.Element("Format"), Format = new CellFormat());
+        }
+    }
+
+    /// <summary>Writes and reads an object's simple properties (text, numbers, flags, enums) as XML attributes.</summary>
+    internal static class DesignXmlIo
+    {
+        public static XElement Write(XElement e, object o, params string[] names)
+        {
+            if (o == null) return e;
+            foreach (var p in o.GetType().GetProperties().Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && (names.Length == 0 || names.Contains(p.Name))))
+            {
+                var t = p.PropertyType;
+                if (t != typeof(string) && !t.IsPrimitive && !t.IsEnum) continue;
+                var v = p.GetValue(o, null);
+                if (v != null) e.SetAttributeValue(p.Name, v);
+            }
+            return e;
+        }
+
+        public static void Read(XElement e, object o)
+        {
+            if (e == null || o == null) return;
+            foreach (var a in e.Attributes())
+            {
+                var p = o.GetType().GetProperty(a.Name.LocalName);
+                if (p == null || !p.CanWrite || p.GetIndexParameters().Length > 0) continue;
+                var t = p.PropertyType;
+                if (t == typeof(string)) p.SetValue(o, a.Value, null);
+                else if (t.IsEnum) p.SetValue(o, Enum.Parse(t, a.Value), null);
+                else if (t.IsPrimitive) p.SetValue(o, Convert.ChangeType(a.Value, t, System.Globalization.CultureInfo.InvariantCulture), null);
+            }
+        }
+    }
+}
