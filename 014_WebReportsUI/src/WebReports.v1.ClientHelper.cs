@@ -8,9 +8,7 @@ using WebReports.Api.Common;
 using WebReports.Api.Composite;
 using WebReports.Api.Composite.Chained;
 using WebReports.Api.Composite.Dashboard;
-using WebReports.Api.Composite.Dashboard.Filter;
 using WebReports.Api.Reports;
-using WebReports.Api.Reports.ReportCrossTabs;
 using WebReports.Api.Widgets;
 using WebReports.UI.Controls;
 

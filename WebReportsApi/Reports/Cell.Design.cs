@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using WebReports.Api.Common;
 
@@ -36,8 +38,6 @@ namespace WebReports.Api.Reports
     /// <summary>Aggregate a total cell shows over its group's rows.</summary>
     public partial class CellAggFunction
     {
-        public enum AggMethod { None = 0, Sum = 1, Average = 2, Minimum = 3, Maximum = 4, Count = 5, DistinctCount = 6, Variance = 7, StandardDeviation = 8, Median = 9, Mode = 10, ExTextConcat = 11, Avg = Average, Min = Minimum, Max = Maximum }
-
         /// <summary>The engine formula function of a method (Sum, Count, Avg, Min, Max); null where the formulas have none.</summary>
         public static string FunctionName(AggMethod method)
         {
@@ -66,6 +66,26 @@ namespace WebReports.Api.Reports
         /// <summary>Part of the express layout the cell holds (title, image, separator, number); null for others.</summary>
         public string Role { get; set; }
 
+        public int Id { get; set; } = Interlocked.Increment(ref lastId);
+        static int lastId;
+        public int WidgetId { get; set; } = -1;
+        public bool CrossTabFlag { get; set; }
+        public int CrossTabId { get; set; } = -1;
+        /// <summary>The cell that holds a crosstab's settings (its top left cell).</summary>
+        public bool IsCrossTabControl { get; set; }
+        public bool SuppressDuplicatesFlag { get; set; }
+        public bool DirtyBit { get; set; }
+        public string EntityImage { get; set; }
+        public LinkedReportData LinkedReportData { get; set; } = new LinkedReportData();
+        public DelimitedList ActionItems { get; set; } = new DelimitedList();
+        public DelimitedList Conditionals { get; set; } = new DelimitedList();
+
+        /// <summary>A cell worth keeping: one with text or with a look of its own.</summary>
+        public bool IsSaveable { get { return !string.IsNullOrEmpty(Text) || Style.Bold || Style.BackgroundColor != "" || WidgetId != -1 || CrossTabFlag; } }
+
+        /// <summary>A formula that names other cells (by their ids, as [#id]).</summary>
+        public bool HasCellReferences { get { return IsFormula && (Text ?? "").Contains("[#"); } }
+
         /// <summary>The text as the designer shows it.</summary>
         public string DisplayText { get { return Text ?? ""; } }
 
@@ -84,7 +104,8 @@ namespace WebReports.Api.Reports
 
         internal XElement DesignXml(int row, int col)
         {
-            var e = DesignXmlIo.Write(new XElement("Cell", new XAttribute("r", row), new XAttribute("c", col)), this, "ColSpan", "RowSpan", "WrapTextFlag", "Role");
+            var e = DesignXmlIo.Write(new XElement("Cell", new XAttribute("r", row), new XAttribute("c", col)), this, "ColSpan", "RowSpan", "WrapTextFlag", "Role", "Id", "WidgetId", "CrossTabFlag", "CrossTabId", "IsCrossTabControl", "SuppressDuplicatesFlag", "EntityImage");
+            e.Add(DesignXmlIo.Write(new XElement("Link"), LinkedReportData), new XElement("Actions", ActionItems.DelimitedString), new XElement("Conditionals", Conditionals.DelimitedString));
             e.Add(DesignXmlIo.Write(new XElement("Style"), Style), DesignXmlIo.Write(new XElement("Format"), Format));
             return e;
         }
@@ -93,8 +114,35 @@ namespace WebReports.Api.Reports
         {
             DesignXmlIo.Read(e, this);
             DesignXmlIo.Read(e.Element("Style"), Style);
+            DesignXmlIo.Read(e.Element("Link"), LinkedReportData);
+            ActionItems.DelimitedString = (string)e.Element("Actions");
+            Conditionals.DelimitedString = (string)e.Element("Conditionals");
             if (e.Element("Format") != null) DesignXmlIo.Read(e.Element("Format"), Format = new CellFormat());
         }
+    }
+
+    /// <summary>A cell's link to another report: the report, its udf data, the condition and the fields it passes.</summary>
+    public partial class LinkedReportData
+    {
+        public string LinkedReportName { get; set; } = "";
+        public string LinkedReportUdfData { get; set; } = "";
+        public string LinkedReportCondition { get; set; } = "";
+        [System.Xml.Serialization.XmlIgnore] public DelimitedList LinkedReportFields { get; set; } = new DelimitedList();
+        public string Fields { get { return LinkedReportFields.DelimitedString; } set { LinkedReportFields.DelimitedString = value; } }
+        public bool HasData { get { return !string.IsNullOrEmpty(LinkedReportName); } }
+        public bool HasSpecficFields { get { return LinkedReportFields.Count > 0; } }
+    }
+
+    /// <summary>A list of items the client sends and reads as one string, items separated by '|'.</summary>
+    public partial class DelimitedList : List<string>
+    {
+        public string DelimitedString
+        {
+            get { return string.Join("|", this); }
+            set { Clear(); if (!string.IsNullOrEmpty(value)) AddRange(value.Split('|')); }
+        }
+
+        public string DisplayString { get { return string.Join(", ", this); } }
     }
 
     /// <summary>Writes and reads an object's simple properties (text, numbers, flags, enums) as XML attributes.</summary>

@@ -8,6 +8,9 @@ namespace WebReports.Api.Reports
     {
         public const int DefaultDecimalPlaces = 2;
 
+        /// <summary>The data type the format shows values as: numeric for Number, date for Date, else text.</summary>
+        public int DataType { get { return (int)(Type == "Number" ? WebReports.Api.DataType.Numeric : Type == "Date" ? WebReports.Api.DataType.Date : WebReports.Api.DataType.String); } }
+
         /// <summary>The .NET format string of the format; null for General.</summary>
         public string NetFormat
         {

@@ -20,12 +20,6 @@ namespace WebReports.Api.Reports
         public bool SuppressFormatting { get; set; }
         public string PageSize { get; set; } = "Letter";
         public string PageOrientation { get; set; } = "Portrait";
-        public bool AllowOutputHtml { get; set; } = true;
-        public bool AllowOutputExcel { get; set; } = true;
-        public bool AllowOutputPdf { get; set; } = true;
-        public bool AllowOutputRtf { get; set; } = true;
-        public bool AllowOutputCsv { get; set; } = true;
-        public TreeShortcut ReportTreeShortcut { get; set; }
         public wrFilterExecutionWindow FilterExecutionWindow { get; set; }
 
         /// <summary>The report's data objects (its categories): copies of the setup's, with the report's own settings.</summary>
@@ -88,7 +82,8 @@ namespace WebReports.Api.Reports
 
     public partial class ReportObject
     {
-        public string Description { get; set; }
+        public string Description { get; set; } = "";
+        public Report.TreeShortcut ReportTreeShortcut { get; set; }
         public string FilterDescription { get; set; }
     }
 
@@ -133,4 +128,21 @@ namespace WebReports.Api.Reports
 
         public void AddAllowingDuplicates(Entity entity) { base.Add(entity); }
     }
+}
+
+namespace WebReports.Api.Reports
+{
+    using WebReports.Api.Widgets;
+
+    public partial class Report
+    {
+        public ReportCrossTabCollection CrossTabs { get; set; } = new ReportCrossTabCollection();
+        public ReportWidgetCollection Widgets { get; set; } = new ReportWidgetCollection();
+        public ReportLevelParameterCollection Parameters { get; set; } = new ReportLevelParameterCollection();
+        public bool UseCacheExecution { get; set; }
+        public SortCollection InteractiveSorts { get; set; } = new SortCollection();
+    }
+
+    /// <summary>The parameters a report defines itself.</summary>
+    public partial class ReportLevelParameterCollection : ParameterCollection { }
 }

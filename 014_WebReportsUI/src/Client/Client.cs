@@ -10,11 +10,9 @@ using WebReports.Api.Execute;
 using System.ComponentModel;
 using System.Web.UI;
 
-using WebReports.Api.Security;
 
 
 using System.Web;
-using WebReports.Api.DataSources;
 using WebReports.UI.Callbacks.Data;
 using System.Data.Common;
 
@@ -58,7 +56,7 @@ namespace WebReports.UI.Client
 			foreach (ClientParameterValue parameter in Values)
 			{
 				parameters.AddOrReplace(new Parameter(parameter.Name, parameter.Value, false, false, parameter.DisplayValue)
-				                        {IsEnabled = parameter.isEnabled, DisplayDataType = parameter.DisplayDataType, DataType=parameter.DataType});
+				                        {IsEnabled = parameter.isEnabled, DisplayDataType = parameter.DisplayDataType, DataType=(DataType)parameter.DataType});
 			}
 
 			return parameters;
@@ -117,7 +115,7 @@ namespace WebReports.UI.Client
 			Id = Utilities.GetGuidInt();
 			Name = P.Id;
 			Description = P.PromptText;
-			DataType = P.DataType;
+			DataType = (int)P.DataType;
 			// The culture-invariant value is sent so that the client gets the same text whatever
 			// the server culture.
 			Value = P.CultureInvariantValue;

@@ -1,7 +1,6 @@
 using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
-using WebReports.Api.Theme;
 using System.Text.RegularExpressions;
 
 namespace WebReports.UI.Client

@@ -1,6 +1,5 @@
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
-using WebReports.Api.Theme;
 
 namespace WebReports.UI.Client
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
 using System.Text.RegularExpressions;
-using WebReports.Api.Admin;
-using WebReports.Api.Auth;
 
 namespace WebReports.UI.Client
 {

@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using WebReports.Api;
 using WebReports.Api.Reports;
 using WebReports.Api.Common;
-using WebReports.Api.Jobs;
-using WebReports.Api.Users;
-using WebReports.Api.Datasources;
 
 namespace WebReports.UI.Client
 {

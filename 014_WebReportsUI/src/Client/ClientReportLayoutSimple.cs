@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Db;
-using WebReports.Api.Drawing;
 using WebReports.Api.Reports;
 using WebReports.Api.ReportBuild;
-using WebReports.Api.Licensing;
-using WebReports.Api.Security;
 
 namespace WebReports.UI.Client
 {

@@ -1,4 +1,3 @@
-using WebReports.Api.CrossTab;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
 using System.Collections.Generic;

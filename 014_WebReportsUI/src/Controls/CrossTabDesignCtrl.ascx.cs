@@ -10,8 +10,6 @@ using System.Web.UI.HtmlControls;
 using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
-using WebReports.Api.CrossTab;
-using WebReports.Api.Theme;
 using WebReports.UI.Client;
 using WebReports.UI.Callbacks;
 

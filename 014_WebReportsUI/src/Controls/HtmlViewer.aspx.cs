@@ -8,11 +8,8 @@ using WebReports.Ajax;
 using WebReports.Api.Reports;
 
 using WebReports.Api.Export;
-using WebReports.Api.Render.Html;
 using WebReports.Api.Execute;
-using types;
 using System.Text.RegularExpressions;
-using WebReports.Api.Extension;
 
 namespace WebReports.UI.Controls
 {

@@ -9,7 +9,6 @@ using WebReports.Api;
 using WebReports.Api.Reports;
 using WebReports.UI;
 using WebReports.UI.Controls;
-using WebReports.UI.Handlers;
 
 namespace WebReports.UI.Controls
 {

@@ -6,7 +6,6 @@ namespace WebReports.UI.Controls
     using System.Web;
 
     using WebReports.Api.Common;
-    using WebReports.Api.Formulas;
     using WebReports.Api.Reports;
     using WebReports.UI.Callbacks;
 

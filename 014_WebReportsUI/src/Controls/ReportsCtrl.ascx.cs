@@ -551,12 +551,12 @@ namespace WebReports.UI.Controls
         }
         
         [AjaxMethod]
-        public static Api.Execute.ExecuteStatusData GetJobStatus(int hostIdx, string jobId)
+        public static WebReports.Api.Execute.ExecuteStatusData GetJobStatus(int hostIdx, string jobId)
         {
             ReportScheduler scheduler = new ReportScheduler(SessionVar.GetPageInfo(), false);
-            Api.Execute.ExecuteStatusData executeStatus = scheduler.GetJobStatus(hostIdx, new Guid(jobId));
+            WebReports.Api.Execute.ExecuteStatusData executeStatus = scheduler.GetJobStatus(hostIdx, new Guid(jobId));
 
-            Api.Execute.ExecutionPhase executionPhase = executeStatus.phase;
+            WebReports.Api.Execute.ExecutionPhase executionPhase = executeStatus.phase;
             logger.DebugFormat("JobStatus for {0} Phase:{1} IsExecuting:{2}", jobId, Enum.GetName(executionPhase.GetType(), executionPhase), executeStatus.isExecuting);
 
             return executeStatus;

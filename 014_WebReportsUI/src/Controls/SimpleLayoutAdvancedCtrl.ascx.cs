@@ -9,10 +9,8 @@ namespace WebReports.UI.Controls
     using WebReports.Ajax;
     using WebReports.Api;
     using WebReports.Api.Common;
-    using WebReports.Api.Models;
     using WebReports.Api.ReportBuild;
     using WebReports.Api.Reports;
-    using WebReports.Api.Theme;
     using WebReports.UI.Client;
 
     public partial class SimpleLayoutAdvancedCtrl : UserControl

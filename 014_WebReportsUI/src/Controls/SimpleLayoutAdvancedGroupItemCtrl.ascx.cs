@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
-using WebReports.Api.Theme;
 using WebReports.Ajax;
 using WebReports.UI;
 

@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
 using WebReports.Api.Reports;
-using WebReports.Api.Theme;
 using WebReports.Ajax;
 using WebReports.UI.Client;
 

@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 
 using WebReports.Api.Common;
 using WebReports.Api.Data;
-using WebReports.Api.Theme;
 using WebReports.Ajax;
 
 namespace WebReports.UI.Controls {

@@ -134,6 +134,6 @@ namespace WebReports.Api.Reports
 
     public partial class CellAggFunction
     {
-        public enum AggMethod { None = 0, Sum = 1, Count = 2, Avg = 3, Min = 4, Max = 5, CountDistinct = 6, ExTextConcat = 7 }
+        public enum AggMethod { None = 0, Sum = 1, Count = 2, Avg = 3, Min = 4, Max = 5, CountDistinct = 6, ExTextConcat = 7, Variance = 8, StandardDeviation = 9, Median = 10, Mode = 11, Average = Avg, Minimum = Min, Maximum = Max, DistinctCount = CountDistinct }
     }
 }

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+
+namespace WebReports.UI.Controls
+{
+    /// <summary>A crosstab preview for the designer: the grid's html, or only the flag that it is too big to show.</summary>
+    public class CrossTabPreviewCallbackPackage
+    {
+        public string gridString;
+        public bool isPreviewTooBig;
+
+        public CrossTabPreviewCallbackPackage() { }
+        public CrossTabPreviewCallbackPackage(string gridString) { this.gridString = gridString; }
+    }
+
+    /// <summary>What a formula filter compares as (its data type) and whether its formula turns into SQL.</summary>
+    public class FormulaFilterInfo
+    {
+        public int dataType;
+        public bool canTranslateToSql;
+
+        public FormulaFilterInfo(int dataType, bool canTranslateToSql)
+        {
+            this.dataType = dataType;
+            this.canTranslateToSql = canTranslateToSql;
+        }
+    }
+
+    /// <summary>A dashboard filter's metadata from its items' runs, and its default values worked out.</summary>
+    public class DashboardInteractiveFilterInfo
+    {
+        public string[] MetaData;
+        public string[] DefaultValues;
+    }
+
+    /// <summary>A scheduled job asked to run now: where and when it was asked.</summary>
+    public class RunScheduledJobStatus
+    {
+        public int hostIdx;
+        public string jobId;
+        public DateTime requestSent;
+    }
+
+    /// <summary>An entry of a ListContentCtrl: a key, its text (or language key), help and attributes.</summary>
+    public abstract class ListItemElement
+    {
+        public string Key { get; set; }
+        public string Name { get; set; }
+        public string HelpKey { get; set; }
+        public bool Bold { get; set; }
+        public Dictionary<string, string> Attributes { get; } = new Dictionary<string, string>();
+    }
+
+    /// <summary>A group of a ListContentCtrl: its own items and groups under a heading.</summary>
+    public class ListGroupItem : ListItemElement
+    {
+        public string GroupContent { get; set; }
+        public List<ListItemElement> Items { get; } = new List<ListItemElement>();
+        public List<ListGroupItem> Groups { get; } = new List<ListGroupItem>();
+    }
+}

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using System.Xml.Serialization;
+
+namespace WebReports.Api.Common
+{
+    // A parameter as the designers and the parameter prompts show it: its prompt, the value shown and the
+    // value kept, and whether the report defines it.
+    public partial class Parameter
+    {
+        public Parameter(int dataType, string value, string id) : this(id)
+        {
+            DataType = (DataType)dataType;
+            Value = value;
+        }
+
+        [XmlIgnore] public bool Prompt { get; set; }
+        [XmlIgnore] public bool IsEnabled { get; set; } = true;
+        [XmlIgnore] public int DisplayDataType { get; set; }
+        [XmlIgnore] public string DisplayValue { get; set; }
+        [XmlIgnore] public string DropdownSqlStmt { get; set; }
+        [XmlIgnore] public bool HasDropdownData { get { return !string.IsNullOrEmpty(DropdownSqlStmt); } }
+        [XmlIgnore] public string StoredProcParams { get; set; }
+        [XmlIgnore] public List<string> DependencyList { get; set; } = new List<string>();
+        /// <summary>Defined by a report rather than the setup.</summary>
+        [XmlIgnore] public bool IsReportLevelParameter { get; set; }
+
+        /// <summary>The value as a report keeps it.</summary>
+        [XmlIgnore] public string SaveValue { get { return Value; } }
+
+        /// <summary>The value written the same in every culture (numbers with '.', dates as yyyy-MM-dd).</summary>
+        [XmlIgnore] public string CultureInvariantValue
+        {
+            get
+            {
+                double d;
+                if ((DataType == DataType.Numeric || DataType == DataType.Float || DataType == DataType.Decimal || DataType == DataType.Double)
+                    && double.TryParse(Value, NumberStyles.Any, CultureInfo.CurrentCulture, out d))
+                    return d.ToString(CultureInfo.InvariantCulture);
+                return Value;
+            }
+        }
+    }
+
+    public partial class ParameterCollection
+    {
+        /// <summary>Matches a parameter named in text as @Name@.</summary>
+        public static readonly Regex ParamRegex = new Regex(@"@([^@\s]+)@");
+
+        /// <summary>The value of the parameter with this id; null when there is none.</summary>
+        public string GetValue(string id)
+        {
+            var p = GetParameter(id);
+            return p == null ? null : p.Value;
+        }
+    }
+}

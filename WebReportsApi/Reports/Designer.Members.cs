@@ -1,0 +1,270 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using System.Web;
+using WebReports.Api.Common;
+
+namespace WebReports.Api.Reports
+{
+    public enum ObjectAffinity { IsTransient = 0, IsNotTransient = 1 }
+
+    public partial class Entity
+    {
+        /// <summary>A data object made for one report (a clone or a report's SQL) rather than one the setup lists.</summary>
+        [System.Xml.Serialization.XmlIgnore] public ObjectAffinity Affinity { get; set; }
+
+        /// <summary>The column of this name (or alias), null when the data object has none.</summary>
+        public EntityColumn GetColumn(string name)
+        {
+            return Columns.FirstOrDefault(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase))
+                ?? Columns.FirstOrDefault(c => string.Equals(c.ActualName, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public EntityColumn GetColumn(int index) { return index >= 0 && index < Columns.Count ? Columns[index] : null; }
+    }
+
+    public partial class EntityColumn
+    {
+        /// <summary>The column's data type as the filters and formats number it.</summary>
+        public int FormatDataType { get { return (int)DataTypeEnum; } }
+    }
+
+    public partial class EntityObjectManager
+    {
+        /// <summary>The column a field (Entity.Column) names; null when its data object or column is unknown (or throws when asked).</summary>
+        public EntityColumn GetColumn(string field, bool throwIfMissing)
+        {
+            var column = FindColumn(this, field);
+            if (column == null && throwIfMissing) throw new WrUserMessage("ColumnNotFound", field);
+            return column;
+        }
+
+        internal static EntityColumn FindColumn(IEnumerable<Entity> entities, string field)
+        {
+            field = (field ?? "").Trim().TrimStart('[', '{').TrimEnd(']', '}');
+            int dot = field.IndexOf('.');
+            if (dot <= 0) return null;
+            string name = field.Substring(0, dot), column = field.Substring(dot + 1);
+            var entity = entities.FirstOrDefault(e => string.Equals(e.Name, name, StringComparison.OrdinalIgnoreCase) || string.Equals(e.Id, name, StringComparison.OrdinalIgnoreCase));
+            return entity == null ? null : entity.GetColumn(column);
+        }
+
+        /// <summary>The data object cloneName cloned from sourceName, made when there is none.</summary>
+        public Entity GetEntityClone(string cloneName, string sourceName, bool create)
+        {
+            var clone = GetEntity(cloneName);
+            if (clone != null || !create) return clone;
+            var source = GetEntity(sourceName, true, true);
+            clone = source.Clone();
+            clone.Id = clone.Name = cloneName;
+            clone.ClonedFrom = source.Name;
+            Add(clone);
+            return clone;
+        }
+
+        public void RemoveAllByName(string name)
+        {
+            RemoveAll(e => string.Equals(e.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+
+    /// <summary>The columns of a report's data objects, found by field (Entity.Column).</summary>
+    public partial class ReportEntityColumns
+    {
+        readonly ReportEntityCollection entities;
+        public ReportEntityColumns(ReportEntityCollection entities) { this.entities = entities; }
+
+        public EntityColumn GetColumn(string field) { return EntityObjectManager.FindColumn(entities, field); }
+        public EntityColumn GetColumn(string field, object scope) { return GetColumn(field); }
+        public int Length { get { return entities.Sum(e => e.Columns.Count); } }
+    }
+
+    public partial class ReportEntityCollection
+    {
+        public ReportEntityColumns EntityColumns { get { return new ReportEntityColumns(this); } }
+
+        public Entity GetEntity(string name, bool throwIfMissing, bool byDbName)
+        {
+            var e = GetEntity(name) ?? (byDbName ? this.FirstOrDefault(x => string.Equals(x.DbName, name, StringComparison.OrdinalIgnoreCase)) : null);
+            if (e == null && throwIfMissing) throw new WrUserMessage("ReportCategoryNotFound", name);
+            return e;
+        }
+    }
+
+    public partial class Filter
+    {
+        static int lastId;
+        public int Id { get; set; } = Interlocked.Increment(ref lastId);
+        /// <summary>The field as the data source names it, for filters a host passes in.</summary>
+        public string DbName { get { return FilterText; } set { FilterText = value; } }
+        public int ReportFilterIndex { get; set; } = -1;
+        public int ParentReportIndex { get; set; } = -1;
+
+        /// <summary>The filter's formula (text after '='), for formula filters.</summary>
+        public CellFormula Formula { get { return IsFormula ? new CellFormula(FilterText.Substring(1)) : null; } }
+
+        /// <summary>The data type a formula filter compares as: numeric when the formula is arithmetic, else text.</summary>
+        public int GetFormulaDataType()
+        {
+            var text = FilterText ?? "";
+            return text.IndexOfAny(new[] { '+', '-', '*', '/' }) >= 0 || text.IndexOf("SUM(", StringComparison.OrdinalIgnoreCase) >= 0 ? (int)WebReports.Api.DataType.Numeric : (int)WebReports.Api.DataType.String;
+        }
+    }
+
+    public partial class ReportFilterCollection
+    {
+        public ReportFilterCollection() { }
+        public ReportFilterCollection(PageInfo pageInfo) { }
+
+        /// <summary>Some filter asks the user for its value.</summary>
+        public bool Prompt { get { return this.Any(f => f.Prompt); } }
+    }
+
+    public partial class SerializableFilter
+    {
+        public SerializableFilter() { }
+
+        public SerializableFilter(Filter filter)
+        {
+            Name = FilterText = filter.FilterText;
+            Operator = filter.Operator;
+            PromptFlag = filter.Prompt;
+            AndFlag = filter.AndFlag;
+            GroupWithNextFlag = filter.GroupWithNext;
+            GroupStartCnt = filter.GroupStartCnt;
+            GroupEndCnt = filter.GroupEndCnt;
+            Title = filter.Title;
+            Values = new List<string>(filter.Values);
+        }
+
+        public string Name { get; set; }
+    }
+
+    /// <summary>A value of a data type, as stored (invariant) and as shown (in the session's culture).</summary>
+    public partial class DataValue
+    {
+        readonly PageInfo pageInfo;
+        readonly int dataType;
+
+        public DataValue() { }
+        public DataValue(PageInfo pageInfo, int dataType) { this.pageInfo = pageInfo; this.dataType = dataType; }
+
+        CultureInfo Culture { get { return pageInfo == null ? CultureInfo.CurrentCulture : pageInfo.CultureInfo; } }
+        bool IsNumber { get { var t = (WebReports.Api.DataType)dataType; return t == WebReports.Api.DataType.Integer || t == WebReports.Api.DataType.Numeric || t == WebReports.Api.DataType.Float || t == WebReports.Api.DataType.Decimal || t == WebReports.Api.DataType.Int64 || t == WebReports.Api.DataType.Double || t == WebReports.Api.DataType.Currency; } }
+
+        public string FormattedDataValue
+        {
+            get
+            {
+                double d;
+                return IsNumber && double.TryParse(Value, NumberStyles.Any, CultureInfo.InvariantCulture, out d) ? d.ToString(Culture) : Value;
+            }
+            set
+            {
+                double d;
+                Value = IsNumber && double.TryParse(value, NumberStyles.Any, Culture, out d) ? d.ToString(CultureInfo.InvariantCulture) : value;
+            }
+        }
+
+        public string StoredValue(bool quoted)
+        {
+            return quoted ? "'" + (Value ?? "").Replace("'", "''") + "'" : Value;
+        }
+    }
+
+    public partial class Sort
+    {
+        public string Title { get; set; }
+        public bool IsFormula { get { return SortText != null && SortText.StartsWith("="); } }
+        public string[] EntityNames { get { return IsFormula || SortText == null ? new string[0] : new[] { SortText.Split('.')[0] }; } }
+    }
+
+    public partial class ReportCrossTab
+    {
+        public List<ReportCrossTabHeader> RowHeaders { get; set; } = new List<ReportCrossTabHeader>();
+        public List<ReportCrossTabHeader> ColumnHeaders { get; set; } = new List<ReportCrossTabHeader>();
+        public List<ReportCrossTabTabulation> Tabulations { get; set; } = new List<ReportCrossTabTabulation>();
+    }
+
+    public partial class ReportCrossTabHeader
+    {
+        public string Text { get; set; }
+        public ReportCrossTab.TotalPlacement TotalPlacement { get; set; }
+        public CrossTabSortMethod SortMethod { get; set; }
+    }
+}
+
+namespace WebReports.Api.Common
+{
+    using WebReports.Api.Reports;
+
+    public partial class General
+    {
+        /// <summary>General-format numbers show the setup's decimal places.</summary>
+        public bool ApplyGeneralFormatDecimalPlaces { get; set; }
+        /// <summary>Saved reports tell the scheduler (its jobs and caches follow the report).</summary>
+        public bool IsReportSchedulingActive { get; set; }
+        /// <summary>The new-report wizard saves when it finishes (else the report stays in the session until saved).</summary>
+        public bool IsSaveOnFinish { get; set; } = true;
+    }
+
+    public partial class SetupData
+    {
+        public bool IsUseCacheReportingActive { get { return General.IsReportSchedulingActive; } }
+    }
+
+    public partial class PageInfo
+    {
+        /// <summary>The culture of the session's language (invariant when it names none).</summary>
+        public CultureInfo CultureInfo
+        {
+            get
+            {
+                try { return CultureInfo.GetCultureInfo(LanguageDict == null ? LanguageDictionary.DefaultLanguage : LanguageDict.Language); }
+                catch (CultureNotFoundException) { return CultureInfo.InvariantCulture; }
+            }
+        }
+
+        /// <summary>Loads the language text when the session has none yet.</summary>
+        public void LoadLanguageDict()
+        {
+            if (LanguageDict == null)
+                LanguageDict = new LanguageDictionary(null, HttpContext.Current);
+        }
+    }
+
+    public static partial class Utilities
+    {
+        static int guidInt;
+        /// <summary>A number unique in this process.</summary>
+        public static int GetGuidInt() { return Interlocked.Increment(ref guidInt); }
+
+        /// <summary>The data object part of a field (Entity.Column).</summary>
+        public static string GetEntityName(string field)
+        {
+            field = (field ?? "").Trim().TrimStart('[', '{');
+            int dot = field.IndexOf('.');
+            return dot < 0 ? field : field.Substring(0, dot);
+        }
+
+        /// <summary>The client's name of an export type (html, pdf, excel, rtf, csv, json).</summary>
+        public static string GetExportTypeText(wrExportType type)
+        {
+            return type.ToString().ToLowerInvariant();
+        }
+
+        public static wrExportType GetExportType(string text)
+        {
+            wrExportType type;
+            return Enum.TryParse(text, true, out type) ? type : wrExportType.Html;
+        }
+    }
+
+    public partial class HtmTableCell
+    {
+        /// <summary>Turns the cell's text from html (entities) to plain text.</summary>
+        public void DecodeText() { Text = HttpUtility.HtmlDecode(Text); }
+    }
+}

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using WebReports.Api.Common;
+
+namespace WebReports.Api.Widgets
+{
+    /// <summary>The client's copy of a widget: its id, kind and settings (JSON).</summary>
+    public partial class WidgetParcel
+    {
+        public int Id;
+        public string Name;
+        public string JavascriptClassName;
+        public string Settings;
+    }
+
+    /// <summary>A widget a report shows in a cell (a chart, a gauge, a map), with its settings.</summary>
+    public partial class Widget
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string JavascriptClassName { get; set; }
+        public string Settings { get; set; }
+
+        public WidgetParcel GetWidgetParcel(bool forDesign, object context, bool forExecution)
+        {
+            return new WidgetParcel { Id = Id, Name = Name, JavascriptClassName = JavascriptClassName, Settings = Settings };
+        }
+
+        public static WidgetParcel LoadWidgetParcelFromJson(PageInfo pageInfo, string json)
+        {
+            return JsonConvert.DeserializeObject<WidgetParcel>(json);
+        }
+    }
+
+    public partial class ReportWidgetCollection : List<Widget>
+    {
+        public Widget GetById(int id) { return this.FirstOrDefault(w => w.Id == id); }
+
+        public static ReportWidgetCollection LoadFromParcels(WidgetParcel[] parcels, PageInfo pageInfo)
+        {
+            var widgets = new ReportWidgetCollection();
+            widgets.AddRange(parcels.Select(p => new Widget { Id = p.Id, Name = p.Name, JavascriptClassName = p.JavascriptClassName, Settings = p.Settings }));
+            return widgets;
+        }
+    }
+}
