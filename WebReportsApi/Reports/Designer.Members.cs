@@ -97,8 +97,6 @@ namespace WebReports.Api.Reports
     {
         static int lastId;
         public int Id { get; set; } = Interlocked.Increment(ref lastId);
-        /// <summary>The field as the data source names it, for filters a host passes in.</summary>
-        public string DbName { get { return FilterText; } set { FilterText = value; } }
         public int ReportFilterIndex { get; set; } = -1;
         public int ParentReportIndex { get; set; } = -1;
 
@@ -148,7 +146,6 @@ namespace WebReports.Api.Reports
         readonly PageInfo pageInfo;
         readonly int dataType;
 
-        public DataValue() { }
         public DataValue(PageInfo pageInfo, int dataType) { this.pageInfo = pageInfo; this.dataType = dataType; }
 
         CultureInfo Culture { get { return pageInfo == null ? CultureInfo.CurrentCulture : pageInfo.CultureInfo; } }

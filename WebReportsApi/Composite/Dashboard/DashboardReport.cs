@@ -140,3 +140,28 @@ namespace WebReports.Api.Composite.Dashboard
         }
     }
 }
+
+namespace WebReports.Api.Composite.Dashboard
+{
+    // The values the web service sets on a dashboard's report tile.
+    public partial class DashboardAdvancedReportItem
+    {
+        /// <summary>Sets the operator and values the tile gives the report's filter on filterName, adding the value when there is none.</summary>
+        public void SetFilterValue(string filterName, wrFilterOperator op, List<string> values, PageInfo pageInfo)
+        {
+            FilterValue filter = FilterValues.Find(f => f.DisplayName == filterName);
+            if (filter == null)
+                FilterValues.Add(filter = new FilterValue(pageInfo) { DisplayName = filterName });
+            filter.Operator = op;
+            filter.Values = values.Select(v => new FilterValueItem { Value = v }).ToList();
+        }
+
+        public void SetParameterValue(string parameterName, string value)
+        {
+            ParameterValue parameter = ParameterValues.Find(p => p.Name == parameterName);
+            if (parameter == null)
+                ParameterValues.Add(parameter = new ParameterValue { Name = parameterName });
+            parameter.Value = value;
+        }
+    }
+}
