@@ -19,15 +19,10 @@ namespace WebReports.Api.Common
         [XmlIgnore] public bool IsEnabled { get; set; } = true;
         [XmlIgnore] public int DisplayDataType { get; set; }
         [XmlIgnore] public string DisplayValue { get; set; }
-        [XmlIgnore] public string DropdownSqlStmt { get; set; }
         [XmlIgnore] public bool HasDropdownData { get { return !string.IsNullOrEmpty(DropdownSqlStmt); } }
-        [XmlIgnore] public string StoredProcParams { get; set; }
         [XmlIgnore] public List<string> DependencyList { get; set; } = new List<string>();
         /// <summary>Defined by a report rather than the setup.</summary>
         [XmlIgnore] public bool IsReportLevelParameter { get; set; }
-
-        /// <summary>The value as a report keeps it.</summary>
-        [XmlIgnore] public string SaveValue { get { return Value; } }
 
         /// <summary>The value written the same in every culture (numbers with '.', dates as yyyy-MM-dd).</summary>
         [XmlIgnore] public string CultureInvariantValue

@@ -51,19 +51,6 @@ namespace WebReports.Api.Reports
             return entity == null ? null : entity.GetColumn(column);
         }
 
-        /// <summary>The data object cloneName cloned from sourceName, made when there is none.</summary>
-        public Entity GetEntityClone(string cloneName, string sourceName, bool create)
-        {
-            var clone = GetEntity(cloneName);
-            if (clone != null || !create) return clone;
-            var source = GetEntity(sourceName, true, true);
-            clone = source.Clone();
-            clone.Id = clone.Name = cloneName;
-            clone.ClonedFrom = source.Name;
-            Add(clone);
-            return clone;
-        }
-
         public void RemoveAllByName(string name)
         {
             RemoveAll(e => string.Equals(e.Name, name, StringComparison.OrdinalIgnoreCase));
@@ -143,13 +130,9 @@ namespace WebReports.Api.Reports
     /// <summary>A value of a data type, as stored (invariant) and as shown (in the session's culture).</summary>
     public partial class DataValue
     {
-        readonly PageInfo pageInfo;
-        readonly int dataType;
-
-        public DataValue(PageInfo pageInfo, int dataType) { this.pageInfo = pageInfo; this.dataType = dataType; }
-
         CultureInfo Culture { get { return pageInfo == null ? CultureInfo.CurrentCulture : pageInfo.CultureInfo; } }
-        bool IsNumber { get { var t = (WebReports.Api.DataType)dataType; return t == WebReports.Api.DataType.Integer || t == WebReports.Api.DataType.Numeric || t == WebReports.Api.DataType.Float || t == WebReports.Api.DataType.Decimal || t == WebReports.Api.DataType.Int64 || t == WebReports.Api.DataType.Double || t == WebReports.Api.DataType.Currency; } }
+        /// <summary>Numbers show in the session's culture; other values as they are.</summary>
+        bool IsNumber { get { double d; return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d); } }
 
         public string FormattedDataValue
         {
@@ -161,7 +144,7 @@ namespace WebReports.Api.Reports
             set
             {
                 double d;
-                Value = IsNumber && double.TryParse(value, NumberStyles.Any, Culture, out d) ? d.ToString(CultureInfo.InvariantCulture) : value;
+                Value = double.TryParse(value, NumberStyles.Float, Culture, out d) ? d.ToString(CultureInfo.InvariantCulture) : value;
             }
         }
 
@@ -199,37 +182,14 @@ namespace WebReports.Api.Common
 
     public partial class General
     {
-        /// <summary>General-format numbers show the setup's decimal places.</summary>
-        public bool ApplyGeneralFormatDecimalPlaces { get; set; }
         /// <summary>Saved reports tell the scheduler (its jobs and caches follow the report).</summary>
         public bool IsReportSchedulingActive { get; set; }
-        /// <summary>The new-report wizard saves when it finishes (else the report stays in the session until saved).</summary>
-        public bool IsSaveOnFinish { get; set; } = true;
+
     }
 
     public partial class SetupData
     {
         public bool IsUseCacheReportingActive { get { return General.IsReportSchedulingActive; } }
-    }
-
-    public partial class PageInfo
-    {
-        /// <summary>The culture of the session's language (invariant when it names none).</summary>
-        public CultureInfo CultureInfo
-        {
-            get
-            {
-                try { return CultureInfo.GetCultureInfo(LanguageDict == null ? LanguageDictionary.DefaultLanguage : LanguageDict.Language); }
-                catch (CultureNotFoundException) { return CultureInfo.InvariantCulture; }
-            }
-        }
-
-        /// <summary>Loads the language text when the session has none yet.</summary>
-        public void LoadLanguageDict()
-        {
-            if (LanguageDict == null)
-                LanguageDict = new LanguageDictionary(null, HttpContext.Current);
-        }
     }
 
     public static partial class Utilities
