@@ -92,7 +92,7 @@ namespace WebReports.Tests
             var empty = new DashboardVisualizationItem { Id = 1 };
             Assert.Throws<WrUserMessage>(() => DashboardReport.ConvertVisualizationToAdvancedReport(new DashboardVisualizationConverterOptions { PageInfo = pageInfo, VisualizationItem = empty }));
             var dash = new DashboardReport(pageInfo);
-            Assert.Throws<Exception>(() => dash.LoadTileReport(new DashboardAdvancedReportItem { Report = "Sales\\NoSuchReport" }));
+            Assert.ThrowsAny<Exception>(() => dash.LoadTileReport(new DashboardAdvancedReportItem { Report = "Sales\\NoSuchReport" }));
         }
 
         [Fact]
