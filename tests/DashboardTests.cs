@@ -11,6 +11,8 @@ using WebReports.Api.Composite.Dashboard;
 using WebReports.Api.Data;
 using WebReports.Api.Execute;
 using WebReports.Api.Maps;
+using WebReports.Api.Widgets;
+using WebReports.Api.Charts;
 using WebReports.Api.ExpressView;
 using WebReports.Api.Reports;
 using Xunit;
@@ -181,6 +183,28 @@ namespace WebReports.Tests
                 Assert.Equal(1L, cmd.ExecuteScalar());
             }
             Assert.Equal(new[] { "Ohio" }, GoogleMap.GetPolygons(new System.Collections.Generic.List<string> { "Ohio" }, pageInfo.SetupData.MapCachePath).Missing);
+        }
+    
+        [Fact]
+        public void ChartGaugeAndMapGetTheirDataFromTheReport()
+        {
+            var pageInfo = Setup();
+            var report = (Report)pageInfo.ReportObjectFactory.LoadFromRepository("Sales\\Orders");
+            report.Filters.Add(new Filter(pageInfo, "Orders.amount") { Operator = wrFilterOperator.GreaterThan, DataType = (int)wrDataType.Decimal, Values = { "3" } });
+            var chart = new FusionChart { Id = 1, Name = "Chart", Type = ChartType.PIE_2D, LabelField = "Customers.region", DataSortType = ChartDataSortType.DataValues, DataSortDirection = ChartDataSortDirection.Descending,
+                ValueFields = { new WidgetValueField { Field = "Orders.amount", SeriesName = "Sales" }, new WidgetValueField { Field = "Orders.id", Agg = CellAggFunction.AggMethod.Count } } };
+            report.Widgets.Add(chart);
+            var data = (ChartWidgetDataParcel)report.Widgets.GetById(1).GetWidgetParcel(false, report).data;
+            Assert.Equal(new[] { "East", "North", "South" }, data.categories);
+            Assert.Equal(new decimal?[] { 99.99m, 70.50m, 5.25m }, data.series[0].data);
+            Assert.Equal(new decimal?[] { 1, 3, 1 }, data.series[1].data);
+
+            var gauge = (GaugeWidgetDataParcel)new GaugeWidget { Value = { Field = "Orders.amount", Agg = CellAggFunction.AggMethod.Maximum }, Max = 200 }.GetData(pageInfo, report);
+            Assert.Equal(new decimal?[] { 99.99m }, new[] { gauge.value });
+            var map = (MapWidgetDataParcel)new MapWidget { LocationField = "Customers.region", Value = { Field = "Orders.amount", Agg = CellAggFunction.AggMethod.Average } }.GetData(pageInfo, report);
+            Assert.Equal("North=23.5", string.Join(";", map.locations.Where(l => l.name == "North").Select(l => l.name + "=" + l.value.Value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture))));
+            // a field that is not DataObject.Column is the report mistake the run reports
+            Assert.Throws<WrUserMessage>(() => new GaugeWidget { Value = { Field = "amount" } }.GetData(pageInfo, report));
         }
     }
 }

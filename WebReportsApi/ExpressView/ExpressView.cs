@@ -152,7 +152,7 @@ namespace WebReports.Api.ExpressView
         {
             return expressView.Columns.Select(c => c.AggType == CellAggFunction.AggMethod.None || c.ColumnText.StartsWith("=")
                 ? new Cell { Type = CellType.Text, Text = "" }
-                : new Cell { Type = CellType.Data, Text = c.ColumnText, SumFlag = true, AggFunction = c.AggType == CellAggFunction.AggMethod.CountDistinct ? "Count" : c.AggType.ToString() }).ToList();
+                : new Cell { Type = CellType.Data, Text = c.ColumnText, SumFlag = true, AggFunction = CellAggFunction.FunctionName(c.AggType) ?? "Sum" }).ToList();
         }
     }
 }

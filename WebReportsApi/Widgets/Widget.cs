@@ -22,9 +22,10 @@ namespace WebReports.Api.Widgets
         public string JavascriptClassName { get; set; }
         public string Settings { get; set; }
 
-        public WidgetParcel GetWidgetParcel(bool forDesign, object context, bool forExecution)
+        public WidgetParcel GetWidgetParcel(bool forDesign, object context, bool forExecution = false)
         {
-            return new WidgetParcel { Id = Id, Name = Name, JavascriptClassName = JavascriptClassName, Settings = Settings };
+            var report = context as Reports.Report;
+            return new WidgetParcel { Id = Id, Name = Name, JavascriptClassName = JavascriptClassName, Settings = Settings, data = report == null ? null : GetData(report.PageInfo, report) };
         }
 
         public static WidgetParcel LoadWidgetParcelFromJson(PageInfo pageInfo, string json)

@@ -107,7 +107,7 @@ namespace WebReports.Api.Composite.Dashboard
                 header.Cells.Add(new Cell { Type = CellType.Text, Text = value.SeriesName ?? value.FieldText });
                 body.Cells.Add(value.IsAggFormula || value.FieldText.StartsWith("=")
                     ? new Cell { Type = CellType.Formula, Text = value.FieldText.TrimStart('=') }
-                    : new Cell { Type = CellType.Data, Text = value.FieldText, SumFlag = true, AggFunction = agg == CellAggFunction.AggMethod.CountDistinct ? "Count" : agg.ToString() });
+                    : new Cell { Type = CellType.Data, Text = value.FieldText, SumFlag = true, AggFunction = CellAggFunction.FunctionName(agg) ?? "Sum" });
             }
             report.Rows.Add(header);
             report.Rows.Add(new Row { SectionType = "Detail", SuppressFlag = true, Cells = labels.Select(l => new Cell { Type = CellType.Data, Text = l.FieldText }).ToList() });
