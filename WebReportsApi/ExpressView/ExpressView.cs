@@ -71,7 +71,8 @@ namespace WebReports.Api.ExpressView
             {
                 Columns = Columns, GroupByFields = GroupByFields, Sorts = Sorts, ColumnHeaderLabels = ColumnHeaderLabels, IncludeDetailRows = IncludeDetailRows,
                 Chart = Chart, AllFilters = AllFilters, AnyFilters = AnyFilters, ExportSettings = ExportSettings,
-                Formatting = Formatting, DataFormatting = DataFormatting, TopNFilter = TopNFilter, UseTopN = UseTopN
+                Formatting = Formatting, DataFormatting = DataFormatting, TopNFilter = TopNFilter, UseTopN = UseTopN,
+                SingleCategoryId = SingleCategoryId, ApiReportOptions = ApiReportOptions, CustomEntitiesXml = CustomEntitiesXml, CustomJoinsXml = CustomJoinsXml
             })));
             return e;
         }
@@ -94,6 +95,10 @@ namespace WebReports.Api.ExpressView
             DataFormatting = s.DataFormatting ?? new ExpressViewDataFormatting();
             TopNFilter = s.TopNFilter ?? new ExpressViewTopNFilter();
             UseTopN = s.UseTopN;
+            SingleCategoryId = s.SingleCategoryId;
+            ApiReportOptions = s.ApiReportOptions;
+            CustomEntitiesXml = s.CustomEntitiesXml;
+            CustomJoinsXml = s.CustomJoinsXml;
         }
 
         class Stored
@@ -110,6 +115,8 @@ namespace WebReports.Api.ExpressView
             public ExpressViewDataFormatting DataFormatting;
             public ExpressViewTopNFilter TopNFilter;
             public bool UseTopN;
+            public string SingleCategoryId, CustomEntitiesXml, CustomJoinsXml;
+            public Common.wrApiReportOptions ApiReportOptions;
         }
     }
 

@@ -7,8 +7,8 @@ using WebReports.Api.Common;
 
 namespace WebReports.Api.Reports
 {
-    public enum FilterableType { Yes = 0, Partial = 1, NotFilterable = 2, No = NotFilterable, AllowAll = Yes, NotAllowed = NotFilterable, DynamicOnly = 3, StaticOnly = 4, NotSet = 5, None = NotSet }
-    public enum ConditionalBoolean { Inherit = 0, True = 1, False = 2, NotSet = Inherit, Conditional = 3 }
+    public enum FilterableType { Yes = 0, Partial = 1, NotFilterable = 2, No = NotFilterable, AllowAll = Yes, NotAllowed = NotFilterable, DynamicOnly = 3, StaticOnly = 4, NotSet = 5, None = NotSet, NotAllowedToFilter = NotFilterable }
+    public enum ConditionalBoolean { Inherit = 0, True = 1, False = 2, NotSet = Inherit, Conditional = 3, NotAllowedToSort = False }
     public enum EntityColumnSource { Physical = 0, Calculated = 1, UserDefinedSQL = 2, ColumnData = 3, Lanvalin = 4, NonPersisted = 5 }
     public enum JoinExpressionType { Undefined = 0, InnerJoin = 1, Value = 2, Literal = 3, Expression = 4, SubQuery = 5 }
 

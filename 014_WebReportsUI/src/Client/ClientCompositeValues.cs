@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.Composite;
+using WebReports.Api.Reports;
 
 namespace WebReports.UI.Client
 {
@@ -38,7 +39,7 @@ namespace WebReports.UI.Client
 			foreach (FilterValueItem item in filter.Values)
 			{
 				// Formulas have no column to take the data type from
-				DataValue dataValue = new DataValue(pageInfo, Name[0] == '=' ? wrDataType.String : pageInfo.SetupData.Entities.GetColumn(Name, false).FormatDataType);
+				DataValue dataValue = new DataValue(pageInfo, Name[0] == '=' ? (int)wrDataType.String : pageInfo.SetupData.Entities.GetColumn(Name, false).FormatDataType);
 				// A null value is sent as an empty string.
 				dataValue.Value = item.Value == null ? "" : item.Value;
 				Values.Add(dataValue.GetCultureInvariantValue(dataValue.Value));

@@ -1,8 +1,5 @@
-using WebReports.Api.Auth;
 using WebReports.Api.Common;
 using WebReports.Api.Composite.Dashboard;
-using WebReports.Api.Jobs;
-using WebReports.Api.Jobs.Profiles;
 
 namespace WebReports.UI.Client
 {

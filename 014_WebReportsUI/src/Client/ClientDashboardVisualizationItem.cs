@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using WebReports.Api.Auth;
 using WebReports.Api.Charts;
 using WebReports.Api.Common;
 using WebReports.Api.Composite.Dashboard;
-using WebReports.Api.Jobs;
-using WebReports.Api.Jobs.Profiles;
 using WebReports.Api.Reports;
 using WebReports.Api.Theme;
 

@@ -3,8 +3,6 @@ using System.Web;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
 using WebReports.Api.ExpressView;
-using WebReports.Api.Sql;
-using WebReports.Api.Exceptions;
 
 namespace WebReports.UI.Client
 {

@@ -1,7 +1,6 @@
 using System.Web;
 using System.Xml.Serialization;
 using WebReports.Api.Common;
-using WebReports.Api.Exceptions;
 using WebReports.Api.Reports;
 using WebReports.Api.ExpressView;
 

@@ -238,3 +238,16 @@ namespace WebReports.Api.Composite.Dashboard
         }
     }
 }
+
+namespace WebReports.Api.Composite.Dashboard
+{
+    /// <summary>A field a dashboard filter tile can filter on.</summary>
+    public partial class DashboardDataField
+    {
+        public string FieldName { get; set; }
+        public string EntityName { get; set; }
+        public string EntityId { get; set; }
+        public int DataType { get; set; }
+        public bool IsCustomColumn { get; set; }
+    }
+}
