@@ -18,10 +18,13 @@ namespace WebReports.Api.ReportBuild
         readonly PageInfo pageInfo;
         readonly Report report;
 
-        public ExpressReportBuilder(PageInfo pageInfo)
+        public ExpressReportBuilder(PageInfo pageInfo) : this(pageInfo, pageInfo.Report) { }
+
+        /// <summary>A builder over another report than the page's (a stored theme's).</summary>
+        public ExpressReportBuilder(PageInfo pageInfo, Report report)
         {
             this.pageInfo = pageInfo;
-            report = pageInfo.Report;
+            this.report = report;
         }
 
         Row RowOf(string role, string group = null)

@@ -33,6 +33,9 @@ namespace WebReports.Api.Reports
         public int BorderBottomWidth { get; set; }
         public int BorderLeftWidth { get; set; }
         public int BorderRightWidth { get; set; }
+
+        /// <summary>Takes every setting of another style.</summary>
+        public void CloneStyle(CellStyle other) { if (other != null) DesignXmlIo.Read(DesignXmlIo.Write(new XElement("s"), other), this); }
     }
 
     /// <summary>Aggregate a total cell shows over its group's rows.</summary>

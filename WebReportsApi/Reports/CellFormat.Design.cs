@@ -46,6 +46,9 @@ namespace WebReports.Api.Reports
             return f;
         }
 
+        /// <summary>Takes every setting of another format.</summary>
+        public void CloneFormat(CellFormat other) { if (other != null) DesignXmlIo.Read(DesignXmlIo.Write(new System.Xml.Linq.XElement("f"), other), this); }
+
         public static implicit operator string(CellFormat f) { return f == null ? null : f.NetFormat; }
         public static implicit operator CellFormat(string s) { return FromNetFormat(s); }
 

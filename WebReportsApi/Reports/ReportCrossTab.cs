@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Collections.Generic;
 using WebReports.Api.Common;
 
@@ -14,26 +16,112 @@ namespace WebReports.Api.Reports
     /// <summary>A row or column header of a crosstab and how its values are sorted.</summary>
     public partial class ReportCrossTabHeader
     {
+        public ReportCrossTabHeader() { }
+        public ReportCrossTabHeader(ReportCrossTab crossTab) { }
+
+        /// <summary>The field (or formula) whose values make the headers.</summary>
+        public Cell SourceCell { get; set; }
+        public Cell LabelCell { get; set; }
+        public Cell TotalCell { get; set; }
+        public wrSortDirection SortDirection { get; set; }
+
+        internal ReportCrossTabHeader CloneFor(ReportCrossTab crossTab)
+        {
+            return new ReportCrossTabHeader(crossTab) { SourceCell = CellCopy.Of(SourceCell), LabelCell = CellCopy.Of(LabelCell), TotalCell = CellCopy.Of(TotalCell),
+                TotalPlacement = TotalPlacement, SortMethod = SortMethod, SortDirection = SortDirection, Text = Text };
+        }
         public enum CrossTabSortMethod { None = 0, HeaderString = 1, HeaderNumber = 2, HeaderText = 3, TabularTotal = 4 }
     }
 
     /// <summary>A value a crosstab tabulates: its aggregate and whether it shows as a share of its row or column.</summary>
     public partial class ReportCrossTabTabulation
     {
-        public enum TabulationMethod { None = 0, Sum = 1, Average = 2, Count = 3, Min = 4, Max = 5, Avg = Average }
-        public enum TabulationValue { Aggregate = 0, TabulationPercentOfRow = 1, TabulationPercentOfColumn = 2, PercentageOfRow = TabulationPercentOfRow, PercentageOfColumn = TabulationPercentOfColumn }
+        public ReportCrossTabTabulation() { }
+        public ReportCrossTabTabulation(ReportCrossTab crossTab) { }
+
+        /// <summary>The field (or formula) tabulated.</summary>
+        public Cell SourceCell { get; set; }
+        public Cell LabelCell { get; set; }
+        public TabulationMethod Method { get; set; }
+        public TabulationValue Value { get; set; }
+
+        // The look of the tabulated values and of the labels, by the row and column header they total for (null: the plain values).
+        readonly Dictionary<Tuple<ReportCrossTabHeader, ReportCrossTabHeader>, Cell> tabStyles = new Dictionary<Tuple<ReportCrossTabHeader, ReportCrossTabHeader>, Cell>();
+        readonly Dictionary<object, Cell> labelStyles = new Dictionary<object, Cell>();
+        static readonly object plain = new object();
+
+        public Cell GetTabStyle(ReportCrossTabHeader row, ReportCrossTabHeader col)
+        {
+            Cell cell;
+            return tabStyles.TryGetValue(Tuple.Create(row, col), out cell) ? cell : null;
+        }
+
+        public void CreateTabStyle(ReportCrossTabHeader row, ReportCrossTabHeader col, Cell style) { tabStyles[Tuple.Create(row, col)] = style; }
+
+        public Cell GetLabelStyle(ReportCrossTabHeader header)
+        {
+            Cell cell;
+            return labelStyles.TryGetValue((object)header ?? plain, out cell) ? cell : null;
+        }
+
+        public void CreateLabelStyle(ReportCrossTabHeader header, Cell style) { labelStyles[(object)header ?? plain] = style; }
+
+        internal ReportCrossTabTabulation CloneFor(ReportCrossTab crossTab)
+        {
+            var copy = new ReportCrossTabTabulation(crossTab) { SourceCell = CellCopy.Of(SourceCell), LabelCell = CellCopy.Of(LabelCell), Method = Method, Value = Value };
+            foreach (var kv in tabStyles.Where(kv => kv.Key.Item1 == null && kv.Key.Item2 == null)) copy.tabStyles[kv.Key] = CellCopy.Of(kv.Value);
+            Cell label;
+            if (labelStyles.TryGetValue(plain, out label)) copy.labelStyles[plain] = CellCopy.Of(label);
+            return copy;
+        }
+        public enum TabulationMethod { None = 0, Sum = 1, Average = 2, Count = 3, Min = 4, Max = 5, Avg = Average, mcTallySUMA = Sum }
+        public enum TabulationValue { Aggregate = 0, TabulationPercentOfRow = 1, TabulationPercentOfColumn = 2, PercentageOfRow = TabulationPercentOfRow, PercentageOfColumn = TabulationPercentOfColumn, mcTotalCell = Aggregate }
     }
 }
 
 namespace WebReports.Api.Reports
 {
+    using System;
     using System.Linq;
 
     public partial class ReportCrossTab
     {
+        static int lastId;
+        public ReportCrossTab() { Id = System.Threading.Interlocked.Increment(ref lastId); }
+        /// <summary>A crosstab of a report whose cells are given (its id stays clear of theirs).</summary>
+        public ReportCrossTab(ReportCellCollection cells) : this() { }
+
         public int Id { get; set; }
+        public string Theme { get; set; } = "custom";
+        /// <summary>Column headers repeat on every page.</summary>
+        public bool HeaderPerPage { get; set; }
+        public RowHeaderPlacement RowPlacement { get; set; }
+
+        /// <summary>A copy of the crosstab with new cells, under a new id.</summary>
+        public ReportCrossTab Clone()
+        {
+            var copy = new ReportCrossTab { Theme = Theme, HeaderPerPage = HeaderPerPage, RowPlacement = RowPlacement };
+            copy.RowHeaders.AddRange(RowHeaders.Select(h => h.CloneFor(copy)));
+            copy.ColumnHeaders.AddRange(ColumnHeaders.Select(h => h.CloneFor(copy)));
+            copy.Tabulations.AddRange(Tabulations.Select(t => t.CloneFor(copy)));
+            return copy;
+        }
         /// <summary>Ids of the cells the crosstab lays out, and the kind of each.</summary>
         public Dictionary<int, CrossTabCellType> CellTypes { get; } = new Dictionary<int, CrossTabCellType>();
+    }
+
+    static class CellCopy
+    {
+        /// <summary>A new cell with the text, type, look and format of the given one (null for null).</summary>
+        public static Cell Of(Cell c)
+        {
+            if (c == null) return null;
+            var copy = new Cell { Type = c.Type, Text = c.Text, SumFlag = c.SumFlag, AggFunction = c.AggFunction, ColSpan = c.ColSpan, RowSpan = c.RowSpan };
+            copy.Style.CloneStyle(c.Style);
+            copy.Format.CloneFormat(c.Format);
+            copy.Conditionals = c.Conditionals;
+            return copy;
+        }
     }
 
     public partial class ReportCrossTabCollection : List<ReportCrossTab>

@@ -26,6 +26,10 @@ namespace WebReports.UI.Callbacks
         Metadata,
         Linked,
         ConditionalFormat,
-        FormulaEntities
+        FormulaEntities,
+        None,
+        Base,
+        FormulaEditor,
+        ConditionalWidgetUI
     }
 }

@@ -168,7 +168,7 @@ public abstract class BaseDesignCtrl: BaseCtrl
             }
             else
             {
-                reportObj = pageInfo.ReportObjectFactory.LoadFromRepository(reportName, udfData: udfData);
+                reportObj = pageInfo.ReportObjectFactory.LoadFromRepository(reportName, false, udfData);
             }
 
 			if (reportObj == null)

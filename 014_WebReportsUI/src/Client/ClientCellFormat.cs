@@ -2,6 +2,7 @@ using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
 using System.Text.RegularExpressions;
+using WebReports.Api.Theme;
 
 namespace WebReports.UI.Client
 {

@@ -2,6 +2,7 @@ using WebReports.Api.Common;
 using WebReports.Api.Reports;
 using System.Collections.Generic;
 using System.Linq;
+using WebReports.Api.Theme;
 
 namespace WebReports.UI.Client
 {

@@ -1,5 +1,6 @@
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
+using WebReports.Api.Theme;
 
 namespace WebReports.UI.Client
 {

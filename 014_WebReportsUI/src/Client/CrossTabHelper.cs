@@ -1,6 +1,7 @@
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
 using System.Collections.Generic;
+using WebReports.Api.CrossTab;
 
 namespace WebReports.UI.Client
 {

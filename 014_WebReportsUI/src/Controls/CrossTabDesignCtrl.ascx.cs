@@ -12,6 +12,8 @@ using WebReports.Api.Common;
 using WebReports.Api.Reports;
 using WebReports.UI.Client;
 using WebReports.UI.Callbacks;
+using WebReports.Api.CrossTab;
+using WebReports.Api.Theme;
 
 namespace WebReports.UI.Controls
 {

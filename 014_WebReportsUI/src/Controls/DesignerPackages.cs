@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace WebReports.UI.Controls
 {
@@ -41,21 +42,47 @@ namespace WebReports.UI.Controls
         public DateTime requestSent;
     }
 
-    /// <summary>An entry of a ListContentCtrl: a key, its text (or language key), help and attributes.</summary>
-    public abstract class ListItemElement
+    /// <summary>An entry of a ListContentCtrl (a div holding its content): a key, its text (or language key), help and attributes.</summary>
+    public abstract class ListItemElement : System.Web.UI.HtmlControls.HtmlGenericControl
     {
+        protected ListItemElement() : base("div") { }
+
+        protected ListItemElement(string name, string key) : base("div")
+        {
+            if (name == null) throw new ArgumentNullException("name");
+            Name = name;
+            Key = key;
+        }
+
         public string Key { get; set; }
         public string Name { get; set; }
         public string HelpKey { get; set; }
         public bool Bold { get; set; }
-        public Dictionary<string, string> Attributes { get; } = new Dictionary<string, string>();
     }
 
-    /// <summary>A group of a ListContentCtrl: its own items and groups under a heading.</summary>
+    /// <summary>A group of a ListContentCtrl: its content panel, and its own items and groups under a heading.</summary>
     public class ListGroupItem : ListItemElement
     {
-        public string GroupContent { get; set; }
+        public ListGroupItem() { }
+        public ListGroupItem(string name, string key) : base(name, key) { }
+
+        public ListContentItem GroupContent { get; set; }
         public List<ListItemElement> Items { get; } = new List<ListItemElement>();
         public List<ListGroupItem> Groups { get; } = new List<ListGroupItem>();
+    }
+
+    /// <summary>The entries of a ListContentCtrl.</summary>
+    public class ListItemCollection : List<ListItemElement>
+    {
+        /// <summary>Removes the entry with this key, looking into groups too.</summary>
+        public void DeleteListItemByKey(string key)
+        {
+            RemoveAll(e => e.Key == key);
+            foreach (var g in this.OfType<ListGroupItem>())
+            {
+                g.Items.RemoveAll(e => e.Key == key);
+                g.Groups.RemoveAll(e => e.Key == key);
+            }
+        }
     }
 }

@@ -54,7 +54,7 @@ namespace WebReports.UI.Controls
 
         private void LoadData()
         {
-            GridCtrl.ColumnsCollection cols = SortsGrid.Columns;
+            HtmTableColumnCollection cols = SortsGrid.Columns;
             // Columns are added in display order, and each row's cells follow this order.
             cols.AddNewColumn().Template.TemplateType = HtmlTableColumnTemplateType.RowSelect;
 

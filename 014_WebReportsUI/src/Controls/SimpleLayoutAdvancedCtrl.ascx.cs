@@ -12,6 +12,7 @@ namespace WebReports.UI.Controls
     using WebReports.Api.ReportBuild;
     using WebReports.Api.Reports;
     using WebReports.UI.Client;
+    using WebReports.Api.Theme;
 
     public partial class SimpleLayoutAdvancedCtrl : UserControl
     {

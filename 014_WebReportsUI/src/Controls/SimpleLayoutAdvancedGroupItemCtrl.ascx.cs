@@ -7,6 +7,7 @@ using WebReports.Api.Common;
 using WebReports.Api.Reports;
 using WebReports.Ajax;
 using WebReports.UI;
+using WebReports.Api.Theme;
 
 namespace WebReports.UI.Controls {
 	/// <summary>

@@ -8,6 +8,7 @@ using WebReports.Api.Data;
 using WebReports.Api.Reports;
 using WebReports.Ajax;
 using WebReports.UI.Client;
+using WebReports.Api.Theme;
 
 namespace WebReports.UI.Controls {
     /// <summary>

@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
 using WebReports.Ajax;
+using WebReports.Api.Theme;
 
 namespace WebReports.UI.Controls {
     /// <summary>

@@ -38,6 +38,8 @@ namespace WebReports.UI.Controls
             All = 0,
             None = 1,
             AllExceptLast = 2,
+            ExpandPath = All,
+            CollapseAll = None,
         }
 
         protected PopupMenuCtrl wrTreeSearchModeSelect;

@@ -1,0 +1,48 @@
+using System.Data;
+using System.Linq;
+using WebReports.Api.Common;
+using WebReports.Api.Execute;
+using WebReports.Api.Reports;
+
+namespace WebReports.Api.Data
+{
+    // A data object as a filter's value dropdown reads it: its own filters, and the distinct values of a field.
+    public partial class DataObjectBase
+    {
+        Entity entity;
+
+        /// <summary>The data object of a setup's data object, for reading its values.</summary>
+        public static DataObjectBase GetDataObject(PageInfo pageInfo, Entity entity, bool unused)
+        {
+            var o = GetDataObject(pageInfo, entity.DataSourceId, entity.ObjectType);
+            o.entity = entity;
+            o.BaseDataObjectName = entity.DbName;
+            return o;
+        }
+
+        public ReportFilterCollection Filters { get; } = new ReportFilterCollection();
+        /// <summary>The values come from the data object's filter source (its FilterDbName) rather than itself.</summary>
+        public bool IsFilterDropdownObject { get; set; }
+        public string ObjectType { get { return objectType; } }
+
+        /// <summary>
+        /// The distinct values of the field (Entity.Column) under the object's filters, from value on (or up to it,
+        /// searching up), as a one-column table.
+        /// </summary>
+        public DataTable GetDropdownData(string field, string value, int dataType, DropDownValueSearchDirection direction, wrReportFilterSearchMode searchMode = wrReportFilterSearchMode.MinValue)
+        {
+            var report = new Report(pageInfo);
+            report.Rows.Add(new Row { SectionType = "Detail", Cells = { new Cell { Type = CellType.Data, Text = field } } });
+            report.Sorts.Add(new Sort(pageInfo, field, direction != DropDownValueSearchDirection.Descending));
+            report.Filters.AddRange(Filters);
+            if (!string.IsNullOrEmpty(value))
+                report.Filters.Add(new Filter(pageInfo, dataType) { FilterText = field, Operator = direction == DropDownValueSearchDirection.Descending ? wrFilterOperator.LessThanOrEqualTo : wrFilterOperator.GreaterThanOrEqualTo, Value = value });
+            var q = ReportQuery.Build(pageInfo, report, pageInfo.SetupData.Parameters);
+            var table = new DataTable();
+            table.Columns.Add(field);
+            foreach (var row in q.Run(null, 0, 100).Select(r => r[0]).Distinct())
+                table.Rows.Add(row);
+            return table;
+        }
+    }
+}

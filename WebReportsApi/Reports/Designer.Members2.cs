@@ -1,0 +1,312 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Text.RegularExpressions;
+using WebReports.Api.Common;
+using WebReports.Api.ReportMgmt;
+
+namespace WebReports.Api.Reports
+{
+    public partial class Entity
+    {
+        /// <summary>Which of a data object's columns a designer window lists.</summary>
+        public enum ColumnTypeFilter { None = 0, Base = 1, Visible = 2, Filter = 3, DynamicFilter = 4, Sort = 5, Both = 6 }
+
+        /// <summary>Colour the designers mark the data object's fields with.</summary>
+        [System.Xml.Serialization.XmlIgnore] public System.Drawing.Color Color { get; set; } = System.Drawing.Color.Black;
+        /// <summary>Filters on the data object's columns may offer a dropdown of values (the data source is read for them).</summary>
+        [System.Xml.Serialization.XmlIgnore] public bool CanFilterDropdown { get { return ObjectType != "procedure" && ObjectType != "function"; } }
+
+        /// <summary>The columns the admin has not hidden, as the designers list them: ColumnName, Alias, DataType.</summary>
+        public DataTable GetDataSourceForDisplay(ColumnTypeFilter filter)
+        {
+            var table = new DataTable();
+            table.Columns.Add("ColumnName"); table.Columns.Add("Alias"); table.Columns.Add("DataType", typeof(int));
+            foreach (var c in Columns)
+            {
+                var meta = ColumnMetadatas.GetMetadata(c.ActualName, false);
+                table.Rows.Add(c.ActualName, meta != null && !string.IsNullOrEmpty(meta.MnemonicName) ? meta.MnemonicName : c.Name, (int)c.DataTypeEnum);
+            }
+            return table;
+        }
+
+        public int GetRowCountForDisplay(ColumnTypeFilter filter) { return Columns.Count(c => IsVisibleColumn(c.ActualName, false, filter)); }
+
+        /// <summary>The column shows in the designers unless the admin hid it.</summary>
+        public bool IsVisibleColumn(string columnName, bool forExecution, ColumnTypeFilter filter)
+        {
+            var meta = ColumnMetadatas.GetMetadata(columnName, false);
+            return meta == null || meta.IsVisible != ConditionalBoolean.False;
+        }
+
+        /// <summary>The report may drop the data object: none of its cells, filters or sorts names it.</summary>
+        public bool IsRemoveable(PageInfo pageInfo)
+        {
+            var report = pageInfo == null ? null : pageInfo.Report;
+            return report == null || !Execute.ReportQuery.GetReportFields(report).Any(f => Utilities.GetEntityName(f).Equals(Name, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+
+    public partial class EntityColumn
+    {
+        public EntityColumn() { }
+
+        /// <summary>A column as a designer list row (GetDataSourceForDisplay) gives it.</summary>
+        public EntityColumn(PageInfo pageInfo, string entityName, DataRow row)
+        {
+            ActualName = (string)row["ColumnName"];
+            Name = (string)row["Alias"];
+            DataTypeEnum = (DataType)(int)row["DataType"];
+            ColumnData = entityName + "." + Name;
+        }
+
+
+        /// <summary>The client's name of a data type (string, date, number, ...).</summary>
+        public static string GetDataType(int formatDataType)
+        {
+            switch ((DataType)formatDataType)
+            {
+                case DataType.Date: case DataType.DateTime: return "date";
+                case DataType.Time: return "time";
+                case DataType.Integer: case DataType.Int64: case DataType.Numeric: case DataType.Float: case DataType.Decimal: case DataType.Double: case DataType.Currency: return "number";
+                case DataType.Boolean: return "bit";
+                case DataType.Image: return "image";
+            }
+            return "string";
+        }
+    }
+
+    public partial class EntityColumnMetadataCollection
+    {
+        public EntityColumnMetadata GetMetadata(string columnName) { return GetMetadata(columnName, false); }
+
+        public string GetColumnDescription(string columnName)
+        {
+            var m = GetMetadata(columnName, false);
+            return m == null ? "" : m.ColumnDescription;
+        }
+    }
+
+    public partial class KeyColumn
+    {
+        /// <summary>The key as Entity.Column.</summary>
+        [System.Xml.Serialization.XmlIgnore] public string FullKeyName
+        {
+            get { return EntityName + "." + KeyName; }
+            set { int dot = (value ?? "").IndexOf('.'); if (dot > 0) { EntityName = value.Substring(0, dot); KeyName = value.Substring(dot + 1); } }
+        }
+    }
+
+    public partial class ReportEntityCollection
+    {
+        /// <summary>The data objects by name.</summary>
+        public List<Entity> Sorted { get { return this.OrderBy(e => e.Name, StringComparer.OrdinalIgnoreCase).ToList(); } }
+
+        /// <summary>The one category all the data objects share; null when they differ.</summary>
+        public string GetSingleCategory()
+        {
+            var categories = this.Select(e => e.Category ?? "").Distinct().ToList();
+            return categories.Count == 1 ? categories[0] : null;
+        }
+    }
+
+    public partial class EntityJoinObjectManager
+    {
+        /// <summary>Names of the data objects a join links to this one.</summary>
+        public List<string> GetJoinedEntityNames(string name)
+        {
+            return this.Where(j => j.EntityFromName == name || j.EntityToName == name)
+                .Select(j => j.EntityFromName == name ? j.EntityToName : j.EntityFromName).Distinct().ToList();
+        }
+    }
+
+    public partial class Filter
+    {
+        /// <summary>The data objects the filter's field or formula names.</summary>
+        public List<Entity> Entities
+        {
+            get
+            {
+                var names = IsFormula ? Formula.Fields.Select(Utilities.GetEntityName).Distinct() : EntityNames;
+                var setup = pageInfo == null ? null : pageInfo.SetupData;
+                return setup == null ? new List<Entity>() : names.Select(n => setup.Entities.GetEntity(n)).Where(e => e != null).ToList();
+            }
+        }
+
+        /// <summary>A copy of another filter (its field, operator, values and grouping).</summary>
+        public Filter(PageInfo pageInfo, Filter other) : this(pageInfo, other.DataType)
+        {
+            FilterText = other.FilterText; Operator = other.Operator; Values = new List<string>(other.Values); Prompt = other.Prompt;
+            AndFlag = other.AndFlag; GroupStartCnt = other.GroupStartCnt; GroupEndCnt = other.GroupEndCnt; Title = other.Title; ReportFilterIndex = other.ReportFilterIndex;
+        }
+
+        /// <summary>The values as the filter grid shows them (comma separated).</summary>
+        public string FilterGridValue(DataValue.ValueType type) { return string.Join(",", Values); }
+
+        /// <summary>A formula filter made of fields, numbers and arithmetic runs in SQL.</summary>
+        public bool CanTranslateFormulaToSql() { return IsFormula && !Formula.HasSyntaxError && Regex.IsMatch(FilterText.Substring(1), @"^[\w\s\.\[\]\{\}\+\-\*/\(\)]*$"); }
+
+        public void CreateFormula() { }
+    }
+
+    public partial class DataValue
+    {
+        /// <summary>Which form of a value: as stored, as run, as shown.</summary>
+        public enum ValueType { Stored = 0, Execute = 1, Display = 2, Design = Stored }
+
+        /// <summary>A value of the filter's data type.</summary>
+        public DataValue(PageInfo pageInfo, Filter filter) : this(pageInfo, filter.DataType) { }
+
+        /// <summary>Takes a value as the user typed it (in the session's culture).</summary>
+        public void SetUIValue(string value) { FormattedDataValue = value; }
+    }
+
+    public partial class ReportFilterCollection
+    {
+        public partial class EditCtrlDropDownReturnValue
+        {
+            public EditCtrlDropDownReturnValue(List<EditCtrlValue> values, bool hasMore) : this(values) { HasMore = hasMore; }
+            public bool HasMore { get; set; }
+            public List<EditCtrlValue> EditCtrlValues { get { return Values; } }
+        }
+
+        /// <summary>
+        /// The values a filter's dropdown offers: the distinct values of the field (the dropdownIdx'th of the
+        /// '|^|'-separated fields), read from its data source, from editValue on.
+        /// </summary>
+        public static EditCtrlDropDownReturnValue GetDropdownValues(PageInfo pageInfo, string filterDelimitedString, string dataTypeDelimitedString, int dropdownIdx,
+            string editValue, DropDownValueSearchDirection direction, bool isExecute, wrReportFilterSearchMode searchMode)
+        {
+            var fields = Utilities.SplitString(filterDelimitedString, "|^|");
+            var field = dropdownIdx >= 0 && dropdownIdx < fields.Length ? fields[dropdownIdx] : fields.FirstOrDefault();
+            var values = new List<EditCtrlValue>();
+            if (!string.IsNullOrEmpty(field))
+                foreach (var v in Execute.ReportQuery.GetDistinctValues(pageInfo, field, 100))
+                    values.Add(new EditCtrlValue { Value = v, Title = v });
+            return new EditCtrlDropDownReturnValue(values, values.Count >= 100);
+        }
+    }
+
+    public partial class Report
+    {
+        /// <summary>The report's data objects and the setup's.</summary>
+        public EntityCollection AllEntities
+        {
+            get { var all = new EntityCollection(); all.AddRange(Entities); if (pageInfo != null && pageInfo.SetupData != null) all.AddRange(pageInfo.SetupData.Entities.Where(e => Entities.GetEntity(e.Name) == null)); return all; }
+        }
+
+        /// <summary>The parameter values of a run.</summary>
+        public ParameterCollection ExecParameters { get; set; }
+        public void CreateExecParameters()
+        {
+            ExecParameters = new ParameterCollection();
+            if (pageInfo != null && pageInfo.SetupData != null) ExecParameters.AddRange(pageInfo.SetupData.Parameters);
+            ExecParameters.AddRange(Parameters);
+        }
+
+        public string GetXml() { return GetOuterXml(); }
+
+        /// <summary>Adds the data objects the report's fields name (from the setup) to its data objects.</summary>
+        public void CreateJoins()
+        {
+            if (pageInfo == null || pageInfo.SetupData == null) return;
+            foreach (var name in Execute.ReportQuery.GetReportFields(this).Select(Utilities.GetEntityName).Distinct())
+            {
+                var e = pageInfo.SetupData.Entities.GetEntity(name);
+                if (e != null && Entities.GetEntity(e.Name) == null) Entities.Add(e.Clone());
+            }
+        }
+    }
+
+    public partial class ReportObject
+    {
+        /// <summary>Not yet in the report store.</summary>
+        public bool IsNew { get { return string.IsNullOrEmpty(Name) || !ReportMgmtBase.GetObject(pageInfo).ExistReport(Name); } }
+    }
+
+    public partial class ReportObjectFactory
+    {
+        /// <summary>A new empty report of the type, made the session's active one when asked.</summary>
+        public ReportObject Create(wrReportType type, bool makeActive)
+        {
+            var report = new Report(pageInfo) { ReportType = type, Id = Guid.NewGuid().ToString() };
+            if (Active != null)
+                report.Name = Active.Name;
+            if (makeActive) Active = report;
+            return report;
+        }
+
+        /// <summary>Removes the stored report of this report's name, when there is one.</summary>
+        public void Delete(ReportObject report, bool throwIfMissing, string udfData)
+        {
+            if (ReportMgmtBase.GetObject(pageInfo).ExistReport(report.Name) || throwIfMissing)
+                Delete(report.Name, udfData);
+        }
+
+        /// <summary>Moves the stored report oldName to newName.</summary>
+        public void Rename(string oldName, string newName, string udfData)
+        {
+            var store = ReportMgmtBase.GetObject(pageInfo);
+            if (!store.ExistReport(oldName) || string.Equals(oldName, newName, StringComparison.OrdinalIgnoreCase)) return;
+            if (store.ExistReport(newName)) throw new WrUserMessage("ReportNameExistsMsg", newName);
+            store.SaveReportXml(newName, store.GetReportXml(oldName));
+            store.DeleteReport(oldName);
+        }
+
+        /// <summary>Gives the report a new name, moving its stored copy when it has one.</summary>
+        public void Rename(ReportObject report, string newName)
+        {
+            Rename(report.Name, newName, null);
+            report.Name = newName;
+        }
+    }
+
+    public enum FunctionMode { Design = 0, UserFriendly = 1 }
+}
+
+namespace WebReports.Api.Common
+{
+    using WebReports.Api.Reports;
+
+    public partial class PageInfo
+    {
+        /// <summary>Whether filter edits come from the designers or from a user running the report.</summary>
+        public FunctionMode FunctionMode { get; set; }
+        /// <summary>Sessions are kept in this process's memory.</summary>
+        public static bool IsInMemorySessionStorage { get { return true; } }
+    }
+
+    public partial class ParameterCollection
+    {
+        public void SetFromCollection(ParameterCollection values)
+        {
+            foreach (var v in values)
+            {
+                var p = GetParameter(v.Id);
+                if (p == null) Add(v); else { p.Value = v.Value; p.DisplayValue = v.DisplayValue; }
+            }
+        }
+
+        /// <summary>Sets a parameter's value (adding it when new); false when it is hidden and may not be set.</summary>
+        public bool AddOrUpdateVisible(string name, string value, string promptText, int dataType)
+        {
+            var p = GetParameter(name);
+            if (p != null && p.IsHidden) return false;
+            if (p == null) { p = new Parameter(dataType, value, name) { PromptText = promptText }; Add(p); }
+            else p.Value = value;
+            return true;
+        }
+    }
+
+    public static partial class Utilities
+    {
+        /// <summary>A field written with data object ids (Id.Column) written with their names instead.</summary>
+        public static string ConvertIdToAlias(PageInfo pageInfo, string field)
+        {
+            string name = GetEntityName(field);
+            var e = pageInfo.SetupData.Entities.GetEntity(name, false, true);
+            return e == null ? field : e.Name + field.Substring(name.Length);
+        }
+    }
+}
