@@ -157,6 +157,24 @@ namespace WebReports.Api.Composite.Dashboard
         public List<ParameterValue> ParameterValues { get; set; } = new List<ParameterValue>();
         public List<FilterPrompt> FilterPrompts { get; set; } = new List<FilterPrompt>();
         public List<ParameterPrompt> ParameterPrompts { get; set; } = new List<ParameterPrompt>();
+
+        /// <summary>Sets the operator and values the tile gives its report's filter on filterName; the report gets the filter when it has none.</summary>
+        public void SetFilterValue(string filterName, wrFilterOperator op, List<string> values, PageInfo pageInfo)
+        {
+            var value = FilterValues.Find(f => f.DisplayName == filterName);
+            if (value == null)
+                FilterValues.Add(value = new FilterValue(pageInfo) { DisplayName = filterName, AddFilterWhenMissing = true });
+            value.Operator = op;
+            value.Values = values.ConvertAll(v => new FilterValueItem { Value = v });
+        }
+
+        public void SetParameterValue(string parameterName, string value)
+        {
+            var parameter = ParameterValues.Find(p => p.Name == parameterName);
+            if (parameter == null)
+                ParameterValues.Add(parameter = new ParameterValue { Name = parameterName });
+            parameter.Value = value;
+        }
     }
 
     /// <summary>A tile holding an ExpressView: a stored one (ReportName) or its own (ExpressView).</summary>

@@ -69,7 +69,10 @@ namespace WebReports.Api.Composite.Dashboard
         /// <summary>Loads the stored report of a report tile with the tile's and the filter tiles' filters added.</summary>
         public Report LoadTileReport(DashboardAdvancedReportItem item)
         {
-            var report = pageInfo.ReportObjectFactory.LoadFromRepository(item.Report, item.UdfData) as Report;
+            var stored = pageInfo.ReportObjectFactory.LoadFromRepository(item.Report, item.UdfData, false);
+            if (stored == null)
+                throw new WrUserMessage("ReportNotFoundMsg", item.Report);
+            var report = stored as Report;
             if (report == null)
                 throw new WrUserMessage("DashboardCannotBeIncludedMsg");
             CompositeReportUtils.ApplyValues(pageInfo, report, item.FilterValues, item.ParameterValues);
@@ -104,7 +107,7 @@ namespace WebReports.Api.Composite.Dashboard
                 header.Cells.Add(new Cell { Type = CellType.Text, Text = value.SeriesName ?? value.FieldText });
                 body.Cells.Add(value.IsAggFormula || value.FieldText.StartsWith("=")
                     ? new Cell { Type = CellType.Formula, Text = value.FieldText.TrimStart('=') }
-                    : new Cell { Type = CellType.Data, Text = value.FieldText, SumFlag = true, AggFunction = agg == CellAggFunction.AggMethod.CountDistinct ? "Count" : agg.ToString() });
+                    : new Cell { Type = CellType.Data, Text = value.FieldText, SumFlag = true, AggFunction = CellAggFunction.FunctionName(agg) ?? "Sum" });
             }
             report.Rows.Add(header);
             report.Rows.Add(new Row { SectionType = "Detail", SuppressFlag = true, Cells = labels.Select(l => new Cell { Type = CellType.Data, Text = l.FieldText }).ToList() });
@@ -137,31 +140,6 @@ namespace WebReports.Api.Composite.Dashboard
             public DashboardCanvasFormat CanvasFormat;
             public DashboardLayout Layout;
             public List<DashboardParameterModel> ParameterModels;
-        }
-    }
-}
-
-namespace WebReports.Api.Composite.Dashboard
-{
-    // The values the web service sets on a dashboard's report tile.
-    public partial class DashboardAdvancedReportItem
-    {
-        /// <summary>Sets the operator and values the tile gives the report's filter on filterName, adding the value when there is none.</summary>
-        public void SetFilterValue(string filterName, wrFilterOperator op, List<string> values, PageInfo pageInfo)
-        {
-            FilterValue filter = FilterValues.Find(f => f.DisplayName == filterName);
-            if (filter == null)
-                FilterValues.Add(filter = new FilterValue(pageInfo) { DisplayName = filterName });
-            filter.Operator = op;
-            filter.Values = values.Select(v => new FilterValueItem { Value = v }).ToList();
-        }
-
-        public void SetParameterValue(string parameterName, string value)
-        {
-            ParameterValue parameter = ParameterValues.Find(p => p.Name == parameterName);
-            if (parameter == null)
-                ParameterValues.Add(parameter = new ParameterValue { Name = parameterName });
-            parameter.Value = value;
         }
     }
 }
