@@ -15,7 +15,6 @@ namespace WebReports.Api.Theme
     /// </summary>
     public partial class ReportTheme
     {
-        public enum ReportThemeType { All = 0, Simple = 1, CrossTab = 2, Dashboard = 3, Chart = 4, ExpressView = 5, Map = 6, rttCustom = 7 }
 
         public const string FileExtension = ".wrt";
 
