@@ -6,13 +6,6 @@ namespace WebReports.Api.Reports
 {
     public partial class Join
     {
-        /// <summary>Ids of the joined data objects (the join stores ids under EntityFromName/EntityToName).</summary>
-        [XmlIgnore] public string EntityFromId { get { return EntityFromName; } set { EntityFromName = value; } }
-        [XmlIgnore] public string EntityToId { get { return EntityToName; } set { EntityToName = value; } }
-        [XmlIgnore] public bool IsStatic { get { return false; } }
-        /// <summary>The joined data objects as the admin tree names them (their ids).</summary>
-        [XmlIgnore] public string DisplayFromName { get { return EntityFromName; } }
-        [XmlIgnore] public string DisplayToName { get { return EntityToName; } }
 
         /// <summary>A join with a column pair other than a plain column = column (value, literal, expression).</summary>
         [XmlIgnore] public bool IsAdvancedJoin
@@ -25,6 +18,27 @@ namespace WebReports.Api.Reports
         }
     }
 
+    public partial class JoinColumnCollection
+    {
+        /// <summary>The column pairs as "From.column|^|To.column", pairs separated by "|~|".</summary>
+        [XmlIgnore] public string DelimitedString
+        {
+            get { return string.Join("|~|", this.Select(c => c.FromColumn.EntityName + "." + c.FromColumn.KeyName + "|^|" + c.ToColumn.EntityName + "." + c.ToColumn.KeyName)); }
+            set
+            {
+                Clear();
+                if (string.IsNullOrEmpty(value))
+                    return;
+                foreach (string pair in value.Split(new[] { "|~|" }, System.StringSplitOptions.None))
+                {
+                    string[] sides = pair.Split(new[] { "|^|" }, System.StringSplitOptions.None);
+                    int from = sides[0].IndexOf('.'), to = sides[1].IndexOf('.');
+                    Add(sides[0].Substring(0, from), sides[0].Substring(from + 1), sides[1].Substring(0, to), sides[1].Substring(to + 1));
+                }
+            }
+        }
+    }
+
     public partial class EntityJoinObjectManager
     {
         public Join GetItem(string from, string to)
@@ -32,10 +46,6 @@ namespace WebReports.Api.Reports
             return FindJoin(from, to, false);
         }
 
-        public List<Join> GetListSortedByFromName()
-        {
-            return this.OrderBy(j => j.DisplayFromName, System.StringComparer.OrdinalIgnoreCase).ThenBy(j => j.DisplayToName, System.StringComparer.OrdinalIgnoreCase).ToList();
-        }
 
         public Join GetItem(Entity from, Entity to)
         {
