@@ -74,6 +74,16 @@ public class UiSiteTests : IClassFixture<UiSite>
         Assert.Equal("TabHomeSelected.png", (string)response["value"]["ImageName"]);
     }
 
+    [Fact]
+    public void LanguageResourceServesTheLanguageFile()
+    {
+        JObject text = JObject.Parse(site.Get("WrLanguageResource.axd?language=en-us"));
+        Assert.Equal("Getting Started", (string)text["GettingStartedTab"]["Html"]);
+        Assert.Equal("Getting started with reports", (string)text["GettingStartedTab"]["Tooltip"]);
+        Assert.Null(text["UnauthorizedMsg"]["Tooltip"]); // empty members are left out
+        Assert.Equal("Error loading language file; unable to continue properly", site.Get("WrLanguageResource.axd?language=xx-none"));
+    }
+
     [Theory]
     [InlineData("Controls.GettingStartedCtrl.NoSuchMethod")]
     [InlineData("NoSuchClass.LoadCallback")]
