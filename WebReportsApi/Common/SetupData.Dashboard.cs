@@ -48,22 +48,6 @@ namespace WebReports.Api.Common
     }
 }
 
-namespace WebReports.Api.Reports
-{
-    public partial class ReportObjectFactory
-    {
-        /// <summary>Moves the stored report oldName to newName (a report moved or renamed in a designer).</summary>
-        public void Rename(string oldName, string newName, string udfData)
-        {
-            var store = ReportMgmt.ReportMgmtBase.GetObject(pageInfo);
-            if (!store.ExistReport(oldName))
-                throw new System.Exception("Report '" + oldName + "' does not exist.");
-            store.SaveReportXml(newName, store.GetReportXml(oldName));
-            store.DeleteReport(oldName);
-        }
-    }
-}
-
 namespace WebReports.Api.ExpressView
 {
     public partial class ExpressViewExportSettings

@@ -69,22 +69,6 @@ namespace WebReports.Api.Reports
         }
     }
 
-    public partial class KeyColumn
-    {
-        /// <summary>"DataObject.Key".</summary>
-        public string FullKeyName
-        {
-            get { return EntityName + "." + KeyName; }
-            set { int dot = (value ?? "").IndexOf('.'); if (dot > 0) { EntityName = value.Substring(0, dot); KeyName = value.Substring(dot + 1); } }
-        }
-    }
-
-    public partial class Filter
-    {
-        /// <summary>Compiles the formula of a formula filter; Formula builds it from the filter text, so there is nothing to keep.</summary>
-        public void CreateFormula() { }
-    }
-
     public partial class DataValue
     {
         public DataValue(Common.PageInfo pageInfo, DataType dataType) : this(pageInfo, (int)dataType) { }

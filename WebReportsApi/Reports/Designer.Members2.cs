@@ -299,14 +299,4 @@ namespace WebReports.Api.Common
         }
     }
 
-    public static partial class Utilities
-    {
-        /// <summary>A field written with data object ids (Id.Column) written with their names instead.</summary>
-        public static string ConvertIdToAlias(PageInfo pageInfo, string field)
-        {
-            string name = GetEntityName(field);
-            var e = pageInfo.SetupData.Entities.GetEntity(name, false, true);
-            return e == null ? field : e.Name + field.Substring(name.Length);
-        }
-    }
 }
