@@ -10,10 +10,10 @@ using System.Web.UI.HtmlControls;
 using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
-using WebReports.Api.CrossTab;
-using WebReports.Api.Theme;
 using WebReports.UI.Client;
 using WebReports.UI.Callbacks;
+using WebReports.Api.CrossTab;
+using WebReports.Api.Theme;
 
 namespace WebReports.UI.Controls
 {
