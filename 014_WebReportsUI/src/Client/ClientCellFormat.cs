@@ -1,8 +1,8 @@
 using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
-using WebReports.Api.Theme;
 using System.Text.RegularExpressions;
+using WebReports.Api.Theme;
 
 namespace WebReports.UI.Client
 {

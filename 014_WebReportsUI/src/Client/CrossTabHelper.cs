@@ -1,7 +1,7 @@
-using WebReports.Api.CrossTab;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
 using System.Collections.Generic;
+using WebReports.Api.CrossTab;
 
 namespace WebReports.UI.Client
 {

@@ -556,7 +556,7 @@ namespace WebReports.UI.Controls
             ReportScheduler scheduler = new ReportScheduler(SessionVar.GetPageInfo(), false);
             WebReports.Api.Execute.ExecuteStatusData executeStatus = scheduler.GetJobStatus(hostIdx, new Guid(jobId));
 
-            Api.Execute.ExecutionPhase executionPhase = executeStatus.phase;
+            WebReports.Api.Execute.ExecutionPhase executionPhase = executeStatus.phase;
             logger.DebugFormat("JobStatus for {0} Phase:{1} IsExecuting:{2}", jobId, Enum.GetName(executionPhase.GetType(), executionPhase), executeStatus.isExecuting);
 
             return executeStatus;

@@ -5,8 +5,8 @@ using System.Web.UI.WebControls;
 
 using WebReports.Api.Common;
 using WebReports.Api.Data;
-using WebReports.Api.Theme;
 using WebReports.Ajax;
+using WebReports.Api.Theme;
 
 namespace WebReports.UI.Controls {
     /// <summary>
