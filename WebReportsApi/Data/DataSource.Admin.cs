@@ -11,3 +11,17 @@ namespace WebReports.Api.Data
         }
     }
 }
+
+namespace WebReports.Api.Data
+{
+    public partial class EtlJobObject
+    {
+        /// <summary>
+        /// Brings the job's scheduled copy of the setup up to date (e.g. a new licence key). ETL needs the licence's
+        /// "ETL" feature, which no key here grants, so no ETL job is scheduled and there is no copy to update.
+        /// </summary>
+        public void UpdateJobPageInfo()
+        {
+        }
+    }
+}

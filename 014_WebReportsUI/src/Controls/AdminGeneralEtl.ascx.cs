@@ -4,9 +4,7 @@ using System.Web.UI.HtmlControls;
 using WebReports.Ajax;
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Db;
 using WebReports.Api.Reports;
-using WebReports.Api.Security;
 using WebReports.UI.Client;
 
 namespace WebReports.UI.Controls
@@ -55,9 +53,9 @@ namespace WebReports.UI.Controls
                     }
                     finally
                     {
-                        // Resets the static IsApi flag even when building the URL throws, so other
-                        // requests are not left in API mode.
-                        Api.Common.PageInfo.IsApi = false;
+                        // Leaves the session's page info out of API mode even when building the URL
+                        // throws.
+                        PageInfo.IsApi = false;
                     }
                 }
 

@@ -8,7 +8,6 @@ using System.Web.UI.WebControls;
 using Newtonsoft.Json;
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Common.Data;
 using WebReports.Ajax;
 
 #endregion

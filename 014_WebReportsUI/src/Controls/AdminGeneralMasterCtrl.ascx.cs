@@ -6,7 +6,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Newtonsoft.Json;
 using WebReports.Api.Common;
-using WebReports.Api.Common.Data;
 using WebReports.Ajax;
 using WebReports.UI.Callbacks.Data;
 

@@ -2,10 +2,8 @@ using System;
 
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Query;
 using WebReports.UI.Callbacks.Data;
 using WebReports.Api.Data;
-using WebReports.Api.Report;
 
 namespace WebReports.UI.Controls
 {
@@ -44,7 +42,7 @@ namespace WebReports.UI.Controls
             general.ApplyGeneralFormatDecimalPlaces = parcel.ApplyGeneralFormatDecimalPlaces;
             general.ApplyGeneralCurrencyRightAlignment = parcel.ApplyGeneralCurrencyRightAlignment;
 
-            general.ServerTimeZoneOffset = parcel.ServerTimeZoneOffset;
+            general.ServerTimeZoneOffset = parcel.ServerTimeZoneOffset ?? 0;
             general.ClientTimeZoneName = parcel.TimeZoneName;
         }
 
@@ -74,7 +72,7 @@ namespace WebReports.UI.Controls
         /// Overwrites only the provider and the four schema names; other DbInfo members keep their
         /// values.
         /// </summary>
-        private void SaveDbInfo(AdminGeneralDatabaseDb db, DbInfo dbInfo)
+        private void SaveDbInfo(AdminGeneralDatabaseDb db, ProviderSettings dbInfo)
         {
             dbInfo.Provider = db.Provider;
             dbInfo.TableSchema = db.TableSchema;

@@ -1,5 +1,4 @@
 using System;
-using WebReports.Api.Command;
 using WebReports.Api.Common;
 
 namespace WebReports.UI.Callbacks.Data
