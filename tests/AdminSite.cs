@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using WebReports.Tests;
 
-/// <summary>The UI site (a copy, see SiteHost) with a UI session opened as the home page opens it; AJAX calls carry its session.</summary>
+/// <summary>The UI site (a copy, see SiteHost) with the admin session the admin page opens; AJAX calls carry it.</summary>
 public sealed class AdminSite : IDisposable
 {
     public const string Pg = "Host=127.0.0.1;Database=wrtest;Username=wrtest;Password=wrtest";
@@ -23,10 +23,13 @@ public sealed class AdminSite : IDisposable
     });
     readonly CookieContainer cookies = new CookieContainer();
     public readonly string SessionNum;
+    /// <summary>The admin page as it opened (its session is the admin session the calls use).</summary>
+    public readonly string AdminPage;
 
     public AdminSite()
     {
-        SessionNum = Regex.Match(Send("GET", "LanvalinHome.aspx", null), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+        AdminPage = Send("GET", "Admin.aspx", null);
+        SessionNum = Regex.Match(AdminPage, "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
     }
 
     /// <summary>The setup config as the site stores it.</summary>
@@ -37,6 +40,7 @@ public sealed class AdminSite : IDisposable
         var request = (HttpWebRequest)WebRequest.Create(Host.BaseUrl + path);
         request.Method = method;
         request.CookieContainer = cookies;
+        request.UserAgent = "Mozilla/5.0";
         if (body != null)
         {
             request.ContentType = "application/json";

@@ -113,4 +113,60 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.DoesNotContain("ShowLogo", site.Config);
         Assert.True((bool)site.Call("Controls.AdminCustomOptionMasterCtrl.DeleteCallback", "ShowLogo")["isMessage"]);
     }
+
+    [Fact]
+    public void AdminPageOpensWithTheTree()
+    {
+        Assert.Contains("data-key=\"sources\"", site.AdminPage);
+        Assert.Contains("data-key=\"general\"", site.AdminPage);
+        Assert.Contains(">Seed<", site.AdminPage);
+    }
+
+    [Fact]
+    public void GeneralSettingsSaveAndReload()
+    {
+        object main = new { ReportPath = "Reports", TempPath = "Temp", AllowHtmlOutput = true, AllowPdfOutput = true, AllowCsvOutput = true,
+            ReportTreeShortcutRun = true, DefaultOutputType = "csv", ActiveRoleId = "" };
+        object culture = new { DateFormat = "yyyy-MM-dd", TimeFormat = "HH:mm", DateTimeFormat = "yyyy-MM-dd HH:mm", DateTimeTreatedAs = "AsDateTime",
+            SeparatorSymbol = ".", CurrencySymbol = "EUR", DecimalSymbol = ",", DecimalPlaces = 2, CurrencyDecimalPlaces = 2, ServerTimeZoneOffset = 1.5 };
+        JObject saved = site.Call("Controls.AdminGeneralMasterCtrl.OkCallback", AdminSite.Obj("Callbacks.Data.AdminGeneralWrapperOkParcel", new { MainParcel = main, CultureParcel = culture }));
+        Assert.False((bool)saved["isError"] || saved["isMessage"] != null, saved.ToString());
+        Assert.Null((string)saved["value"]["RegistrationName"]); // no licence key is valid here
+        Assert.Contains("<CurrencySymbol>EUR</CurrencySymbol>", site.Config);
+        Assert.Contains("<ReportTreeShortcutRun>true</ReportTreeShortcutRun>", site.Config);
+        Assert.Contains("value=\"yyyy-MM-dd\"", (string)site.Call("Controls.AdminGeneralCultureCtrl.LoadCallback")["value"]["Html"]);
+        Assert.True((bool)site.Call("Controls.AdminGeneralMainCtrl.TestTempCloudService", "DefaultEndpointsProtocol=https;AccountName=x")["isMessage"]);
+    }
+
+    [Fact]
+    public void DataObjectsSaveRenameAndDelete()
+    {
+        object customers = new { Name = "customers", Alias = "Clients", Type = "table", SourceId = 1, KeyString = "id", CategoryString = "Sales", IdString = "customers",
+            SchemaAccessString = "Default", SchemaName = "", FilterDataSourceId = -1, OrigAlias = "customers", OrigId = "customers" };
+        object view = new { Name = "big_orders", Alias = "Big orders", Type = "sql", SourceId = 1, SQLText = "SELECT * FROM orders WHERE amount > 20", IdString = "big_orders",
+            SchemaAccessString = "Default", SchemaName = "", FilterDataSourceId = -1, OrigAlias = "", OrigId = "" };
+        JObject saved = site.Call("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList", new { parcels = new[] { customers, view } }));
+        Assert.False((bool)saved["isError"] || saved["isMessage"] != null, saved.ToString());
+        Assert.Contains("Name=\"Clients\"", site.Config);
+        Assert.Contains("<SqlStmt>SELECT * FROM orders WHERE amount &gt; 20</SqlStmt>", site.Config);
+        Assert.Contains("Big orders", (string)site.Call("Controls.AdminDataObjectMasterCtrl.LoadCallback", "Big orders", false)["value"]["Html"]);
+        site.Call("Controls.AdminDataObjectMasterCtrl.DeleteCallback", "Big orders", false);
+        Assert.DoesNotContain("big_orders", site.Config);
+        Assert.True((bool)site.Call("Controls.AdminDataObjectMasterCtrl.DeleteCallback", "Big orders", false)["isMessage"]);
+    }
+
+    [Fact]
+    public void RolesSaveAndDelete()
+    {
+        object role = new { ClientName = "Buyers", MainParcel = new { Name = "Buyers", AllFolders = true, AllObjects = false }, ObjectStr = "orders|~|customers",
+            RowStr = "", FolderStr = "" };
+        JObject saved = site.Call("Controls.AdminRoleMasterCtrl.OkCallback", AdminSite.Obj("Callbacks.Data.AdminRoleWrapperOkParcel", role));
+        Assert.False((bool)saved["isError"] || saved["isMessage"] != null, saved.ToString());
+        Assert.Contains("<Role Id=\"Buyers\"", site.Config);
+        string objects = (string)site.Call("Controls.AdminRoleObjectsCtrl.LoadCallback", "Buyers")["value"]["Html"];
+        Assert.Contains("<option value=\"customers\" selected=\"selected\">", objects);
+        site.Call("Controls.AdminRoleMasterCtrl.DeleteCallback", "Buyers");
+        Assert.DoesNotContain("Buyers", site.Config);
+        Assert.True((bool)site.Call("Controls.AdminRoleMasterCtrl.DeleteCallback", "Buyers")["isMessage"]);
+    }
 }

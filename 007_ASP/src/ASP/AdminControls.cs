@@ -39,6 +39,31 @@ namespace ASP
             return cb;
         }
 
+        /// <summary>
+        /// For a control whose markup is lost, or whose compiled class is of a version without some of them: one
+        /// server control per field its code-behind declares and nothing has built yet (the compiled
+        /// class of a user control where there is one, by the page compiler's naming), each with its field's name as
+        /// ID, a label beside each input, in a table.
+        /// </summary>
+        public static void Fields(TemplateControl owner, System.Type codeBehind)
+        {
+            Add(owner, "<table class=\"wrAdminGeneralCtrlDiv\" style=\"width:100%;\">");
+            foreach (var field in codeBehind.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+            {
+                if (!typeof(Control).IsAssignableFrom(field.FieldType) || field.GetValue(owner) != null)
+                    continue;
+                System.Type compiled = typeof(AdminMarkup).Assembly.GetType("ASP." + field.FieldType.Name.ToLowerInvariant() + "_ascx");
+                var ctrl = (Control)System.Activator.CreateInstance(compiled ?? field.FieldType);
+                if (ctrl is UserControl)
+                    ((UserControl)ctrl).InitializeAsUserControl(owner.Page);
+                ctrl.ID = field.Name;
+                field.SetValue(owner, ctrl);
+                bool label = ctrl is HtmlGenericControl;
+                Add(owner, label ? "<tr class=\"wrAdminTableRow\"><td class=\"wrAdminTableCell wrAdminLabelCell\">" : "<td class=\"wrAdminTableCell\">", ctrl, label ? "</td>" : "</td></tr>");
+            }
+            Add(owner, "</table>");
+        }
+
         /// <summary>Adds markup text (strings) and controls to parent in order.</summary>
         public static Control Add(Control parent, params object[] parts)
         {
@@ -172,6 +197,18 @@ namespace ASP
             base.FrameworkInitialize();
             CtrlWrapper = AdminMarkup.GridItem(this, CloseBtn = AdminMarkup.CloseBtn(), AdminRoleRows = AdminMarkup.Tag("span", "AdminRoleRows", "Rows"),
                 (gridctrl_ascx)(RowsGrid = AdminMarkup.Ctrl<gridctrl_ascx>(this, "RowsGrid")), (imagebtn_ascx)(AddBtn = AdminMarkup.Ctrl<imagebtn_ascx>(this, "AddBtn")));
+        }
+    }
+
+    /// <summary>AdminGeneralDatabaseCtrl's markup is not in the parts; its controls are built from its fields.</summary>
+    public class admingeneraldatabasectrl_ascx : global::WebReports.UI.Controls.AdminGeneralDatabaseCtrl
+    {
+        public admingeneraldatabasectrl_ascx() { this.AppRelativeVirtualPath = "~/AdminGeneralDatabaseCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminGeneralDatabaseCtrl));
         }
     }
 }

@@ -20,6 +20,8 @@ namespace ASP {
         protected override void FrameworkInitialize() {
             base.FrameworkInitialize();
             BuildControlTree();
+            // the controls of the code-behind that this compiled version does not build
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminDataObjectCtrl));
         }
         
         private void BuildControlTree() {

@@ -124,10 +124,10 @@ namespace ASP {
         }
 
         [System.Diagnostics.DebuggerNonUserCode()]
-        private global::System.Web.UI.HtmlControls.HtmlIframe __BuildControlEtlScheduleManager() {
-            global::System.Web.UI.HtmlControls.HtmlIframe @__ctrl;
+        private global::System.Web.UI.HtmlControls.HtmlGenericControl __BuildControlEtlScheduleManager() {
+            global::System.Web.UI.HtmlControls.HtmlGenericControl @__ctrl;
             // The iframe has no src here, so it stays empty until something assigns one.
-            @__ctrl = new global::System.Web.UI.HtmlControls.HtmlIframe();
+            @__ctrl = new global::System.Web.UI.HtmlControls.HtmlGenericControl("iframe");
             this.EtlScheduleManager = @__ctrl;
             @__ctrl.ID = "EtlScheduleManager";
             @__ctrl.Attributes["class"] = "wrEtlScheduleManager";
@@ -158,7 +158,7 @@ namespace ASP {
             global::System.Web.UI.HtmlControls.HtmlButton __ctrl5 = this.__BuildControl__control2();
             __parser.AddParsedSubObject(__ctrl5);
             __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n\t"));
-            global::System.Web.UI.HtmlControls.HtmlIframe __ctrl6 = this.__BuildControlEtlScheduleManager();
+            global::System.Web.UI.HtmlControls.HtmlGenericControl __ctrl6 = this.__BuildControlEtlScheduleManager();
             __parser.AddParsedSubObject(__ctrl6);
             __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n</div>\r\n"));
         }

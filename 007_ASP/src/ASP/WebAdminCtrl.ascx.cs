@@ -308,6 +308,11 @@
 				HtmlInputHidden __ctrl4;
 				__ctrl4 = __BuildControlpfInput();
 				__parser.AddParsedSubObject(__ctrl4);
+				// the page's warnings (WebAdminCtrl.Page_LoadComplete writes them)
+				this.AdminMsgs = new HtmlGenericControl("div");
+				this.AdminMsgs.ID = "AdminMsgs";
+				this.AdminMsgs.Attributes["class"] = "wrAdminMsgs";
+				__parser.AddParsedSubObject(this.AdminMsgs);
 				// wrEventSimulate is hidden and has zero size, so it never affects the layout. The
 				// named iframe lets uploads be posted to it, so the main page stays loaded during
 				// an upload.

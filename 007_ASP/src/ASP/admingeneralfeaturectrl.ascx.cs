@@ -11,6 +11,30 @@ namespace ASP
 {
     public class admingeneralfeaturectrl_ascx : WebReports.UI.Controls.AdminGeneralFeatureCtrl
     {
+        // declared by the page compiler from the markup (the code-behind does not read them)
+        protected HtmlGenericControl AdminGeneralExpressReportSettings;
+        protected HtmlGenericControl AdminGeneralGoogleMapKey;
+        protected HtmlGenericControl AdminGeneralShowDashboardDataFieldsSearch;
+        protected HtmlGenericControl AdminGeneralShowExpressReports;
+        protected HtmlGenericControl AdminGeneralShowExpressReportsFormulaButton;
+        protected HtmlGenericControl AdminGeneralShowExpressReportsGrouping;
+        protected HtmlGenericControl AdminGeneralShowExpressReportsStylingToolbar;
+        protected HtmlGenericControl AdminGeneralShowExpressReportsThemes;
+        protected HtmlGenericControl AdminGeneralShowExpressViewDataFieldsSearch;
+        protected HtmlGenericControl AdminGeneralShowLinkedReportsInNewTab;
+        protected HtmlGenericControl AdminGeneralUseSampleDataForDashboardVisualizationDesign;
+        protected HtmlGenericControl AdminGeneralVisualizationDbRowLimit;
+        protected HtmlSelect DashboardShowDataFieldsSearch;
+        protected HtmlSelect DashboardUseSampleDataForVisualizationDesign;
+        protected HtmlSelect ExpressViewShowDataFieldsSearch;
+        protected global::ASP.adminwrappedinputctrl_ascx GoogleMapKey;
+        protected global::System.Web.UI.HtmlControls.HtmlSelect LinkedReportsInNewTab;
+        protected global::System.Web.UI.HtmlControls.HtmlSelect ShowExpressReports;
+        protected global::System.Web.UI.HtmlControls.HtmlSelect ShowExpressReportsFormulaButton;
+        protected global::System.Web.UI.HtmlControls.HtmlSelect ShowExpressReportsGrouping;
+        protected global::System.Web.UI.HtmlControls.HtmlSelect ShowExpressReportsStylingToolbar;
+        protected global::System.Web.UI.HtmlControls.HtmlSelect ShowExpressReportsThemes;
+        protected global::ASP.numericeditctrl_ascx VisualizationDbRowLimit;
         /// <summary>
         /// Shared by the dropdowns and the numeric editors, so the settings column lines up across
         /// both kinds of control.
@@ -397,16 +421,12 @@ namespace ASP
             return edit;
         }
 
-        private dropdownctrl_ascx CreateFontDropDown(string id)
+        private fontdropdownctrl_ascx CreateFontDropDown(string id)
         {
-            dropdownctrl_ascx dropDown = new dropdownctrl_ascx();
+            fontdropdownctrl_ascx dropDown = new fontdropdownctrl_ascx();
             dropDown.InitializeAsUserControl(Page);
             dropDown.ID = id;
             dropDown.CssClass = FontDropDownCssClass;
-            dropDown.DropDownWidth = Unit.Pixel(280);
-            dropDown.DropDownHeight = Unit.Pixel(300);
-            dropDown.Format = default(DropDownCtrlFormat);
-            dropDown.DropDownFontSize = Unit.Point(10);
             return dropDown;
         }
 

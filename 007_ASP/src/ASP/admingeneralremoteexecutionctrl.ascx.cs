@@ -13,7 +13,6 @@ namespace ASP {
     using System.Web.UI.WebControls;
     using System.Web.UI.WebControls.WebParts;
     using WebReports.UI;
-    using Utils = WebReports.UI.Utils;
     
     
     /// <summary>

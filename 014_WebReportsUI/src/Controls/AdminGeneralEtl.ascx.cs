@@ -19,7 +19,7 @@ namespace WebReports.UI.Controls
         protected HtmlGenericControl AdminGeneralEtlReportsFolder;
         protected AdminWrappedInputCtrl EtlReportFolder;
         protected HtmlGenericControl EtlShowScheduleManager;
-        protected HtmlIframe EtlScheduleManager;
+        protected HtmlGenericControl EtlScheduleManager;
         public PageInfo PageInfo { get; set; }
 
         /// <summary>

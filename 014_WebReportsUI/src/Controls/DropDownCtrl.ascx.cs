@@ -5,8 +5,6 @@ using System.Text;
 using System.Web;
 using System.Drawing.Text;
 
-public enum DropDownCtrlFormat { Small, Medium, Large, Time }
-
 namespace WebReports.UI.Controls
 {
 	/// <summary>

@@ -175,6 +175,8 @@ namespace WebReports.UI.Controls
 
         protected override void LoadData()
         {
+            // the client names the session in its AJAX calls
+            wrWebReportsContainer.Attributes["data-sessionnum"] = pageInfo.SessionNum;
             AdminMainTree.ConfigFn = configFile;
             AdminMainTree.PageInfo = pageInfo;
 
