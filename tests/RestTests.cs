@@ -189,6 +189,24 @@ namespace WebReports.Tests
         }
 
         [Fact]
+        public void Functions()
+        {
+            string q = "?sid=" + site.NewSession();
+            Assert.Contains(Rest("GET", "Functions" + q, null, HttpStatusCode.OK), f => (string)f["Id"] == "AggSum");
+            var sum = Rest("GET", "Functions/AggSum" + q, null, HttpStatusCode.OK);
+            Assert.Equal("Sum of the values in the group.", (string)sum["Description"]);
+            Assert.Equal(2, (int)sum["MaxArgs"]);
+            Rest("POST", "Functions" + q, new { Id = "Twice", Description = "Doubles", Language = "CSharp", Namespaces = new[] { "System" }, References = new string[0], ProgramCode = "return 2;" }, HttpStatusCode.Created);
+            Rest("PATCH", "Functions/Twice" + q, new { Description = "Twice the value" }, HttpStatusCode.NoContent);
+            var twice = Rest("GET", "Functions/Twice" + q, null, HttpStatusCode.OK);
+            Assert.Equal("Twice the value", (string)twice["Description"]);
+            Assert.True((bool)twice["IsCustom"]);
+            Rest("PATCH", "Functions/AggSum" + q, new { Description = "x" }, (HttpStatusCode)422);
+            Rest("DELETE", "Functions/Twice" + q, null, HttpStatusCode.NoContent);
+            Rest("GET", "Functions/Twice" + q, null, HttpStatusCode.NotFound);
+        }
+
+        [Fact]
         public void ServerEvents()
         {
             string q = "?sid=" + site.NewSession();

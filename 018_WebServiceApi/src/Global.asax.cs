@@ -114,8 +114,8 @@ namespace WebServiceApi
                 RouteTable.Routes.MapRoute("EntitiesID", RESTHelper.BaseUrl + "/" + EntitiesController.ServiceName + "/{id}", new { controller = "Entities", action = "EntitiesHandlerID" });
                 RouteTable.Routes.MapRoute("Entities", RESTHelper.BaseUrl + "/" + EntitiesController.ServiceName, new { controller = "Entities", action = "EntitiesHandler" });
 
-                RouteTable.Routes.MapRoute("FunctionsID", RESTHelper.BaseUrl + "/Functions" + "/{id}", new { controller = "Functions", action = "FunctionsHandlerID" });
-                RouteTable.Routes.MapRoute("Functions", RESTHelper.BaseUrl + "/Functions", new { controller = "Functions", action = "FunctionsHandler" });
+                RouteTable.Routes.MapRoute("FunctionsID", RESTHelper.BaseUrl + "/" + FunctionsController.ServiceName + "/{id}", new { controller = "Functions", action = "FunctionsHandlerID" });
+                RouteTable.Routes.MapRoute("Functions", RESTHelper.BaseUrl + "/" + FunctionsController.ServiceName, new { controller = "Functions", action = "FunctionsHandler" });
 
                 RouteTable.Routes.MapRoute("ServerEventsID", RESTHelper.BaseUrl + "/" + ServerEventsController.ServiceName + "/{id}", new { controller = "ServerEvents", action = "ServerEventsHandlerID" });
                 RouteTable.Routes.MapRoute("ServerEvents", RESTHelper.BaseUrl + "/" + ServerEventsController.ServiceName, new { controller = "ServerEvents", action = "ServerEventsHandler" });

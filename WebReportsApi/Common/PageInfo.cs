@@ -40,6 +40,13 @@ namespace WebReports.Api.Common
         ReportObjectFactory reportObjectFactory;
         public ReportObjectFactory ReportObjectFactory { get { return reportObjectFactory ?? (reportObjectFactory = new ReportObjectFactory(this)); } }
 
+        /// <summary>Loads the language dictionary of the setup's language file once (the site's Config/Languages).</summary>
+        public void LoadLanguageDict()
+        {
+            if (LanguageDict == null)
+                LanguageDict = new LanguageDictionary(SetupData == null ? null : SetupData.General.LanguageFile, System.Web.HttpContext.Current);
+        }
+
         public string GetMnemonicFromId(string entityId)
         {
             return SetupData.Entities.GetMnemonicFromId(entityId);
