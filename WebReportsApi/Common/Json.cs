@@ -17,8 +17,6 @@ namespace WebReports.Api.Common
             return type == typeof(object[][]) ? Plain(value) : value;
         }
 
-        public static T Deserialize<T>(string json) { return (T)Deserialize(json, typeof(T)); }
-
         /// <summary>Turns the JToken values Json.NET leaves in object arrays into plain .NET values.</summary>
         static object Plain(object value)
         {

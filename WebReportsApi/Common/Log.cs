@@ -32,11 +32,6 @@ namespace WebReports.Api.Common
             return new Logger(LogManager.GetLogger(typeof(Log).Assembly, name));
         }
 
-        public static Logger GetLogger(Type type)
-        {
-            return new Logger(LogManager.GetLogger(type));
-        }
-
         /// <summary>Configures log4net from a site's or service's log4net.config, watching it for changes.</summary>
         public static void Initialize(FileInfo configFile)
         {

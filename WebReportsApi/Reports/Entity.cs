@@ -232,12 +232,6 @@ namespace WebReports.Api.Reports
             Add(e);
             return e;
         }
-
-        /// <summary>Every column of every data object, as "Name.Column".</summary>
-        public List<string> EntityColumns
-        {
-            get { return this.SelectMany(e => e.Columns.Select(c => e.Name + "." + c.ActualName)).ToList(); }
-        }
     }
 
     public partial class EntityCollection : EntityObjectManager { }
