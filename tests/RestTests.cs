@@ -15,6 +15,8 @@ namespace WebReports.Tests
         {
             Directory.CreateDirectory(Path.Combine(root, "Reports", "Sales"));
             File.WriteAllText(Path.Combine(root, "Reports", "Sales", "Orders.wr"), "<Report Name=\"Sales/Orders\" Id=\"r1\" ReportType=\"Advanced\" ExportType=\"Html\" />");
+            File.WriteAllText(Path.Combine(root, "Reports", "Sales", "Customers.wr"), "<Report Name=\"Sales/Customers\" Id=\"r2\" ReportType=\"Advanced\" ExportType=\"Csv\">" +
+                "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Customers.name\" /><Cell Type=\"Data\" Text=\"Customers.region\" /></Row></Rows></Report>");
         });
 
         public static readonly string Auth = "Authorization: Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("restuser:restkey"));
@@ -231,12 +233,21 @@ namespace WebReports.Tests
             Rest("POST", "Folders/Rename" + q, new { OldName = "Year/2024", NewName = "2025" }, HttpStatusCode.OK);
             Rest("GET", "Folders/Year/2024" + q, null, HttpStatusCode.NotFound);
             var list = Rest("GET", "Reports/List" + q, null, HttpStatusCode.OK)["entity"];
-            var sales = list.First(e => (string)e["name"] == "Sales");
-            Assert.Equal("Orders", (string)sales["entity"][0]["name"]);
-            Assert.True((bool)sales["entity"][0]["leaf_flag"]);
+            var orders = list.First(e => (string)e["name"] == "Sales")["entity"].First(e => (string)e["name"] == "Orders");
+            Assert.True((bool)orders["leaf_flag"]);
+            Assert.Equal("Advanced", (string)orders["type"]);
             Assert.Equal("2025", (string)list.First(e => (string)e["name"] == "Year")["entity"][0]["name"]);
             Rest("DELETE", "Folders/Year/2025" + q, null, HttpStatusCode.NoContent);
             Rest("DELETE", "Folders/Year/2025" + q, null, HttpStatusCode.NotFound);
+        }
+
+        [Fact]
+        public void ReportsExecute()
+        {
+            string q = "?sid=" + site.NewSession();
+            var result = Rest("POST", "Reports/Execute/Csv" + q, new { ReportPath = "Sales/Customers", DataType = "Data" }, HttpStatusCode.OK);
+            Assert.Equal("Alder,North\r\nBirch,South\r\nCedar,North\r\nDamson,East\r\n", (string)result["ExecuteData"]);
+            Assert.Contains("Invalid export type", (string)Rest("POST", "Reports/Execute/Xyz" + q, new { ReportPath = "Sales/Customers", DataType = "Data" }, HttpStatusCode.BadRequest)["reason"]);
         }
 
         [Fact]
