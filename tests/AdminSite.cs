@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using WebReports.Tests;
+
+/// <summary>The UI site (a copy, see SiteHost) with a UI session opened as the home page opens it; AJAX calls carry its session.</summary>
+public sealed class AdminSite : IDisposable
+{
+    public readonly SiteHost Host = new SiteHost("sites/WebReportsUI");
+    readonly CookieContainer cookies = new CookieContainer();
+    public readonly string SessionNum;
+
+    public AdminSite()
+    {
+        SessionNum = Regex.Match(Send("GET", "LanvalinHome.aspx", null), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+    }
+
+    /// <summary>The setup config as the site stores it.</summary>
+    public string Config { get { return File.ReadAllText(Path.Combine(Host.Root, "Config/WebReports.xml")); } }
+
+    string Send(string method, string path, string body)
+    {
+        var request = (HttpWebRequest)WebRequest.Create(Host.BaseUrl + path);
+        request.Method = method;
+        request.CookieContainer = cookies;
+        if (body != null)
+        {
+            request.ContentType = "application/json";
+            using (var writer = new StreamWriter(request.GetRequestStream()))
+                writer.Write(body);
+        }
+        WebResponse response;
+        try { response = request.GetResponse(); }
+        catch (WebException e) when (e.Response != null) { response = e.Response; }
+        using (response)
+        using (var reader = new StreamReader(response.GetResponseStream()))
+            return reader.ReadToEnd();
+    }
+
+    /// <summary>An AJAX call as the client posts it: plain values as they are, objects (Obj) as {"className", JSON text}.</summary>
+    public JObject Call(string classAndMethod, params object[] args)
+    {
+        var list = new JArray(args.Select(a => a is Tuple<string, object> o
+            ? new JObject { ["className"] = o.Item1, ["value"] = JToken.FromObject(o.Item2).ToString() }
+            : new JObject { ["value"] = a == null ? null : JToken.FromObject(a) }));
+        list.Add(new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = SessionNum, ["Language"] = "en-us" }.ToString() });
+        string body = Send("POST", classAndMethod + ".ajax", new JObject { ["args"] = list }.ToString());
+        try { return JObject.Parse(body); }
+        catch (Newtonsoft.Json.JsonException) { throw new Exception(classAndMethod + ": " + Regex.Match(body, "<h2 class=\"exceptionMessage.*?</div>", RegexOptions.Singleline).Value); }
+    }
+
+    public static Tuple<string, object> Obj(string className, object value) { return Tuple.Create(className, value); }
+
+    public void Dispose() { Host.Dispose(); }
+}
