@@ -16,13 +16,6 @@ namespace WebReports.Api.Common
         }
 
         public CultureInfo InvariantCulture { get { return CultureInfo.InvariantCulture; } }
-
-        /// <summary>Loads the language text when the session has none yet.</summary>
-        public void LoadLanguageDict()
-        {
-            if (LanguageDict == null)
-                LanguageDict = new LanguageDictionary(null, HttpContext.Current);
-        }
     }
 
     /// <summary>Time zones the server knows.</summary>
