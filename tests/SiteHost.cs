@@ -11,7 +11,7 @@ namespace WebReports.Tests
 {
     /// <summary>
     /// Serves a built site folder on a free loopback port: a copy of the folder (so runs leave the repository
-    /// alone) under xsp4, or under an xsp4 stand-in of stubs/ where one is built (xsp4 4.2 does not start on
+    /// alone) under xsp4, or under the stubs/Xsp4Host stand-in where that is built (xsp4 4.2 does not start on
     /// Mono 6.8). The constructor returns once the site answers; Dispose stops it and removes the copy.
     /// </summary>
     public sealed class SiteHost : IDisposable
@@ -34,8 +34,7 @@ namespace WebReports.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             BaseUrl = "http://127.0.0.1:" + port + "/";
-            string standIn = (from host in new[] { "Xsp4Host", "WebHost" } from c in new[] { "Debug", "Release" }
-                              select Path.Combine(Repo, "stubs", host, "bin", c, host + ".exe")).FirstOrDefault(File.Exists);
+            string standIn = new[] { "Debug", "Release" }.Select(c => Path.Combine(Repo, "stubs", "Xsp4Host", "bin", c, "Xsp4Host.exe")).FirstOrDefault(File.Exists);
             string args = string.Format("--root \"{0}\" --port {1} --address 127.0.0.1 --nonstop", Root, port);
             var info = standIn != null ? new ProcessStartInfo("mono", "\"" + standIn + "\" " + args) : new ProcessStartInfo("xsp4", args);
             info.UseShellExecute = false;
