@@ -169,4 +169,17 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.DoesNotContain("Buyers", site.Config);
         Assert.True((bool)site.Call("Controls.AdminRoleMasterCtrl.DeleteCallback", "Buyers")["isMessage"]);
     }
+
+    [Fact]
+    public void FieldPanelItemsSaveLoadAndDelete()
+    {
+        object text = new { Id = "Note", Type = "Text", Value = "Figures in EUR", OrigId = "" };
+        object formula = new { Id = "Margin", Type = "Formula", Value = "=10*2", OrigId = "" };
+        site.Call("Controls.AdminFieldPanelItemMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminFieldPanelItemParcelList", new { parcels = new[] { text, formula } }));
+        Assert.Contains("<Value>=10*2</Value>", site.Config);
+        Assert.Contains("Figures in EUR", (string)site.Call("Controls.AdminFieldPanelItemMasterCtrl.LoadCallback", "Note")["value"]["Html"]);
+        site.Call("Controls.AdminFieldPanelItemMasterCtrl.DeleteCallback", "Margin");
+        Assert.DoesNotContain("Margin", site.Config);
+        Assert.True((bool)site.Call("Controls.AdminFieldPanelItemMasterCtrl.DeleteCallback", "Margin")["isMessage"]);
+    }
 }

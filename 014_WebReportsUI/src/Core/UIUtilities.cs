@@ -19,7 +19,7 @@ namespace WebReports.UI.Controls
             RegisterJavascriptResource(ctrl, new string[] { scriptName }, registerInPage);
         }
 
-        public static void RegisterJavascriptResource(Control ctrl, string[] scriptNames)
+        public static void RegisterJavascriptResource(Control ctrl, params string[] scriptNames)
         {
             RegisterJavascriptResource(ctrl, scriptNames, true);
         }
