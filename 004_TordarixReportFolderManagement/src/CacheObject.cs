@@ -37,7 +37,7 @@ namespace Tordarix.ReportFolderManagement
                 String myDLLPath = Assembly.GetExecutingAssembly().Location;
 
                 var dir = System.IO.Directory.GetParent(myDLLPath);
-                var path = dir.FullName + "\\ReportSetting.json";
+                var path = Path.Combine(dir.FullName, "ReportSetting.json");
 
                 Logger.Instance("Lanvalin Logger").Info($"Digital signature setup file path : {path}");
 
@@ -63,7 +63,7 @@ namespace Tordarix.ReportFolderManagement
             String myDLLPath = Assembly.GetExecutingAssembly().Location;
 
             var dir = System.IO.Directory.GetParent(myDLLPath);
-            var path = dir.FullName + "\\DigitalSignSettings.json";
+            var path = Path.Combine(dir.FullName, "DigitalSignSettings.json");
 
             Logger.Instance("Lanvalin Logger").Info($"Digital signature setup file path : {path}");
 

@@ -41,7 +41,7 @@ namespace Tordarix.ReportFolderManagement
                 if (String.IsNullOrEmpty(AppApiURI) || String.IsNullOrEmpty(AppURI))
                 {
                     string XmlPath = HostingEnvironment.MapPath("~");
-                    XmlPath += "\\TordarixAppConfig.xml";
+                    XmlPath = Path.Combine(XmlPath, "TordarixAppConfig.xml");
                     // A missing file is not an error here; the values stay empty and the first
                     // request then fails building its Uri.
                     if (File.Exists(XmlPath))
@@ -74,7 +74,7 @@ namespace Tordarix.ReportFolderManagement
                 if (String.IsNullOrEmpty(AppApiURI) || String.IsNullOrEmpty(AppURI))
                 {
                     string XmlPath = HostingEnvironment.MapPath("~");
-                    XmlPath += "\\TordarixAppConfig.xml";
+                    XmlPath = Path.Combine(XmlPath, "TordarixAppConfig.xml");
                     if (File.Exists(XmlPath))
                     {
                         ExeConfigurationFileMap map = new ExeConfigurationFileMap();

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Configuration;
 using Newtonsoft.Json;
-using Oracle.ManagedDataAccess.Client;
 using System.Web;
 
 

@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using WebReports.Api.Common;
+using WebReports.Api.Data;
+using WebReports.AssemblyInterface;
+
+namespace WebReports.Api.Programmability
+{
+    /// <summary>
+    /// Runs server code held by a data source of type "assembly" (its connection string is the
+    /// assembly's file) through the assembly interface worker. The worker lives in this AppDomain,
+    /// so the SessionInfo the method gets is the live session and what it changes stays changed.
+    /// </summary>
+    public static class AssemblyServerCode
+    {
+        private static readonly Dictionary<string, AssemblyInterfaceWorker> workers = new Dictionary<string, AssemblyInterfaceWorker>();
+
+        public static object Invoke(PageInfo pageInfo, ServerCode serverCode, object[] args)
+        {
+            DataSource source = pageInfo.SetupData.DataSources.GetItem(serverCode.DataSourceId);
+            if (source == null || source.DbType != "assembly")
+            {
+                throw new Exception(string.Format("Server code {0} has no assembly data source", serverCode.FunctionName));
+            }
+            int dot = serverCode.FunctionName.LastIndexOf('.');
+            object[] param = new object[] { new SessionInfo(pageInfo) }.Concat(args ?? new object[0]).ToArray();
+            try
+            {
+                return GetWorker(source.DataConnStr).Invoke(serverCode.FunctionName.Substring(0, dot), serverCode.FunctionName.Substring(dot + 1), param);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        public static AssemblyInterfaceWorker GetWorker(string assemblyFile)
+        {
+            string path = ResolvePath(assemblyFile);
+            lock (workers)
+            {
+                AssemblyInterfaceWorker worker;
+                if (!workers.TryGetValue(path, out worker))
+                {
+                    worker = new AssemblyInterfaceWorker();
+                    worker.Initialize(path, false);
+                    workers.Add(path, worker);
+                }
+                return worker;
+            }
+        }
+
+        /// <summary>A relative assembly file is looked for in the bin folder, then the application folder.</summary>
+        public static string ResolvePath(string assemblyFile)
+        {
+            if (Path.IsPathRooted(assemblyFile)) return assemblyFile;
+            foreach (string dir in new[] { AppDomain.CurrentDomain.RelativeSearchPath, AppDomain.CurrentDomain.BaseDirectory })
+            {
+                if (dir != null && File.Exists(Path.Combine(dir, assemblyFile))) return Path.Combine(dir, assemblyFile);
+            }
+            return Path.GetFullPath(assemblyFile);
+        }
+    }
+}

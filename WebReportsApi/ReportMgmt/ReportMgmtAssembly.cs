@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using WebReports.Api.Common;
+using WebReports.Api.Programmability;
+
+namespace WebReports.Api.ReportMgmt
+{
+    /// <summary>
+    /// Report store kept by a plug-in assembly instead of the file system: the report path names the
+    /// assembly, which is loaded by reflection; its FolderMgmtAssembly class's static methods, each
+    /// taking the session first, hold folders, reports, templates and themes. Their string results
+    /// are null on success and the error text otherwise.
+    /// </summary>
+    public partial class ReportMgmtAssembly : ReportMgmtBase
+    {
+        private const string ClassName = "FolderMgmtAssembly";
+        private static readonly Dictionary<string, Type> classes = new Dictionary<string, Type>();
+        private readonly PageInfo pageInfo;
+        private readonly string assemblyFile;
+
+        public ReportMgmtAssembly(PageInfo pageInfo, string assemblyFile)
+        {
+            this.pageInfo = pageInfo;
+            this.assemblyFile = assemblyFile;
+        }
+
+        private Type GetClass()
+        {
+            lock (classes)
+            {
+                Type type;
+                if (!classes.TryGetValue(assemblyFile, out type))
+                {
+                    string path = AssemblyServerCode.ResolvePath(assemblyFile);
+                    Assembly assembly = File.Exists(path) ? Assembly.LoadFrom(path) : Assembly.Load(Path.GetFileNameWithoutExtension(assemblyFile));
+                    type = assembly.GetTypes().FirstOrDefault(t => t.Name == ClassName);
+                    if (type == null) throw new Exception(string.Format("Class {0} not found in {1}", ClassName, assemblyFile));
+                    classes.Add(assemblyFile, type);
+                }
+                return type;
+            }
+        }
+
+        private object Call(string method, params object[] args)
+        {
+            try
+            {
+                return GetClass().GetMethod(method).Invoke(null, new object[] { new SessionInfo(pageInfo) }.Concat(args).ToArray());
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        /// <summary>Throws the error text a plug-in method returned.</summary>
+        private void Check(string method, params object[] args)
+        {
+            string error = Call(method, args) as string;
+            if (error != null) throw new Exception(error);
+        }
+
+        /// <summary>Builds the plug-in class once, which reads its configuration.</summary>
+        public override void TestConnection()
+        {
+            try
+            {
+                Activator.CreateInstance(GetClass());
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        public override void AddFolder(string parentName, string name)
+        {
+            Check("AddFolder", string.IsNullOrEmpty(parentName) || parentName == "." ? name : parentName + "\\" + name);
+        }
+
+        public override void DeleteFolder(string folderName) { Check("DeleteFolder", folderName); }
+        public override void RenameFolder(string oldName, string newName) { Check("RenameFolder", oldName, newName); }
+        public override void MoveFolder(string oldName, string newName) { Check("MoveFolder", oldName, newName); }
+        public override bool ExistFolder(string folderName) { return (bool)Call("ExistFolder", folderName); }
+        public override string GetReportListXml() { return (string)Call("GetReportListXml"); }
+
+        public override string GetReportXml(string reportName, out wrReportType? reportType)
+        {
+            reportType = null;
+            return (string)Call("GetReportXml", reportName);
+        }
+
+        public override void SaveReportXml(wrReportType reportType, string reportName, string reportXml) { Check("SaveReport", reportName, reportXml); }
+        public override void DeleteReport(string reportName) { Check("DeleteReport", reportName); }
+        public override void RenameReport(string oldName, string newName) { Check("RenameReport", oldName, newName); }
+        public override List<string> GetTemplateList() { return (List<string>)Call("GetTemplateList"); }
+
+        public override string GetTemplate(string templateName)
+        {
+            byte[] data = (byte[])Call("GetTemplate", templateName);
+            if (data == null) throw new Exception(string.Format("Template {0} does not exist", templateName));
+            return Encoding.UTF8.GetString(data);
+        }
+
+        public override void SaveTemplate(string templateName, byte[] templateData) { Check("SaveTemplate", templateName, templateData); }
+        public override List<string> GetThemeList(string themeType) { return (List<string>)Call("GetThemeList", themeType); }
+        public override bool ExistTheme(string themeType, string themeName) { return (bool)Call("ExistTheme", themeType, themeName); }
+        public override string GetThemeXml(string themeType, string themeName) { return (string)Call("GetThemeXml", themeType, themeName); }
+        public override void SaveTheme(string themeType, string themeName, string themeXml) { Check("SaveTheme", themeType, themeName, themeXml); }
+    }
+}
