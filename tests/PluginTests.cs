@@ -77,6 +77,7 @@ namespace WebReports.Tests
             finally
             {
                 HttpContext.Current = null;
+                AppDomain.CurrentDomain.SetData(".appVPath", null);
                 service.Kill();
                 Directory.Delete(site, true);
             }
