@@ -48,7 +48,7 @@ namespace WebReports.Tests
                 Assert.Equal("ready", service.StandardOutput.ReadLine());
                 AppDomain.CurrentDomain.SetData(".appVPath", "/");
                 HttpContext.Current = new HttpContext(new SiteRequest(site));
-                var pageInfo = new PageInfo { SetupData = new SetupData { ReportPath = "Tordarix.ReportFolderManagement.dll", UserId = "7" }, Report = new Report() };
+                var pageInfo = new PageInfo { SetupData = new SetupData { ReportPath = "Tordarix.ReportFolderManagement.dll", UserId = "7" } };
                 ReportMgmtBase store = ReportMgmtBase.GetObject(pageInfo, null);
                 store.TestConnection();
 
@@ -84,23 +84,27 @@ namespace WebReports.Tests
         }
 
         [Fact]
-        public void ReportExecuteStartEventRewritesFilters()
+        public void ReportExecuteStartEventRewritesRunFilters()
         {
-            var pageInfo = new PageInfo { SetupData = new SetupData(), Report = new Report() };
-            pageInfo.SetupData.DataSources.Add(new DataSource { Id = 3, Name = "Plugin", DbType = "assembly", DataConnStr = "Tordarix.ReportFolderManagement.dll" });
+            var pageInfo = new PageInfo { SetupData = new SetupData() };
+            SetupData setup = pageInfo.SetupData;
+            setup.DataSources.Add(new DataSource { Id = 1, Name = "Sales", DbType = "postgres", DataConnStr = (string)ExecutionTests.Sources[0][1] });
+            setup.DataSources.Add(new DataSource { Id = 3, Name = "Plugin", DbType = "assembly", DataConnStr = "Tordarix.ReportFolderManagement.dll" });
+            setup.Entities.Add(new Entity { Name = "Orders", DbName = "orders", DataSourceId = 1 });
             var serverEvent = new ServerEvent { EventType = ServerEventType.OnReportExecuteStart };
             serverEvent.ServerCode.DataSourceId = 3;
             serverEvent.ServerCode.FunctionName = "Tordarix.ReportFolderManagement.ServerEvents.OnReportExecuteStart";
-            pageInfo.SetupData.ServerEvents.Add(serverEvent);
-            pageInfo.SetupData.Parameters.Add(new Parameter { Id = "DocumentId", Value = "7|~|9" });
-            pageInfo.Report.ExecFilters.AddRange(new[] {
-                new Filter { DbName = "docs.id", Value = "@DocumentId@" },
-                new Filter { DbName = "docs.kind", Value = "" },
-                new Filter { DbName = "docs.owner", Value = "ann" } });
+            setup.ServerEvents.Add(serverEvent);
+            setup.Parameters.Add(new Parameter("DocumentId", "1|~|4", false, false, null));
+            var report = new Report(pageInfo) { Name = "Orders" };
+            report.Rows.Add(new Row { SectionType = "Detail", Cells = { new Cell { Text = "Orders.id", Type = CellType.Data }, new Cell { Text = "Orders.amount", Type = CellType.Data, Format = "0.00" } } });
+            // the document ids replace the placeholder; the filter left without a value is dropped from the run
+            var ids = new Filter(pageInfo, "Orders.id") { Operator = wrFilterOperator.InList, DataType = (int)wrDataType.Integer, Value = "@DocumentId@" };
+            report.Filters.Add(ids);
+            report.Filters.Add(new Filter(pageInfo, "Orders.amount") { Operator = wrFilterOperator.GreaterThan, Value = "" });
 
-            Assert.Null(pageInfo.SetupData.ServerEvents.Execute(ServerEventType.OnReportExecuteStart, "unset"));
-            Assert.Equal(new[] { "docs.id", "docs.owner" }, pageInfo.Report.ExecFilters.Select(f => f.DbName));
-            Assert.Equal(new[] { "7", "9" }, pageInfo.Report.ExecFilters[0].DataValues);
+            Assert.Equal(new[] { "1,10.50", "4,40.00" }, report.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
+            Assert.Equal(new[] { "@DocumentId@" }, ids.Values);
         }
     }
 }

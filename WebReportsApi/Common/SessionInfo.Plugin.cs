@@ -10,6 +10,7 @@ namespace WebReports.Api.Common
     public partial class SessionInfo
     {
         private readonly PageInfo pageInfo;
+        private readonly Report report;
         private JavascriptAction javascriptAction;
 
         public SessionInfo(PageInfo pageInfo)
@@ -17,10 +18,16 @@ namespace WebReports.Api.Common
             this.pageInfo = pageInfo;
         }
 
+        /// <summary>The session while it runs report, which may not be its active one.</summary>
+        internal SessionInfo(PageInfo pageInfo, Report report) : this(pageInfo)
+        {
+            this.report = report;
+        }
+
         public PageInfo PageInfo { get { return pageInfo; } }
         public SetupData SetupData { get { return pageInfo.SetupData; } }
-        public Report Report { get { return pageInfo.Report; } }
-        public ReportObject ReportObject { get { return pageInfo.Report; } }
+        public Report Report { get { return report ?? pageInfo.Report; } }
+        public ReportObject ReportObject { get { return Report; } }
         public string UserId { get { return pageInfo.SetupData.UserId; } }
 
         public JavascriptAction JavascriptAction

@@ -1,4 +1,3 @@
-using WebReports.Api.Data;
 using WebReports.Api.Programmability;
 
 namespace WebReports.Api.Common
@@ -6,18 +5,13 @@ namespace WebReports.Api.Common
     // Plug-in's share of SetupData until the owner's files land.
     public partial class SetupData
     {
-        private PageInfo pageInfo;
+        private ServerEventCollection serverEvents;
 
-        /// <summary>The session the setup belongs to; server events run in its name.</summary>
-        public PageInfo PageInfo
-        {
-            get { return pageInfo; }
-            set { pageInfo = value; ServerEvents.PageInfo = value; }
-        }
+        /// <summary>The session the setup belongs to; server events called without one run in its name.</summary>
+        public PageInfo PageInfo { get; set; }
 
         public ParameterCollection Parameters { get; } = new ParameterCollection();
-        public DataSourceCollection DataSources { get; } = new DataSourceCollection();
-        public ServerEventCollection ServerEvents { get; } = new ServerEventCollection();
+        public ServerEventCollection ServerEvents { get { return serverEvents ?? (serverEvents = new ServerEventCollection(this)); } }
         public string ReportPath { get; set; }
         public string UserId { get; set; }
     }

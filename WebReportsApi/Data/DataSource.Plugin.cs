@@ -1,26 +1,8 @@
-using System.Collections.Generic;
 using System.Data.Common;
-using System.Linq;
 
 namespace WebReports.Api.Data
 {
     // Plug-in's share of the data model until the owner's files land.
-    public partial class DataSource
-    {
-        public int Id { get; set; }
-        public string Name { get; set; }
-        public string DbType { get; set; }
-        public string DataConnStr { get; set; }
-    }
-
-    public partial class DataSourceCollection : List<DataSource>
-    {
-        public DataSource GetItem(int id)
-        {
-            return this.FirstOrDefault(d => d.Id == id);
-        }
-    }
-
     public partial class DbConnect
     {
         public string ConnectionString { get; set; }

@@ -18,15 +18,15 @@ namespace WebReports.Api.Programmability
     {
         private static readonly Dictionary<string, AssemblyInterfaceWorker> workers = new Dictionary<string, AssemblyInterfaceWorker>();
 
-        public static object Invoke(PageInfo pageInfo, ServerCode serverCode, object[] args)
+        public static object Invoke(SessionInfo sessionInfo, ServerCode serverCode, object[] args)
         {
-            DataSource source = pageInfo.SetupData.DataSources.GetItem(serverCode.DataSourceId);
+            DataSource source = sessionInfo.SetupData.DataSources.GetItem(serverCode.DataSourceId);
             if (source == null || source.DbType != "assembly")
             {
                 throw new Exception(string.Format("Server code {0} has no assembly data source", serverCode.FunctionName));
             }
             int dot = serverCode.FunctionName.LastIndexOf('.');
-            object[] param = new object[] { new SessionInfo(pageInfo) }.Concat(args ?? new object[0]).ToArray();
+            object[] param = new object[] { sessionInfo }.Concat(args ?? new object[0]).ToArray();
             try
             {
                 return GetWorker(source.DataConnStr).Invoke(serverCode.FunctionName.Substring(0, dot), serverCode.FunctionName.Substring(dot + 1), param);

@@ -30,24 +30,34 @@ namespace WebReports.Api.Programmability
 
     public partial class ServerEventCollection : List<ServerEvent>
     {
-        /// <summary>The session the events run in.</summary>
-        public PageInfo PageInfo { get; set; }
+        private readonly SetupData setupData;
+
+        public ServerEventCollection(SetupData setupData)
+        {
+            this.setupData = setupData;
+        }
 
         public List<ServerEvent> GetItems(ServerEventType type)
         {
             return this.Where(e => e.EventType == type).ToList();
         }
 
+        /// <summary>Runs the events of the type in the name of the session the setup belongs to.</summary>
+        public object Execute(ServerEventType type, object defaultReturn, params object[] args)
+        {
+            return Execute(new SessionInfo(setupData.PageInfo), type, defaultReturn, args);
+        }
+
         /// <summary>
         /// Runs every event of the type, in order, with the session first and then args; returns the
         /// last event's result, or defaultReturn when none is defined.
         /// </summary>
-        public object Execute(ServerEventType type, object defaultReturn, params object[] args)
+        public object Execute(SessionInfo sessionInfo, ServerEventType type, object defaultReturn, params object[] args)
         {
             object result = defaultReturn;
             foreach (ServerEvent serverEvent in GetItems(type))
             {
-                result = AssemblyServerCode.Invoke(PageInfo, serverEvent.ServerCode, args);
+                result = AssemblyServerCode.Invoke(sessionInfo, serverEvent.ServerCode, args);
             }
             return result;
         }

@@ -1,58 +1,54 @@
 using System.Collections.Generic;
-using System.Xml.Linq;
+using System.Linq;
 using WebReports.Api.Common;
+using WebReports.Api.Execute;
 
 namespace WebReports.Api.Reports
 {
-    // Plug-in's share of the report model until the owner's files land.
+    // Members that server events (user code) read of a report.
     public partial class ReportObject
     {
-        public string Id { get; set; }
-        public string Name { get; set; }
         public string Description { get; set; }
 
-        /// <summary>The name the report was opened under.</summary>
-        public string BaseName { get; set; }
-
-        public virtual string GetXml()
+        public string GetXml()
         {
-            return new XElement("report", new XAttribute("id", Id ?? ""), new XElement("name", Name), new XElement("description", Description)).ToString();
+            return GetOuterXml();
         }
     }
 
-    public partial class Report : ReportObject
+    public partial class Report
     {
-        public ReportFilterCollection ExecFilters { get; } = new ReportFilterCollection();
-        public ParameterCollection ExecParameters { get; } = new ParameterCollection();
-        public List<Entity> Entities { get; } = new List<Entity>();
-    }
+        /// <summary>The parameter values of a run.</summary>
+        public ParameterCollection ExecParameters { get; set; } = new ParameterCollection();
 
-    public partial class Entity
-    {
-        public string DbName { get; set; }
+        /// <summary>The data objects the report reads, in order of first use.</summary>
+        public List<Entity> Entities
+        {
+            get
+            {
+                return ReportQuery.GetReportFields(this).Select(f => pageInfo.SetupData.Entities.GetEntity(f.Split('.')[0]))
+                    .Where(e => e != null).Distinct().ToList();
+            }
+        }
     }
 
     public partial class Filter
     {
-        public string DbName { get; set; }
-        public wrFilterOperator Operator { get; set; }
-        public string Value { get; set; }
-        public string ValueStr { get; set; }
-        public List<string> DataValues { get; } = new List<string>();
-
-        public void AddValue(string value)
+        /// <summary>The field as the database names it: "table.column" (the data object's DbName for its name).</summary>
+        public string DbName
         {
-            DataValues.Add(value);
+            get
+            {
+                int dot = (FilterText ?? "").IndexOf('.');
+                Entity entity = dot > 0 && pageInfo != null ? pageInfo.SetupData.Entities.GetEntity(FilterText.Substring(0, dot)) : null;
+                return entity == null ? FilterText : entity.DbName + FilterText.Substring(dot);
+            }
         }
-    }
 
-    public partial class ReportFilterCollection : List<Filter>
-    {
-    }
+        /// <summary>The values as the database gets them.</summary>
+        public List<string> DataValues { get { return Values; } }
 
-    public enum wrFilterOperator
-    {
-        EqualTo, NotEqualTo, GreaterThan, GreaterThanOrEqualTo, LessThan, LessThanOrEqualTo,
-        Between, NotBetween, InList, NotInList, StartsWith, NotStartsWith, EndsWith, NotEndsWith, Contains, NotContains
+        /// <summary>The values as shown to the user, when they differ from Value.</summary>
+        public string ValueStr { get; set; }
     }
 }
