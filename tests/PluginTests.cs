@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Web;
 using System.Web.Hosting;
+using System.Xml.Linq;
 using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
@@ -48,8 +49,9 @@ namespace WebReports.Tests
                 Assert.Equal("ready", service.StandardOutput.ReadLine());
                 AppDomain.CurrentDomain.SetData(".appVPath", "/");
                 HttpContext.Current = new HttpContext(new SiteRequest(site));
-                var pageInfo = new PageInfo { SetupData = new SetupData { ReportPath = "Tordarix.ReportFolderManagement.dll", UserId = "7" } };
-                ReportMgmtBase store = ReportMgmtBase.GetObject(pageInfo, null);
+                var pageInfo = new PageInfo { SetupData = new SetupData { UserId = "7" } };
+                pageInfo.SetupData.General.ReportPath = "Tordarix.ReportFolderManagement.dll";
+                var store = (ReportMgmtAssembly)ReportMgmtBase.GetObject(pageInfo);
                 store.TestConnection();
 
                 store.AddFolder("", "Sales");
@@ -58,11 +60,11 @@ namespace WebReports.Tests
                 store.RenameFolder("Sales", "Revenue");
                 Assert.False(store.ExistFolder("Sales"));
                 Assert.True(store.ExistFolder("Revenue\\East"));
-                store.SaveReportXml(wrReportType.Simple, "Revenue\\East\\Q1", "<report>q1</report>");
-                Assert.Equal("<report>q1</report>", store.GetReportXml("Revenue\\East\\Q1", out wrReportType? type));
-                Assert.Equal("<entity><folder name=\"Revenue\"><folder name=\"East\"><report name=\"Q1\" /></folder></folder></entity>", store.GetReportListXml());
+                store.SaveReportXml("Revenue\\East\\Q1", "<report>q1</report>");
+                Assert.Equal("<report>q1</report>", store.GetReportXml("Revenue\\East\\Q1"));
+                Assert.Equal(new[] { "Revenue", "East", "Q1" }, XElement.Parse(store.GetReportListXml()).Descendants("name").Select(n => n.Value));
                 store.DeleteFolder("Revenue");
-                Assert.Equal("<entity />", store.GetReportListXml());
+                Assert.Empty(XElement.Parse(store.GetReportListXml()).Elements());
 
                 store.SaveTemplate("letter.xml", Encoding.UTF8.GetBytes("<template/>"));
                 Assert.Equal(new[] { "letter.xml" }, store.GetTemplateList());

@@ -1,13 +1,11 @@
-using log4net;
-
 namespace WebReports.Api.Common
 {
-    // Plug-in's share of Logger until the owner's files land: a named log4net logger.
+    // The form user code (004) gets a logger in.
     public partial class Logger
     {
-        public static ILog Instance(string name)
+        public static Logger Instance(string name)
         {
-            return LogManager.GetLogger(name);
+            return Log.GetLogger(name);
         }
     }
 }

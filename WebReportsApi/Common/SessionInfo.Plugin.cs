@@ -4,31 +4,21 @@ using WebReports.Api.Reports;
 
 namespace WebReports.Api.Common
 {
-    /// <summary>
-    /// The session as user code (server events, plug-in assemblies) sees it: a view of one PageInfo.
-    /// </summary>
+    // What user code (server events, plug-in assemblies) reads of the session.
     public partial class SessionInfo
     {
-        private readonly PageInfo pageInfo;
-        private readonly Report report;
+        private readonly ReportObject report;
         private JavascriptAction javascriptAction;
 
-        public SessionInfo(PageInfo pageInfo)
-        {
-            this.pageInfo = pageInfo;
-        }
-
         /// <summary>The session while it runs report, which may not be its active one.</summary>
-        internal SessionInfo(PageInfo pageInfo, Report report) : this(pageInfo)
+        internal SessionInfo(PageInfo pageInfo, ReportObject report) : this(pageInfo)
         {
             this.report = report;
         }
 
-        public PageInfo PageInfo { get { return pageInfo; } }
-        public SetupData SetupData { get { return pageInfo.SetupData; } }
-        public Report Report { get { return report ?? pageInfo.Report; } }
-        public ReportObject ReportObject { get { return Report; } }
-        public string UserId { get { return pageInfo.SetupData.UserId; } }
+        public ReportObject ReportObject { get { return report ?? PageInfo.ReportObjectFactory.Active; } }
+        public Report Report { get { return ReportObject as Report; } }
+        public string UserId { get { return SetupData.UserId; } }
 
         public JavascriptAction JavascriptAction
         {

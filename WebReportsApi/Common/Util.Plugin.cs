@@ -9,7 +9,7 @@ namespace WebReports.Api.Common
         /// <summary>Writes to the engine log in the session's name, as an error or as debug text.</summary>
         public static void WriteLog(SessionInfo sessionInfo, string message, bool isError)
         {
-            var log = Logger.Instance("Lanvalin Logger");
+            Logger log = Log.GetLogger();
             string text = string.Format("[{0}] {1}", sessionInfo == null ? "" : sessionInfo.UserId, message);
             if (isError) log.Error(text); else log.Debug(text);
         }

@@ -4,7 +4,6 @@ using WebReports.Api.Common;
 
 namespace WebReports.Api.Programmability
 {
-    // Plug-in's share of the server-event model until the owner's files land.
     public enum ServerEventType
     {
         OnReportExecuteStart, OnExecuteSqlStatementConstructed, OnFilterSqlStatmentConstructed, OnOkParametersDialog,
@@ -13,6 +12,7 @@ namespace WebReports.Api.Programmability
         OnSetUserPreference, Exception
     }
 
+    /// <summary>Where an event's code lives: a method of an assembly data source.</summary>
     public partial class ServerCode
     {
         /// <summary>For an assembly source: the full class name and the method, "Namespace.Class.Method".</summary>
@@ -20,32 +20,18 @@ namespace WebReports.Api.Programmability
         public int DataSourceId { get; set; } = -1;
     }
 
+    // The plug-in's share of server events: when an event runs, and the assembly method it runs.
     public partial class ServerEvent
     {
-        public string Id { get; set; }
-        public string Name { get; set; }
         public ServerEventType EventType { get; set; }
-        public ServerCode ServerCode { get; } = new ServerCode();
+        public ServerCode ServerCode { get; set; } = new ServerCode();
     }
 
-    public partial class ServerEventCollection : List<ServerEvent>
+    public partial class ServerEventCollection
     {
-        private readonly SetupData setupData;
-
-        public ServerEventCollection(SetupData setupData)
-        {
-            this.setupData = setupData;
-        }
-
         public List<ServerEvent> GetItems(ServerEventType type)
         {
             return this.Where(e => e.EventType == type).ToList();
-        }
-
-        /// <summary>Runs the events of the type in the name of the session the setup belongs to.</summary>
-        public object Execute(ServerEventType type, object defaultReturn, params object[] args)
-        {
-            return Execute(new SessionInfo(setupData.PageInfo), type, defaultReturn, args);
         }
 
         /// <summary>

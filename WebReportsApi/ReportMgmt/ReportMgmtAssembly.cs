@@ -19,12 +19,10 @@ namespace WebReports.Api.ReportMgmt
     {
         private const string ClassName = "FolderMgmtAssembly";
         private static readonly Dictionary<string, Type> classes = new Dictionary<string, Type>();
-        private readonly PageInfo pageInfo;
         private readonly string assemblyFile;
 
-        public ReportMgmtAssembly(PageInfo pageInfo, string assemblyFile)
+        public ReportMgmtAssembly(PageInfo pageInfo, string assemblyFile) : base(pageInfo, assemblyFile)
         {
-            this.pageInfo = pageInfo;
             this.assemblyFile = assemblyFile;
         }
 
@@ -65,7 +63,7 @@ namespace WebReports.Api.ReportMgmt
         }
 
         /// <summary>Builds the plug-in class once, which reads its configuration.</summary>
-        public override void TestConnection()
+        public void TestConnection()
         {
             try
             {
@@ -82,34 +80,41 @@ namespace WebReports.Api.ReportMgmt
             Check("AddFolder", string.IsNullOrEmpty(parentName) || parentName == "." ? name : parentName + "\\" + name);
         }
 
-        public override void DeleteFolder(string folderName) { Check("DeleteFolder", folderName); }
-        public override void RenameFolder(string oldName, string newName) { Check("RenameFolder", oldName, newName); }
-        public override void MoveFolder(string oldName, string newName) { Check("MoveFolder", oldName, newName); }
-        public override bool ExistFolder(string folderName) { return (bool)Call("ExistFolder", folderName); }
-        public override string GetReportListXml() { return (string)Call("GetReportListXml"); }
-
-        public override string GetReportXml(string reportName, out wrReportType? reportType)
+        /// <summary>newName is a name within the old folder's parent, as in the file-system store.</summary>
+        public override void RenameFolder(string oldName, string newName)
         {
-            reportType = null;
-            return (string)Call("GetReportXml", reportName);
+            int parent = oldName.LastIndexOfAny(new[] { '\\', '/' });
+            string name = newName.Substring(newName.LastIndexOfAny(new[] { '\\', '/' }) + 1);
+            Check("RenameFolder", oldName, parent < 0 ? name : oldName.Substring(0, parent + 1) + name);
         }
 
-        public override void SaveReportXml(wrReportType reportType, string reportName, string reportXml) { Check("SaveReport", reportName, reportXml); }
-        public override void DeleteReport(string reportName) { Check("DeleteReport", reportName); }
-        public override void RenameReport(string oldName, string newName) { Check("RenameReport", oldName, newName); }
-        public override List<string> GetTemplateList() { return (List<string>)Call("GetTemplateList"); }
+        public override void DeleteFolder(string folderName) { Check("DeleteFolder", folderName); }
+        public override bool ExistFolder(string folderName) { return (bool)Call("ExistFolder", folderName); }
 
-        public override string GetTemplate(string templateName)
+        /// <summary>The service keeps no read-only folders.</summary>
+        public override bool IsReadOnly(string folderName) { return false; }
+
+        public override string GetReportListXml() { return (string)Call("GetReportListXml"); }
+        public override string GetReportXml(string reportName) { return (string)Call("GetReportXml", reportName); }
+        public override void SaveReportXml(string reportName, string xml) { Check("SaveReport", reportName, xml); }
+        public override void DeleteReport(string reportName) { Check("DeleteReport", reportName); }
+
+        // What the plug-in adds to the file-system store's members.
+        public void MoveFolder(string oldName, string newName) { Check("MoveFolder", oldName, newName); }
+        public void RenameReport(string oldName, string newName) { Check("RenameReport", oldName, newName); }
+        public List<string> GetTemplateList() { return (List<string>)Call("GetTemplateList"); }
+
+        public string GetTemplate(string templateName)
         {
             byte[] data = (byte[])Call("GetTemplate", templateName);
             if (data == null) throw new Exception(string.Format("Template {0} does not exist", templateName));
             return Encoding.UTF8.GetString(data);
         }
 
-        public override void SaveTemplate(string templateName, byte[] templateData) { Check("SaveTemplate", templateName, templateData); }
-        public override List<string> GetThemeList(string themeType) { return (List<string>)Call("GetThemeList", themeType); }
-        public override bool ExistTheme(string themeType, string themeName) { return (bool)Call("ExistTheme", themeType, themeName); }
-        public override string GetThemeXml(string themeType, string themeName) { return (string)Call("GetThemeXml", themeType, themeName); }
-        public override void SaveTheme(string themeType, string themeName, string themeXml) { Check("SaveTheme", themeType, themeName, themeXml); }
+        public void SaveTemplate(string templateName, byte[] templateData) { Check("SaveTemplate", templateName, templateData); }
+        public List<string> GetThemeList(string themeType) { return (List<string>)Call("GetThemeList", themeType); }
+        public bool ExistTheme(string themeType, string themeName) { return (bool)Call("ExistTheme", themeType, themeName); }
+        public string GetThemeXml(string themeType, string themeName) { return (string)Call("GetThemeXml", themeType, themeName); }
+        public void SaveTheme(string themeType, string themeName, string themeXml) { Check("SaveTheme", themeType, themeName, themeXml); }
     }
 }

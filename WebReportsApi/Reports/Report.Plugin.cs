@@ -45,9 +45,6 @@ namespace WebReports.Api.Reports
             }
         }
 
-        /// <summary>The values as the database gets them.</summary>
-        public List<string> DataValues { get { return Values; } }
-
         /// <summary>The values as shown to the user, when they differ from Value.</summary>
         public string ValueStr { get; set; }
     }

@@ -11,6 +11,7 @@ using System.Net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 using Newtonsoft.Json.Linq;
+using System.Xml.Linq;
 
 class Program
 {
@@ -91,7 +92,7 @@ class Program
             case "GetReportListXml":
             case "GetReportListXmlForExecuteReport":
                 Directory.CreateDirectory(PathOf("Reports", ""));
-                result = List(PathOf("Reports", "")).ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
+                result = List(PathOf("Reports", "")).ToString(SaveOptions.DisableFormatting);
                 return null;
             case "GetReportXml":
                 if (!File.Exists(report)) return "Report does not exist: " + name;
@@ -146,14 +147,19 @@ class Program
         return Directory.Exists(dir) ? Directory.GetFiles(dir, "*", SearchOption.AllDirectories) : new string[0];
     }
 
-    /// <summary>The report tree: folders with their reports.</summary>
-    static System.Xml.Linq.XElement List(string dir)
+    /// <summary>The report tree in the engine's report-list form: reportlist / entity (name, leaf_flag, readonly_flag, type, user, children).</summary>
+    static XElement List(string dir)
     {
-        var element = new System.Xml.Linq.XElement(dir == PathOf("Reports", "") ? "entity" : "folder");
-        if (element.Name != "entity") element.SetAttributeValue("name", Path.GetFileName(dir));
-        foreach (string sub in Directory.GetDirectories(dir).OrderBy(d => d)) element.Add(List(sub));
-        foreach (string file in Directory.GetFiles(dir, "*.xml").OrderBy(f => f))
-            element.Add(new System.Xml.Linq.XElement("report", new System.Xml.Linq.XAttribute("name", Path.GetFileNameWithoutExtension(file))));
-        return element;
+        Func<string, bool, string, object, XElement> node = (name, leaf, type, children) => new XElement("entity", new XElement("name", name),
+            new XElement("leaf_flag", leaf ? "true" : "false"), new XElement("readonly_flag", "false"), new XElement("type", type), new XElement("user", ""), children);
+        var content = Directory.GetDirectories(dir).OrderBy(d => d).Select(d => node(Path.GetFileName(d), false, "folder", List(d).Elements()))
+            .Concat(Directory.GetFiles(dir, "*.xml").OrderBy(f => f).Select(f => node(Path.GetFileNameWithoutExtension(f), true, ReportType(f), null)));
+        return new XElement("reportlist", content);
+    }
+
+    static string ReportType(string file)
+    {
+        try { return (string)XElement.Load(file).Attribute("ReportType") ?? ""; }
+        catch (Exception) { return ""; }
     }
 }
