@@ -31,21 +31,4 @@ namespace WebReports.Api.Reports
             }
         }
     }
-
-    public partial class Filter
-    {
-        /// <summary>The field as the database names it: "table.column" (the data object's DbName for its name).</summary>
-        public string DbName
-        {
-            get
-            {
-                int dot = (FilterText ?? "").IndexOf('.');
-                Entity entity = dot > 0 && pageInfo != null ? pageInfo.SetupData.Entities.GetEntity(FilterText.Substring(0, dot)) : null;
-                return entity == null ? FilterText : entity.DbName + FilterText.Substring(dot);
-            }
-        }
-
-        /// <summary>The values as shown to the user, when they differ from Value.</summary>
-        public string ValueStr { get; set; }
-    }
 }
