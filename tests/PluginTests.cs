@@ -7,7 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Web;
 using System.Web.Hosting;
-using System.Xml.Linq;
+using Newtonsoft.Json.Linq;
 using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
@@ -18,6 +18,37 @@ using Xunit;
 
 namespace WebReports.Tests
 {
+    /// <summary>The stand-in report-management service (stubs/) on a free loopback port, over a new folder.</summary>
+    public sealed class ReportService : IDisposable
+    {
+        static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+        readonly Process process;
+
+        public string Folder { get; private set; }
+
+        /// <summary>The plug-in's TordarixAppConfig.xml that names this service.</summary>
+        public string Config { get; private set; }
+
+        public ReportService()
+        {
+            Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "wrplugin-" + Guid.NewGuid().ToString("N"))).FullName;
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string uri = string.Format("http://127.0.0.1:{0}/api/", ((IPEndPoint)listener.LocalEndpoint).Port);
+            listener.Stop();
+            Config = string.Format("<configuration><appSettings><add key=\"AppApiURI\" value=\"{0}\"/><add key=\"AppURI\" value=\"{0}\"/></appSettings></configuration>", uri);
+            process = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"", Path.Combine(Bin, "ReportManagementService.exe"), uri, Path.Combine(Folder, "store")))
+            { UseShellExecute = false, RedirectStandardOutput = true });
+            Assert.Equal("ready", process.StandardOutput.ReadLine());
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
+            Directory.Delete(Folder, true);
+        }
+    }
+
     /// <summary>The folder-management plug-in (004) as the engine uses it.</summary>
     public class PluginTests
     {
@@ -32,56 +63,80 @@ namespace WebReports.Tests
         }
 
         [Fact]
-        public void StoreThroughPluginAgainstService()
+        public void RestFoldersAndReportListThroughPlugin()
         {
-            string site = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "plugin" + Guid.NewGuid().ToString("N"))).FullName;
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            string uri = string.Format("http://127.0.0.1:{0}/api/", port);
-            File.WriteAllText(Path.Combine(site, "TordarixAppConfig.xml"), string.Format(
-                "<configuration><appSettings><add key=\"AppApiURI\" value=\"{0}\"/><add key=\"AppURI\" value=\"{0}\"/></appSettings></configuration>", uri));
-            var service = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\"", Path.Combine(Bin, "ReportManagementService.exe"), uri, Path.Combine(site, "store")))
-            { UseShellExecute = false, RedirectStandardOutput = true });
-            try
+            using (var service = new ReportService())
+            using (var host = new SiteHost("sites/WebServiceApi", root =>
             {
-                Assert.Equal("ready", service.StandardOutput.ReadLine());
-                AppDomain.CurrentDomain.SetData(".appVPath", "/");
-                HttpContext.Current = new HttpContext(new SiteRequest(site));
-                var pageInfo = new PageInfo { SetupData = new SetupData { UserId = "7" } };
-                pageInfo.SetupData.General.ReportPath = "Tordarix.ReportFolderManagement.dll";
-                var store = (ReportMgmtAssembly)ReportMgmtBase.GetObject(pageInfo);
-                store.TestConnection();
+                foreach (string f in new[] { "Tordarix.ReportFolderManagement.dll", "System.Net.Http.Formatting.dll", "Oracle.DataAccess.dll" })
+                    File.Copy(Path.Combine(Bin, f), Path.Combine(root, "bin", f), true);
+                File.WriteAllText(Path.Combine(root, "TordarixAppConfig.xml"), service.Config);
+                string config = Path.Combine(root, "Config", "WebReports.xml");
+                File.WriteAllText(config, File.ReadAllText(config).Replace("<ReportPath>Reports</ReportPath>", "<ReportPath>Tordarix.ReportFolderManagement.dll</ReportPath>"));
+            }))
+            {
+                Directory.CreateDirectory(Path.Combine(service.Folder, "store", "Reports", "Sales"));
+                File.WriteAllText(Path.Combine(service.Folder, "store", "Reports", "Sales", "Orders.xml"), "<Report Name=\"Sales/Orders\" ReportType=\"Advanced\" />");
+                Func<string, string, HttpStatusCode, JToken> rest = (method, path, expected) =>
+                {
+                    string body = path == "Sessions" ? "{}" : path.StartsWith("Folders/Rename") ? "{\"OldName\":\"Year/2024\",\"NewName\":\"2025\"}" : method == "POST" ? "" : null;
+                    string text = host.Send(method, "rest/" + path, body, out HttpStatusCode status, "application/json", WebServiceSite.Auth, "Accept: application/json");
+                    Assert.True(expected == status, status + ": " + text);
+                    return text.Length == 0 ? null : JToken.Parse(text);
+                };
+                string q = "?sid=" + (string)rest("POST", "Sessions", HttpStatusCode.Created)["Id"];
 
-                store.AddFolder("", "Sales");
-                store.AddFolder("Sales", "East");
-                Assert.Equal("Folder already exists: Sales", Assert.Throws<Exception>(() => store.AddFolder(".", "Sales")).Message);
-                store.RenameFolder("Sales", "Revenue");
-                Assert.False(store.ExistFolder("Sales"));
-                Assert.True(store.ExistFolder("Revenue\\East"));
-                store.SaveReportXml("Revenue\\East\\Q1", "<report>q1</report>");
-                Assert.Equal("<report>q1</report>", store.GetReportXml("Revenue\\East\\Q1"));
-                Assert.Equal(new[] { "Revenue", "East", "Q1" }, XElement.Parse(store.GetReportListXml()).Descendants("name").Select(n => n.Value));
-                store.DeleteFolder("Revenue");
-                Assert.Empty(XElement.Parse(store.GetReportListXml()).Elements());
-
-                store.SaveTemplate("letter.xml", Encoding.UTF8.GetBytes("<template/>"));
-                Assert.Equal(new[] { "letter.xml" }, store.GetTemplateList());
-                Assert.Equal("<template/>", store.GetTemplate("letter.xml"));
-                Assert.Equal("Some error has occured during API execution", Assert.Throws<Exception>(() => store.SaveTemplate("..\\..\\x", new byte[1])).Message);
-
-                store.SaveTheme("css", "Blue", "<theme>blue</theme>");
-                Assert.True(store.ExistTheme("css", "Blue"));
-                Assert.Equal("<theme>blue</theme>", store.GetThemeXml("css", "Blue"));
-                Assert.Equal(new[] { "Blue" }, store.GetThemeList("css"));
+                rest("POST", "Folders/Year" + q, HttpStatusCode.Created);
+                rest("POST", "Folders/Year" + q, HttpStatusCode.Conflict);
+                rest("POST", "Folders/Year/2024" + q, HttpStatusCode.OK);
+                Assert.True(Directory.Exists(Path.Combine(service.Folder, "store", "Reports", "Year", "2024")));
+                rest("POST", "Folders/Rename" + q, HttpStatusCode.OK);
+                rest("GET", "Folders/Year/2024" + q, HttpStatusCode.NotFound);
+                var list = rest("GET", "Reports/List" + q, HttpStatusCode.OK)["entity"];
+                Assert.Equal("Orders", (string)list.First(e => (string)e["name"] == "Sales")["entity"][0]["name"]);
+                Assert.Equal("2025", (string)list.First(e => (string)e["name"] == "Year")["entity"][0]["name"]);
+                rest("DELETE", "Folders/Year" + q, HttpStatusCode.NoContent);
+                Assert.False(Directory.Exists(Path.Combine(service.Folder, "store", "Reports", "Year")));
             }
-            finally
+        }
+
+        [Fact]
+        public void ReportsTemplatesThemesThroughPlugin()
+        {
+            using (var service = new ReportService())
             {
-                HttpContext.Current = null;
-                AppDomain.CurrentDomain.SetData(".appVPath", null);
-                service.Kill();
-                Directory.Delete(site, true);
+                File.WriteAllText(Path.Combine(service.Folder, "TordarixAppConfig.xml"), service.Config);
+                try
+                {
+                    AppDomain.CurrentDomain.SetData(".appVPath", "/");
+                    HttpContext.Current = new HttpContext(new SiteRequest(service.Folder));
+                    var pageInfo = new PageInfo { SetupData = new SetupData { UserId = "7" } };
+                    pageInfo.SetupData.General.ReportPath = "Tordarix.ReportFolderManagement.dll";
+                    var store = (ReportMgmtAssembly)ReportMgmtBase.GetObject(pageInfo);
+                    store.TestConnection();
+
+                    store.AddFolder("", "Sales");
+                    Assert.Equal("Folder already exists: Sales", Assert.Throws<Exception>(() => store.AddFolder(".", "Sales")).Message);
+                    store.SaveReportXml("Sales\\Q1", "<report>q1</report>");
+                    Assert.Equal("<report>q1</report>", store.GetReportXml("Sales\\Q1"));
+                    store.RenameReport("Sales\\Q1", "Sales\\Q2");
+                    Assert.Equal("Report does not exist: Sales\\Q1", store.GetReportXml("Sales\\Q1"));
+
+                    store.SaveTemplate("letter.xml", Encoding.UTF8.GetBytes("<template/>"));
+                    Assert.Equal(new[] { "letter.xml" }, store.GetTemplateList());
+                    Assert.Equal("<template/>", store.GetTemplate("letter.xml"));
+                    Assert.Equal("Some error has occured during API execution", Assert.Throws<Exception>(() => store.SaveTemplate("..\\..\\x", new byte[1])).Message);
+
+                    store.SaveTheme("css", "Blue", "<theme>blue</theme>");
+                    Assert.True(store.ExistTheme("css", "Blue"));
+                    Assert.Equal("<theme>blue</theme>", store.GetThemeXml("css", "Blue"));
+                    Assert.Equal(new[] { "Blue" }, store.GetThemeList("css"));
+                }
+                finally
+                {
+                    HttpContext.Current = null;
+                    AppDomain.CurrentDomain.SetData(".appVPath", null);
+                }
             }
         }
 
@@ -97,7 +152,7 @@ namespace WebReports.Tests
             serverEvent.ServerCode.DataSourceId = 3;
             serverEvent.ServerCode.FunctionName = "Tordarix.ReportFolderManagement.ServerEvents.OnReportExecuteStart";
             setup.ServerEvents.Add(serverEvent);
-            setup.Parameters.Add(new Parameter("DocumentId", "1|~|4", false, false, null));
+            setup.Parameters.Add(new Parameter("DocumentId") { Value = "1|~|4" });
             var report = new Report(pageInfo) { Name = "Orders" };
             report.Rows.Add(new Row { SectionType = "Detail", Cells = { new Cell { Text = "Orders.id", Type = CellType.Data }, new Cell { Text = "Orders.amount", Type = CellType.Data, Format = "0.00" } } });
             // the document ids replace the placeholder; the filter left without a value is dropped from the run
