@@ -102,7 +102,7 @@ namespace WebReports.Api.ReportMgmt
         // What the plug-in adds to the file-system store's members.
         public void MoveFolder(string oldName, string newName) { Check("MoveFolder", oldName, newName); }
         public void RenameReport(string oldName, string newName) { Check("RenameReport", oldName, newName); }
-        public List<string> GetTemplateList() { return (List<string>)Call("GetTemplateList"); }
+        public override List<string> GetTemplateList() { return (List<string>)Call("GetTemplateList"); }
 
         public string GetTemplate(string templateName)
         {
