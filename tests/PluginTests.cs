@@ -148,10 +148,7 @@ namespace WebReports.Tests
             setup.DataSources.Add(new DataSource { Id = 1, Name = "Sales", DbType = "postgres", DataConnStr = (string)ExecutionTests.Sources[0][1] });
             setup.DataSources.Add(new DataSource { Id = 3, Name = "Plugin", DbType = "assembly", DataConnStr = "Tordarix.ReportFolderManagement.dll" });
             setup.Entities.Add(new Entity { Name = "Orders", DbName = "orders", DataSourceId = 1 });
-            var serverEvent = new ServerEvent { EventType = ServerEventType.OnReportExecuteStart };
-            serverEvent.ServerCode.DataSourceId = 3;
-            serverEvent.ServerCode.FunctionName = "Tordarix.ReportFolderManagement.ServerEvents.OnReportExecuteStart";
-            setup.ServerEvents.Add(serverEvent);
+            setup.ServerEvents.Add(new ServerEvent { GlobalEventType = ServerEventType.OnReportExecuteStart, DataSourceId = 3, FunctionName = "Tordarix.ReportFolderManagement.ServerEvents.OnReportExecuteStart" });
             setup.Parameters.Add(new Parameter("DocumentId") { Value = "1|~|4" });
             var report = new Report(pageInfo) { Name = "Orders" };
             report.Rows.Add(new Row { SectionType = "Detail", Cells = { new Cell { Text = "Orders.id", Type = CellType.Data }, new Cell { Text = "Orders.amount", Type = CellType.Data, Format = "0.00" } } });

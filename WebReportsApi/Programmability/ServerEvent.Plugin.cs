@@ -4,36 +4,9 @@ using WebReports.Api.Common;
 
 namespace WebReports.Api.Programmability
 {
-    public enum ServerEventType
-    {
-        OnReportExecuteStart, OnExecuteSqlStatementConstructed, OnFilterSqlStatmentConstructed, OnOkParametersDialog,
-        OnOkFiltersDialog, BeforeOpenParameterForm, PromptParameters, ReportExecParametersLoad, ReportFiltersDialogOkAction,
-        ReportParametersDialogOkAction, RenderingDataFieldsSortFields, ReportsCtrlLoadData, OnGetUserPreference,
-        OnSetUserPreference, Exception
-    }
-
-    /// <summary>Where an event's code lives: a method of an assembly data source.</summary>
-    public partial class ServerCode
-    {
-        /// <summary>For an assembly source: the full class name and the method, "Namespace.Class.Method".</summary>
-        public string FunctionName { get; set; }
-        public int DataSourceId { get; set; } = -1;
-    }
-
-    // The plug-in's share of server events: when an event runs, and the assembly method it runs.
-    public partial class ServerEvent
-    {
-        public ServerEventType EventType { get; set; }
-        public ServerCode ServerCode { get; set; } = new ServerCode();
-    }
-
+    // The plug-in's share of server events: events whose method lies in an assembly data source, run with the session.
     public partial class ServerEventCollection
     {
-        public List<ServerEvent> GetItems(ServerEventType type)
-        {
-            return this.Where(e => e.EventType == type).ToList();
-        }
-
         /// <summary>
         /// Runs every event of the type, in order, with the session first and then args; returns the
         /// last event's result, or defaultReturn when none is defined.

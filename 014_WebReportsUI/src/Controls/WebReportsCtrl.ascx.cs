@@ -1,0 +1,93 @@
+using System;
+using System.Web;
+using System.Web.UI.HtmlControls;
+using WebReports.Api.Common;
+
+namespace WebReports.UI.Controls
+{
+    /// <summary>
+    /// The application's home control (~/WebReportsCtrl.ascx, on LanvalinHome.aspx, ApiHome.aspx and
+    /// LanvalinJSEmbed.aspx): joins the session the API opened ("sn") or opens one from the configuration file,
+    /// then shows the report library beside the main tabs (Getting Started first).
+    /// </summary>
+    public class WebReportsCtrl : WebReportsAppInit
+    {
+        private static readonly Logger logger = Log.GetLogger("Lanvalin Logger");
+
+        protected HtmlGenericControl wrWebReportsContainer;
+        protected SplitterCtrl MainSplitter;
+        protected TabCtrl MainTabCtrl;
+        protected GettingStartedCtrl GettingStartedCtrl;
+        protected FileUploadCtrl ReportUploadCtrl;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            try
+            {
+                Intialize();
+
+                bool isIE9 = (HttpContext.Current.Request.UserAgent ?? "").ToLower().Contains("msie 9");
+                if (!pageInfo.SetupData.General.UseSVGForAppIcons || isIE9)
+                    wrWebReportsContainer.Attributes["class"] += " wrNoSVG";
+
+                PopupMenuCtrl tabMenu = new PopupMenuCtrl();
+                tabMenu.ID = "TabMenu";
+                tabMenu.OnClick = "Utilities.TabCtrl.TabMenu_ItemClick";
+                tabMenu.PageInfo = pageInfo;
+                tabMenu.AddItem(new PopupMenuItem("CloseTabMenuItem", "close"), null);
+                tabMenu.AddItem(new PopupMenuItem("CloseOtherTabsMenuItem", "closeallbut"), null);
+                Controls.Add(tabMenu);
+            }
+            catch (WrUnauthorizedException)
+            {
+                UIUtilities.RegisterPageError(this, "UnauthorizedMsg", null, false);
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex);
+                UIUtilities.RegisterPageError(this, "GeneralErrorMsg", ex);
+            }
+        }
+
+        /// <summary>
+        /// An Api session (url "api" and its "apikey", as Api.GetUrlParamString writes them), else the session
+        /// named by "sn", else a new session on the configuration file.
+        /// </summary>
+        protected override bool CreateSession()
+        {
+            string apiId = UIUtilities.GetUrlParam("api");
+            if (apiId != null)
+            {
+                Api.Api api = new Api.Api();
+                api.LoadFromWebServiceApi(Utilities.GetApplicationDir(""), apiId);
+                if (UIUtilities.GetUrlParam("apikey") != api.GetApiKey())
+                    throw new WrUnauthorizedException();
+                pageInfo = api.PageInfo;
+                pageInfo.LanguageDict = new LanguageDictionary(languageFile, HttpContext.Current);
+                SessionVar.SetPageInfo(pageInfo, new SessionData());
+                return true;
+            }
+            pageInfo = SessionVar.GetPageInfo(true);
+            if (pageInfo == null)
+            {
+                pageInfo = new PageInfo(false, true, false);
+                SessionData sessionData = pageInfo.LoadFromConfig(configFile, languageFile);
+                SessionVar.SetPageInfo(pageInfo, sessionData);
+                logger.DebugFormat("Created SessionNum: {0}", pageInfo.SessionNum);
+            }
+            return true;
+        }
+
+        protected override void LoadData()
+        {
+            MainTabCtrl.PageInfo = pageInfo;
+            ReportUploadCtrl.PageInfo = pageInfo;
+            wrWebReportsContainer.Attributes["data-sessionnum"] = pageInfo.SessionNum;
+        }
+
+        protected override void LoadJavascript()
+        {
+            UIUtilities.RegisterJavascriptResource(this, new string[] { "WebReportsCtrl", "DynamicScrollBar", "RippleButtonCtrl" }, true);
+        }
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Net;
+using Newtonsoft.Json.Linq;
+using WebReports.Tests;
+using Xunit;
+
+/// <summary>The built UI site (sites/WebReportsUI) served for the tests of this class.</summary>
+public sealed class UiSite : IDisposable
+{
+    public readonly SiteHost Host = new SiteHost("sites/WebReportsUI");
+
+    public string Get(string path)
+    {
+        HttpStatusCode status;
+        string body = Host.Send("GET", path, null, out status, null);
+        Assert.True(status == HttpStatusCode.OK, path + ": " + status + "\n" + body);
+        return body;
+    }
+
+    /// <summary>An AJAX call as the client sends it: POST /&lt;Class&gt;.&lt;Method&gt;.ajax with {"args":[...]}.</summary>
+    public string Ajax(string classAndMethod, string argsJson)
+    {
+        HttpStatusCode status;
+        return Host.Send("POST", classAndMethod + ".ajax", "{\"args\":" + argsJson + "}", out status);
+    }
+
+    public void Dispose() { Host.Dispose(); }
+}
+
+public class UiSiteTests : IClassFixture<UiSite>
+{
+    const string Settings = "{\"className\":\"Settings\",\"value\":\"{\\\"Language\\\":\\\"en-us\\\"}\"}";
+    readonly UiSite site;
+
+    public UiSiteTests(UiSite site) { this.site = site; }
+
+    [Fact]
+    public void StatusPageShowsTheEngineStatus()
+    {
+        string html = site.Get("ApiStatus.aspx");
+        Assert.Contains("id=\"WebReportsStatus_wrWebReportsStatus\"", html);
+        Assert.Contains("<td>Version</td>", html);
+        Assert.Contains("WrCssResource.axd?type=WebReports&amp;themeFolder=Basic", html);
+    }
+
+    [Theory]
+    [InlineData("LanvalinHome.aspx")]
+    [InlineData("ApiHome.aspx")]
+    [InlineData("LanvalinJSEmbed.aspx")]
+    public void HomePagesShowTheMainLayout(string page)
+    {
+        string html = site.Get(page);
+        Assert.Contains("id=\"WebReportsCtrl_MainSplitter_SplitterContainer\"", html);
+        Assert.Contains("data-key=\"start\"", html); // the Getting Started tab
+        Assert.Contains("WrScriptResource.axd?s=WebReportsCtrl", html);
+    }
+
+    [Fact]
+    public void HomePageOpensTheApiSessionOnlyWithItsKey()
+    {
+        var api = new WebReports.Api.Api(site.Host.Root, "WebReports.xml", null, true);
+        api.SaveData();
+        string query = api.GetUrlParamString("LanvalinHome.aspx");
+        Assert.Contains("MainSplitter", site.Get(query));
+        string refused = site.Get(query.Replace("apikey=", "apikey=x"));
+        Assert.Contains("You are not authorized to view this page.", refused);
+        Assert.DoesNotContain("MainSplitter", refused);
+    }
+
+    [Fact]
+    public void AjaxCallLoadsAControlWithItsLanguageText()
+    {
+        JObject response = JObject.Parse(site.Ajax("Controls.GettingStartedCtrl.LoadCallback", "[{\"value\":\"wrStart\"},{\"value\":\"\"}," + Settings + "]"));
+        Assert.False((bool)response["isError"]);
+        Assert.Matches("^<div id=\"wr[0-9a-f]+_wrStart\"></div>$", (string)response["value"]["Html"]);
+        Assert.Equal("Getting Started", (string)response["value"]["LanguageData"]["Html"]);
+        Assert.Equal("TabHomeSelected.png", (string)response["value"]["ImageName"]);
+    }
+
+    [Fact]
+    public void LanguageResourceServesTheLanguageFile()
+    {
+        JObject text = JObject.Parse(site.Get("WrLanguageResource.axd?language=en-us"));
+        Assert.Equal("Getting Started", (string)text["GettingStartedTab"]["Html"]);
+        Assert.Equal("Getting started with reports", (string)text["GettingStartedTab"]["Tooltip"]);
+        Assert.Null(text["UnauthorizedMsg"]["Tooltip"]); // empty members are left out
+        Assert.Equal("Error loading language file; unable to continue properly", site.Get("WrLanguageResource.axd?language=xx-none"));
+    }
+
+    [Theory]
+    [InlineData("Controls.GettingStartedCtrl.NoSuchMethod")]
+    [InlineData("NoSuchClass.LoadCallback")]
+    public void UnknownClassOrMethodGivesTheErrorBody(string call)
+    {
+        Assert.Equal("{\"value\":\"Error\",\"isError\":true}", site.Ajax(call, "[" + Settings + "]"));
+    }
+}
