@@ -63,7 +63,7 @@ namespace WebReports.Tests
         }
 
         [Fact]
-        public void RestFoldersAndReportListThroughPlugin()
+        public void RestFoldersReportsAndServerEventThroughPlugin()
         {
             using (var service = new ReportService())
             using (var host = new SiteHost("sites/WebServiceApi", root =>
@@ -71,15 +71,20 @@ namespace WebReports.Tests
                 foreach (string f in new[] { "Tordarix.ReportFolderManagement.dll", "System.Net.Http.Formatting.dll", "Oracle.DataAccess.dll" })
                     File.Copy(Path.Combine(Bin, f), Path.Combine(root, "bin", f), true);
                 File.WriteAllText(Path.Combine(root, "TordarixAppConfig.xml"), service.Config);
+                // the plug-in keeps the reports; its OnReportExecuteStart runs as a server event with the document ids
                 string config = Path.Combine(root, "Config", "WebReports.xml");
-                File.WriteAllText(config, File.ReadAllText(config).Replace("<ReportPath>Reports</ReportPath>", "<ReportPath>Tordarix.ReportFolderManagement.dll</ReportPath>"));
+                File.WriteAllText(config, File.ReadAllText(config).Replace("<ReportPath>Reports</ReportPath>", "<ReportPath>Tordarix.ReportFolderManagement.dll</ReportPath>")
+                    .Replace("</DataSources>", "<DataSource Id=\"3\" Name=\"Plugin\" DbType=\"assembly\"><DataConnStr>Tordarix.ReportFolderManagement.dll</DataConnStr></DataSource></DataSources>"
+                        + "<Parameters><Parameter Id=\"DocumentId\"><Value>1|~|4</Value></Parameter></Parameters><ServerEvents><ServerEvent Id=\"1\" Name=\"DocumentIds\">"
+                        + "<GlobalEventType>OnReportExecuteStart</GlobalEventType><DataSourceId>3</DataSourceId><FunctionName>Tordarix.ReportFolderManagement.ServerEvents.OnReportExecuteStart</FunctionName></ServerEvent></ServerEvents>"));
             }))
             {
                 Directory.CreateDirectory(Path.Combine(service.Folder, "store", "Reports", "Sales"));
-                File.WriteAllText(Path.Combine(service.Folder, "store", "Reports", "Sales", "Orders.xml"), "<Report Name=\"Sales/Orders\" ReportType=\"Advanced\" />");
+                File.WriteAllText(Path.Combine(service.Folder, "store", "Reports", "Sales", "Orders.xml"), OrdersReport(new PageInfo { SetupData = new SetupData() }).GetOuterXml());
                 Func<string, string, HttpStatusCode, JToken> rest = (method, path, expected) =>
                 {
-                    string body = path == "Sessions" ? "{}" : path.StartsWith("Folders/Rename") ? "{\"OldName\":\"Year/2024\",\"NewName\":\"2025\"}" : method == "POST" ? "" : null;
+                    string body = path == "Sessions" ? "{}" : path.StartsWith("Folders/Rename") ? "{\"OldName\":\"Year/2024\",\"NewName\":\"2025\"}"
+                        : path.StartsWith("Reports/Execute") ? "{\"ReportPath\":\"Sales/Orders\"}" : method == "POST" ? "" : null;
                     string text = host.Send(method, "rest/" + path, body, out HttpStatusCode status, "application/json", WebServiceSite.Auth, "Accept: application/json");
                     Assert.True(expected == status, status + ": " + text);
                     return text.Length == 0 ? null : JToken.Parse(text);
@@ -97,6 +102,9 @@ namespace WebReports.Tests
                 Assert.Equal("2025", (string)list.First(e => (string)e["name"] == "Year")["entity"][0]["name"]);
                 rest("DELETE", "Folders/Year" + q, HttpStatusCode.NoContent);
                 Assert.False(Directory.Exists(Path.Combine(service.Folder, "store", "Reports", "Year")));
+
+                string csv = (string)rest("POST", "Reports/Execute/csv" + q, HttpStatusCode.OK)["ExecuteData"];
+                Assert.Equal(new[] { "1,10.50", "4,40.00" }, csv.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
             }
         }
 
@@ -140,8 +148,17 @@ namespace WebReports.Tests
             }
         }
 
+        /// <summary>Order ids and amounts of the documents @DocumentId@.</summary>
+        static Report OrdersReport(PageInfo pageInfo)
+        {
+            var report = new Report(pageInfo) { Name = "Sales/Orders", ExportType = wrExportType.Csv };
+            report.Rows.Add(new Row { SectionType = "Detail", Cells = { new Cell { Text = "Orders.id", Type = CellType.Data }, new Cell { Text = "Orders.amount", Type = CellType.Data, Format = "0.00" } } });
+            report.Filters.Add(new Filter(pageInfo, "Orders.id") { Operator = wrFilterOperator.InList, DataType = (int)wrDataType.Integer, Value = "@DocumentId@" });
+            return report;
+        }
+
         [Fact]
-        public void ReportExecuteStartEventRewritesRunFilters()
+        public void ReportExecuteStartEventDropsEmptyFiltersOfTheRunOnly()
         {
             var pageInfo = new PageInfo { SetupData = new SetupData() };
             SetupData setup = pageInfo.SetupData;
@@ -150,15 +167,11 @@ namespace WebReports.Tests
             setup.Entities.Add(new Entity { Name = "Orders", DbName = "orders", DataSourceId = 1 });
             setup.ServerEvents.Add(new ServerEvent { GlobalEventType = ServerEventType.OnReportExecuteStart, DataSourceId = 3, FunctionName = "Tordarix.ReportFolderManagement.ServerEvents.OnReportExecuteStart" });
             setup.Parameters.Add(new Parameter("DocumentId") { Value = "1|~|4" });
-            var report = new Report(pageInfo) { Name = "Orders" };
-            report.Rows.Add(new Row { SectionType = "Detail", Cells = { new Cell { Text = "Orders.id", Type = CellType.Data }, new Cell { Text = "Orders.amount", Type = CellType.Data, Format = "0.00" } } });
-            // the document ids replace the placeholder; the filter left without a value is dropped from the run
-            var ids = new Filter(pageInfo, "Orders.id") { Operator = wrFilterOperator.InList, DataType = (int)wrDataType.Integer, Value = "@DocumentId@" };
-            report.Filters.Add(ids);
+            // the document ids replace the placeholder; a filter left without a value is dropped from the run
+            Report report = OrdersReport(pageInfo);
             report.Filters.Add(new Filter(pageInfo, "Orders.amount") { Operator = wrFilterOperator.GreaterThan, Value = "" });
-
             Assert.Equal(new[] { "1,10.50", "4,40.00" }, report.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
-            Assert.Equal(new[] { "@DocumentId@" }, ids.Values);
+            Assert.Equal(new[] { "@DocumentId@" }, report.Filters[0].Values);
         }
     }
 }

@@ -57,9 +57,10 @@ namespace WebReports.Api.Programmability
         public static string ResolvePath(string assemblyFile)
         {
             if (Path.IsPathRooted(assemblyFile)) return assemblyFile;
-            foreach (string dir in new[] { AppDomain.CurrentDomain.RelativeSearchPath, AppDomain.CurrentDomain.BaseDirectory })
+            string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (string dir in new[] { Path.Combine(baseDir, AppDomain.CurrentDomain.RelativeSearchPath ?? ""), baseDir })
             {
-                if (dir != null && File.Exists(Path.Combine(dir, assemblyFile))) return Path.Combine(dir, assemblyFile);
+                if (File.Exists(Path.Combine(dir, assemblyFile))) return Path.Combine(dir, assemblyFile);
             }
             return Path.GetFullPath(assemblyFile);
         }
