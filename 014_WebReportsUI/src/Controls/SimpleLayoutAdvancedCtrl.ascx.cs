@@ -9,11 +9,10 @@ namespace WebReports.UI.Controls
     using WebReports.Ajax;
     using WebReports.Api;
     using WebReports.Api.Common;
-    using WebReports.Api.Models;
     using WebReports.Api.ReportBuild;
     using WebReports.Api.Reports;
-    using WebReports.Api.Theme;
     using WebReports.UI.Client;
+    using WebReports.Api.Theme;
 
     public partial class SimpleLayoutAdvancedCtrl : UserControl
     {

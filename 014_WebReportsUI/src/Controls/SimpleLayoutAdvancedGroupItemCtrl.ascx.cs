@@ -5,9 +5,9 @@ using System.Web.UI.WebControls;
 
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
-using WebReports.Api.Theme;
 using WebReports.Ajax;
 using WebReports.UI;
+using WebReports.Api.Theme;
 
 namespace WebReports.UI.Controls {
 	/// <summary>
