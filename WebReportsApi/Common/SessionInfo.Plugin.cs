@@ -10,7 +10,7 @@ namespace WebReports.Api.Common
         private readonly ReportObject report;
         private JavascriptAction javascriptAction;
 
-        /// <summary>The session while it runs report, which may not be its active one.</summary>
+        /// <summary>The session while it runs a report, which may not be its active one.</summary>
         internal SessionInfo(PageInfo pageInfo, ReportObject report) : this(pageInfo)
         {
             this.report = report;
