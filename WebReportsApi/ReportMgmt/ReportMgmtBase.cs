@@ -26,6 +26,9 @@ namespace WebReports.Api.ReportMgmt
         /// <summary>The store of reportPath (relative to the engine folder), or of the setup's report path when null.</summary>
         public static ReportMgmtBase GetObject(PageInfo pageInfo, string reportPath = null)
         {
+            ReportMgmtBase plugin = GetAssemblyObject(pageInfo, reportPath);
+            if (plugin != null)
+                return plugin;
             SetupData setup = pageInfo.SetupData;
             string path = string.IsNullOrWhiteSpace(reportPath) ? setup.ReportPath
                 : Path.IsPathRooted(reportPath) || setup.AppPath == null ? reportPath : Path.Combine(setup.AppPath, reportPath);
@@ -48,13 +51,13 @@ namespace WebReports.Api.ReportMgmt
             return full;
         }
 
-        public bool ExistFolder(string folderName)
+        public virtual bool ExistFolder(string folderName)
         {
             return Directory.Exists(GetFullPath(folderName));
         }
 
         /// <summary>Adds folder name under parentName ("" or "." for the root).</summary>
-        public void AddFolder(string parentName, string name)
+        public virtual void AddFolder(string parentName, string name)
         {
             if (string.IsNullOrWhiteSpace(name) || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
                 throw new ArgumentException("Invalid folder name: " + name);
@@ -64,7 +67,7 @@ namespace WebReports.Api.ReportMgmt
         }
 
         /// <summary>Renames a folder; newName is a name within the same parent.</summary>
-        public void RenameFolder(string oldName, string newName)
+        public virtual void RenameFolder(string oldName, string newName)
         {
             string from = GetFullPath(oldName);
             string to = Path.Combine(Path.GetDirectoryName(from), Path.GetFileName(newName.Replace('\\', '/').TrimEnd('/')));
@@ -73,7 +76,7 @@ namespace WebReports.Api.ReportMgmt
             Directory.Move(from, to);
         }
 
-        public void DeleteFolder(string folderName)
+        public virtual void DeleteFolder(string folderName)
         {
             string path = GetFullPath(folderName);
             if (path == Path.GetFullPath(RootPath).TrimEnd(Path.DirectorySeparatorChar))
@@ -82,13 +85,13 @@ namespace WebReports.Api.ReportMgmt
         }
 
         /// <summary>The report templates: the files of the Templates folder beside the report store's root.</summary>
-        public List<string> GetTemplateList()
+        public virtual List<string> GetTemplateList()
         {
             string dir = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(RootPath).TrimEnd(Path.DirectorySeparatorChar)), "Templates");
             return Directory.Exists(dir) ? Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n, StringComparer.OrdinalIgnoreCase).ToList() : new List<string>();
         }
 
-        public bool IsReadOnly(string folderName)
+        public virtual bool IsReadOnly(string folderName)
         {
             return (new DirectoryInfo(GetFullPath(folderName)).Attributes & FileAttributes.ReadOnly) != 0;
         }
@@ -104,20 +107,20 @@ namespace WebReports.Api.ReportMgmt
         }
 
         /// <summary>The stored XML of a report, null when there is none.</summary>
-        public string GetReportXml(string reportName)
+        public virtual string GetReportXml(string reportName)
         {
             string fn = GetReportFile(reportName);
             return File.Exists(fn) ? File.ReadAllText(fn) : null;
         }
 
-        public void SaveReportXml(string reportName, string xml)
+        public virtual void SaveReportXml(string reportName, string xml)
         {
             string fn = GetReportFile(reportName);
             Directory.CreateDirectory(Path.GetDirectoryName(fn));
             File.WriteAllText(fn, xml);
         }
 
-        public void DeleteReport(string reportName)
+        public virtual void DeleteReport(string reportName)
         {
             File.Delete(GetReportFile(reportName));
         }
@@ -126,7 +129,7 @@ namespace WebReports.Api.ReportMgmt
         /// The folder tree with its reports: &lt;reportlist&gt;&lt;entity&gt;&lt;name/&gt;&lt;leaf_flag/&gt;&lt;readonly_flag/&gt;&lt;type/&gt;&lt;user/&gt;
         /// [child entities]&lt;/entity&gt;...&lt;/reportlist&gt;; a report's type is its root element's ReportType.
         /// </summary>
-        public string GetReportListXml()
+        public virtual string GetReportListXml()
         {
             return new XElement("reportlist", ListEntities(new DirectoryInfo(RootPath))).ToString(SaveOptions.DisableFormatting);
         }
