@@ -55,6 +55,9 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.Contains("<option value=\"customer_id\" selected=\"selected\">", html);
         object missing = new { Name = "nosuchtable", Alias = "nosuchtable", Type = "table", SourceId = 1, IdString = "", OrigAlias = "", SchemaAccessString = "Default", FilterDataSourceId = -1 };
         Assert.True((bool)site.Call("Controls.AdminDataObjectTenantCtrl.LoadCallback", AdminSite.Obj("Callbacks.Data.AdminObjectParcel", missing))["isMessage"]);
+        // loading the columns applies the edited parcel to the session's object (with a placeholder id); OK puts it right
+        site.Call("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList", new { parcels = new[] { orders } }));
+        Assert.Contains("<Entity Id=\"orders\"", site.Config);
         Assert.False((bool)site.Call("Core.AjaxCallbacks.TestConnection", site.SessionNum, "postgres", AdminSite.Pg, "SELECT * FROM orders")["isError"]);
     }
 
@@ -181,5 +184,25 @@ public class AdminTests : IClassFixture<AdminSite>
         site.Call("Controls.AdminFieldPanelItemMasterCtrl.DeleteCallback", "Margin");
         Assert.DoesNotContain("Margin", site.Config);
         Assert.True((bool)site.Call("Controls.AdminFieldPanelItemMasterCtrl.DeleteCallback", "Margin")["isMessage"]);
+    }
+
+    static object Function(string name, string code, string origName = "")
+    {
+        return new { Name = name, Description = "The answer", Category = "Math", Arguments = new object[0], VariableArguments = false, AvailableIn = 0,
+            codeParcel = new { Language = 0, ReferenceStr = "", NamespaceStr = "", ProgramCode = code }, OrigName = origName };
+    }
+
+    [Fact]
+    public void CustomFunctionsSaveCompileAndDelete()
+    {
+        site.Call("Controls.AdminCustomFunctionCtrl.OkCallback", AdminSite.Obj("Controls.AdminCustomFunctionParcel", Function("Answer", "return 42;")));
+        site.Call("Controls.AdminCustomFunctionCtrl.OkCallback", AdminSite.Obj("Controls.AdminCustomFunctionParcel", Function("Twice", "return 2 * (int)args[0];")));
+        Assert.Contains("<ProgramCode>return 42;</ProgramCode>", site.Config);
+        Assert.Contains("return 42;", (string)site.Call("Controls.AdminCustomFunctionCtrl.LoadCallback", "Answer", false)["value"]["Html"]);
+        Assert.False((bool)site.Call("Controls.AdminCustomFunctionCtrl.TestConnection", AdminSite.Obj("Controls.AdminCustomFunctionParcel", Function("Twice", "return 2 * (int)args[0];")))["isError"]);
+        JObject broken = site.Call("Controls.AdminCustomFunctionCtrl.TestConnection", AdminSite.Obj("Controls.AdminCustomFunctionParcel", Function("Bad", "return 42")));
+        Assert.Contains("Line", (string)broken["messageText"]);
+        site.Call("Controls.AdminCustomFunctionCtrl.DeleteCallback", "Twice");
+        Assert.DoesNotContain("Twice", site.Config);
     }
 }

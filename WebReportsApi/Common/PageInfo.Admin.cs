@@ -41,36 +41,3 @@ namespace WebReports.Api.Common
     }
 }
 
-namespace WebReports.Api.Common
-{
-    public partial class PageInfo
-    {
-        /// <summary>
-        /// A copy with a setup of its own, for a request that may read the session but not change it (read-only
-        /// session state): what the request changes goes with the copy.
-        /// </summary>
-        public PageInfo CopyForRead()
-        {
-            var copy = (PageInfo)MemberwiseClone();
-            if (SetupData != null)
-                copy.SetupData = SetupData.CopyForRead();
-            return copy;
-        }
-    }
-
-    public partial class SetupData
-    {
-        /// <summary>A copy whose stored settings (everything the config file holds) are its own.</summary>
-        public SetupData CopyForRead()
-        {
-            var writer = new System.IO.StringWriter();
-            serializer.Serialize(writer, this);
-            var stored = (SetupData)serializer.Deserialize(new System.IO.StringReader(writer.ToString()));
-            var copy = (SetupData)MemberwiseClone();
-            foreach (var property in typeof(SetupData).GetProperties())
-                if (property.CanRead && property.CanWrite && !property.IsDefined(typeof(System.Xml.Serialization.XmlIgnoreAttribute), true))
-                    property.SetValue(copy, property.GetValue(stored));
-            return copy;
-        }
-    }
-}

@@ -18,7 +18,7 @@ namespace WebReports.Api.Common
             PageInfo pageInfo = context?.Session != null && sessionNum != null ? context.Session[sessionNum] as PageInfo : null;
             if (pageInfo == null && !allowSessionEnd)
                 throw new Exception("Session expired or not found: " + sessionNum);
-            return pageInfo != null && context.Session.IsReadOnly ? pageInfo.CopyForRead() : pageInfo;
+            return pageInfo;
         }
 
         public static void SetPageInfo(PageInfo pageInfo, SessionData sessionData = null)

@@ -211,4 +211,38 @@ namespace ASP
             AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminGeneralDatabaseCtrl));
         }
     }
+
+    /// <summary>Follows CodeEditorCtrl.ascx.</summary>
+    public class codeeditorctrl_ascx : global::WebReports.UI.Controls.CodeEditorCtrl
+    {
+        public codeeditorctrl_ascx() { this.AppRelativeVirtualPath = "~/CodeEditorCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            CodeEditorLanguage = AdminMarkup.Tag("span", "CodeEditorLanguage", "Language", "wrLabel1");
+            wrLanguageDD = new HtmlSelect { ID = "wrLanguageDD" };
+            wrLanguageDD.Attributes["class"] = "wrSelect1";
+            CodeEditorReferences = AdminMarkup.Tag("span", "CodeEditorReferences", "References", "wrLabel1");
+            CodeEditorReferencesInput = new HtmlInputText { ID = "CodeEditorReferencesInput" };
+            CodeEditorReferencesInput.Attributes["class"] = "wrCodeEditorInput";
+            CodeEditorNamespaces = AdminMarkup.Tag("span", "CodeEditorNamespaces", "Namespaces", "wrLabel1");
+            CodeEditorNamespacesInput = new HtmlInputText { ID = "CodeEditorNamespacesInput" };
+            CodeEditorNamespacesInput.Attributes["class"] = "wrCodeEditorInput";
+            CheckmarkBtn = new HtmlImage { ID = "CheckmarkBtn", Src = "Images/Checkmark.png", Alt = "Test" };
+            CheckmarkBtn.Attributes["data-languageid"] = "AdminGeneralCheckmarkCustomCodeBtn";
+            CheckmarkBtn.Attributes["class"] = "wrAdminCheckmark wrCodeEditorTestBtn";
+            CodeEditorTestWrapper = AdminMarkup.Tag("div", "CodeEditorTestWrapper", null, "wrCodeEditorTestWrapper");
+            AdminMarkup.Add(CodeEditorTestWrapper, CheckmarkBtn);
+            CodeArea = new HtmlTextArea { ID = "CodeArea", Rows = 40, Cols = 120 };
+            CodeArea.Attributes["class"] = "wrAdminContentTextArea";
+            AdminMarkup.Add(this, "<div class=\"wrCodeEditorWrapper\"><div class=\"wrCodeEditorLanguageWrapper\" id=\"CodeEditorLanguageWrapper\"><div class=\"wrCodeEditorLanguageLabelWrapper\" id=\"CodeEditorLanguageLabelWrapper\">",
+                CodeEditorLanguage, "</div><div class=\"wrCodeEditorLanguageDDWrapper\" id=\"CodeEditorLanguageDDWrapper\">", wrLanguageDD,
+                "</div></div><div class=\"wrCodeEditorReferencesWrapper\" id=\"CodeEditorReferencesWrapper\"><div class=\"wrCodeEditorReferencesLabelWrapper\" id=\"CodeEditorReferencesLabelWrapper\">",
+                CodeEditorReferences, "</div><div class=\"wrCodeEditorReferencesInputWrapper\" id=\"CodeEditorReferencesInputWrapper\"><div class=\"wrCodeEditorInputInnerWrapper\">", CodeEditorReferencesInput,
+                "</div></div></div><div class=\"wrCodeEditorNamespacesWrapper\" id=\"CodeEditorNamespacesWrapper\"><div class=\"wrCodeEditorReferencesLabelWrapper\" id=\"CodeEditorNamespacesLabelWrapper\">",
+                CodeEditorNamespaces, "</div><div class=\"wrCodeEditorReferencesInputWrapper\" id=\"CodeEditorNamespacesInputWrapper\"><div class=\"wrCodeEditorInputInnerWrapper\">", CodeEditorNamespacesInput,
+                "</div></div></div>", CodeEditorTestWrapper, "<div class=\"wrCodeEditorTextAreaWrapper\">", CodeArea, "</div></div>");
+        }
+    }
 }

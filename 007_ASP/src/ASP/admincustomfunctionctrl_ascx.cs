@@ -4,6 +4,13 @@ namespace ASP {
     /// markup order, by the private builder methods below.
     /// </summary>
     public class admincustomfunctionctrl_ascx : WebReports.UI.Controls.AdminCustomFunctionCtrl {
+        // declared by the page compiler from the markup (the code-behind does not read them)
+        protected System.Web.UI.HtmlControls.HtmlGenericControl AdminCustomFunctionMinArgs;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl AdminCustomFunctionMaxArgs;
+        protected numericeditctrl_ascx MinArgs;
+        protected numericeditctrl_ascx MaxArgs;
+        protected System.Web.UI.HtmlControls.HtmlTableRow MinArgumentsRow;
+        protected System.Web.UI.HtmlControls.HtmlTableRow MaxArgumentsRow;
         private static bool __initialized;
 
         [System.Diagnostics.DebuggerNonUserCode()]
@@ -553,6 +560,11 @@ namespace ASP {
             base.FrameworkInitialize();
 
             this.__BuildControlTree(this);
+            // the controls of the code-behind that this compiled version does not build
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminCustomFunctionCtrl));
+            // the argument counts of this version are an argument list in the code-behind, which does not set these up
+            MinArgumentsRow.Parent.Controls.Remove(MinArgumentsRow);
+            MaxArgumentsRow.Parent.Controls.Remove(MaxArgumentsRow);
         }
     }
 }

@@ -1,8 +1,5 @@
 namespace ASP
 {
-    using Microsoft.AspNet.FriendlyUrls;
-    using Microsoft.AspNet.FriendlyUrls.ModelBinding;
-    using Microsoft.AspNet.FriendlyUrls.Resolvers;
     using System.Web;
     using System.Web.Caching;
     using System.Web.DynamicData;
@@ -449,6 +446,8 @@ namespace ASP
         protected override void FrameworkInitialize() {
             base.FrameworkInitialize();
             this.@__BuildControlTree(this);
+            // the controls of the code-behind that this compiled version does not build
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminFunctionArgumentInfoCtrl));
         }
     }
 }
