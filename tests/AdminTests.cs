@@ -29,6 +29,7 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.False((bool)site.Call("Controls.AdminDataSourceCtrl.TestConnection", "postgres", Pg)["isError"]);
         Assert.False((bool)site.Call("Core.AjaxCallbacks.TestConnection", site.SessionNum, "mysql", My, "SELECT name FROM customers")["isError"]);
         Assert.True((bool)site.Call("Controls.AdminDataSourceCtrl.TestConnection", "postgres", Pg.Replace("Password=wrtest", "Password=wrong"))["isError"]);
+        Assert.True((bool)site.Call("Core.AjaxCallbacks.TestScheduler", site.SessionNum, "127.0.0.1:1")["isError"]); // no scheduler there
 
         // a rename keeps the source (matched by its original name)
         site.Call("Controls.AdminDataSourceMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminSourceParcelList",
