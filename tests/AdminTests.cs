@@ -206,4 +206,22 @@ public class AdminTests : IClassFixture<AdminSite>
         site.Call("Controls.AdminCustomFunctionCtrl.DeleteCallback", "Twice");
         Assert.DoesNotContain("Twice", site.Config);
     }
+
+    [Fact]
+    public void ServerEventsSaveLoadAndDelete()
+    {
+        object code = new { Language = 0, ReferenceStr = "", NamespaceStr = "System.IO", ProgramCode = "return null;" };
+        object start = new { Name = "LogStart", FuncName = "", DataSourceId = -1, CodeParcel = code, EventType = 12, Id = 0 };
+        object error = new { Name = "LogError", FuncName = "", DataSourceId = -1, CodeParcel = code, EventType = 0, Id = 0 };
+        JArray saved = JArray.Parse((string)site.Call("Controls.AdminServerEventMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminServerEventParcelList", new { parcels = new[] { start, error } }))["value"]);
+        Assert.Equal(2, saved.Count);
+        Assert.Contains("<Code>return null;</Code>", site.Config);
+        Assert.Contains("<GlobalEventType>OnReportExecuteStart</GlobalEventType>", site.Config);
+        int id = (int)saved[0]["Id"];
+        Assert.Contains("LogStart", (string)site.Call("Controls.AdminServerEventMasterCtrl.LoadCallback", id)["value"]["Html"]);
+        JObject broken = site.Call("Controls.CodeEditorCtrl.TestConnection", AdminSite.Obj("Core.CodeEditorParcel", new { Language = 0, ReferenceStr = "", NamespaceStr = "", ProgramCode = "return null" }));
+        Assert.Contains("Line", (string)broken["messageText"]);
+        site.Call("Controls.AdminServerEventMasterCtrl.DeleteCallback", id);
+        Assert.DoesNotContain("LogStart", site.Config);
+    }
 }

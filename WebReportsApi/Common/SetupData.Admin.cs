@@ -11,6 +11,8 @@ namespace WebReports.Api.Common
         /// <summary>Writes what the admin console changed to the config file.</summary>
         public void SaveAdminData()
         {
+            foreach (Programmability.ServerEvent serverEvent in ServerEvents)
+                serverEvent.StoreServerCode();
             Save();
         }
     }

@@ -52,14 +52,16 @@ namespace WebReports.Api.Programmability
             {
                 CodeLanguage language;
                 Enum.TryParse(Language ?? "", true, out language);
-                return new ServerCode
+                // kept, so that what the admin screens write into it is saved (StoreServerCode)
+                return serverCode ?? (serverCode = new ServerCode
                 {
                     CustomCode = new CustomCode { ProgramCode = Code, Language = language, Namespaces = Namespaces, References = References },
                     DataSourceId = DataSourceId,
                     FunctionName = FunctionName
-                };
+                });
             }
         }
+        ServerCode serverCode;
 
         public object Execute(object[] args)
         {

@@ -1,7 +1,6 @@
 using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
-using WebReports.Api.Lanvalin;
 using WebReports.Api.Programmability;
 using Newtonsoft.Json.Linq;
 using System;

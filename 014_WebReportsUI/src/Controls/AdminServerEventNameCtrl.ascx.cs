@@ -1,9 +1,7 @@
 using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
-using WebReports.Api.Extensions;
 using WebReports.Api.Programmability;
-using WebReports.Api.Utilities;
 using System;
 using System.Web;
 using System.Web.UI;

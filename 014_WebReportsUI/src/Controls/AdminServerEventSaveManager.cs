@@ -1,7 +1,6 @@
 using WebReports.Api.Common;
 using WebReports.Api.Data;
 using WebReports.Api.Programmability;
-using WebReports.Api.Lanvalin;
 using WebReports.UI.Core;
 using System;
 using System.Collections.Generic;
