@@ -224,4 +224,20 @@ public class AdminTests : IClassFixture<AdminSite>
         site.Call("Controls.AdminServerEventMasterCtrl.DeleteCallback", id);
         Assert.DoesNotContain("LogStart", site.Config);
     }
+
+    [Fact]
+    public void ActionEventsSaveLoadAndDelete()
+    {
+        object code = new { Language = 2, ReferenceStr = "", NamespaceStr = "", ProgramCode = "alert('saved');" };
+        object saveHook = new { Name = "OnSave", FuncName = "", DataSourceId = -1, CodeParcel = code, UserActionType = 0, ActionEventType = 2, ActionItemString = "SaveBtn,SaveAsBtn", Id = 0 };
+        JArray saved = JArray.Parse((string)site.Call("Controls.AdminActionEventMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminActionEventParcelList", new { parcels = new[] { saveHook } }))["value"]);
+        int id = (int)saved[0]["Id"];
+        Assert.Contains("<EventType>FileChooserSave</EventType>", site.Config);
+        Assert.Contains("<string>SaveAsBtn</string>", site.Config);
+        string html = (string)site.Call("Controls.AdminActionEventMasterCtrl.LoadCallback", id)["value"]["Html"];
+        Assert.Contains("OnSave", html);
+        Assert.Contains("SaveBtn,SaveAsBtn", html);
+        site.Call("Controls.AdminActionEventMasterCtrl.DeleteCallback", id);
+        Assert.DoesNotContain("OnSave", site.Config);
+    }
 }

@@ -58,6 +58,8 @@ namespace ASP
                     ((UserControl)ctrl).InitializeAsUserControl(owner.Page);
                 ctrl.ID = field.Name;
                 field.SetValue(owner, ctrl);
+                if (ctrl is HtmlTableRow)
+                    continue; // the layout's rows are its own; the code only shows or hides them
                 bool label = ctrl is HtmlGenericControl;
                 Add(owner, label ? "<tr class=\"wrAdminTableRow\"><td class=\"wrAdminTableCell wrAdminLabelCell\">" : "<td class=\"wrAdminTableCell\">", ctrl, label ? "</td>" : "</td></tr>");
             }
@@ -243,6 +245,18 @@ namespace ASP
                 "</div></div></div><div class=\"wrCodeEditorNamespacesWrapper\" id=\"CodeEditorNamespacesWrapper\"><div class=\"wrCodeEditorReferencesLabelWrapper\" id=\"CodeEditorNamespacesLabelWrapper\">",
                 CodeEditorNamespaces, "</div><div class=\"wrCodeEditorReferencesInputWrapper\" id=\"CodeEditorNamespacesInputWrapper\"><div class=\"wrCodeEditorInputInnerWrapper\">", CodeEditorNamespacesInput,
                 "</div></div></div>", CodeEditorTestWrapper, "<div class=\"wrCodeEditorTextAreaWrapper\">", CodeArea, "</div></div>");
+        }
+    }
+
+    /// <summary>AdminActionEventCtrl's markup is not in the parts; its controls are built from its fields.</summary>
+    public class adminactioneventctrl_ascx : global::WebReports.UI.Controls.AdminActionEventCtrl
+    {
+        public adminactioneventctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminActionEventCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminActionEventCtrl));
         }
     }
 }

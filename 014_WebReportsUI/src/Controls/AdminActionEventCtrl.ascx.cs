@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
 using WebReports.Api.Programmability;
-using WebReports.HtmlTags;
 using WebReports.Ajax;
 
 namespace WebReports.UI.Controls
