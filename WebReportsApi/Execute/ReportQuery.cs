@@ -24,6 +24,7 @@ namespace WebReports.Api.Execute
 
         private string open = "\"", close = "\"";
         private string paramPrefix = "@";
+        private EntityCollection entities;
 
         /// <summary>Fields a report reads, Entity.Column, in order of first use.</summary>
         public static List<string> GetReportFields(Report report)
@@ -42,8 +43,8 @@ namespace WebReports.Api.Execute
 
         public static ReportQuery Build(PageInfo pageInfo, Report report, ParameterCollection parameters)
         {
-            var q = new ReportQuery();
             var setup = pageInfo.SetupData;
+            var q = new ReportQuery { entities = setup.Entities };
             q.Fields.AddRange(GetReportFields(report));
             if (q.Fields.Count == 0) throw new Exception("The report uses no data fields.");
             var entities = new List<Entity>();
@@ -91,9 +92,11 @@ namespace WebReports.Api.Execute
             }
 
             var where = new StringBuilder();
+            Filter previous = null;
             foreach (var filter in report.ExecFilters ?? report.Filters)
             {
-                if (where.Length > 0) where.Append(filter.AndFlag ? " AND " : " OR ");
+                if (where.Length > 0) where.Append(filter.AndFlag && previous.AndOrWithNext == wrFilterAndOrWithNext.And ? " AND " : " OR ");
+                previous = filter;
                 where.Append('(', filter.GroupStartCnt).Append(q.Condition(filter, parameters)).Append(')', filter.GroupEndCnt);
             }
             if (where.Length > 0) sql.Append(" WHERE ").Append(where);
@@ -117,7 +120,7 @@ namespace WebReports.Api.Execute
         private string Column(string field)
         {
             var p = Split(field.Trim().TrimStart('[', '{').TrimEnd(']', '}'));
-            return open + p[0] + close + "." + open + p[1] + close;
+            return open + entities.GetMnemonicFromId(p[0]) + close + "." + open + p[1] + close;
         }
 
         private string Source(Entity e)

@@ -9,7 +9,7 @@ namespace WebReports.Api.Reports
     /// <summary>
     /// A report filter: a field ("Entity.Column") compared by an operator with one or more values. A value
     /// written @Name@ takes the run's parameter of that name. AndFlag joins it to the previous filter with AND
-    /// (else OR); GroupStartCnt/GroupEndCnt open and close parentheses around it.
+    /// (else OR; OR too when that one's AndOrWithNext is Or); GroupStartCnt/GroupEndCnt open and close parentheses around it.
     /// </summary>
     public partial class Filter
     {
@@ -53,7 +53,7 @@ namespace WebReports.Api.Reports
         internal XElement ToXml()
         {
             return new XElement("Filter", new XAttribute("FilterText", FilterText ?? ""), new XAttribute("Operator", Operator),
-                new XAttribute("DataType", DataType), new XAttribute("Prompt", Prompt), new XAttribute("AndFlag", AndFlag),
+                new XAttribute("DataType", DataType), new XAttribute("Prompt", Prompt), new XAttribute("AndFlag", AndFlag), new XAttribute("AndOrWithNext", AndOrWithNext),
                 new XAttribute("GroupStartCnt", GroupStartCnt), new XAttribute("GroupEndCnt", GroupEndCnt),
                 Values.Select(v => new XElement("Value", v)));
         }
@@ -66,6 +66,7 @@ namespace WebReports.Api.Reports
                 DataType = (int?)e.Attribute("DataType") ?? 0,
                 Prompt = (bool?)e.Attribute("Prompt") ?? false,
                 AndFlag = (bool?)e.Attribute("AndFlag") ?? true,
+                AndOrWithNext = ReportObject.Enum<wrFilterAndOrWithNext>(e, "AndOrWithNext"),
                 GroupStartCnt = (int?)e.Attribute("GroupStartCnt") ?? 0,
                 GroupEndCnt = (int?)e.Attribute("GroupEndCnt") ?? 0,
                 Values = e.Elements("Value").Select(v => v.Value).ToList()

@@ -53,6 +53,8 @@ namespace WebReports.Rest.Services
 
             Report report = null;
             ReportObject repNoCast = currentApi.ReportObjectFactory.LoadFromRepository(reportResource.ReportPath, true, null, true);
+            if(repNoCast == null)
+                throw new LanvalinRestException(LanvalinRestExceptionId.InvalidRequest, "The requested report is either missing, or is not supported for this service.");
 
             wrExportType exportType = wrExportType.None;
             // An empty type string throws IndexOutOfRangeException here, before any validation
