@@ -85,6 +85,7 @@ namespace WebReports.Api.Execute
             {
                 SetPhase(ExecutionPhase.Initialize);
                 report.ReportExecuteInit();
+                FireReportExecuteStart();
                 if (report.ValidationErrors.Count > 0)
                 {
                     report.ExecuteReturnValue = wrExecuteReturnValue.ValidationError;
