@@ -41,10 +41,12 @@ namespace WebReports.Api.Execute
             return fields;
         }
 
+        /// <param name="parameters">The run's parameter values; null: the setup's.</param>
         public static ReportQuery Build(PageInfo pageInfo, Report report, ParameterCollection parameters)
         {
             var setup = pageInfo.SetupData;
             var q = new ReportQuery { entities = setup.Entities };
+            parameters = parameters ?? setup.Parameters;
             q.Fields.AddRange(GetReportFields(report));
             if (q.Fields.Count == 0) throw new Exception("The report uses no data fields.");
             var entities = new List<Entity>();
