@@ -80,21 +80,21 @@ namespace WebReports.Tests
             Func<string, object[], string> report = (method, args) => Call(method, false, new object[] { "apiId", api }.Concat(args).ToArray());
             Call("Parameter_Add", false, "apiId", api, "parameterId", "region", "parameterValue", "North", "dataType", 0, "isHidden", false, "promptText", "Region");
             report("ReportObject_Activate", new object[] { "reportName", "Sales/ByRegion" });
-            // Fields may name the data object by its id; (amount > 15 AND region in (@region@, East)) OR name = Birch.
+            // Fields may name the data object by its id; amount > 15 AND (region in (@region@, East) OR name = Birch).
             report("Report_AddSort", new object[] { "sortName", "orders.amount", "sortDirection", 1 });
-            report("Report_AddFilter", new object[] { "filterName", "customers.region", "filterOperator", 8, "filterValue", "@region@", "andOrWithNext", 1, "groupWithNext", false, "promptForValue", false });
+            report("Report_AddFilter", new object[] { "filterName", "customers.region", "filterOperator", 8, "filterValue", "@region@", "andOrWithNext", 1, "groupWithNext", true, "promptForValue", false });
             report("Report_AddFilterValue", new object[] { "index", 1, "value", "East" });
             report("Report_AddFilter", new object[] { "filterName", "Customers.name", "filterOperator", 0, "filterValue", "Birch", "andOrWithNext", 0, "groupWithNext", false, "promptForValue", false });
             report("Report_SetFilterValue", new object[] { "index", 0, "subIndex", 0, "value", "15" });
             string html = report("Report_GetExecuteHtml", new object[0]);
-            Assert.Contains("<td>Birch</td><td>5.25</td>", html);
-            Assert.DoesNotContain("Alder</td><td>10.50", html);
+            Assert.Contains("<td>Cedar</td><td>40.00</td>", html);
+            Assert.DoesNotContain("Birch", html);
             report("Report_SetParams", new object[] { "exportType", 4, "openNewWindow", false, "showStatus", true });
             Func<string> csv = () => Encoding.UTF8.GetString(Convert.FromBase64String(report("Report_GetExecuteData", new object[0])));
-            Assert.Equal("East\r\nDamson,99.99\r\nTotal,99.99\r\nNorth\r\nCedar,40.00\r\nAlder,20.00\r\nTotal,60.00\r\nSouth\r\nBirch,5.25\r\nTotal,5.25\r\n", csv());
+            Assert.Equal("East\r\nDamson,99.99\r\nTotal,99.99\r\nNorth\r\nCedar,40.00\r\nAlder,20.00\r\nTotal,60.00\r\n", csv());
             report("Report_RemoveSort", new object[] { "sortName", "orders.amount" });
             report("Report_SetSorts", new object[] { "sortNames", new[] { "Customers.name", "Orders.amount" }, "sortDirections", new[] { "0" } });
-            Assert.Equal("Alder,20.00\r\nBirch,5.25\r\nCedar,40.00\r\nDamson,99.99\r\n", csv());
+            Assert.Equal("Alder,20.00\r\nCedar,40.00\r\nDamson,99.99\r\n", csv());
             Assert.Equal("true", report("Report_TestExecute", new object[0]));
             // A between filter with one value stops the run; the data call then gives nothing.
             report("Report_AddFilter", new object[] { "filterName", "Orders.amount", "filterOperator", 6, "filterValue", "1", "andOrWithNext", 0, "groupWithNext", false, "promptForValue", false });

@@ -95,12 +95,15 @@ namespace WebReports.Api.Execute
 
             var where = new StringBuilder();
             Filter previous = null;
+            // Filters grouped only by GroupWithNext (no closing counts) close their parenthesis after the next filter.
+            var withNext = (report.ExecFilters ?? report.Filters).All(f => f.GroupEndCnt == 0);
             foreach (var filter in report.ExecFilters ?? report.Filters)
             {
                 if (where.Length > 0) where.Append(filter.AndFlag && previous.AndOrWithNext == wrFilterAndOrWithNext.And ? " AND " : " OR ");
+                where.Append('(', filter.GroupStartCnt).Append(q.Condition(filter, parameters)).Append(')', filter.GroupEndCnt + (withNext && previous != null ? previous.GroupStartCnt : 0));
                 previous = filter;
-                where.Append('(', filter.GroupStartCnt).Append(q.Condition(filter, parameters)).Append(')', filter.GroupEndCnt);
             }
+            if (withNext && previous != null) where.Append(')', previous.GroupStartCnt);
             if (where.Length > 0) sql.Append(" WHERE ").Append(where);
             if (report.Sorts.Count > 0)
                 sql.Append(" ORDER BY ").Append(string.Join(", ", report.Sorts.Select(s => q.Column(s.SortText) + (s.AscendingFlag ? " ASC" : " DESC"))));
