@@ -18,10 +18,10 @@ namespace WebReports.Tests
         public WebServiceExecutionTests(WebServiceSite site)
         {
             this.site = site;
-            // Orders over 3.00 with their customers, sorted and grouped by region, with totals; and a dashboard holding it.
+            // Orders over 3.00 (a filter of no data type) with their customers, sorted and grouped by region, with totals; and a dashboard holding it.
             string dir = Path.Combine(site.Host.Root, "Reports", "Sales");
             File.WriteAllText(Path.Combine(dir, "ByRegion.wr"), "<Report Name=\"Sales/ByRegion\" Id=\"r9\" ReportType=\"Advanced\" ExportType=\"Html\">" +
-                "<Filters><Filter FilterText=\"Orders.amount\" Operator=\"GreaterThan\" DataType=\"4\"><Value>3</Value></Filter></Filters>" +
+                "<Filters><Filter FilterText=\"Orders.amount\" Operator=\"GreaterThan\"><Value>3</Value></Filter></Filters>" +
                 "<Sorts><Sort SortText=\"Customers.region\" AscendingFlag=\"true\" /></Sorts><Rows>" +
                 "<Row SectionType=\"Group Header\" GroupBreakName=\"Customers.region\"><Cell Type=\"Data\" Text=\"Customers.region\" /></Row>" +
                 "<Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Customers.name\" /><Cell Type=\"Data\" Text=\"Orders.amount\" /></Row>" +

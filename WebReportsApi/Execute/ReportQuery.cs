@@ -242,6 +242,8 @@ namespace WebReports.Api.Execute
                     var p = cmd.CreateParameter();
                     p.ParameterName = paramPrefix == "?" ? v.Key : paramPrefix + v.Key;
                     p.Value = v.Value;
+                    // A text value (a filter of no given data type) goes untyped, so PostgreSQL reads it as the column's type.
+                    if (p is Npgsql.NpgsqlParameter && v.Value is string) ((Npgsql.NpgsqlParameter)p).NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Unknown;
                     cmd.Parameters.Add(p);
                 }
                 if (onCommand != null) onCommand(cmd);
