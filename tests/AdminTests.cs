@@ -60,6 +60,10 @@ public class AdminTests : IClassFixture<AdminSite>
         site.Call("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList", new { parcels = new[] { orders } }));
         Assert.Contains("<Entity Id=\"orders\"", site.Config);
         Assert.False((bool)site.Call("Core.AjaxCallbacks.TestConnection", site.SessionNum, "postgres", AdminSite.Pg, "SELECT * FROM orders")["isError"]);
+        // discovery lists the source's tables with their primary keys
+        string discovery = (string)site.Call("Controls.AdminDataDiscoveryCtrl.LoadCallback", "Seed")["value"]["Html"];
+        Assert.Contains(">orders<", discovery);
+        Assert.Contains("data-pk=\"id\"", discovery);
     }
 
     [Fact]

@@ -259,4 +259,16 @@ namespace ASP
             AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminActionEventCtrl));
         }
     }
+
+    /// <summary>AdminDataDiscoveryCtrl's markup is not in the parts; its controls are built from its fields.</summary>
+    public class admindatadiscoveryctrl_ascx : global::WebReports.UI.Controls.AdminDataDiscoveryCtrl
+    {
+        public admindatadiscoveryctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminDataDiscoveryCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminDataDiscoveryCtrl));
+        }
+    }
 }

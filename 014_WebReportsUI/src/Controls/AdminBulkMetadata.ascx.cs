@@ -8,7 +8,6 @@ using WebReports.Api.Data;
 using WebReports.Api.Reports;
 using System.Text;
 using System.Web.UI.HtmlControls;
-using WebReports.Api.Db;
 
 namespace WebReports.UI.Controls
 {

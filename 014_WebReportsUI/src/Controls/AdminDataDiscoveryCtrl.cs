@@ -8,7 +8,6 @@ using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
 using WebReports.Api.Reports;
-using WebReports.Api.Security;
 using WebReports.UI.Client;
 
 using DataObjectBaseList = System.Collections.Generic.List<WebReports.Api.Data.DataObjectBase>;

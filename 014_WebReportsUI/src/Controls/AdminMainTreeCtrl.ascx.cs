@@ -110,7 +110,7 @@ namespace WebReports.UI.Controls
         /// unrecognised file type, and a null dbType all fall back to "TreeMSSQL.png". A "file"
         /// case whose inner switch finds no match reaches the break and ends at that fallback.
         /// </summary>
-        public static string GetDataSourceImageName(string dbType, string sourceFileType)
+        public static string GetDataSourceImageName(string dbType, string sourceFileType = null)
         {
             switch (dbType)
             {
