@@ -15,6 +15,7 @@ using WebReports.Api.Widgets;
 using WebReports.Api.Charts;
 using WebReports.Api.ExpressView;
 using WebReports.Api.Reports;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace WebReports.Tests
@@ -205,6 +206,39 @@ namespace WebReports.Tests
             Assert.Equal("North=23.5", string.Join(";", map.locations.Where(l => l.name == "North").Select(l => l.name + "=" + l.value.Value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture))));
             // a field that is not DataObject.Column is the report mistake the run reports
             Assert.Throws<WrUserMessage>(() => new GaugeWidget { Value = { Field = "amount" } }.GetData(pageInfo, report));
+        }
+    
+    }
+
+    public class DashboardSiteTests : IClassFixture<DashboardSite>
+    {
+        readonly DashboardSite site;
+        public DashboardSiteTests(DashboardSite site) { this.site = site; }
+
+        static JObject Locations(params string[] names)
+        {
+            return new JObject { ["className"] = "Maps.GoogleMapDataToGeocode", ["value"] = new JObject { ["Locations"] = new JArray(names.Select(n => new JObject { ["LocationName"] = n, ["Values"] = new JArray("1") })) } };
+        }
+
+        [Fact]
+        public void GoogleMapDesignerGeocodesLocationsThroughTheService()
+        {
+            var r = site.Call("Controls.GoogleMapCtrl.GeocodeData", Locations("Chicago", "Boston", "chicago", "Atlantis", ""), false);
+            Assert.False((bool)r["isError"], r.ToString());
+            var v = r["value"];
+            // "chicago" repeats "Chicago" and gets its own point with its own values
+            Assert.Equal(new[] { "Boston 42.3601", "Chicago 41.8781", "chicago 41.8781" }, v["geocodedPoints"]
+                .Select(p => (string)p["Name"] + " " + ((double)p["Lat"]).ToString(System.Globalization.CultureInfo.InvariantCulture)).OrderBy(x => x, StringComparer.Ordinal));
+            // a place the service does not know, and an empty name, are counted, not failed
+            Assert.True((bool)v["zeroResults"]);
+            Assert.Equal(2, (int)v["emptyLocations"]);
+            Assert.Empty(v["failedLocations"]);
+
+            int before = Stubs.Geocoder.Requests;
+            var again = site.Call("Controls.GoogleMapCtrl.GeocodeData", Locations("Boston"), false);
+            Assert.Equal("Illinois", (string)r["value"]["geocodedPoints"].First(p => (string)p["Name"] == "Chicago")["Admin1"]);
+            Assert.Equal(42.3601, (double)again["value"]["geocodedPoints"].Single()["Lat"]);
+            Assert.Equal(before, Stubs.Geocoder.Requests); // from the location cache
         }
     }
 }

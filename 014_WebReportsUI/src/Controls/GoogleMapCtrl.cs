@@ -12,15 +12,8 @@ using System.Timers;
 using System.Threading;
 
 using WebReports.Api.Common;
-using WebReports.Api.DB;
-using WebReports.Api.DB.Parameters;
-using WebReports.Api.Elements;
 using WebReports.Api.Maps;
-using WebReports.Api.Providers.Database;
-using WebReports.Api.Providers.DSI;
 using WebReports.Ajax;
-using WebReports.Members.Users;
-using WebReports.Security;
 
 namespace WebReports.UI.Controls
 {

@@ -5,10 +5,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
 using WebReports.Api.Common;
-using WebReports.Api.DB;
-using WebReports.Api.Elements;
-using WebReports.Api.Providers.Database;
-using WebReports.Api.Providers.DSI;
 
 
 namespace WebReports.UI.Controls

@@ -1,15 +1,9 @@
 using System;
 
-using WebReports.Api.Attributes;
 using WebReports.Api.Common;
-using WebReports.Api.Elements;
-using WebReports.Api.Providers.DSI;
-using WebReports.Api.Providers.Database;
 using WebReports.Api.Maps;
 
-using WebReports.Members.Users;
 using WebReports.Ajax;
-using WebReports.Security;
 
 namespace WebReports.UI.Controls
 {

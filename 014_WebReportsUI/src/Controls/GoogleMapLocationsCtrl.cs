@@ -5,8 +5,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
 using WebReports.Api.Common;
-using WebReports.Api.DB;
-using WebReports.Api.Elements;
 
 namespace WebReports.UI.Controls
 {

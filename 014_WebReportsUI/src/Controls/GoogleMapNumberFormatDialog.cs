@@ -1,12 +1,9 @@
 using System;
 using System.Web.UI.HtmlControls;
 
-using WebReports.Api.Attributes;
 using WebReports.Api.Common;
 
-using WebReports.Members;
 using WebReports.Ajax;
-using WebReports.Security;
 
 namespace WebReports.UI.Controls
 {

@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
-using WebReports.Api.Attributes;
 using WebReports.Api.Common;
 
 namespace WebReports.UI.Controls

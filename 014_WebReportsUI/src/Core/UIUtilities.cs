@@ -9,7 +9,7 @@ using WebReports.Api.Common;
 namespace WebReports.UI.Controls
 {
     /// <summary>Helpers the pages, controls and callbacks share.</summary>
-    public static class UIUtilities
+    public static partial class UIUtilities
     {
         private const string ScriptResourceUrl = "WrScriptResource.axd?s={0}";
         private static int uniqueId;
