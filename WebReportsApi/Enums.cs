@@ -8,11 +8,11 @@ namespace WebReports.Api
     public enum DataFieldsDisplay { Tree = 0, List = 1, All = 2, AnyPath = 3 }
     public enum wrExpressViewJoinAlgorithm { Default = 0, Shortest = 1 }
     public enum wrDataFieldsSearchMode { None = 0, Search = 1, Filter = 2 }
-    public enum wrUserPreferenceStorage { Cookie = 0, ServerEvent = 1, EnterpriseInformation = 2, StubEncryption = 3, None = 4 }
+    public enum wrUserPreferenceStorage { Cookie = 0, ServerEvent = 1, EnterpriseInformation = 2, StubEncryption = 3, None = 4, SActiveDB = 5 }
     public enum wrExcelExportTarget { Xlsx = 0, Xls = 1 }
     public enum wrLinkedReportDisplay { SameWindow = 0, NewWindow = 1, Popup = 2 }
     public enum wrUiManagedShowType { Show = 0, Hide = 1, UiManaged = 2 }
-    public enum wrFilterExecutionWindow { Inline = 0, Popup = 1, Standard = 2, SimpleOperator = 3, Simple = 4, Custom = 5, Default = 6 }
+    public enum wrFilterExecutionWindow { Inline = 0, Popup = 1, Standard = 2, SimpleOperator = 3, Simple = 4, Custom = 5, Default = 6, SimpleOp = SimpleOperator }
     public enum wrSchemaAccessType { All = 0, Listed = 1, Default = 2, Datasource = 3, DataSource = Datasource, Metadata = 4, METADATA = Metadata, NONE = 5 }
     public enum wrCacheVisibility { User = 0, Company = 1, Global = 2 }
     public enum wrCloudServiceType { Local = 0, Azure = 1, AmazonS3 = 2 }

@@ -71,6 +71,20 @@ namespace WebReports.Api.ReportBuild
 
         public int NumDataColumns { get { return report.Columns.Count; } }
 
+        /// <summary>The layout's mistakes: columns whose field names no column of the setup's data objects; with repair their cells become text.</summary>
+        public List<string> Validate(bool repair = false)
+        {
+            var errors = new List<string>();
+            var detail = RowOf("detail");
+            if (detail != null)
+                foreach (var cell in detail.Cells.Where(c => c.Type == CellType.Data && !c.AreDataFieldsValid))
+                {
+                    errors.Add(cell.Text);
+                    if (repair) cell.Type = CellType.Text;
+                }
+            return errors;
+        }
+
         public int AddDataColumn(int width, string headerText, string bodyText, CellAggFunction.AggMethod aggMethod)
         {
             var header = RowOf("header") ?? AddRow(PageHeader, "header");

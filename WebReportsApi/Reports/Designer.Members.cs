@@ -8,7 +8,7 @@ using WebReports.Api.Common;
 
 namespace WebReports.Api.Reports
 {
-    public enum ObjectAffinity { IsTransient = 0, IsNotTransient = 1 }
+    public enum ObjectAffinity { IsTransient = 0, IsNotTransient = 1, Report = 2 }
 
     public partial class Entity
     {

@@ -166,8 +166,9 @@ namespace WebReports.Api.Reports
     {
         public partial class EditCtrlDropDownReturnValue
         {
-            public EditCtrlDropDownReturnValue(List<EditCtrlValue> values, bool hasMore) : this(values) { HasMore = hasMore; }
-            public bool HasMore { get; set; }
+            public EditCtrlDropDownReturnValue(List<EditCtrlValue> values, bool? canPage) : this(values) { CanPage = canPage; }
+            /// <summary>More values follow (a procedure's dropdown pages); null when it cannot tell.</summary>
+            public bool? CanPage { get; set; }
             public List<EditCtrlValue> EditCtrlValues { get { return Values; } }
         }
 
@@ -207,6 +208,13 @@ namespace WebReports.Api.Reports
 
         public string GetXml() { return GetOuterXml(); }
 
+        /// <summary>Checks the report again (filters with values, fields written Entity.Column, formulas); the errors are in ValidationErrors.</summary>
+        public void Validate(bool force = false)
+        {
+            ReportExecuteInit();
+            var errors = ValidationErrors;
+        }
+
         /// <summary>Adds the data objects the report's fields name (from the setup) to its data objects.</summary>
         public void CreateJoins()
         {
@@ -228,7 +236,7 @@ namespace WebReports.Api.Reports
     public partial class ReportObjectFactory
     {
         /// <summary>A new empty report of the type, made the session's active one when asked.</summary>
-        public ReportObject Create(wrReportType type, bool makeActive)
+        public ReportObject Create(wrReportType type, bool makeActive = true)
         {
             var report = new Report(pageInfo) { ReportType = type, Id = Guid.NewGuid().ToString() };
             if (Active != null)
@@ -236,6 +244,9 @@ namespace WebReports.Api.Reports
             if (makeActive) Active = report;
             return report;
         }
+
+        /// <summary>The session's active report (an Api session's); null when it has none.</summary>
+        public ReportObject LoadFromApi(string name) { return LoadFromApi(false, false); }
 
         /// <summary>Removes the stored report of this report's name, when there is one.</summary>
         public void Delete(ReportObject report, bool throwIfMissing, string udfData)
@@ -262,12 +273,13 @@ namespace WebReports.Api.Reports
         }
     }
 
-    public enum FunctionMode { Design = 0, UserFriendly = 1 }
 }
 
 namespace WebReports.Api.Common
 {
     using WebReports.Api.Reports;
+
+    public enum FunctionMode { Design = 0, UserFriendly = 1 }
 
     public partial class PageInfo
     {
@@ -289,11 +301,11 @@ namespace WebReports.Api.Common
         }
 
         /// <summary>Sets a parameter's value (adding it when new); false when it is hidden and may not be set.</summary>
-        public bool AddOrUpdateVisible(string name, string value, string promptText, int dataType)
+        public bool AddOrUpdateVisible(string name, string value, string promptText, string dataType)
         {
             var p = GetParameter(name);
             if (p != null && p.IsHidden) return false;
-            if (p == null) { p = new Parameter(dataType, value, name) { PromptText = promptText }; Add(p); }
+            if (p == null) { int type; int.TryParse(dataType, out type); p = new Parameter(type, value, name) { PromptText = promptText }; Add(p); }
             else p.Value = value;
             return true;
         }

@@ -44,7 +44,7 @@ namespace WebReports.Api.Reports
             e.Add(ShadingPattern.Select(s => new XElement("Shading", s)));
             for (int r = 0; r < Rows.Count; r++)
             {
-                e.Add(DesignXmlIo.Write(new XElement("Row", new XAttribute("r", r)), Rows[r], "Role", "Height"));
+                e.Add(DesignXmlIo.Write(new XElement("Row", new XAttribute("r", r), new XAttribute("Shading", Rows[r].ShadingColors.DelimitedString)), Rows[r], "Role", "Height", "PagebreakFlag", "CollapseHeaderFlag", "RepeatFlag", "SubreportStartFlag", "SubreportEndFlag"));
                 for (int c = 0; c < Rows[r].Cells.Count; c++)
                     e.Add(Rows[r].Cells[c].DesignXml(r, c));
             }
@@ -70,7 +70,7 @@ namespace WebReports.Api.Reports
             foreach (var x in e.Elements("Row"))
             {
                 int r = (int)x.Attribute("r");
-                if (r < Rows.Count) DesignXmlIo.Read(x, Rows[r]);
+                if (r < Rows.Count) { DesignXmlIo.Read(x, Rows[r]); Rows[r].ShadingColors.DelimitedString = (string)x.Attribute("Shading"); }
             }
             foreach (var x in e.Elements("Cell"))
             {
@@ -95,6 +95,13 @@ namespace WebReports.Api.Reports
         /// <summary>Part of the express layout the row holds: title, separator, header, groupheader, groupspace, detail, grouptotal, reporttotal, footer.</summary>
         public string Role { get; set; }
         public int Height { get; set; }
+        public bool PagebreakFlag { get; set; }
+        public bool CollapseHeaderFlag { get; set; }
+        public bool RepeatFlag { get; set; }
+        public bool SubreportStartFlag { get; set; }
+        public bool SubreportEndFlag { get; set; }
+        public DelimitedList ShadingColors { get; set; } = new DelimitedList();
+        public bool IsGroupHeader { get { return SectionType == "Group Header"; } }
     }
 
     /// <summary>A layout column: its width, label and the aggregate its totals show.</summary>

@@ -70,7 +70,7 @@ namespace WebReports.Api.Reports
         public string[] DataSources { get; set; }
         private List<ReportValidationError> validationErrors;
         /// <summary>The report's mistakes that stop a run, checked on first use after ReportExecuteInit.</summary>
-        public List<ReportValidationError> ValidationErrors { get { return validationErrors ?? Validate(); } }
+        public List<ReportValidationError> ValidationErrors { get { return validationErrors ?? CheckErrors(); } }
         public wrExecuteReturnValue ExecuteReturnValue { get; set; }
         public string TemplateType { get; set; }
         public bool OpenNewWindow { get; set; }
@@ -92,7 +92,7 @@ namespace WebReports.Api.Reports
         }
 
         /// <summary>Checks the filters (enough values), the fields (written Entity.Column) and the cell formulas.</summary>
-        private List<ReportValidationError> Validate()
+        private List<ReportValidationError> CheckErrors()
         {
             validationErrors = new List<ReportValidationError>();
             foreach (var f in (ExecFilters ?? Filters).Where(f => !f.HasEnoughValues))

@@ -11,7 +11,7 @@ namespace WebReports.Api.Theme
 {
     /// <summary>
     /// A named look users pick in a designer: an express report layout, a crosstab's styles, colours. Themes are
-    /// stored as report XML under the report store's Themes/&lt;type&gt;/ folder.
+    /// stored as report XML in Themes/&lt;type&gt;/ beside the report store (as its Templates are).
     /// </summary>
     public partial class ReportTheme
     {
@@ -25,7 +25,8 @@ namespace WebReports.Api.Theme
 
         static string Folder(PageInfo pageInfo, ReportThemeType type)
         {
-            return Path.Combine(ReportMgmtBase.GetObject(pageInfo).RootPath, "Themes", type.ToString());
+            string root = Path.GetFullPath(ReportMgmtBase.GetObject(pageInfo).RootPath).TrimEnd(Path.DirectorySeparatorChar);
+            return Path.Combine(Path.GetDirectoryName(root), "Themes", type.ToString());
         }
 
         static string FileName(PageInfo pageInfo, ReportThemeType type, string name)

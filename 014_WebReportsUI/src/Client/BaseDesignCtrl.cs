@@ -63,7 +63,7 @@ public abstract class BaseDesignCtrl: BaseCtrl
 				// pageNumber is left out of the system variables shown in the designer.
 				if (parameter.Id != "pageNumber")
 				{
-					SystemParameters.Add(new ClientReportLevelParameter(parameter.Id, parameter.DataType, parameter.Value, parameter.Prompt, parameter.PromptText, parameter.IsHidden));
+					SystemParameters.Add(new ClientReportLevelParameter(parameter.Id, (int)parameter.DataType, parameter.Value, parameter.Prompt, parameter.PromptText, parameter.IsHidden));
 				}
 			}
 
@@ -73,7 +73,7 @@ public abstract class BaseDesignCtrl: BaseCtrl
 			{
 				// SaveValue is sent here while the system parameters above send Value, so the two
 				// lists can carry different kinds of value.
-				ReportLevelParameters.Add(new ClientReportLevelParameter(para.Id, para.DataType, para.SaveValue, para.Prompt, para.PromptText, para.IsHidden));
+				ReportLevelParameters.Add(new ClientReportLevelParameter(para.Id, (int)para.DataType, para.SaveValue, para.Prompt, para.PromptText, para.IsHidden));
 			}
 
 			// Get the widgets

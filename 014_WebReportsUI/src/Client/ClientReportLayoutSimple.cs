@@ -30,7 +30,7 @@ namespace WebReports.UI.Client
 		/// the builder is filled and true is returned. Columns, PageHeader and PageFooter may be
 		/// changed in place.
 		/// </summary>
-		public bool Save(PageInfo pageInfo, bool createSimpleIfEmpty, bool groupsMustHaveSort = true)
+		public bool Save(PageInfo pageInfo, bool createSimpleIfEmpty = true, bool groupsMustHaveSort = true)
 		{
 			var builder = new ExpressReportBuilder(pageInfo);
 

@@ -5,10 +5,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using WebReports.Ajax;
 using WebReports.Api.Charts;
-using WebReports.Api.ClientModel;
 using WebReports.Api.Common;
-using WebReports.Api.Common.Server;
-using WebReports.Api.Plugins.DataRegistration;
 using WebReports.Api.Reports;
 using WebReports.UI.Client;
 

@@ -86,3 +86,15 @@ namespace WebReports.UI.Controls
         }
     }
 }
+
+namespace WebReports.UI.Controls
+{
+    using System.Web.UI;
+
+    /// <summary>Script registration called on a control (this.RegisterJavascriptResource(...)).</summary>
+    public static class ControlScriptExtensions
+    {
+        public static void RegisterJavascriptResource(this Control ctrl, string scriptName, bool registerInPage = true) { UIUtilities.RegisterJavascriptResource(ctrl, scriptName, registerInPage); }
+        public static void RegisterJavascriptResource(this Control ctrl, string[] scriptNames) { UIUtilities.RegisterJavascriptResource(ctrl, scriptNames); }
+    }
+}

@@ -332,7 +332,7 @@ namespace WebReports.UI.Controls
         }
 
         [AjaxMethod(AjaxSessionStateRequirement.WriteRequired)]
-        public static string GetMeta(string executionId, bool throwExceptionUponError)
+        public static string GetMeta(string executionId, bool throwExceptionUponError = true)
         {
             WebReports.Api.Common.PageInfo pageInfo = WebReports.Api.Common.SessionVar.GetPageInfo(true);
 

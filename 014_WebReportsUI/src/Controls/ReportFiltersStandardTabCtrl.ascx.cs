@@ -99,8 +99,8 @@ namespace WebReports.UI.Controls
 
             if (pageInfo.ReportObjectFactory.Active?.ReportType != wrReportType.Pivot)
             {
-                ReportFilterCollection filters = pageInfo.ReportObjectFactory.Active?.ReportType == wrReportType.ExpressView ? ((ExpressView.ExpressView)pageInfo.ReportObjectFactory.Active).AdvancedFilters : pageInfo.Report.Filters;
-                ReportEntityCollection entities = pageInfo.ReportObjectFactory.Active?.ReportType == wrReportType.ExpressView ? ((ExpressView.ExpressView)pageInfo.ReportObjectFactory.Active).Entities : pageInfo.Report.Entities;
+                ReportFilterCollection filters = pageInfo.ReportObjectFactory.Active?.ReportType == wrReportType.ExpressView ? ((WebReports.Api.ExpressView.ExpressView)pageInfo.ReportObjectFactory.Active).AdvancedFilters : pageInfo.Report.Filters;
+                ReportEntityCollection entities = pageInfo.ReportObjectFactory.Active?.ReportType == wrReportType.ExpressView ? ((WebReports.Api.ExpressView.ExpressView)pageInfo.ReportObjectFactory.Active).Entities : pageInfo.Report.Entities;
                 if (jsApiNewFilters != null) { filters.AddRange(jsApiNewFilters.Save(pageInfo)); }
 
                 for (int filterIdx = 0; filterIdx < filters.Count; filterIdx++)
@@ -125,7 +125,7 @@ namespace WebReports.UI.Controls
                             {
                                 var matchString = "@" + match.ToString() + "@";
                                 var value = param.Prompt ? param.DisplayValue : param.Value;
-                                if (param.DataType == 0 || param.DataType == 1) // String Or Date
+                                if ((int)param.DataType == 0 || (int)param.DataType == 1) // String Or Date
                                     value = "'" + value + "'";
                                 filterFormula = filterFormula.Replace(matchString, value);
                             }
@@ -357,7 +357,7 @@ namespace WebReports.UI.Controls
         public static ReportFilterCollection.EditCtrlDropDownReturnValue GetDropdownValuesFromExpressView(string filterDelimitedString, string dataTypeDelimitedString, int dropdownIdx, string editValue, ClientExpressView clientExpressView, ClientParameterValueList parameters, bool isExecute, wrReportFilterSearchMode searchMode, DropDownValueSearchDirection ddOptionSearchDirection)
         {
             PageInfo pageInfo = SessionVar.GetPageInfo(true);
-            ExpressView.ExpressView expressView = new ExpressView.ExpressView(pageInfo);
+            WebReports.Api.ExpressView.ExpressView expressView = new WebReports.Api.ExpressView.ExpressView(pageInfo);
             clientExpressView.Save(pageInfo, expressView);
 
             Report advancedReport = ExpressViewConverter.ConvertToAdvancedReport(pageInfo, expressView, new ExpressViewConverterOptions { IncludeAllAggTypes = true, IncludePageHeader = false, IncludeTotalsText = false, FlattenGroups = false, IncludeColumnHeaderText = false, PadSectionsWithBlankRows = false, UseGroupColors = false });

@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using WebReports.Ajax;
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Exceptions;
 using WebReports.Api.Reports;
 using WebReports.UI.Client;
 
@@ -202,7 +201,7 @@ namespace WebReports.UI.Controls
     /// fixed paper names, and only the display text is localised. The second argument to GetInfo
     /// differs by size and is passed as given.
     /// </summary>
-    public static void AddPageSizeOptions(ListItemCollection itemList, PageInfo pageInfo)
+    public static void AddPageSizeOptions(System.Web.UI.WebControls.ListItemCollection itemList, PageInfo pageInfo)
     {
       itemList.Add(new ListItem(pageInfo.LanguageDict.GetInfo("Letter").Html, "Letter"));
       itemList.Add(new ListItem(pageInfo.LanguageDict.GetInfo("Legal").Html, "Legal"));

@@ -216,7 +216,7 @@ namespace WebReports.UI.Controls
         /// Fills the tree from the report list and returns the manager's result. pageInfo must
         /// already be set, because it is used without a null check.
         /// </summary>
-        public ReportMgmtBase.wrReportListResult LoadData(string searchText, string reportPath)
+        public ReportMgmtBase.wrReportListResult LoadData(string searchText, string reportPath = null)
         {
             // In designer mode the requested path is replaced, so any path the caller passes is
             // ignored there.
@@ -506,7 +506,7 @@ namespace WebReports.UI.Controls
             ctrl.IncludeHamburgerButton = true;
             ctrl.IncludeExportButton = true;
             ctrl.LoadData(searchText, null);
-            Ajax.ResponseContent responseContent = ctrlLoader.Render();
+            ResponseContent responseContent = ctrlLoader.Render();
             responseContent.Data = ctrl.IsEmpty;
 
             return responseContent;
@@ -707,13 +707,13 @@ namespace WebReports.UI.Controls
                 throw new WrUserMessage("ReportFoldersBlankFolderMsg");
             }
 
-            string invalidChar = Api.ReportMgmt.ReportMgmtFileSystem.GetInvalidPathChar(name);
+            string invalidChar = WebReports.Api.ReportMgmt.ReportMgmtFileSystem.GetInvalidPathChar(name);
             if (invalidChar != null)
             {
                 throw new WrUserMessage("ReportFolderInvalidCharacterMsg", invalidChar);
             }
 
-            if (Api.ReportMgmt.ReportMgmtFileSystem.IsFilenameReserved(name))
+            if (WebReports.Api.ReportMgmt.ReportMgmtFileSystem.IsFilenameReserved(name))
             {
                 throw new WrUserMessage("ReportFolderReservedNameMsg", name);
             }

@@ -6,13 +6,11 @@ using WebReports.Api.Common;
 using WebReports.Api.ExpressView;
 using WebReports.Api.Scheduler;
 using WebReports.Api.Widgets;
-using WebReports.Shared;
 using WebReports.UI.Callbacks;
 using WebReports.UI.Client;
 using WebReports.Api.Composite;
 using WebReports.Api.Composite.Chained;
 using WebReports.Api.Reports;
-using CompositeReportItem = WebReports.Api.Composite.CompositeReportItem;
 
 namespace WebReports.UI.Controls
 {
