@@ -28,12 +28,6 @@ namespace WebReports.Api.Common
         }
     }
 
-    public static partial class Log
-    {
-        /// <summary>Names the report the thread works on in its log lines (log4net property ReportId).</summary>
-        public static void SetThreadReportId(string reportId) { log4net.ThreadContext.Properties["ReportId"] = reportId; }
-    }
-
     public partial class SetupData
     {
         /// <summary>New reports take this name (the wizard then has no info tab).</summary>
@@ -193,10 +187,4 @@ namespace WebReports.Api.Reports
         public string FilterCompareColumnName { get; set; }
     }
 
-    /// <summary>Fields written in text and formulas.</summary>
-    public static partial class EntityColumnsCollection
-    {
-        /// <summary>A field in a formula: [Entity.Column] or {Entity.Column}.</summary>
-        public static readonly System.Text.RegularExpressions.Regex DataFieldRegex = new System.Text.RegularExpressions.Regex(@"[\[\{][^\[\]\{\}]+\.[^\[\]\{\}]+[\]\}]");
-    }
 }

@@ -300,15 +300,6 @@ namespace WebReports.Api.Common
             }
         }
 
-        /// <summary>Sets a parameter's value (adding it when new); false when it is hidden and may not be set.</summary>
-        public bool AddOrUpdateVisible(string name, string value, string promptText, string dataType)
-        {
-            var p = GetParameter(name);
-            if (p != null && p.IsHidden) return false;
-            if (p == null) { int type; int.TryParse(dataType, out type); p = new Parameter(type, value, name) { PromptText = promptText }; Add(p); }
-            else p.Value = value;
-            return true;
-        }
     }
 
 }
