@@ -87,6 +87,9 @@ namespace WebReports.Api.Common
 
     public partial class HtmlTableColumnTemplateButton
     {
+        public string Id { get; set; }
+        public string Key { get; set; }
+        public string ImageName { get; set; }
         public string ImageUrl { get; set; }
         public string LanguageId { get; set; }
         public string ClientFunction { get; set; }

@@ -21,6 +21,10 @@ namespace WebReports.Api.Reports
         public string PageSize { get; set; } = "Letter";
         public string PageOrientation { get; set; } = "Portrait";
         public wrFilterExecutionWindow FilterExecutionWindow { get; set; }
+        /// <summary>Excel output: rows and columns frozen (1 = none), and whether the grid lines show.</summary>
+        public int ExcelFreezeRows { get; set; } = 1;
+        public int ExcelFreezeColumns { get; set; } = 1;
+        public bool ExcelShowGridLines { get; set; }
 
         /// <summary>The report's data objects (its categories): copies of the setup's, with the report's own settings.</summary>
         public ReportEntityCollection Entities { get; set; } = new ReportEntityCollection();
@@ -33,7 +37,7 @@ namespace WebReports.Api.Reports
 
         static readonly string[] designProperties = { "Description", "FilterDescription", "ReportTheme", "IncludeSetupInfo", "ShowExecuteForm",
             "NoDataRenderType", "ShowGrid", "SuppressFormatting", "PageSize", "PageOrientation", "FitToPageWidth", "SimulatePdf", "AllowOutputHtml",
-            "AllowOutputExcel", "AllowOutputPdf", "AllowOutputRtf", "AllowOutputCsv", "ReportTreeShortcut", "FilterExecutionWindow" };
+            "AllowOutputExcel", "AllowOutputPdf", "AllowOutputRtf", "AllowOutputCsv", "ReportTreeShortcut", "FilterExecutionWindow", "ExcelFreezeRows", "ExcelFreezeColumns", "ExcelShowGridLines" };
 
         XElement WriteDesign()
         {

@@ -3,7 +3,6 @@ using WebReports.Api.Common;
 using WebReports.Api.Composite.Dashboard;
 using WebReports.Api.Data;
 using WebReports.Api.Reports;
-using WebReports.UI.Callbacks.Execute;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -98,3 +98,13 @@ namespace WebReports.UI.Controls
         public static void RegisterJavascriptResource(this Control ctrl, string[] scriptNames) { UIUtilities.RegisterJavascriptResource(ctrl, scriptNames); }
     }
 }
+
+namespace WebReports.UI.Controls
+{
+    /// <summary>The reply to a rename in the name dialog: the report's new client copy and its tab text.</summary>
+    public class ChangeReportNameResponse
+    {
+        public string reportData;
+        public WebReports.Api.Common.LanguageInfo languageData;
+    }
+}

@@ -32,7 +32,7 @@ namespace WebReports.UI.Controls
         }
 
         [AjaxMethod]
-        public static Ajax.ResponseContent LoadCallback(string reportData)
+        public static ResponseContent LoadCallback(string reportData)
         {
             // Rebuilds the report from the client's data before rendering, because the dialog
             // reads its sorts from pageInfo.
