@@ -256,7 +256,7 @@ namespace WebReports.Api.Reports
         }
 
         /// <summary>Moves the stored report oldName to newName.</summary>
-        public void Rename(string oldName, string newName, string udfData)
+        public void Rename(string oldName, string newName, string udfData = null)
         {
             var store = ReportMgmtBase.GetObject(pageInfo);
             if (!store.ExistReport(oldName) || string.Equals(oldName, newName, StringComparison.OrdinalIgnoreCase)) return;

@@ -67,10 +67,10 @@ namespace WebReports.Api.Reports
             store.SaveReportXml(destName, xml);
         }
 
-        /// <summary>Builds a report from the client's copy of it.</summary>
+        /// <summary>Builds a report from the client's copy of it and makes it the session's active one (the one the designers change).</summary>
         public ReportObject LoadFromData(string data)
         {
-            return ReportObject.FromClientSideData(pageInfo, data);
+            return Active = ReportObject.FromClientSideData(pageInfo, data);
         }
 
         /// <summary>Makes the report the session's active one.</summary>

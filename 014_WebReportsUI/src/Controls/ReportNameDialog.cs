@@ -65,7 +65,7 @@ namespace WebReports.UI.Controls
 		public static ResponseContent LoadCallback(string reportData)
 		{
 			PageInfo pageInfo = SessionVar.GetPageInfo();
-			Report report = pageInfo.ReportObjectFactory.LoadFromData(reportData);
+			Report report = (Report)pageInfo.ReportObjectFactory.LoadFromData(reportData);
 
 			//  Set up our page content and return it
 			ControlLoader controlLoader = new ControlLoader(pageInfo);
