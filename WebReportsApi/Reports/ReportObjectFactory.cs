@@ -68,9 +68,11 @@ namespace WebReports.Api.Reports
         }
 
         /// <summary>Builds a report from the client's copy of it and makes it the session's active one (the one the designers change).</summary>
-        public ReportObject LoadFromData(string data)
+        public Report LoadFromData(string data)
         {
-            return Active = ReportObject.FromClientSideData(pageInfo, data);
+            var report = (Report)ReportObject.FromClientSideData(pageInfo, data);
+            Active = report;
+            return report;
         }
 
         /// <summary>Makes the report the session's active one.</summary>

@@ -175,3 +175,38 @@ namespace WebReports.Api.Widgets
         }
     }
 }
+
+namespace WebReports.Api.Charts
+{
+    /// <summary>What a chart writes at its points.</summary>
+    public enum ChartPointLabelsDisplayType { None = 0, DataLabels = 1, DataLabelsAndValues = 2, ValuesWithoutPercent = 3, PercentWithoutValues = 4 }
+}
+
+namespace WebReports.Api.Widgets
+{
+    public partial class WidgetParcel
+    {
+        [JsonIgnore] public int id { get { return Id; } set { Id = value; } }
+    }
+
+    /// <summary>Makes the widget a parcel describes: a chart, gauge or map by the parcel's name, else a plain widget.</summary>
+    public static partial class WidgetFactory
+    {
+        public static Widget LoadFromWidgetParcel(SessionInfo sessionInfo, string name, WidgetParcel parcel)
+        {
+            Widget widget;
+            switch (name)
+            {
+                case "Chart": case "FusionChart": widget = new FusionChart(); break;
+                case "Gauge": widget = new GaugeWidget(); break;
+                case "Map": widget = new MapWidget(); break;
+                default: widget = new Widget(); break;
+            }
+            widget.Id = parcel.Id;
+            widget.Name = name;
+            widget.JavascriptClassName = parcel.JavascriptClassName;
+            widget.Settings = parcel.Settings;
+            return widget;
+        }
+    }
+}

@@ -3,6 +3,7 @@ using WebReports.Api.Common;
 using WebReports.Api.Composite.Dashboard;
 using WebReports.Api.Data;
 using WebReports.Api.Reports;
+using static WebReports.UI.Callbacks.Execute;
 using System;
 using System.Collections.Generic;
 using System.Linq;

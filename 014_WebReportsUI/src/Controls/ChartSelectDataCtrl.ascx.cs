@@ -1,7 +1,6 @@
 using System;
 using WebReports.Api.Common;
 using WebReports.Ajax;
-using WebReports.UI.Lib;
 
 namespace WebReports.UI.Controls
 {

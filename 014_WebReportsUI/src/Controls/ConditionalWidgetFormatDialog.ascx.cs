@@ -1,5 +1,5 @@
 using System;
-using Ajax;
+using WebReports.Ajax;
 using WebReports.Api.Common;
 
 namespace WebReports.UI.Controls

@@ -10,7 +10,6 @@ using WebReports.Ajax;
 using WebReports.UI.Callbacks;
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Visualization.Maps;
 
 namespace WebReports.UI.Controls
 {

@@ -6,7 +6,7 @@ namespace WebReports.UI.Controls
     /// <summary>
     /// Holds extension helpers for user controls.
     /// </summary>
-    public static class UIExtentions
+    public static partial class UIExtentions
     {
         /// <summary>
         /// add a help key to a control - allows contextual help
