@@ -240,5 +240,23 @@ namespace WebReports.Tests
             Assert.Equal(42.3601, (double)again["value"]["geocodedPoints"].Single()["Lat"]);
             Assert.Equal(before, Stubs.Geocoder.Requests); // from the location cache
         }
+    
+        [Fact]
+        public void ChartWizardAddsTheChartToTheReport()
+        {
+            var pi = new PageInfo();
+            var report = new Report(pi) { Name = "Sales\\Orders" };
+            report.Rows.Add(new Row { Cells = { new Cell { Type = CellType.Data, Text = "Orders.amount" } } });
+            string parcel = new JObject { ["Id"] = 7, ["Name"] = "Chart", ["JavascriptClassName"] = "wrFusionChartWidgetClass",
+                ["Settings"] = new JObject { ["Type"] = "PIE_2D", ["LabelField"] = "Customers.region", ["ValueFields"] = new JArray(new JObject { ["Field"] = "Orders.amount" }) }.ToString() }.ToString();
+            var r = site.Call("Controls.ChartCtrl.UpdateReportCallback", parcel, report.GetClientSideData());
+            Assert.False((bool)r["isError"], r.ToString());
+            var saved = (Report)ReportObject.FromClientSideData(pi, (string)r["value"]);
+            var chart = Assert.IsType<FusionChart>(saved.Widgets.GetById(7));
+            Assert.Equal(ChartType.PIE_2D, chart.Type);
+            Assert.Equal("Orders.amount", chart.ValueFields.Single().Field);
+            // posted again, the report already holds chart 7 and keeps it once
+            Assert.Single(((Report)ReportObject.FromClientSideData(pi, (string)site.Call("Controls.ChartCtrl.UpdateReportCallback", parcel, (string)r["value"])["value"])).Widgets);
+        }
     }
 }

@@ -48,6 +48,18 @@ namespace WebReports.Api.Widgets
 
     public partial class Widget
     {
+        /// <summary>The widget as stored with its report: its type and its properties as JSON.</summary>
+        internal System.Xml.Linq.XElement ToXml()
+        {
+            return new System.Xml.Linq.XElement("Widget", new System.Xml.Linq.XAttribute("Type", GetType().Name), JsonConvert.SerializeObject(this));
+        }
+
+        internal static Widget FromXml(System.Xml.Linq.XElement e)
+        {
+            var type = typeof(Widget).Assembly.GetType("WebReports.Api.Widgets." + (string)e.Attribute("Type")) ?? typeof(Widget);
+            return (Widget)JsonConvert.DeserializeObject(e.Value, type);
+        }
+
         /// <summary>The widget's data from the report's rows; null for a widget that draws none.</summary>
         public virtual object GetData(PageInfo pageInfo, Report report) { return null; }
 
@@ -206,6 +218,8 @@ namespace WebReports.Api.Widgets
             widget.Name = name;
             widget.JavascriptClassName = parcel.JavascriptClassName;
             widget.Settings = parcel.Settings;
+            if (!string.IsNullOrWhiteSpace(parcel.Settings) && parcel.Settings.TrimStart().StartsWith("{"))
+                JsonConvert.PopulateObject(parcel.Settings, widget);   // the chart's fields and values, the gauge's value, ...
             return widget;
         }
     }
