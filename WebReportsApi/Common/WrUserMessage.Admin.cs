@@ -1,6 +1,6 @@
 namespace WebReports.Api.Common
 {
-    public enum WrUserMessageType { Standard = 0, Warning = 1, Error = 2, Fatal = 3 }
+    public enum WrUserMessageType { Standard = 0, Warning = 1, Error = 2, Fatal = 3, Internal = 4 }
 
     public partial class WrUserMessage
     {

@@ -3,9 +3,7 @@ using System.Web.UI.HtmlControls;
 using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.Api.Composite.Chained;
-using WebReports.Api.Reports.SqlObjects;
 using WebReports.UI.Client;
-using WebReports.Api.Wrd.Report;
 
 namespace WebReports.UI.Controls
 {

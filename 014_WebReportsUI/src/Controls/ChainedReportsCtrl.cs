@@ -8,13 +8,9 @@ using WebReports.Api;
 using WebReports.Api.Charts;
 using WebReports.Api.Common;
 using WebReports.Api.Composite.Chained;
-using WebReports.Api.Plugins.DataRegistration;
 using WebReports.Api.Reports;
 using WebReports.UI.Client;
 using WebReports.Api.ExpressView;
-using WebReports.Api.Common.Server;
-using WebReports.Api.Editors;
-using WebReports.Api.JsonConvert;
 
 namespace WebReports.UI.Controls
 {

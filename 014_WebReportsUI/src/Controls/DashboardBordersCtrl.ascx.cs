@@ -4,10 +4,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using WebReports.Ajax;
 using WebReports.Api.Common;
-using WebReports.Api.Dashboards;
-using WebReports.Api.Drawing;
-using WebReports.Api.Licensing;
-using WebReports.Collections;
 using WebReports.UI.Client;
 
 namespace WebReports.UI.Controls
