@@ -14,6 +14,7 @@ namespace WebReports.Api.Programmability
         ReportExecParametersLoad,
         ReportFiltersDialogOkAction,
         ReportParametersDialogOkAction,
-        ReportsCtrlLoadData
+        ReportsCtrlLoadData,
+        OnReportExecuteStart, OnExecuteSqlStatementConstructed, OnFilterSqlStatmentConstructed
     }
 }
