@@ -26,6 +26,11 @@ public class DesignerTests
             Assert.Contains("Name=\"Sales\\Regions\"", xml);
             Assert.Contains("SortText=\"Customers.name\" AscendingFlag=\"false\"", xml);
 
+            // the sorts dialog opened again on the report shows its sorts, descending where set
+            string html = (string)site.Call("Controls.ReportSortsDialog.LoadCallback", reportData)["value"]["Html"];
+            Assert.Contains("data-originalsorttext=\"Customers.name\"", html);
+            Assert.Contains("<option value=\"desc\" selected=\"selected\">", html);
+
             // two columns and a group on the sorted region, saved as a layout and opened again
             var layout = new
             {
