@@ -22,6 +22,7 @@ public class DesignerTests
             // the sorts dialog answers with the client copy as JSON text
             reportData = (string)JToken.Parse((string)site.Call("Controls.ReportSortsDialog.OkCallback", AdminSite.Obj("Client.ClientReportSorts", sorts), reportData)["value"]);
             reportData = (string)site.Call("Controls.ReportNameDialog.OkCallback", AdminSite.Obj("Client.ClientReportName", new { Name = "Sales\\Regions" }), reportData)["value"]["reportData"];
+            reportData = (string)site.Call("Controls.ReportDescriptionDialog.OkCallback", AdminSite.Obj("Client.ClientReportDescription", new { Description = "Customers by region" }), reportData)["value"];
             var xml = Xml(reportData);
             Assert.Contains("Name=\"Sales\\Regions\"", xml);
             Assert.Contains("SortText=\"Customers.name\" AscendingFlag=\"false\"", xml);
@@ -30,6 +31,8 @@ public class DesignerTests
             string html = (string)site.Call("Controls.ReportSortsDialog.LoadCallback", reportData)["value"]["Html"];
             Assert.Contains("data-originalsorttext=\"Customers.name\"", html);
             Assert.Contains("<option value=\"desc\" selected=\"selected\">", html);
+            Assert.Contains(">Customers by region</textarea>", (string)site.Call("Controls.ReportDescriptionDialog.LoadCallback", reportData)["value"]["Html"]);
+            Assert.Equal("Sales\\Regions", (string)site.Call("Controls.ReportNameDialog.LoadCallback", reportData)["value"]["Data"]["Name"]);
 
             // two columns and a group on the sorted region, saved as a layout and opened again
             var layout = new

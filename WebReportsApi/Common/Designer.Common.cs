@@ -169,7 +169,7 @@ namespace WebReports.Api.Roles
 
     public partial class RoleCollection
     {
-        [XmlIgnore] public bool IsActiveRole { get { return ActiveRole != null; } }
+        [XmlIgnore] public bool IsActiveRole { get { return Exists(r => r.IsActive); } }
     }
 
     public partial class Role

@@ -160,7 +160,9 @@ namespace WebReports.Api.Roles
         }
 
         /// <summary>The first active role, or null.</summary>
-        [XmlIgnore] public Role ActiveRole { get { return Find(r => r.IsActive); } }
+        /// <summary>The session's active role; without one, a role that restricts nothing.</summary>
+        [XmlIgnore] public Role ActiveRole { get { return Find(r => r.IsActive) ?? (unrestricted ?? (unrestricted = new Role())); } }
+        Role unrestricted;
 
         public void Deactivate()
         {

@@ -1,6 +1,5 @@
 using WebReports.Api.Common;
 using WebReports.Api.Composite.Dashboard;
-using WebReports.Api.Visualization;
 
 namespace WebReports.UI.Client
 {

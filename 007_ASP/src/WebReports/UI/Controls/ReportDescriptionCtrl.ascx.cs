@@ -3,25 +3,16 @@ using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using WebReports;
-using WebReports.ExpressionItems;
-using WebReports.Ext.Json;
 
-namespace WebReports.UI.Controls
+namespace ASP
 {
 	/// <summary>
 	/// Panel with two text areas, one for the report description and one for the filter
-	/// description; the filter section starts hidden.
+	/// description; the filter section starts hidden. The compiled form of 014's
+	/// ReportDescriptionCtrl (its fields are the base's).
 	/// </summary>
-	public class ReportDescriptionCtrl : System.Web.UI.UserControl
+	public class reportdescriptionctrl_ascx : WebReports.UI.Controls.ReportDescriptionCtrl
 	{
-		protected HtmlGenericControl MainDiv;
-		protected HtmlGenericControl ReportDescriptionWrapper;
-		protected HtmlGenericControl ReportDescriptionLbl;
-		protected HtmlTextArea ReportDescriptionInput;
-		protected HtmlGenericControl FilterDescriptionWrapper;
-		protected HtmlGenericControl FilterDescriptionLbl;
-		protected HtmlTextArea FilterDescriptionInput;
 
 		protected override void FrameworkInitialize()
 		{
