@@ -1,5 +1,6 @@
 using WebReports.Api.Common;
 using WebReports.Api.Composite.Dashboard;
+using WebReports.Api.Visualization;
 
 namespace WebReports.UI.Client
 {
