@@ -2,6 +2,10 @@ using System;
 using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;
+using WebReports.Api.Common;
+using WebReports.Api.Data;
+using WebReports.Api.ReportBuild;
+using WebReports.Api.Reports;
 using Xunit;
 
 /// <summary>The report designers' dialogs over AJAX on the UI site, as the client posts them.</summary>
@@ -62,6 +66,38 @@ public class DesignerTests
             // a copy of a report the store does not hold
             Assert.True((bool)site.Call("Controls.ReportNameDialog.DuplicateOkCallback", "Sales\\Missing", "Sales\\Copy", null)["isError"]);
         }
+    }
+
+    /// <summary>An express layout as the designer builds it (a group on the sorted region with totals), stored and run.</summary>
+    [Fact]
+    public void ExpressLayoutRunsAfterItIsStored()
+    {
+        var setup = new SetupData();
+        setup.DataSources.Add(new DataSource { Id = 1, Name = "Sales", DbType = "postgres", DataConnStr = (string)WebReports.Tests.ExecutionTests.Sources[0][1] });
+        setup.Entities.Add(new Entity { Name = "Customers", DbName = "customers", DataSourceId = 1 });
+        var pageInfo = new PageInfo { SetupData = setup };
+        var report = new Report(pageInfo) { Name = "Sales\\Regions" };
+        pageInfo.ReportObjectFactory.Active = report;
+        report.Sorts.Add(new Sort(pageInfo, "Customers.region", true));
+        report.Sorts.Add(new Sort(pageInfo, "Customers.name", true));
+        var builder = new ExpressReportBuilder(pageInfo);
+        builder.AddDataColumn(120, "Customer", "Customers.name", CellAggFunction.AggMethod.Count);
+        builder.AddDataColumn(80, "Note", "no field", CellAggFunction.AggMethod.None);
+        builder.AddGroup("Customers.region", true, false, null, true);
+        builder.AddReportTotal();
+        builder.AddPageHeader(true, false, true, 2, 1, "");
+        builder.PageHeaderTitleCell.Text = "Customers by region";
+
+        var stored = (Report)ReportObject.FromClientSideData(pageInfo, report.GetClientSideData());
+        var reread = new ExpressReportBuilder(pageInfo, stored);
+        Assert.Equal(new[] { "Customers.region" }, reread.GroupNames);
+        Assert.Equal(CellType.Text, reread.GetDataCell(1).Type);   // a text that names no field stays text
+        Assert.Equal("Customers by region", reread.PageHeaderTitleCell.Text);
+        var csv = stored.GetExecuteCsv().Replace("\r\n", "\n");
+        Assert.StartsWith("Customers by region", csv);
+        // each region's customers, the region's count, and the count of all at the end
+        Assert.Contains("North\nAlder,no field\nCedar,no field\n2,\n", csv);
+        Assert.EndsWith("\n4,\n", csv);
     }
 
     static string Error(Func<JObject> call)
