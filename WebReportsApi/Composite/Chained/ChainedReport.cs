@@ -71,6 +71,22 @@ namespace WebReports.Api.Composite.Chained
         public bool PageBreak { get; set; } = true;
         public bool IsReadOnly { get; set; }
 
+        /// <summary>A chained report from its stored XML.</summary>
+        public static ChainedReport Deserialize(string xml)
+        {
+            var chained = new ChainedReport(null);
+            chained.LoadXml(XElement.Parse(xml));
+            return chained;
+        }
+
+        /// <summary>The chained report that runs a dashboard's report tiles, their reports embedded when asked.</summary>
+        public static ChainedReport LoadFromDashboard(PageInfo pageInfo, Dashboard.DashboardReport dashboard, bool embedReports)
+        {
+            var chained = dashboard.ToChainedReport(pageInfo);
+            if (embedReports) chained.EmbedChildReports();
+            return chained;
+        }
+
         /// <summary>Copies each child's stored XML into the chained report, so a scheduled run does not depend on the children staying put.</summary>
         public void EmbedChildReports()
         {

@@ -49,15 +49,31 @@ namespace WebReports.Api.Composite.Dashboard
         public List<DashboardParameterModel> ParameterModels { get; set; } = new List<DashboardParameterModel>();
 
         /// <summary>The dashboard's report tiles as a chained report (what the scheduler runs for it).</summary>
-        public ChainedReport ChainedReport
+        public ChainedReport ChainedReport { get { return ToChainedReport(pageInfo); } }
+
+        internal ChainedReport ToChainedReport(PageInfo pageInfo)
         {
-            get
-            {
-                var chained = new ChainedReport(pageInfo) { Name = Name, Id = Id, ExportType = ExportType, Description = Description };
-                foreach (var item in Layout.AdvancedReportItems)
-                    chained.ReportItems.Add(new ReportItem(pageInfo) { Report = item.Report, UdfData = item.UdfData, FilterValues = item.FilterValues, ParameterValues = item.ParameterValues });
-                return chained;
-            }
+            var chained = new ChainedReport(pageInfo) { Name = Name, Id = Id, ExportType = ExportType, Description = Description };
+            foreach (var item in Layout.AdvancedReportItems)
+                chained.ReportItems.Add(new ReportItem(pageInfo) { Report = item.Report, UdfData = item.UdfData, FilterValues = item.FilterValues, ParameterValues = item.ParameterValues });
+            return chained;
+        }
+
+        /// <summary>A dashboard from its stored XML.</summary>
+        public static DashboardReport Deserialize(string xml)
+        {
+            var dashboard = new DashboardReport(null);
+            dashboard.LoadXml(XElement.Parse(xml));
+            return dashboard;
+        }
+
+        /// <summary>The dashboard stored as xml under name, for the session.</summary>
+        public static DashboardReport Load(PageInfo pageInfo, string name, bool isDesign, string xml)
+        {
+            var dashboard = new DashboardReport(pageInfo);
+            dashboard.LoadXml(XElement.Parse(xml));
+            dashboard.Name = name;
+            return dashboard;
         }
 
         /// <summary>The filter tiles that apply to tile id, as report filters (tiles without values are left out).</summary>
