@@ -20,7 +20,7 @@ using Xunit;
 
 namespace WebReports.Tests
 {
-    /// <summary>Dashboards and chained reports over two stored reports on PostgreSQL (tests/services.sh, seed.sql).</summary>
+    /// <summary>Dashboards, chained reports, ExpressViews, widget data and Google map geocoding over two stored reports on PostgreSQL (tests/services.sh, seed.sql).</summary>
     public class DashboardTests
     {
         static PageInfo Setup()
