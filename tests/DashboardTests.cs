@@ -83,6 +83,13 @@ namespace WebReports.Tests
             Assert.Equal(new[] { "Alder,North", "Cedar,North" }, customers.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
             var orders = reopened.LoadTileReport(reopened.Layout.AdvancedReportItems[1]);
             Assert.Equal(6, orders.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries).Length);
+            // the tile run as the viewer starts it, with a value the web service set on the tile (a filter the report lacks)
+            reopened.Layout.AdvancedReportItems[1].SetFilterValue("Orders.amount", wrFilterOperator.GreaterThan, new System.Collections.Generic.List<string> { "10" }, pageInfo);
+            var tile = new ExecuteReportAsDashboard(pageInfo, (Report)pageInfo.ReportObjectFactory.LoadFromRepository("Sales\\Orders"));
+            tile.CreateExecFilters(reopened.Layout.AdvancedReportItems[1].FilterValues);
+            string html = tile.GetExecuteHtml();
+            Assert.Contains(">99.99<", html);
+            Assert.DoesNotContain(">5.25<", html);
 
             var chart = DashboardReport.ConvertVisualizationToAdvancedReport(new DashboardVisualizationConverterOptions { PageInfo = pageInfo, VisualizationItem = reopened.Layout.VisualizationItems[0] });
             Assert.Equal(new[] { "Customers.region,Total", "East,99.99", "North,72.50", "South,5.25" }, chart.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));

@@ -8,6 +8,21 @@ namespace WebReports.Api.Composite
     /// <summary>Applies the filter and parameter values a composite report gives a child report.</summary>
     public static partial class CompositeReportUtils
     {
+        /// <summary>The type a filter compares a column's values as (the column types by name; wider ones to their kind).</summary>
+        static wrDataType FilterDataType(DataType type)
+        {
+            switch (type)
+            {
+                case DataType.Int64: return wrDataType.Integer;
+                case DataType.Double: return wrDataType.Float;
+                case DataType.Currency: return wrDataType.Decimal;
+                case DataType.Uuid: return wrDataType.Guid;
+                default:
+                    wrDataType t;
+                    return System.Enum.TryParse(type.ToString(), out t) ? t : wrDataType.String;
+            }
+        }
+
         /// <summary>
         /// Each filter value replaces the values and operator of the report filter on its field (the one at
         /// ReportFilterIndex when given); a value for a field the report does not filter on is added as a new
@@ -24,7 +39,8 @@ namespace WebReports.Api.Composite
                 if (filter == null)
                 {
                     if (!value.AddFilterWhenMissing) continue;
-                    filter = new Filter(pageInfo, value.DisplayName);
+                    var column = value.DisplayName.StartsWith("=") ? null : pageInfo.SetupData.Entities.GetColumn(value.DisplayName, false);
+                    filter = new Filter(pageInfo, value.DisplayName) { DataType = column == null ? 0 : (int)FilterDataType(column.DataTypeEnum) };
                     report.Filters.Add(filter);
                 }
                 filter.Operator = value.Operator;
