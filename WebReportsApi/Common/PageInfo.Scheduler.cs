@@ -5,6 +5,7 @@ namespace WebReports.Api.Common
     // Scheduler's share of the central types: the active report.
     public partial class PageInfo
     {
-        public Report Report { get { return ReportObjectFactory.Active as Report; } }
+        /// <summary>The active report; with none active, an empty report becomes the active one (a report is then loaded into it).</summary>
+        public Report Report { get { if (ReportObjectFactory.Active == null) ReportObjectFactory.Active = new Report(this); return ReportObjectFactory.Active as Report; } }
     }
 }

@@ -8,7 +8,7 @@ namespace WebReports.Api.Composite
     public partial class FilterValue
     {
         public FilterValue(PageInfo pageInfo) { }
-        [JsonConstructor] FilterValue() { }
+        [JsonConstructor] public FilterValue() { }
 
         /// <summary>The filtered field ("Entity.Column") or a formula ("=...").</summary>
         public string DisplayName { get; set; }

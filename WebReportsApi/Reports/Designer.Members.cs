@@ -8,7 +8,7 @@ using WebReports.Api.Common;
 
 namespace WebReports.Api.Reports
 {
-    public enum ObjectAffinity { IsTransient = 0, IsNotTransient = 1 }
+    public enum ObjectAffinity { IsTransient = 0, IsNotTransient = 1, SQL = 2, Custom = SQL }
 
     public partial class Entity
     {
@@ -222,6 +222,6 @@ namespace WebReports.Api.Common
     public partial class HtmTableCell
     {
         /// <summary>Turns the cell's text from html (entities) to plain text.</summary>
-        public void DecodeText() { Text = HttpUtility.HtmlDecode(Text); }
+        public string DecodeText() { return Text = HttpUtility.HtmlDecode(Text); }
     }
 }

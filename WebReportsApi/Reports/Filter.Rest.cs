@@ -37,7 +37,7 @@ namespace WebReports.Api.Reports
         public wrFilterAndOrWithNext AndOrWithNext { get; set; }
 
         /// <summary>The values as DataValue items; clearing them clears the filter's values.</summary>
-        public DataValueCollection DataValues { get { return new DataValueCollection(Values); } }
+        public DataValueCollection DataValues { get { return new DataValueCollection(Values); } set { Values = value.Values; } }
 
         /// <summary>The operator's name as the designers show it.</summary>
         public static string FilterUIOperatorText(wrFilterOperator op) { return op.ToString(); }
@@ -56,6 +56,7 @@ namespace WebReports.Api.Reports
         string value;
 
         public DataValue() { }
+        public DataValue(Common.PageInfo pageInfo) { }
 
         internal DataValue(List<string> values, int index) { this.values = values; this.index = index; }
 
@@ -71,6 +72,10 @@ namespace WebReports.Api.Reports
         readonly List<string> values;
 
         public DataValueCollection(List<string> values) { this.values = values; }
+        public DataValueCollection() : this(new List<string>()) { }
+
+        internal List<string> Values { get { return values; } }
+        public void AddRange(IEnumerable<DataValue> items) { foreach (var v in items) values.Add(v.Value); }
 
         public int Count { get { return values.Count; } }
         public void Clear() { values.Clear(); }

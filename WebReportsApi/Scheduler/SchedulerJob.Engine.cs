@@ -58,7 +58,11 @@ namespace WebReports.Api.Scheduler
         private void LoadReport()
         {
             pageInfo.ReportObjectFactory.Active = ReportObject.FromXml(pageInfo, ReportXml);
+            chainedReport = pageInfo.ReportObjectFactory.Active as Composite.Chained.ChainedReport;
         }
+
+        /// <summary>The job's report when it is a chained report (set when the job's report is loaded).</summary>
+        public Composite.Chained.ChainedReport chainedReport;
 
         /// <summary>Puts the parameter values stored with the job back on the active report.</summary>
         public void UpdateExecParameterValues()

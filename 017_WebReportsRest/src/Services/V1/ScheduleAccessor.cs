@@ -5,9 +5,7 @@ namespace WebReports.Rest.Services.V1
     using System.Web;
     using System.Collections.Generic;
     using WebReports.Api.Common;
-    using WebReports.Api.Admin;
     using WebReports.Api.Reports;
-    using WebReports.Api.Users;
     using WebReports.Api.Scheduler;
     using WebReports.Api.ReportMgmt;
     using WebReports.Api.ExpressView;
@@ -1482,7 +1480,7 @@ namespace WebReports.Rest.Services.V1
                     {
                         IsEnabled = p.isEnabled,
                         DisplayDataType = p.DisplayDataType,
-                        DataType = p.DataType
+                        DataType = (WebReports.Api.DataType)p.DataType
                         
                     });
                 }
@@ -1520,7 +1518,7 @@ namespace WebReports.Rest.Services.V1
                 Id = Utilities.GetGuidInt();
                 Name = P.Id;
                 Description = P.PromptText;
-                DataType = P.DataType;
+                DataType = (int)P.DataType;
                 Value = P.CultureInvariantValue;
                 DisplayValue = P.DisplayValue;
                 isEnabled = P.IsEnabled;

@@ -11,18 +11,10 @@ using Newtonsoft.Json.Linq;
 using WebReports.Api.Common;
 using WebReports.Api.ExpressView;
 using WebReports.Api.Reports;
-using WebReports.Api.Reports.Abstracts;
 using WebReports.Api.Composite.Chained;
-using WebReports.Api.Queries;
 using WebReports.Api.Execute;
 using WebReports.Api.ReportMgmt;
-using WebReports.Api.Reports.Exports;
-using WebReports.Api.Reports.Exports.Abstracts;
-using WebReports.Api.Reports.Exports.PdfSettings;
 using WebReports.Api.Scheduler;
-using WebReports.Api.Reports.V1;
-using WebReports.Common.Zip;
-using WebReports.Data;
 using WebReports.Rest.Services.Accessors;
 using WebReports.Api;
 
@@ -219,7 +211,7 @@ namespace WebReports.Rest.Services.V1
 
 			//--------------reset required items to handle any item's calculations
 
-			string reportXml = ReportMgmtBase.GetObject(pageInfo, null).GetReportXml(scheduleJob.ScheduleInfo.ReportName, out WebReports.Api.wrReportType? reportType);
+			string reportXml = ReportMgmtBase.GetObject(pageInfo, null).GetReportXml(scheduleJob.ScheduleInfo.ReportName, out WebReports.Api.Common.wrReportType? reportType);
 
 			// Chained and embedded reports are not loaded into PageInfo.Report. Their export type
 			// is read separately through ChainedReport below.
@@ -661,7 +653,7 @@ namespace WebReports.Rest.Services.V1
 				sched.Filters = new ScheduleFilterListResource[ 0 ];
 			}
 
-			string reportXml = ReportMgmtBase.GetObject( pageInfo, null ).GetReportXml( scheduleJob.ScheduleInfo.ReportName, out WebReports.Api.wrReportType? reportType );
+			string reportXml = ReportMgmtBase.GetObject( pageInfo, null ).GetReportXml( scheduleJob.ScheduleInfo.ReportName, out WebReports.Api.Common.wrReportType? reportType );
 
 			// Express views are converted to an advanced report before being loaded, and they
 			// report no parameters below.
@@ -1118,7 +1110,7 @@ namespace WebReports.Rest.Services.V1
 		public class ScheduleReportFinishPackage
 		{
 			public string reportData;
-			public WebReports.Api.wrReportType reportType;
+			public WebReports.Api.Common.wrReportType reportType;
 			public string reportName;
 			public string jobId;
 			public int hostIdx;
@@ -1293,7 +1285,7 @@ namespace WebReports.Rest.Services.V1
 				foreach ( var value in Values )
 				{
 					// AddOrReplace means that when two values share a name, the later one wins.
-					parameters.AddOrReplace( new Parameter(value.Name, value.Value, false, false, value.DisplayValue) { IsEnabled = value.isEnabled, DisplayDataType = value.DisplayDataType, DataType = value.DataType } );
+					parameters.AddOrReplace( new Parameter(value.Name, value.Value, false, false, value.DisplayValue) { IsEnabled = value.isEnabled, DisplayDataType = value.DisplayDataType, DataType = (WebReports.Api.DataType)value.DataType } );
 				}
 
 				return parameters;
@@ -1356,7 +1348,7 @@ namespace WebReports.Rest.Services.V1
 				Id = Utilities.GetGuidInt();
 				Name = P.Id;
 				Description = P.PromptText;
-				DataType = P.DataType;
+				DataType = (int)P.DataType;
 				Value = P.CultureInvariantValue;
 				DisplayValue = P.DisplayValue;
 				isEnabled = P.IsEnabled;
@@ -1480,7 +1472,7 @@ namespace WebReports.Rest.Services.V1
 				{
 					// The ExecuteReport is constructed before ExecFilters is read, and the saved
 					// filters are then replaced by ExecFilters.
-					ExecuteReport execReport = new ExecuteReport(pageInfo, pageInfo.Report, pageInfo.Report.ExportType, null, FilterGridInfo);
+					ExecuteReport execReport = new ExecuteReport(pageInfo, pageInfo.Report, pageInfo.Report.ExportType, null, FilterGridInfo, null);
 					pageInfo.Report.Filters.Clear();
 					pageInfo.Report.Filters.AddRange( pageInfo.Report.ExecFilters );
 				}
