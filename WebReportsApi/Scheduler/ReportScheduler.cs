@@ -141,7 +141,7 @@ namespace WebReports.Api.Scheduler
         }
 
         /// <summary>The index of the host holding the job, or -1 (or an exception when throwIfMissing).</summary>
-        public int GetHostIdxForJob(Guid jobId, bool throwIfMissing = true)
+        public int GetHostIdxForJob(Guid jobId, bool throwIfMissing = false)
         {
             var lists = GetJobList(out List<Exception> errors);
             for (int i = 0; i < lists.Count; i++)

@@ -67,7 +67,13 @@ namespace WebReports.Api.Scheduler
         /// <summary>Puts the parameter values stored with the job back on the active report.</summary>
         public void UpdateExecParameterValues()
         {
-            if (ReportXml != null && pageInfo != null) LoadReport();
+            var report = pageInfo == null ? null : pageInfo.ReportObjectFactory.Active as Report;
+            var stored = report == null || ReportXml == null ? null : ReportObject.FromXml(pageInfo, ReportXml) as Report;
+            if (stored == null) return;
+            if (report.ExecParameters == null) report.CreateExecParameters();
+            var values = new ParameterCollection();
+            values.AddRange(stored.Parameters);
+            report.ExecParameters.SetFromCollection(values, true);
         }
 
         /// <summary>Runs the job's report to its export type; gives the file bytes and extension.</summary>

@@ -324,6 +324,7 @@ namespace WebReports.Rest.Services {
             if (!report.IsExecuteAllowed) {
                 throw new LanvalinRestException(LanvalinRestExceptionId.UnAuthorized, "Execution is not allowed for this report");
             }
+            this.pageInfo.ReportObjectFactory.Active = report;
 
             // For a dashboard the chained report becomes the factory's Active object. Later code
             // in CreateReportSchedule and GetScheduleDetails switches on Active.ReportType, so
