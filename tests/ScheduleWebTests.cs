@@ -1,0 +1,168 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Xml.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace WebReports.Tests
+{
+    /// <summary>Schedules over REST (V1 and V2) and SOAP on the web service site, against a scheduler service each test starts.</summary>
+    [Collection("WebService")]
+    public sealed class ScheduleWebTests : IDisposable
+    {
+        private readonly WebServiceSite site;
+        private readonly Process scheduler;
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "schedweb" + Guid.NewGuid().ToString("N"));
+        private readonly string host;
+
+        public ScheduleWebTests(WebServiceSite site)
+        {
+            this.site = site;
+            File.WriteAllText(Path.Combine(site.Host.Root, "Reports", "Sales", "Customers.wr"), "<Report Name=\"Sales/Customers\" Id=\"7f1b2c3d-0000-4000-8000-000000000001\" " +
+                "ReportType=\"Advanced\" ExportType=\"Csv\"><Rows><Row SectionType=\"Detail\"><Cell Text=\"Customers.name\" Type=\"Data\" /></Row></Rows></Report>");
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            host = "127.0.0.1:" + port;
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "eWebReportsScheduler.xml"), $"<eWebReportScheduler><host>127.0.0.1</host><port>{port}</port><poll_seconds>1</poll_seconds></eWebReportScheduler>");
+            string exe = Path.Combine(SiteHost.Repo, "001_eWebReportsScheduler/bin/Debug/eWebReportsScheduler.exe");
+            scheduler = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" -forcenotservice") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true });
+            scheduler.OutputDataReceived += (s, e) => { };
+            scheduler.BeginOutputReadLine();
+            for (int i = 0; ; i++, Thread.Sleep(200))
+                try { new TcpClient("127.0.0.1", port).Close(); break; } catch (SocketException) when (i < 100) { }
+        }
+
+        public void Dispose()
+        {
+            scheduler.Kill();
+            scheduler.WaitForExit();
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>A REST session whose scheduler is the one started here.</summary>
+        private string Session()
+        {
+            string sid = site.NewSession();
+            site.Rest("PATCH", "Settings/General/ScheduleRemotingHost?sid=" + sid, new { Value = host }, HttpStatusCode.NoContent);
+            return sid;
+        }
+
+        private static JToken WaitFor(Func<JToken> get, Func<JToken, bool> done)
+        {
+            var v = get();
+            for (int i = 0; i < 100 && !done(v); i++, Thread.Sleep(200)) v = get();
+            return v;
+        }
+
+        private string Output() { return File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "output"), "*.csv").Single()); }
+
+        private static object Weekly(string days) => new
+        {
+            IsImmediate = false, RecurrenceType = "Weekly", RecurrenceRange = "NoEndDate", ScheduleTime = "06:30", RepeatEvery = false, RangeStartDate = "2030-01-07",
+            RecurrencePattern = new { Weekly = new { WeeklyNumberOfWeeksInterval = 1, WeeklyDaysOfWeek = days.Select(c => c == '1').ToArray() } }
+        };
+
+        [Fact]
+        public void RestV2_CreateRunListGetPatchDeleteFlush()
+        {
+            string q = "?sid=" + Session();
+            var now = site.Rest("POST", "SchedulesV2" + q, new { ScheduleName = "Now", ReportName = "Sales/Customers", ExportType = "Csv", Recurrence = new { IsImmediate = true } }, HttpStatusCode.Created);
+            string nowId = (string)now["JobId"];
+            Assert.Equal("Completed", (string)WaitFor(() => site.Rest("GET", "SchedulesV2/" + nowId + q, null, HttpStatusCode.OK), j => (string)j["Status"] == "Completed")["Status"]);
+            Assert.Contains("Alder", Output());
+
+            var weekly = site.Rest("POST", "SchedulesV2" + q, new { ScheduleName = "Weekly", ReportName = "Sales/Customers", ExportType = "Csv", Recurrence = Weekly("0100000") }, HttpStatusCode.Created);
+            string id = (string)weekly["JobId"];
+            Assert.Equal("Scheduled", (string)weekly["Status"]);
+            Assert.Equal("7f1b2c3d-0000-4000-8000-000000000001", (string)weekly["ReportId"]);
+            site.Rest("PATCH", "SchedulesV2/" + id + q, new { ScheduleName = "Every 2 days", Recurrence = new { RecurrenceType = "Daily", RecurrencePattern = new { Daily = new { IsEveryWeekday = false, DailyNumberOfDaysInterval = 2 } } } }, HttpStatusCode.NoContent);
+            var got = site.Rest("GET", "SchedulesV2/" + id + q, null, HttpStatusCode.OK);
+            Assert.Equal("Every 2 days", (string)got["ScheduleName"]);
+            Assert.Equal(2, (int)got["Recurrence"]["RecurrencePattern"]["Daily"]["DailyNumberOfDaysInterval"]);
+            Assert.Equal(new[] { "Daily", "Once" }, site.Rest("GET", "SchedulesV2" + q, null, HttpStatusCode.OK).Select(j => (string)j["Type"]).OrderBy(t => t));
+
+            Assert.Contains("Invalid recurrence", site.Rest("POST", "SchedulesV2" + q, new { ScheduleName = "Never", ReportName = "Sales/Customers", ExportType = "Csv", Recurrence = Weekly("0000000") }, HttpStatusCode.InternalServerError).ToString());
+            site.Rest("GET", "SchedulesV2/" + Guid.NewGuid() + q, null, HttpStatusCode.NotFound);
+            site.Rest("POST", "SchedulesV2/Flush" + q, new { }, HttpStatusCode.OK);
+            Assert.Equal(id, (string)site.Rest("GET", "SchedulesV2" + q, null, HttpStatusCode.OK).Single()["Id"]);
+            site.Rest("DELETE", "SchedulesV2/" + id + q, null, HttpStatusCode.NoContent);
+            site.Rest("DELETE", "SchedulesV2/" + id + q, null, HttpStatusCode.NotFound);
+        }
+
+        [Fact]
+        public void RestV1_CreateRunListGetPatchDelete()
+        {
+            string q = "?sid=" + Session();
+            string nowId = (string)site.Rest("POST", "Schedules" + q, new { ScheduleName = "V1 now", ReportName = "Sales/Customers", ExportType = "csv", Recurrence = new { IsImmediate = true } }, HttpStatusCode.Created)["Id"];
+            Assert.Equal("Completed", (string)WaitFor(() => site.Rest("GET", "Schedules/" + nowId + q, null, HttpStatusCode.OK), j => (string)j["Status"] == "Completed")["Status"]);
+            Assert.Contains("Alder", Output());
+
+            var weekly = site.Rest("POST", "Schedules" + q, new
+            {
+                ScheduleName = "V1 weekly", ReportName = "Sales/Customers", ExportType = "csv",
+                Recurrence = new { IsImmediate = false, RecurrenceType = "weekly", RecurrenceRange = "NoEndDate", ScheduleTime = "06:30", RepeatEvery = false, RangeStartDate = "2030-01-07",
+                    RecurrencePattern = new { Weekly = new { WeeklyNumberOfWeeksBetween = 1, WeeklyDaysOfWeek = new[] { false, true, false, false, false, false, false } } } }
+            }, HttpStatusCode.Created);
+            string id = (string)weekly["Id"];
+            Assert.Equal("report", (string)weekly["JobType"]);
+            Assert.Equal("Weekly", (string)weekly["Recurrence"]["RecurrenceType"]);
+            site.Rest("PATCH", "Schedules/" + id + q, new { ScheduleName = "V1 Mondays" }, HttpStatusCode.NoContent);
+            Assert.Equal("V1 Mondays", (string)site.Rest("GET", "Schedules/" + id + q, null, HttpStatusCode.OK)["ScheduleName"]);
+            Assert.Equal(2, site.Rest("GET", "Schedules" + q, null, HttpStatusCode.OK).Count());
+
+            Assert.Contains("not a valid Recurrence.RecurrenceType", site.Rest("POST", "Schedules" + q, new { ScheduleName = "Bad", ReportName = "Sales/Customers", ExportType = "csv",
+                Recurrence = new { IsImmediate = false, RecurrenceType = "fortnightly", RecurrenceRange = "NoEndDate", ScheduleTime = "06:30" } }, HttpStatusCode.BadRequest).ToString());
+            site.Rest("DELETE", "Schedules/" + id + q, null, HttpStatusCode.NoContent);
+            site.Rest("GET", "Schedules/" + id + q, null, HttpStatusCode.NotFound);
+        }
+
+        private const string Ns = "http://www.reportservice.example/";
+
+        /// <summary>A SOAP 1.1 call with (name, value) pairs; the fault string, or null on success.</summary>
+        private string Soap(string method, params object[] args)
+        {
+            var body = new XElement(XName.Get(method, Ns));
+            for (int i = 0; i < args.Length; i += 2)
+                body.Add(new XElement(XName.Get((string)args[i], Ns), args[i + 1] is int[] a ? a.Select(v => new XElement(XName.Get("int", Ns), v)) : args[i + 1]));
+            XNamespace soap = "http://schemas.xmlsoap.org/soap/envelope/";
+            string text = site.Host.Send("POST", "Api.asmx", new XElement(soap + "Envelope", new XElement(soap + "Body", body)).ToString(), out HttpStatusCode status,
+                "text/xml; charset=utf-8", "SOAPAction: \"" + Ns + method + "\"");
+            var result = XElement.Parse(text).Element(soap + "Body").Elements().First();
+            return status == HttpStatusCode.OK ? null : (string)result.Element("faultstring");
+        }
+
+        [Fact]
+        public void Soap_CreateOnceDailyWeekly()
+        {
+            string text = site.Host.Send("POST", "Api.asmx", "<Envelope xmlns=\"http://schemas.xmlsoap.org/soap/envelope/\"><Body><InitializeApi xmlns=\"" + Ns + "\" /></Body></Envelope>",
+                out HttpStatusCode status, "text/xml; charset=utf-8", "SOAPAction: \"" + Ns + "InitializeApi\"");
+            string api = XElement.Parse(text).Descendants(XName.Get("InitializeApiResult", Ns)).Single().Value;
+            Assert.Null(Soap("SetGeneralProperty", "apiId", api, "propertyName", "scheduleremotinghost", "propertyValue", host));
+            Assert.Null(Soap("ReportObject_Activate", "apiId", api, "reportName", "Sales/Customers"));
+            Assert.Null(Soap("Report_CreateImmediateScheduleForArchiving", "apiId", api, "name", "Soap now"));
+            Assert.Null(Soap("Report_CreateEveryNDayScheduleForArchiving", "apiId", api, "everyNDays", 3, "startDateStr", "2030-01-07", "timeStr", "06:30",
+                "noEndDate", "true", "endOccurrences", 0, "endDateStr", "", "name", "Soap daily"));
+            Assert.Null(Soap("Report_CreateWeeklyScheduleForArchiving", "apiId", api, "everyNWeeks", 1, "dayNums", new[] { 2, 4 }, "startDateStr", "2030-01-07", "timeStr", "06:30",
+                "noEndDate", "true", "endOccurrences", 0, "endDateStr", "", "name", "Soap weekly"));
+            Assert.Contains("Invalid recurrence", Soap("Report_CreateWeeklyScheduleForArchiving", "apiId", api, "everyNWeeks", 1, "dayNums", new int[0], "startDateStr", "2030-01-07",
+                "timeStr", "06:30", "noEndDate", "true", "endOccurrences", 0, "endDateStr", "", "name", "Soap never"));
+
+            // The SOAP session is also a REST session: its jobs are listed there, and the immediate one has run.
+            var jobs = site.Rest("GET", "SchedulesV2?sid=" + api, null, HttpStatusCode.OK);
+            Assert.Equal(new[] { "Soap daily", "Soap now", "Soap weekly" }, jobs.Select(j => (string)j["ScheduleName"]).OrderBy(n => n));
+            string nowId = (string)jobs.Single(j => (string)j["ScheduleName"] == "Soap now")["Id"];
+            Assert.Equal("Completed", (string)WaitFor(() => site.Rest("GET", "SchedulesV2/" + nowId + "?sid=" + api, null, HttpStatusCode.OK), j => (string)j["Status"] == "Completed")["Status"]);
+            Assert.Contains("Alder", Output());
+            var weekly = site.Rest("GET", "SchedulesV2/" + jobs.Single(j => (string)j["ScheduleName"] == "Soap weekly")["Id"] + "?sid=" + api, null, HttpStatusCode.OK);
+            Assert.Equal(new[] { false, true, false, true, false, false, false }, weekly["Recurrence"]["RecurrencePattern"]["Weekly"]["WeeklyDaysOfWeek"].Select(d => (bool)d));
+        }
+    }
+}
