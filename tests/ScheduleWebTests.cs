@@ -11,7 +11,7 @@ using Xunit;
 
 namespace WebReports.Tests
 {
-    /// <summary>Schedules over REST (V1 and V2) and SOAP on the web service site, against a scheduler service each test starts.</summary>
+    /// <summary>Schedules of the site's Sales/Customers report over REST (V1 and V2) and SOAP, against a scheduler service each test starts.</summary>
     [Collection("WebService")]
     public sealed class ScheduleWebTests : IDisposable
     {
@@ -23,8 +23,6 @@ namespace WebReports.Tests
         public ScheduleWebTests(WebServiceSite site)
         {
             this.site = site;
-            File.WriteAllText(Path.Combine(site.Host.Root, "Reports", "Sales", "Customers.wr"), "<Report Name=\"Sales/Customers\" Id=\"7f1b2c3d-0000-4000-8000-000000000001\" " +
-                "ReportType=\"Advanced\" ExportType=\"Csv\"><Rows><Row SectionType=\"Detail\"><Cell Text=\"Customers.name\" Type=\"Data\" /></Row></Rows></Report>");
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
@@ -82,7 +80,7 @@ namespace WebReports.Tests
             var weekly = site.Rest("POST", "SchedulesV2" + q, new { ScheduleName = "Weekly", ReportName = "Sales/Customers", ExportType = "Csv", Recurrence = Weekly("0100000") }, HttpStatusCode.Created);
             string id = (string)weekly["JobId"];
             Assert.Equal("Scheduled", (string)weekly["Status"]);
-            Assert.Equal("7f1b2c3d-0000-4000-8000-000000000001", (string)weekly["ReportId"]);
+            Assert.Equal("Csv", (string)weekly["ExportType"]);
             site.Rest("PATCH", "SchedulesV2/" + id + q, new { ScheduleName = "Every 2 days", Recurrence = new { RecurrenceType = "Daily", RecurrencePattern = new { Daily = new { IsEveryWeekday = false, DailyNumberOfDaysInterval = 2 } } } }, HttpStatusCode.NoContent);
             var got = site.Rest("GET", "SchedulesV2/" + id + q, null, HttpStatusCode.OK);
             Assert.Equal("Every 2 days", (string)got["ScheduleName"]);

@@ -47,6 +47,9 @@ namespace WebReports.Api.Reports
         {
             var report = ReportObject.FromClientSideData(pageInfo, xml);
             report.Name = name;
+            // A dashboard asked for as a chained report runs as its report tiles.
+            var dashboard = report as Composite.Dashboard.DashboardReport;
+            if (dashboard != null && reportType == wrReportType.Chained) report = dashboard.ChainedReport;
             if (makeActive) Active = report;
             return report;
         }

@@ -503,12 +503,12 @@ namespace WebReports.Rest.Services {
             // table reports. An empty list keeps the report's own filters.
             if (client.Filters != null && client.Filters.Count > 0 && this.PageInfo.ReportObjectFactory.Active != null) {
                 switch (this.pageInfo.ReportObjectFactory.Active.ReportType) {
-                    case wrReportType.TableReport:
-                    case wrReportType.Report:
+                    case wrReportType.Advanced:
+                    case wrReportType.Simple:
                         this.PageInfo.Report.Filters.Clear();
                         this.PageInfo.Report.Filters.AddRange(this.ProcessClientFilters(client.Filters));
                         break;
-                    case wrReportType.ChainedReport:
+                    case wrReportType.Chained:
                         throw new LanvalinRestException("Filters cannot be defined for a Chained Report");
                     default:
                         logger.Error($"Report Type {this.pageInfo.ReportObjectFactory.Active.ReportType} is not valid in this context");
@@ -528,10 +528,10 @@ namespace WebReports.Rest.Services {
             // plain reports.
             if(client.FilterValues != null && client.FilterValues.Count > 0 && this.PageInfo.ReportObjectFactory.Active != null) {
                 switch (this.pageInfo.ReportObjectFactory.Active.ReportType) {
-                    case wrReportType.TableReport:
-                    case wrReportType.Report:
+                    case wrReportType.Advanced:
+                    case wrReportType.Simple:
                         throw new LanvalinRestException("Filter Values cannot be defined for an Advanced Report");
-                    case wrReportType.ChainedReport:
+                    case wrReportType.Chained:
                         var chainedReport = this.PageInfo.ReportObjectFactory.Active as ChainedReport;
                         this.UpdateChainedFilters(chainedReport, client.FilterValues);
                         break;
@@ -544,7 +544,7 @@ namespace WebReports.Rest.Services {
             // Unlike the checks above, this does not test Active for null.
             if (client.Parameters != null) {
                 switch (this.pageInfo.ReportObjectFactory.Active.ReportType) {
-                    case wrReportType.TableReport:
+                    case wrReportType.Advanced:
                         if (this.PageInfo?.Report != null) {
                             this.PageInfo.Report.CreateExecParameters();
                             var parameterCollection = new ParameterCollection();
@@ -570,7 +570,7 @@ namespace WebReports.Rest.Services {
                         }
 
                         break;
-                    case wrReportType.ChainedReport:
+                    case wrReportType.Chained:
                         var chainedReport = this.PageInfo.ReportObjectFactory.Active as ChainedReport;
                         // Each parameter applies only to the chained items whose index is listed
                         // in parameter.Reports. Any earlier value with the same name on that item
@@ -899,7 +899,7 @@ namespace WebReports.Rest.Services {
                 scheduleDetails.Parameters = null;
 
                 switch (this.PageInfo.ReportObjectFactory.Active.ReportType) {
-                    case wrReportType.TableReport:
+                    case wrReportType.Advanced:
                         var filters = this.GetReportFilters();
                         if (filters != null & filters.Count > 0) {
                             scheduleDetails.Filters = filters.ToList();
@@ -912,8 +912,8 @@ namespace WebReports.Rest.Services {
                         this.schedulerJob.UpdateExecParameterValues();
                         scheduleDetails.Parameters = this.PageInfo.Report.ExecParameters.Where(x => x.Id != "pageNumber" && x.Prompt).Select(x => new ScheduleParameter { Id = x.Id, Value = x.CultureInvariantValueOrFormula, DisplayValue = x.DisplayValue }).ToArray();
                         break;
-                    case wrReportType.DashboardReport:
-                    case wrReportType.ChainedReport:
+                    case wrReportType.Dashboard:
+                    case wrReportType.Chained:
                         scheduleDetails.Parameters = GetChainedReportParameters(this.PageInfo).ToArray();
                         scheduleDetails.FilterValues = this.GetChainedReportFilters();
                         break;

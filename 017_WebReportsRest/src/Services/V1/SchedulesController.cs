@@ -215,7 +215,7 @@ namespace WebReports.Rest.Services.V1
 
 			// Chained and embedded reports are not loaded into PageInfo.Report. Their export type
 			// is read separately through ChainedReport below.
-			if ( reportXml != null && reportType != wrReportType.chain && reportType != wrReportType.embeddedley )
+			if ( reportXml != null && reportType != wrReportType.Chained && reportType != wrReportType.Dashboard )
 			{
 				api.PageInfo.Report.LoadXml( reportXml, true );
 				api.PageInfo.Report.Name = clientResource.ReportName;				
@@ -232,10 +232,10 @@ namespace WebReports.Rest.Services.V1
 			{
 				existingSchedule.ExportType = pageInfo.Report.ExecExportType.ToString().ToLower();
 			}
-			else if ( reportType == wrReportType.chain || reportType == wrReportType.embeddedley )
+			else if ( reportType == wrReportType.Chained || reportType == wrReportType.Dashboard )
 			{
 				// Both chain and embedded XML are loaded as wrReportType.chain.
-				var rpt = pageInfo.ReportObjectFactory.LoadFromXml( reportXml, wrReportType.chain, scheduleJob.ScheduleInfo.ReportName, true, false ) as WebReports.Api.Composite.Chained.ChainedReport;
+				var rpt = pageInfo.ReportObjectFactory.LoadFromXml( reportXml, wrReportType.Chained, scheduleJob.ScheduleInfo.ReportName, true, false ) as WebReports.Api.Composite.Chained.ChainedReport;
 
 				existingSchedule.ExportType = rpt.ExecExportType.ToString().ToLower();
 			}
@@ -657,7 +657,7 @@ namespace WebReports.Rest.Services.V1
 
 			// Express views are converted to an advanced report before being loaded, and they
 			// report no parameters below.
-			if ( reportType == wrReportType.express )
+			if ( reportType == wrReportType.ExpressView )
 			{
 				ExpressView xr2 = ExpressView.Deserialize( reportXml );
 				ExpressViewConverterOptions exOptions = new ExpressViewConverterOptions() {
@@ -674,7 +674,7 @@ namespace WebReports.Rest.Services.V1
 				pageInfo.ReportObjectFactory.LoadFromXml( reportXml, reportType, scheduleJob.ScheduleInfo.ReportName, false, false );
 			}
 			// A null reportXml or an express report gives an empty parameter list.
-			if ( api.PageInfo.Report != null && reportXml != null && reportType != wrReportType.express )
+			if ( api.PageInfo.Report != null && reportXml != null && reportType != wrReportType.ExpressView )
 			{
 				api.PageInfo.Report.LoadXml( reportXml, true );
 				api.PageInfo.Report.CreateExecParameters();
