@@ -96,7 +96,7 @@ namespace WebReports.Tests
         }
 
         [Fact]
-        public void RestV1_CreateRunListGetPatchDelete()
+        public void RestV1_CreateRunListGetPatchFlushDelete()
         {
             string q = "?sid=" + Session();
             string nowId = (string)site.Rest("POST", "Schedules" + q, new { ScheduleName = "V1 now", ReportName = "Sales/Customers", ExportType = "csv", Recurrence = new { IsImmediate = true } }, HttpStatusCode.Created)["Id"];
@@ -115,6 +115,7 @@ namespace WebReports.Tests
             site.Rest("PATCH", "Schedules/" + id + q, new { ScheduleName = "V1 Mondays" }, HttpStatusCode.NoContent);
             Assert.Equal("V1 Mondays", (string)site.Rest("GET", "Schedules/" + id + q, null, HttpStatusCode.OK)["ScheduleName"]);
             Assert.Equal(2, site.Rest("GET", "Schedules" + q, null, HttpStatusCode.OK).Count());
+            Assert.Equal(id, (string)site.Rest("POST", "Schedules/Flush" + q, new { }, HttpStatusCode.OK).Single()["Id"]);
 
             Assert.Contains("not a valid Recurrence.RecurrenceType", site.Rest("POST", "Schedules" + q, new { ScheduleName = "Bad", ReportName = "Sales/Customers", ExportType = "csv",
                 Recurrence = new { IsImmediate = false, RecurrenceType = "fortnightly", RecurrenceRange = "NoEndDate", ScheduleTime = "06:30" } }, HttpStatusCode.BadRequest).ToString());
