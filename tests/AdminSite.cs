@@ -7,16 +7,29 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using WebReports.Tests;
 
-/// <summary>The UI site (a copy, see SiteHost) with a UI session opened as the home page opens it; AJAX calls carry its session.</summary>
+/// <summary>The UI site (a copy, see SiteHost) with the admin session the admin page opens; AJAX calls carry it.</summary>
 public sealed class AdminSite : IDisposable
 {
-    public readonly SiteHost Host = new SiteHost("sites/WebReportsUI");
+    public const string Pg = "Host=127.0.0.1;Database=wrtest;Username=wrtest;Password=wrtest";
+    /// <summary>The seed's PostgreSQL source (id 1), its two tables as data objects, a role limited to one of them.</summary>
+    public readonly SiteHost Host = new SiteHost("sites/WebReportsUI", root =>
+    {
+        string fn = Path.Combine(root, "Config/WebReports.xml");
+        File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>",
+            "<DataSources><DataSource Id=\"1\" Name=\"Seed\" DbType=\"postgres\"><DataConnStr>" + Pg + "</DataConnStr></DataSource></DataSources><Entities>" +
+            string.Concat(new[] { "customers", "orders" }.Select(t => "<Entity Id=\"" + t + "\" Name=\"" + t + "\"><DbName>" + t + "</DbName><DataSourceId>1</DataSourceId></Entity>")) +
+            "</Entities><Roles><Role Id=\"Sales\"><Security><DataObjects><DataObject Name=\"orders\" /></DataObjects><DataObjectRows>" +
+            "<DataObjectRow ObjectName=\"orders\"><FilterString>amount &gt; 5</FilterString></DataObjectRow></DataObjectRows></Security></Role></Roles></WebReportsConfig>"));
+    });
     readonly CookieContainer cookies = new CookieContainer();
     public readonly string SessionNum;
+    /// <summary>The admin page as it opened (its session is the admin session the calls use).</summary>
+    public readonly string AdminPage;
 
     public AdminSite()
     {
-        SessionNum = Regex.Match(Send("GET", "LanvalinHome.aspx", null), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+        AdminPage = Send("GET", "Admin.aspx", null);
+        SessionNum = Regex.Match(AdminPage, "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
     }
 
     /// <summary>The setup config as the site stores it.</summary>
@@ -27,6 +40,7 @@ public sealed class AdminSite : IDisposable
         var request = (HttpWebRequest)WebRequest.Create(Host.BaseUrl + path);
         request.Method = method;
         request.CookieContainer = cookies;
+        request.UserAgent = "Mozilla/5.0";
         if (body != null)
         {
             request.ContentType = "application/json";
