@@ -99,9 +99,14 @@ namespace WebReports.Tests
         public void RestV1_CreateRunListGetPatchFlushDelete()
         {
             string q = "?sid=" + Session();
-            string nowId = (string)site.Rest("POST", "Schedules" + q, new { ScheduleName = "V1 now", ReportName = "Sales/Customers", ExportType = "csv", Recurrence = new { IsImmediate = true } }, HttpStatusCode.Created)["Id"];
+            // A report whose data object is named in its design takes the schedule's filters (names starting with "B").
+            Directory.CreateDirectory(Path.Combine(site.Host.Root, "Reports", "Sched"));
+            File.WriteAllText(Path.Combine(site.Host.Root, "Reports", "Sched", "Names.wr"), "<Report Name=\"Sched/Names\" ReportType=\"Advanced\" ExportType=\"Csv\"><Rows><Row SectionType=\"Detail\">" +
+                "<Cell Text=\"Customers.name\" Type=\"Data\" /></Row></Rows><Design><Entity Name=\"Customers\" /></Design></Report>");
+            string nowId = (string)site.Rest("POST", "Schedules" + q, new { ScheduleName = "V1 now", ReportName = "Sched/Names", ExportType = "csv", Recurrence = new { IsImmediate = true },
+                Filters = new[] { new { FilterText = "Customers.name", Operator = "sw", AndFlag = true, Values = new[] { "B" } } } }, HttpStatusCode.Created)["Id"];
             Assert.Equal("Completed", (string)WaitFor(() => site.Rest("GET", "Schedules/" + nowId + q, null, HttpStatusCode.OK), j => (string)j["Status"] == "Completed")["Status"]);
-            Assert.Contains("Alder", Output());
+            Assert.Equal("Birch", Output().Trim());
 
             var weekly = site.Rest("POST", "Schedules" + q, new
             {

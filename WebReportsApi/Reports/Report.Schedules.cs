@@ -57,25 +57,27 @@ namespace WebReports.Api.Reports
 
     public partial class ReportFilterCollection
     {
-        /// <summary>Sets the filters from the filter grid's rows (data-name, data-operator, data-value, data-andor, data-group*, data-prompt).</summary>
+        static readonly string[] shortOperators = { "et", "net", "gt", "gte", "lt", "lte", "bt", "nbt", "oo", "noo", "sw", "nsw", "ew", "new", "ct", "nct" };
+
+        /// <summary>
+        /// Sets the filters from a schedule's filter grid string: rows joined by "|*{*}*|", each row's fields by "|^|"
+        /// (field, operator code such as "gte", values joined by "|~|", display text, and-flag, group-with-next, group
+        /// start and end counts).
+        /// </summary>
         public void SetFilters(string filterGridInfo, bool clear, bool isDesign)
         {
             if (clear) Clear();
             if (string.IsNullOrWhiteSpace(filterGridInfo)) return;
-            var pageInfo = PageInfo.Active;
-            foreach (var row in new HtmTable(filterGridInfo).Rows)
+            foreach (var row in filterGridInfo.Split(new[] { "|*{*}*|" }, StringSplitOptions.RemoveEmptyEntries))
             {
-                string name, op, value;
-                if (!row.Attributes.TryGetValue("data-name", out name) || string.IsNullOrWhiteSpace(name)) continue;
-                var filter = new Filter(pageInfo, System.Web.HttpUtility.HtmlDecode(name));
-                if (row.Attributes.TryGetValue("data-operator", out op)) filter.Operator = Filter.FilterOperatorEnum(op);
-                if (row.Attributes.TryGetValue("data-value", out value)) filter.SetFilterGridValue(value ?? "");
-                string a;
-                if (row.Attributes.TryGetValue("data-andor", out a)) filter.AndOrValue = a;
-                if (row.Attributes.TryGetValue("data-groupstart", out a)) filter.GroupStartCnt = int.Parse(a);
-                if (row.Attributes.TryGetValue("data-groupend", out a)) filter.GroupEndCnt = int.Parse(a);
-                filter.Prompt = row.Attributes.TryGetValue("data-prompt", out a) && a == "true";
-                Add(filter);
+                var f = row.Split(new[] { "|^|" }, StringSplitOptions.None);
+                int op = Array.IndexOf(shortOperators, f[1]);
+                Add(new Filter(PageInfo.Active, f[0])
+                {
+                    Operator = op >= 0 ? (wrFilterOperator)op : Filter.FilterOperatorEnum(f[1]),
+                    Values = f[2].Split(new[] { "|~|" }, StringSplitOptions.None).ToList(),
+                    AndFlag = f[4] != "false", GroupStartCnt = int.Parse(f[6]), GroupEndCnt = int.Parse(f[7]), Prompt = true
+                });
             }
         }
     }
