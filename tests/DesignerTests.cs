@@ -38,6 +38,15 @@ public class DesignerTests
             Assert.Contains(">Customers by region</textarea>", (string)site.Call("Controls.ReportDescriptionDialog.LoadCallback", reportData)["value"]["Html"]);
             Assert.Equal("Sales\\Regions", (string)site.Call("Controls.ReportNameDialog.LoadCallback", reportData)["value"]["Data"]["Name"]);
 
+            // the general options dialog: its options changed as the client sends them back, then shown again
+            var options = (JObject)site.Call("Controls.ReportOptionsGeneralDialog.LoadCallback", reportData)["value"]["Data"];
+            options["ExportType"] = "excel";
+            options["ExcelFreezeRows"] = 2;
+            options["PageOrientation"] = "Landscape";
+            reportData = (string)site.Call("Controls.ReportOptionsGeneralDialog.OkCallback", AdminSite.Obj("Client.ClientReportOptionsGeneral", options), reportData)["value"]["reportData"];
+            options = (JObject)site.Call("Controls.ReportOptionsGeneralDialog.LoadCallback", reportData)["value"]["Data"];
+            Assert.Equal(new object[] { "excel", 2L, "Landscape" }, new object[] { (string)options["ExportType"], (long)options["ExcelFreezeRows"], (string)options["PageOrientation"] });
+
             // two columns and a group on the sorted region, saved as a layout and opened again
             var layout = new
             {

@@ -697,6 +697,7 @@ namespace ASP {
             global::System.Web.UI.HtmlControls.HtmlGenericControl @__ctrl25;
             @__ctrl25 = this.__BuildControlSuppressFormattingLbl();
             @__parser.AddParsedSubObject(@__ctrl25);
+            this.__BuildControlsOfThisVersion(@__parser);
             // Closes the Excel fieldset and opens the page fieldset. Both fieldsets share the
             // structure of a legend followed by the controls.
             @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl(@"
@@ -774,6 +775,31 @@ namespace ASP {
         ///FrameworkInitialize 方法
         ///</summary>
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        /// <summary>
+        /// Controls the code-behind has that this compiled form (from another version) lacked: the report tree
+        /// shortcut choice and the Excel grid line and freeze settings, added to the Excel fieldset.
+        /// </summary>
+        private void __BuildControlsOfThisVersion(global::System.Web.UI.IParserAccessor @__parser) {
+            this.ReportTreeShortcutLbl = new global::System.Web.UI.HtmlControls.HtmlGenericControl("label") { ID = "ReportTreeShortcutLbl" };
+            this.ReportTreeShortcutDD = new global::System.Web.UI.HtmlControls.HtmlSelect { ID = "ReportTreeShortcutDD" };
+            this.ExcelShowGridLinesCB = new global::System.Web.UI.HtmlControls.HtmlInputCheckBox { ID = "ExcelShowGridLinesCB" };
+            this.ExcelShowGridLinesLbl = new global::System.Web.UI.HtmlControls.HtmlGenericControl("label") { ID = "ExcelShowGridLinesLbl" };
+            this.ExcelFreezeRowsLbl = new global::System.Web.UI.HtmlControls.HtmlGenericControl("label") { ID = "ExcelFreezeRowsLbl" };
+            this.ExcelFreezeColumnsLbl = new global::System.Web.UI.HtmlControls.HtmlGenericControl("label") { ID = "ExcelFreezeColumnsLbl" };
+            global::ASP.numericeditctrl_ascx rows = new global::ASP.numericeditctrl_ascx();
+            this.ExcelFreezeRowsValue = rows;
+            rows.InitializeAsUserControl(this.Page);
+            rows.ID = "ExcelFreezeRowsValue";
+            global::ASP.numericeditctrl_ascx columns = new global::ASP.numericeditctrl_ascx();
+            this.ExcelFreezeColumnsValue = columns;
+            columns.InitializeAsUserControl(this.Page);
+            columns.ID = "ExcelFreezeColumnsValue";
+            foreach (global::System.Web.UI.Control c in new global::System.Web.UI.Control[] { this.ExcelShowGridLinesCB, this.ExcelShowGridLinesLbl, this.ExcelFreezeRowsLbl, rows, this.ExcelFreezeColumnsLbl, columns, this.ReportTreeShortcutLbl, this.ReportTreeShortcutDD }) {
+                @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n        "));
+                @__parser.AddParsedSubObject(c);
+            }
+        }
+
         protected override void FrameworkInitialize() {
             // The base initialisation runs first. The child tree is then built, so every field is
             // non-null before Init and Load run in the base class.
