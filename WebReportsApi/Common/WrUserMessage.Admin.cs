@@ -1,6 +1,6 @@
 namespace WebReports.Api.Common
 {
-    public enum WrUserMessageType { Standard = 0, Warning = 1, Error = 2, Fatal = 3, Internal = 4, Text = 5 }
+    public enum WrUserMessageType { Standard = 0, Warning = 1, Error = 2, Fatal = 3, Text = 4, Internal = 5 }
 
     public partial class WrUserMessage
     {
