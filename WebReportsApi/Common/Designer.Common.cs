@@ -52,8 +52,6 @@ namespace WebReports.Api.Common
     {
         [XmlIgnore] public int MinArguments { get; set; }
 
-        /// <summary>The function's description as the designers show it.</summary>
-        public string DisplayHtml(PageInfo pageInfo) { return System.Web.HttpUtility.HtmlEncode(Description ?? Name); }
 
         /// <summary>
         /// Runs the function with no arguments: its C# code is the body of a method returning object, compiled with
