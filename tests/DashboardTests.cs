@@ -15,11 +15,12 @@ using WebReports.Api.Widgets;
 using WebReports.Api.Charts;
 using WebReports.Api.ExpressView;
 using WebReports.Api.Reports;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace WebReports.Tests
 {
-    /// <summary>Dashboards and chained reports over two stored reports on PostgreSQL (tests/services.sh, seed.sql).</summary>
+    /// <summary>Dashboards, chained reports, ExpressViews, widget data and Google map geocoding over two stored reports on PostgreSQL (tests/services.sh, seed.sql).</summary>
     public class DashboardTests
     {
         static PageInfo Setup()
@@ -205,6 +206,57 @@ namespace WebReports.Tests
             Assert.Equal("North=23.5", string.Join(";", map.locations.Where(l => l.name == "North").Select(l => l.name + "=" + l.value.Value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture))));
             // a field that is not DataObject.Column is the report mistake the run reports
             Assert.Throws<WrUserMessage>(() => new GaugeWidget { Value = { Field = "amount" } }.GetData(pageInfo, report));
+        }
+    
+    }
+
+    public class DashboardSiteTests : IClassFixture<DashboardSite>
+    {
+        readonly DashboardSite site;
+        public DashboardSiteTests(DashboardSite site) { this.site = site; }
+
+        static JObject Locations(params string[] names)
+        {
+            return new JObject { ["className"] = "Maps.GoogleMapDataToGeocode", ["value"] = new JObject { ["Locations"] = new JArray(names.Select(n => new JObject { ["LocationName"] = n, ["Values"] = new JArray("1") })) } };
+        }
+
+        [Fact]
+        public void GoogleMapDesignerGeocodesLocationsThroughTheService()
+        {
+            var r = site.Call("Controls.GoogleMapCtrl.GeocodeData", Locations("Chicago", "Boston", "chicago", "Atlantis", ""), false);
+            Assert.False((bool)r["isError"], r.ToString());
+            var v = r["value"];
+            // "chicago" repeats "Chicago" and gets its own point with its own values
+            Assert.Equal(new[] { "Boston 42.3601", "Chicago 41.8781", "chicago 41.8781" }, v["geocodedPoints"]
+                .Select(p => (string)p["Name"] + " " + ((double)p["Lat"]).ToString(System.Globalization.CultureInfo.InvariantCulture)).OrderBy(x => x, StringComparer.Ordinal));
+            // a place the service does not know, and an empty name, are counted, not failed
+            Assert.True((bool)v["zeroResults"]);
+            Assert.Equal(2, (int)v["emptyLocations"]);
+            Assert.Empty(v["failedLocations"]);
+
+            int before = Stubs.Geocoder.Requests;
+            var again = site.Call("Controls.GoogleMapCtrl.GeocodeData", Locations("Boston"), false);
+            Assert.Equal("Illinois", (string)r["value"]["geocodedPoints"].First(p => (string)p["Name"] == "Chicago")["Admin1"]);
+            Assert.Equal(42.3601, (double)again["value"]["geocodedPoints"].Single()["Lat"]);
+            Assert.Equal(before, Stubs.Geocoder.Requests); // from the location cache
+        }
+    
+        [Fact]
+        public void ChartWizardAddsTheChartToTheReport()
+        {
+            var pi = new PageInfo();
+            var report = new Report(pi) { Name = "Sales\\Orders" };
+            report.Rows.Add(new Row { Cells = { new Cell { Type = CellType.Data, Text = "Orders.amount" } } });
+            string parcel = new JObject { ["Id"] = 7, ["Name"] = "Chart", ["JavascriptClassName"] = "wrFusionChartWidgetClass",
+                ["Settings"] = new JObject { ["Type"] = "PIE_2D", ["LabelField"] = "Customers.region", ["ValueFields"] = new JArray(new JObject { ["Field"] = "Orders.amount" }) }.ToString() }.ToString();
+            var r = site.Call("Controls.ChartCtrl.UpdateReportCallback", parcel, report.GetClientSideData());
+            Assert.False((bool)r["isError"], r.ToString());
+            var saved = (Report)ReportObject.FromClientSideData(pi, (string)r["value"]);
+            var chart = Assert.IsType<FusionChart>(saved.Widgets.GetById(7));
+            Assert.Equal(ChartType.PIE_2D, chart.Type);
+            Assert.Equal("Orders.amount", chart.ValueFields.Single().Field);
+            // posted again, the report already holds chart 7 and keeps it once
+            Assert.Single(((Report)ReportObject.FromClientSideData(pi, (string)site.Call("Controls.ChartCtrl.UpdateReportCallback", parcel, (string)r["value"])["value"])).Widgets);
         }
     }
 }

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using WebReports.Api.Common;
-using WebReports.Api.Composite.Chained;
-using WebReports.Api.Composite.Dashboard;
 using WebReports.Api.Reports;
 
 namespace WebReports.Api.Composite
@@ -22,36 +20,6 @@ namespace WebReports.Api.Composite
     {
         public string DefaultValue { get; set; }
         public string DefaultDisplayValue { get; set; }
-    }
-}
-
-namespace WebReports.Api.Composite.Chained
-{
-    public partial class ChainedReport
-    {
-        public static ChainedReport Deserialize(string xml) { return ReportObject.FromXml(PageInfo.Active ?? new PageInfo(), xml) as ChainedReport; }
-
-        /// <summary>The dashboard's report tiles as a chained report.</summary>
-        public static ChainedReport LoadFromDashboard(PageInfo pageInfo, DashboardReport dashboard, bool forSchedule)
-        {
-            return dashboard.ChainedReport;
-        }
-    }
-}
-
-namespace WebReports.Api.Composite.Dashboard
-{
-    public partial class DashboardReport
-    {
-        public static DashboardReport Deserialize(string xml) { return ReportObject.FromXml(PageInfo.Active ?? new PageInfo(), xml) as DashboardReport; }
-
-        /// <summary>The dashboard stored under name, or from its given XML.</summary>
-        public static DashboardReport Load(PageInfo pageInfo, string name, bool isDesign, string xml = null)
-        {
-            var report = ReportObject.FromXml(pageInfo, xml ?? ReportMgmt.ReportMgmtBase.GetObject(pageInfo).GetReportXml(name)) as DashboardReport;
-            if (report != null) report.Name = name;
-            return report;
-        }
     }
 }
 

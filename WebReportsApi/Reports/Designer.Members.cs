@@ -8,7 +8,7 @@ using WebReports.Api.Common;
 
 namespace WebReports.Api.Reports
 {
-    public enum ObjectAffinity { IsTransient = 0, IsNotTransient = 1, SQL = 2, Custom = SQL }
+    public enum ObjectAffinity { IsTransient = 0, IsNotTransient = 1, Report = 2, SQL = 3, Custom = 4, LocalMasterSql = 5 }
 
     public partial class Entity
     {

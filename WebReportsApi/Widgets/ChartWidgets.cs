@@ -48,6 +48,18 @@ namespace WebReports.Api.Widgets
 
     public partial class Widget
     {
+        /// <summary>The widget as stored with its report: its type and its properties as JSON.</summary>
+        internal System.Xml.Linq.XElement ToXml()
+        {
+            return new System.Xml.Linq.XElement("Widget", new System.Xml.Linq.XAttribute("Type", GetType().Name), JsonConvert.SerializeObject(this));
+        }
+
+        internal static Widget FromXml(System.Xml.Linq.XElement e)
+        {
+            var type = typeof(Widget).Assembly.GetType("WebReports.Api.Widgets." + (string)e.Attribute("Type")) ?? typeof(Widget);
+            return (Widget)JsonConvert.DeserializeObject(e.Value, type);
+        }
+
         /// <summary>The widget's data from the report's rows; null for a widget that draws none.</summary>
         public virtual object GetData(PageInfo pageInfo, Report report) { return null; }
 
@@ -172,6 +184,43 @@ namespace WebReports.Api.Widgets
                 locations = Aggregate(pageInfo, report, new[] { LocationField }, new[] { Value })
                     .Select(r => new MapLocationValue { name = Convert.ToString(r[0]), value = r[1] == null ? (decimal?)null : Convert.ToDecimal(r[1]) }).ToList()
             };
+        }
+    }
+}
+
+namespace WebReports.Api.Charts
+{
+    /// <summary>What a chart writes at its points.</summary>
+    public enum ChartPointLabelsDisplayType { None = 0, DataLabels = 1, DataLabelsAndValues = 2, ValuesWithoutPercent = 3, PercentWithoutValues = 4 }
+}
+
+namespace WebReports.Api.Widgets
+{
+    public partial class WidgetParcel
+    {
+        [JsonIgnore] public int id { get { return Id; } set { Id = value; } }
+    }
+
+    /// <summary>Makes the widget a parcel describes: a chart, gauge or map by the parcel's name, else a plain widget.</summary>
+    public static partial class WidgetFactory
+    {
+        public static Widget LoadFromWidgetParcel(SessionInfo sessionInfo, string name, WidgetParcel parcel)
+        {
+            Widget widget;
+            switch (name)
+            {
+                case "Chart": case "FusionChart": widget = new FusionChart(); break;
+                case "Gauge": widget = new GaugeWidget(); break;
+                case "Map": widget = new MapWidget(); break;
+                default: widget = new Widget(); break;
+            }
+            widget.Id = parcel.Id;
+            widget.Name = name;
+            widget.JavascriptClassName = parcel.JavascriptClassName;
+            widget.Settings = parcel.Settings;
+            if (!string.IsNullOrWhiteSpace(parcel.Settings) && parcel.Settings.TrimStart().StartsWith("{"))
+                JsonConvert.PopulateObject(parcel.Settings, widget);   // the chart's fields and values, the gauge's value, ...
+            return widget;
         }
     }
 }

@@ -1,0 +1,117 @@
+using System;
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using WebReports.Api.Common;
+using WebReports.Api.Data;
+using WebReports.Api.ReportBuild;
+using WebReports.Api.Reports;
+using Xunit;
+
+/// <summary>The report designers' dialogs over AJAX on the UI site, as the client posts them.</summary>
+public class DesignerTests
+{
+    static string Xml(string reportData) { return Encoding.UTF8.GetString(Convert.FromBase64String(reportData)); }
+
+    [Fact]
+    public void NewReportIsNamedSortedLaidOutSavedAndReopened()
+    {
+        using (var site = new AdminSite())
+        {
+            // the client's copy of a new express report in the Sales folder
+            string reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Report Name=\"Sales\\NewReport\" Id=\"\" ReportType=\"Simple\" ExportType=\"Html\" />"));
+            site.Call("Controls.ReportNameCtrl.ValidateReportName", "Sales\\Regions", false);
+
+            var sorts = new { Sorts = new[] { new { SortText = "Customers.region", SortAscending = true }, new { SortText = "Customers.name", SortAscending = false } } };
+            // the sorts dialog answers with the client copy as JSON text
+            reportData = (string)JToken.Parse((string)site.Call("Controls.ReportSortsDialog.OkCallback", AdminSite.Obj("Client.ClientReportSorts", sorts), reportData)["value"]);
+            reportData = (string)site.Call("Controls.ReportNameDialog.OkCallback", AdminSite.Obj("Client.ClientReportName", new { Name = "Sales\\Regions" }), reportData)["value"]["reportData"];
+            reportData = (string)site.Call("Controls.ReportDescriptionDialog.OkCallback", AdminSite.Obj("Client.ClientReportDescription", new { Description = "Customers by region" }), reportData)["value"];
+            var xml = Xml(reportData);
+            Assert.Contains("Name=\"Sales\\Regions\"", xml);
+            Assert.Contains("SortText=\"Customers.name\" AscendingFlag=\"false\"", xml);
+
+            // the sorts dialog opened again on the report shows its sorts, descending where set
+            string html = (string)site.Call("Controls.ReportSortsDialog.LoadCallback", reportData)["value"]["Html"];
+            Assert.Contains("data-originalsorttext=\"Customers.name\"", html);
+            Assert.Contains("<option value=\"desc\" selected=\"selected\">", html);
+            Assert.Contains(">Customers by region</textarea>", (string)site.Call("Controls.ReportDescriptionDialog.LoadCallback", reportData)["value"]["Html"]);
+            Assert.Equal("Sales\\Regions", (string)site.Call("Controls.ReportNameDialog.LoadCallback", reportData)["value"]["Data"]["Name"]);
+
+            // the general options dialog: its options changed as the client sends them back, then shown again
+            var options = (JObject)site.Call("Controls.ReportOptionsGeneralDialog.LoadCallback", reportData)["value"]["Data"];
+            options["ExportType"] = "excel";
+            options["ExcelFreezeRows"] = 2;
+            options["PageOrientation"] = "Landscape";
+            reportData = (string)site.Call("Controls.ReportOptionsGeneralDialog.OkCallback", AdminSite.Obj("Client.ClientReportOptionsGeneral", options), reportData)["value"]["reportData"];
+            options = (JObject)site.Call("Controls.ReportOptionsGeneralDialog.LoadCallback", reportData)["value"]["Data"];
+            Assert.Equal(new object[] { "excel", 2L, "Landscape" }, new object[] { (string)options["ExportType"], (long)options["ExcelFreezeRows"], (string)options["PageOrientation"] });
+
+            // two columns and a group on the sorted region, saved as a layout and opened again
+            var layout = new
+            {
+                Columns = new[] { new { Width = 120, HeaderCell = new { Text = "Region" }, BodyCell = new { Text = "Customers.region" }, AggregateMethod = "none", GroupTotalCells = new[] { new { Text = "" } } },
+                                  new { Width = 200, HeaderCell = new { Text = "Customer" }, BodyCell = new { Text = "Customers.name" }, AggregateMethod = "count", GroupTotalCells = new[] { new { Text = "" } } } },
+                Groups = new[] { new { Name = "Customers.region", HasHeader = true, HasTotal = true } },
+                HasReportTotal = true
+            };
+            site.Call("Controls.SimpleLayoutAdvancedCtrl.SaveAsThemeCallback", "Regions", AdminSite.Obj("Client.ClientSimpleReportLayout", layout));
+            var reopened = site.Call("Controls.SimpleLayoutAdvancedPreviewCtrl.GetThemeCallback", "Regions")["value"];
+            Assert.Equal(new[] { "Customers.region", "Customers.name" }, reopened["Columns"].Select(c => (string)c["BodyCell"]["Text"]));
+            Assert.Equal(new[] { "Region", "Customer" }, reopened["Columns"].Select(c => (string)c["HeaderCell"]["Text"]));
+            Assert.Equal("count", (string)reopened["Columns"][1]["AggregateMethod"]);
+            Assert.Equal("Customers.region", (string)reopened["Groups"][0]["Name"]);
+            Assert.True((bool)reopened["HasReportTotal"]);
+        }
+    }
+
+    [Fact]
+    public void NameMistakesAreRefused()
+    {
+        using (var site = new AdminSite())
+        {
+            Assert.Contains("ReportNameEmptyFolderMsg", Error(() => site.Call("Controls.ReportNameDialog.ValidateNameCallback", "Sales\\")));
+            Assert.Contains("ReportNameInvalidCharacterMsg", Error(() => site.Call("Controls.ReportNameCtrl.ValidateReportName", "Sales\\a*b", false)));
+            // a copy of a report the store does not hold
+            Assert.True((bool)site.Call("Controls.ReportNameDialog.DuplicateOkCallback", "Sales\\Missing", "Sales\\Copy", null)["isError"]);
+        }
+    }
+
+    /// <summary>An express layout as the designer builds it (a group on the sorted region with totals), stored and run.</summary>
+    [Fact]
+    public void ExpressLayoutRunsAfterItIsStored()
+    {
+        var setup = new SetupData();
+        setup.DataSources.Add(new DataSource { Id = 1, Name = "Sales", DbType = "postgres", DataConnStr = (string)WebReports.Tests.ExecutionTests.Sources[0][1] });
+        setup.Entities.Add(new Entity { Name = "Customers", DbName = "customers", DataSourceId = 1 });
+        var pageInfo = new PageInfo { SetupData = setup };
+        var report = new Report(pageInfo) { Name = "Sales\\Regions" };
+        pageInfo.ReportObjectFactory.Active = report;
+        report.Sorts.Add(new Sort(pageInfo, "Customers.region", true));
+        report.Sorts.Add(new Sort(pageInfo, "Customers.name", true));
+        var builder = new ExpressReportBuilder(pageInfo);
+        builder.AddDataColumn(120, "Customer", "Customers.name", CellAggFunction.AggMethod.Count);
+        builder.AddDataColumn(80, "Note", "no field", CellAggFunction.AggMethod.None);
+        builder.AddGroup("Customers.region", true, false, null, true);
+        builder.AddReportTotal();
+        builder.AddPageHeader(true, false, true, 2, 1, "");
+        builder.PageHeaderTitleCell.Text = "Customers by region";
+
+        var stored = (Report)ReportObject.FromClientSideData(pageInfo, report.GetClientSideData());
+        var reread = new ExpressReportBuilder(pageInfo, stored);
+        Assert.Equal(new[] { "Customers.region" }, reread.GroupNames);
+        Assert.Equal(CellType.Text, reread.GetDataCell(1).Type);   // a text that names no field stays text
+        Assert.Equal("Customers by region", reread.PageHeaderTitleCell.Text);
+        var csv = stored.GetExecuteCsv().Replace("\r\n", "\n");
+        Assert.StartsWith("Customers by region", csv);
+        // each region's customers, the region's count, and the count of all at the end
+        Assert.Contains("North\nAlder,no field\nCedar,no field\n2,\n", csv);
+        Assert.EndsWith("\n4,\n", csv);
+    }
+
+    static string Error(Func<JObject> call)
+    {
+        try { return call().ToString(); }
+        catch (Exception e) { return e.Message; }
+    }
+}
