@@ -24,6 +24,7 @@ namespace WebReports.Api.Execute
 
         private string open = "\"", close = "\"";
         private string paramPrefix = "@";
+        private EntityCollection entities;
 
         /// <summary>Fields a report reads, Entity.Column, in order of first use.</summary>
         public static List<string> GetReportFields(Report report)
@@ -40,10 +41,12 @@ namespace WebReports.Api.Execute
             return fields;
         }
 
+        /// <param name="parameters">The run's parameter values; null: the setup's.</param>
         public static ReportQuery Build(PageInfo pageInfo, Report report, ParameterCollection parameters)
         {
-            var q = new ReportQuery();
             var setup = pageInfo.SetupData;
+            var q = new ReportQuery { entities = setup.Entities };
+            parameters = parameters ?? setup.Parameters;
             q.Fields.AddRange(GetReportFields(report));
             if (q.Fields.Count == 0) throw new Exception("The report uses no data fields.");
             var entities = new List<Entity>();
@@ -91,11 +94,16 @@ namespace WebReports.Api.Execute
             }
 
             var where = new StringBuilder();
+            Filter previous = null;
+            // Filters grouped only by GroupWithNext (no closing counts) close their parenthesis after the next filter.
+            var withNext = (report.ExecFilters ?? report.Filters).All(f => f.GroupEndCnt == 0);
             foreach (var filter in report.ExecFilters ?? report.Filters)
             {
-                if (where.Length > 0) where.Append(filter.AndFlag ? " AND " : " OR ");
-                where.Append('(', filter.GroupStartCnt).Append(q.Condition(filter, parameters)).Append(')', filter.GroupEndCnt);
+                if (where.Length > 0) where.Append(filter.AndFlag && previous.AndOrWithNext == wrFilterAndOrWithNext.And ? " AND " : " OR ");
+                where.Append('(', filter.GroupStartCnt).Append(q.Condition(filter, parameters)).Append(')', filter.GroupEndCnt + (withNext && previous != null ? previous.GroupStartCnt : 0));
+                previous = filter;
             }
+            if (withNext && previous != null) where.Append(')', previous.GroupStartCnt);
             if (where.Length > 0) sql.Append(" WHERE ").Append(where);
             if (report.Sorts.Count > 0)
                 sql.Append(" ORDER BY ").Append(string.Join(", ", report.Sorts.Select(s => q.Column(s.SortText) + (s.AscendingFlag ? " ASC" : " DESC"))));
@@ -117,7 +125,7 @@ namespace WebReports.Api.Execute
         private string Column(string field)
         {
             var p = Split(field.Trim().TrimStart('[', '{').TrimEnd(']', '}'));
-            return open + p[0] + close + "." + open + p[1] + close;
+            return open + entities.GetMnemonicFromId(p[0]) + close + "." + open + p[1] + close;
         }
 
         private string Source(Entity e)
@@ -234,6 +242,8 @@ namespace WebReports.Api.Execute
                     var p = cmd.CreateParameter();
                     p.ParameterName = paramPrefix == "?" ? v.Key : paramPrefix + v.Key;
                     p.Value = v.Value;
+                    // A text value (a filter of no given data type) goes untyped, so PostgreSQL reads it as the column's type.
+                    if (p is Npgsql.NpgsqlParameter && v.Value is string) ((Npgsql.NpgsqlParameter)p).NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Unknown;
                     cmd.Parameters.Add(p);
                 }
                 if (onCommand != null) onCommand(cmd);

@@ -58,12 +58,22 @@ namespace WebReports.Api.Scheduler
         private void LoadReport()
         {
             pageInfo.ReportObjectFactory.Active = ReportObject.FromXml(pageInfo, ReportXml);
+            chainedReport = pageInfo.ReportObjectFactory.Active as Composite.Chained.ChainedReport;
         }
+
+        /// <summary>The job's report when it is a chained report (set when the job's report is loaded).</summary>
+        public Composite.Chained.ChainedReport chainedReport;
 
         /// <summary>Puts the parameter values stored with the job back on the active report.</summary>
         public void UpdateExecParameterValues()
         {
-            if (ReportXml != null && pageInfo != null) LoadReport();
+            var report = pageInfo == null ? null : pageInfo.ReportObjectFactory.Active as Report;
+            var stored = report == null || ReportXml == null ? null : ReportObject.FromXml(pageInfo, ReportXml) as Report;
+            if (stored == null) return;
+            if (report.ExecParameters == null) report.CreateExecParameters();
+            var values = new ParameterCollection();
+            values.AddRange(stored.Parameters);
+            report.ExecParameters.SetFromCollection(values, true);
         }
 
         /// <summary>Runs the job's report to its export type; gives the file bytes and extension.</summary>
