@@ -15,11 +15,12 @@ using WebReports.Api.Widgets;
 using WebReports.Api.Charts;
 using WebReports.Api.ExpressView;
 using WebReports.Api.Reports;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace WebReports.Tests
 {
-    /// <summary>Dashboards and chained reports over two stored reports on PostgreSQL (tests/services.sh, seed.sql).</summary>
+    /// <summary>Dashboards, chained reports, ExpressViews, widget data and Google map geocoding over two stored reports on PostgreSQL (tests/services.sh, seed.sql).</summary>
     public class DashboardTests
     {
         static PageInfo Setup()
@@ -82,6 +83,13 @@ namespace WebReports.Tests
             Assert.Equal(new[] { "Alder,North", "Cedar,North" }, customers.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
             var orders = reopened.LoadTileReport(reopened.Layout.AdvancedReportItems[1]);
             Assert.Equal(6, orders.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries).Length);
+            // the tile run as the viewer starts it, with a value the web service set on the tile (a filter the report lacks)
+            reopened.Layout.AdvancedReportItems[1].SetFilterValue("Orders.amount", wrFilterOperator.GreaterThan, new System.Collections.Generic.List<string> { "10" }, pageInfo);
+            var tile = new ExecuteReportAsDashboard(pageInfo, (Report)pageInfo.ReportObjectFactory.LoadFromRepository("Sales\\Orders"));
+            tile.CreateExecFilters(reopened.Layout.AdvancedReportItems[1].FilterValues);
+            string html = tile.GetExecuteHtml();
+            Assert.Contains(">99.99<", html);
+            Assert.DoesNotContain(">5.25<", html);
 
             var chart = DashboardReport.ConvertVisualizationToAdvancedReport(new DashboardVisualizationConverterOptions { PageInfo = pageInfo, VisualizationItem = reopened.Layout.VisualizationItems[0] });
             Assert.Equal(new[] { "Customers.region,Total", "East,99.99", "North,72.50", "South,5.25" }, chart.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
@@ -205,6 +213,57 @@ namespace WebReports.Tests
             Assert.Equal("North=23.5", string.Join(";", map.locations.Where(l => l.name == "North").Select(l => l.name + "=" + l.value.Value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture))));
             // a field that is not DataObject.Column is the report mistake the run reports
             Assert.Throws<WrUserMessage>(() => new GaugeWidget { Value = { Field = "amount" } }.GetData(pageInfo, report));
+        }
+    
+    }
+
+    public class DashboardSiteTests : IClassFixture<DashboardSite>
+    {
+        readonly DashboardSite site;
+        public DashboardSiteTests(DashboardSite site) { this.site = site; }
+
+        static JObject Locations(params string[] names)
+        {
+            return new JObject { ["className"] = "Maps.GoogleMapDataToGeocode", ["value"] = new JObject { ["Locations"] = new JArray(names.Select(n => new JObject { ["LocationName"] = n, ["Values"] = new JArray("1") })) } };
+        }
+
+        [Fact]
+        public void GoogleMapDesignerGeocodesLocationsThroughTheService()
+        {
+            var r = site.Call("Controls.GoogleMapCtrl.GeocodeData", Locations("Chicago", "Boston", "chicago", "Atlantis", ""), false);
+            Assert.False((bool)r["isError"], r.ToString());
+            var v = r["value"];
+            // "chicago" repeats "Chicago" and gets its own point with its own values
+            Assert.Equal(new[] { "Boston 42.3601", "Chicago 41.8781", "chicago 41.8781" }, v["geocodedPoints"]
+                .Select(p => (string)p["Name"] + " " + ((double)p["Lat"]).ToString(System.Globalization.CultureInfo.InvariantCulture)).OrderBy(x => x, StringComparer.Ordinal));
+            // a place the service does not know, and an empty name, are counted, not failed
+            Assert.True((bool)v["zeroResults"]);
+            Assert.Equal(2, (int)v["emptyLocations"]);
+            Assert.Empty(v["failedLocations"]);
+
+            int before = Stubs.Geocoder.Requests;
+            var again = site.Call("Controls.GoogleMapCtrl.GeocodeData", Locations("Boston"), false);
+            Assert.Equal("Illinois", (string)r["value"]["geocodedPoints"].First(p => (string)p["Name"] == "Chicago")["Admin1"]);
+            Assert.Equal(42.3601, (double)again["value"]["geocodedPoints"].Single()["Lat"]);
+            Assert.Equal(before, Stubs.Geocoder.Requests); // from the location cache
+        }
+    
+        [Fact]
+        public void ChartWizardAddsTheChartToTheReport()
+        {
+            var pi = new PageInfo();
+            var report = new Report(pi) { Name = "Sales\\Orders" };
+            report.Rows.Add(new Row { Cells = { new Cell { Type = CellType.Data, Text = "Orders.amount" } } });
+            string parcel = new JObject { ["Id"] = 7, ["Name"] = "Chart", ["JavascriptClassName"] = "wrFusionChartWidgetClass",
+                ["Settings"] = new JObject { ["Type"] = "PIE_2D", ["LabelField"] = "Customers.region", ["ValueFields"] = new JArray(new JObject { ["Field"] = "Orders.amount" }) }.ToString() }.ToString();
+            var r = site.Call("Controls.ChartCtrl.UpdateReportCallback", parcel, report.GetClientSideData());
+            Assert.False((bool)r["isError"], r.ToString());
+            var saved = (Report)ReportObject.FromClientSideData(pi, (string)r["value"]);
+            var chart = Assert.IsType<FusionChart>(saved.Widgets.GetById(7));
+            Assert.Equal(ChartType.PIE_2D, chart.Type);
+            Assert.Equal("Orders.amount", chart.ValueFields.Single().Field);
+            // posted again, the report already holds chart 7 and keeps it once
+            Assert.Single(((Report)ReportObject.FromClientSideData(pi, (string)site.Call("Controls.ChartCtrl.UpdateReportCallback", parcel, (string)r["value"])["value"])).Widgets);
         }
     }
 }

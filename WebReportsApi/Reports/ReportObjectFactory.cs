@@ -67,10 +67,12 @@ namespace WebReports.Api.Reports
             store.SaveReportXml(destName, xml);
         }
 
-        /// <summary>Builds a report from the client's copy of it.</summary>
-        public ReportObject LoadFromData(string data)
+        /// <summary>Builds a report from the client's copy of it and makes it the session's active one (the one the designers change).</summary>
+        public Report LoadFromData(string data)
         {
-            return ReportObject.FromClientSideData(pageInfo, data);
+            var report = (Report)ReportObject.FromClientSideData(pageInfo, data);
+            Active = report;
+            return report;
         }
 
         /// <summary>Makes the report the session's active one.</summary>

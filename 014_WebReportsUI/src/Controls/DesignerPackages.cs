@@ -86,3 +86,25 @@ namespace WebReports.UI.Controls
         }
     }
 }
+
+namespace WebReports.UI.Controls
+{
+    using System.Web.UI;
+
+    /// <summary>Script registration called on a control (this.RegisterJavascriptResource(...)).</summary>
+    public static class ControlScriptExtensions
+    {
+        public static void RegisterJavascriptResource(this Control ctrl, string scriptName, bool registerInPage = true) { UIUtilities.RegisterJavascriptResource(ctrl, scriptName, registerInPage); }
+        public static void RegisterJavascriptResource(this Control ctrl, string[] scriptNames) { UIUtilities.RegisterJavascriptResource(ctrl, scriptNames); }
+    }
+}
+
+namespace WebReports.UI.Controls
+{
+    /// <summary>The reply to a rename in the name dialog: the report's new client copy and its tab text.</summary>
+    public class ChangeReportNameResponse
+    {
+        public string reportData;
+        public WebReports.Api.Common.LanguageInfo languageData;
+    }
+}
