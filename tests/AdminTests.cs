@@ -233,7 +233,7 @@ public class AdminTests : IClassFixture<AdminSite>
     public void ActionEventsSaveLoadAndDelete()
     {
         object code = new { Language = 2, ReferenceStr = "", NamespaceStr = "", ProgramCode = "alert('saved');" };
-        object saveHook = new { Name = "OnSave", FuncName = "", DataSourceId = -1, CodeParcel = code, UserActionType = 0, ActionEventType = 2, ActionItemString = "SaveBtn,SaveAsBtn", Id = 0 };
+        object saveHook = new { Name = "OnSave", FuncName = "", DataSourceId = -1, CodeParcel = code, UserActionType = 0, ActionEventType = 0, ActionItemString = "SaveBtn,SaveAsBtn", Id = 0 };
         JArray saved = JArray.Parse((string)site.Call("Controls.AdminActionEventMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminActionEventParcelList", new { parcels = new[] { saveHook } }))["value"]);
         int id = (int)saved[0]["Id"];
         Assert.Contains("<EventType>FileChooserSave</EventType>", site.Config);

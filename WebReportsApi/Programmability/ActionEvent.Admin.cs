@@ -9,9 +9,6 @@ namespace WebReports.Api.Programmability
     /// <summary>The user action an action event answers; Undefined when it answers a client event (ActionEventType).</summary>
     public enum UserActionType { Undefined = 0 }
 
-    /// <summary>The client events an action event can run at.</summary>
-    public enum ActionEventType { Undefined = 0, OnDesignOpen = 1, FileChooserSave = 2, ScheduleReportFinishingJS = 3 }
-
     /// <summary>The UI items (by id) an action event is bound to.</summary>
     public partial class UIActionItems : List<string>
     {
