@@ -158,6 +158,10 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.Contains("Name=\"Clients\"", site.Config);
         Assert.Contains("<SqlStmt>SELECT * FROM orders WHERE amount &gt; 20</SqlStmt>", site.Config);
         Assert.Contains("Big orders", (string)site.Call("Controls.AdminDataObjectMasterCtrl.LoadCallback", "Big orders", false)["value"]["Html"]);
+        Assert.Contains("amount &gt; 20", (string)site.Call("Controls.AdminDataObjectSQLCtrl.LoadCallback", "big_orders", 1)["value"]["Html"]);
+        string metadata = (string)site.Call("Controls.AdminDataObjectColumnMetadataCtrl.LoadCallback", AdminSite.Obj("Callbacks.Data.AdminObjectParcel", new { Name = "big_orders", Alias = "Big orders", Type = "sql", SourceId = 1,
+            SQLText = "SELECT * FROM orders WHERE amount > 20", IdString = "big_orders", SchemaAccessString = "Default", FilterDataSourceId = -1, OrigAlias = "Big orders", OrigId = "big_orders" }))["value"]["Html"];
+        Assert.Contains("order_date", metadata);
         site.Call("Controls.AdminDataObjectMasterCtrl.DeleteCallback", "Big orders", false);
         Assert.DoesNotContain("big_orders", site.Config);
         Assert.True((bool)site.Call("Controls.AdminDataObjectMasterCtrl.DeleteCallback", "Big orders", false)["isMessage"]);

@@ -271,4 +271,52 @@ namespace ASP
             AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminDataDiscoveryCtrl));
         }
     }
+
+    /// <summary>AdminDataObjectSQLCtrl's compiled class is not in the parts; its controls are built from its fields.</summary>
+    public class admindataobjectsqlctrl_ascx : global::WebReports.UI.Controls.AdminDataObjectSQLCtrl
+    {
+        public admindataobjectsqlctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminDataObjectSQLCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminDataObjectSQLCtrl));
+        }
+    }
+
+    /// <summary>AdminDataObjectParameterCtrl's compiled class is not in the parts; its controls are built from its fields.</summary>
+    public class admindataobjectparameterctrl_ascx : global::WebReports.UI.Controls.AdminDataObjectParameterCtrl
+    {
+        public admindataobjectparameterctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminDataObjectParameterCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminDataObjectParameterCtrl));
+        }
+    }
+
+    /// <summary>AdminDataObjectColumnMetadataCtrl's compiled class is not in the parts; its controls are built from its fields.</summary>
+    public class admindataobjectcolumnmetadatactrl_ascx : global::WebReports.UI.Controls.AdminDataObjectColumnMetadataCtrl
+    {
+        public admindataobjectcolumnmetadatactrl_ascx() { this.AppRelativeVirtualPath = "~/AdminDataObjectColumnMetadataCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminDataObjectColumnMetadataCtrl));
+        }
+    }
+
+    /// <summary>AdminCustomOptionListItemsCtrl's compiled class is not in the parts; its controls are built from its fields.</summary>
+    public class admincustomoptionlistitemsctrl_ascx : global::WebReports.UI.Controls.AdminCustomOptionListItemsCtrl
+    {
+        public admincustomoptionlistitemsctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminCustomOptionListItemsCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminCustomOptionListItemsCtrl));
+        }
+    }
 }
