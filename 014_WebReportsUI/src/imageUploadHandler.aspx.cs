@@ -189,7 +189,7 @@ public class ImageUploadHandler : Page
       }
 
       string msg = HttpUtility.HtmlEncode(
-        Settings.GetValue("ShowErrorDetail")
+        true.Equals(Settings.GetValue("ShowErrorDetail"))
           ? string.Format("{0}<br />{1}", ex.Message, ex.StackTrace)
           : oPageInfo != null ? oPageInfo.LanguageDict.GetInfo("GeneralErrorMsg", false).Html : "");
 

@@ -13,6 +13,9 @@ namespace ASP
 
 		private static object __fileDependencies;
 
+		protected System.Web.UI.HtmlControls.HtmlForm form1;
+		protected System.Web.UI.HtmlControls.HtmlGenericControl FileUploadResponse;
+
 		[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
 		public fileuploadhandler_aspx()
 		{

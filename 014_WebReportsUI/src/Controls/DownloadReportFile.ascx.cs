@@ -3,16 +3,7 @@ using System;
 using System.Web;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
-using WebReports.Api.DataSources.Common;
-using WebReports.Api.DataSources.Database;
-using WebReports.Api.Expressions;
-using WebReports.ExportFilter.Common;
-using WebReports.Data.Common;
-using WebReports.Globalization.Common;
-using WebReports.Api.Reports.Common;
-using WebReports.Api.Reports.Exports;
 using WebReports.Api.Reports;
-using WebReports.Data.XmlParser;
 using WebReports.UI.Callbacks;
 
 namespace WebReports.UI.Controls

@@ -45,11 +45,11 @@ namespace WebReports.UI.Controls
                     typeof(ReportsAccessor.SynchronousExecutionData));
 
                 // We want Chrome to auto-open files when viewing inline.
-                string extraHeader = type == BrowserType.Safari ? 
+                string restExtraHeader = type == BrowserType.Safari ? 
                     $"filename={data.downloadFn}" :
                     $"filename*=UTF-8''{HttpUtility.UrlEncode(data.downloadFn, Encoding.UTF8)}";
 
-                response.AppendHeader("Content-Disposition", $"{(isInline ? "inline" : "attachment")};{extraHeader}");
+                response.AppendHeader("Content-Disposition", $"{(isInline ? "inline" : "attachment")};{restExtraHeader}");
                 response.ContentType = $"application/{Path.GetExtension(data.downloadFn).Substring(1)}";
                 if (data.deleteOnLoad)
                     File.Delete(filePath);
