@@ -21,7 +21,7 @@ namespace WebReports.UI.Controls
             HttpResponse response = HttpContext.Current.Response;
             try
             {
-                PageInfo pageInfo = new PageInfo(true, true, false);
+                PageInfo pageInfo = new PageInfo(true, true, false) { SetupData = new SetupData() };
 
                 string reqData = UIUtilities.GetUrlParam("p");
                 string langId = UIUtilities.GetUrlParam("l");

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using WebReports.Tests;
+using Xunit;
+
+/// <summary>The UI site (a copy) with a stored report Sales/Orders; requests carry the session the home page opens.</summary>
+public sealed class ExecSite : IDisposable
+{
+    public const string ReportXml = "<Report Name=\"Orders\" ReportType=\"Advanced\" />";
+    public readonly SiteHost Host = new SiteHost("sites/WebReportsUI", root =>
+    {
+        Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
+        File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), ReportXml);
+    });
+    readonly CookieContainer cookies = new CookieContainer();
+    public readonly string SessionNum;
+
+    public ExecSite() { SessionNum = Regex.Match(Send("LanvalinHome.aspx", null, null, out _), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value; }
+
+    public string Send(string path, string contentType, byte[] body, out HttpWebResponse response)
+    {
+        var request = (HttpWebRequest)WebRequest.Create(Host.BaseUrl + path);
+        request.CookieContainer = cookies;
+        if (body != null)
+        {
+            request.Method = "POST";
+            request.ContentType = contentType;
+            using (var s = request.GetRequestStream()) s.Write(body, 0, body.Length);
+        }
+        try { response = (HttpWebResponse)request.GetResponse(); }
+        catch (WebException e) when (e.Response != null) { response = (HttpWebResponse)e.Response; }
+        using (var reader = new StreamReader(response.GetResponseStream())) return reader.ReadToEnd();
+    }
+
+    /// <summary>An AJAX call as the client posts it, with the session's Settings last.</summary>
+    public JToken Call(string classAndMethod, params object[] args)
+    {
+        var list = new JArray();
+        foreach (var a in args) list.Add(new JObject { ["value"] = JToken.FromObject(a) });
+        list.Add(new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = SessionNum, ["Language"] = "en-us" }.ToString() });
+        return JToken.Parse(Send(classAndMethod + ".ajax", "application/json", Encoding.UTF8.GetBytes(new JObject { ["args"] = list }.ToString()), out _));
+    }
+
+    public void Dispose() { Host.Dispose(); }
+}
+
+public class UiExecutionTests : IClassFixture<ExecSite>
+{
+    readonly ExecSite site;
+
+    public UiExecutionTests(ExecSite site) { this.site = site; }
+
+    [Fact]
+    public void StoredReportDownloadsAsItsFileOnlyWithItsPackage()
+    {
+        string package = (string)site.Call("Callbacks.DownloadReportFile.Prepare", "Sales/Orders")["value"];
+        string body = site.Send("DownloadReportFile.aspx?p=" + Uri.EscapeDataString(package) + "&l=en-us&bt=Chrome", null, null, out var response);
+        Assert.StartsWith("<Report Name=\"Sales/Orders\"", body);
+        Assert.Contains("attachment;filename*=UTF-8''Orders.wr", response.Headers["Content-Disposition"]);
+
+        Assert.Contains("You are not authorized to view this page.", site.Send("DownloadReportFile.aspx?l=en-us&bt=Chrome", null, null, out _));
+        Assert.Contains("You are not authorized to view this page.", site.Send("ExecuteExport.aspx?bt=Chrome", null, null, out _));
+    }
+
+    [Fact]
+    public void UploadedReportFileIsStoredInTheFolderGiven()
+    {
+        Func<string, string, byte[], string> upload = (type, name, data) =>
+        {
+            string b = "----wr" + Guid.NewGuid().ToString("N");
+            var ms = new MemoryStream();
+            Action<string> w = t => { var x = Encoding.UTF8.GetBytes(t); ms.Write(x, 0, x.Length); };
+            foreach (var f in new[] { new[] { "Settings", "{\"SessionNum\":\"" + site.SessionNum + "\",\"Language\":\"en-us\"}" }, new[] { "Type", type }, new[] { "Folder", "Uploaded" } })
+                w("--" + b + "\r\nContent-Disposition: form-data; name=\"" + f[0] + "\"\r\n\r\n" + f[1] + "\r\n");
+            w("--" + b + "\r\nContent-Disposition: form-data; name=\"file\"; filename=\"" + name + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+            ms.Write(data, 0, data.Length);
+            w("\r\n--" + b + "--\r\n");
+            string text = site.Send("FileUploadHandler.aspx", "multipart/form-data; boundary=" + b, ms.ToArray(), out var response);
+            return (int)response.StatusCode + " " + text;
+        };
+        Assert.StartsWith("201 Orders.wr", upload("report", "Orders.wr", Encoding.UTF8.GetBytes(ExecSite.ReportXml)));
+        Assert.Contains("Name=\"Uploaded/Orders\"", File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Uploaded/Orders.wr")));
+        Assert.StartsWith("500 An error occurred.", upload("macro", "Orders.wr", new byte[] { 1 }));
+    }
+}
