@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -21,6 +20,9 @@ namespace WebReports.Api.Common
         SectionShadingFrom, SectionShadingTo, Custom, CustomTemplate, CustomUserControl, CustomUserControlInputControl,
         UserControl, Control, WebControl, ClientPlugin
     }
+
+    /// <summary>Where a new column goes.</summary>
+    public enum ColumnCreatePosition { Last }
 
     /// <summary>What a column's cells hold besides their text: an image, or a row attribute.</summary>
     public enum HtmlTableColumnIdType { Normal, Image, RowAttribute }
@@ -110,6 +112,11 @@ namespace WebReports.Api.Common
             var column = new HtmTableColumn { Width = width, Key = "c" + Count, Index = Count };
             Add(column);
             return column;
+        }
+
+        public HtmTableColumn AddNewColumn(ColumnCreatePosition position)
+        {
+            return AddNewColumn(1);
         }
 
         public HtmTableColumn AddNewColumn(HtmlTableColumnIdType idType)
@@ -406,15 +413,14 @@ namespace WebReports.Api.Common
                             item.Value == cell.SelectedValue ? " selected=\"selected\"" : "", HttpUtility.HtmlEncode(item.Text ?? item.Value));
                     return select.Append("</select>").ToString();
                 case HtmlTableColumnTemplateType.Custom:
+                case HtmlTableColumnTemplateType.CustomTemplate:
                     var control = template.Custom.UserControl as CustomUserControl;
                     if (control == null)
                         return HttpUtility.HtmlEncode(cell.Value);
                     control.Value = cell.Value;
                     if (cell.ObjectValue != null)
                         control.ObjectValue = cell.ObjectValue;
-                    var writer = new StringWriter();
-                    control.RenderControl(new HtmlTextWriter(writer));
-                    return writer.ToString();
+                    return control.GetCellHtml();
                 default:
                     return cell.Text ?? HttpUtility.HtmlEncode(cell.Value ?? cell.SelectedValue);
             }

@@ -21,6 +21,10 @@ namespace WebReports.Api.Reports
         public string PageSize { get; set; } = "Letter";
         public string PageOrientation { get; set; } = "Portrait";
         public wrFilterExecutionWindow FilterExecutionWindow { get; set; }
+        /// <summary>Excel output: rows and columns frozen (1 = none), and whether the grid lines show.</summary>
+        public int ExcelFreezeRows { get; set; } = 1;
+        public int ExcelFreezeColumns { get; set; } = 1;
+        public bool ExcelShowGridLines { get; set; }
 
         /// <summary>The report's data objects (its categories): copies of the setup's, with the report's own settings.</summary>
         public ReportEntityCollection Entities { get; set; } = new ReportEntityCollection();
@@ -33,7 +37,7 @@ namespace WebReports.Api.Reports
 
         static readonly string[] designProperties = { "Description", "FilterDescription", "ReportTheme", "IncludeSetupInfo", "ShowExecuteForm",
             "NoDataRenderType", "ShowGrid", "SuppressFormatting", "PageSize", "PageOrientation", "FitToPageWidth", "SimulatePdf", "AllowOutputHtml",
-            "AllowOutputExcel", "AllowOutputPdf", "AllowOutputRtf", "AllowOutputCsv", "ReportTreeShortcut", "FilterExecutionWindow" };
+            "AllowOutputExcel", "AllowOutputPdf", "AllowOutputRtf", "AllowOutputCsv", "ReportTreeShortcut", "FilterExecutionWindow", "ExcelFreezeRows", "ExcelFreezeColumns", "ExcelShowGridLines" };
 
         XElement WriteDesign()
         {
@@ -44,7 +48,7 @@ namespace WebReports.Api.Reports
             e.Add(ShadingPattern.Select(s => new XElement("Shading", s)));
             for (int r = 0; r < Rows.Count; r++)
             {
-                e.Add(DesignXmlIo.Write(new XElement("Row", new XAttribute("r", r)), Rows[r], "Role", "Height"));
+                e.Add(DesignXmlIo.Write(new XElement("Row", new XAttribute("r", r), new XAttribute("Shading", Rows[r].ShadingColors.DelimitedString)), Rows[r], "Role", "Height", "PagebreakFlag", "CollapseHeaderFlag", "RepeatFlag", "SubreportStartFlag", "SubreportEndFlag"));
                 for (int c = 0; c < Rows[r].Cells.Count; c++)
                     e.Add(Rows[r].Cells[c].DesignXml(r, c));
             }
@@ -70,7 +74,7 @@ namespace WebReports.Api.Reports
             foreach (var x in e.Elements("Row"))
             {
                 int r = (int)x.Attribute("r");
-                if (r < Rows.Count) DesignXmlIo.Read(x, Rows[r]);
+                if (r < Rows.Count) { DesignXmlIo.Read(x, Rows[r]); Rows[r].ShadingColors.DelimitedString = (string)x.Attribute("Shading"); }
             }
             foreach (var x in e.Elements("Cell"))
             {
@@ -95,6 +99,13 @@ namespace WebReports.Api.Reports
         /// <summary>Part of the express layout the row holds: title, separator, header, groupheader, groupspace, detail, grouptotal, reporttotal, footer.</summary>
         public string Role { get; set; }
         public int Height { get; set; }
+        public bool PagebreakFlag { get; set; }
+        public bool CollapseHeaderFlag { get; set; }
+        public bool RepeatFlag { get; set; }
+        public bool SubreportStartFlag { get; set; }
+        public bool SubreportEndFlag { get; set; }
+        public DelimitedList ShadingColors { get; set; } = new DelimitedList();
+        public bool IsGroupHeader { get { return SectionType == "Group Header"; } }
     }
 
     /// <summary>A layout column: its width, label and the aggregate its totals show.</summary>
