@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -85,5 +86,26 @@ public class UiExecutionTests : IClassFixture<ExecSite>
         Assert.StartsWith("201 Orders.wr", upload("report", "Orders.wr", Encoding.UTF8.GetBytes(ExecSite.ReportXml)));
         Assert.Contains("Name=\"Uploaded/Orders\"", File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Uploaded/Orders.wr")));
         Assert.StartsWith("500 An error occurred.", upload("macro", "Orders.wr", new byte[] { 1 }));
+    }
+
+    [Fact]
+    public void ReportTreeListsSearchesAndManagesFolders()
+    {
+        Func<string, string> tree = text =>
+        {
+            var v = site.Call("Controls.ReportsCtrl.SearchReports", text)["value"];
+            return (bool)v["Data"] + ":" + string.Join("|", Regex.Matches((string)v["Html"], "<span[^>]*>([^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value));
+        };
+        Assert.StartsWith("False:Sales|(empty)|Orders", tree(""));
+        Assert.StartsWith("False:Sales\\Orders", tree("ord"));
+        Assert.Equal("True:", tree("zzz"));
+
+        string sales = Path.Combine(site.Host.Root, "Reports/Sales");
+        Assert.False(site.Call("Controls.ReportsCtrl.AddFolder", "Sales", " 2024 ")["isError"].Value<bool>());
+        Assert.Equal("ReportFolderInvalidCharacterMsg", (string)site.Call("Controls.ReportsCtrl.AddFolder", "Sales", "a/b")["messageText"]);
+        site.Call("Controls.ReportsCtrl.RenameFolder", "Sales\\2024", "2025");
+        Assert.Equal(new[] { "2025" }, Directory.GetDirectories(sales).Select(Path.GetFileName));
+        site.Call("Controls.ReportsCtrl.DeleteFolder", "Sales\\2025");
+        Assert.Empty(Directory.GetDirectories(sales));
     }
 }

@@ -169,7 +169,7 @@ namespace WebReports.Api.Roles
 
     public partial class RoleCollection
     {
-        [XmlIgnore] public bool IsActiveRole { get { return ActiveRole != null; } }
+        [XmlIgnore] public bool IsActiveRole { get { return Find(r => r.IsActive) != null; } }
     }
 
     public partial class Role

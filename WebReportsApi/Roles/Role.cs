@@ -159,8 +159,8 @@ namespace WebReports.Api.Roles
             return role;
         }
 
-        /// <summary>The first active role, or null.</summary>
-        [XmlIgnore] public Role ActiveRole { get { return Find(r => r.IsActive); } }
+        /// <summary>The first active role; with none, the default role (DefaultRole: every folder and data object).</summary>
+        [XmlIgnore] public Role ActiveRole { get { return Find(r => r.IsActive) ?? DefaultRole; } }
 
         public void Deactivate()
         {
