@@ -159,8 +159,10 @@ namespace WebReports.Api.Roles
             return role;
         }
 
-        /// <summary>The first active role; with none, the default role (DefaultRole: every folder and data object).</summary>
-        [XmlIgnore] public Role ActiveRole { get { return Find(r => r.IsActive) ?? DefaultRole; } }
+        /// <summary>The first active role, or null.</summary>
+        /// <summary>The session's active role; without one, a role that restricts nothing.</summary>
+        [XmlIgnore] public Role ActiveRole { get { return Find(r => r.IsActive) ?? (unrestricted ?? (unrestricted = new Role())); } }
+        Role unrestricted;
 
         public void Deactivate()
         {
