@@ -109,3 +109,28 @@ public class UiExecutionTests : IClassFixture<ExecSite>
         Assert.Empty(Directory.GetDirectories(sales));
     }
 }
+
+/// <summary>A report run on the web service site (REST Reports/Execute, DataType Url) is downloaded from the UI site's ExecuteExport page.</summary>
+[Collection("WebService")]
+public class UiExportDownloadTests : IClassFixture<ExecSite>
+{
+    readonly WebServiceSite ws;
+    readonly ExecSite ui;
+
+    public UiExportDownloadTests(WebServiceSite ws, ExecSite ui) { this.ws = ws; this.ui = ui; }
+
+    [Theory]
+    [InlineData("Csv", "csv", "Alder,North")]
+    [InlineData("Pdf", "pdf", "%PDF")]
+    [InlineData("Excel", "xlsx", "PK")]
+    public void RestRunDownloadsOnceFromTheUiSite(string type, string ext, string start)
+    {
+        string url = (string)ws.Rest("POST", "Reports/Execute/" + type + "?sid=" + ws.NewSession(), new { ReportPath = "Sales/Customers", DataType = "Url" }, HttpStatusCode.OK)["ExecuteData"];
+        Assert.StartsWith("ExecuteExport.aspx?", url);
+        string body = ui.Send(url, null, null, out var response);
+        Assert.StartsWith(start, body);
+        Assert.Equal("inline;filename*=UTF-8''Customers." + ext, response.Headers["Content-Disposition"]);
+        Assert.Equal("application/" + ext, response.ContentType);
+        Assert.Contains("You are not authorized to view this page.", ui.Send(url, null, null, out _)); // its info file went with the first load
+    }
+}
