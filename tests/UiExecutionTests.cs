@@ -105,8 +105,14 @@ public class UiExecutionTests : IClassFixture<ExecSite>
         Assert.Equal("ReportFolderInvalidCharacterMsg", (string)site.Call("Controls.ReportsCtrl.AddFolder", "Sales", "a/b")["messageText"]);
         site.Call("Controls.ReportsCtrl.RenameFolder", "Sales\\2024", "2025");
         Assert.Equal(new[] { "2025" }, Directory.GetDirectories(sales).Select(Path.GetFileName));
-        site.Call("Controls.ReportsCtrl.DeleteFolder", "Sales\\2025");
+        site.Call("Controls.ReportsCtrl.MoveFolder", "Sales\\2025", "Archive");
         Assert.Empty(Directory.GetDirectories(sales));
+        File.WriteAllText(Path.Combine(sales, "Draft.wr"), ExecSite.ReportXml);
+        site.Call("Controls.ReportsCtrl.RenameReport", "Sales\\Draft", "Archive\\Draft 2025", "");
+        Assert.True(File.Exists(Path.Combine(site.Host.Root, "Reports/Archive/Draft 2025.wr")));
+        site.Call("Controls.ReportsCtrl.DeleteReport", "Archive\\Draft 2025", "");
+        site.Call("Controls.ReportsCtrl.DeleteFolder", "Archive");
+        Assert.False(Directory.Exists(Path.Combine(site.Host.Root, "Reports/Archive")) || File.Exists(Path.Combine(sales, "Draft.wr")));
     }
 }
 

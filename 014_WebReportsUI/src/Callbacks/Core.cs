@@ -46,7 +46,7 @@ namespace WebReports.UI.Callbacks
     {
         public string ReportHtml;
         /// <summary>
-        /// Items are left untyped here and passed straight through to UI.Design.SaveReportProcess.
+        /// Items are left untyped here and passed straight through to Design.SaveReportProcess.
         /// </summary>
         public object[] WidgetParcels; // not actual type due to server compile forward reference
     }
@@ -307,46 +307,46 @@ namespace WebReports.UI.Callbacks
                         // In the advanced save data, the report HTML arrives LZString-compressed
                         // as UTF-16 and must be decompressed before saving.
                         string decompressedReportHtml = Api.Common.LZString.decompressFromUTF16(advancedReportSaveData.ReportHtml);
-                        returnData.SaveCallbackData = UI.Design.SaveReportProcess(pageInfo, decompressedReportHtml, actionArgs.ReportData, false, true, advancedReportSaveData.WidgetParcels, true, false);
+                        returnData.SaveCallbackData = Design.SaveReportProcess(pageInfo, decompressedReportHtml, actionArgs.ReportData, false, true, advancedReportSaveData.WidgetParcels, true, false);
                         // Validates the report that is now active after the advanced save.
                         pageInfo.ReportObjectFactory.Active.Validate(false);
                         break;
 
                     case "simpleexpress":
                         SimpleExpressReportSaveData simpleExpressReportSaveData = Api.Common.Json.Deserialize(actionArgs.ReportSaveDataJson, typeof(SimpleExpressReportSaveData)) as SimpleExpressReportSaveData;
-                        returnData.SaveCallbackData = UI.SimpleDesign.SaveExpressCallbackProcess(pageInfo, simpleExpressReportSaveData.ClientReportData, simpleExpressReportSaveData.SaveAsAdvanced, true);
+                        returnData.SaveCallbackData = SimpleDesign.SaveExpressCallbackProcess(pageInfo, simpleExpressReportSaveData.ClientReportData, simpleExpressReportSaveData.SaveAsAdvanced, true);
                         break;
 
                     case "simpleadvanced":
                     case "simplestandard":
                         SimpleAdvancedReportSaveData simpleAdvanceReportSaveData = Api.Common.Json.Deserialize(actionArgs.ReportSaveDataJson, typeof(SimpleAdvancedReportSaveData)) as SimpleAdvancedReportSaveData;
-                        returnData.SaveCallbackData = UI.SimpleDesign.SaveAdvancedCallbackProcess(pageInfo, simpleAdvanceReportSaveData.ClientReportData, simpleAdvanceReportSaveData.SaveAsAdvanced, true, false);
+                        returnData.SaveCallbackData = SimpleDesign.SaveAdvancedCallbackProcess(pageInfo, simpleAdvanceReportSaveData.ClientReportData, simpleAdvanceReportSaveData.SaveAsAdvanced, true, false);
                         break;
 
                     case "simplecrosstab":
                         SimpleCrossTabReportSaveData simpleCrossTabReportSaveData = Api.Common.Json.Deserialize(actionArgs.ReportSaveDataJson, typeof(SimpleCrossTabReportSaveData)) as SimpleCrossTabReportSaveData;
-                        returnData.SaveCallbackData = UI.SimpleDesign.SaveCrossTabCallbackProcess(pageInfo, simpleCrossTabReportSaveData.ClientReportData, simpleCrossTabReportSaveData.SaveAsAdvanced, true);
+                        returnData.SaveCallbackData = SimpleDesign.SaveCrossTabCallbackProcess(pageInfo, simpleCrossTabReportSaveData.ClientReportData, simpleCrossTabReportSaveData.SaveAsAdvanced, true);
                         break;
 
                     case "htmlviewer":
                         HtmlViewerSaveData htmlViewerSaveData = Api.Common.Json.Deserialize(actionArgs.ReportSaveDataJson, typeof(HtmlViewerSaveData)) as HtmlViewerSaveData;
-                        Api.Reports.Report report = UI.Execute.SaveReportProcess(pageInfo, actionArgs.ReportData, htmlViewerSaveData.Adjustments, actionArgs.ExecutionId);
+                        Api.Reports.Report report = Execute.SaveReportProcess(pageInfo, actionArgs.ReportData, htmlViewerSaveData.Adjustments, actionArgs.ExecutionId);
                         returnData.SaveCallbackData = (report != null) ? UI.Client.ClientReportInfo.Load(pageInfo, report) : null;
                         break;
 
                     case "dashboard":
                         DashboardReportSaveData dashboardReportSaveData = Api.Common.Json.Deserialize(actionArgs.ReportSaveDataJson, typeof(DashboardReportSaveData)) as DashboardReportSaveData;
-                        returnData.SaveCallbackData = UI.DashboardDesign.SaveCallbackProcess(pageInfo, dashboardReportSaveData.ClientReportData, false);
+                        returnData.SaveCallbackData = DashboardDesign.SaveCallbackProcess(pageInfo, dashboardReportSaveData.ClientReportData, false);
                         break;
 
                     case "chained":
                         ChainedReportSaveData chainedReportSaveData = Api.Common.Json.Deserialize(actionArgs.ReportSaveDataJson, typeof(ChainedReportSaveData)) as ChainedReportSaveData;
-                        returnData.SaveCallbackData = UI.ChainedDesign.SaveCallbackProcess(pageInfo, chainedReportSaveData.ClientReportData, true);
+                        returnData.SaveCallbackData = ChainedDesign.SaveCallbackProcess(pageInfo, chainedReportSaveData.ClientReportData, true);
                         break;
 
                     case "expressview":
                         ExpressViewSaveData expressViewReportSaveData = Api.Common.Json.Deserialize(actionArgs.ReportSaveDataJson, typeof(ExpressViewSaveData)) as ExpressViewSaveData;
-                        returnData.SaveCallbackData = UI.ExpressViewDesign.SaveCallbackProcess(pageInfo, expressViewReportSaveData.ClientReportData, expressViewReportSaveData.SaveAsAdvanced);
+                        returnData.SaveCallbackData = ExpressViewDesign.SaveCallbackProcess(pageInfo, expressViewReportSaveData.ClientReportData, expressViewReportSaveData.SaveAsAdvanced);
                         break;
 
                     case "dashboardviz":
@@ -354,7 +354,7 @@ namespace WebReports.UI.Callbacks
                         // The visualization is saved under the dashboard's name followed by "
                         // (Visualization)", which replaces any name sent by the client.
                         dashabordVizReportSaveData.ClientReportData.Name = dashabordVizReportSaveData.DashboardFullName + " (Visualization)";
-                        returnData.SaveCallbackData = UI.ExpressViewDesign.SaveCallbackProcess(pageInfo, dashabordVizReportSaveData.ClientReportData, dashabordVizReportSaveData.SaveAsAdvanced);
+                        returnData.SaveCallbackData = ExpressViewDesign.SaveCallbackProcess(pageInfo, dashabordVizReportSaveData.ClientReportData, dashabordVizReportSaveData.SaveAsAdvanced);
                         break;
 
                     default:

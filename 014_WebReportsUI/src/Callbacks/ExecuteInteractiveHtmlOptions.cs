@@ -121,9 +121,9 @@ namespace WebReports.UI.Callbacks
 
                 // A WidgetId of -1 means the cell holds no widget. Only chart widgets are
                 // recorded, so OriginalCharts may have fewer entries than CellData.
-                if (cell.WidgetId != -1 && report.Widgets.GetById(cell.WidgetId) is Chart)
+                if (cell.WidgetId != -1 && report.Widgets.GetById(cell.WidgetId) is WebReports.Api.Widgets.FusionChart)
                 {
-                    Chart chart = (Chart)report.Widgets.GetById(cell.WidgetId);
+                    WebReports.Api.Widgets.FusionChart chart = (WebReports.Api.Widgets.FusionChart)report.Widgets.GetById(cell.WidgetId);
                     ClientChart originalChart = new ClientChart()
                     {
                         Type = chart.Type.ToString(),

@@ -85,11 +85,11 @@ namespace WebReports.UI.Client {
             {
                 // A fresh Advanced report is created first so the client express report saves into
                 // it; afterwards joins are built and the type is set back to Express.
-                pageInfo.ReportObjectFactory.Create(WebReports.Api.wrReportType.Advanced, false);
+                pageInfo.ReportObjectFactory.Create(WebReports.Api.Common.wrReportType.Advanced, false);
                 expressReport.Save(pageInfo);
                 reportObj = pageInfo.Report;
                 ((Report)reportObj).CreateJoins();
-                ((ReportObject)pageInfo.Report).ReportType = WebReports.Api.wrReportType.Express;
+                ((ReportObject)pageInfo.Report).ReportType = WebReports.Api.Common.wrReportType.Express;
             } else {
                 // This path does not pass udfData to GetReportObject, unlike the chained and
                 // dashboard callbacks.
@@ -299,7 +299,7 @@ namespace WebReports.UI.Client {
                 if (reportObj.ReportType == wrReportType.Advanced) {
                     reportLevelParameters = new List<ClientReportLevelParameter>();
                     foreach (var parameter in ((Report)reportObj).Parameters) {
-                        reportLevelParameters.Add(new ClientReportLevelParameter(parameter.Id, parameter.DataType, parameter.Value, parameter.Prompt, parameter.PromptText, parameter.IsHidden));
+                        reportLevelParameters.Add(new ClientReportLevelParameter(parameter.Id, (int)parameter.DataType, parameter.Value, parameter.Prompt, parameter.PromptText, parameter.IsHidden));
                     }
                 }
                 return LoadEditCallback(reportName, exportType, isApi, validate, null, null, null, udfData, false, jsApiPromptingFilterValues, jsApiNewFilters, jsApiParameters, reportLevelParameters);
@@ -338,7 +338,7 @@ namespace WebReports.UI.Client {
                 for (int i = 0; i < widgetParcels.Length; i++) {
                     parcels[i] = WebReports.Api.Widgets.Widget.LoadWidgetParcelFromJson(pageInfo, (string) widgetParcels[i]);
                 }
-                ((Report)reportObj).Widgets = ReportWidgetCollection.LoadFromParcels(parcels, pageInfo);
+                ((Report)reportObj).Widgets = WebReports.Api.Widgets.ReportWidgetCollection.LoadFromParcels(parcels, pageInfo);
 
                 // Report data from the client is applied before validation so that validation sees
                 // the edited layout and widgets.

@@ -164,7 +164,7 @@ namespace WebReports.UI.Controls
                     // If there's a filter value specified through the JS API, don't prompt at all - it'll get set later on.
                     if (jsApiPromptingFilterValues != null && jsApiPromptingFilterValues.IsJsApiPromptingFilter(filter))
                     {
-                        jsApiPromptingFilterValues.UpdateFilter(null);
+                        jsApiPromptingFilterValues.UpdateFilter((Filter)null);
                         continue;
                     }
 
