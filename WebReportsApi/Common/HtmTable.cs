@@ -85,9 +85,10 @@ namespace WebReports.Api.Common
 
         public void AddAttribute(string name, object value) { Attributes[name] = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture); }
 
+        /// <summary>The attributes as html; values callers encoded already keep their entities (no double encoding).</summary>
         internal static string Attrs(Dictionary<string, string> attributes)
         {
-            return string.Concat(attributes.Select(a => " " + a.Key + "=\"" + HttpUtility.HtmlAttributeEncode(a.Value) + "\""));
+            return string.Concat(attributes.Select(a => " " + a.Key + "=\"" + Regex.Replace(a.Value ?? "", "&(?!(amp|lt|gt|quot|#[0-9]+|#x[0-9a-fA-F]+);)", "&amp;").Replace("\"", "&quot;").Replace("<", "&lt;") + "\""));
         }
     }
 
