@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using WebReports.Api.Common;
-using WebReports.Api.Composite.Chained;
-using WebReports.Api.Composite.Dashboard;
 using WebReports.Api.Reports;
 
 namespace WebReports.Api.Composite
