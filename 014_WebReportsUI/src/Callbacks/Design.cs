@@ -73,7 +73,7 @@ namespace WebReports.UI.Callbacks
             reportCell.Text = htmCell.Text;
             // A cell whose text names an entity column becomes a data item; any other text stays a
             // literal.
-            reportCell.Type = report.Entities.EntityColumns.GetColumn(reportCell.Text) == null ? CellType.text : CellType.dataitem;
+            reportCell.Type = report.Entities.EntityColumns.GetColumn(reportCell.Text) == null ? CellType.Text : CellType.Data;
             reportCell.Row = firstRowDatarow;
             reportCell.Col = htmCell.Column.Index - colZero;
             reportCell.RowSpan = htmCell.RowSpan;
@@ -281,7 +281,7 @@ namespace WebReports.UI.Callbacks
         col.Width = (int)htmCol.Width.Value;
 
         // In ETL mode a column holds type metadata instead of a label.
-        if (pageInfo.SetupData.ReportDesignerMode == WebReports.Api.wrReportDesignerMode.Etl)
+        if (pageInfo.SetupData.ReportDesignerMode == wrReportDesignerMode.Etl)
         {
           string typeIdString = htmCol.GetAttributeValue("data-typeid", null);
           col.EtlMetadata = new ColumnEtlMetadata(typeIdString);
@@ -337,7 +337,7 @@ namespace WebReports.UI.Callbacks
           }
         }
 
-        if (pageInfo.SetupData.ReportDesignerMode == WebReports.Api.wrReportDesignerMode.Etl && validateEtl)
+        if (pageInfo.SetupData.ReportDesignerMode == wrReportDesignerMode.Etl && validateEtl)
         {
           report.ValidateEtl(true, "ReportErrorsEtlContinueSaving", true, true);
         }

@@ -5,13 +5,11 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.DataQuery;
 using WebReports.Api.Reports;
 using WebReports.Ajax;
 using WebReports.UI;
 using WebReports.UI.Callbacks;
 using WebReports.UI.Client;
-using WebReports.UI.Common;
 using WebReports.UI.Controls;
 
 namespace WebReports.UI.Controls

@@ -4,7 +4,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using WebReports;
 using WebReports.Api.Common;
-using WebReports.Api.Queries;
 using WebReports.Api.Reports;
 using WebReports.UI.Callbacks;
 using WebReports.UI.Client;

@@ -5,7 +5,6 @@ using System.Linq;
 using WebReports.Api.Common;
 using WebReports.Api.ReportMgmt;
 using WebReports.Api.Reports;
-using WebReports.UI.Utilities;
 
 namespace WebReports.UI.Controls
 {
