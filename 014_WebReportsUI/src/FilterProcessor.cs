@@ -191,7 +191,7 @@ public class FilterProcessor
             {
                 string token = "@" + parameterName + "@";
                 string value = parameter.Prompt ? parameter.DisplayValue : parameter.Value;
-                if (parameter.DataType == 0 || parameter.DataType == 1)
+                if ((int)parameter.DataType == 0 || (int)parameter.DataType == 1)
                 {
                     value = "'" + value + "'";
                 }
@@ -236,7 +236,7 @@ public class FilterProcessor
             Parameter parameter = report.Parameters.Find(p => p.Id == paramMatch.Value);
             if (parameter != null)
             {
-                target = target.Replace("@" + parameter.Id + "@", parameter.DataType == 13 ? parameter.SaveValue : parameter.DisplayValue);
+                target = target.Replace("@" + parameter.Id + "@", (int)parameter.DataType == 13 ? parameter.SaveValue : parameter.DisplayValue);
             }
         }
         return target;

@@ -57,7 +57,7 @@ namespace WebReports.Api.Execute
         }
 
         public Guid Id { get; private set; }
-        public string Name { get { return report.Name; } }
+        public string Name { get { return report.Name; } set { report.Name = value; } }
         public ReportObject ReportObject { get { return report; } }
         public wrExportType ExportType { get; set; }
         public string DownloadFn { get; private set; }

@@ -32,7 +32,7 @@ namespace WebReports.Api.Export
                 all.Append(html);
             }
             File.WriteAllText(fileName, "<html><head><meta charset=\"utf-8\"><title>" + WebUtility.HtmlEncode(report.BaseName) + "</title></head><body>" + all + "</body></html>");
-            File.WriteAllText(Path.ChangeExtension(fileName, ".meta"), JsonConvert.SerializeObject(new { pageCount = count, rowCount = output.DataRowCount, name = report.Name }));
+            File.WriteAllText(Path.ChangeExtension(fileName, ".meta"), JsonConvert.SerializeObject(new { pageCount = count, rowCount = output.DataRowCount, name = report.Name, isResumable = report.MetOrExceededDbRowLimit }));
         }
 
         private static string Table(IEnumerable<OutputRow> rows, int columns, int page)

@@ -60,6 +60,7 @@ namespace WebReports.Api.ExpressView
                 report.Filters.Add(Convert(pageInfo, f, true));
             foreach (var f in expressView.AnyFilters)
                 report.Filters.Add(Convert(pageInfo, f, false));
+            ApplyViewerOptions(pageInfo, report, options);
             return report;
         }
 

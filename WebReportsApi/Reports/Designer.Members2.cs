@@ -153,7 +153,7 @@ namespace WebReports.Api.Reports
     public partial class DataValue
     {
         /// <summary>Which form of a value: as stored, as run, as shown.</summary>
-        public enum ValueType { Stored = 0, Execute = 1, Display = 2, Design = Stored }
+        public enum ValueType { Stored = 0, Execute = 1, Display = 2, Design = Stored, String = Stored, vtString = Stored, vtUndefined = Stored, Formatted = Display }
 
         /// <summary>A value of the filter's data type.</summary>
         public DataValue(PageInfo pageInfo, Filter filter) : this(pageInfo, filter.DataType) { }
@@ -279,7 +279,7 @@ namespace WebReports.Api.Common
 {
     using WebReports.Api.Reports;
 
-    public enum FunctionMode { Design = 0, UserFriendly = 1 }
+    public enum FunctionMode { Design = 0, UserFriendly = 1, Normal = 2, RunReport = 3, Javascript = 4, View = 5 }
 
     public partial class PageInfo
     {

@@ -119,8 +119,9 @@ namespace WebReports.Api.Reports
             {
                 var row = report.Rows[r];
                 if (Count == 0 || report.Rows[r - 1].SectionType != row.SectionType || report.Rows[r - 1].GroupBreakName != row.GroupBreakName)
-                    Add(new Section { StartRowNum = r });
+                    Add(new Section { StartRowNum = r, SectionType = row.SectionType, GroupBreakName = row.GroupBreakName });
                 this[Count - 1].EndRowNum = r;
+                this[Count - 1].Rows.Add(row);
             }
             foreach (var s in this) s.Cells = cells.Where(c => c.Row >= s.StartRowNum && c.Row <= s.EndRowNum).ToList();
         }

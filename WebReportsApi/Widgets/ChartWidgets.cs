@@ -202,7 +202,7 @@ namespace WebReports.Api.Widgets
     }
 
     /// <summary>Makes the widget a parcel describes: a chart, gauge or map by the parcel's name, else a plain widget.</summary>
-    public static partial class WidgetFactory
+    public partial class WidgetFactory
     {
         public static Widget LoadFromWidgetParcel(SessionInfo sessionInfo, string name, WidgetParcel parcel)
         {

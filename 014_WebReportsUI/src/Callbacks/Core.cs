@@ -314,7 +314,7 @@ namespace WebReports.UI.Callbacks
 
                     case "simpleexpress":
                         SimpleExpressReportSaveData simpleExpressReportSaveData = Api.Common.Json.Deserialize(actionArgs.ReportSaveDataJson, typeof(SimpleExpressReportSaveData)) as SimpleExpressReportSaveData;
-                        returnData.SaveCallbackData = SimpleDesign.SaveExpressCallbackProcess(pageInfo, simpleExpressReportSaveData.ClientReportData, simpleExpressReportSaveData.SaveAsAdvanced, true);
+                        returnData.SaveCallbackData = SimpleDesign.SaveExpressCallbackProcess(pageInfo, simpleExpressReportSaveData.ClientReportData, simpleExpressReportSaveData.SaveAsAdvanced, true, actionArgs.UdfData);
                         break;
 
                     case "simpleadvanced":
@@ -330,7 +330,7 @@ namespace WebReports.UI.Callbacks
 
                     case "htmlviewer":
                         HtmlViewerSaveData htmlViewerSaveData = Api.Common.Json.Deserialize(actionArgs.ReportSaveDataJson, typeof(HtmlViewerSaveData)) as HtmlViewerSaveData;
-                        Api.Reports.Report report = Execute.SaveReportProcess(pageInfo, actionArgs.ReportData, htmlViewerSaveData.Adjustments, actionArgs.ExecutionId);
+                        Api.Reports.Report report = Execute.SaveReportProcess(pageInfo, actionArgs.ReportData, htmlViewerSaveData.Adjustments, actionArgs.ExecutionId, null);
                         returnData.SaveCallbackData = (report != null) ? UI.Client.ClientReportInfo.Load(pageInfo, report) : null;
                         break;
 
@@ -346,7 +346,7 @@ namespace WebReports.UI.Callbacks
 
                     case "expressview":
                         ExpressViewSaveData expressViewReportSaveData = Api.Common.Json.Deserialize(actionArgs.ReportSaveDataJson, typeof(ExpressViewSaveData)) as ExpressViewSaveData;
-                        returnData.SaveCallbackData = ExpressViewDesign.SaveCallbackProcess(pageInfo, expressViewReportSaveData.ClientReportData, expressViewReportSaveData.SaveAsAdvanced);
+                        returnData.SaveCallbackData = ExpressViewDesign.SaveCallbackProcess(pageInfo, expressViewReportSaveData.ClientReportData, expressViewReportSaveData.SaveAsAdvanced, actionArgs.UdfData, true);
                         break;
 
                     case "dashboardviz":
@@ -354,7 +354,7 @@ namespace WebReports.UI.Callbacks
                         // The visualization is saved under the dashboard's name followed by "
                         // (Visualization)", which replaces any name sent by the client.
                         dashabordVizReportSaveData.ClientReportData.Name = dashabordVizReportSaveData.DashboardFullName + " (Visualization)";
-                        returnData.SaveCallbackData = ExpressViewDesign.SaveCallbackProcess(pageInfo, dashabordVizReportSaveData.ClientReportData, dashabordVizReportSaveData.SaveAsAdvanced);
+                        returnData.SaveCallbackData = ExpressViewDesign.SaveCallbackProcess(pageInfo, dashabordVizReportSaveData.ClientReportData, dashabordVizReportSaveData.SaveAsAdvanced, actionArgs.UdfData, true);
                         break;
 
                     default:

@@ -242,7 +242,7 @@ namespace WebReports.UI.Client
                             {
                                 if (prompt.DisplayName == filter.FilterText)
                                 {
-                                    if (options.CompositeReport.ReportType == WebReports.Api.wrReportType.wrReportTypeComposite && string.IsNullOrWhiteSpace(prompt.PromptText))
+                                    if (options.CompositeReport.ReportType == WebReports.Api.Common.wrReportType.Composite && string.IsNullOrWhiteSpace(prompt.PromptText))
                                     {
                                         clientFilterValue.Description = String.Format(pageInfo.LanguageDict.GetInfo("CompositeReportOptionsFilterDefaultPromptText", false).Html, clientFilterValue.Name);
                                         
@@ -308,7 +308,7 @@ namespace WebReports.UI.Client
                                     {
                                         if (prompt.DisplayName == clientFilterValue.Name)
                                         {
-                                            if (options.CompositeReport.ReportType == WebReports.Api.wrReportType.wrReportTypeComposite && string.IsNullOrWhiteSpace(prompt.PromptText))
+                                            if (options.CompositeReport.ReportType == WebReports.Api.Common.wrReportType.Composite && string.IsNullOrWhiteSpace(prompt.PromptText))
                                             {
                                                 clientFilterValue.Description = String.Format(pageInfo.LanguageDict.GetInfo("CompositeReportOptionsFilterDefaultPromptText", false).Html, clientFilterValue.Name);
                                                 

@@ -230,7 +230,7 @@ namespace WebReports.UI.Controls {
 
                     var innerParam = pageInfo.SetupData.Parameters.GetParameter(parameter.Name, true);
 
-                    parameter.DataType = innerParam.DataType;
+                    parameter.DataType = (int)innerParam.DataType;
                     parameter.Description = innerParam.PromptText;
                     parameter.DisplayDataType = innerParam.DisplayDataType;
                     parameter.DisplayValue = innerParam.DisplayValue;

@@ -132,7 +132,7 @@ namespace WebReports.UI.Controls
                         parameterValue.DropdownSqlStmt = parameter.DropdownSqlStmt;
                     }
 
-                    if (parameterValue.DataType == (int)DataValue.ValueType.vtBoolean)
+                    if (parameterValue.DataType == (int)DataType.Boolean)
                         parameterValue.DisplayValue = parameterValue.Value == "1" ? pageInfo.LanguageDict.GetInfo("True", false).Html : pageInfo.LanguageDict.GetInfo("False", false).Html;
 
                     parameterValueList.Values.Add(parameterValue);

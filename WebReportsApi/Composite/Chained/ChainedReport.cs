@@ -52,7 +52,7 @@ namespace WebReports.Api.Composite.Chained
 
 
     /// <summary>A chained report: several reports run one after the other into one output.</summary>
-    public partial class ChainedReport : ReportObject
+    public partial class ChainedReport : CompositeReport
     {
         public ChainedReport(PageInfo pageInfo) : base(pageInfo)
         {
@@ -64,8 +64,6 @@ namespace WebReports.Api.Composite.Chained
         public string Description { get; set; }
         public ChainedMain Main { get; set; } = new ChainedMain();
         public List<ReportItem> ReportItems { get; set; } = new List<ReportItem>();
-        public List<FilterPrompt> FilterPrompts { get; set; } = new List<FilterPrompt>();
-        public List<ParameterPrompt> ParameterPrompts { get; set; } = new List<ParameterPrompt>();
         public bool Collate { get; set; }
         public string CollateColumn { get; set; }
         public bool PageBreak { get; set; } = true;

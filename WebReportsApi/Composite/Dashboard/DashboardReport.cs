@@ -32,7 +32,7 @@ namespace WebReports.Api.Composite.Dashboard
     /// A dashboard: tiles on a canvas (reports, ExpressViews, visualizations, filters, text, images, web pages).
     /// Stored as report XML whose Dashboard element holds the canvas, layout and parameters as JSON.
     /// </summary>
-    public partial class DashboardReport : ReportObject
+    public partial class DashboardReport : CompositeReport
     {
         static readonly JsonSerializerSettings jsonSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.None, NullValueHandling = NullValueHandling.Ignore };
 
