@@ -4,7 +4,7 @@ using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
 using System.Linq;
-using Mono.Data.Sqlite;
+using System.Data.SQLite;
 using Constants = WebReports.Api.Common.Constants;
 
 namespace WebReports.UI.Controls
