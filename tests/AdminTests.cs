@@ -1,4 +1,7 @@
+using System.IO;
 using System.Linq;
+using System.Net;
+using WebReports.Tests;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -41,6 +44,23 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.Equal("MariaDB", (string)site.Call("Controls.AdminDataSourceMasterCtrl.DeleteCallback", "MariaDB")["value"]["DataSourceName"]);
         Assert.True((bool)site.Call("Controls.AdminDataSourceMasterCtrl.DeleteCallback", "NoSuchSource")["isMessage"]);
         Assert.DoesNotContain("MariaDB", site.Config);
+    }
+
+    [Fact]
+    public void RestSeesWhatTheAdminSaves()
+    {
+        site.Call("Controls.AdminDataSourceMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminSourceParcelList",
+            new { parcels = new[] { Source("SharedPg", "postgres", Pg) } }));
+        // the web service site on the UI site's engine folder, with a REST user
+        string fn = Path.Combine(site.Host.Root, "Config/WebReports.xml");
+        File.WriteAllText(fn, File.ReadAllText(fn).Replace("<General>", "<General><UserId>restuser</UserId><RESTKey>restkey</RESTKey>"));
+        using (var rest = new SiteHost("sites/WebServiceApi", root => File.WriteAllText(Path.Combine(root, "Config/WebReportsApi.xml"),
+            File.ReadAllText(Path.Combine(root, "Config/WebReportsApi.xml")).Replace("<apppath>.</apppath>", "<apppath>" + site.Host.Root + "</apppath>"))))
+        {
+            string[] headers = { WebServiceSite.Auth, "Accept: application/json" };
+            string sid = (string)JObject.Parse(rest.Send("POST", "rest/Sessions", "{}", out HttpStatusCode status, "application/json", headers))["Id"];
+            Assert.Contains("SharedPg", rest.Send("GET", "rest/DataSources?sid=" + sid, null, out status, "application/json", headers));
+        }
     }
 
     [Fact]
