@@ -8,12 +8,8 @@ namespace ASP {
     using System.Web.UI.WebControls.WebParts;
     using WebReports;
     using WebReports.Api;
-    using WebReports.Api.Drawing;
     using WebReports.Api.Widgets;
     using WebReports.UI.Controls;
-    using WebReports.UI.Controls.Charting;
-    using WebReports.UI.Controls.XtabWeb;
-    using WebReports.UI.WebSpecificApi;
 
 
     public class reportfilterseditctrl_ascx : WebReports.UI.Controls.ReportFiltersEditCtrl {
