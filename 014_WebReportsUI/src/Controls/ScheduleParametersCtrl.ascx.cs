@@ -1,8 +1,6 @@
 using System;
 using System.Web.UI;
 using WebReports.UI.Client;
-using WebReports.Api.Enterprise;
-using WebReports.Api.Logging;
 using WebReports.Api.Common;
 using System.Collections.Generic;
 using WebReports.Api.Scheduler;

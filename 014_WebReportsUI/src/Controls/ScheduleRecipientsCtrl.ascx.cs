@@ -1,8 +1,6 @@
 using System;
 using System.Web.UI;
 using System.Collections.Generic;
-using WebReports.Api.Enterprise;
-using WebReports.Api.Logging;
 using System.Text;
 using WebReports.Api;
 using WebReports.Api.Scheduler;

@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Exceptions;
 using WebReports.Api.Reports;
 
 

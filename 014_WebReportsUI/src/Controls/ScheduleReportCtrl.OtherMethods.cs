@@ -5,16 +5,9 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Data.Datasource;
 using WebReports.UI.Client;
-using WebReports.Api.Parameters;
 using WebReports.Api.Composite.Chained;
 using WebReports.Api.Reports;
-using WebReports.UI.JQueryPlugIns.ScheduleControls;
-using WebReports.Rest.RestData;
-using WebReports.UI.Controls.Reports;
-using WebReports.Utilities.Core;
-using Security = WebReports.Api.Common.Security;
 
 #endregion
 
