@@ -228,7 +228,11 @@ namespace WebReports.Api.Common
     public partial class HtmTableCellCollection : List<HtmTableCell>
     {
         /// <summary>The cell of the column with this key.</summary>
-        public HtmTableCell GetCell(string key) { return Find(c => c.Column != null && c.Column.Key == key); }
+        /// <summary>The cell of the column with this key, else of the column whose template type this names (an edit or delete column keeps its default key).</summary>
+        public HtmTableCell GetCell(string key)
+        {
+            return Find(c => c.Column != null && c.Column.Key == key) ?? Find(c => c.Column != null && c.Column.Template.TemplateType.ToString().ToLowerInvariant() == key);
+        }
     }
 
     public partial class HtmTableRow : HtmElement

@@ -1,0 +1,126 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using WebReports.Api.Common;
+using WebReports.Api.Reports;
+using WebReports.Api.Scheduler;
+using Xunit;
+
+namespace WebReports.Tests
+{
+    /// <summary>The UI site's scheduling screens against a scheduler service started here (on the synchronous host too).</summary>
+    public sealed class UiScheduleTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "uisched" + Guid.NewGuid().ToString("N"));
+        private readonly Process scheduler;
+        private readonly string host;
+        private readonly SiteHost site;
+        private readonly CookieContainer cookies = new CookieContainer();
+        private readonly string sessionNum;
+
+        public UiScheduleTests()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            host = "127.0.0.1:" + port;
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "eWebReportsScheduler.xml"), $"<eWebReportScheduler><host>127.0.0.1</host><port>{port}</port><poll_seconds>1</poll_seconds></eWebReportScheduler>");
+            scheduler = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(SiteHost.Repo, "001_eWebReportsScheduler/bin/Debug/eWebReportsScheduler.exe") + "\" -forcenotservice")
+                { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true });
+            scheduler.OutputDataReceived += (s, e) => { };
+            scheduler.BeginOutputReadLine();
+            for (int i = 0; ; i++, Thread.Sleep(200))
+                try { new TcpClient("127.0.0.1", port).Close(); break; } catch (SocketException) when (i < 100) { }
+            site = new SiteHost("sites/WebReportsUI", root =>
+            {
+                string fn = Path.Combine(root, "Config/WebReports.xml");
+                File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReportsManager>true</IsShowScheduleReportsManager>" +
+                    "<ScheduleManagerViewLevel>ControlPanel</ScheduleManagerViewLevel><SynchronousRemotingHost>" + host + "</SynchronousRemotingHost></General>"));
+            });
+            sessionNum = Regex.Match(Send("Admin.aspx", null), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+        }
+
+        public void Dispose()
+        {
+            site.Dispose();
+            scheduler.Kill();
+            scheduler.WaitForExit();
+            Directory.Delete(dir, true);
+        }
+
+        private string Send(string path, string body)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(site.BaseUrl + path);
+            request.CookieContainer = cookies;
+            request.UserAgent = "Mozilla/5.0";
+            if (body != null)
+            {
+                request.Method = "POST";
+                request.ContentType = "application/json";
+                byte[] data = Encoding.UTF8.GetBytes(body);
+                using (Stream s = request.GetRequestStream()) s.Write(data, 0, data.Length);
+            }
+            WebResponse response;
+            try { response = request.GetResponse(); }
+            catch (WebException e) when (e.Response != null) { response = e.Response; }
+            using (response)
+            using (var reader = new StreamReader(response.GetResponseStream()))
+                return reader.ReadToEnd();
+        }
+
+        /// <summary>An AJAX call as the client posts it, with the session's settings last.</summary>
+        private JObject Call(string classAndMethod, params object[] args)
+        {
+            var list = new JArray(args.Select(a => new JObject { ["value"] = JToken.FromObject(a) }));
+            list.Add(new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = sessionNum, ["Language"] = "en-us" }.ToString() });
+            return JObject.Parse(Send("Controls." + classAndMethod + ".ajax", new JObject { ["args"] = list }.ToString()));
+        }
+
+        /// <summary>A job as the web side's scheduler posts it to the synchronous host.</summary>
+        private string AddJob(string name, bool immediate)
+        {
+            var pageInfo = new PageInfo { SetupData = new SetupData() };
+            pageInfo.SetupData.General.SynchronousRemotingHost = host;
+            pageInfo.ReportObjectFactory.Active = new Report(pageInfo) { Name = "Sales\\Customers", Rows = { new Row { Cells = { new Cell { Text = "Nowhere.col", Type = CellType.Data } } } } };
+            var schedule = new ReportSchedule(pageInfo);
+            var info = schedule.CreateScheduleInfo(immediate ? "once" : "daily", true);
+            info.ScheduleName = name;
+            info.IsImmediate = immediate;
+            info.RangeStartDate = new NodaTime.LocalDate(2030, 1, 7);
+            new ReportScheduler(pageInfo, true).AddReport(schedule, out string jobId, out int hostIdx);
+            return jobId;
+        }
+
+        [Fact]
+        public void ManagerListsDeletesAndFlushesJobs_EmailNowDialogLoads()
+        {
+            string daily = AddJob("Nightly sales", false), now = AddJob("Sales now", true);
+            string html = (string)Call("ScheduleReportManagerCtrl.LoadCallback")["value"]["Html"];
+            Assert.Contains("Nightly sales", html);
+            Assert.Contains("data-jobid=\"" + daily + "\"", html);
+            Assert.Contains("data-synchronous=\"1\"", html);
+            Assert.Contains(host, html);
+
+            // the immediate job runs (its report fails: status Error) and a flush removes it
+            for (int i = 0; i < 50 && !Regex.IsMatch((string)Call("ScheduleReportManagerCtrl.ReloadCallback", false)["value"]["gridHtml"], "data-jobid=\"" + now + "\"[^>]*>(?:(?!</tr>).)*Error", RegexOptions.Singleline); i++)
+                Thread.Sleep(200);
+            string flushed = (string)Call("ScheduleReportManagerCtrl.ReloadCallback", true)["value"]["gridHtml"];
+            Assert.DoesNotContain(now, flushed);
+            Assert.Contains(daily, flushed);
+
+            Assert.True((bool)Call("ScheduleReportManagerCtrl.DeleteCallback", Guid.NewGuid().ToString(), 0, true)["isError"]);
+            Assert.DoesNotContain(daily, (string)Call("ScheduleReportManagerCtrl.DeleteCallback", daily, 0, true)["value"]["gridHtml"]);
+
+            Assert.Contains("ScheduleEmailNowToInput", (string)Call("ScheduleEmailNowCtrl.LoadCallback")["value"]["Html"]);
+        }
+    }
+}
