@@ -58,6 +58,8 @@ namespace ASP
                     ((UserControl)ctrl).InitializeAsUserControl(owner.Page);
                 ctrl.ID = field.Name;
                 field.SetValue(owner, ctrl);
+                if (ctrl is HtmlTableRow)
+                    continue; // the layout's rows are its own; the code only shows or hides them
                 bool label = ctrl is HtmlGenericControl;
                 Add(owner, label ? "<tr class=\"wrAdminTableRow\"><td class=\"wrAdminTableCell wrAdminLabelCell\">" : "<td class=\"wrAdminTableCell\">", ctrl, label ? "</td>" : "</td></tr>");
             }
@@ -243,6 +245,78 @@ namespace ASP
                 "</div></div></div><div class=\"wrCodeEditorNamespacesWrapper\" id=\"CodeEditorNamespacesWrapper\"><div class=\"wrCodeEditorReferencesLabelWrapper\" id=\"CodeEditorNamespacesLabelWrapper\">",
                 CodeEditorNamespaces, "</div><div class=\"wrCodeEditorReferencesInputWrapper\" id=\"CodeEditorNamespacesInputWrapper\"><div class=\"wrCodeEditorInputInnerWrapper\">", CodeEditorNamespacesInput,
                 "</div></div></div>", CodeEditorTestWrapper, "<div class=\"wrCodeEditorTextAreaWrapper\">", CodeArea, "</div></div>");
+        }
+    }
+
+    /// <summary>AdminActionEventCtrl's markup is not in the parts; its controls are built from its fields.</summary>
+    public class adminactioneventctrl_ascx : global::WebReports.UI.Controls.AdminActionEventCtrl
+    {
+        public adminactioneventctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminActionEventCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminActionEventCtrl));
+        }
+    }
+
+    /// <summary>AdminDataDiscoveryCtrl's markup is not in the parts; its controls are built from its fields.</summary>
+    public class admindatadiscoveryctrl_ascx : global::WebReports.UI.Controls.AdminDataDiscoveryCtrl
+    {
+        public admindatadiscoveryctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminDataDiscoveryCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminDataDiscoveryCtrl));
+        }
+    }
+
+    /// <summary>AdminDataObjectSQLCtrl's compiled class is not in the parts; its controls are built from its fields.</summary>
+    public class admindataobjectsqlctrl_ascx : global::WebReports.UI.Controls.AdminDataObjectSQLCtrl
+    {
+        public admindataobjectsqlctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminDataObjectSQLCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminDataObjectSQLCtrl));
+        }
+    }
+
+    /// <summary>AdminDataObjectParameterCtrl's compiled class is not in the parts; its controls are built from its fields.</summary>
+    public class admindataobjectparameterctrl_ascx : global::WebReports.UI.Controls.AdminDataObjectParameterCtrl
+    {
+        public admindataobjectparameterctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminDataObjectParameterCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminDataObjectParameterCtrl));
+        }
+    }
+
+    /// <summary>AdminDataObjectColumnMetadataCtrl's compiled class is not in the parts; its controls are built from its fields.</summary>
+    public class admindataobjectcolumnmetadatactrl_ascx : global::WebReports.UI.Controls.AdminDataObjectColumnMetadataCtrl
+    {
+        public admindataobjectcolumnmetadatactrl_ascx() { this.AppRelativeVirtualPath = "~/AdminDataObjectColumnMetadataCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminDataObjectColumnMetadataCtrl));
+        }
+    }
+
+    /// <summary>AdminCustomOptionListItemsCtrl's compiled class is not in the parts; its controls are built from its fields.</summary>
+    public class admincustomoptionlistitemsctrl_ascx : global::WebReports.UI.Controls.AdminCustomOptionListItemsCtrl
+    {
+        public admincustomoptionlistitemsctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminCustomOptionListItemsCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminCustomOptionListItemsCtrl));
         }
     }
 }
