@@ -93,6 +93,7 @@ namespace WebReports.Api.Execute
                     return;
                 }
                 SetPhase(ExecutionPhase.Query);
+                if (ExecuteRemotely()) return;
                 var query = ReportQuery.Build(pageInfo, report, parameters);
                 report.DataSources = new[] { query.DataSource.Name };
                 var limit = report.RangeEnd > report.RangeStart && report.RangeStart > 0 ? report.RangeEnd - report.RangeStart : 0;

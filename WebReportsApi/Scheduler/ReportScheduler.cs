@@ -61,7 +61,11 @@ namespace WebReports.Api.Scheduler
         public void AddReport(ReportSchedule schedule, out string jobId, out int hostIdx)
         {
             schedule.ScheduleInfo.IsSynchronous = isSynchronous;
-            string xml = schedule.GetXml();
+            AddJob(schedule.GetXml(), out jobId, out hostIdx);
+        }
+
+        private void AddJob(string xml, out string jobId, out int hostIdx)
+        {
             Exception last = new InvalidOperationException("No scheduler host is set.");
             for (hostIdx = 0; hostIdx < Hosts.Count; hostIdx++)
             {

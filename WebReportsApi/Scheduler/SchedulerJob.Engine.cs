@@ -26,6 +26,7 @@ namespace WebReports.Api.Scheduler
         {
             var setup = configXml == null ? new SetupData() : (SetupData)configSerializer.Deserialize(new StringReader(configXml));
             setup.TempPath = tempPath;
+            setup.General.IsExecuteRemotely = false; // the host runs the job's report itself
             return new PageInfo { SetupData = setup };
         }
 

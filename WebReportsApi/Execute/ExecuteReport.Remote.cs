@@ -1,0 +1,29 @@
+using System.IO;
+using WebReports.Api.Common;
+using WebReports.Api.Reports;
+using WebReports.Api.Scheduler;
+
+namespace WebReports.Api.Execute
+{
+    public partial class ExecuteReport
+    {
+        /// <summary>
+        /// With General.IsExecuteRemotely and a synchronous host named, the run is made on that scheduler host and
+        /// waited for; its output becomes this run's DownloadFn. False when the run is made here.
+        /// </summary>
+        private bool ExecuteRemotely()
+        {
+            var general = pageInfo.SetupData.General;
+            if (!general.IsExecuteRemotely || string.IsNullOrWhiteSpace(general.SynchronousRemotingHost)) return false;
+            var data = new ReportScheduler(pageInfo, true).ExecuteSynchronous(report, ExportType, () => cancelled);
+            SetPhase(ExecutionPhase.Export);
+            var dir = string.IsNullOrEmpty(pageInfo.SetupData.TempPath) ? Path.GetTempPath() : pageInfo.SetupData.TempPath;
+            Directory.CreateDirectory(dir);
+            DownloadFn = Path.Combine(dir, Id + "." + GetDownloadExt(ExportType, report.TemplateType, pageInfo));
+            File.WriteAllBytes(DownloadFn, data);
+            report.ExecuteReturnValue = wrExecuteReturnValue.Success;
+            SetPhase(ExecutionPhase.Transmit);
+            return true;
+        }
+    }
+}
