@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -107,6 +108,50 @@ public class DesignerTests
         // each region's customers, the region's count, and the count of all at the end
         Assert.Contains("North\nAlder,no field\nCedar,no field\n2,\n", csv);
         Assert.EndsWith("\n4,\n", csv);
+    }
+
+    /// <summary>The express designer's save as the client posts it (data object, fields, a filter, a sort, a group), stored, opened again and run.</summary>
+    [Fact]
+    public void ExpressReportIsDesignedSavedReopenedAndRun()
+    {
+        using (var site = new AdminSite())
+        {
+            Func<string, string, object> express = (name, filterField) => new
+            {
+                Name = new { Name = name, OriginalName = "" },
+                Description = new { Description = "North customers" },
+                Categories = new { Categories = new[] { new { Name = "customers", Category = "customers" } } },
+                Filters = new { FilterGridInfo = "<table><tr data-name=\"" + filterField + "\" data-operator=\"EqualTo\" data-value=\"North\" data-andor=\"and\" data-title=\"\" data-group=\"false\" data-groupstart=\"0\" data-groupend=\"0\" data-prompt=\"false\"><td></td><td></td><td></td></tr></table>" },
+                Sorts = new { Sorts = new[] { new { SortText = "customers.region", SortAscending = true }, new { SortText = "customers.name", SortAscending = true } } },
+                Layout = new
+                {
+                    Columns = new[] { new { Width = 200, HeaderCell = new { Text = "Customer" }, BodyCell = new { Text = "customers.name" }, AggregateMethod = "count", GroupTotalCells = new[] { new { Text = "" } } } },
+                    Groups = new[] { new { Name = "customers.region", HasHeader = true, HasTotal = true } },
+                    HasReportTotal = true
+                },
+                Options = new { ExportType = "csv", NoDataRenderType = "ShowReport", FilterExecutionWindow = "default", AllowExportCsv = true }
+            };
+            var saved = site.Call("Controls.SimpleDesignCtrl.SaveExpressCallback", AdminSite.Obj("Client.ClientExpressReport", express("Sales\\North", "customers.region")), false, true, null);
+            Assert.True((bool)saved["value"]["didSaveOccur"]);
+            string file = Path.Combine(site.Host.Root, "Reports/Sales/North.wr");
+            string xml = File.ReadAllText(file);
+            Assert.Contains("customers.region", xml);
+
+            // opened again through the designers' load (a report the store lacks is a message, not a fault)
+            Assert.Contains("ReportNotFoundMsg", Error(() => site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Missing", false, null, false)));
+
+            // the stored report runs: the North customers under their region, counted
+            var pageInfo = new PageInfo { SetupData = new SetupData() };
+            pageInfo.SetupData.DataSources.Add(new DataSource { Id = 1, Name = "Seed", DbType = "postgres", DataConnStr = AdminSite.Pg });
+            pageInfo.SetupData.Entities.Add(new Entity { Id = "customers", Name = "customers", DbName = "customers", DataSourceId = 1 });
+            var csv = ((Report)ReportObject.FromClientSideData(pageInfo, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))).GetExecuteCsv().Replace("\r\n", "\n");
+            Assert.Equal("Customer\nNorth\nAlder\nCedar\n2\n2", csv.Trim());
+
+            // harmless mistakes, refused with the stored report left as it was: no name (a message), a filter on a column the data object lacks
+            Assert.Equal("ReportNameEmptyFolderMsg", (string)site.Call("Controls.SimpleDesignCtrl.SaveExpressCallback", AdminSite.Obj("Client.ClientExpressReport", express("", "customers.region")), false, true, null)["messageText"]);
+            Assert.True((bool)site.Call("Controls.SimpleDesignCtrl.SaveExpressCallback", AdminSite.Obj("Client.ClientExpressReport", express("Sales\\North", "customers.nosuch")), false, true, null)["isError"]);
+            Assert.Equal(xml, File.ReadAllText(file));
+        }
     }
 
     static string Error(Func<JObject> call)

@@ -45,6 +45,9 @@ namespace WebReports.Api.Reports
 
         public void SaveToRepository(ReportObject report)
         {
+            // a report is stored under its name: one without a name part would be a nameless file
+            if (string.IsNullOrWhiteSpace(System.IO.Path.GetFileName((report.Name ?? "").Replace('\\', '/'))))
+                throw new WrUserMessage("ReportNameEmptyFolderMsg");
             ReportMgmtBase.GetObject(pageInfo).SaveReportXml(report.Name, report.GetOuterXml());
         }
 
