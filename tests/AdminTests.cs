@@ -1,4 +1,7 @@
+using System.IO;
 using System.Linq;
+using System.Net;
+using WebReports.Tests;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -44,6 +47,23 @@ public class AdminTests : IClassFixture<AdminSite>
     }
 
     [Fact]
+    public void RestSeesWhatTheAdminSaves()
+    {
+        site.Call("Controls.AdminDataSourceMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminSourceParcelList",
+            new { parcels = new[] { Source("SharedPg", "postgres", Pg) } }));
+        // the web service site on the UI site's engine folder, with a REST user
+        string fn = Path.Combine(site.Host.Root, "Config/WebReports.xml");
+        File.WriteAllText(fn, File.ReadAllText(fn).Replace("<General>", "<General><UserId>restuser</UserId><RESTKey>restkey</RESTKey>"));
+        using (var rest = new SiteHost("sites/WebServiceApi", root => File.WriteAllText(Path.Combine(root, "Config/WebReportsApi.xml"),
+            File.ReadAllText(Path.Combine(root, "Config/WebReportsApi.xml")).Replace("<apppath>.</apppath>", "<apppath>" + site.Host.Root + "</apppath>"))))
+        {
+            string[] headers = { WebServiceSite.Auth, "Accept: application/json" };
+            string sid = (string)JObject.Parse(rest.Send("POST", "rest/Sessions", "{}", out HttpStatusCode status, "application/json", headers))["Id"];
+            Assert.Contains("SharedPg", rest.Send("GET", "rest/DataSources?sid=" + sid, null, out status, "application/json", headers));
+        }
+    }
+
+    [Fact]
     public void DataObjectScreensReadTheSource()
     {
         // the object list of the source, and the columns of an object for its tenant grid
@@ -60,6 +80,10 @@ public class AdminTests : IClassFixture<AdminSite>
         site.Call("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList", new { parcels = new[] { orders } }));
         Assert.Contains("<Entity Id=\"orders\"", site.Config);
         Assert.False((bool)site.Call("Core.AjaxCallbacks.TestConnection", site.SessionNum, "postgres", AdminSite.Pg, "SELECT * FROM orders")["isError"]);
+        // discovery lists the source's tables with their primary keys
+        string discovery = (string)site.Call("Controls.AdminDataDiscoveryCtrl.LoadCallback", "Seed")["value"]["Html"];
+        Assert.Contains(">orders<", discovery);
+        Assert.Contains("data-pk=\"id\"", discovery);
     }
 
     [Fact]
@@ -154,6 +178,10 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.Contains("Name=\"Clients\"", site.Config);
         Assert.Contains("<SqlStmt>SELECT * FROM orders WHERE amount &gt; 20</SqlStmt>", site.Config);
         Assert.Contains("Big orders", (string)site.Call("Controls.AdminDataObjectMasterCtrl.LoadCallback", "Big orders", false)["value"]["Html"]);
+        Assert.Contains("amount &gt; 20", (string)site.Call("Controls.AdminDataObjectSQLCtrl.LoadCallback", "big_orders", 1)["value"]["Html"]);
+        string metadata = (string)site.Call("Controls.AdminDataObjectColumnMetadataCtrl.LoadCallback", AdminSite.Obj("Callbacks.Data.AdminObjectParcel", new { Name = "big_orders", Alias = "Big orders", Type = "sql", SourceId = 1,
+            SQLText = "SELECT * FROM orders WHERE amount > 20", IdString = "big_orders", SchemaAccessString = "Default", FilterDataSourceId = -1, OrigAlias = "Big orders", OrigId = "big_orders" }))["value"]["Html"];
+        Assert.Contains("order_date", metadata);
         site.Call("Controls.AdminDataObjectMasterCtrl.DeleteCallback", "Big orders", false);
         Assert.DoesNotContain("big_orders", site.Config);
         Assert.True((bool)site.Call("Controls.AdminDataObjectMasterCtrl.DeleteCallback", "Big orders", false)["isMessage"]);
@@ -223,5 +251,21 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.Contains("Line", (string)broken["messageText"]);
         site.Call("Controls.AdminServerEventMasterCtrl.DeleteCallback", id);
         Assert.DoesNotContain("LogStart", site.Config);
+    }
+
+    [Fact]
+    public void ActionEventsSaveLoadAndDelete()
+    {
+        object code = new { Language = 2, ReferenceStr = "", NamespaceStr = "", ProgramCode = "alert('saved');" };
+        object saveHook = new { Name = "OnSave", FuncName = "", DataSourceId = -1, CodeParcel = code, UserActionType = 0, ActionEventType = 0, ActionItemString = "SaveBtn,SaveAsBtn", Id = 0 };
+        JArray saved = JArray.Parse((string)site.Call("Controls.AdminActionEventMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminActionEventParcelList", new { parcels = new[] { saveHook } }))["value"]);
+        int id = (int)saved[0]["Id"];
+        Assert.Contains("<EventType>FileChooserSave</EventType>", site.Config);
+        Assert.Contains("<string>SaveAsBtn</string>", site.Config);
+        string html = (string)site.Call("Controls.AdminActionEventMasterCtrl.LoadCallback", id)["value"]["Html"];
+        Assert.Contains("OnSave", html);
+        Assert.Contains("SaveBtn,SaveAsBtn", html);
+        site.Call("Controls.AdminActionEventMasterCtrl.DeleteCallback", id);
+        Assert.DoesNotContain("OnSave", site.Config);
     }
 }
