@@ -8,13 +8,13 @@ namespace WebReports.Api.Common
     /// <summary>What a debug run (Execute.ExecuteData with isDebug) records of the user's report and contact.</summary>
     public partial class SetupData
     {
-        public string DebugTicketIdOrUrl { get; set; }
-        public string DebugContactEmail { get; set; }
-        public bool IsClientDebugging { get; set; }
-        public string DebugReportName { get; set; }
-        public string DebugReportUdfData { get; set; }
+        [System.Xml.Serialization.XmlIgnore] public string DebugTicketIdOrUrl { get; set; }
+        [System.Xml.Serialization.XmlIgnore] public string DebugContactEmail { get; set; }
+        [System.Xml.Serialization.XmlIgnore] public bool IsClientDebugging { get; set; }
+        [System.Xml.Serialization.XmlIgnore] public string DebugReportName { get; set; }
+        [System.Xml.Serialization.XmlIgnore] public string DebugReportUdfData { get; set; }
         /// <summary>True once the setup was handed over by the API (a report run through a url made by GetExecuteUrl).</summary>
-        public bool IsApiSetup { get; private set; }
+        [System.Xml.Serialization.XmlIgnore] public bool IsApiSetup { get; private set; }
         public void SetSetupTypeToApi() { IsApiSetup = true; }
     }
 
