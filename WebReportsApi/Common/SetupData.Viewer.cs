@@ -2,19 +2,20 @@ using System;
 using System.Collections;
 using System.Text;
 using System.Web;
+using System.Xml.Serialization;
 
 namespace WebReports.Api.Common
 {
     /// <summary>What a debug run (Execute.ExecuteData with isDebug) records of the user's report and contact.</summary>
     public partial class SetupData
     {
-        public string DebugTicketIdOrUrl { get; set; }
-        public string DebugContactEmail { get; set; }
-        public bool IsClientDebugging { get; set; }
-        public string DebugReportName { get; set; }
-        public string DebugReportUdfData { get; set; }
+        [XmlIgnore] public string DebugTicketIdOrUrl { get; set; }
+        [XmlIgnore] public string DebugContactEmail { get; set; }
+        [XmlIgnore] public bool IsClientDebugging { get; set; }
+        [XmlIgnore] public string DebugReportName { get; set; }
+        [XmlIgnore] public string DebugReportUdfData { get; set; }
         /// <summary>True once the setup was handed over by the API (a report run through a url made by GetExecuteUrl).</summary>
-        public bool IsApiSetup { get; private set; }
+        [XmlIgnore] public bool IsApiSetup { get; private set; }
         public void SetSetupTypeToApi() { IsApiSetup = true; }
     }
 

@@ -139,7 +139,7 @@ namespace WebReports.Api.Reports
     public partial class Entity
     {
         /// <summary>The columns a user sees (not set hidden).</summary>
-        public IEnumerable<EntityColumn> VisibleColumns { get { return Columns.Where(c => IsVisibleColumn(c.ActualName, true, ColumnTypeFilter.Visible)); } }
+        [System.Xml.Serialization.XmlIgnore] public IEnumerable<EntityColumn> VisibleColumns { get { return Columns.Where(c => IsVisibleColumn(c.ActualName, true, ColumnTypeFilter.Visible)); } }
     }
 
     public partial class ReportEntityCollection

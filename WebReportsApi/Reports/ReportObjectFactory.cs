@@ -27,7 +27,7 @@ namespace WebReports.Api.Reports
         }
         ReportObject active;
 
-        /// <summary>Reads the report stored under name (a path in the report store); null when there is none.</summary>
+        /// <summary>Reads the report stored under name (a path in the report store) and makes it the active one; null when there is none.</summary>
         public ReportObject LoadFromRepository(string name, bool isDesign = false, string udfData = null, bool isApi = false)
         {
             string xml = string.IsNullOrEmpty(name) ? null : ReportMgmtBase.GetObject(pageInfo).GetReportXml(name);
@@ -35,6 +35,7 @@ namespace WebReports.Api.Reports
                 return null;
             ReportObject report = ReportObject.FromXml(pageInfo, xml);
             report.Name = name;
+            Active = report;
             return report;
         }
 

@@ -240,6 +240,8 @@ namespace WebReports.UI.Client {
                 } else {
                     reportObj = pageInfo.ReportObjectFactory.LoadFromRepository(reportName, udfData, true);
                 }
+                if (reportObj == null)
+                    throw new WrUserMessage("ReportNotFoundMsg", reportName);
                 // Only a missing or "default" export type is resolved here; an explicit type from
                 // the caller is passed through unchanged and is checked for HTML only later in
                 // GetResponseContent.

@@ -51,7 +51,7 @@ namespace WebReports.Api.Composite
     public partial class FilterValue
     {
         /// <summary>The values as their stored text.</summary>
-        public List<string> ValuesAsStrings { get { return Values.Select(v => v.Value).ToList(); } }
+        [Newtonsoft.Json.JsonIgnore] public List<string> ValuesAsStrings { get { return Values.Select(v => v.Value).ToList(); } }
     }
 }
 
