@@ -9,18 +9,25 @@ using WebReports.Tests;
 using Xunit;
 
 /// <summary>The UI site (a copy) with a stored report Sales/Orders; requests carry the session the home page opens.</summary>
-public sealed class ExecSite : IDisposable
+public class ExecSite : IDisposable
 {
     public const string ReportXml = "<Report Name=\"Orders\" ReportType=\"Advanced\" />";
-    public readonly SiteHost Host = new SiteHost("sites/WebReportsUI", root =>
-    {
-        Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
-        File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), ReportXml);
-    });
+    public readonly SiteHost Host;
     readonly CookieContainer cookies = new CookieContainer();
     public readonly string SessionNum;
 
-    public ExecSite() { SessionNum = Regex.Match(Send("LanvalinHome.aspx", null, null, out _), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value; }
+    public ExecSite() : this(null) { }
+
+    protected ExecSite(Action<string> prepare)
+    {
+        Host = new SiteHost("sites/WebReportsUI", root =>
+        {
+            Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
+            File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), ReportXml);
+            prepare?.Invoke(root);
+        });
+        SessionNum = Regex.Match(Send("LanvalinHome.aspx", null, null, out _), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+    }
 
     public string Send(string path, string contentType, byte[] body, out HttpWebResponse response)
     {
@@ -41,7 +48,7 @@ public sealed class ExecSite : IDisposable
     public JToken Call(string classAndMethod, params object[] args)
     {
         var list = new JArray();
-        foreach (var a in args) list.Add(new JObject { ["value"] = JToken.FromObject(a) });
+        foreach (var a in args) list.Add(new JObject { ["value"] = a == null ? JValue.CreateNull() : JToken.FromObject(a) });
         list.Add(new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = SessionNum, ["Language"] = "en-us" }.ToString() });
         return JToken.Parse(Send(classAndMethod + ".ajax", "application/json", Encoding.UTF8.GetBytes(new JObject { ["args"] = list }.ToString()), out _));
     }
@@ -138,5 +145,74 @@ public class UiExportDownloadTests : IClassFixture<ExecSite>
         Assert.Equal("inline;filename*=UTF-8''Customers." + ext, response.Headers["Content-Disposition"]);
         Assert.Equal("application/" + ext, response.ContentType);
         Assert.Contains("You are not authorized to view this page.", ui.Send(url, null, null, out _)); // its info file went with the first load
+    }
+}
+
+/// <summary>The UI site with the web service site's PostgreSQL data source (tests/seed.sql) and two stored reports on it.</summary>
+public sealed class ViewerSite : ExecSite
+{
+    public ViewerSite() : base(root =>
+    {
+        string ws = File.ReadAllText(Path.Combine(SiteHost.Repo, "sites/WebServiceApi/Config/WebReports.xml"));
+        string fn = Path.Combine(root, "Config/WebReports.xml");
+        File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", ws.Substring(ws.IndexOf("<DataSources>"))));
+        string detail = "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Customers.name\" /><Cell Type=\"Data\" Text=\"Customers.region\" /></Row></Rows></Report>";
+        File.WriteAllText(Path.Combine(root, "Reports/Sales/Customers.wr"), "<Report Name=\"Sales/Customers\" ReportType=\"Advanced\" ExportType=\"Html\">" + detail);
+        File.WriteAllText(Path.Combine(root, "Reports/Sales/Region.wr"), "<Report Name=\"Sales/Region\" ReportType=\"Advanced\"><Filters><Filter FilterText=\"Customers.region\" Operator=\"EqualTo\" /></Filters>" + detail);
+    }) { }
+}
+
+/// <summary>The viewer: a stored report opened, run, polled, paged and exported through the UI's AJAX calls; the Core callbacks.</summary>
+public class UiViewerTests : IClassFixture<ViewerSite>
+{
+    readonly ViewerSite site;
+
+    public UiViewerTests(ViewerSite site) { this.site = site; }
+
+    JToken Value(string method, params object[] args)
+    {
+        var r = site.Call(method, args);
+        Assert.False(r["isError"] != null && (bool)r["isError"], r.ToString());
+        return r["value"];
+    }
+
+    string Run(string reportData, string exportType)
+    {
+        string id = (string)Value("Callbacks.Execute.StartExecute", reportData, "", "", null, exportType, true, null, null, null, null)["ExecutionId"];
+        string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+        for (int i = 0; i < 60 && (bool)Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
+        return id;
+    }
+
+    [Fact]
+    public void StoredReportRunsPagesAndExportsThroughTheViewer()
+    {
+        string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Customers", "html", false, true, "")["Data"]["ReportData"];
+        string html = (string)Value("Controls.HtmlViewer.GetPage", Run(reportData, "html"), 1)["Html"];
+        Assert.Equal("Alder North Birch South Cedar North Damson East", string.Join(" ", Regex.Matches(html, "<td>([^<]*)</td>").Cast<Match>().Select(m => m.Groups[1].Value)));
+
+        foreach (var t in new[] { new[] { "csv", "csv", "Alder,North" }, new[] { "pdf", "pdf", "%PDF" }, new[] { "excel", "xlsx", "PK" } })
+        {
+            string body = site.Send("ExecuteExport.aspx?eid=" + Run(reportData, t[0]) + "&l=en-us&bt=Chrome", null, null, out var response);
+            Assert.StartsWith(t[2], body);
+            Assert.Equal("attachment;filename*=UTF-8''Customers." + t[1], response.Headers["Content-Disposition"]);
+        }
+    }
+
+    [Fact]
+    public void ViewerRefusesAMissingReportAndAFilterWithoutValue()
+    {
+        Assert.Equal("ReportNotFoundMsg", (string)site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Nope", "html", false, true, "")["messageText"]);
+        Assert.Equal("ReportErrorsExecuteMsg", (string)site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Region", "html", false, true, "")["messageText"]);
+    }
+
+    [Fact]
+    public void CoreCallbacksAnswerAndKeepUserPreferences()
+    {
+        Assert.Equal("WebReports.xml", (string)Value("Callbacks.Core.GetVersionInfo")["configFn"]);
+        Assert.Equal(JTokenType.Null, Value("Callbacks.Core.RenewSession").Type);
+        Assert.NotNull(Value("Callbacks.Core.GetLanguageInfo", "True", true)["Html"]);
+        Value("Callbacks.Core.SetUserPreference", "theme", "dark blue");
+        Assert.Equal("dark blue", (string)Value("Callbacks.Core.GetUserPreference", "theme"));
     }
 }
