@@ -37,7 +37,7 @@ namespace WebReports.Api.Execute
                 else if (cell.Type == CellType.Formula) new CellFormula(cell.Text).Fields.ForEach(add);
             }
             (report.ExecFilters ?? report.Filters).ForEach(f => add(f.FilterText));
-            report.Sorts.ForEach(s => add(s.SortText));
+            report.RunSorts.ForEach(s => add(s.SortText));
             return fields;
         }
 
@@ -105,8 +105,8 @@ namespace WebReports.Api.Execute
             }
             if (withNext && previous != null) where.Append(')', previous.GroupStartCnt);
             if (where.Length > 0) sql.Append(" WHERE ").Append(where);
-            if (report.Sorts.Count > 0)
-                sql.Append(" ORDER BY ").Append(string.Join(", ", report.Sorts.Select(s => q.Column(s.SortText) + (s.AscendingFlag ? " ASC" : " DESC"))));
+            if (report.RunSorts.Count > 0)
+                sql.Append(" ORDER BY ").Append(string.Join(", ", report.RunSorts.Select(s => q.Column(s.SortText) + (s.AscendingFlag ? " ASC" : " DESC"))));
             q.Sql = sql.ToString();
             return q;
         }

@@ -24,6 +24,9 @@ namespace WebReports.Api.Reports
         /// <summary>The sorts a run uses: the report's sorts then the viewer's interactive ones.</summary>
         public SortCollection ExecSorts { get; private set; } = new SortCollection();
 
+        /// <summary>The order a run's rows take: the report's sorts (its groups), then the viewer's interactive ones.</summary>
+        public List<Sort> RunSorts { get { return Sorts.Concat(InteractiveSorts.Where(i => !Sorts.Any(s => s.SortText == i.SortText))).ToList(); } }
+
         /// <summary>Makes the run's sorts from the report's sorts and the interactive ones; changed marks a user re-sort.</summary>
         public void CreateExecSorts(bool changed)
         {
