@@ -54,7 +54,7 @@ namespace WebReports.Tests
             var id = ExecutionManager.ExecuteAsync(pageInfo, execution);
             ExecuteStatusData status;
             while ((status = execution.GetStatus()).isExecuting) Thread.Sleep(50);
-            Assert.True(status.phase == ExecutionPhase.Transmit, status.msg);
+            Assert.True(status.phase == ExecutionPhase.Complete, status.msg);
             return Encoding.UTF8.GetString(output());
         }
 

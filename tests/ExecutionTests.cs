@@ -63,7 +63,7 @@ namespace WebReports.Tests
             var id = ExecutionManager.ExecuteAsync(pageInfo, new ExecuteReport(pageInfo, report, wrExportType.Html, null, (string)null, null));
             ExecuteStatusData status;
             while ((status = ExecutionManager.GetExecution(pageInfo, id).GetStatus()).isExecuting) Thread.Sleep(50);
-            Assert.True(status.phase == ExecutionPhase.Transmit, status.msg);
+            Assert.True(status.phase == ExecutionPhase.Complete, status.msg);
             var execution = ExecutionManager.GetExecution(pageInfo, id);
             Assert.Equal(5, status.rowCnt);
             var pages = HtmlExporter.GetPageCount(execution);

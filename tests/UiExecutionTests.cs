@@ -178,18 +178,30 @@ public class UiViewerTests : IClassFixture<ViewerSite>
 
     string Run(string reportData, string exportType)
     {
-        string id = (string)Value("Callbacks.Execute.StartExecute", reportData, "", "", null, exportType, true, null, null, null, null)["ExecutionId"];
+        return Wait((string)Value("Callbacks.Execute.StartExecute", reportData, "", "", null, exportType, true, null, null, null, null)["ExecutionId"]);
+    }
+
+    string Wait(string id)
+    {
         string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
         for (int i = 0; i < 60 && (bool)Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
         return id;
     }
 
+    static string Cells(string html) => string.Join(" ", Regex.Matches(html, "<td>([^<]*)</td>").Cast<Match>().Select(m => m.Groups[1].Value));
+
     [Fact]
     public void StoredReportRunsPagesAndExportsThroughTheViewer()
     {
         string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Customers", "html", false, true, "")["Data"]["ReportData"];
-        string html = (string)Value("Controls.HtmlViewer.GetPage", Run(reportData, "html"), 1)["Html"];
-        Assert.Equal("Alder North Birch South Cedar North Damson East", string.Join(" ", Regex.Matches(html, "<td>([^<]*)</td>").Cast<Match>().Select(m => m.Groups[1].Value)));
+        string first = Run(reportData, "html");
+        string html = (string)Value("Controls.HtmlViewer.GetPage", first, 1)["Html"];
+        Assert.Equal("Alder North Birch South Cedar North Damson East", Cells(html));
+        // a re-run of the finished run with a changed sort runs anew
+        string xml = reportData.TrimStart().StartsWith("<") ? reportData : Encoding.UTF8.GetString(Convert.FromBase64String(reportData));
+        xml = xml.Replace("<Rows>", "<Sorts><Sort SortText=\"Customers.name\" AscendingFlag=\"false\" /></Sorts><Rows>");
+        string re = Wait((string)Value("Callbacks.Execute.StartReExecute", xml, null, null, first, "html", null, "")["ExecutionId"]);
+        Assert.Equal("Damson East Cedar North Birch South Alder North", Cells((string)Value("Controls.HtmlViewer.GetPage", re, 1)["Html"]));
 
         foreach (var t in new[] { new[] { "csv", "csv", "Alder,North" }, new[] { "pdf", "pdf", "%PDF" }, new[] { "excel", "xlsx", "PK" } })
         {

@@ -28,7 +28,7 @@ namespace WebReports.Api.Execute
         public ExecuteStatusData GetStatus()
         {
             bool done = File.Exists(DownloadFn);
-            return new ExecuteStatusData { phase = done ? ExecutionPhase.Transmit : ExecutionPhase.Query, isExecuting = !done, pageCnt = done ? HtmlExporter.GetPageCount(this) : 0 };
+            return new ExecuteStatusData { phase = done ? ExecutionPhase.Complete : ExecutionPhase.Query, isExecuting = !done, pageCnt = done ? HtmlExporter.GetPageCount(this) : 0 };
         }
 
         /// <summary>The html of pages startPage to endPage (-1: startPage alone), null when there is none.</summary>

@@ -22,7 +22,7 @@ namespace WebReports.Api.Execute
             DownloadFn = Path.Combine(dir, Id + "." + GetDownloadExt(ExportType, report.TemplateType, pageInfo));
             File.WriteAllBytes(DownloadFn, data);
             report.ExecuteReturnValue = wrExecuteReturnValue.Success;
-            SetPhase(ExecutionPhase.Transmit);
+            SetPhase(ExecutionPhase.Complete);
             return true;
         }
     }

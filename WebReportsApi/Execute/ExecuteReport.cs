@@ -107,7 +107,7 @@ namespace WebReports.Api.Execute
                 SetPhase(ExecutionPhase.Export);
                 WriteOutput();
                 report.ExecuteReturnValue = wrExecuteReturnValue.Success;
-                SetPhase(ExecutionPhase.Transmit);
+                SetPhase(ExecutionPhase.Complete);
             }
             catch (Exception e)
             {
@@ -141,13 +141,13 @@ namespace WebReports.Api.Execute
         {
             Execute();
             var s = GetStatus();
-            if (s.phase != ExecutionPhase.Transmit) throw new Exception(s.msg);
+            if (s.phase != ExecutionPhase.Complete) throw new Exception(s.msg);
         }
 
         /// <summary>The output bytes of the finished run, null when it did not finish.</summary>
         public byte[] GetOutputBytes()
         {
-            return GetStatus().phase == ExecutionPhase.Transmit && DownloadFn != null && File.Exists(DownloadFn) ? File.ReadAllBytes(DownloadFn) : null;
+            return GetStatus().phase == ExecutionPhase.Complete && DownloadFn != null && File.Exists(DownloadFn) ? File.ReadAllBytes(DownloadFn) : null;
         }
 
         public void Cancel()
@@ -161,7 +161,7 @@ namespace WebReports.Api.Execute
         public void Transmit(PageInfo pageInfo)
         {
             var context = HttpContext.Current;
-            if (context == null || GetStatus().phase != ExecutionPhase.Transmit || ExportType == wrExportType.Html || DownloadFn == null) return;
+            if (context == null || GetStatus().phase != ExecutionPhase.Complete || ExportType == wrExportType.Html || DownloadFn == null) return;
             var fileName = report.BaseName + Path.GetExtension(DownloadFn);
             context.Response.AppendHeader("Content-Disposition", "attachment;filename*=UTF-8''" + Uri.EscapeDataString(fileName));
             context.Response.ContentType = "application/" + Path.GetExtension(DownloadFn).Substring(1);

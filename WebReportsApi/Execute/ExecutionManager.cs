@@ -5,8 +5,8 @@ using WebReports.Api.Common;
 
 namespace WebReports.Api.Execute
 {
-    /// <summary>Stage of a run. Transmit: the output is ready to be sent; Error (6) carries the message.</summary>
-    public enum ExecutionPhase { Queued = 0, Initialize = 1, Query = 2, Process = 3, Export = 4, Transmit = 5, Error = 6, Cancelled = 7 }
+    /// <summary>Stage of a run. Transmit: the output is being sent; Complete: the run is done; Error (6) carries the message.</summary>
+    public enum ExecutionPhase { Queued = 0, Initialize = 1, Query = 2, Process = 3, Export = 4, Transmit = 5, Error = 6, Cancelled = 7, Complete = 8 }
 
     /// <summary>The status the client polls while a report runs.</summary>
     public partial class ExecuteStatusData

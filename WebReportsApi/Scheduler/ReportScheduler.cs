@@ -107,7 +107,7 @@ namespace WebReports.Api.Scheduler
             {
                 isExecuting = job.Status == JobStatus.Executing,
                 phase = job.Status == JobStatus.Error ? ExecutionPhase.Error : job.Status == JobStatus.Executing ? ExecutionPhase.Process
-                    : job.Status == JobStatus.Completed ? ExecutionPhase.Transmit : ExecutionPhase.Queued,
+                    : job.Status == JobStatus.Completed ? ExecutionPhase.Complete : ExecutionPhase.Queued,
                 msg = job.LastError
             };
         }

@@ -82,7 +82,7 @@ namespace WebReports.Api.Widgets
             var run = new ExecuteReport(pageInfo, report, wrExportType.External, true);
             run.Execute();
             var status = run.GetStatus();
-            if (status.phase != ExecutionPhase.Transmit) throw new WrUserMessage(status.msg ?? "Error");
+            if (status.phase != ExecutionPhase.Complete) throw new WrUserMessage(status.msg ?? "Error");
             return run.Output.Rows.Where(r => r.Section == body.SectionType).Select(r => r.Values).ToList();
         }
     }

@@ -179,7 +179,7 @@ namespace WebReports.Api.Composite.Chained
                     current = new ExecuteReport(pageInfo, child, exportType, false);
                     current.Execute();
                     var s = current.GetStatus();
-                    if (s.phase != ExecutionPhase.Transmit) throw new Exception(child.Name + ": " + s.msg);
+                    if (s.phase != ExecutionPhase.Complete) throw new Exception(child.Name + ": " + s.msg);
                     rows += s.rowCnt;
                     if (s.rowCnt == 0 && report.Main.ReportNoDataAction == ReportNoDataRenderAction.NoPage) continue;
                     parts.Add(current.DownloadFn);
@@ -187,7 +187,7 @@ namespace WebReports.Api.Composite.Chained
                 Set(ExecutionPhase.Export, null);
                 DownloadFn = parts.Count == 0 ? null : Join(parts);
                 lock (sync) status.rowCnt = rows;
-                Set(ExecutionPhase.Transmit, null);
+                Set(ExecutionPhase.Complete, null);
             }
             catch (Exception e)
             {
@@ -227,7 +227,7 @@ namespace WebReports.Api.Composite.Chained
         /// <summary>The joined output of the finished run, null when it did not finish.</summary>
         public byte[] GetOutputBytes()
         {
-            return GetStatus().phase == ExecutionPhase.Transmit && DownloadFn != null ? File.ReadAllBytes(DownloadFn) : null;
+            return GetStatus().phase == ExecutionPhase.Complete && DownloadFn != null ? File.ReadAllBytes(DownloadFn) : null;
         }
     }
 }
