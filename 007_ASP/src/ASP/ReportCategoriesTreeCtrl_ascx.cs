@@ -4,14 +4,9 @@ namespace ASP {
     using System.Web.UI;
     using System.Web.UI.WebControls;
     using System.Web.UI.HtmlControls;
-    using WebReports.Core;
-    using WebReports.Api.Collections;
     using WebReports.UI;
-    using WebReports.UI.JsTree;
     using WebReports.UI.Controls;
     using WebReports.Api;
-    using WebReports.Api.Ef.Entities;
-    using WebReports.Api.Ef.Contexts;
     
     
     /// <summary>

@@ -13,6 +13,7 @@ namespace ASP {
 
 
     public class reportfilterseditctrl_ascx : WebReports.UI.Controls.ReportFiltersEditCtrl {
+        protected global::System.Web.UI.HtmlControls.HtmlImage ReportFiltersOneOfDeleteBtn;
 
         /// <summary>
         /// This getter throws if the configured profile is not a DefaultProfile.

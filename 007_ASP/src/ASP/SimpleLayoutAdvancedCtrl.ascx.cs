@@ -415,7 +415,7 @@ namespace ASP {
             @__ctrl.ID = "DesignSplitter";
             
             // Placement is set before any pane is attached.
-            @__ctrl.Placement = WebReports.UI.Controls.SplitterPlacement.Top;
+            @__ctrl.Placement = WebReports.UI.Controls.SplitterPlacement.Horizontal;
             
             WebReports.UI.Controls.SplitterPane @__ctrl1 = __BuildControl__control2();
 

@@ -15,7 +15,7 @@ namespace WebReports.UI.Controls
         protected HtmlGenericControl ReportFiltersAnd;
         protected EditCtrl BetweenEditCtrl;
         protected HtmlGenericControl OneOfEditCtrlDiv;
-        protected HtmlGenericControl OneofLB;
+        protected System.Web.UI.WebControls.ListBox OneofLB;
         protected HtmlImage ReportFiltersOneOfAddBtn;
         #endregion
 
