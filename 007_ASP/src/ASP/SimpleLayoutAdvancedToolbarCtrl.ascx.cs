@@ -13,6 +13,11 @@ namespace ASP
     public class simplelayoutadvancedtoolbarctrl_ascx : global::WebReports.UI.Controls.SimpleLayoutAdvancedToolbarCtrl
     {
         private static bool @__initialized;
+
+        protected global::ASP.colorchooserctrl_ascx ForegroundColorCtrl;
+        protected global::ASP.colorchooserctrl_ascx BackgroundColorCtrl;
+        protected global::System.Web.UI.HtmlControls.HtmlImage AlignTopBtn, AlignMiddleBtn, AlignBottomBtn, AlignLeftBtn, AlignCenterBtn, AlignRightBtn, AlignJustifyBtn;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl LayoutToolBar;
         
         /// <summary>
         ///Initializes a new instance of the simplelayoutadvancedtoolbarctrl_ascx class.
@@ -796,6 +801,17 @@ namespace ASP
             // The argument is this same instance. The tree builder attaches children to it through
             // IParserAccessor, which adds them the same way parsed markup is added.
             this.__BuildControlTree(this);
+            // the alignment menus the code-behind fills, which this compiled version lacks
+            wrSimpleAlignHorizMenuId = AddMenu("wrSimpleAlignHorizMenuId");
+            wrSimpleAlignVerticalMenuId = AddMenu("wrSimpleAlignVerticalMenuId");
+        }
+
+        private global::WebReports.UI.Controls.PopupMenuCtrl AddMenu(string id) {
+            var menu = new global::ASP.popupmenuctrl_ascx();
+            menu.InitializeAsUserControl(this.Page);
+            menu.ID = id;
+            ((global::System.Web.UI.IParserAccessor)this.MainDiv).AddParsedSubObject(menu);
+            return menu;
         }
     }
     

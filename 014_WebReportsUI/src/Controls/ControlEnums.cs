@@ -34,7 +34,8 @@ namespace WebReports.UI.Controls
         Small,
         Medium,
         Large,
-        Time
+        Time,
+        TextOnly
     }
 
     public enum DropDownItemTemplate

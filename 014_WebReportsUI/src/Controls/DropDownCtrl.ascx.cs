@@ -31,6 +31,12 @@ namespace WebReports.UI.Controls
 		private DropDownCtrlFormat               format = DropDownCtrlFormat.Medium;
 
 		private string cssClass;
+		private bool noTabIndex;
+
+		public bool NoTabIndex
+		{
+			set { noTabIndex = value; }
+		}
 		private string toolTip;
 
 		protected void Page_Load(object sender, System.EventArgs e)
@@ -47,6 +53,12 @@ namespace WebReports.UI.Controls
 					FontSize = new System.Web.UI.WebControls.Unit("8pt");
 					DropDownImage.Src = "Images/DropDownArrow2.png";
 					DropDownContainer.Attributes["class"] = "wrDDContainer wrDDContainerSmallFormat";
+					break;
+				case DropDownCtrlFormat.TextOnly:
+					// entries are plain text: the medium look, marked for the client's styles
+					FontSize = new System.Web.UI.WebControls.Unit("10pt");
+					DropDownImage.Src = "Images/DropDownArrow2.png";
+					DropDownContainer.Attributes["class"] = "wrDDContainer wrDDContainerTextOnlyFormat";
 					break;
 				case DropDownCtrlFormat.Medium:
 					FontSize = new System.Web.UI.WebControls.Unit("10pt");
@@ -69,6 +81,11 @@ namespace WebReports.UI.Controls
 					DropDownContainer.Attributes["class"] = "wrDDContainer wrDDContainerLargeFormat";
 					DropDownInputContainer.Attributes["class"] = "wrDDInputContainerLargeFormat";
 					break;
+			}
+
+			if (noTabIndex)
+			{
+				DropDownInput.Attributes["tabIndex"] = "-1";
 			}
 
 			if (InputEnabled)

@@ -87,10 +87,6 @@ namespace WebReports.UI.Controls {
                 LayoutTBThemeSection.Visible = false;
             }
 
-            //create ui for the color chooser
-            ForegroundColorBtn.PageInfo = pageInfo;
-            // The color choosers receive page info even when their section is hidden.
-            BackgroundColorBtn.PageInfo = pageInfo;
         }
 
         /// <summary>

@@ -10,35 +10,35 @@ namespace WebReports.UI.Controls {
 
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl LayoutTBControlSection;
 
-        protected global::System.Web.UI.HtmlControls.HtmlGenericControl UndoBtn;
+        protected global::System.Web.UI.HtmlControls.HtmlImage UndoBtn;
 
-        protected global::System.Web.UI.HtmlControls.HtmlGenericControl RedoBtn;
+        protected global::System.Web.UI.HtmlControls.HtmlImage RedoBtn;
 
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl LayoutTBOptionsSection;
 
-        protected global::System.Web.UI.HtmlControls.HtmlGenericControl SimpleLayoutTBOptionsBtn;
+        protected global::System.Web.UI.HtmlControls.HtmlImage SimpleLayoutTBOptionsBtn;
 
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl LayoutTBStyleSection;
 
-        protected global::WebReports.UI.Controls.FontDropDownCtrl FontNameList;
+        protected global::WebReports.UI.Controls.DropDownCtrl FontNameList;
 
         protected global::WebReports.UI.Controls.NumericEditCtrl FontSize;
 
-        protected global::System.Web.UI.HtmlControls.HtmlGenericControl BoldBtn;
+        protected global::System.Web.UI.HtmlControls.HtmlImage BoldBtn;
 
-        protected global::System.Web.UI.HtmlControls.HtmlGenericControl ItalicBtn;
+        protected global::System.Web.UI.HtmlControls.HtmlImage ItalicBtn;
 
-        protected global::System.Web.UI.HtmlControls.HtmlGenericControl UnderlineBtn;
+        protected global::System.Web.UI.HtmlControls.HtmlImage UnderlineBtn;
 
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl LayoutTBColorSection;
 
-        protected global::WebReports.UI.Controls.ModernColorChooser ForegroundColorBtn;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl ForegroundColorBtn;
 
-        protected global::WebReports.UI.Controls.ModernColorChooser BackgroundColorBtn;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl BackgroundColorBtn;
 
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl LayoutTBFormatSection;
 
-        protected global::System.Web.UI.HtmlControls.HtmlGenericControl FormatCellsBtn;
+        protected global::System.Web.UI.HtmlControls.HtmlImage FormatCellsBtn;
 
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl LayoutTBAlignSection;
 
