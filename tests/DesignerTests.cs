@@ -137,6 +137,11 @@ public class DesignerTests
             string xml = File.ReadAllText(file);
             Assert.Contains("customers.region", xml);
 
+            // the wizard draws the express designer; the stored report reopens showing its field, filter and sort
+            Assert.Contains("SimpleDesignCtrl", (string)site.Call("Controls.NewReportCtrl.LoadCallback", "express", "Sales", false)["value"]["Html"]);
+            string design = site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\North", false, null, false).ToString();
+            Assert.Contains("customers.name", design);
+            Assert.Contains("customers.region", design);
             // opened again through the designers' load (a report the store lacks is a message, not a fault)
             Assert.Contains("ReportNotFoundMsg", Error(() => site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Missing", false, null, false)));
 

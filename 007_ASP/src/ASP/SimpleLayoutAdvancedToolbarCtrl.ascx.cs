@@ -804,6 +804,8 @@ namespace ASP
             // the alignment menus the code-behind fills, which this compiled version lacks
             wrSimpleAlignHorizMenuId = AddMenu("wrSimpleAlignHorizMenuId");
             wrSimpleAlignVerticalMenuId = AddMenu("wrSimpleAlignVerticalMenuId");
+            // the color section, unnamed here, is the one the code-behind hides with the style sections
+            LayoutTBColorSection = (global::System.Web.UI.HtmlControls.HtmlGenericControl)ForegroundColorBtn.Parent;
         }
 
         private global::WebReports.UI.Controls.PopupMenuCtrl AddMenu(string id) {

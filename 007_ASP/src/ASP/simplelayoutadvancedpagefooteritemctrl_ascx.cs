@@ -298,7 +298,7 @@ namespace ASP
             @__ctrl.CssClass = "wrStandardLayoutUploadCtrl";
             // The upload type tells the shared upload control which purpose the file is for;
             // another value would store it as another kind of image.
-            @__ctrl.UploadType = global::WebReports.UI.Controls.FileUploadCtrl.FileUploadType.PageFooterImage;
+            @__ctrl.UploadType = global::WebReports.UI.Controls.FileUploadCtrl.FileUploadType.Image;
             return @__ctrl;
         }
         

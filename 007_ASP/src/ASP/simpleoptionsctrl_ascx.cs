@@ -814,6 +814,14 @@ namespace ASP
 		{
 			base.FrameworkInitialize();
 			__BuildControlTree(this);
+			// the report tree shortcut the code-behind fills, which this compiled version lacks: beside the export type
+			ReportTreeShortcutLbl = new HtmlGenericControl("label") { ID = "ReportTreeShortcutLbl" };
+			ReportTreeShortcutLbl.Attributes["class"] = "wrLabel1";
+			ReportTreeShortcutDD = new HtmlSelect { ID = "ReportTreeShortcutDD" };
+			var shortcut = new HtmlGenericControl("div");
+			shortcut.Controls.Add(ReportTreeShortcutLbl);
+			shortcut.Controls.Add(ReportTreeShortcutDD);
+			ExportTypeDD.Parent.Controls.Add(shortcut);
 		}
 
 		#endregion
