@@ -38,7 +38,8 @@ namespace ASP
         }
     }
 
-    /// <summary>The categories control: label, add buttons, category tree and grid.</summary>
+    /// <summary>The categories control after its markup (ReportCategoriesCtrl.ascx): label, tree with its add and info buttons, grid;
+    /// the custom SQL button its code-behind hides is added beside the add button.</summary>
     public class reportcategoriesctrl_ascx : WebReports.UI.Controls.ReportCategoriesCtrl
     {
         public reportcategoriesctrl_ascx() { AppRelativeVirtualPath = "~/ReportCategoriesCtrl.ascx"; }
@@ -47,19 +48,22 @@ namespace ASP
         {
             base.FrameworkInitialize();
             EnableViewState = false;
-            SelectCategoriesLbl = new HtmlGenericControl("div") { ID = "SelectCategoriesLbl" };
+            SelectCategoriesLbl = new HtmlGenericControl("div") { ID = "SelectCategoriesLbl", InnerText = "Select data categories to include on report" };
+            SelectCategoriesLbl.Attributes["class"] = "wrLabel1 wrFullWidth";
             var tree = new reportcategoriestreectrl_ascx();
             CategoriesTreeCtrl = tree;
             tree.InitializeAsUserControl(Page);
             tree.ID = "CategoriesTreeCtrl";
             AddBtn = SimpleTab.Button(Page, "AddBtn", "Add2.png");
             AddSQLBtn = SimpleTab.Button(Page, "AddSQLBtn", "AddSQL.png");
-            CategoryInfoBtn = new HtmlImage { ID = "CategoryInfoBtn" };
+            AddBtn.CssClass = "wrDialogAddButton";
+            CategoryInfoBtn = new HtmlImage { ID = "CategoryInfoBtn", Src = "Images/Information.png", Alt = "" };
+            CategoryInfoBtn.Attributes["class"] = "wrCategoryInfoBtn";
             var grid = new reportcategoriesgridctrl_ascx();
             CategoriesGridCtrl = grid;
             grid.InitializeAsUserControl(Page);
             grid.ID = "CategoriesGridCtrl";
-            MainDiv = SimpleTab.Div(this, "MainDiv", "wrReportCategories", SelectCategoriesLbl, tree, AddBtn, AddSQLBtn, CategoryInfoBtn, grid);
+            MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogSplitter", SelectCategoriesLbl, tree, AddBtn, AddSQLBtn, CategoryInfoBtn, grid);
         }
     }
 
