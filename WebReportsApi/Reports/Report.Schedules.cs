@@ -43,7 +43,7 @@ namespace WebReports.Api.Reports
     public partial class ReportObjectFactory
     {
         /// <summary>Builds a report object from its stored XML (or the client's copy), names it and, with makeActive, makes it the active one.</summary>
-        public ReportObject LoadFromXml(string xml, wrReportType? reportType, string name, bool makeActive, bool isDesign)
+        public ReportObject LoadFromXml(string xml, wrReportType? reportType, string name, bool makeActive = true, bool isDesign = false)
         {
             var report = ReportObject.FromClientSideData(pageInfo, xml);
             report.Name = name;
@@ -64,7 +64,7 @@ namespace WebReports.Api.Reports
         /// (field, operator code such as "gte", values joined by "|~|", display text, and-flag, group-with-next, group
         /// start and end counts).
         /// </summary>
-        public void SetFilters(string filterGridInfo, bool clear, bool isDesign)
+        public void SetFilters(string filterGridInfo, bool clear = true, bool isDesign = false)
         {
             if (clear) Clear();
             if (string.IsNullOrWhiteSpace(filterGridInfo)) return;

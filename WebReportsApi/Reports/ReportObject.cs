@@ -31,6 +31,7 @@ namespace WebReports.Api.Reports
         public wrExportType ExecExportType
         {
             get { return ExportType == wrExportType.Default || ExportType == wrExportType.None ? wrExportType.Html : ExportType; }
+            set { ExportType = value; }
         }
 
         /// <summary>The report name without its folder path.</summary>

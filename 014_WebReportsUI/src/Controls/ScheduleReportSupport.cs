@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NodaTime;
+using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.ExpressView;
 using WebReports.Api.Scheduler;
