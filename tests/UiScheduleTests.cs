@@ -24,6 +24,7 @@ namespace WebReports.Tests
         private readonly SiteHost site;
         private readonly CookieContainer cookies = new CookieContainer();
         private readonly string sessionNum;
+        private readonly Stubs.SmtpServer smtp;
 
         public UiScheduleTests()
         {
@@ -33,7 +34,9 @@ namespace WebReports.Tests
             l.Stop();
             host = "127.0.0.1:" + port;
             Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "eWebReportsScheduler.xml"), $"<eWebReportScheduler><host>127.0.0.1</host><port>{port}</port><poll_seconds>1</poll_seconds></eWebReportScheduler>");
+            smtp = new Stubs.SmtpServer(0, Path.Combine(dir, "mail"));
+            smtp.Start();
+            File.WriteAllText(Path.Combine(dir, "eWebReportsScheduler.xml"), $"<eWebReportScheduler><host>127.0.0.1</host><port>{port}</port><poll_seconds>1</poll_seconds><smtp_server>127.0.0.1</smtp_server><smtp_port>{smtp.Port}</smtp_port></eWebReportScheduler>");
             scheduler = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(SiteHost.Repo, "001_eWebReportsScheduler/bin/Debug/eWebReportsScheduler.exe") + "\" -forcenotservice")
                 { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true });
             scheduler.OutputDataReceived += (s, e) => { };
@@ -42,9 +45,13 @@ namespace WebReports.Tests
                 try { new TcpClient("127.0.0.1", port).Close(); break; } catch (SocketException) when (i < 100) { }
             site = new SiteHost("sites/WebReportsUI", root =>
             {
+                Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
+                File.WriteAllText(Path.Combine(root, "Reports/Sales/Customers.wr"), "<Report Name=\"Sales/Customers\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Customers.name\" /></Row></Rows></Report>");
+                string ws = File.ReadAllText(Path.Combine(SiteHost.Repo, "sites/WebServiceApi/Config/WebReports.xml"));
                 string fn = Path.Combine(root, "Config/WebReports.xml");
+                File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", ws.Substring(ws.IndexOf("<DataSources>"))));
                 File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReportsManager>true</IsShowScheduleReportsManager>" +
-                    "<ScheduleManagerViewLevel>ControlPanel</ScheduleManagerViewLevel><SynchronousRemotingHost>" + host + "</SynchronousRemotingHost></General>"));
+                    "<ScheduleManagerViewLevel>ControlPanel</ScheduleManagerViewLevel><SynchronousRemotingHost>" + host + "</SynchronousRemotingHost><ScheduleRemotingHost>" + host + "</ScheduleRemotingHost></General>"));
             });
             sessionNum = Regex.Match(Send("Admin.aspx", null), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
         }
@@ -54,6 +61,7 @@ namespace WebReports.Tests
             site.Dispose();
             scheduler.Kill();
             scheduler.WaitForExit();
+            smtp.Stop();
             Directory.Delete(dir, true);
         }
 
@@ -80,9 +88,9 @@ namespace WebReports.Tests
         /// <summary>An AJAX call as the client posts it, with the session's settings last.</summary>
         private JObject Call(string classAndMethod, params object[] args)
         {
-            var list = new JArray(args.Select(a => new JObject { ["value"] = JToken.FromObject(a) }));
+            var list = new JArray(args.Select(a => new JObject { ["value"] = a == null ? JValue.CreateNull() : JToken.FromObject(a) }));
             list.Add(new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = sessionNum, ["Language"] = "en-us" }.ToString() });
-            return JObject.Parse(Send("Controls." + classAndMethod + ".ajax", new JObject { ["args"] = list }.ToString()));
+            return JObject.Parse(Send((classAndMethod.StartsWith("Callbacks.") ? "" : "Controls.") + classAndMethod + ".ajax", new JObject { ["args"] = list }.ToString()));
         }
 
         /// <summary>A job as the web side's scheduler posts it to the synchronous host.</summary>
@@ -121,6 +129,17 @@ namespace WebReports.Tests
             Assert.DoesNotContain(daily, (string)Call("ScheduleReportManagerCtrl.DeleteCallback", daily, 0, true)["value"]["gridHtml"]);
 
             Assert.Contains("ScheduleEmailNowToInput", (string)Call("ScheduleEmailNowCtrl.LoadCallback")["value"]["Html"]);
+        }
+    
+        [Fact]
+        public void EmailNowSchedulesAnImmediateRunThatIsMailed()
+        {
+            Assert.NotEqual(true, (bool?)Call("Callbacks.Execute.ScheduleImmediate", "Sales/Customers", "csv", "", null, "boss@example.com", null)["isError"]);
+            string mail = Path.Combine(dir, "mail");
+            for (int i = 0; i < 100 && (!Directory.Exists(mail) || Directory.GetFiles(mail).Length == 0); i++) Thread.Sleep(200);
+            Assert.Contains("boss@example.com", File.ReadAllText(Directory.GetFiles(mail).Single()));
+            // a report that isn't stored is refused with a message
+            Assert.True((bool)Call("Callbacks.Execute.ScheduleImmediate", "Sales/Missing", "csv", "", null, "boss@example.com", null)["isMessage"]);
         }
     }
 }

@@ -41,6 +41,7 @@ namespace WebReports.Api.Execute
             : this(pageInfo, report, exportType, false)
         {
             this.parameters = parameters;
+            report.ExecFilters = report.Filters;
         }
 
         /// <param name="filters">Filters with the values to run with, in place of the report's.</param>

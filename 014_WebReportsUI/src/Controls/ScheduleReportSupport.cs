@@ -68,6 +68,7 @@ namespace WebReports.UI.Controls
             scheduleInfo.OncePattern = ReportScheduleInfo.OncePatternType.Immediate;
             scheduleInfo.ScheduleName = "Immediate";
             scheduleInfo.EmailToList.Add(emailAddress);
+            scheduleInfo.IsResultsOptionEmail = true;
             var defaultScheduleData = pageInfo.SetupData;
             // Parameter placeholders in the default subject and body are filled in now, at
             // scheduling time.
