@@ -203,6 +203,19 @@ public class AdminTests : IClassFixture<AdminSite>
     }
 
     [Fact]
+    public void RoleFoldersTreeLoadsAndFoldersSave()
+    {
+        object role = new { ClientName = "Readers", MainParcel = new { Name = "Readers", AllFolders = false, AllObjects = true }, FolderStr = "Sales|^|true|~|Archive|^|false" };
+        site.Call("Controls.AdminRoleMasterCtrl.OkCallback", AdminSite.Obj("Callbacks.Data.AdminRoleWrapperOkParcel", role));
+        Assert.Contains("<Folder Name=\"Sales\" ReadOnly=\"true\"", site.Config);
+        Directory.CreateDirectory(Path.Combine(site.Host.Root, "Reports", "Archive"));
+        Assert.Contains("<span>Archive</span>", (string)site.Call("Controls.AdminRoleFoldersFoldersCtrl.LoadCallback", "Readers")["value"]["Html"]);
+        Assert.Contains(">Archive</div>", (string)site.Call("Controls.AdminRoleFoldersCtrl.LoadCallback", "Readers")["value"]["Html"]);
+        Assert.True((bool)site.Call("Controls.AdminRoleFoldersFoldersCtrl.LoadCallback", "NoSuchRole")["isMessage"]); // an unsaved role
+        site.Call("Controls.AdminRoleMasterCtrl.DeleteCallback", "Readers");
+    }
+
+    [Fact]
     public void FieldPanelItemsSaveLoadAndDelete()
     {
         object text = new { Id = "Note", Type = "Text", Value = "Figures in EUR", OrigId = "" };
