@@ -16,33 +16,18 @@ namespace WebReports.Tests
     public sealed class ScheduleWebTests : IDisposable
     {
         private readonly WebServiceSite site;
-        private readonly Process scheduler;
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "schedweb" + Guid.NewGuid().ToString("N"));
+        private readonly SchedulerProcess scheduler = new SchedulerProcess();
         private readonly string host;
 
         public ScheduleWebTests(WebServiceSite site)
         {
             this.site = site;
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            host = "127.0.0.1:" + port;
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "eWebReportsScheduler.xml"), $"<eWebReportScheduler><host>127.0.0.1</host><port>{port}</port><poll_seconds>1</poll_seconds></eWebReportScheduler>");
-            string exe = Path.Combine(SiteHost.Repo, "001_eWebReportsScheduler/bin/Debug/eWebReportsScheduler.exe");
-            scheduler = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" -forcenotservice") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true });
-            scheduler.OutputDataReceived += (s, e) => { };
-            scheduler.BeginOutputReadLine();
-            for (int i = 0; ; i++, Thread.Sleep(200))
-                try { new TcpClient("127.0.0.1", port).Close(); break; } catch (SocketException) when (i < 100) { }
+            host = "127.0.0.1:" + scheduler.Port;
         }
 
         public void Dispose()
         {
-            scheduler.Kill();
-            scheduler.WaitForExit();
-            Directory.Delete(dir, true);
+            scheduler.Dispose();
         }
 
         /// <summary>A REST session whose scheduler is the one started here.</summary>
@@ -60,7 +45,7 @@ namespace WebReports.Tests
             return v;
         }
 
-        private string Output() { return File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "output"), "*.csv").Single()); }
+        private string Output() { return File.ReadAllText(Directory.GetFiles(Path.Combine(scheduler.Dir, "output"), "*.csv").Single()); }
 
         private static object Weekly(string days) => new
         {
