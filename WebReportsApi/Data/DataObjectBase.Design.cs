@@ -38,6 +38,7 @@ namespace WebReports.Api.Data
             if (!string.IsNullOrEmpty(value))
                 report.Filters.Add(new Filter(pageInfo, dataType) { FilterText = field, Operator = direction == DropDownValueSearchDirection.Descending ? wrFilterOperator.LessThanOrEqualTo : wrFilterOperator.GreaterThanOrEqualTo, Value = value });
             var q = ReportQuery.Build(pageInfo, report, pageInfo.SetupData.Parameters);
+            if (IsSqlGenerationOnly) throw new WrAllSqlStatementsGeneratedException(new[] { q.Sql });
             var table = new DataTable();
             table.Columns.Add(field);
             foreach (var row in q.Run(null, 0, 100).Select(r => r[0]).Distinct())

@@ -73,7 +73,7 @@ namespace WebReports.Api.Execute
             while (joined.Count < entities.Count)
             {
                 var found = false;
-                foreach (var join in setup.Joins)
+                foreach (var join in report.Joins.Concat(setup.Joins))
                 {
                     var from = entities.Find(e => Eq(e.Name, join.EntityFromName));
                     var to = entities.Find(e => Eq(e.Name, join.EntityToName));

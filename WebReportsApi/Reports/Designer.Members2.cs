@@ -224,6 +224,7 @@ namespace WebReports.Api.Reports
                 var e = pageInfo.SetupData.Entities.GetEntity(name);
                 if (e != null && Entities.GetEntity(e.Name) == null) Entities.Add(e.Clone());
             }
+            CreateReportJoins();
         }
     }
 
@@ -279,7 +280,7 @@ namespace WebReports.Api.Common
 {
     using WebReports.Api.Reports;
 
-    public enum FunctionMode { Design = 0, UserFriendly = 1, Normal = 2, RunReport = 3, Javascript = 4, View = 5 }
+    public enum FunctionMode { Design = 0, UserFriendly = 1, Normal = 2, RunReport = 3, Javascript = 4, View = 5, Execute = RunReport }
 
     public partial class PageInfo
     {

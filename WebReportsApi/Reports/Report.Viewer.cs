@@ -184,7 +184,7 @@ namespace WebReports.Api.Reports
         }
     }
 
-    public static partial class ReportJoinCollection
+    public partial class ReportJoinCollection
     {
         /// <summary>The setup's joins as a graph of data object ids (both ways).</summary>
         public static Dictionary<string, List<string>> GenerateEntityJoinGraph(PageInfo pageInfo, IEnumerable<Entity> entities, bool directed)

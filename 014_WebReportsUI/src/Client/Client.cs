@@ -813,7 +813,7 @@ namespace WebReports.UI.Client
 			    }
             }
 
-			int dataType = isFormula ? 0 : (pageInfo.Report.Entities.EntityColumns.GetColumn(text, null)).FormatDataType;
+			int dataType = isFormula ? 0 : (pageInfo.Report.Entities.EntityColumns.GetColumn(text, true)).FormatDataType;
 
 			
 			Filter filter = new Filter(pageInfo, dataType);

@@ -349,7 +349,7 @@ namespace WebReports.UI.Controls
             //Validate any guid filters to ensure proper filter parameter values.
             foreach (Filter filter in filters)
             {
-                if (filter.DataType == wrDataType.Guid)
+                if (filter.DataType == (int)wrDataType.Guid)
                 {
                     foreach (DataValue dataVal in filter.DataValues)
                     {
