@@ -162,7 +162,7 @@ namespace WebReports.Api.Common
         public string BorderRightColor { get; set; } = "";
 
         /// <summary>The cell's look as a css style.</summary>
-        internal string Style()
+        internal string CssText()
         {
             var s = new StringBuilder();
             Action<string, string> add = (k, v) => { if (!string.IsNullOrEmpty(v)) s.Append(k).Append(':').Append(v).Append(';'); };
@@ -181,6 +181,7 @@ namespace WebReports.Api.Common
             add("border-bottom", BorderBottomWidth > 0 ? BorderBottomWidth + "px solid " + BorderBottomColor : null);
             add("border-left", BorderLeftWidth > 0 ? BorderLeftWidth + "px solid " + BorderLeftColor : null);
             add("border-right", BorderRightWidth > 0 ? BorderRightWidth + "px solid " + BorderRightColor : null);
+            foreach (var kv in Style) add(kv.Key, kv.Value);
             return s.ToString();
         }
 
@@ -378,12 +379,16 @@ namespace WebReports.Api.Common
         {
             var html = new StringBuilder();
             html.AppendFormat("<table id=\"{0}\" class=\"{1}\">", id, CssClass);
+            if (Columns.Any(c => c.ColumnType != HtmTableColumnType.Normal))
+                foreach (HtmTableColumn column in Columns)
+                    html.AppendFormat("<col style=\"width:{0}px\"{1}{2}>", column.Width.Value, column.Label == null ? "" : " data-label=\"" + column.Label + "\"", HtmElement.Attrs(column.Attributes));
             if (hasHeader)
             {
                 html.AppendFormat("<tr{0}>", HtmElement.Attrs(HeaderRow.Attributes));
                 foreach (HtmTableColumn column in Columns)
-                    html.AppendFormat("<th data-langid=\"{0}\" data-key=\"{1}\" data-template=\"{2}\" data-width=\"{3}\"></th>",
-                        column.Id, column.Key, column.Template.TemplateType, column.Width.Value);
+                    html.AppendFormat("<th data-langid=\"{0}\" data-key=\"{1}\" data-template=\"{2}\" data-width=\"{3}\"{4}>{5}</th>",
+                        column.Id, column.Key, column.Template.TemplateType, column.Width.Value,
+                        column.HeaderCssClass == null ? "" : " class=\"" + column.HeaderCssClass + "\"", column.Label);
                 html.Append("</tr>");
             }
             foreach (HtmTableRow row in Rows)
@@ -391,8 +396,8 @@ namespace WebReports.Api.Common
                 html.AppendFormat("<tr{0}>", HtmElement.Attrs(row.Attributes));
                 foreach (HtmTableCell cell in row.Cells)
                 {
-                    string style = cell.Style();
-                    html.AppendFormat("<td data-key=\"{0}\"{1}{2}{3}{4}>{5}</td>", cell.Column == null ? "" : cell.Column.Key,
+                    string style = cell.CssText(), tag = cell.IsHeader ? "th" : "td";
+                    html.AppendFormat("<" + tag + " data-key=\"{0}\"{1}{2}{3}{4}>{5}</" + tag + ">", cell.Column == null ? "" : cell.Column.Key,
                         cell.RowSpan > 1 ? " rowspan=\"" + cell.RowSpan + "\"" : "", cell.ColSpan > 1 ? " colspan=\"" + cell.ColSpan + "\"" : "",
                         style == "" ? "" : " style=\"" + style + "\"", HtmElement.Attrs(cell.Attributes), RenderCell(cell));
                 }

@@ -206,7 +206,8 @@ namespace WebReports.Api.Reports
     /// <summary>A cell's conditional format: when the formula holds, the action (a font change: a css class) applies.</summary>
     public partial class CellConditional
     {
-        public enum ActionType { FontChange = 0, SizeChange, BoldChange, ItalicChange, UnderlineChange, WrapTextChange, VerticalAlignChange, HorizontalAlignChange, ForegroundChange, BackgroundChange }
+        public enum ActionType { FontChange = 0, SizeChange, BoldChange, ItalicChange, UnderlineChange, WrapTextChange, VerticalAlignChange, HorizontalAlignChange, ForegroundChange, BackgroundChange,
+            ForeColor, BackColor, FontFamily, FontSize, Bold, Italic, Underline, HorizontalAlign, VerticalAlign, SuppressRow, SuppressSection, PageBreak }
 
         public CellConditional(PageInfo pageInfo, string formula, ActionType action, string value)
         {

@@ -23,7 +23,7 @@ namespace WebReports.Api.Reports
         public string Message { get; private set; }
     }
 
-    public enum CellType { Text, Data, Formula }
+    public enum CellType { Text, Data, Formula, Snapshot, MidlineRule }
 
     /// <summary>
     /// A layout cell. Data cells hold a field ("Entity.Column"); in a group or report footer with SumFlag they

@@ -71,15 +71,10 @@ namespace WebReports.UI.Controls
 
         private HtmlGenericControl CreateOptionGroup(string labelId)
         {
-            return
-                new HtmlGenericControl("optgroup") 
-                { 
-                    Attributes = 
-                    {
-                        {"label", PageInfo.LanguageDict.GetInfo(labelId, false).Html},
-                        {"class", "wrSelectOptionGroup wrInputText"}
-                    }
-                };
+            HtmlGenericControl optionGroup = new HtmlGenericControl("optgroup");
+            optionGroup.Attributes.Add("label", PageInfo.LanguageDict.GetInfo(labelId, false).Html);
+            optionGroup.Attributes.Add("class", "wrSelectOptionGroup wrInputText");
+            return optionGroup;
         }
 
         private HtmlGenericControl CreateOption(string text, string value = null)

@@ -1,7 +1,7 @@
 using System;
 using System.Web.UI.HtmlControls;
 using WebReports.Ajax;
-using WebReports.Api.Reports.CellConditional;
+using static WebReports.Api.Reports.CellConditional;
 using WebReports.Api.Common;
 using static WebReports.UI.Callbacks.Design;
 

@@ -2,7 +2,6 @@ using System;
 using System.Web.UI.HtmlControls;
 using WebReports.Ajax;
 using WebReports.Api.Common;
-using WebReports.Api.Reports.Documents;
 
 namespace WebReports.UI.Controls
 {

@@ -12,7 +12,7 @@ using System.Drawing;
 
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Formatting;
+using WebReports.Api.Reports;
 
 namespace WebReports.UI.Controls
 {

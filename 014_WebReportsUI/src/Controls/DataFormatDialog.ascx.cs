@@ -1,6 +1,5 @@
 using System;
 using System.Web.UI;
-using AjaxMethod = WebReports.Ajax.AjaxMethodAttribute;
 using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.UI.Callbacks;

@@ -6,18 +6,12 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using WebReports.Api.Activity;
 using WebReports.Api.Charts;
 using WebReports.Api.Common;
-using WebReports.Api.Crosstabs;
 using WebReports.Api.Data;
 using WebReports.Api.Reports;
-using WebReports.Api.Sql;
-using WebReports.Api.Util;
 using WebReports.Api.Widgets;
 using WebReports.UI.Client;
-using WebReports.UI.Reports;
-using WebReports.UI.Util;
 
 namespace WebReports.UI.Controls
 {

@@ -1,7 +1,6 @@
 using System;
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Reports.Common;
 using WebReports.Ajax;
 
 namespace WebReports.UI.Controls

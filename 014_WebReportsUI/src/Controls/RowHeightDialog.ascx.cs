@@ -3,7 +3,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using WebReports.Ajax;
 using WebReports.Api.Common;
-using WebReports.Api.Reports.Documents;
 
 namespace WebReports.UI.Controls
 {
