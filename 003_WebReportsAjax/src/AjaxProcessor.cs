@@ -185,7 +185,9 @@ namespace WebReports.Ajax
           {
             try
             {
-              methodArgs[j] = Convert.ChangeType(ajaxRequest.args[i].value, methodParms[j].ParameterType);
+              // a JSON array comes as an ArrayList here (Mono's serializer): handed on as the parameter's array type
+              var list = ajaxRequest.args[i].value as System.Collections.ArrayList;
+              methodArgs[j] = list != null && methodParms[j].ParameterType.IsArray ? list.ToArray(methodParms[j].ParameterType.GetElementType()) : Convert.ChangeType(ajaxRequest.args[i].value, methodParms[j].ParameterType);
             }
             catch (Exception ex)
             {

@@ -9,6 +9,16 @@ namespace WebReports.Api.Common
     /// <summary>What a column's cells are: report cells, labels (a section's name) or the row numbers.</summary>
     public enum HtmTableColumnType { Normal, LabelColumn, RowNumberColumn }
 
+    /// <summary>An element's attributes by name; one not given reads as null (as the designer's code reads them).</summary>
+    public partial class HtmAttributeCollection : Dictionary<string, string>
+    {
+        public new string this[string name]
+        {
+            get { string v; return TryGetValue(name, out v) ? v : null; }
+            set { base[name] = value; }
+        }
+    }
+
     public partial class HtmTableColumn
     {
         public HtmTableColumnType ColumnType { get; set; }

@@ -63,7 +63,7 @@ namespace WebReports.Api.Common
     /// <summary>Attributes of a table element, read as text, numbers or flags.</summary>
     public abstract partial class HtmElement
     {
-        public Dictionary<string, string> Attributes { get; } = new Dictionary<string, string>();
+        public HtmAttributeCollection Attributes { get; } = new HtmAttributeCollection();
 
         public string GetAttributeValue(string name, string defaultValue)
         {

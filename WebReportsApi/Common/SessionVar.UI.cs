@@ -18,6 +18,8 @@ namespace WebReports.Api.Common
             PageInfo pageInfo = context?.Session != null && sessionNum != null ? context.Session[sessionNum] as PageInfo : null;
             if (pageInfo == null && !allowSessionEnd)
                 throw new Exception("Session expired or not found: " + sessionNum);
+            if (pageInfo != null)
+                PageInfo.Active = pageInfo;   // the running request's
             return pageInfo;
         }
 

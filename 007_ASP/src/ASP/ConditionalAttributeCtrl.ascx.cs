@@ -3,7 +3,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using WebReports.Common.Classes;
 using WebReports.UI.Controls;
 
 namespace ASP {

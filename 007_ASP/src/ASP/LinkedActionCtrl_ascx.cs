@@ -4,14 +4,9 @@ namespace ASP {
     using System.Web.UI;
     using System.Web.UI.WebControls;
     using System.Web.UI.HtmlControls;
-    using WebReports.Core;
-    using WebReports.Api.Collections;
     using WebReports.UI;
     using WebReports.UI.Controls;
     using WebReports.Api;
-    using WebReports.Api.Ef.Entities;
-    using WebReports.Api.Ef.Contexts;
-    using WebReports.UI.GridCells;
     
     
     /// <summary>
@@ -75,7 +70,7 @@ namespace ASP {
             __ctrl = new System.Web.UI.HtmlControls.HtmlGenericControl("div");
             this.MainDiv = __ctrl;
             __ctrl.ID = "MainDiv";
-            __ctrl.SetAttribute("class", "wrDialogMainDiv");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrDialogMainDiv");
             System.Web.UI.IParserAccessor __parser = ((System.Web.UI.IParserAccessor)(__ctrl));
             __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n\t<div class=\"wrFullWidth wrDialogTreeContainer\">\r\n\t\t"));
             global::System.Web.UI.UserControl __ctrl1;

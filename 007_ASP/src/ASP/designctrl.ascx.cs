@@ -227,8 +227,8 @@ namespace ASP {
             this.DesignToolSplitter = @__ctrl;
             @__ctrl.InitializeAsUserControl(this.Page);
             @__ctrl.ID = "DesignToolSplitter";
-            @__ctrl.Placement = global::WebReports.UI.Controls.SplitterPlacement.Left;
-            @__ctrl.Collapse = global::WebReports.UI.Controls.SplitterCollapse.Left;
+            @__ctrl.Placement = global::WebReports.UI.Controls.SplitterPlacement.Vertical;
+            @__ctrl.Collapse = global::WebReports.UI.Controls.SplitterCollapse.First;
             
             #line 10 "DesignCtrl.ascx"
             global::WebReports.UI.Controls.SplitterPane @__ctrl1 = this.@__BuildControl__control3();
@@ -439,6 +439,23 @@ namespace ASP {
             // menus, panes and grid exist before the Init phase reaches them.
             base.FrameworkInitialize();
             this.@__BuildControlTree(this);
+            // the alignment menus the code-behind fills, which this compiled version lacks
+            this.wrAlignHorizMenuId = AddMenu("wrAlignHorizMenuId");
+            this.wrAlignVerticalMenuId = AddMenu("wrAlignVerticalMenuId");
+        }
+
+        // the data fields this compiled version shows beside the grid, which the code-behind does not set up
+        public override void Initialize(global::WebReports.Api.Common.PageInfo pageInfo) {
+            base.Initialize(pageInfo);
+            this.DataFieldsCtrl.PageInfo = pageInfo;
+        }
+
+        private global::WebReports.UI.Controls.PopupMenuCtrl AddMenu(string id) {
+            var menu = new global::ASP.popupmenuctrl_ascx();
+            menu.InitializeAsUserControl(this.Page);
+            menu.ID = id;
+            this.Controls.Add(menu);
+            return menu;
         }
     }
 }

@@ -193,7 +193,8 @@ namespace WebReports.UI.Callbacks
       report.Cells.SetCellTypes();
 
 
-      //Save report rows from Report Design Grid
+      //Save report rows from Report Design Grid (the rows hold the cells: they go back in their places after)
+      List<Cell> cells = report.Cells.ToList();
       report.Rows.Clear();
       // The start flag applies only to the next data row, while the in-progress flag lasts until
       // the end marker.
@@ -266,6 +267,8 @@ namespace WebReports.UI.Callbacks
 
         report.Rows.Add(row);
       }
+
+      cells.ForEach(report.Cells.Add);
 
       // Save report columns from Report Design Grid
       report.Columns.Clear();

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using WebReports.Api.Common;
+using WebReports.Api.Data;
+using WebReports.Api.Reports;
+using Xunit;
+
+/// <summary>The advanced designer (DesignCtrl) over AJAX on the UI site, as the client posts its design grid.</summary>
+public class AdvancedDesignerTests
+{
+    /// <summary>
+    /// The design grid as the client posts it: a col per grid column (section label, row number, then the report's
+    /// columns by width), each section's label cell on its first row, the row number, then the row's cells (text, attributes).
+    /// </summary>
+    static string Grid(int[] widths, params object[][] rows)
+    {
+        var html = new StringBuilder("<table><col><col>" + string.Concat(widths.Select(w => "<col style=\"width:" + w + "px\">")));
+        for (int r = 0; r < rows.Length; r++)
+        {
+            var row = rows[r];   // section, group, row attributes, cells: "text" or "attrs|text"
+            bool first = r == 0 || (string)rows[r - 1][0] != (string)row[0] || (string)rows[r - 1][1] != (string)row[1];
+            int span = rows.Skip(r).TakeWhile(x => (string)x[0] == (string)row[0] && (string)x[1] == (string)row[1]).Count();
+            html.Append("<tr " + row[2] + ">" + (first ? "<th rowspan=\"" + span + "\" data-section=\"" + row[0] + "\" data-group=\"" + row[1] + "\"" + (row.Length > 4 ? " data-shading=\"" + row[4] + "\"" : "") + "></th>" : "") + "<th>" + (r + 1) + "</th>");
+            foreach (string cell in (string[])row[3])
+                html.Append("<td style=\"text-align:left\" " + (cell.Contains("|") ? cell.Replace("|", ">") : ">" + cell) + "</td>");
+            html.Append("</tr>");
+        }
+        return html.Append("</table>").ToString();
+    }
+
+    static JToken Save(AdminSite site, string grid, string reportData)
+    {
+        return site.Call("Callbacks.Design.SaveReport", grid, reportData, true, true, new object[0]);
+    }
+
+    [Fact]
+    public void AdvancedReportIsDesignedSavedReopenedAndRun()
+    {
+        using (var site = new AdminSite())
+        {
+            // a new advanced report on the customers data object, sorted on the region it groups by, saved with one column
+            string reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Report Name=\"Sales\\Advanced\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\"><Design><Entity Name=\"customers\" Category=\"customers\" /></Design></Report>"));
+            var sorts = new { Sorts = new[] { new { SortText = "customers.region", SortAscending = true }, new { SortText = "customers.name", SortAscending = true } } };
+            reportData = (string)JToken.Parse((string)site.Call("Controls.ReportSortsDialog.OkCallback", AdminSite.Obj("Client.ClientReportSorts", sorts), reportData)["value"]);
+            var saved = Save(site, Grid(new[] { 150 }, new object[] { "Page Header", "", "", new[] { "Customer" } }, new object[] { "Detail", "", "", new[] { "customers.name" } }), reportData);
+            Assert.True((bool)saved["value"]["didSaveOccur"]);
+
+            // opened in the advanced designer, then changed: a column added, a number format, a group on the region,
+            // the detail rows shaded and taller; saved and opened again
+            var opened = site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Advanced", false, null, false)["value"];
+            Assert.Equal("advanced", (string)opened["Data"]["reportType"]);
+            Assert.Contains(">customers.name<", (string)opened["Html"]);
+            string grid = Grid(new[] { 150, 80 },
+                new object[] { "Page Header", "", "", new[] { "Customer", "Id" } },
+                new object[] { "Group Header", "customers.region", "", new[] { "customers.region", "" } },
+                new object[] { "Detail", "", "style=\"height:30px\"", new[] { "customers.name", "data-u-format=\"Number\" data-u-decpl=\"1\"|customers.id" }, "#eeeeee" },
+                new object[] { "Group Footer", "customers.region", "", new[] { "", "data-u-sum=\"1\"|customers.id" } });
+            saved = Save(site, grid, (string)opened["Data"]["reportData"]);
+            Assert.True((bool)saved["value"]["didSaveOccur"]);
+            string html = (string)site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Advanced", false, null, false)["value"]["Html"];
+            Assert.Contains("<col style=\"width:80px\"", html);
+            Assert.Contains("data-group=\"customers.region\"", html);
+            Assert.Contains("data-shading=\"#eeeeee\"", html);
+            Assert.Contains("height:30px", html);
+            Assert.Contains("data-u-format=\"Number\"", html);
+
+            // ShowSQL: the dialog, and the SQL the report runs
+            reportData = (string)saved["value"]["reportData"];
+            Assert.Contains("wrShowSQLInnerDiv", (string)site.Call("Controls.ShowSQLCtrl.LoadCallback", reportData)["value"]["Html"]);
+            string sql = (string)site.Call("Callbacks.Execute.GetReportSQL", reportData, null, null, null, "html", false, null)["value"][0]["statement"];
+            Assert.Contains("customers", sql);
+
+            // the stored report runs: each region, its customers, and their ids totalled under them
+            string xml = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Advanced.wr"));
+            var pageInfo = new PageInfo { SetupData = new SetupData() };
+            pageInfo.SetupData.DataSources.Add(new DataSource { Id = 1, Name = "Seed", DbType = "postgres", DataConnStr = AdminSite.Pg });
+            pageInfo.SetupData.Entities.Add(new Entity { Id = "customers", Name = "customers", DbName = "customers", DataSourceId = 1 });
+            var csv = ((Report)ReportObject.FromClientSideData(pageInfo, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))).GetExecuteCsv().Replace("\r\n", "\n");
+            Assert.Contains("North\nAlder,1.0\nCedar,3.0\n,4", csv);
+
+            // a harmless mistake: no name; the message names it and the stored report stays
+            string unnamed = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Report Name=\"\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\" />"));
+            Assert.Equal("ReportNameEmptyFolderMsg", (string)Save(site, grid, unnamed)["messageText"]);
+        }
+    }
+}
