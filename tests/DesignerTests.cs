@@ -154,7 +154,7 @@ public class DesignerTests
 
             // harmless mistakes, refused with the stored report left as it was: no name (a message), a filter on a column the data object lacks
             Assert.Equal("ReportNameEmptyFolderMsg", (string)site.Call("Controls.SimpleDesignCtrl.SaveExpressCallback", AdminSite.Obj("Client.ClientExpressReport", express("", "customers.region")), false, true, null)["messageText"]);
-            Assert.True((bool)site.Call("Controls.SimpleDesignCtrl.SaveExpressCallback", AdminSite.Obj("Client.ClientExpressReport", express("Sales\\North", "customers.nosuch")), false, true, null)["isError"]);
+            Assert.Equal("ColumnNotFound", (string)site.Call("Controls.SimpleDesignCtrl.SaveExpressCallback", AdminSite.Obj("Client.ClientExpressReport", express("Sales\\North", "customers.nosuch")), false, true, null)["messageText"]);
             Assert.Equal(xml, File.ReadAllText(file));
         }
     }

@@ -101,18 +101,6 @@ namespace WebReports.Api.Reports
         public List<string> ForEachGroup { get; set; } = new List<string>();
     }
 
-    public partial class GroupFilter
-    {
-        /// <summary>The group name of a group filter on the whole data set rather than one group.</summary>
-        public const string ForEntireDataSet = "[EntireDataSet]";
-    }
-
-    public partial class SortCollection
-    {
-        /// <summary>The data objects the sorts' fields name, each once.</summary>
-        public List<string> EntityNames { get { return this.SelectMany(s => s.EntityNames).Distinct().ToList(); } }
-    }
-
     public partial class ReportEntityColumns
     {
         /// <summary>The column a field names; an unknown one throws (ColumnNotFound) when asked, as the setup's data objects do.</summary>

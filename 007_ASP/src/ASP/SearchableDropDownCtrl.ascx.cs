@@ -65,6 +65,10 @@ namespace ASP
 			__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n\t"));
 			System.Web.UI.HtmlControls.HtmlGenericControl __ctrl3 = this.__BuildControlSearchDDDelete();
 			__parser.AddParsedSubObject(__ctrl3);
+			// the formula button the code-behind shows or hides (this compiled version predates it)
+			this.FormulaBtn = new System.Web.UI.HtmlControls.HtmlGenericControl("div") { ID = "FormulaBtn" };
+			this.FormulaBtn.Attributes["class"] = "wrSearchDDFormulaBtn";
+			__parser.AddParsedSubObject(this.FormulaBtn);
 			__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n\t"));
 			System.Web.UI.HtmlControls.HtmlGenericControl __ctrl4 = this.__BuildControlDropDownInput2Container();
 			__parser.AddParsedSubObject(__ctrl4);

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using WebReports.Api.Common;
+using WebReports.Api.Data;
+using WebReports.Api.Reports;
+using Xunit;
+
+/// <summary>The report dialogs over AJAX on the UI site, as the client posts them, on a report the express designer saved.</summary>
+public class ReportDialogsTests
+{
+    /// <summary>The answer's value; a fault or message fails with the answer and the site's last logged error.</summary>
+    static JToken V(AdminSite site, JObject answer)
+    {
+        if ((bool?)answer["isError"] == true || (bool?)answer["isMessage"] == true)
+        {
+            string log = string.Join("\n", Directory.GetFiles(Path.Combine(site.Host.Root, "Config/Logs")).Select(File.ReadAllText));
+            Assert.True(false, answer + log.Substring(Math.Max(0, log.LastIndexOf(" ERROR "))));
+        }
+        return answer["value"];
+    }
+
+    static string Xml(string reportData) { return Encoding.UTF8.GetString(Convert.FromBase64String(reportData)); }
+
+    static string FilterRow(string field, string value) =>
+        "<tr data-name=\"" + field + "\" data-operator=\"EqualTo\" data-value=\"" + value + "\" data-andor=\"and\" data-title=\"\" data-group=\"false\" data-groupstart=\"0\" data-groupend=\"0\" data-prompt=\"false\"><td></td><td></td><td></td></tr>";
+
+    /// <summary>The advanced designer's grid of the dialogs' report: a header, the customers' names under their region.</summary>
+    const string Grid = "<table><col><col><col style=\"width:150px\">" +
+        "<tr><th data-section=\"Page Header\" data-group=\"\"></th><th>1</th><td style=\"text-align:left\">Customer</td></tr>" +
+        "<tr><th data-section=\"Group Header\" data-group=\"customers.region\"></th><th>2</th><td style=\"text-align:left\">customers.region</td></tr>" +
+        "<tr><th data-section=\"Detail\" data-group=\"\"></th><th>3</th><td style=\"text-align:left\">customers.name</td></tr></table>";
+
+    /// <summary>Saves the client's copy with the design grid as the advanced designer's save posts them; gives the stored XML.</summary>
+    static string Save(AdminSite site, string name, string reportData)
+    {
+        Assert.True((bool)V(site, site.Call("Callbacks.Design.SaveReport", Grid, reportData, true, true, new object[0]))["didSaveOccur"]);
+        return File.ReadAllText(Path.Combine(site.Host.Root, "Reports/" + name.Replace('\\', '/') + ".wr"));
+    }
+
+    /// <summary>A new advanced report on the customers (sorted on the region it groups by, the North ones), saved; gives its client copy.</summary>
+    static string SavedReport(AdminSite site, string name)
+    {
+        string xml = "<Report Name=\"" + name + "\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\"><Filters><Filter FilterText=\"customers.region\" Operator=\"EqualTo\"><Value>North</Value></Filter></Filters>" +
+            "<Sorts><Sort SortText=\"customers.region\" AscendingFlag=\"true\" /><Sort SortText=\"customers.name\" AscendingFlag=\"true\" /></Sorts><Design><Entity Name=\"customers\" Category=\"customers\" /></Design></Report>";
+        return Convert.ToBase64String(Encoding.UTF8.GetBytes(Save(site, name, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))));
+    }
+
+    static string Csv(string xml)
+    {
+        var pageInfo = new PageInfo { SetupData = new SetupData() };
+        pageInfo.SetupData.DataSources.Add(new DataSource { Id = 1, Name = "Seed", DbType = "postgres", DataConnStr = AdminSite.Pg });
+        foreach (var t in new[] { "customers", "orders" })
+            pageInfo.SetupData.Entities.Add(new Entity { Id = t, Name = t, DbName = t, DataSourceId = 1 });
+        return ((Report)ReportObject.FromClientSideData(pageInfo, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))).GetExecuteCsv().Replace("\r\n", "\n").Trim();
+    }
+
+    [Fact]
+    public void FiltersWithGroupAndTopNAreSavedReopenedAndRun()
+    {
+        using (var site = new AdminSite())
+        {
+            string reportData = SavedReport(site, "Sales\\Filters");
+            var dialog = site.Call("Controls.ReportFiltersDialog.LoadCallback", "Sales\\Filters", true, false, null, false);
+            Assert.Contains("customers.region", (string)V(site, dialog)["Html"]);
+
+            var filters = new { FilterGridInfo = "<table>" + FilterRow("customers.region", "South") + "</table>", GroupFilterGridHtml = "<table><tr data-name=\"customers.name\" data-groupname=\"customers.region\" data-operator=\"max\" data-ignoreothergroups=\"true\"><td></td></tr></table>" };
+            var topN = new { CellId = "4,0", Number = 3, Action = "bottom", Direction = "desc", UseTopNItem = true, ForEachGroup = new[] { "customers.region" } };
+            var answer = JArray.Parse((string)V(site, site.Call("Controls.ReportFiltersDialog.OkCallback", AdminSite.Obj("Client.ClientReportFilters", filters), reportData, JToken.FromObject(topN).ToString())));
+            string xml = Save(site, "Sales\\Filters", (string)answer[0]);
+            Assert.Contains("South", xml);
+
+            // reopened: the dialog shows the new filter, the top-N tab its setting
+            string html = (string)V(site, site.Call("Controls.ReportFiltersDialog.LoadCallback", "Sales\\Filters", true, false, null, false))["Html"];
+            Assert.Contains("South", html);
+            Assert.Contains("data-foreach=\"customers.region\"", html);
+            Assert.Equal("Customer\nSouth\nBirch", Csv(xml));
+
+            // a filter on a column the data object lacks: the code's own message
+            var mistake = new { FilterGridInfo = "<table>" + FilterRow("customers.nosuch", "x") + "</table>" };
+            Assert.Equal("ColumnNotFound", (string)site.Call("Controls.ReportFiltersDialog.OkCallback", AdminSite.Obj("Client.ClientReportFilters", mistake), reportData, null)["messageText"]);
+        }
+    }
+}
