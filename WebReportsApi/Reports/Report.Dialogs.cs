@@ -52,6 +52,7 @@ namespace WebReports.Api.Reports
             e.SetAttributeValue("EnableCartesianProcessing", EnableCartesianProcessing);
             e.Add(TopNItems.Select(t => new XElement("TopN", Json.Serialize(t))));
             e.Add(GroupFilters.Select(g => DesignXmlIo.Write(new XElement("GroupFilter"), g)));
+            e.Add(CustomOptionValues.Select(o => DesignXmlIo.Write(new XElement("CustomOption"), o)));
         }
 
         partial void ReadDialogs(XElement e)
@@ -60,10 +61,78 @@ namespace WebReports.Api.Reports
             CartesianJoins.AddRange(e.Elements("CartesianJoin").Select(x => { var c = new CartesianJoin(null, null); DesignXmlIo.Read(x, c); return c; }));
             TopNItems.AddRange(e.Elements("TopN").Select(x => (TopNItem)Json.Deserialize(x.Value, typeof(TopNItem))));
             GroupFilters.AddRange(e.Elements("GroupFilter").Select(x => { var g = new GroupFilter(pageInfo); DesignXmlIo.Read(x, g); return g; }));
+            CustomOptionValues.AddRange(e.Elements("CustomOption").Select(x => { var o = new CustomOptionValue(); DesignXmlIo.Read(x, o); return o; }));
         }
 
         partial void WriteDialogs(XElement e);
         partial void ReadDialogs(XElement e);
+    }
+
+    public partial class Join
+    {
+        /// <summary>A category the joins are grouped by, and the data objects' table names (shown in the joins dialog).</summary>
+        [System.Xml.Serialization.XmlIgnore] public string Category { get; set; } = "";
+        [System.Xml.Serialization.XmlIgnore] public string DbFromName { get; set; }
+        [System.Xml.Serialization.XmlIgnore] public string DbToName { get; set; }
+        /// <summary>Every row of the from (left) side is kept; IsRightOuter: every row of the to side.</summary>
+        public bool IsLeftOuter { get { return Type == JoinType.LeftOuter || Type == JoinType.FullOuter; } }
+        public bool IsRightOuter { get { return Type == JoinType.RightOuter || Type == JoinType.FullOuter; } }
+    }
+
+    public partial class JoinColumn
+    {
+        public JoinColumn() { }
+        public JoinColumn(KeyColumn fromColumn, JoinComparison comparison, KeyColumn toColumn, JoinConjunction conjunction, int level)
+        {
+            FromColumn = fromColumn; Comparison = comparison; ToColumn = toColumn; Conjunction = conjunction; Level = level;
+        }
+
+        /// <summary>The column pair's side names a data object other than its join's.</summary>
+        public bool hasFromColumnEntityOverride;
+        public bool hasToColumnEntityOverride;
+    }
+
+    public partial class CartesianJoinCollection
+    {
+        public CartesianJoinCollection() { }
+        public CartesianJoinCollection(PageInfo pageInfo) { }
+
+        /// <summary>Takes the user's must-have-row choices of the same pairs.</summary>
+        public void SetUserParams(CartesianJoinCollection user)
+        {
+            foreach (var j in this)
+            {
+                var u = user.FirstOrDefault(x => x.OneEntityName == j.OneEntityName && x.ManyEntityName == j.ManyEntityName);
+                if (u != null) j.MustHaveRow = u.MustHaveRow;
+            }
+        }
+
+        /// <summary>The last place of each group of joins that share their one side.</summary>
+        public List<int> EndGroups
+        {
+            get { return Enumerable.Range(0, Count).Where(i => i == Count - 1 || this[i + 1].OneEntityName != this[i].OneEntityName).ToList(); }
+        }
+    }
+
+    public partial class ReportEntityCollection
+    {
+        /// <summary>A new collection of the same data objects (copies of them when deep).</summary>
+        public ReportEntityCollection Clone(bool deep)
+        {
+            var copy = new ReportEntityCollection();
+            copy.AddRange(deep ? this.Select(e => e.Clone()) : this);
+            return copy;
+        }
+    }
+
+    public partial class Report
+    {
+        /// <summary>The report's value of a custom option (null when it has none).</summary>
+        public string GetCustomOptionValue(string id)
+        {
+            var v = CustomOptionValues.FirstOrDefault(o => o.Id == id);
+            return v == null ? null : v.Value;
+        }
     }
 
     public enum wrTrueFalseDefault { Default = 0, True = 1, False = 2 }

@@ -302,8 +302,8 @@ namespace WebReports.UI.Controls
             }
 			ResponseContent responseContent = loader.Render("ReportJoinEditTitleLbl");        
 			// only return the non-complicated columns, those are what can convert to joins
-            EntityColumn[] fromEntityColumns = pageInfo.Report.Entities.GetEntity(fromEntityName).Columns;
-            EntityColumn[] toEntityColumns = pageInfo.Report.Entities.GetEntity(toEntityName).Columns;
+            EntityColumn[] fromEntityColumns = pageInfo.Report.Entities.GetEntity(fromEntityName).Columns.ToArray();
+            EntityColumn[] toEntityColumns = pageInfo.Report.Entities.GetEntity(toEntityName).Columns.ToArray();
 
             ReportJoinColumnNames retStruct = new ReportJoinColumnNames();
             List<string> tempList = new List<string>();
