@@ -27,16 +27,16 @@ public class ReportDialogsTests
     static string FilterRow(string field, string value) =>
         "<tr data-name=\"" + field + "\" data-operator=\"EqualTo\" data-value=\"" + value + "\" data-andor=\"and\" data-title=\"\" data-group=\"false\" data-groupstart=\"0\" data-groupend=\"0\" data-prompt=\"false\"><td></td><td></td><td></td></tr>";
 
-    /// <summary>The advanced designer's grid of the dialogs' report: a header, the customers' names under their region.</summary>
-    const string Grid = "<table><col><col><col style=\"width:150px\">" +
+    /// <summary>The advanced designer's grid of the dialogs' report: a header, the customers (and the given detail cells) under their region.</summary>
+    static string Grid(string detail = "") => "<table><col><col><col style=\"width:150px\"><col>" +
         "<tr><th data-section=\"Page Header\" data-group=\"\"></th><th>1</th><td style=\"text-align:left\">Customer</td></tr>" +
         "<tr><th data-section=\"Group Header\" data-group=\"customers.region\"></th><th>2</th><td style=\"text-align:left\">customers.region</td></tr>" +
-        "<tr><th data-section=\"Detail\" data-group=\"\"></th><th>3</th><td style=\"text-align:left\">customers.name</td></tr></table>";
+        "<tr><th data-section=\"Detail\" data-group=\"\"></th><th>3</th><td style=\"text-align:left\">customers.name</td>" + detail + "</tr></table>";
 
     /// <summary>Saves the client's copy with the design grid as the advanced designer's save posts them; gives the stored XML.</summary>
-    static string Save(AdminSite site, string name, string reportData)
+    static string Save(AdminSite site, string name, string reportData, string detail = "")
     {
-        Assert.True((bool)V(site, site.Call("Callbacks.Design.SaveReport", Grid, reportData, true, true, new object[0]))["didSaveOccur"]);
+        Assert.True((bool)V(site, site.Call("Callbacks.Design.SaveReport", Grid(detail), reportData, true, true, new object[0]))["didSaveOccur"]);
         return File.ReadAllText(Path.Combine(site.Host.Root, "Reports/" + name.Replace('\\', '/') + ".wr"));
     }
 
@@ -81,6 +81,42 @@ public class ReportDialogsTests
             // a filter on a column the data object lacks: the code's own message
             var mistake = new { FilterGridInfo = "<table>" + FilterRow("customers.nosuch", "x") + "</table>" };
             Assert.Equal("ColumnNotFound", (string)site.Call("Controls.ReportFiltersDialog.OkCallback", AdminSite.Obj("Client.ClientReportFilters", mistake), reportData, null)["messageText"]);
+        }
+    }
+
+    /// <summary>The categories dialog adds the orders, the joins dialog joins them to the customers, the custom options dialog sets a value; saved, reopened, run.</summary>
+    [Fact]
+    public void CategoriesJoinsAndCustomOptionsAreSavedReopenedAndRun()
+    {
+        using (var site = new AdminSite())
+        {
+            string reportData = SavedReport(site, "Sales\\Joins");
+            Assert.Contains("customers", (string)V(site, site.Call("Controls.ReportCategoriesDialog.LoadCallback", reportData))["Html"]);
+            var categories = new { Categories = new[] { new { Name = "customers", Category = "customers" }, new { Name = "orders", Category = "orders" } } };
+            reportData = (string)V(site, site.Call("Controls.ReportCategoriesDialog.OkCallback", AdminSite.Obj("Client.ClientReportCategories", categories), reportData, Grid(), false))["reportData"];
+
+            // no join of the setup links the two: the report's own, customers to their orders
+            var key = new Func<string, string, object>((e, k) => new { entityName = e, keyName = k, fullKeyName = e + "." + k, expressionType = 0 });
+            var joins = new[] { new { EntityFromName = "customers", EntityToName = "orders", Type = "LeftOuter", Weight = 0, Category = "",
+                JoinColumns = new[] { new { fromColumn = key("customers", "id"), toColumn = key("orders", "customer_id"), conjunction = 0, comparison = 0, level = 0 } } } };
+            var loaded = V(site, site.Call("Controls.ReportJoinsCtrl.LoadCallback", reportData));
+            Assert.Contains("ReportJoinsLbl", (string)loaded["Html"]);
+            reportData = (string)V(site, site.Call("Controls.ReportJoinsCtrl.OkCallback", AdminSite.Obj("Client.ClientReportJoin[]", joins), AdminSite.Obj("Client.ClientReportCartesianJoin[]", new object[0]), reportData, "Default"));
+
+            var options = new { Options = new[] { new { Id = "Audience", Value = "Sales" } } };
+            reportData = (string)V(site, site.Call("Controls.ReportOptionsCustomDialog.OkCallback", AdminSite.Obj("Client.ClientReportOptionsCustom", options), reportData));
+            string xml = Save(site, "Sales\\Joins", reportData, "<td style=\"text-align:left\">orders.amount</td>");
+            Assert.Contains("<CustomOption Id=\"Audience\" Value=\"Sales\" />", xml);
+
+            // reopened: the join as saved, left outer on the customer's id
+            reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes(xml));
+            var join = V(site, site.Call("Controls.ReportJoinsCtrl.LoadCallback", reportData))["Data"]["Joins"][0];
+            Assert.Equal(new object[] { "orders", 1L, "customer_id" }, new object[] { (string)join["EntityToName"], (long)join["Type"], (string)join["JoinColumns"][0]["toColumn"]["keyName"] });
+            Assert.Contains("orders", (string)V(site, site.Call("Controls.ReportCategoriesDialog.LoadCallback", reportData))["Html"]);
+            // the saved report runs across both data objects on its own join: each customer's orders
+            string csv = Csv(xml);
+            Assert.Contains("\nAlder,20.00", csv);
+            Assert.Contains("\nCedar,40.00", csv);
         }
     }
 }

@@ -53,4 +53,106 @@ namespace ASP
             template.Style["display"] = "none";
         }
     }
+
+    /// <summary>The categories dialog (no markup of it ships): its hidden help marker and the categories control.</summary>
+    public class reportcategoriesdialog_ascx : WebReports.UI.Controls.ReportCategoriesDialog
+    {
+        public reportcategoriesdialog_ascx() { AppRelativeVirtualPath = "~/ReportCategoriesDialog.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            dialogCategories = new HtmlGenericControl("var") { ID = "dialogCategories", InnerText = "dialogCategories" };
+            dialogCategories.Style["display"] = "none";
+            ((IParserAccessor)this).AddParsedSubObject(dialogCategories);
+            var categories = new reportcategoriesctrl_ascx();
+            ReportCategoriesCtrl = categories;
+            categories.InitializeAsUserControl(Page);
+            categories.ID = "ReportCategoriesCtrl";
+            MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", categories);
+        }
+    }
+
+    /// <summary>
+    /// The joins dialog after its markup (ReportJoinsCtrl.ascx): label, joins grid, the advanced part (add and recreate
+    /// buttons, the from/to data object selects its code-behind fills, cartesian processing).
+    /// </summary>
+    public class reportjoinsctrl_ascx : WebReports.UI.Controls.ReportJoinsCtrl
+    {
+        public reportjoinsctrl_ascx() { AppRelativeVirtualPath = "~/ReportJoinsCtrl.ascx"; }
+
+        static HtmlGenericControl Label(string tag, string id, string css, string text)
+        {
+            var label = new HtmlGenericControl(tag) { ID = id, InnerText = text };
+            label.Attributes["class"] = css;
+            return label;
+        }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            ReportJoinsLbl = Label("div", "ReportJoinsLbl", "wrLabel1 wrFullWidth", "Select data options below");
+            var grid = new reportjoinsgridctrl_ascx();
+            ReportJoinsGridCtrl = grid;
+            grid.InitializeAsUserControl(Page);
+            grid.ID = "ReportJoinsGridCtrl";
+            AddBtn = SimpleTab.Button(Page, "AddBtn", "Add2.png");
+            ReportJoinsRecreateBtn = SimpleTab.Button(Page, "ReportJoinsRecreateBtn", "Refresh.png");
+            JoinEditFromLbl = Label("label", "JoinEditFromLbl", "wrLabel1", "From");
+            JoinEditFromSelect = new HtmlSelect { ID = "JoinEditFromSelect" };
+            JoinEditToLbl = Label("label", "JoinEditToLbl", "wrLabel1", "To");
+            JoinEditToSelect = new HtmlSelect { ID = "JoinEditToSelect" };
+            ReportJoinsEnableCartesianLbl = Label("label", "ReportJoinsEnableCartesianLbl", "wrLabel1 wrJoinsCartesianLbl", "Enable Special Cartesian Processing");
+            ReportJoinsEnableCartesianDD = new HtmlSelect { ID = "ReportJoinsEnableCartesianDD" };
+            ReportJoinsEnableCartesianDD.Attributes["class"] = "wrSelect1 wrInputText";
+
+            MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", ReportJoinsLbl);
+            JoinsGridContainer = SimpleTab.Div(MainDiv, "JoinsGridContainer", "wrDialogSplitter wrJoinsGridAdvancedWithCartesian", grid);
+            JoinsAdvancedContainer = SimpleTab.Div(MainDiv, "JoinsAdvancedContainer", "wrFillContainer wrJoinsAdvancedContainer",
+                AddBtn, JoinEditFromLbl, JoinEditFromSelect, JoinEditToLbl, JoinEditToSelect, ReportJoinsRecreateBtn);
+            JoinsCartesianContainer = SimpleTab.Div(JoinsAdvancedContainer, "JoinsCartesianContainer", "wrJoinsCartesianContainer", ReportJoinsEnableCartesianLbl, ReportJoinsEnableCartesianDD);
+        }
+    }
+
+    /// <summary>The custom options control (no markup of it ships): a fieldset with its legend, filled by the code-behind.</summary>
+    public class reportoptionscustomctrl_ascx : WebReports.UI.Controls.ReportOptionsCustomCtrl
+    {
+        public reportoptionscustomctrl_ascx() { AppRelativeVirtualPath = "~/ReportOptionsCustomCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            ReportOptionsCustomFieldsetLbl = new HtmlGenericControl("legend") { ID = "ReportOptionsCustomFieldsetLbl", InnerText = "Custom Options" };
+            CustomOptionsFieldset = SimpleTab.Div(this, "CustomOptionsFieldset", "wrFieldset", ReportOptionsCustomFieldsetLbl);
+        }
+    }
+
+    /// <summary>
+    /// The join edit dialog after its code-behind's fields (the compiled class that ships, ReportJoinEditCtrl.ascx.cs, is
+    /// of another version of the control): hidden help marker, the column pairs grid with its add button, the summary select.
+    /// </summary>
+    public class reportjoineditctrl_ascx : WebReports.UI.Controls.ReportJoinEditCtrl
+    {
+        public reportjoineditctrl_ascx() { AppRelativeVirtualPath = "~/ReportJoinEditCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            dialogJoinEdit = new HtmlGenericControl("var") { ID = "dialogJoinEdit", InnerText = "dialogJoinEdit" };
+            dialogJoinEdit.Style["display"] = "none";
+            ((IParserAccessor)this).AddParsedSubObject(dialogJoinEdit);
+            var grid = new gridctrl_ascx();
+            JoinEditGrid = grid;
+            grid.InitializeAsUserControl(Page);
+            grid.ID = "JoinEditGrid";
+            JoinEditAddBtn = SimpleTab.Button(Page, "JoinEditAddBtn", "Add2.png");
+            JoinEditSummaryLbl = new HtmlGenericControl("label") { ID = "JoinEditSummaryLbl", InnerText = "Summary" };
+            JoinEditSummarySelect = new HtmlSelect { ID = "JoinEditSummarySelect" };
+            MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", grid, JoinEditAddBtn, JoinEditSummaryLbl, JoinEditSummarySelect);
+        }
+    }
 }
