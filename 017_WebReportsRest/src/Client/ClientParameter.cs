@@ -47,7 +47,7 @@ namespace WebReports.Rest.Client
 				{
 					IsEnabled = current.isEnabled,
 					DisplayDataType = current.DisplayDataType,
-					DataType = current.DataType
+					DataType = (WebReports.Api.DataType)current.DataType
 				});
 			}
 			return parameterCollection;
@@ -104,7 +104,7 @@ namespace WebReports.Rest.Client
 			Id = Utilities.GetGuidInt();
 			Name = P.Id;
 			Description = P.PromptText;
-			DataType = P.DataType;
+			DataType = (int)P.DataType;
 			// Uses the culture invariant form so clients parse the same text whatever the server's
 			// culture is.
 			Value = P.CultureInvariantValue;
