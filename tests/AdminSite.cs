@@ -12,7 +12,23 @@ public sealed class AdminSite : IDisposable
 {
     public const string Pg = "Host=127.0.0.1;Database=wrtest;Username=wrtest;Password=wrtest";
     /// <summary>The seed's PostgreSQL source (id 1), its two tables as data objects, a role limited to one of them.</summary>
-    public readonly SiteHost Host = new SiteHost("sites/WebReportsUI", root =>
+    public readonly SiteHost Host;
+    readonly CookieContainer cookies = new CookieContainer();
+    public readonly string SessionNum;
+    /// <summary>The admin page as it opened (its session is the admin session the calls use).</summary>
+    public readonly string AdminPage;
+
+    public AdminSite() : this(null) { }
+
+    /// <summary>setup: more done to the copy's root (reports, settings) before the site starts.</summary>
+    public AdminSite(Action<string> setup)
+    {
+        Host = new SiteHost("sites/WebReportsUI", root => { Setup(root); setup?.Invoke(root); });
+        AdminPage = Send("GET", "Admin.aspx", null);
+        SessionNum = Regex.Match(AdminPage, "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+    }
+
+    static void Setup(string root)
     {
         string fn = Path.Combine(root, "Config/WebReports.xml");
         File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>",
@@ -20,16 +36,6 @@ public sealed class AdminSite : IDisposable
             string.Concat(new[] { "customers", "orders" }.Select(t => "<Entity Id=\"" + t + "\" Name=\"" + t + "\"><DbName>" + t + "</DbName><DataSourceId>1</DataSourceId></Entity>")) +
             "</Entities><Roles><Role Id=\"Sales\"><Security><DataObjects><DataObject Name=\"orders\" /></DataObjects><DataObjectRows>" +
             "<DataObjectRow ObjectName=\"orders\"><FilterString>amount &gt; 5</FilterString></DataObjectRow></DataObjectRows></Security></Role></Roles></WebReportsConfig>"));
-    });
-    readonly CookieContainer cookies = new CookieContainer();
-    public readonly string SessionNum;
-    /// <summary>The admin page as it opened (its session is the admin session the calls use).</summary>
-    public readonly string AdminPage;
-
-    public AdminSite()
-    {
-        AdminPage = Send("GET", "Admin.aspx", null);
-        SessionNum = Regex.Match(AdminPage, "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
     }
 
     /// <summary>The setup config as the site stores it.</summary>

@@ -44,8 +44,8 @@ namespace WebReports.Api.Common
 
     public partial class PageInfo
     {
-        /// <summary>Data sources are reached through a remote host; not here.</summary>
-        public bool IsAccessDataSourcesRemotely { get { return false; } }
+        /// <summary>Data sources (filter dropdowns) are reached through a scheduler host (General.IsAccessDataSourcesRemotely).</summary>
+        public bool IsAccessDataSourcesRemotely { get { return SetupData.General.IsAccessDataSourcesRemotely; } }
     }
 
     public partial class UdfFunction

@@ -31,18 +31,25 @@ namespace WebReports.Api.Data
         /// </summary>
         public DataTable GetDropdownData(string field, string value, int dataType, DropDownValueSearchDirection direction, wrReportFilterSearchMode searchMode = wrReportFilterSearchMode.MinValue)
         {
-            var report = new Report(pageInfo);
-            report.Rows.Add(new Row { SectionType = "Detail", Cells = { new Cell { Type = CellType.Data, Text = field } } });
-            report.Sorts.Add(new Sort(pageInfo, field, direction != DropDownValueSearchDirection.Descending));
-            report.Filters.AddRange(Filters);
-            if (!string.IsNullOrEmpty(value))
-                report.Filters.Add(new Filter(pageInfo, dataType) { FilterText = field, Operator = direction == DropDownValueSearchDirection.Descending ? wrFilterOperator.LessThanOrEqualTo : wrFilterOperator.GreaterThanOrEqualTo, Value = value });
+            var report = GetDropdownReport(pageInfo, field, value, dataType, Filters, direction);
             var q = ReportQuery.Build(pageInfo, report, pageInfo.SetupData.Parameters);
             var table = new DataTable();
             table.Columns.Add(field);
             foreach (var row in q.Run(null, 0, 100).Select(r => r[0]).Distinct())
                 table.Rows.Add(row);
             return table;
+        }
+
+        /// <summary>The one-column report whose run gives a dropdown's values (see GetDropdownData).</summary>
+        public static Report GetDropdownReport(PageInfo pageInfo, string field, string value, int dataType, ReportFilterCollection filters, DropDownValueSearchDirection direction)
+        {
+            var report = new Report(pageInfo);
+            report.Rows.Add(new Row { SectionType = "Detail", Cells = { new Cell { Type = CellType.Data, Text = field } } });
+            report.Sorts.Add(new Sort(pageInfo, field, direction != DropDownValueSearchDirection.Descending));
+            report.Filters.AddRange(filters);
+            if (!string.IsNullOrEmpty(value))
+                report.Filters.Add(new Filter(pageInfo, dataType) { FilterText = field, Operator = direction == DropDownValueSearchDirection.Descending ? wrFilterOperator.LessThanOrEqualTo : wrFilterOperator.GreaterThanOrEqualTo, Value = value });
+            return report;
         }
     }
 }

@@ -174,7 +174,8 @@ namespace WebReports.Api.Reports
 
         /// <summary>
         /// The values a filter's dropdown offers: the distinct values of the field (the dropdownIdx'th of the
-        /// '|^|'-separated fields), read from its data source, from editValue on.
+        /// '|^|'-separated fields), read from its data source (through the scheduler host when data sources are
+        /// reached remotely), from editValue on.
         /// </summary>
         public static EditCtrlDropDownReturnValue GetDropdownValues(PageInfo pageInfo, string filterDelimitedString, string dataTypeDelimitedString, int dropdownIdx,
             string editValue, DropDownValueSearchDirection direction, bool isExecute, wrReportFilterSearchMode searchMode)
@@ -183,7 +184,9 @@ namespace WebReports.Api.Reports
             var field = dropdownIdx >= 0 && dropdownIdx < fields.Length ? fields[dropdownIdx] : fields.FirstOrDefault();
             var values = new List<EditCtrlValue>();
             if (!string.IsNullOrEmpty(field))
-                foreach (var v in Execute.ReportQuery.GetDistinctValues(pageInfo, field, 100))
+                foreach (var v in pageInfo.IsAccessDataSourcesRemotely
+                    ? new Scheduler.ReportScheduler(pageInfo).GetFilterDropdownData(field, "", 0, new ReportFilterCollection(), direction).Rows.Cast<System.Data.DataRow>().Select(r => (string)r[0])
+                    : Execute.ReportQuery.GetDistinctValues(pageInfo, field, 100))
                     values.Add(new EditCtrlValue { Value = v, Title = v });
             return new EditCtrlDropDownReturnValue(values, values.Count >= 100);
         }
@@ -279,7 +282,7 @@ namespace WebReports.Api.Common
 {
     using WebReports.Api.Reports;
 
-    public enum FunctionMode { Design = 0, UserFriendly = 1, Normal = 2, RunReport = 3, Javascript = 4, View = 5 }
+    public enum FunctionMode { Design = 0, UserFriendly = 1, Normal = 2, RunReport = 3, Javascript = 4, View = 5, Report = 6 }
 
     public partial class PageInfo
     {

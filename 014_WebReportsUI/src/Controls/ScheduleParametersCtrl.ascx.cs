@@ -74,9 +74,9 @@ namespace WebReports.UI.Controls
                         var paramValue = new ClientParameterValue(parameter);
                         if (parameter.HasDropdownData == true)
                         {
-                            // Data type 1 is treated as string here. Those values keep their
-                            // culture-invariant text, while other types use UIValue.
-                            if (parameter.DataType == 1) // string
+                            // String values keep their culture-invariant text, while other types
+                            // use UIValue.
+                            if (parameter.DataType == DataType.String) // string
                             {
                                 paramValue.Value = parameter.CultureInvariantValueOrFormula;
                                 paramValue.DisplayValue = parameter.CultureInvariantValueOrFormula;
@@ -134,7 +134,7 @@ namespace WebReports.UI.Controls
                 {
                     foreach (Api.Common.Parameter parameter in report.Parameters)
                     {
-                        valueList.Add(new ClientReportLevelParameter(parameter.Id, parameter.DataType, parameter.Value,
+                        valueList.Add(new ClientReportLevelParameter(parameter.Id, (int)parameter.DataType, parameter.Value,
                             parameter.Prompt, parameter.PromptText, parameter.IsHidden));
                     }
                 }
