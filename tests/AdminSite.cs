@@ -21,7 +21,7 @@ public sealed class AdminSite : IDisposable
     public AdminSite() : this(null) { }
 
     /// <summary>setup: more done to the copy's root (reports, settings) before the site starts.</summary>
-    public AdminSite(Action<string> setup)
+    internal AdminSite(Action<string> setup)
     {
         Host = new SiteHost("sites/WebReportsUI", root => { Setup(root); setup?.Invoke(root); });
         AdminPage = Send("GET", "Admin.aspx", null);

@@ -9,7 +9,7 @@ namespace WebReports.Api.Composite
     public static partial class CompositeReportUtils
     {
         /// <summary>The type a filter compares a column's values as (the column types by name; wider ones to their kind).</summary>
-        static wrDataType FilterDataType(DataType type)
+        internal static wrDataType FilterDataType(DataType type)
         {
             switch (type)
             {

@@ -27,16 +27,20 @@ namespace WebReports.Api.Data
 
         /// <summary>
         /// The distinct values of the field (Entity.Column) under the object's filters, from value on (or up to it,
-        /// searching up), as a one-column table.
+        /// searching up), as a one-column table; the values of its DataColumns follow in the next columns.
         /// </summary>
         public DataTable GetDropdownData(string field, string value, int dataType, DropDownValueSearchDirection direction, wrReportFilterSearchMode searchMode = wrReportFilterSearchMode.MinValue)
         {
             var report = GetDropdownReport(pageInfo, field, value, dataType, Filters, direction);
+            DataColumns.ForEach(c => report.Rows[0].Cells.Add(new Cell { Type = CellType.Data, Text = c.FullName }));
             var q = ReportQuery.Build(pageInfo, report, pageInfo.SetupData.Parameters);
             var table = new DataTable();
             table.Columns.Add(field);
-            foreach (var row in q.Run(null, 0, 100).Select(r => r[0]).Distinct())
-                table.Rows.Add(row);
+            DataColumns.ForEach(c => table.Columns.Add(c.FullName));
+            var seen = new System.Collections.Generic.HashSet<string>();
+            foreach (var row in q.Run(null, 0, 100).Select(r => r.Take(table.Columns.Count).ToArray()))
+                if (seen.Add(string.Join("\u0001", row)))
+                    table.Rows.Add(row);
             return table;
         }
 

@@ -1,8 +1,12 @@
 using System.Collections.Generic;
 
-namespace WebReports.Api.Reports
+namespace WebReports.Api
 {
     public enum wrFilterType { SingleChoice = 0, MultiChoice = 1, RangeSlider = 2, SingleSlider = 3, Docked = 4 }
+}
+
+namespace WebReports.Api.Reports
+{
     public enum FilterStyle { Horizontal = 0, Vertical = 1 }
 
     /// <summary>A filter the report's viewer offers on a field, shown as a choice list, a slider or docked beside the report.</summary>

@@ -12,6 +12,7 @@ using System.Threading;
 using System.Xml.Linq;
 using NodaTime;
 using WebReports.Api.Common;
+using DataColumn = System.Data.DataColumn;
 
 namespace WebReports.Api.Scheduler
 {

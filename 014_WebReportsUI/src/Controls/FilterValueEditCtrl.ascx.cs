@@ -5,8 +5,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
-using WebReports.Api.Dialog;
-using WebReports.Api.Jobs;
 using WebReports.Api.Reports;
 using WebReports.Ajax;
 using WebReports.UI.Client;

@@ -7,8 +7,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.SessionState;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
-using WebReports.Api.Dialog;
-using WebReports.Api.Jobs;
 using WebReports.Api.Reports;
 using WebReports.Ajax;
 using WebReports.UI.Client;

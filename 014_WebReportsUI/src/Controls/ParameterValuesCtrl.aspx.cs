@@ -262,7 +262,7 @@ namespace WebReports.UI.Controls
             // get parameter with parameter values from input super structure
             Parameter param = pageInfo.SetupData.Parameters.GetParameter(parameterName);
             // a boolean parameter should deliver its own list
-            if (param.DataType == wrDataType.Boolean && !param.HasDropdownData)
+            if (param.DataType == DataType.Boolean && !param.HasDropdownData)
             {
                 return new ReportFilterCollection.EditCtrlDropDownReturnValue(new List<ReportFilterCollection.EditCtrlValue>()
 					{
