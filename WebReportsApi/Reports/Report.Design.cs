@@ -10,7 +10,7 @@ namespace WebReports.Api.Reports
     // options, theme; kept in the report's stored XML under <Design>.
     public partial class Report
     {
-        public enum ReportNoDataRenderType { ShowReport = 0, ShowMessage = 1, NoData = 2, Select = 3 }
+        public enum ReportNoDataRenderType { ShowReport = 0, ShowMessage = 1, NoData = 2, Select = 3, Select100PercentRows = 4 }
         public enum TreeShortcut { Default = 0, Viewer = 1, Export = 2, DirectExport = 3 }
 
         public string ReportTheme { get; set; }

@@ -6,8 +6,6 @@ using WebReports.Api.Common;
 using WebReports.Api.Composite.Chained;
 using WebReports.Api.Programmability;
 using WebReports.Api.Reports;
-using WebReports.Api.Security;
-using WebReports.Api.Wrd.Report;
 using WebReports.UI.Callbacks;
 using WebReports.UI.Client;
 

@@ -3,30 +3,23 @@ using System.Collections.Generic;
 using NodaTime;
 using System.Linq;
 using System.Web;
-using WebReports.Api.Widgets.Export.Excel;
 using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
 using WebReports.Api.Composite;
 using WebReports.Api.Composite.Chained;
 using WebReports.Api.Composite.Dashboard;
-using WebReports.Api.Composite.Simple;
-using WebReports.Api.Composite.Simple.Scheduling;
 using WebReports.Api.Execute;
 using WebReports.Api.Export;
 using WebReports.Api.ExpressView;
 using WebReports.Api.Theme;
 using WebReports.Api.Widgets;
 using WebReports.Ajax;
-using WebReports.UI.Ajax;
 using WebReports.UI.Client;
-using WebReports.UI.Security;
-using WebReports.Api.Spatial;
-using WebReports.Api.Results;
 using WebReports.UI.Callbacks;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
-using System.Web.UI.WebControls;
+using WebControls = System.Web.UI.WebControls;
 
 namespace WebReports.UI.Controls {
 	/// <summary>

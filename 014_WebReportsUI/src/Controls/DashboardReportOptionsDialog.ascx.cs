@@ -3,7 +3,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using WebReports.Ajax;
 using WebReports.Api.Common;
-using WebReports.Api.Exceptions;
 using WebReports.UI.Controls;
 using WebReports.UI.Client;
 

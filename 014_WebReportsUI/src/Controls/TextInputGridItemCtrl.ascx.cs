@@ -3,7 +3,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using WebReports.Api.Common;
-using WebReports.Api.Interface;
 
 namespace WebReports.UI.Controls
 {
