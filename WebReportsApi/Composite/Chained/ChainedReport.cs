@@ -10,7 +10,7 @@ using WebReports.Api.Reports;
 
 namespace WebReports.Api.Composite.Chained
 {
-    public enum ReportNoDataRenderAction { CreatePageWithoutDataError = 0, CreatePageWithDataError = 1, NoPage = 2, Skip = 3, Show = 4 }
+    public enum ReportNoDataRenderAction { CreatePageWithoutDataError = 0, CreatePageWithDataError = 1, NoPage = 2, Skip = NoPage, Show = CreatePageWithoutDataError }
 
     public partial class ChainedMain
     {
