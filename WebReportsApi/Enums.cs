@@ -11,7 +11,7 @@ namespace WebReports.Api
     public enum wrUserPreferenceStorage { Cookie = 0, ServerEvent = 1, None = 2, LocalStorage = 3, EmbeddedFolder = 4, EnterpriseInformation = 5, Metadata = 6, ServerEngine = 7, SActiveDB = 8, StubEncryption = 9 }
     public enum wrExcelExportTarget { Xlsx = 0, Xls = 1 }
     public enum wrLinkedReportDisplay { NewTab = 0, AtCursor = 1, ScreenCenter = 2 }
-    public enum wrUiManagedShowType { Managed = 0, Hide = 1, AutoHide = 2, Toggle = 3, VisualyHide = 4 }
+    public enum wrUiManagedShowType { Managed = 0, Hide = 1, AutoHide = 2, Toggle = 3, VisualyHide = 4, Auto = 5, Always = 6, Never = 7 }
     public enum wrFilterExecutionWindow { Default = 0, Global = 1, Standard = 2, Simple = 3, SimpleOp = 4, Advanced = 5, Custom = 6, Prompt = 7, New = 8, NewAndView = 9, Undefined = 10, SimpleOperator = 11, FilterExecutionStandardWindow = 12, FilterExecutionSimpleWindow = 13, FilterExecutionSimpleOpWindow = 14, FilterExecutionCustomWindow = 15 }
     public enum wrSchemaAccessType { Default = 0, Datasource = 1, DataSource = 2, Metadata = 3, METADATA = 4, Cached = 5, FromParent = 6, NONE = 7, UndefinedTable = 8 }
     public enum wrCacheVisibility { User = 0, Company = 1, Global = 2 }

@@ -84,9 +84,9 @@ public class ReportDialogsTests
         }
     }
 
-    /// <summary>The categories dialog adds the orders, the joins dialog joins them to the customers, the custom options dialog sets a value; saved, reopened, run.</summary>
+    /// <summary>The categories dialog adds the orders, the joins dialog joins them to the customers, the html and custom options dialogs set theirs; saved, reopened, run.</summary>
     [Fact]
-    public void CategoriesJoinsAndCustomOptionsAreSavedReopenedAndRun()
+    public void CategoriesJoinsAndOptionsAreSavedReopenedAndRun()
     {
         using (var site = new AdminSite())
         {
@@ -105,6 +105,11 @@ public class ReportDialogsTests
 
             var options = new { Options = new[] { new { Id = "Audience", Value = "Sales" } } };
             reportData = (string)V(site, site.Call("Controls.ReportOptionsCustomDialog.OkCallback", AdminSite.Obj("Client.ClientReportOptionsCustom", options), reportData));
+            var html = (JObject)V(site, site.Call("Controls.ReportOptionsHtmlDialog.LoadCallback", reportData))["Data"];
+            html["ShowGrid"] = true;
+            html["ShowHtmlToolbar"] = "Always";
+            html["RowRangeLimit"] = 25;
+            reportData = (string)V(site, site.Call("Controls.ReportOptionsHtmlDialog.OkCallback", AdminSite.Obj("Client.ClientReportOptionsHtml", html), reportData))["reportData"];
             string xml = Save(site, "Sales\\Joins", reportData, "<td style=\"text-align:left\">orders.amount</td>");
             Assert.Contains("<CustomOption Id=\"Audience\" Value=\"Sales\" />", xml);
 
@@ -113,6 +118,8 @@ public class ReportDialogsTests
             var join = V(site, site.Call("Controls.ReportJoinsCtrl.LoadCallback", reportData))["Data"]["Joins"][0];
             Assert.Equal(new object[] { "orders", 1L, "customer_id" }, new object[] { (string)join["EntityToName"], (long)join["Type"], (string)join["JoinColumns"][0]["toColumn"]["keyName"] });
             Assert.Contains("orders", (string)V(site, site.Call("Controls.ReportCategoriesDialog.LoadCallback", reportData))["Html"]);
+            html = (JObject)V(site, site.Call("Controls.ReportOptionsHtmlDialog.LoadCallback", reportData))["Data"];
+            Assert.Equal(new object[] { true, "Always", 25L }, new object[] { (bool)html["ShowGrid"], (string)html["ShowHtmlToolbar"], (long)html["RowRangeLimit"] });
             // the saved report runs across both data objects on its own join: each customer's orders
             string csv = Csv(xml);
             Assert.Contains("\nAlder,20.00", csv);

@@ -10,7 +10,6 @@ namespace WebReports.Api.Data
         /// <summary>GetDropdownData throws the statements it would run (WrAllSqlStatementsGeneratedException) instead of running them.</summary>
         public bool IsSqlGenerationOnly { get; set; }
 
-        public static DataObjectBase GetDataObject(PageInfo pageInfo, Entity entity, bool unused, bool unused2) { return GetDataObject(pageInfo, entity, unused); }
     }
 
     /// <summary>Carries the SQL statements a data object in SQL-only mode generated.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
+using WebReports.Api;
 using WebReports.Api.Common;
 
 namespace WebReports.Api.Reports
@@ -47,6 +48,7 @@ namespace WebReports.Api.Reports
 
         partial void WriteDialogs(XElement e)
         {
+            DesignXmlIo.Write(e, this, "AllowColumnHide", "ShowHtmlToolbar", "RowRangeLimit");
             if (Joins.Count > 0) e.Add(new XElement("Joins", Joins.SaveToJson()));
             e.Add(CartesianJoins.Select(c => DesignXmlIo.Write(new XElement("CartesianJoin"), c)));
             e.SetAttributeValue("EnableCartesianProcessing", EnableCartesianProcessing);
@@ -135,7 +137,6 @@ namespace WebReports.Api.Reports
         }
     }
 
-    public enum wrTrueFalseDefault { Default = 0, True = 1, False = 2 }
 
     /// <summary>A report's joins.</summary>
     public partial class ReportJoinCollection : List<Join>

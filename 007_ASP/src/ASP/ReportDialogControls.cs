@@ -155,4 +155,84 @@ namespace ASP
             MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", grid, JoinEditAddBtn, JoinEditSummaryLbl, JoinEditSummarySelect);
         }
     }
+
+    /// <summary>
+    /// The html options dialog after its code-behind's fields (its markup ships for another version, on a list control): tabs for
+    /// the display options (grid, simulated pdf, column hiding, toolbar, row range), the dynamic filters and the dynamic sorts.
+    /// </summary>
+    public class reportoptionshtmldialog_ascx : WebReports.UI.Controls.ReportOptionsHtmlDialog
+    {
+        public reportoptionshtmldialog_ascx() { AppRelativeVirtualPath = "~/ReportOptionsHtmlDialog.ascx"; }
+
+        static WebReports.UI.Controls.TabItem Tab(string key, string title, params Control[] content)
+        {
+            var tab = new WebReports.UI.Controls.TabItem("TabItem") { Key = key, Name = title };
+            tab.Attributes["data-tabtitle"] = title;
+            foreach (var c in content) ((IParserAccessor)tab).AddParsedSubObject(c);
+            return tab;
+        }
+
+        static System.Web.UI.WebControls.Label Label(string id, string forId)
+        {
+            return new System.Web.UI.WebControls.Label { ID = id, CssClass = "wrLabel1", AssociatedControlID = forId };
+        }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            ReportOptionsHtmlDisplayLbl = new HtmlGenericControl("legend") { ID = "ReportOptionsHtmlDisplayLbl", InnerText = "Display" };
+            ShowGridCB = new HtmlInputCheckBox { ID = "ShowGridCB" };
+            ShowGridLbl = Label("ShowGridLbl", "ShowGridCB");
+            SimulatePdfCB = new HtmlInputCheckBox { ID = "SimulatePdfCB" };
+            SimulatePDFLbl = Label("SimulatePDFLbl", "SimulatePdfCB");
+            AllowColumnHideCB = new HtmlInputCheckBox { ID = "AllowColumnHideCB" };
+            AllowColumnHideLbl = Label("AllowColumnHideLbl", "AllowColumnHideCB");
+            ShowHtmlToolbarDD = new HtmlSelect { ID = "ShowHtmlToolbarDD" };
+            ShowHtmlToolbarLbl = Label("ShowHtmlToolbarLbl", "ShowHtmlToolbarDD");
+            ReportRowRangeLbl = new HtmlGenericControl("label") { ID = "ReportRowRangeLbl", InnerText = "Rows per page" };
+            var rowRange = new numericeditctrl_ascx();
+            ReportRowRangeValue = rowRange;
+            rowRange.InitializeAsUserControl(Page);
+            rowRange.ID = "ReportRowRangeValue";
+            var display = new HtmlGenericControl("fieldset");
+            foreach (Control c in new Control[] { ReportOptionsHtmlDisplayLbl, ShowGridCB, ShowGridLbl, SimulatePdfCB, SimulatePDFLbl, AllowColumnHideCB, AllowColumnHideLbl,
+                ShowHtmlToolbarLbl, ShowHtmlToolbarDD, ReportRowRangeLbl, rowRange })
+                ((IParserAccessor)display).AddParsedSubObject(c);
+            var filters = new reportdynamicfiltersctrl_ascx();
+            DynamicFiltersCtrl = filters;
+            filters.InitializeAsUserControl(Page);
+            filters.ID = "DynamicFiltersCtrl";
+            DynamicSortsCtrl = new WebReports.UI.Controls.ReportDynamicSortsCtrl { ID = "DynamicSortsCtrl" };
+            var tabs = new tabctrl_ascx();
+            ReportOptionsHtmlTabCtrl = tabs;
+            tabs.InitializeAsUserControl(Page);
+            tabs.ID = "ReportOptionsHtmlTabCtrl";
+            tabs.IsWizard = false;
+            var general = Tab("exporthtmlgeneral", "ReportOptionsHtmlGeneralTabLbl", display);
+            general.Selected = true;
+            tabs.TabItem = general;
+            tabs.TabItem = Tab("exporthtmlfilters", "ReportOptionsHtmlFiltersTabLbl", filters);
+            tabs.TabItem = Tab("exporthtmlsorts", "ReportOptionsHtmlSortsTabLbl", DynamicSortsCtrl);
+            MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", tabs);
+        }
+    }
+
+    /// <summary>The compiled FilterValueEditCtrl (the dynamic filters' value): its base builds its markup in code.</summary>
+    public class filtervalueeditctrl_ascx : WebReports.UI.Controls.FilterValueEditCtrl
+    {
+        public filtervalueeditctrl_ascx() { AppRelativeVirtualPath = "~/FilterValueEditCtrl.ascx"; }
+    }
+
+    /// <summary>The compiled BreakSelectCtrl (no markup of it ships): the div its code-behind fills with the breaks.</summary>
+    public class breakselectctrl_ascx : WebReports.UI.Controls.BreakSelectCtrl
+    {
+        public breakselectctrl_ascx() { AppRelativeVirtualPath = "~/BreakSelectCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            MainDiv = SimpleTab.Div(this, "MainDiv", "wrBreakSelect");
+        }
+    }
 }
