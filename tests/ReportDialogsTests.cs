@@ -126,4 +126,22 @@ public class ReportDialogsTests
             Assert.Contains("\nCedar,40.00", csv);
         }
     }
+
+    /// <summary>The dialogs that only show the session's choices open (user preferences, advanced layout options, report select with the
+    /// saved report); the crosstab wizard opens on the report and its layout is kept as a theme.</summary>
+    [Fact]
+    public void OtherDialogsOpenAndTheCrosstabLayoutIsKeptAsTheme()
+    {
+        using (var site = new AdminSite())
+        {
+            string reportData = SavedReport(site, "Sales\\Other");
+            Assert.Contains("UserPreferencesTabs", (string)V(site, site.Call("Controls.UserPreferencesDialog.LoadCallback"))["Html"]);
+            Assert.Contains("MainDiv", (string)V(site, site.Call("Controls.SimpleLayoutAdvancedOptionsDialog.LoadCallback"))["Html"]);
+            Assert.Contains("Other", (string)V(site, site.Call("Controls.SelectReportDialog.LoadCallback"))["Html"]);
+            var wizard = V(site, site.Call("Controls.CrossTabWizardCtrl.LoadCallback", Grid(), reportData, -1, null));
+            Assert.NotEqual(0L, (long)wizard["Data"]["cellId"]);
+            site.Call("Controls.CrossTabWizardCtrl.SaveAsThemeCallback", Grid(), reportData, 0, "Regions");
+            Assert.Single(Directory.GetFiles(site.Host.Root, "Regions*", SearchOption.AllDirectories));
+        }
+    }
 }

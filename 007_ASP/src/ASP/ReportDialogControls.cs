@@ -235,4 +235,29 @@ namespace ASP
             MainDiv = SimpleTab.Div(this, "MainDiv", "wrBreakSelect");
         }
     }
+
+    /// <summary>The user preferences' tutorials tab, which this compiled version of the dialog predates (its code-behind sets it up).</summary>
+    public partial class userpreferencesdialog_ascx
+    {
+        WebReports.UI.Controls.TabItem BuildTutorialsTab()
+        {
+            var tab = new WebReports.UI.Controls.TabItem("TabItem") { Key = "tutorials", Name = "Tutorials" };
+            tab.Attributes["data-tabtitle"] = "UserPreferencesTutorialsTabLbl";
+            UserPreferencesTutorialsDescription = new HtmlGenericControl("div") { ID = "UserPreferencesTutorialsDescription" };
+            var overview = new customcheckboxctrl_ascx();
+            UserPrefTutorialsEVOverviewEnableCB = overview;
+            overview.InitializeAsUserControl(Page);
+            overview.ID = "UserPrefTutorialsEVOverviewEnableCB";
+            var tips = new customcheckboxctrl_ascx();
+            UserPrefTutorialsEVTipsEnableCB = tips;
+            tips.InitializeAsUserControl(Page);
+            tips.ID = "UserPrefTutorialsEVTipsEnableCB";
+            UserPrefTutorialsEVTipsResetBtn = new HtmlAnchor { ID = "UserPrefTutorialsEVTipsResetBtn" };
+            UserPrefTutorialsEVTipsResetMsg = new HtmlGenericControl("span") { ID = "UserPrefTutorialsEVTipsResetMsg" };
+            UserPrefTutorialsEVTipsResetUndo = new HtmlAnchor { ID = "UserPrefTutorialsEVTipsResetUndo" };
+            foreach (Control c in new Control[] { UserPreferencesTutorialsDescription, overview, tips, UserPrefTutorialsEVTipsResetBtn, UserPrefTutorialsEVTipsResetMsg, UserPrefTutorialsEVTipsResetUndo })
+                ((IParserAccessor)tab).AddParsedSubObject(c);
+            return tab;
+        }
+    }
 }

@@ -8,15 +8,11 @@ namespace ASP {
     using System.Web.UI.WebControls.WebParts;
     using WebReports;
     using WebReports.Api;
-    using WebReports.Api.Drawing;
     using WebReports.Api.Widgets;
     using WebReports.UI.Controls;
-    using WebReports.UI.Controls.Charting;
-    using WebReports.UI.Controls.XtabWeb;
-    using WebReports.UI.WebSpecificApi;
 
 
-    public class userpreferencesdialog_ascx : WebReports.UI.Controls.UserPreferencesDialog {
+    public partial class userpreferencesdialog_ascx : WebReports.UI.Controls.UserPreferencesDialog {
 
         /// <summary>
         /// The cast assumes the configured profile is a DefaultProfile. Any other profile type
@@ -288,6 +284,7 @@ namespace ASP {
             @__ctrl.TabItem = __ctrl2;
             global::WebReports.UI.Controls.TabItem __ctrl3 = this.__BuildControl__control6();
             @__ctrl.TabItem = __ctrl3;
+            @__ctrl.TabItem = this.BuildTutorialsTab();
             return @__ctrl;
         }
         

@@ -7,7 +7,6 @@ namespace WebReports.UI.Controls
 
     using WebReports.Api.Common;
     using WebReports.Api.Reports;
-    using WebReports.Rest.RestData;
     using WebReports.UI.Callbacks;
 
     #endregion

@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
 using WebReports.Ajax;
-using WebReports.Api.UserData;
 using WebReports.Api;
 
 namespace WebReports.UI.Controls {

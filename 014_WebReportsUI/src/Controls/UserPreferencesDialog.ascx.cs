@@ -4,7 +4,6 @@ using System.Web.UI.HtmlControls;
 using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Ajax;
-using WebReports.UI.Controls.Dlg;
 
 namespace WebReports.UI.Controls
 {
