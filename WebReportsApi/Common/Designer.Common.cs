@@ -15,7 +15,7 @@ namespace WebReports.Api.Common
     /// <summary>Logs how long a block took (at debug level): using (new PerfLog("name", pageInfo)) { }.</summary>
     public partial class PerfLog : IDisposable
     {
-        public enum Level { Low = 0, Medium = 1, High = 2 }
+        public enum Level { Low = 0, Medium = 1, High = 2, DEBUG = Low }
         static readonly Logger logger = Log.GetLogger("Lanvalin Logger");
         readonly string name;
         readonly Stopwatch watch = Stopwatch.StartNew();

@@ -15,7 +15,9 @@ namespace WebReports.Api.Common
             Value = value;
         }
 
-        [XmlIgnore] public bool Prompt { get; set; }
+        /// <summary>Prompts for its value when a report runs: as set, else when it has a prompt text.</summary>
+        [XmlIgnore] public bool Prompt { get { return prompt ?? !string.IsNullOrEmpty(PromptText); } set { prompt = value; } }
+        bool? prompt;
         [XmlIgnore] public bool IsEnabled { get; set; } = true;
         [XmlIgnore] public int DisplayDataType { get; set; }
         [XmlIgnore] public string DisplayValue { get; set; }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Web;
 using System.Xml.Serialization;
@@ -35,10 +37,10 @@ namespace WebReports.Api.Common
             return text == null ? null : ParamRegex.Replace(text, m => { var p = GetParameter(m.Groups[1].Value); return p == null ? m.Value : p.Value; });
         }
 
-        /// <summary>The parameters by id, in id order (what the ReportExecParametersLoad event gets).</summary>
-        public SortedList SortedList
+        /// <summary>The parameters in id order, the last of each id (what the ReportExecParametersLoad event gets).</summary>
+        public List<Parameter> SortedList
         {
-            get { var list = new SortedList(StringComparer.OrdinalIgnoreCase); foreach (var p in this) list[p.Id] = p; return list; }
+            get { return this.GroupBy(p => p.Id, StringComparer.OrdinalIgnoreCase).Select(g => g.Last()).OrderBy(p => p.Id, StringComparer.OrdinalIgnoreCase).ToList(); }
         }
     }
 

@@ -46,6 +46,7 @@ namespace WebReports.Api.Reports
                 new XAttribute("GroupByFlag", x.GroupByFlag), new XAttribute("ClonedFrom", x.ClonedFrom ?? ""))));
             e.Add(Columns.Select(c => DesignXmlIo.Write(new XElement("Column"), c)));
             e.Add(ShadingPattern.Select(s => new XElement("Shading", s)));
+            e.Add(WriteParameters());
             e.Add(Widgets.Select(w => w.ToXml()));
             for (int r = 0; r < Rows.Count; r++)
             {
@@ -72,6 +73,7 @@ namespace WebReports.Api.Reports
             }
             Columns.AddRange(e.Elements("Column").Select(x => { var c = new Column(pageInfo); DesignXmlIo.Read(x, c); return c; }));
             ShadingPattern.AddRange(e.Elements("Shading").Select(x => x.Value));
+            ReadParameters(e);
             Widgets.AddRange(e.Elements("Widget").Select(WebReports.Api.Widgets.Widget.FromXml));
             foreach (var x in e.Elements("Row"))
             {

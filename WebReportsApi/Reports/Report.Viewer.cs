@@ -142,7 +142,7 @@ namespace WebReports.Api.Reports
     public partial class Entity
     {
         /// <summary>The columns a user sees (not set hidden).</summary>
-        [System.Xml.Serialization.XmlIgnore] public IEnumerable<EntityColumn> VisibleColumns { get { return Columns.Where(c => IsVisibleColumn(c.ActualName, true, ColumnTypeFilter.Visible)); } }
+        [System.Xml.Serialization.XmlIgnore] public List<EntityColumn> VisibleColumns { get { return Columns.Where(c => IsVisibleColumn(c.ActualName, true, ColumnTypeFilter.Visible)).ToList(); } }
     }
 
     public partial class ReportEntityCollection

@@ -35,7 +35,8 @@ namespace WebReports.UI.Controls
         Medium,
         Large,
         Time,
-        TextOnly
+        TextOnly,
+        TimeHM = Time
     }
 
     public enum DropDownItemTemplate

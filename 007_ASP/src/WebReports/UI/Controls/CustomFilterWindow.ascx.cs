@@ -6,16 +6,14 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using WebReports;
-using WebReports.ExpressionItems;
-using WebReports.Ext.Json;
 
-namespace WebReports.UI.Controls
+namespace ASP
 {
 	/// <summary>
 	/// Sample dialog whose whole output is one literal block of markup and script, sending back a
-	/// fixed filter on OK.
+	/// fixed filter on OK. The compiled form of 014's CustomFilterWindow.
 	/// </summary>
-	public class CustomFilterWindow : System.Web.UI.UserControl
+	public class customfilterwindow_ascx : WebReports.UI.Controls.CustomFilterWindow
 	{
 		protected override void FrameworkInitialize()
 		{

@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+/// <summary>
+/// The UI site with the seed's PostgreSQL source, a prompting parameter Region whose dropdown reads the customers'
+/// regions, and a stored report Sales/ByRegion filtering on @Region@ (a prompting filter).
+/// </summary>
+public sealed class ParamsSite : IDisposable
+{
+    public readonly AdminSite Site = new AdminSite(root =>
+    {
+        string fn = Path.Combine(root, "Config/WebReports.xml");
+        Func<string, string, string> param = (id, sql) => "<Parameter Id=\"" + id + "\"><PromptText>" + id + "?</PromptText><Value>North</Value><DropdownDataSourceId>1</DropdownDataSourceId>" +
+            "<DropdownSqlStmt>" + sql + "</DropdownSqlStmt><DropdownValueField>region</DropdownValueField><DropdownDisplayValueField>region</DropdownDisplayValueField></Parameter>";
+        File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", "<Parameters>" + param("Region", "SELECT region FROM customers") +
+            param("Area", "SELECT region FROM customers WHERE '@Quarter@' &lt;&gt; ''") + "<Parameter Id=\"Quarter\" /></Parameters></WebReportsConfig>"));
+        Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
+        File.WriteAllText(Path.Combine(root, "Reports/Sales/ByRegion.wr"), "<Report Name=\"Sales/ByRegion\" ReportType=\"Advanced\"><Filters>" +
+            "<Filter FilterText=\"customers.region\" Operator=\"EqualTo\" Prompt=\"true\"><Value>@Region@</Value></Filter></Filters>" +
+            "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"customers.name\" /></Row></Rows><Design><Entity Name=\"customers\" /></Design></Report>");
+    });
+
+    public void Dispose() { Site.Dispose(); }
+}
+
+/// <summary>The parameter values and filter values dialogs over AJAX, as the viewer's client posts them.</summary>
+public class ParamsTests : IClassFixture<ParamsSite>
+{
+    readonly AdminSite site;
+
+    public ParamsTests(ParamsSite fixture) { site = fixture.Site; }
+
+    JToken Value(string method, params object[] args)
+    {
+        var r = site.Call(method, args);
+        Assert.False(r["isError"] != null && (bool)r["isError"], r.ToString());
+        return r["value"];
+    }
+
+    static string[] Values(JToken dropdown) { return dropdown["Values"].Select(v => (string)v["Value"]).ToArray(); }
+
+    [Fact]
+    public void ReportPromptsItsParameterAndRunsWithTheValueChosen()
+    {
+        var start = Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\ByRegion", "html", false, true, "")["Data"];
+        string reportData = (string)start["ReportData"];
+        Assert.True((bool)start["ShowParameters"]);
+        var region = start["Parameters"]["Values"].Single(v => (string)v["Name"] == "Region");
+        Assert.Equal("North", (string)region["MappedValues"][0]["Value"]); // the dropdown's row of the parameter's value
+        Assert.Contains("ParameterValuesGrid", (string)Value("Controls.ParameterValuesDialog.LoadCallback")["Html"]);
+
+        // the dropdown lists the distinct values of the parameter's statement, in order; a display value looks its title up
+        Assert.Equal(new[] { "East", "North", "South" }, Values(Value("Controls.ParameterValuesCtrl.GetDropdownValues", "Region", "", "", false, reportData, null, null,
+            AdminSite.Obj("Reports.DropDownValueSearchDirection", 0))));
+        Assert.Equal("South", (string)Value("Controls.ParameterValuesCtrl.LookupParameterValue", "Region", "South", false, null, null));
+
+        region["Value"] = region["DisplayValue"] = "South";
+        var parameters = new JObject { ["Values"] = new JArray(region) };
+        string id = (string)Value("Callbacks.Execute.StartExecute", reportData, "", "", AdminSite.Obj("Client.ClientParameterValueList", parameters), "html", true, null, null, null, null)["ExecutionId"];
+        string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+        for (int i = 0; i < 60 && (bool)Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
+        string html = (string)Value("Controls.HtmlViewer.GetPage", id, 1)["Html"];
+        Assert.Equal("Birch", string.Join(" ", Regex.Matches(html, "<td>([^<]*)</td>").Cast<Match>().Select(m => m.Groups[1].Value)));
+    }
+
+    [Fact]
+    public void FilterValuesDialogListsTheColumnsDistinctValues()
+    {
+        var filters = Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\ByRegion", "html", false, true, "")["Data"]["Filters"];
+        var dialog = Value("Controls.FilterValuesDialog.LoadReportCallback", AdminSite.Obj("Client.ClientFilterValueList", filters), null);
+        Assert.Contains("FilterValuesGrid", (string)dialog["Html"]);
+        Assert.Equal("customers.region", (string)dialog["Data"]["Values"][0]["Name"]);
+        Assert.Equal(new[] { "East", "North", "South" }, Values(Value("Controls.ReportFiltersStandardTabCtrl.GetDropdownValues", AdminSite.Obj("Client.ClientFilterValueList", filters),
+            AdminSite.Obj("Client.ClientFilterValue", filters["Values"][0]), "", null, AdminSite.Obj("Reports.wrReportFilterSearchMode", 0), AdminSite.Obj("Reports.DropDownValueSearchDirection", 0))));
+    }
+
+    [Fact]
+    public void DropdownWhoseStatementNamesAParameterWithoutValueListsNothing()
+    {
+        Assert.Empty(Values(Value("Controls.ParameterValuesCtrl.GetDropdownValues", "Area", "", "", false, null, null, null, AdminSite.Obj("Reports.DropDownValueSearchDirection", 0))));
+        Assert.Null((string)Value("Controls.ParameterValuesCtrl.LookupParameterValue", "Area", "North", false, null, null));
+    }
+}
