@@ -86,4 +86,30 @@ public class AdvancedDesignerTests
             Assert.Equal("ReportNameEmptyFolderMsg", (string)Save(site, grid, unnamed)["messageText"]);
         }
     }
+
+    /// <summary>The designer's dialogs open on the client's copy of the report (each answers with its html).</summary>
+    [Fact]
+    public void DesignerDialogsOpen()
+    {
+        using (var site = new AdminSite())
+        {
+            string reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Report Name=\"Sales\\Dialogs\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\"><Sorts><Sort SortText=\"customers.region\" AscendingFlag=\"true\" /></Sorts></Report>"));
+            string grid = Grid(new[] { 100 }, new object[] { "Detail", "", "", new[] { "customers.name" } });
+            Func<string, object[], string> html = (call, args) =>
+            {
+                var answer = site.Call(call, args);
+                Assert.True(answer["value"] is JObject, call + ": " + answer);
+                return (string)answer["value"]["Html"];
+            };
+            // the group dialog offers the sorted fields and their data objects to break on
+            Assert.Contains(">customers.region</option>", html("Controls.DesignGroupCtrl.LoadCallback", new object[] { reportData, "Header" }));
+            Assert.Contains("CellFormatConditionalAction", html("Controls.CellFormatCtrl.LoadCallback", new object[] { grid, reportData, true }));
+            Assert.Contains("RowHeightTB", html("Controls.RowHeightDialog.LoadCallback", new object[0]));
+            Assert.Contains("ShadingGrid", html("Controls.SectionShadingDialog.LoadCallback", new object[0]));
+            foreach (var call in new[] { "ColumnWidthDialog", "DataFormatDialog", "BordersDialog", "ReportDebugPackageCtrl" })
+                html("Controls." + call + ".LoadCallback", new object[0]);
+            html("Controls.ColumnInfoDialog.LoadCallback", new object[] { reportData, 0 });
+            html("Controls.LinkedActionCtrl.LoadCallback", new object[] { "" });
+        }
+    }
 }

@@ -88,4 +88,61 @@ namespace ASP
             AdminMarkup.Add(this, this.ModernColorChooserContainer);
         }
     }
+
+    // The advanced designer's dialogs whose markup is lost: one server control per field their code-behind declares
+    // (see AdminMarkup.Fields), which their code fills.
+    public class cellformatctrl_ascx : global::WebReports.UI.Controls.CellFormatCtrl
+    {
+        public cellformatctrl_ascx() { this.AppRelativeVirtualPath = "~/CellFormatCtrl.ascx"; }
+        protected override void FrameworkInitialize() { base.FrameworkInitialize(); AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.CellFormatCtrl)); }
+    }
+
+    public class designgroupctrl_ascx : global::WebReports.UI.Controls.DesignGroupCtrl
+    {
+        public designgroupctrl_ascx() { this.AppRelativeVirtualPath = "~/DesignGroupCtrl.ascx"; }
+        protected override void FrameworkInitialize() { base.FrameworkInitialize(); AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.DesignGroupCtrl)); }
+    }
+
+    public class breakselectctrl_ascx : global::WebReports.UI.Controls.BreakSelectCtrl
+    {
+        public breakselectctrl_ascx() { this.AppRelativeVirtualPath = "~/BreakSelectCtrl.ascx"; }
+        protected override void FrameworkInitialize() { base.FrameworkInitialize(); AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.BreakSelectCtrl)); }
+    }
+
+    public class columnselectctrl_ascx : global::WebReports.UI.Controls.ColumnSelectCtrl
+    {
+        public columnselectctrl_ascx() { this.AppRelativeVirtualPath = "~/ColumnSelectCtrl.ascx"; }
+        protected override void FrameworkInitialize() { base.FrameworkInitialize(); AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.ColumnSelectCtrl)); }
+    }
+
+    public class rowheightdialog_ascx : global::WebReports.UI.Controls.RowHeightDialog
+    {
+        public rowheightdialog_ascx() { this.AppRelativeVirtualPath = "~/RowHeightDialog.ascx"; }
+        protected override void FrameworkInitialize() { base.FrameworkInitialize(); AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.RowHeightDialog)); }
+    }
+
+    public class columnwidthdialog_ascx : global::WebReports.UI.Controls.ColumnWidthDialog
+    {
+        public columnwidthdialog_ascx() { this.AppRelativeVirtualPath = "~/ColumnWidthDialog.ascx"; }
+        protected override void FrameworkInitialize() { base.FrameworkInitialize(); AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.ColumnWidthDialog)); }
+    }
+
+    public class dataformatdialog_ascx : global::WebReports.UI.Controls.DataFormatDialog
+    {
+        public dataformatdialog_ascx() { this.AppRelativeVirtualPath = "~/DataFormatDialog.ascx"; }
+        protected override void FrameworkInitialize() { base.FrameworkInitialize(); AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.DataFormatDialog)); }
+    }
+
+    public class columninfodialog_ascx : global::WebReports.UI.Controls.ColumnInfoDialog
+    {
+        public columninfodialog_ascx() { this.AppRelativeVirtualPath = "~/ColumnInfoDialog.ascx"; }
+        protected override void FrameworkInitialize() { base.FrameworkInitialize(); AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.ColumnInfoDialog)); }
+    }
+
+    public class reportdebugpackagectrl_ascx : global::WebReports.UI.Controls.ReportDebugPackageCtrl
+    {
+        public reportdebugpackagectrl_ascx() { this.AppRelativeVirtualPath = "~/ReportDebugPackageCtrl.ascx"; }
+        protected override void FrameworkInitialize() { base.FrameworkInitialize(); AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.ReportDebugPackageCtrl)); }
+    }
+
 }
