@@ -110,6 +110,13 @@ public class AdvancedDesignerTests
                 html("Controls." + call + ".LoadCallback", new object[0]);
             html("Controls.ColumnInfoDialog.LoadCallback", new object[] { reportData, 0 });
             html("Controls.LinkedActionCtrl.LoadCallback", new object[] { "" });
+
+            // the report events dialog: an event set on the report is kept in its client copy and shown again
+            string events = "<table><tr><td data-key=\"event\"><select><option value=\"PromptParameters\" selected=\"selected\"></option></select></td>" +
+                "<td data-key=\"action\"><select><option value=\"7\" selected=\"selected\"></option></select></td></tr></table>";
+            string withEvent = (string)site.Call("Controls.ReportEventCtrl.OkCallback", events, reportData)["value"];
+            Assert.Contains("<ServerEvent EventType=\"PromptParameters\" EventId=\"7\" />", Encoding.UTF8.GetString(Convert.FromBase64String(withEvent)));
+            Assert.Contains("value=\"PromptParameters\" selected=\"selected\"", html("Controls.ReportEventCtrl.LoadCallback", new object[] { withEvent }));
         }
     }
 }

@@ -228,11 +228,11 @@ namespace WebReports.Api.Common
 
     public partial class HtmTableCellCollection : List<HtmTableCell>
     {
-        /// <summary>The cell of the column with this key.</summary>
-        /// <summary>The cell of the column with this key, else of the column whose template type this names (an edit or delete column keeps its default key).</summary>
+        /// <summary>The cell of the column with this key, else of the column whose template type this names (an edit or delete column keeps its default key), else (a grid read from html) the cell whose data-key it is.</summary>
         public HtmTableCell GetCell(string key)
         {
-            return Find(c => c.Column != null && c.Column.Key == key) ?? Find(c => c.Column != null && c.Column.Template.TemplateType.ToString().ToLowerInvariant() == key);
+            return Find(c => c.Column != null && c.Column.Key == key) ?? Find(c => c.Column != null && c.Column.Template.TemplateType.ToString().ToLowerInvariant() == key)
+                ?? Find(c => c.Attributes["data-key"] == key);
         }
     }
 
@@ -334,6 +334,13 @@ namespace WebReports.Api.Common
                     {
                         string inner = html.Substring(cellStart, m.Index - cellStart);
                         cell.Text = HttpUtility.HtmlDecode(Regex.Replace(Regex.Replace(inner, @"<br\s*/?>", "\n", RegexOptions.IgnoreCase), "<[^>]*>", ""));
+                        Match option = Regex.Match(inner, @"<option\b[^>]*\bselected\b[^>]*>", RegexOptions.IgnoreCase);
+                        if (option.Success)
+                        {
+                            var selected = new HtmTableCell();
+                            ReadAttributes(selected, option.Value);
+                            cell.SelectedValue = selected.Attributes["value"];
+                        }
                         cell = null;
                     }
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
+using System.Xml.Linq;
 using WebReports.Api.Common;
 using WebReports.Api.ExpressView;
 
@@ -142,5 +143,63 @@ namespace WebReports.Api.Data
     {
         /// <summary>The ETL target's column data types by id; null when not set up.</summary>
         public Dictionary<string, EtlDataType> EtlDataTypes { get; set; }
+    }
+}
+
+namespace WebReports.Api.Reports
+{
+    using WebReports.Api.Programmability;
+
+    /// <summary>A report's own event: at the point EventType, the setup's server event EventId runs.</summary>
+    public partial class ReportServerEvent
+    {
+        public ReportServerEvent(PageInfo pageInfo) { }
+        public ServerEventType EventType { get; set; }
+        public int EventId { get; set; }
+    }
+
+    /// <summary>The report's events (ReportEventCtrl sets them); with them the setup's events set to the same point (global ones) run.</summary>
+    public partial class ReportServerEventCollection : List<ReportServerEvent>
+    {
+        readonly Func<SetupData> setup;
+        public ReportServerEventCollection(Func<SetupData> setup) { this.setup = setup; }
+
+        public bool IsEventDefined(ServerEventType type)
+        {
+            return this.Any(e => e.EventType == type) || setup().ServerEvents.GetItems(type).Count > 0;
+        }
+
+        /// <summary>Runs the report's events of the type, then the global ones; returns the last result (null when none ran).</summary>
+        public object Execute(ServerEventType type, bool? isReportEvent, params object[] args)
+        {
+            object result = null;
+            foreach (var serverEvent in this.Where(e => e.EventType == type).Select(e => setup().ServerEvents.GetItem(e.EventId)).Where(e => e != null))
+                result = serverEvent.Execute(args);
+            return setup().ServerEvents.GetItems(type).Count > 0 ? setup().ServerEvents.Execute(type, isReportEvent, args) : result;
+        }
+
+        internal void Write(XElement design)
+        {
+            design.Add(this.Select(e => new XElement("ServerEvent", new XAttribute("EventType", e.EventType), new XAttribute("EventId", e.EventId))));
+        }
+
+        internal void Read(XElement design)
+        {
+            foreach (var x in design.Elements("ServerEvent"))
+                Add(new ReportServerEvent(null) { EventType = (ServerEventType)Enum.Parse(typeof(ServerEventType), (string)x.Attribute("EventType")), EventId = (int)x.Attribute("EventId") });
+        }
+    }
+}
+
+namespace WebReports.Api.Programmability
+{
+    public partial class ServerEvent
+    {
+        /// <summary>The points a report's own events can be set to (those the report's screens and runs fire).</summary>
+        public static ServerEventType[] GetReportEventTypes()
+        {
+            return new[] { ServerEventType.BeforeOpenParameterForm, ServerEventType.PromptParameters, ServerEventType.RenderingDataFieldsSortFields,
+                ServerEventType.ReportExecParametersLoad, ServerEventType.ReportFiltersDialogOkAction, ServerEventType.ReportParametersDialogOkAction };
+        }
     }
 }

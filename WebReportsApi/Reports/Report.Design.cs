@@ -47,6 +47,7 @@ namespace WebReports.Api.Reports
             e.Add(Columns.Select(c => DesignXmlIo.Write(new XElement("Column"), c)));
             e.Add(ShadingPattern.Select(s => new XElement("Shading", s)));
             e.Add(Widgets.Select(w => w.ToXml()));
+            ServerEvents.Write(e);
             for (int r = 0; r < Rows.Count; r++)
             {
                 e.Add(DesignXmlIo.Write(new XElement("Row", new XAttribute("r", r), new XAttribute("Shading", Rows[r].ShadingColors.DelimitedString)), Rows[r], "Role", "Height", "PagebreakFlag", "CollapseHeaderFlag", "RepeatFlag", "SubreportStartFlag", "SubreportEndFlag"));
@@ -73,6 +74,7 @@ namespace WebReports.Api.Reports
             Columns.AddRange(e.Elements("Column").Select(x => { var c = new Column(pageInfo); DesignXmlIo.Read(x, c); return c; }));
             ShadingPattern.AddRange(e.Elements("Shading").Select(x => x.Value));
             Widgets.AddRange(e.Elements("Widget").Select(WebReports.Api.Widgets.Widget.FromXml));
+            ServerEvents.Read(e);
             foreach (var x in e.Elements("Row"))
             {
                 int r = (int)x.Attribute("r");

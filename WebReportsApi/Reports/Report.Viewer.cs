@@ -18,8 +18,9 @@ namespace WebReports.Api.Reports
         public wrUiManagedShowType ShowHtmlToolbar { get; set; }
         public bool AllowColumnHide { get; set; }
         public wrParentReportType ParentReportType { get; set; }
-        /// <summary>The setup's server events, which a report's run fires.</summary>
-        public ServerEventCollection ServerEvents { get { return pageInfo.SetupData.ServerEvents; } }
+        /// <summary>The report's own server events, and through them the setup's global ones, which a report's run fires.</summary>
+        public ReportServerEventCollection ServerEvents { get { return serverEvents ?? (serverEvents = new ReportServerEventCollection(() => pageInfo.SetupData)); } }
+        ReportServerEventCollection serverEvents;
 
         /// <summary>The sorts a run uses: the report's sorts then the viewer's interactive ones.</summary>
         public SortCollection ExecSorts { get; private set; } = new SortCollection();

@@ -139,6 +139,12 @@ namespace ASP
         protected override void FrameworkInitialize() { base.FrameworkInitialize(); AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.ColumnInfoDialog)); }
     }
 
+    public class reporteventctrl_ascx : global::WebReports.UI.Controls.ReportEventCtrl
+    {
+        public reporteventctrl_ascx() { this.AppRelativeVirtualPath = "~/ReportEventCtrl.ascx"; }
+        protected override void FrameworkInitialize() { base.FrameworkInitialize(); AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.ReportEventCtrl)); }
+    }
+
     public class reportdebugpackagectrl_ascx : global::WebReports.UI.Controls.ReportDebugPackageCtrl
     {
         public reportdebugpackagectrl_ascx() { this.AppRelativeVirtualPath = "~/ReportDebugPackageCtrl.ascx"; }
