@@ -81,7 +81,9 @@ public class AdvancedDesignerTests
             var csv = ((Report)ReportObject.FromClientSideData(pageInfo, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))).GetExecuteCsv().Replace("\r\n", "\n");
             Assert.Contains("North\nAlder,1.0\nCedar,3.0\n,4", csv);
 
-            // a harmless mistake: no name; the message names it and the stored report stays
+            // harmless mistakes: a formula the report errors list shows when it opens; no name (a message, nothing stored)
+            Save(site, Grid(new[] { 100 }, new object[] { "Detail", "", "", new[] { "=ROUND(" } }), reportData);
+            Assert.Contains("wrReportErrorsError", (string)site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Advanced", false, null, false)["value"]["Data"]["reportErrorsCtrlHtml"]);
             string unnamed = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Report Name=\"\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\" />"));
             Assert.Equal("ReportNameEmptyFolderMsg", (string)Save(site, grid, unnamed)["messageText"]);
         }
@@ -110,6 +112,7 @@ public class AdvancedDesignerTests
                 html("Controls." + call + ".LoadCallback", new object[0]);
             html("Controls.ColumnInfoDialog.LoadCallback", new object[] { reportData, 0 });
             html("Controls.LinkedActionCtrl.LoadCallback", new object[] { "" });
+            html("Controls.CodeEditorDialog.LoadCallback", new object[] { -1, "ServerEvent" });
 
             // the report events dialog: an event set on the report is kept in its client copy and shown again
             string events = "<table><tr><td data-key=\"event\"><select><option value=\"PromptParameters\" selected=\"selected\"></option></select></td>" +
