@@ -398,11 +398,20 @@ namespace WebReports.Api.Common
                         column.HeaderCssClass == null ? "" : " class=\"" + column.HeaderCssClass + "\"", column.Label);
                 html.Append("</tr>");
             }
-            foreach (HtmTableRow row in Rows)
+            var covered = new HashSet<Tuple<int, int>>();   // places under an earlier cell's row or column span: not drawn
+            for (int r = 0; r < Rows.Count; r++)
             {
+                HtmTableRow row = Rows[r];
                 html.AppendFormat("<tr{0}>", HtmElement.Attrs(row.Attributes));
-                foreach (HtmTableCell cell in row.Cells)
+                for (int c = 0; c < row.Cells.Count; c++)
                 {
+                    HtmTableCell cell = row.Cells[c];
+                    int col = cell.Column == null ? c : cell.Column.Index;
+                    if (covered.Contains(Tuple.Create(r, col)))
+                        continue;
+                    for (int i = 0; i < cell.RowSpan; i++)
+                        for (int k = 0; k < cell.ColSpan; k++)
+                            covered.Add(Tuple.Create(r + i, col + k));
                     string style = cell.CssText(), tag = cell.IsHeader ? "th" : "td";
                     html.AppendFormat("<" + tag + " data-key=\"{0}\"{1}{2}{3}{4}>{5}</" + tag + ">", cell.Column == null ? "" : cell.Column.Key,
                         cell.RowSpan > 1 ? " rowspan=\"" + cell.RowSpan + "\"" : "", cell.ColSpan > 1 ? " colspan=\"" + cell.ColSpan + "\"" : "",
