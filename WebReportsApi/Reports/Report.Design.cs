@@ -48,6 +48,7 @@ namespace WebReports.Api.Reports
             e.Add(ShadingPattern.Select(s => new XElement("Shading", s)));
             e.Add(WriteParameters());
             e.Add(Widgets.Select(w => w.ToXml()));
+            ServerEvents.Write(e);
             for (int r = 0; r < Rows.Count; r++)
             {
                 e.Add(DesignXmlIo.Write(new XElement("Row", new XAttribute("r", r), new XAttribute("Shading", Rows[r].ShadingColors.DelimitedString)), Rows[r], "Role", "Height", "PagebreakFlag", "CollapseHeaderFlag", "RepeatFlag", "SubreportStartFlag", "SubreportEndFlag"));
@@ -75,6 +76,7 @@ namespace WebReports.Api.Reports
             ShadingPattern.AddRange(e.Elements("Shading").Select(x => x.Value));
             ReadParameters(e);
             Widgets.AddRange(e.Elements("Widget").Select(WebReports.Api.Widgets.Widget.FromXml));
+            ServerEvents.Read(e);
             foreach (var x in e.Elements("Row"))
             {
                 int r = (int)x.Attribute("r");
