@@ -6,7 +6,7 @@ namespace WebReports.Api.Common
     /// A setting written as "name=value" pairs between separators, e.g. the scheduler's recipient window
     /// "url=http://host/pick.aspx;height=400;width=600".
     /// </summary>
-    public class ParameterString
+    public partial class ParameterString
     {
         private readonly string text;
 

@@ -49,6 +49,7 @@ namespace WebReports.Api.Reports
             e.Add(WriteParameters());
             e.Add(Widgets.Select(w => w.ToXml()));
             ServerEvents.Write(e);
+            WriteDialogs(e);
             for (int r = 0; r < Rows.Count; r++)
             {
                 e.Add(DesignXmlIo.Write(new XElement("Row", new XAttribute("r", r), new XAttribute("Shading", Rows[r].ShadingColors.DelimitedString)), Rows[r], "Role", "Height", "PagebreakFlag", "CollapseHeaderFlag", "RepeatFlag", "SubreportStartFlag", "SubreportEndFlag"));
@@ -77,6 +78,7 @@ namespace WebReports.Api.Reports
             ReadParameters(e);
             Widgets.AddRange(e.Elements("Widget").Select(WebReports.Api.Widgets.Widget.FromXml));
             ServerEvents.Read(e);
+            ReadDialogs(e);
             foreach (var x in e.Elements("Row"))
             {
                 int r = (int)x.Attribute("r");

@@ -6,7 +6,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using WebReports.Ajax;
 using WebReports.Api.Common;
-using WebReports.Api.Exceptions;
 using WebReports.Api.Reports;
 using WebReports.UI.Client;
 
