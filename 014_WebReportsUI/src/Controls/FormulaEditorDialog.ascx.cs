@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.Api.Composite.Chained;
-using WebReports.Api.Reports.Dashboards;
 using WebReports.UI.Client;
 using WebReports.Api.Reports;
 using WebReports.UI.Callbacks;
