@@ -61,6 +61,7 @@ namespace WebReports.Api.ExpressView
             foreach (var f in expressView.AnyFilters)
                 report.Filters.Add(Convert(pageInfo, f, false));
             ApplyViewerOptions(pageInfo, report, options);
+            CheckJoinPath(pageInfo, report);
             return report;
         }
 

@@ -41,6 +41,7 @@ namespace WebReports.Api.ExpressView
         static void ApplyViewerOptions(PageInfo pageInfo, Report report, ExpressViewConverterOptions options)
         {
             if (options == null) return;
+            if (options.DynamicFilters != null) report.DynamicFilters.AddRange(options.DynamicFilters);
             if (options.Adjustments != null && options.Adjustments.ColumnWidths != null) report.Columns.SetWidths(options.Adjustments.ColumnWidths);
             foreach (var f in options.DashboardVisualizationFilters ?? new List<SerializableFilter>())
                 report.Filters.Add(new Filter(pageInfo, f.FilterText) { Operator = f.Operator, AndFlag = f.AndFlag, Values = new List<string>(f.Values ?? new List<string>()) });

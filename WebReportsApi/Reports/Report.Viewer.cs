@@ -187,9 +187,9 @@ namespace WebReports.Api.Reports
     public static partial class ReportJoinCollection
     {
         /// <summary>The setup's joins as a graph of data object ids (both ways).</summary>
-        public static Dictionary<string, List<string>> GenerateEntityJoinGraph(PageInfo pageInfo, IEnumerable<Entity> entities, bool directed)
+        public static Graph<Join> GenerateEntityJoinGraph(PageInfo pageInfo, IEnumerable<Entity> entities, bool directed)
         {
-            var graph = new Dictionary<string, List<string>>();
+            var graph = new Graph<Join>();
             Action<string, string> link = (a, b) => { if (a == null || b == null) return; List<string> l; if (!graph.TryGetValue(a, out l)) graph[a] = l = new List<string>(); if (!l.Contains(b)) l.Add(b); };
             foreach (var j in pageInfo.SetupData.Joins)
             {

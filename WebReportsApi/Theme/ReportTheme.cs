@@ -54,12 +54,14 @@ namespace WebReports.Api.Theme
         public static ReportTheme GetTheme(PageInfo pageInfo, ReportThemeType type, string name)
         {
             if (!Exists(pageInfo, type, name)) return null;
-            var report = (Report)ReportObject.FromXml(pageInfo, File.ReadAllText(FileName(pageInfo, type, name)));
+            var stored = ReportObject.FromXml(pageInfo, File.ReadAllText(FileName(pageInfo, type, name)));
+            var report = stored as Report;
             ReportTheme theme;
             switch (type)
             {
                 case ReportThemeType.Simple: theme = new ExpressReportTheme { Builder = new ExpressReportBuilder(pageInfo, report) }; break;
                 case ReportThemeType.CrossTab: theme = new CrossTabReportTheme { CrossTab = report.CrossTabs.FirstOrDefault() }; break;
+                case ReportThemeType.ExpressView: theme = new ExpressViewTheme { ReportFormat = ((ExpressView.ExpressView)stored).Formatting }; break;
                 default: theme = new ReportTheme(); break;
             }
             theme.Name = name;
@@ -69,7 +71,7 @@ namespace WebReports.Api.Theme
         }
 
         /// <summary>Stores the report as the theme name of the type.</summary>
-        protected static void Save(PageInfo pageInfo, ReportThemeType type, string name, Report report)
+        protected static void Save(PageInfo pageInfo, ReportThemeType type, string name, ReportObject report)
         {
             var fn = FileName(pageInfo, type, name);
             if (fn == null) throw new WrUserMessage("ReportThemeNameInvalid", name);

@@ -20,7 +20,7 @@ namespace WebReports.UI.Callbacks
         /// report and stores nothing; otherwise it stores the view when saveToRepository is set and
         /// makes it the active report.
         /// </summary>
-        public static SaveExpressViewResponse SaveCallbackProcess(PageInfo pageInfo, ClientExpressView clientExpressView, bool saveAsAdvanced, string udfData, bool saveToRepository)
+        public static SaveExpressViewResponse SaveCallbackProcess(PageInfo pageInfo, ClientExpressView clientExpressView, bool saveAsAdvanced = false, string udfData = null, bool saveToRepository = true)
         {
             var expressView = new WebReports.Api.ExpressView.ExpressView(pageInfo);
 

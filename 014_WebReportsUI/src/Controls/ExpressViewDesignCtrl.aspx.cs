@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Web.UI.HtmlControls;
 using WebReports.Api;
 using WebReports.Api.Common;
-using WebReports.Api.Reports.FormulaKeywords;
-using WebReports.Api.Security;
 using WebReports.UI.Client;
 using WebReports.UI.Controls;
 using WebReports.UI.Callbacks;
@@ -20,9 +18,6 @@ using WebReports.Api.Execute;
 using WebReports.Api.Reports;
 using WebReports.Ajax;
 using System.Xml;
-using WebReports.Api.Extender.Json;
-using WebReports.Api.Dashboard;
-using WebReports.Api.Extender.v2;
 using Newtonsoft.Json.Linq;
 
 namespace WebReports.UI.Controls

@@ -6,7 +6,6 @@ using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.Api.ReportMgmt;
 using WebReports.UI.Client;
-using WebReports.UI.Utilities;
 
 namespace WebReports.UI.Controls
 {

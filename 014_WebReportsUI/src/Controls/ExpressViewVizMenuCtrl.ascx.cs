@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using WebReports.Ajax;
+using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.Theme;
 using WebReports.UI.Client;
