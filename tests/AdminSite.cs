@@ -55,11 +55,11 @@ public sealed class AdminSite : IDisposable
             return reader.ReadToEnd();
     }
 
-    /// <summary>An AJAX call as the client posts it: plain values as they are, objects (Obj) as {"className", JSON text}.</summary>
+    /// <summary>An AJAX call as the client posts it: plain values as they are, objects (Obj) as {"className", JSON text}; a list as "Class[]".</summary>
     public JObject Call(string classAndMethod, params object[] args)
     {
         var list = new JArray(args.Select(a => a is Tuple<string, object> o
-            ? new JObject { ["className"] = o.Item1, ["value"] = JToken.FromObject(o.Item2).ToString() }
+            ? new JObject { ["className"] = o.Item1.TrimEnd('[', ']'), ["value"] = JToken.FromObject(o.Item2).ToString(), ["isArray"] = o.Item1.EndsWith("[]") }
             : new JObject { ["value"] = a == null ? null : JToken.FromObject(a) }));
         list.Add(new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = SessionNum, ["Language"] = "en-us" }.ToString() });
         string body = Send("POST", classAndMethod + ".ajax", new JObject { ["args"] = list }.ToString());

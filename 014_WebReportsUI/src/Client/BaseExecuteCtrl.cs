@@ -210,6 +210,7 @@ namespace WebReports.UI.Client {
             // Set on every path, including unconverted views, so fetched data for converted views
             // can be cached per session.
             reportObj.TransformedExpressView = true;  // used to mark this as a converted express for session caching of fetched data
+            pageInfo.ReportObjectFactory.Active = reportObj;  // the viewer reads the converted report as the session's one
             (reportObj as Report)?.ReportExecuteInit();
             return GetResponseContent(reportObj, pageInfo, exportType, reportName, udfData,null, jsApiNewFilters, jsApiParameters);
 
