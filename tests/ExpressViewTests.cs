@@ -66,6 +66,10 @@ public class ExpressViewTests
         {
             var functions = Value(site.Call("Controls.FormulaEditorCtrl.GetAvailableFunctionsAndParameters"))["FormulaInfos"];
             Assert.Contains("ROUND Math 2", functions.Select(f => (string)f["Name"] + " " + (string)f["Category"] + " " + f["Arguments"].Count()));
+            // the editor dialog over the orders data object: its fields and the function tree by category
+            string html = (string)Value(site.Call("Controls.FormulaEditorDialog.LoadEntitiesCallback", AdminSite.Obj("string[]", new[] { "orders" }), "FormulaEditor", true))["Html"];
+            Assert.Contains("drag-text=\"ROUND\"", html);
+            Assert.Contains("FormulaArea", html);
             var infos = Value(site.Call("Controls.ExpressViewDesignCtrl.GetFormulaFilterInfoBatch", AdminSite.Obj("Client.ClientFormulaFilterInfo[]", new[] {
                 new { FilterText = "=[orders.amount] * 2", ReportName = "", UdfData = "" }, new { FilterText = "=ROUND([orders.amount] *", ReportName = "", UdfData = "" } })));
             // the good formula is a number the database can compute; the broken one has no type and stays out of SQL
