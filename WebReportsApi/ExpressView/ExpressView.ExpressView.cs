@@ -86,32 +86,6 @@ namespace WebReports.Api.Execute
             return ExecuteAsync(pageInfo, execution);
         }
     }
-
-    public partial class ActiveRemoteExecution
-    {
-        /// <summary>Rows another server serialized for this range; none are kept in the shared temp folder here.</summary>
-        public string GetJsonChunks(int startIndex, int endIndex) { return null; }
-    }
-}
-
-namespace WebReports.Api.Export
-{
-    /// <summary>The rows of a finished run as JSON, a range at a time (the ExpressView designer pages through them).</summary>
-    public static partial class JsonExporter
-    {
-        /// <summary>Rows startIndex to endIndex (exclusive) of the run's output: their section and values; total: the run's rows.</summary>
-        public static string GetJson(PageInfo pageInfo, Execute.IExecution execution, int startIndex, int endIndex)
-        {
-            var output = (execution as Execute.ExecuteReport)?.Output;
-            if (output == null) throw new WrUserMessage("ReportNotFoundMsg");
-            var rows = output.Rows.Skip(System.Math.Max(0, startIndex)).Take(System.Math.Max(0, endIndex - startIndex));
-            return Newtonsoft.Json.JsonConvert.SerializeObject(new
-            {
-                total = output.Rows.Count,
-                rows = rows.Select(r => new { section = r.Section, values = r.Values.Select(v => v is System.DBNull ? null : v) })
-            }, new Newtonsoft.Json.JsonSerializerSettings { DateFormatString = "yyyy-MM-dd" });
-        }
-    }
 }
 
 namespace WebReports.Api.Theme
