@@ -76,4 +76,35 @@ public class ExpressViewTests
             Assert.Equal("4 True|0 False", string.Join("|", infos.Select(i => (string)i["dataType"] + " " + (string)i["canTranslateToSql"])));
         }
     }
+
+    /// <summary>A suggestion as the visualization editor posts it: orders' amounts summed per customer (grouped), drawn by the widget.</summary>
+    static Tuple<string, object> Suggestion(string widget, bool grouped) => AdminSite.Obj("Client.ClientSuggestion", new
+    {
+        WidgetName = widget, WidgetParcel = new { Id = 1, Name = widget, data = "{}" }, Filters = new object[0],
+        Columns = new[] { new { DataObjectName = "orders", FieldName = "customer_id", AggregateType = "None", GroupBy = grouped }, new { DataObjectName = "orders", FieldName = "amount", AggregateType = "Sum", GroupBy = false } }
+    });
+
+    [Fact]
+    public void VisualizationsGetTheirDataParcelsFromTheReportRun()
+    {
+        using (var site = new AdminSite())
+        {
+            string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+            Func<string, JToken> data = widget =>
+            {
+                var info = Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetExecutionCallback", Suggestion(widget, true), "Sales\\Dash", null, "7"));
+                for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, (string)info["ExecutionId"], true))["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
+                return Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetFromExecutionCallback", AdminSite.Obj("Callbacks.WidgetExecutionInfo", info)))["WidgetParcel"]["data"];
+            };
+            var chart = data("Chart");
+            Assert.Equal(new[] { "1", "2", "3", "4" }, chart["categories"].Select(c => (string)c));
+            Assert.Equal(new[] { 30.5m, 5.25m, 42m, 99.99m }, chart["series"][0]["data"].Select(v => (decimal)v));
+            Assert.Equal(177.74m, (decimal)data("Gauge")["value"]);
+            Assert.Equal("4=99.99", string.Join(";", data("Map")["locations"].Where(l => (string)l["name"] == "4").Select(l => (string)l["name"] + "=" + (decimal)l["value"])));
+
+            // the same chart with sample data for the editor; a chart without a grouped field is the user's to fix
+            Assert.Equal(4, Value(site.Call("Callbacks.VisualizationCallbacks.GetSampleWidgetInfoCallback", Suggestion("Chart", true), true))["WidgetParcel"]["data"]["categories"].Count());
+            Assert.Equal("VisualizationChartNeedsGroupAndValueMsg", (string)Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetExecutionCallback", Suggestion("Chart", false), "", null, ""))["ErrorId"]);
+        }
+    }
 }

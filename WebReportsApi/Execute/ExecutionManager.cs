@@ -29,6 +29,8 @@ namespace WebReports.Api.Execute
         ExecuteStatusData GetStatus();
         void Cancel();
         void Transmit(PageInfo pageInfo);
+        /// <summary>What the run keeps beside its output (ExecuteReport.ReportCustomData), null when nothing.</summary>
+        object Custom { get; }
     }
 
     /// <summary>The runs of this process, by id: started in the background and kept until their output is fetched.</summary>

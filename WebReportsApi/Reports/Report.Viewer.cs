@@ -7,7 +7,7 @@ using WebReports.Api.Programmability;
 namespace WebReports.Api.Reports
 {
     /// <summary>Where a run was started from: a report opened from the report list, or none.</summary>
-    public enum wrParentReportType { None = 0, FromReportList = 1 }
+    public enum wrParentReportType { None = 0, FromReportList = 1, Dashboard = 2 }
 
     /// <summary>The viewer's members of a report: dock filters, interactive sorts, toolbar and column options.</summary>
     public partial class Report
@@ -184,7 +184,7 @@ namespace WebReports.Api.Reports
         }
     }
 
-    public static partial class ReportJoinCollection
+    public partial class ReportJoinCollection : List<Join>
     {
         /// <summary>The setup's joins as a graph of data object ids (both ways).</summary>
         public static Graph<Join> GenerateEntityJoinGraph(PageInfo pageInfo, IEnumerable<Entity> entities, bool directed)

@@ -15,7 +15,7 @@ namespace WebReports.Api.Widgets
 
         public static IEnumerable<string> WidgetNames { get { return types.Keys; } }
 
-        public static WidgetFactory GetInstance(string name) { return new WidgetFactory { WidgetType = types[name] }; }
+        public static WidgetFactory GetInstance(string name) { return new WidgetFactory { WidgetType = types.ContainsKey(name) ? types[name] : builtInTypes[name] }; }
 
         public Type WidgetType { get; private set; }
     }

@@ -56,7 +56,7 @@ namespace WebReports.UI.Callbacks
                     if (!string.IsNullOrWhiteSpace(clientExternalFilter.Text))
                     {
                         var dashboardFilter = clientExternalFilter.Save(pageInfo);
-                        dashboardFilter.Id = new Guid(clientExternalFilter.Id);
+                        dashboardFilter.Id = new Guid(clientExternalFilter.Id).ToString();
                         report.DynamicFilters.Add(dashboardFilter);
                     }
             report.ParentId = parentId;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using WebReports.Api.Charts;
-using WebReports.Api.Director;
 using WebReports.Api.Common;
 using WebReports.Api.Widgets;
 using WebReports.Api.Reports;
