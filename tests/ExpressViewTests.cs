@@ -52,6 +52,13 @@ public class ExpressViewTests
             string data = (string)opened["Data"]["ReportData"];
             Assert.Contains("GroupBreakName=\"orders.customer_id\"", data.StartsWith("<") ? data : System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(data)));
 
+            // the report info dialog renames the stored view; a name with a character a file name cannot hold is refused
+            Assert.Contains("ExpressViewReportInfoFolders", (string)Value(site.Call("Controls.ExpressViewReportInfoCtrl.LoadCallback", true, null, null))["Html"]);
+            var stored = View("Sales\\Orders by customer", "orders.id");
+            Assert.False((bool)Value(site.Call("Controls.ExpressViewReportInfoCtrl.UpdateReportInfo", AdminSite.Obj("Client.ClientExpressView", stored), "Sales\\Orders*", "by customer"))["IsValidName"]);
+            Assert.True((bool)Value(site.Call("Controls.ExpressViewReportInfoCtrl.UpdateReportInfo", AdminSite.Obj("Client.ClientExpressView", stored), "Sales\\Customer orders", "by customer"))["IsValidName"]);
+            Assert.Equal(new[] { true, false }, new[] { "Customer orders", "Orders by customer" }.Select(n => File.Exists(Path.Combine(site.Host.Root, "Reports/Sales", n + ".wr"))));
+
             // a view over two data objects that no join links is refused, not run
             var unjoined = AdminSite.Obj("Client.ClientExpressView", View("Sales\\Unjoined", "customers.name"));
             Assert.False((bool)Value(site.Call("Controls.ExpressViewDesignCtrl.ValidateFieldRelationsCallback", unjoined)));

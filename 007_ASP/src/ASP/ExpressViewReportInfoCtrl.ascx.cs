@@ -123,10 +123,14 @@ public class expressviewreportinfoctrl_ascx : global::WebReports.UI.Controls.Exp
         System.Web.UI.IParserAccessor __parser = __ctrl;
         __ctrl1 = @__BuildControlExpressViewReportInfoNameTitle();
         __parser.AddParsedSubObject(__ctrl1);
-        // The name input has no id or name attribute. Script finds it and its error line through
-        // the class and data-nameerror attribute, and the error stays hidden until display:none is
-        // changed.
-        __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n<input type=\"text\" class=\"wrExpressViewReportInfoNameInput\" />\r\n<p class=\"wrExpressViewReportInfoErrorText\" data-nameerror=\"\" style=\"display:none;\"></p>\r\n\r\n"));
+        // The name input's error line is found through its data-nameerror attribute, and stays hidden until
+        // display:none is changed.
+        // The code-behind sets the name input's placeholder, so the input is a server control (no id: the script
+        // finds it by its class).
+        this.ExpressViewReportInfoNameInput = new System.Web.UI.HtmlControls.HtmlInputText();
+        this.ExpressViewReportInfoNameInput.Attributes["class"] = "wrExpressViewReportInfoNameInput";
+        __parser.AddParsedSubObject(this.ExpressViewReportInfoNameInput);
+        __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n<p class=\"wrExpressViewReportInfoErrorText\" data-nameerror=\"\" style=\"display:none;\"></p>\r\n\r\n"));
         System.Web.UI.HtmlControls.HtmlGenericControl __ctrl5;
         __ctrl5 = @__BuildControlExpressViewReportInfoFolderTitle();
         __parser.AddParsedSubObject(__ctrl5);

@@ -10,7 +10,7 @@ namespace ASP
 {
     public partial class expressviewdesignctrl_ascx : ExpressViewDesignCtrl
     {
-        protected global::WebReports.UI.Controls.tabctrl ExpressViewChartTabCtrl;
+        protected global::WebReports.UI.Controls.TabCtrl ExpressViewChartTabCtrl;
 
         [System.Diagnostics.DebuggerNonUserCode]
         private tabctrl_ascx __BuildControlExpressViewChartTabCtrl()
