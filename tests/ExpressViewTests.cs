@@ -109,6 +109,14 @@ public class ExpressViewTests
             Assert.Equal(177.74m, (decimal)data("Gauge")["value"]);
             Assert.Equal("4=99.99", string.Join(";", data("Map")["locations"].Where(l => (string)l["name"] == "4").Select(l => (string)l["name"] + "=" + (decimal)l["value"])));
 
+            // a visualization saved as a report: the chart with its fields, stored
+            Value(site.Call("Callbacks.VisualizationCallbacks.CreateReportCallback", "Sales\\Amounts", AdminSite.Obj("Client.ClientVisualization", new
+            {
+                WidgetName = "Chart", Filters = new object[0],
+                Columns = new[] { new { DataObjectName = "orders", FieldName = "customer_id", AggregateType = "", GroupBy = true }, new { DataObjectName = "orders", FieldName = "amount", AggregateType = "Sum", GroupBy = false } }
+            })));
+            Assert.Contains("\"LabelField\":\"orders.customer_id\"", File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Amounts.wr")));
+
             // the same chart with sample data for the editor; a chart without a grouped field is the user's to fix
             Assert.Equal(4, Value(site.Call("Callbacks.VisualizationCallbacks.GetSampleWidgetInfoCallback", Suggestion("Chart", true), true))["WidgetParcel"]["data"]["categories"].Count());
             Assert.Equal("VisualizationChartNeedsGroupAndValueMsg", (string)Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetExecutionCallback", Suggestion("Chart", false), "", null, ""))["ErrorId"]);
