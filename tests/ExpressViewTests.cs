@@ -73,6 +73,7 @@ public class ExpressViewTests
         {
             var functions = Value(site.Call("Controls.FormulaEditorCtrl.GetAvailableFunctionsAndParameters"))["FormulaInfos"];
             Assert.Contains("ROUND Math 2", functions.Select(f => (string)f["Name"] + " " + (string)f["Category"] + " " + f["Arguments"].Count()));
+            Assert.StartsWith("ROUND(number, places)", (string)functions.First(f => (string)f["Name"] == "ROUND")["Summary"]);
             // the editor dialog over the orders data object: its fields and the function tree by category
             string html = (string)Value(site.Call("Controls.FormulaEditorDialog.LoadEntitiesCallback", AdminSite.Obj("string[]", new[] { "orders" }), "FormulaEditor", true))["Html"];
             Assert.Contains("drag-text=\"ROUND\"", html);
