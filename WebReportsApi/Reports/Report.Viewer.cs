@@ -7,7 +7,7 @@ using WebReports.Api.Programmability;
 namespace WebReports.Api.Reports
 {
     /// <summary>Where a run was started from: a report opened from the report list, or none.</summary>
-    public enum wrParentReportType { None = 0, FromReportList = 1 }
+    public enum wrParentReportType { None = 0, FromReportList = 1, Dashboard = 2 }
 
     /// <summary>The viewer's members of a report: dock filters, interactive sorts, toolbar and column options.</summary>
     public partial class Report
@@ -188,9 +188,9 @@ namespace WebReports.Api.Reports
     public partial class ReportJoinCollection
     {
         /// <summary>The setup's joins as a graph of data object ids (both ways).</summary>
-        public static Dictionary<string, List<string>> GenerateEntityJoinGraph(PageInfo pageInfo, IEnumerable<Entity> entities, bool directed)
+        public static Graph<Join> GenerateEntityJoinGraph(PageInfo pageInfo, IEnumerable<Entity> entities, bool directed)
         {
-            var graph = new Dictionary<string, List<string>>();
+            var graph = new Graph<Join>();
             Action<string, string> link = (a, b) => { if (a == null || b == null) return; List<string> l; if (!graph.TryGetValue(a, out l)) graph[a] = l = new List<string>(); if (!l.Contains(b)) l.Add(b); };
             foreach (var j in pageInfo.SetupData.Joins)
             {
