@@ -90,6 +90,8 @@ public class DashboardDesignTests : IClassFixture<DashSite>
     [Fact]
     public void ChainedReportOfTwoReportsIsSavedAndRun()
     {
+        // the designer opens on a new chained report with its info, reports and options tabs
+        Assert.Contains("Select reports to include in the output.", (string)site.Value("Controls.ChainedDesignCtrl.NewReportCallback", "Sales")["Html"]);
         var item = new Func<string, JObject, JObject>((report, filter) => new JObject { ["ReportName"] = report,
             ["FilterValues"] = new JObject { ["Values"] = filter == null ? new JArray() : new JArray(filter) } });
         var chained = new JObject { ["Id"] = "", ["Name"] = new JObject { ["Name"] = "Sales\\Both" }, ["Description"] = new JObject { ["Description"] = "customers, then orders" },
@@ -100,7 +102,10 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         Assert.True((bool)saved["didSaveOccur"]);
         Assert.True(File.Exists(Path.Combine(site.Host.Root, "Reports/Sales/Both.wr")));
 
-        // the viewer opens it with its two reports
+        // reopened in the designer, and by the viewer with its two reports
+        var reopened = site.Value("Client.BaseDesignCtrl.LoadCallback", "Sales\\Both", false, "", false)["Data"]["report"];
+        Assert.Equal(new[] { "Sales\\Customers", "Sales\\Orders" }, reopened["ReportItems"].Select(i => (string)i["ReportName"]));
+        Assert.Equal("South", (string)reopened["ReportItems"][0]["FilterValues"]["Values"][0]["Values"][0]);
         Assert.Equal(2, site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Both", "csv", false, true, "")["Data"]["ReportIds"].Count());
         string id = (string)site.Value("Callbacks.Execute.StartExecuteChained", Wrap("ClientChainedReport", chained), "csv", "", null)["ExecutionId"];
         string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);

@@ -241,7 +241,9 @@ namespace WebReports.Api.Reports
         /// <summary>A new empty report of the type, made the session's active one when asked.</summary>
         public ReportObject Create(wrReportType type, bool makeActive = true)
         {
-            var report = new Report(pageInfo) { ReportType = type, Id = Guid.NewGuid().ToString() };
+            ReportObject report = type == wrReportType.Chained ? new Composite.Chained.ChainedReport(pageInfo) : type == wrReportType.Dashboard ? new Composite.Dashboard.DashboardReport(pageInfo)
+                : type == wrReportType.ExpressView ? new ExpressView.ExpressView(pageInfo) : (ReportObject)new Report(pageInfo) { ReportType = type };
+            report.Id = Guid.NewGuid().ToString();
             if (Active != null)
                 report.Name = Active.Name;
             if (makeActive) Active = report;

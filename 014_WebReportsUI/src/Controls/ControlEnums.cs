@@ -66,6 +66,7 @@ namespace WebReports.UI.Controls
     public enum SplitterPlacement
     {
         Vertical,
-        Horizontal
+        Horizontal,
+        Top = Horizontal
     }
 }
