@@ -52,6 +52,13 @@ public class ExpressViewTests
             string data = (string)opened["Data"]["ReportData"];
             Assert.Contains("GroupBreakName=\"orders.customer_id\"", data.StartsWith("<") ? data : System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(data)));
 
+            // the report info dialog renames the stored view; a name with a character a file name cannot hold is refused
+            Assert.Contains("ExpressViewReportInfoFolders", (string)Value(site.Call("Controls.ExpressViewReportInfoCtrl.LoadCallback", true, null, null))["Html"]);
+            var stored = View("Sales\\Orders by customer", "orders.id");
+            Assert.False((bool)Value(site.Call("Controls.ExpressViewReportInfoCtrl.UpdateReportInfo", AdminSite.Obj("Client.ClientExpressView", stored), "Sales\\Orders*", "by customer"))["IsValidName"]);
+            Assert.True((bool)Value(site.Call("Controls.ExpressViewReportInfoCtrl.UpdateReportInfo", AdminSite.Obj("Client.ClientExpressView", stored), "Sales\\Customer orders", "by customer"))["IsValidName"]);
+            Assert.Equal(new[] { true, false }, new[] { "Customer orders", "Orders by customer" }.Select(n => File.Exists(Path.Combine(site.Host.Root, "Reports/Sales", n + ".wr"))));
+
             // a view over two data objects that no join links is refused, not run
             var unjoined = AdminSite.Obj("Client.ClientExpressView", View("Sales\\Unjoined", "customers.name"));
             Assert.False((bool)Value(site.Call("Controls.ExpressViewDesignCtrl.ValidateFieldRelationsCallback", unjoined)));
@@ -74,6 +81,45 @@ public class ExpressViewTests
                 new { FilterText = "=[orders.amount] * 2", ReportName = "", UdfData = "" }, new { FilterText = "=ROUND([orders.amount] *", ReportName = "", UdfData = "" } })));
             // the good formula is a number the database can compute; the broken one has no type and stays out of SQL
             Assert.Equal("4 True|0 False", string.Join("|", infos.Select(i => (string)i["dataType"] + " " + (string)i["canTranslateToSql"])));
+        }
+    }
+
+    /// <summary>A suggestion as the visualization editor posts it: orders' amounts summed per customer (grouped), drawn by the widget.</summary>
+    static Tuple<string, object> Suggestion(string widget, bool grouped) => AdminSite.Obj("Client.ClientSuggestion", new
+    {
+        WidgetName = widget, WidgetParcel = new { Id = 1, Name = widget, data = "{}" }, Filters = new object[0],
+        Columns = new[] { new { DataObjectName = "orders", FieldName = "customer_id", AggregateType = "None", GroupBy = grouped }, new { DataObjectName = "orders", FieldName = "amount", AggregateType = "Sum", GroupBy = false } }
+    });
+
+    [Fact]
+    public void VisualizationsGetTheirDataParcelsFromTheReportRun()
+    {
+        using (var site = new AdminSite())
+        {
+            string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+            Func<string, JToken> data = widget =>
+            {
+                var info = Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetExecutionCallback", Suggestion(widget, true), "Sales\\Dash", null, "7"));
+                for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, (string)info["ExecutionId"], true))["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
+                return Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetFromExecutionCallback", AdminSite.Obj("Callbacks.WidgetExecutionInfo", info)))["WidgetParcel"]["data"];
+            };
+            var chart = data("Chart");
+            Assert.Equal(new[] { "1", "2", "3", "4" }, chart["categories"].Select(c => (string)c));
+            Assert.Equal(new[] { 30.5m, 5.25m, 42m, 99.99m }, chart["series"][0]["data"].Select(v => (decimal)v));
+            Assert.Equal(177.74m, (decimal)data("Gauge")["value"]);
+            Assert.Equal("4=99.99", string.Join(";", data("Map")["locations"].Where(l => (string)l["name"] == "4").Select(l => (string)l["name"] + "=" + (decimal)l["value"])));
+
+            // a visualization saved as a report: the chart with its fields, stored
+            Value(site.Call("Callbacks.VisualizationCallbacks.CreateReportCallback", "Sales\\Amounts", AdminSite.Obj("Client.ClientVisualization", new
+            {
+                WidgetName = "Chart", Filters = new object[0],
+                Columns = new[] { new { DataObjectName = "orders", FieldName = "customer_id", AggregateType = "", GroupBy = true }, new { DataObjectName = "orders", FieldName = "amount", AggregateType = "Sum", GroupBy = false } }
+            })));
+            Assert.Contains("\"LabelField\":\"orders.customer_id\"", File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Amounts.wr")));
+
+            // the same chart with sample data for the editor; a chart without a grouped field is the user's to fix
+            Assert.Equal(4, Value(site.Call("Callbacks.VisualizationCallbacks.GetSampleWidgetInfoCallback", Suggestion("Chart", true), true))["WidgetParcel"]["data"]["categories"].Count());
+            Assert.Equal("VisualizationChartNeedsGroupAndValueMsg", (string)Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetExecutionCallback", Suggestion("Chart", false), "", null, ""))["ErrorId"]);
         }
     }
 }
