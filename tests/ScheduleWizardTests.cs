@@ -16,9 +16,10 @@ public sealed class ScheduleWizardTests : IDisposable
         site = new AdminSite(root =>
         {
             Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
-            File.WriteAllText(Path.Combine(root, "Reports/Sales/Customers.wr"), "<Report Name=\"Sales/Customers\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"customers.name\" /></Row></Rows></Report>");
+            File.WriteAllText(Path.Combine(root, "Reports/Sales/Customers.wr"), "<Report Name=\"Sales/Customers\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"customers.name\" /></Row></Rows><Design><Entity Name=\"customers\" /></Design></Report>");
             string fn = Path.Combine(root, "Config/WebReports.xml"), host = "127.0.0.1:" + scheduler.Port;
-            File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReports>true</IsShowScheduleReports>" +
+            File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReports>true</IsShowScheduleReports><IsShowScheduleReportsManager>true</IsShowScheduleReportsManager>" +
+                "<ScheduleManagerViewLevel>ControlPanel</ScheduleManagerViewLevel><ClientTimeZoneName>Europe/London</ClientTimeZoneName>" +
                 "<IsEmailScheduledReports>true</IsEmailScheduledReports><IsEnableBatchReports>true</IsEnableBatchReports><IsAccessDataSourcesRemotely>true</IsAccessDataSourcesRemotely>" +
                 "<SynchronousRemotingHost>" + host + "</SynchronousRemotingHost><ScheduleRemotingHost>" + host + "</ScheduleRemotingHost></General>"));
         });
@@ -35,6 +36,63 @@ public sealed class ScheduleWizardTests : IDisposable
         var r = site.Call(method, args);
         Assert.False(r["isError"] != null && (bool)r["isError"], r.ToString());
         return r["value"];
+    }
+
+    /// <summary>The wizard's finish as the client posts it: recurrence, a parameter, a filter, the recipients.</summary>
+    JObject Finish(string reportData, string name, string pattern, object batch = null)
+    {
+        var package = JObject.FromObject(new
+        {
+            reportData, reportType = 0, scheduleName = name, exportType = "csv", cacheVisibility = "0", recurrencePattern = pattern,
+            scheduleTime = "2030-01-07T08:30:00", onceDate = "2030-01-07T00:00:00", rangeStartDate = "2030-01-07T00:00:00", isRangeNoEnd = true,
+            isDailyEveryNDays = true, dailyEveryNDays = 2, weeklyEveryNWeeks = 1, weeklyDayOfWeek = new[] { false, true, false, true, false, false, false },
+            parameters = new { Values = new[] { new { Name = "region", Value = "North" } } },
+            filters = new { FilterGridInfo = "customers.region|^|et|^|North|^|North|^|true|^|false|^|0|^|0" },
+            isEmailOutput = true, emailTo = "boss@example.com; clerk@example.com", emailCc = "", emailBcc = "", emailReplyTo = "", emailSubject = "Customers", emailBody = ""
+        });
+        if (batch != null) package.Merge(JObject.FromObject(batch));
+        var r = site.Call("Controls.ScheduleReportCtrl.FinishCallback", AdminSite.Obj("Controls.ScheduleReportFinishPackage", package), null);
+        return r;
+    }
+
+    string[] Jobs() => Directory.GetFiles(Path.Combine(scheduler.Dir, "jobs"), "*.xml").Select(File.ReadAllText).ToArray();
+
+    [Fact]
+    public void WizardSchedulesOnceDailyAndWeekly()
+    {
+        var wizard = Value("Controls.ScheduleReportCtrl.LoadCallback", "Sales\\Customers", false);
+        string html = (string)wizard["Html"];
+        foreach (string part in new[] { "ScheduleRecurrenceCtrl", "ScheduleFiltersCtrl", "ScheduleRecipientsCtrl", "BatchReportCtrl", "EmailTo" })
+            Assert.Contains(part, html);
+        string reportData = (string)wizard["Data"]["reportData"];
+        foreach (string pattern in new[] { "once", "daily", "weekly" })
+            Assert.NotEqual(true, (bool?)Finish(reportData, "Customers " + pattern, pattern)["isError"]);
+
+        string[] jobs = Jobs();
+        Assert.Equal(3, jobs.Length);
+        Assert.All(jobs, j => Assert.Contains("clerk@example.com", j));
+        Assert.All(jobs, j => Assert.Contains("North", j));
+        string grid = (string)Value("Controls.ScheduleReportManagerCtrl.LoadCallback")["Html"];
+        foreach (string pattern in new[] { "once", "daily", "weekly" })
+            Assert.Contains("Customers " + pattern, grid);
+
+        // a recurrence the wizard doesn't know is refused, and nothing is scheduled
+        Assert.True((bool)Finish(reportData, "Fortnightly", "fortnightly")["isError"]);
+        Assert.Equal(3, Jobs().Length);
+    }
+
+    [Fact]
+    public void BatchReportSchedulesABatch()
+    {
+        string reportData = (string)Value("Controls.ScheduleReportCtrl.LoadCallback", "Sales\\Customers", false)["Data"]["reportData"];
+        var r = Finish(reportData, "Customer batch", "daily", new { isBatchReport = true, batchEntity = "customers", batchField = "name", batchEmailTo = "lead@example.com", batchEmailCc = "" });
+        Assert.NotEqual(true, (bool?)r["isError"]);
+        string job = Jobs().Single();
+        Assert.Contains("BatchFull", job);
+        // the job opens again in the wizard as a batch, with its summary address
+        string id = Path.GetFileNameWithoutExtension(Directory.GetFiles(Path.Combine(scheduler.Dir, "jobs")).Single());
+        var edit = Value("Controls.ScheduleReportCtrl.LoadEditCallback", id, 0);
+        Assert.Equal("lead@example.com;", (string)edit["Data"]["batchTo"]);
     }
 
     [Fact]

@@ -25,4 +25,21 @@ namespace ASP
             ((IParserAccessor)this).AddParsedSubObject(MainDiv);
         }
     }
+
+    /// <summary>The e-mail picker (addresses and distribution groups), whose compiled class is missing: its tree and add button.</summary>
+    public class emailselectctrl_ascx : global::WebReports.UI.Controls.EmailSelectCtrl
+    {
+        public emailselectctrl_ascx() { AppRelativeVirtualPath = "~/EmailSelectCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            MainDiv = AdminMarkup.Tag("div", "MainDiv", null, "wrDialogMainDiv");
+            EmailTree = AdminMarkup.Ctrl<treectrl_ascx>(this, "EmailTree");
+            AddBtn = AdminMarkup.Ctrl<imagebtn_ascx>(this, "AddBtn");
+            AdminMarkup.Add(MainDiv, EmailTree, AddBtn);
+            ((IParserAccessor)this).AddParsedSubObject(MainDiv);
+        }
+    }
 }

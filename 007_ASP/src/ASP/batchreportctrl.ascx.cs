@@ -3,9 +3,7 @@ using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using WebReports.UI.Base;
 using WebReports.UI.Controls;
-using WebReports.UI.WebApplication;
 
 namespace ASP {
     /// <summary>

@@ -75,7 +75,12 @@ namespace ASP {
             // Building the filters tab here also fills the ReportFiltersStandardTabCtrl field.
             global::ASP.reportfiltersstandardtabctrl_ascx __ctrl1 = this.__BuildControlReportFiltersStandardTabCtrl();
             __parser.AddParsedSubObject(__ctrl1);
-            __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n\t</div>\r\n"));
+            // The composite reports' filter prompts and the hidden edit control the value cells copy, which the
+            // code-behind sets up beside the standard tab (this compiled version lacked them).
+            __parser.AddParsedSubObject(this.CompositeReportFiltersPromptCtrl = AdminMarkup.Ctrl<global::ASP.filtervaluesctrl_ascx>(this, "CompositeReportFiltersPromptCtrl"));
+            __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("<div style=\"display:none\">"));
+            __parser.AddParsedSubObject(this.DummyEditCtrl = AdminMarkup.Ctrl<global::ASP.editctrl_ascx>(this, "DummyEditCtrl"));
+            __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("</div>\r\n\t</div>\r\n"));
             return @__ctrl;
         }
         

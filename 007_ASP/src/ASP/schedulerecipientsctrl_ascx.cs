@@ -104,6 +104,8 @@ namespace ASP {
             global::System.Web.UI.HtmlControls.HtmlGenericControl SchedulerEmailCBLbl = this.__BuildControlSchedulerEmailCBLbl();
             
             __parser.AddParsedSubObject(SchedulerEmailCBLbl);
+            // the delivery type options' box, which this compiled version lacked
+            __parser.AddParsedSubObject(this.ScheduleEmailResultsDiv = AdminMarkup.Tag("div", "ScheduleEmailResultsDiv", null, "wrScheduleEmailResultsDiv"));
             __parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n\t"));
             return __ctrl;
         }
@@ -311,6 +313,12 @@ namespace ASP {
             global::System.Web.UI.HtmlControls.HtmlInputText EmailBcc = this.__BuildControlEmailBcc();
             
             __parser.AddParsedSubObject(EmailBcc);
+            __parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("</td>\r\n\t\t\t</tr>\r\n\t\t\t<tr>\r\n\t\t\t\t<td>\r\n\t\t\t\t\t"));
+            // the reply-to row, which this compiled version lacked
+            __parser.AddParsedSubObject(this.ScheduleRecipientsReplyToLbl = AdminMarkup.Tag("label", "ScheduleRecipientsReplyToLbl", "Reply To", "wrLabel2"));
+            __parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("</td>\r\n\t\t\t\t<td>\r\n\t\t\t\t\t"));
+            __parser.AddParsedSubObject(this.EmailReplyTo = new global::System.Web.UI.HtmlControls.HtmlInputText { ID = "EmailReplyTo" });
+            this.EmailReplyTo.Attributes.Add("class", "wrScheduleRecipientsInput wrInputText wrBorderBox");
             __parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("</td>\r\n\t\t\t</tr>\r\n\t\t\t<tr>\r\n\t\t\t\t<td>\r\n\t\t\t\t\t"));
             
             global::System.Web.UI.HtmlControls.HtmlGenericControl ScheduleRecipientsSubjectLbl = this.__BuildControlScheduleRecipientsSubjectLbl();

@@ -367,8 +367,8 @@ namespace ASP {
         
         [System.Diagnostics.DebuggerNonUserCode()]
         private datetimeeditctrl_ascx __BuildControlScheduleTime() {
-            global::datetimeeditctrl_ascx @__ctrl;
-            @__ctrl = new global::datetimeeditctrl_ascx();
+            global::ASP.datetimeeditctrl_ascx @__ctrl;
+            @__ctrl = new global::ASP.datetimeeditctrl_ascx();
             this.ScheduleTime = @__ctrl;
             ((global::System.Web.UI.UserControl)(@__ctrl)).InitializeAsUserControl(this.Page);
             @__ctrl.ID = "ScheduleTime";
@@ -743,8 +743,8 @@ namespace ASP {
         
         [System.Diagnostics.DebuggerNonUserCode()]
         private datetimeeditctrl_ascx __BuildControlOnceDate() {
-            global::datetimeeditctrl_ascx @__ctrl;
-            @__ctrl = new global::datetimeeditctrl_ascx();
+            global::ASP.datetimeeditctrl_ascx @__ctrl;
+            @__ctrl = new global::ASP.datetimeeditctrl_ascx();
             this.OnceDate = @__ctrl;
             ((global::System.Web.UI.UserControl)(@__ctrl)).InitializeAsUserControl(this.Page);
             @__ctrl.ID = "OnceDate";
@@ -767,7 +767,7 @@ namespace ASP {
             @__ctrl1 = this.__BuildControlScheduleRecurrenceOnceDateLbl();
             @__parser.AddParsedSubObject(@__ctrl1);
             @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n\t\t\t\t\t\t\t"));
-            global::datetimeeditctrl_ascx @__ctrl2;
+            global::ASP.datetimeeditctrl_ascx @__ctrl2;
             @__ctrl2 = this.__BuildControlOnceDate();
             @__parser.AddParsedSubObject(@__ctrl2);
             @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n\t\t\t\t\t\t"));
@@ -1303,8 +1303,8 @@ namespace ASP {
         
         [System.Diagnostics.DebuggerNonUserCode()]
         private datetimeeditctrl_ascx __BuildControlRangeStartDate() {
-            global::datetimeeditctrl_ascx @__ctrl;
-            @__ctrl = new global::datetimeeditctrl_ascx();
+            global::ASP.datetimeeditctrl_ascx @__ctrl;
+            @__ctrl = new global::ASP.datetimeeditctrl_ascx();
             this.RangeStartDate = @__ctrl;
             ((global::System.Web.UI.UserControl)(@__ctrl)).InitializeAsUserControl(this.Page);
             @__ctrl.ID = "RangeStartDate";
@@ -1447,7 +1447,7 @@ namespace ASP {
             @__ctrl2 = this.__BuildControlScheduleRangeStartLbl();
             @__parser.AddParsedSubObject(@__ctrl2);
             @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n    \t\t\t\t\t\t"));
-            global::datetimeeditctrl_ascx @__ctrl3;
+            global::ASP.datetimeeditctrl_ascx @__ctrl3;
             @__ctrl3 = this.__BuildControlRangeStartDate();
             @__parser.AddParsedSubObject(@__ctrl3);
             @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n    \t\t\t\t\t</td>\r\n    \t\t\t\t\t<td class=\"wrScheduleRangeContainer\">\r\n    \t\t\t\t\t\t"));
@@ -1507,7 +1507,7 @@ namespace ASP {
             @__ctrl2 = this.__BuildControlScheduleTimeLbl();
             @__parser.AddParsedSubObject(@__ctrl2);
             @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n\t\t\t"));
-            global::datetimeeditctrl_ascx @__ctrl3;
+            global::ASP.datetimeeditctrl_ascx @__ctrl3;
             @__ctrl3 = this.__BuildControlScheduleTime();
             @__parser.AddParsedSubObject(@__ctrl3);
             @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n\t\t\t</div>\r\n\r\n\t\t\t"));
@@ -1587,6 +1587,13 @@ namespace ASP {
         protected override void FrameworkInitialize() {
             base.FrameworkInitialize();
             this.__BuildControlTree(this);
+            // this compiled version predates the cache visibility, time zone note and job type controls
+            this.ScheduleCacheVisibilityDiv = AdminMarkup.Tag("div", "ScheduleCacheVisibilityDiv", null, "wrScheduleCacheVisibilityDiv");
+            AdminMarkup.Add(this.ScheduleCacheVisibilityDiv, this.CacheVisibilityLbl = AdminMarkup.Tag("label", "CacheVisibilityLbl", null, "wrLabel2"),
+                this.CacheVisibilityDD = new HtmlSelect { ID = "CacheVisibilityDD" }, this.CacheVisibilityTb = AdminMarkup.Tag("span", "CacheVisibilityTb"));
+            this.AlertSmall = new HtmlImage { ID = "AlertSmall", Src = "Images/AlertSmall.png", Alt = "", Visible = false };
+            AdminMarkup.Add(this, this.ScheduleCacheVisibilityDiv, this.AlertSmall, this.ScheduleTimeZoneMsg = AdminMarkup.Tag("span", "ScheduleTimeZoneMsg"),
+                this.JobType = new HtmlInputHidden { ID = "JobType" });
         }
     }
 }
