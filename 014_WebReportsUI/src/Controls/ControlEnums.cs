@@ -67,6 +67,7 @@ namespace WebReports.UI.Controls
     public enum SplitterPlacement
     {
         Vertical,
-        Horizontal
+        Horizontal,
+        Top = Horizontal
     }
 }
