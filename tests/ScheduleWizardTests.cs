@@ -21,7 +21,8 @@ public sealed class ScheduleWizardTests : IDisposable
             File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReports>true</IsShowScheduleReports><IsShowScheduleReportsManager>true</IsShowScheduleReportsManager>" +
                 "<ScheduleManagerViewLevel>ControlPanel</ScheduleManagerViewLevel><ClientTimeZoneName>Europe/London</ClientTimeZoneName>" +
                 "<IsEmailScheduledReports>true</IsEmailScheduledReports><IsEnableBatchReports>true</IsEnableBatchReports><IsAccessDataSourcesRemotely>true</IsAccessDataSourcesRemotely>" +
-                "<SynchronousRemotingHost>" + host + "</SynchronousRemotingHost><ScheduleRemotingHost>" + host + "</ScheduleRemotingHost></General>"));
+                "<SynchronousRemotingHost>" + host + "</SynchronousRemotingHost><ScheduleRemotingHost>" + host + "</ScheduleRemotingHost></General>")
+                .Replace("</WebReportsConfig>", "<Parameters><Parameter Id=\"Quota\"><PromptText>Quota?</PromptText><Value>10</Value></Parameter></Parameters></WebReportsConfig>"));
         });
     }
 
@@ -46,24 +47,24 @@ public sealed class ScheduleWizardTests : IDisposable
             reportData, reportType = 0, scheduleName = name, exportType = "csv", cacheVisibility = "0", recurrencePattern = pattern,
             scheduleTime = "2030-01-07T08:30:00", onceDate = "2030-01-07T00:00:00", rangeStartDate = "2030-01-07T00:00:00", isRangeNoEnd = true,
             isDailyEveryNDays = true, dailyEveryNDays = 2, weeklyEveryNWeeks = 1, weeklyDayOfWeek = new[] { false, true, false, true, false, false, false },
-            parameters = new { Values = new[] { new { Name = "region", Value = "North" } } },
+            parameters = new { Values = new[] { new { Name = "Quota", Value = "75" } } },
             filters = new { FilterGridInfo = "customers.region|^|et|^|North|^|North|^|true|^|false|^|0|^|0" },
             isEmailOutput = true, emailTo = "boss@example.com; clerk@example.com", emailCc = "", emailBcc = "", emailReplyTo = "", emailSubject = "Customers", emailBody = ""
         });
         if (batch != null) package.Merge(JObject.FromObject(batch));
-        var r = site.Call("Controls.ScheduleReportCtrl.FinishCallback", AdminSite.Obj("Controls.ScheduleReportFinishPackage", package), null);
-        return r;
+        return site.Call("Controls.ScheduleReportCtrl.FinishCallback", AdminSite.Obj("Controls.ScheduleReportFinishPackage", package), null);
     }
 
     string[] Jobs() => Directory.GetFiles(Path.Combine(scheduler.Dir, "jobs"), "*.xml").Select(File.ReadAllText).ToArray();
 
-    [Fact(Skip = "the wizard builds with -p:BuildWaitingWizard=true until NestedDataFieldsCtrl and the 007 value controls compile")]
+    [Fact]
     public void WizardSchedulesOnceDailyAndWeekly()
     {
         var wizard = Value("Controls.ScheduleReportCtrl.LoadCallback", "Sales\\Customers", false);
         string html = (string)wizard["Html"];
-        foreach (string part in new[] { "ScheduleRecurrenceCtrl", "ScheduleFiltersCtrl", "ScheduleRecipientsCtrl", "BatchReportCtrl", "EmailTo" })
+        foreach (string part in new[] { "ScheduleRecurrenceCtrl", "ScheduleParametersCtrl", "ScheduleFiltersCtrl", "ScheduleRecipientsCtrl", "BatchReportCtrl", "EmailTo" })
             Assert.Contains(part, html);
+        Assert.Equal("10", (string)wizard["Data"]["Parameters"]["Values"].Single(v => (string)v["Name"] == "Quota")["Value"]);
         string reportData = (string)wizard["Data"]["reportData"];
         foreach (string pattern in new[] { "once", "daily", "weekly" })
             Assert.NotEqual(true, (bool?)Finish(reportData, "Customers " + pattern, pattern)["isError"]);
@@ -72,6 +73,7 @@ public sealed class ScheduleWizardTests : IDisposable
         Assert.Equal(3, jobs.Length);
         Assert.All(jobs, j => Assert.Contains("clerk@example.com", j));
         Assert.All(jobs, j => Assert.Contains("North", j));
+        Assert.All(jobs, j => Assert.Contains("75", j));
         string grid = (string)Value("Controls.ScheduleReportManagerCtrl.LoadCallback")["Html"];
         foreach (string pattern in new[] { "once", "daily", "weekly" })
             Assert.Contains("Customers " + pattern, grid);
@@ -81,12 +83,12 @@ public sealed class ScheduleWizardTests : IDisposable
         Assert.Equal(3, Jobs().Length);
     }
 
-    [Fact(Skip = "the wizard builds with -p:BuildWaitingWizard=true until NestedDataFieldsCtrl and the 007 value controls compile")]
+    [Fact]
     public void BatchReportSchedulesABatch()
     {
         string reportData = (string)Value("Controls.ScheduleReportCtrl.LoadCallback", "Sales\\Customers", false)["Data"]["reportData"];
-        var r = Finish(reportData, "Customer batch", "daily", new { isBatchReport = true, batchEntity = "customers", batchField = "name", batchEmailTo = "lead@example.com", batchEmailCc = "" });
-        Assert.NotEqual(true, (bool?)r["isError"]);
+        var batch = new { isBatchReport = true, batchEntity = "customers", batchField = "name", batchEmailTo = "lead@example.com", batchEmailCc = "" };
+        Assert.NotEqual(true, (bool?)Finish(reportData, "Customer batch", "daily", batch)["isError"]);
         string job = Jobs().Single();
         Assert.Contains("BatchFull", job);
         // the job opens again in the wizard as a batch, with its summary address
