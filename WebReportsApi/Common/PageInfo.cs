@@ -24,7 +24,8 @@ namespace WebReports.Api.Common
             SessionNum = Interlocked.Increment(ref sessionCounter).ToString();
         }
 
-        public bool IsApi { get; set; }
+        /// <summary>Process-wide: set while an Api session is being built (under IsApiLock), reset by the caller.</summary>
+        public static bool IsApi { get; set; }
         public bool IsAjax { get; set; }
         public bool IsTemp { get; set; }
         public string PageInfoId { get; set; }

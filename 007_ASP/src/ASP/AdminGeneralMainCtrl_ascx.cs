@@ -538,6 +538,8 @@ namespace ASP
 		{
 			base.FrameworkInitialize();
 			__BuildControlTree(this);
+			// the controls of the code-behind that this compiled version does not build
+			AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminGeneralMainCtrl));
 		}
 	}
 }

@@ -90,6 +90,8 @@ namespace ASP
         {
             base.FrameworkInitialize();
             BuildControlTree();
+            // the controls of the code-behind that this compiled version does not build
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminGeneralFeatureCtrl));
         }
 
         #endregion
@@ -410,6 +412,13 @@ namespace ASP
         /// Numeric editors use the same full-width class as the dropdowns. With BlankWhenZero
         /// false, a stored value of 0 shows as "0" and not as an empty box.
         /// </summary>
+        /// <summary>The code-behind does not know this version's VisualizationDbRowLimit: it gets the page info before it loads.</summary>
+        protected override void OnLoad(System.EventArgs e)
+        {
+            VisualizationDbRowLimit.PageInfo = PageInfo;
+            base.OnLoad(e);
+        }
+
         private numericeditctrl_ascx CreateNumericEdit(string id)
         {
             numericeditctrl_ascx edit = new numericeditctrl_ascx();

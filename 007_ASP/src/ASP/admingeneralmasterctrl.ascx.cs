@@ -458,6 +458,8 @@ namespace ASP {
         protected override void FrameworkInitialize() {
             base.FrameworkInitialize();
             __BuildControlTree(this);
+            // the controls of the code-behind that this compiled version does not build (the ETL page)
+            AdminMarkup.Fields(this, typeof(WebReports.UI.Controls.AdminGeneralMasterCtrl));
         }
     }
 }

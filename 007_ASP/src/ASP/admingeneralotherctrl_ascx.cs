@@ -1075,6 +1075,8 @@ namespace ASP {
             // Passes this instance as the parent, so all children are added directly to this user
             // control.
             this.@__BuildControlTree(this);
+            // the controls of the code-behind that this compiled version does not build
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminGeneralOtherCtrl));
         }
     }
 }

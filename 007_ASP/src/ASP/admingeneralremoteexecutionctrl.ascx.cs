@@ -761,6 +761,8 @@ namespace ASP {
             // The same instance is passed as the parent, so all controls become direct children of
             // this user control.
             this.__BuildControlTree(this);
+            // the controls of the code-behind that this compiled version does not build
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminGeneralRemoteExecutionCtrl));
         }
     }
 }

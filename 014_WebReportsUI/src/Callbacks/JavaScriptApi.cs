@@ -53,7 +53,7 @@ namespace WebReports.UI.Callbacks
             }
 
             wrExportType exportTypeValue = (wrExportType)Enum.Parse(typeof(wrExportType), exportType, true);
-            return ReportsAccessor.GetExecuteData(pageInfo, reportObject, exportTypeValue, ExecuteDataType.Default, true).GetJsonString();
+            return ReportsAccessor.GetExecuteData(pageInfo, reportObject, exportTypeValue, ExecuteDataType.Auto, true).GetJsonString();
         }
 
         private static void ModifyJsApiPromptingFilterValues(ClientJsApiPromptingFilterValueList jsApiPromptingFilterValues, Report report)

@@ -1,4 +1,3 @@
-using WebReports.Api.Command;
 using WebReports.Api.Common;
 using WebReports.Api.Execute;
 using WebReports.Api.Programmability;
