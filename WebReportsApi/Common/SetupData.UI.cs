@@ -13,7 +13,7 @@ namespace WebReports.Api.Common
         [XmlIgnore] public wrReportDesignerMode ReportDesignerMode { get; set; }
         public ActionEventCollection ActionEvents { get; set; } = new ActionEventCollection();
         public CustomOptionCollection CustomOptions { get; set; } = new CustomOptionCollection();
-        public List<EtlJobObject> EtlObjects { get; set; } = new List<EtlJobObject>();
+        public EtlJobObjectCollection EtlObjects { get; set; } = new EtlJobObjectCollection();
     }
 
     public partial class SetupRawData

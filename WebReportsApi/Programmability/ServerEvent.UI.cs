@@ -63,9 +63,14 @@ namespace WebReports.Api.Programmability
         }
         ServerCode serverCode;
 
+        /// <summary>Runs the event's own code (compiled on first use: the body of a method taking object[] args).</summary>
         public object Execute(object[] args)
         {
-            return Method == null ? null : Method.Invoke(null, args);
+            CustomCode code = ServerCode.CustomCode;
+            if (Method == null && !string.IsNullOrEmpty(code.ProgramCode))
+                Method = CompilerBase.GetCompiler(null, code.Language.ToString(), code.ProgramCode, false, code.References.ToArray(), code.Namespaces.ToArray())
+                    .Results.CompiledAssembly.GetType("WrCode").GetMethod("Run");
+            return Method == null ? null : Method.Invoke(null, new object[] { args });
         }
     }
 

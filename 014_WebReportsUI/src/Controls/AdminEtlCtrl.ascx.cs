@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using WebReports.Ajax;
 using WebReports.Api;
 using WebReports.Api.Common;
+using Constants = WebReports.Api.Common.Constants;
 using WebReports.Api.Data;
 using WebReports.Api.ReportMgmt;
 using WebReports.Api.Scheduler;

@@ -1,0 +1,180 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using WebReports.Tests;
+using Xunit;
+
+/// <summary>The admin screens AdminTests leaves: login, the general pages, ETL (unlicensed), functions, metadata, options.</summary>
+public class AdminScreensTests : IClassFixture<AdminSite>
+{
+    readonly AdminSite site;
+
+    public AdminScreensTests(AdminSite site) { this.site = site; }
+
+    string Html(string method, params object[] args) { return (string)site.Call(method, args)["value"]["Html"]; }
+
+    JObject SaveGeneral(object wrapper) { return site.Call("Controls.AdminGeneralMasterCtrl.OkCallback", AdminSite.Obj("Callbacks.Data.AdminGeneralWrapperOkParcel", wrapper)); }
+
+    /// <summary>Sets the stored config's admin user, password (stored hashed) and REST key, as a hand edit would.</summary>
+    void SetUser(string user, string password, string restKey)
+    {
+        string fn = Path.Combine(site.Host.Root, "Config/WebReports.xml");
+        string hash = password == null ? "" : Convert.ToBase64String(SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(password)));
+        File.WriteAllText(fn, Regex.Replace(File.ReadAllText(fn), "<(UserId|Password|RESTKey)>.*?</\\1>", "").Replace("<General>",
+            "<General><UserId>" + user + "</UserId><Password>" + hash + "</Password><RESTKey>" + restKey + "</RESTKey>"));
+    }
+
+    /// <summary>Admin.aspx posted back with the login dialog's user and password (a session of its own).</summary>
+    string PostLogin(string user, string password)
+    {
+        using (var client = new WebClient())
+        {
+            client.Headers[HttpRequestHeader.UserAgent] = "Mozilla/5.0";
+            client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+            try { return client.UploadString(site.Host.BaseUrl + "Admin.aspx", "__VIEWSTATE=&WebAdminCtrl%24ufInput=" + user + "&WebAdminCtrl%24pfInput=" + password); }
+            catch (WebException e) when (e.Response != null) { return new StreamReader(e.Response.GetResponseStream()).ReadToEnd(); }
+        }
+    }
+
+    [Fact]
+    public void LoginRefusesABadPasswordAndLetsTheRightOneIn()
+    {
+        Assert.Contains("PasswordInput", Html("Controls.AdminLoginCtrl.LoadCallback", ""));
+        SetUser("admin", "secret", "");
+        string refused = PostLogin("admin", "wrong");
+        Assert.Contains("not authorized", refused);
+        Assert.DoesNotContain("data-key=\"sources\"", refused);
+        Assert.Contains("data-key=\"sources\"", PostLogin("admin", "secret"));
+    }
+
+    [Fact]
+    public void GeneralPagesLoadAndSave()
+    {
+        foreach (string page in new[] { "Main", "Feature", "Filter", "Database", "User", "Other" })
+            Assert.Contains("wrAdmin", Html("Controls.AdminGeneral" + page + "Ctrl.LoadCallback"));
+        Assert.Contains("MainCtrlContainer", Html("Controls.AdminGeneralMasterCtrl.LoadCallback", "main"));
+        JObject saved = SaveGeneral(new
+        {
+            ProgrammableParcel = new { CallTypeParamName = "calltype", ColumnParamName = "cols", FilterParamName = "flt", SortParamName = "srt" },
+            RemoteExecutionParcel = new { EnableScheduling = true, ScheduleRemotingHost = "127.0.0.1:8189", ScheduleManagerViewLevel = "UserOnly", CacheVisibilityLevel = "Global", PasswordRequirement = "8" },
+        });
+        Assert.False((bool)saved["isError"] || saved["isMessage"] != null, saved.ToString());
+        Assert.Contains("<ColumnParamName>cols</ColumnParamName>", site.Config);
+        Assert.Contains("<ScheduleRemotingHost>127.0.0.1:8189</ScheduleRemotingHost>", site.Config);
+        Assert.Contains("value=\"calltype\"", Html("Controls.AdminGeneralProgrammableObjectCtrl.LoadCallback"));
+        Assert.Contains("value=\"127.0.0.1:8189\"", Html("Controls.AdminGeneralRemoteExecutionCtrl.LoadCallback"));
+        Assert.True((bool)site.Call("Controls.AdminGeneralRemoteExecutionCtrl.TestScheduler", "127.0.0.1:1")["isMessage"]); // nothing listens there
+    }
+
+    [Fact]
+    public void EtlScreensLoadAndTheLicenceRefuses()
+    {
+        JObject saved = SaveGeneral(new { EtlParcel = new { ReportFolder = "Transforms" }, OtherParcel = new { LicenseKey = "NOT-A-KEY", ExcelExportTarget = "Xlsx", WriteLog = "false", SchemaAccessType = "Default" } });
+        Assert.Contains("<EtlReportFolder>Transforms</EtlReportFolder>", site.Config);
+        Assert.Contains("<LicenseKey>NOT-A-KEY</LicenseKey>", site.Config);
+        Assert.Empty(saved["value"]["RegisteredFeatures"]); // the key grants nothing
+        Assert.False((bool)saved["value"]["EtlFolderExists"]);
+        Assert.Contains("value=\"Transforms\"", Html("Controls.AdminGeneralEtlCtrl.LoadCallback"));
+        string other = Html("Controls.AdminGeneralOtherCtrl.LoadCallback");
+        Assert.Contains("value=\"NOT-A-KEY\"", other);
+        Assert.DoesNotContain("max-height:20px", other); // no licence description
+        Assert.Contains("EtlReportTreeReportMenu", Html("Controls.AdminEtlReportsCtrl.LoadCallback", ""));
+        Assert.True((bool)site.Call("Controls.AdminEtlReportDesignCtrl.LoadCallback", "", 1)["isMessage"]); // no scheduler service to design for
+    }
+
+    static object Code(string code) { return new { Language = 0, ReferenceStr = "", NamespaceStr = "", ProgramCode = code }; }
+
+    [Fact]
+    public void FilterFunctionsAndArgumentInfo()
+    {
+        object week = new { Name = "LastWeek", Description = "A week ago", Category = "Dates", FilterReturnType = "Date", Weight = 1, codeParcel = Code("return DateTime.Today.AddDays(-7);"), OrigName = "" };
+        site.Call("Controls.AdminCustomFilterFunctionCtrl.OkCallback", AdminSite.Obj("Controls.AdminCustomFilterFunctionParcel", week));
+        Assert.Contains("<FilterReturnType>Date</FilterReturnType>", site.Config);
+        JObject loaded = site.Call("Controls.AdminCustomFilterFunctionCtrl.LoadCallback", "LastWeek");
+        Assert.Contains("AddDays(-7)", (string)loaded["value"]["Html"]);
+        Assert.Equal("TreeDate.png", (string)loaded["value"]["ImageName"]);
+        object broken = new { Name = "Bad", codeParcel = Code("return DateTime.Today") };
+        Assert.Contains("Line", (string)site.Call("Controls.AdminCustomFilterFunctionCtrl.TestConnection", AdminSite.Obj("Controls.AdminCustomFilterFunctionParcel", broken))["messageText"]);
+        site.Call("Controls.AdminCustomFilterFunctionCtrl.DeleteCallback", "LastWeek");
+        Assert.DoesNotContain("LastWeek", site.Config);
+
+        object twice = new { Name = "Twice", Description = "", Category = "Math", VariableArguments = true, AvailableIn = 0, codeParcel = Code("return 2;"), OrigName = "",
+            Arguments = new[] { new { Name = "value", Description = "The number", Optional = false } } };
+        site.Call("Controls.AdminCustomFunctionCtrl.OkCallback", AdminSite.Obj("Controls.AdminCustomFunctionParcel", twice));
+        JObject data = (JObject)site.Call("Controls.AdminCustomFunctionCtrl.LoadCallback", "Twice", false)["value"]["Data"];
+        Assert.Equal("The number", (string)data["args"][0]["Description"]);
+        Assert.True((bool)data["variableArgs"]);
+        Assert.Contains("wrAdminFunctionArgumentList", Html("Controls.AdminFunctionArgumentInfoCtrl.LoadCallback", "Twice"));
+        site.Call("Controls.AdminCustomFunctionCtrl.DeleteCallback", "Twice");
+    }
+
+    [Fact]
+    public void BulkMetadataAndMapTerms()
+    {
+        Assert.Contains("order_date (", Html("Controls.AdminBulkMetaDataCtrl.LoadCallback", "1"));
+        Assert.Contains("Name=\"order_date\"", site.Config);
+        Assert.Contains("orders already has metadata", Html("Controls.AdminBulkMetaDataCtrl.LoadCallback", "1"));
+
+        Assert.Contains("MapTermsSignatureInput", Html("Controls.AdminMapTermsDialogCtrl.LoadCallback"));
+        SaveGeneral(new { FeatureParcel = new { ShowMapWizard = true, MapTermsSignature = "Ada Lovelace", DockPlacement = "left", ShowHtmlToolbar = "AutoHide" } });
+        Assert.Contains("<MapTermsSignature>", site.Config);
+        Assert.DoesNotContain("Ada Lovelace", site.Config); // kept encrypted
+        Assert.Contains("id=\"wr", Html("Controls.AdminGeneralFeatureCtrl.LoadCallback"));
+    }
+
+    [Fact]
+    public void ConfigOptionsSaveAndCheckTheParent()
+    {
+        site.Call("Controls.AdminConfigOptionCtrl.OkCallback", AdminSite.Obj("Controls.AdminConfigOptionOkParcel", new { ConfigurationType = "STATIC", LifeSpan = "30", Parent = "" }));
+        Assert.Contains("<LifeSpan>30</LifeSpan>", site.Config);
+        Assert.Contains("30", Html("Controls.AdminConfigOptionCtrl.LoadCallback"));
+        Assert.True((bool)site.Call("Controls.AdminConfigOptionCtrl.TestParent", "NoSuchConfig")["isMessage"]);
+        Assert.True((bool)site.Call("Controls.AdminConfigOptionCtrl.OkCallback", AdminSite.Obj("Controls.AdminConfigOptionOkParcel", new { ConfigurationType = "DYNAMIC", LifeSpan = "5", Parent = "NoSuchConfig" }))["isMessage"]);
+        Assert.DoesNotContain("NoSuchConfig", site.Config);
+    }
+
+    [Fact]
+    public void GettingStartedKeysAndSqlObjects()
+    {
+        Assert.Contains("_Intro\"", Html("Controls.AdminGettingStartedCtrl.LoadCallback", "Intro", ""));
+        object orders = new { Name = "orders", Alias = "orders", Type = "table", SourceId = 1, IdString = "orders", KeyString = "customer_id", OrigAlias = "orders", OrigId = "orders",
+            SchemaAccessString = "Default", FilterDataSourceId = -1 };
+        Assert.Contains("<option value=\"customer_id\" selected=\"selected\">", Html("Controls.AdminDataObjectKeyCtrl.LoadCallback", AdminSite.Obj("Callbacks.Data.AdminObjectParcel", orders)));
+        Assert.Contains(">Seed</option>", Html("Controls.AdminDataObjectSQLCtrl.LoadDropdownObjectCallback", "orders", 1, false));
+        Assert.False((bool)site.Call("Controls.AdminDataObjectSQLCtrl.TestConnection", "big", 1, "SELECT * FROM orders")["isError"]);
+        Assert.True((bool)site.Call("Controls.AdminDataObjectSQLCtrl.TestConnection", "big", 1, "SELECT * FROM nosuchtable")["isError"]);
+    }
+
+    [Fact]
+    public void DialogServerEventsAndTheJavaScriptApi()
+    {
+        object check = new { Name = "CheckParams", FuncName = "", DataSourceId = -1, CodeParcel = Code("return \"ParamsChecked\";"), EventType = 5, Id = 0 };
+        JArray saved = JArray.Parse((string)site.Call("Controls.AdminServerEventMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminServerEventParcelList", new { parcels = new[] { check } }))["value"]);
+        const string report = "<Report Name=\"X\" ReportType=\"Advanced\" />";
+        Assert.Equal("ParamsChecked", (string)site.Call("Callbacks.ServerEvents.OnOkParametersDialog", report, null)["value"]["UserMessage"]);
+        Assert.Null((string)site.Call("Callbacks.ServerEvents.OnOkFiltersDialog", report, "", null)["value"]["UserMessage"]); // no event for that dialog
+        site.Call("Controls.AdminServerEventMasterCtrl.DeleteCallback", (int)saved[0]["Id"]);
+
+        Directory.CreateDirectory(Path.Combine(site.Host.Root, "Reports", "Finance"));
+        Assert.Contains("\"name\":\"Finance\"", (string)site.Call("Callbacks.JavaScriptApi.GetReportTreeJson")["value"]);
+    }
+
+    [Fact]
+    public void RestSeesTheFilterFunctionsAndSettings()
+    {
+        object month = new { Name = "LastMonth", Description = "", Category = "Dates", FilterReturnType = "Date", Weight = 0, codeParcel = Code("return DateTime.Today.AddMonths(-1);"), OrigName = "" };
+        site.Call("Controls.AdminCustomFilterFunctionCtrl.OkCallback", AdminSite.Obj("Controls.AdminCustomFilterFunctionParcel", month));
+        SetUser("restuser", null, "restkey");
+        using (var rest = new SiteHost("sites/WebServiceApi", root => File.WriteAllText(Path.Combine(root, "Config/WebReportsApi.xml"),
+            File.ReadAllText(Path.Combine(root, "Config/WebReportsApi.xml")).Replace("<apppath>.</apppath>", "<apppath>" + site.Host.Root + "</apppath>"))))
+        {
+            string[] headers = { WebServiceSite.Auth, "Accept: application/json" };
+            string sid = (string)JObject.Parse(rest.Send("POST", "rest/Sessions", "{}", out HttpStatusCode status, "application/json", headers))["Id"];
+            Assert.Contains("LastMonth", rest.Send("GET", "rest/Functions?sid=" + sid, null, out status, "application/json", headers));
+        }
+    }
+}
