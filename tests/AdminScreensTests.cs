@@ -164,10 +164,29 @@ public class AdminScreensTests : IClassFixture<AdminSite>
     }
 
     [Fact]
-    public void RestSeesTheFilterFunctionsAndSettings()
+    public void RoleGeneralPageAndNewRoleAndJoinScreens()
+    {
+        Assert.Contains("AdminRoleGeneralCtrl", (string)site.Call("Controls.AdminRoleMasterCtrl.LoadCallback", null, "", null)["value"]["SrcScripts"].ToString());
+        Assert.Contains("NewJoinTitleSpan", Html("Controls.AdminJoinCtrl.LoadCallback", null, null));
+        SaveAuditors();
+        Assert.Contains("<CurrencySymbol>CHF</CurrencySymbol>", site.Config);
+        string general = Html("Controls.AdminRoleGeneralCtrl.LoadCallback", "Auditors");
+        Assert.Contains("dd.MM.yyyy", general);
+        Assert.Contains("CHF", general);
+    }
+
+    void SaveAuditors()
+    {
+        site.Call("Controls.AdminRoleMasterCtrl.OkCallback", AdminSite.Obj("Callbacks.Data.AdminRoleWrapperOkParcel", new { ClientName = "Auditors",
+            MainParcel = new { Name = "Auditors", AllFolders = true, AllObjects = true }, GeneralParcel = new { Id = "Auditors", DateFormat = "dd.MM.yyyy", CurrencySymbol = "CHF", DbTimeout = 45 } }));
+    }
+
+    [Fact]
+    public void RestSeesFilterFunctionsAndRoleSettings()
     {
         object month = new { Name = "LastMonth", Description = "", Category = "Dates", FilterReturnType = "Date", Weight = 0, codeParcel = Code("return DateTime.Today.AddMonths(-1);"), OrigName = "" };
         site.Call("Controls.AdminCustomFilterFunctionCtrl.OkCallback", AdminSite.Obj("Controls.AdminCustomFilterFunctionParcel", month));
+        SaveAuditors();
         SetUser("restuser", null, "restkey");
         using (var rest = new SiteHost("sites/WebServiceApi", root => File.WriteAllText(Path.Combine(root, "Config/WebReportsApi.xml"),
             File.ReadAllText(Path.Combine(root, "Config/WebReportsApi.xml")).Replace("<apppath>.</apppath>", "<apppath>" + site.Host.Root + "</apppath>"))))
@@ -175,6 +194,7 @@ public class AdminScreensTests : IClassFixture<AdminSite>
             string[] headers = { WebServiceSite.Auth, "Accept: application/json" };
             string sid = (string)JObject.Parse(rest.Send("POST", "rest/Sessions", "{}", out HttpStatusCode status, "application/json", headers))["Id"];
             Assert.Contains("LastMonth", rest.Send("GET", "rest/Functions?sid=" + sid, null, out status, "application/json", headers));
+            Assert.Contains("dd.MM.yyyy", rest.Send("GET", "rest/Roles/Auditors/Settings?sid=" + sid, null, out status, "application/json", headers));
         }
     }
 }

@@ -328,6 +328,8 @@ namespace ASP {
         protected override void FrameworkInitialize() {
             base.FrameworkInitialize();
             this.__BuildControlTree(this);
+            // the controls of the code-behind that this compiled version does not build
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.AdminJoinCtrl));
         }
         #endregion
     }
