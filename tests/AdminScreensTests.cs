@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -147,6 +148,20 @@ public class AdminScreensTests : IClassFixture<AdminSite>
         Assert.Contains(">Seed</option>", Html("Controls.AdminDataObjectSQLCtrl.LoadDropdownObjectCallback", "orders", 1, false));
         Assert.False((bool)site.Call("Controls.AdminDataObjectSQLCtrl.TestConnection", "big", 1, "SELECT * FROM orders")["isError"]);
         Assert.True((bool)site.Call("Controls.AdminDataObjectSQLCtrl.TestConnection", "big", 1, "SELECT * FROM nosuchtable")["isError"]);
+    }
+
+    [Fact]
+    public void DiscoveryAddsObjectsWithTheirJoinThenSkipsThem()
+    {
+        object request = new { SourceId = 1, Flags = new { IsAddJoins = true, IsPreview = false }, DiscoveryObjects = new object[] {
+            new { SimpleName = "customers", ObjectType = "table", PKString = "id" },
+            new { SimpleName = "orders", ObjectType = "table", PKString = "id", JoinInfos = new[] { new { ReferencedTableName = "customers", ColumnName = "customer_id", ReferencedColumnName = "id" } } } } };
+        Func<JToken> discover = () => site.Call("Controls.AdminDataDiscoveryResponseCtrl.LoadCallback", AdminSite.Obj("Client.ClientMetadataRequestParcel", request))["value"]["Data"];
+        JToken added = discover();
+        Assert.Equal(2, added["CompleteObjects"].Count());
+        Assert.Single(added["CompleteJoins"]);
+        Assert.Contains("<Join EntityFromName=\"_customers_1\" EntityToName=\"_orders_1\"", site.Config);
+        Assert.Equal(2, discover()["SkippedObjects"].Count()); // they exist now
     }
 
     [Fact]

@@ -202,14 +202,15 @@ namespace WebReports.Api.Reports
             return id == null ? null : Find(e => string.Equals(e.Id, id, StringComparison.OrdinalIgnoreCase));
         }
 
-        /// <summary>By name (mnemonic) or id, and by db name as well when byDbName is set.</summary>
-        public Entity GetEntity(string name, bool throwIfMissing = false, bool byDbName = false)
+        /// <summary>
+        /// By name (mnemonic) or id, and by db name as well when byDbName is set; null when there is none (callers
+        /// check: byId names the id lookup, which is always made).
+        /// </summary>
+        public Entity GetEntity(string name, bool byId = false, bool byDbName = false)
         {
             var e = Find(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase)) ?? GetById(name);
             if (e == null && byDbName)
                 e = Find(x => string.Equals(x.DbName, name, StringComparison.OrdinalIgnoreCase));
-            if (e == null && throwIfMissing)
-                throw new Exception("Data object '" + name + "' does not exist.");
             return e;
         }
 
