@@ -165,6 +165,24 @@ public class AdminScreensTests : IClassFixture<AdminSite>
     }
 
     [Fact]
+    public void AssemblySourceListsItsMethodsForServerEvents()
+    {
+        string dll = Path.Combine(site.Host.Root, "Hooks.dll");
+        var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new System.CodeDom.Compiler.CompilerParameters { OutputAssembly = dll },
+            "public class Hooks { public static string OnStart(object s) { return null; } public string Audit(string r) { return r; } }");
+        Assert.False(compiled.Errors.HasErrors);
+        Assert.False((bool)site.Call("Controls.AdminDataSourceCtrl.TestConnection", "assembly", dll)["isError"]);
+        Assert.True((bool)site.Call("Controls.AdminDataSourceCtrl.TestConnection", "assembly", dll + ".missing")["isError"]);
+        JObject saved = site.Call("Controls.AdminDataSourceMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminSourceParcelList",
+            new { parcels = new[] { new { Name = "Hooks", Type = "assembly", Conn = dll, OdbcDelimiter = "", SchemaName = "", OrigName = "Hooks" } } }));
+        string id = (string)JArray.Parse((string)saved["value"])[0]["SourceId"];
+        string tree = Html("Controls.AdminServerEventNameCtrl.LoadCallback", id);
+        Assert.Contains("Hooks.OnStart", tree);
+        Assert.Contains("Hooks.Audit", tree);
+        Assert.DoesNotContain("data-error", tree);
+    }
+
+    [Fact]
     public void DialogServerEventsAndTheJavaScriptApi()
     {
         object check = new { Name = "CheckParams", FuncName = "", DataSourceId = -1, CodeParcel = Code("return \"ParamsChecked\";"), EventType = 5, Id = 0 };

@@ -44,6 +44,11 @@ namespace WebReports.Api.Data
         /// <summary>Opens the connection, and runs the statement when one is given; a failure throws its error.</summary>
         public void TestDataSourceConnection(string dbType, string connectStr, string sqlStmt = null)
         {
+            if (dbType == "assembly")
+            {
+                Programmability.AssemblyServerCode.GetWorker(connectStr); // an assembly source is reached by loading it
+                return;
+            }
             using (DbConnection conn = ReportQuery.Open(new DataSource { DbType = dbType, DataConnStr = connectStr }))
             {
                 if (string.IsNullOrWhiteSpace(sqlStmt))
@@ -59,6 +64,8 @@ namespace WebReports.Api.Data
         /// <summary>The names of the source's objects of a type (table, view, function, procedure), sorted.</summary>
         public string[] GetObjectNamesBase(string objectType, string dbType, string connectStr, bool sort)
         {
+            if (objectType == "assembly")
+                return GetAssemblyMethodNames(connectStr, sort);
             var names = new List<string>();
             var source = new DataSource { DbType = dbType, DataConnStr = connectStr };
             using (DbConnection conn = ReportQuery.Open(source))

@@ -1,0 +1,25 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using WebReports.Api.Programmability;
+
+namespace WebReports.Api.Data
+{
+    public partial class DataObjectBase
+    {
+        /// <summary>
+        /// The methods an assembly data source offers, as "Class.Method" (the form server and action events name
+        /// them in): its public classes, each one's methods as the assembly interface worker lists them.
+        /// </summary>
+        static string[] GetAssemblyMethodNames(string assemblyFile, bool sort)
+        {
+            var worker = AssemblyServerCode.GetWorker(assemblyFile);
+            var names = Assembly.ReflectionOnlyLoad(File.ReadAllBytes(AssemblyServerCode.ResolvePath(assemblyFile))).GetExportedTypes()
+                .Where(t => t.IsClass).SelectMany(t => worker.GetMethods(t.FullName).Select(m => t.FullName + "." + m.Name)).Distinct().ToList();
+            if (sort)
+                names.Sort(StringComparer.OrdinalIgnoreCase);
+            return names.ToArray();
+        }
+    }
+}
