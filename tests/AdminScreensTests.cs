@@ -192,8 +192,14 @@ public class AdminScreensTests : IClassFixture<AdminSite>
         Assert.Null((string)site.Call("Callbacks.ServerEvents.OnOkFiltersDialog", report, "", null)["value"]["UserMessage"]); // no event for that dialog
         site.Call("Controls.AdminServerEventMasterCtrl.DeleteCallback", (int)saved[0]["Id"]);
 
-        Directory.CreateDirectory(Path.Combine(site.Host.Root, "Reports", "Finance"));
+        string finance = Directory.CreateDirectory(Path.Combine(site.Host.Root, "Reports", "Finance")).FullName;
         Assert.Contains("\"name\":\"Finance\"", (string)site.Call("Callbacks.JavaScriptApi.GetReportTreeJson")["value"]);
+        File.WriteAllText(Path.Combine(finance, "Names.wr"), "<Report Name=\"Finance/Names\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\">" +
+            "<Cell Type=\"Data\" Text=\"customers.name\" /></Row></Rows></Report>");
+        File.WriteAllText(Path.Combine(finance, "Quick.wr"), "<Report Name=\"Finance/Quick\" ReportType=\"Express\" />");
+        JObject csv = JObject.Parse((string)site.Call("Callbacks.JavaScriptApi.GetExecuteData", "Finance\\Names", "csv", "", null, null, null)["value"]);
+        Assert.StartsWith("Alder\r\n", (string)csv["ExecuteData"]);
+        Assert.True((bool)JObject.Parse((string)site.Call("Callbacks.JavaScriptApi.GetExecuteData", "Finance\\Quick", "csv", "", null, null, null)["value"])["IsError"]); // advanced reports only
     }
 
     [Fact]
