@@ -72,10 +72,6 @@ namespace WebReports.Api.Reports
 
     public partial class Join
     {
-        /// <summary>A category the joins are grouped by, and the data objects' table names (shown in the joins dialog).</summary>
-        [System.Xml.Serialization.XmlIgnore] public string Category { get; set; } = "";
-        [System.Xml.Serialization.XmlIgnore] public string DbFromName { get; set; }
-        [System.Xml.Serialization.XmlIgnore] public string DbToName { get; set; }
         /// <summary>Every row of the from (left) side is kept; IsRightOuter: every row of the to side.</summary>
         public bool IsLeftOuter { get { return Type == JoinType.LeftOuter || Type == JoinType.FullOuter; } }
         public bool IsRightOuter { get { return Type == JoinType.RightOuter || Type == JoinType.FullOuter; } }

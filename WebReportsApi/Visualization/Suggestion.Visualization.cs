@@ -286,12 +286,3 @@ namespace WebReports.Api.Composite.Chained
         public object Custom { get { return null; } }
     }
 }
-
-namespace WebReports.Api.Reports
-{
-    public partial class Report
-    {
-        /// <summary>The setup's joins the report's data objects are linked by.</summary>
-        public ReportJoinCollection Joins { get; } = new ReportJoinCollection();
-    }
-}

@@ -217,22 +217,4 @@ namespace ASP
             MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", tabs);
         }
     }
-
-    /// <summary>The compiled FilterValueEditCtrl (the dynamic filters' value): its base builds its markup in code.</summary>
-    public class filtervalueeditctrl_ascx : WebReports.UI.Controls.FilterValueEditCtrl
-    {
-        public filtervalueeditctrl_ascx() { AppRelativeVirtualPath = "~/FilterValueEditCtrl.ascx"; }
-    }
-
-    /// <summary>The compiled BreakSelectCtrl (no markup of it ships): the div its code-behind fills with the breaks.</summary>
-    public class breakselectctrl_ascx : WebReports.UI.Controls.BreakSelectCtrl
-    {
-        public breakselectctrl_ascx() { AppRelativeVirtualPath = "~/BreakSelectCtrl.ascx"; }
-
-        protected override void FrameworkInitialize()
-        {
-            base.FrameworkInitialize();
-            MainDiv = SimpleTab.Div(this, "MainDiv", "wrBreakSelect");
-        }
-    }
 }
