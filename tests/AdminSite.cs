@@ -61,7 +61,7 @@ public sealed class AdminSite : IDisposable
             return reader.ReadToEnd();
     }
 
-    /// <summary>An AJAX call as the client posts it: plain values as they are, objects (Obj) as {"className", JSON text} (a list: class name ending in []).</summary>
+    /// <summary>An AJAX call as the client posts it: plain values as they are, objects (Obj) as {"className", JSON text} (a list: className ending in []).</summary>
     public JObject Call(string classAndMethod, params object[] args)
     {
         var list = new JArray(args.Select(a => a is Tuple<string, object> o

@@ -81,9 +81,45 @@ public class AdvancedDesignerTests
             var csv = ((Report)ReportObject.FromClientSideData(pageInfo, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))).GetExecuteCsv().Replace("\r\n", "\n");
             Assert.Contains("North\nAlder,1.0\nCedar,3.0\n,4", csv);
 
-            // a harmless mistake: no name; the message names it and the stored report stays
+            // harmless mistakes: a formula the report errors list shows when it opens; no name (a message, nothing stored)
+            Save(site, Grid(new[] { 100 }, new object[] { "Detail", "", "", new[] { "=ROUND(" } }), reportData);
+            Assert.Contains("wrReportErrorsError", (string)site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Advanced", false, null, false)["value"]["Data"]["reportErrorsCtrlHtml"]);
             string unnamed = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Report Name=\"\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\" />"));
             Assert.Equal("ReportNameEmptyFolderMsg", (string)Save(site, grid, unnamed)["messageText"]);
+        }
+    }
+
+    /// <summary>The designer's dialogs open on the client's copy of the report (each answers with its html).</summary>
+    [Fact]
+    public void DesignerDialogsOpen()
+    {
+        using (var site = new AdminSite())
+        {
+            string reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Report Name=\"Sales\\Dialogs\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\"><Sorts><Sort SortText=\"customers.region\" AscendingFlag=\"true\" /></Sorts></Report>"));
+            string grid = Grid(new[] { 100 }, new object[] { "Detail", "", "", new[] { "customers.name" } });
+            Func<string, object[], string> html = (call, args) =>
+            {
+                var answer = site.Call(call, args);
+                Assert.True(answer["value"] is JObject, call + ": " + answer);
+                return (string)answer["value"]["Html"];
+            };
+            // the group dialog offers the sorted fields and their data objects to break on
+            Assert.Contains(">customers.region</option>", html("Controls.DesignGroupCtrl.LoadCallback", new object[] { reportData, "Header" }));
+            Assert.Contains("CellFormatConditionalAction", html("Controls.CellFormatCtrl.LoadCallback", new object[] { grid, reportData, true }));
+            Assert.Contains("RowHeightTB", html("Controls.RowHeightDialog.LoadCallback", new object[0]));
+            Assert.Contains("ShadingGrid", html("Controls.SectionShadingDialog.LoadCallback", new object[0]));
+            foreach (var call in new[] { "ColumnWidthDialog", "DataFormatDialog", "BordersDialog", "ReportDebugPackageCtrl" })
+                html("Controls." + call + ".LoadCallback", new object[0]);
+            html("Controls.ColumnInfoDialog.LoadCallback", new object[] { reportData, 0 });
+            html("Controls.LinkedActionCtrl.LoadCallback", new object[] { "" });
+            html("Controls.CodeEditorDialog.LoadCallback", new object[] { -1, "ServerEvent" });
+
+            // the report events dialog: an event set on the report is kept in its client copy and shown again
+            string events = "<table><tr><td data-key=\"event\"><select><option value=\"PromptParameters\" selected=\"selected\"></option></select></td>" +
+                "<td data-key=\"action\"><select><option value=\"7\" selected=\"selected\"></option></select></td></tr></table>";
+            string withEvent = (string)site.Call("Controls.ReportEventCtrl.OkCallback", events, reportData)["value"];
+            Assert.Contains("<ServerEvent EventType=\"PromptParameters\" EventId=\"7\" />", Encoding.UTF8.GetString(Convert.FromBase64String(withEvent)));
+            Assert.Contains("value=\"PromptParameters\" selected=\"selected\"", html("Controls.ReportEventCtrl.LoadCallback", new object[] { withEvent }));
         }
     }
 }

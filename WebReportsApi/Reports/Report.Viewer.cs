@@ -7,7 +7,7 @@ using WebReports.Api.Programmability;
 namespace WebReports.Api.Reports
 {
     /// <summary>Where a run was started from: a report opened from the report list, or none.</summary>
-    public enum wrParentReportType { None = 0, FromReportList = 1 }
+    public enum wrParentReportType { None = 0, FromReportList = 1, Dashboard = 2 }
 
     /// <summary>The viewer's members of a report: dock filters, interactive sorts, toolbar and column options.</summary>
     public partial class Report
@@ -18,8 +18,9 @@ namespace WebReports.Api.Reports
         public wrUiManagedShowType ShowHtmlToolbar { get; set; }
         public bool AllowColumnHide { get; set; }
         public wrParentReportType ParentReportType { get; set; }
-        /// <summary>The setup's server events, which a report's run fires.</summary>
-        public ServerEventCollection ServerEvents { get { return pageInfo.SetupData.ServerEvents; } }
+        /// <summary>The report's own server events, and through them the setup's global ones, which a report's run fires.</summary>
+        public ReportServerEventCollection ServerEvents { get { return serverEvents ?? (serverEvents = new ReportServerEventCollection(() => pageInfo.SetupData)); } }
+        ReportServerEventCollection serverEvents;
 
         /// <summary>The sorts a run uses: the report's sorts then the viewer's interactive ones.</summary>
         public SortCollection ExecSorts { get; private set; } = new SortCollection();
@@ -142,7 +143,7 @@ namespace WebReports.Api.Reports
     public partial class Entity
     {
         /// <summary>The columns a user sees (not set hidden).</summary>
-        [System.Xml.Serialization.XmlIgnore] public IEnumerable<EntityColumn> VisibleColumns { get { return Columns.Where(c => IsVisibleColumn(c.ActualName, true, ColumnTypeFilter.Visible)); } }
+        [System.Xml.Serialization.XmlIgnore] public List<EntityColumn> VisibleColumns { get { return Columns.Where(c => IsVisibleColumn(c.ActualName, true, ColumnTypeFilter.Visible)).ToList(); } }
     }
 
     public partial class ReportEntityCollection
@@ -187,9 +188,9 @@ namespace WebReports.Api.Reports
     public partial class ReportJoinCollection
     {
         /// <summary>The setup's joins as a graph of data object ids (both ways).</summary>
-        public static Dictionary<string, List<string>> GenerateEntityJoinGraph(PageInfo pageInfo, IEnumerable<Entity> entities, bool directed)
+        public static Graph<Join> GenerateEntityJoinGraph(PageInfo pageInfo, IEnumerable<Entity> entities, bool directed)
         {
-            var graph = new Dictionary<string, List<string>>();
+            var graph = new Graph<Join>();
             Action<string, string> link = (a, b) => { if (a == null || b == null) return; List<string> l; if (!graph.TryGetValue(a, out l)) graph[a] = l = new List<string>(); if (!l.Contains(b)) l.Add(b); };
             foreach (var j in pageInfo.SetupData.Joins)
             {

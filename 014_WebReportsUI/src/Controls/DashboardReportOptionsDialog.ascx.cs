@@ -72,9 +72,9 @@ namespace WebReports.UI.Controls
 				ReportsCtrl.PageInfo = value;
 				ReloadIntervalCtrl.PageInfo = value;
 				CompositeReportFilterPromptsCtrl.PageInfo = value;
-				CompositeReportFilterPromptsCtrl.ReportType = Api.wrReportType.Dashboard;
+				CompositeReportFilterPromptsCtrl.ReportType = wrReportType.Dashboard;
 				CompositeReportParameterPromptsCtrl.PageInfo = value;
-				CompositeReportParameterPromptsCtrl.ReportType = Api.wrReportType.Dashboard;
+				CompositeReportParameterPromptsCtrl.ReportType = wrReportType.Dashboard;
 			}
 		}
 
