@@ -128,9 +128,9 @@ public class ReportDialogsTests
     }
 
     /// <summary>The dialogs that only show the session's choices open (user preferences, advanced layout options, report select with the
-    /// saved report); the crosstab wizard opens on the report and its layout is kept as a theme.</summary>
+    /// saved report); the crosstab wizard opens on the report and its layout is kept as a theme; a cell links to a report.</summary>
     [Fact]
-    public void OtherDialogsOpenAndTheCrosstabLayoutIsKeptAsTheme()
+    public void OtherDialogsCrosstabThemeAndLinkedReport()
     {
         using (var site = new AdminSite())
         {
@@ -142,6 +142,15 @@ public class ReportDialogsTests
             Assert.NotEqual(0L, (long)wizard["Data"]["cellId"]);
             site.Call("Controls.CrossTabWizardCtrl.SaveAsThemeCallback", Grid(), reportData, 0, "Regions");
             Assert.Single(Directory.GetFiles(site.Host.Root, "Regions*", SearchOption.AllDirectories));
+
+            // the linked report dialog on the report itself (found and named in its box), the link saved on a cell and run
+            var linked = V(site, site.Call("Controls.LinkedReportCtrl.LoadCallback", "Sales\\Other", reportData, null, "customers.region|^|customers.region"));
+            Assert.True((bool)linked["Data"]["v"]);
+            Assert.Contains("value=\"Sales\\Other\"", (string)linked["Html"]);
+            string xml = Save(site, "Sales\\Other", reportData, "<td style=\"text-align:left\" data-u-lnkrep=\"Sales\\Other\" data-u-lnkflds=\"customers.region|^|customers.region\">customers.id</td>");
+            Assert.Contains("LinkedReportName=\"Sales\\Other\"", xml);
+            Assert.Contains("data-u-lnkrep", V(site, site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Other", false, null, false)).ToString());
+            Assert.StartsWith("Customer\nNorth\nAlder,1", Csv(xml));
         }
     }
 }

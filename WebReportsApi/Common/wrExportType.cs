@@ -9,7 +9,7 @@ namespace WebReports.Api.Common
     }
 
     /// <summary>Kind of a stored report object.</summary>
-    public enum wrReportType { Advanced = 0, Simple = 1, ExpressView = 2, Chained = 3, Dashboard = 4, Composite = 5, Cube = 6, Express = Simple, ExpressReport = Simple, wrSimple = Simple, wrExpress = Simple, AdvancedReport = Advanced, wrTypeExpress = Simple, Pivot = 7, ChainedReport = Chained, Json = 8, Olap = 9, DashboardReport = Dashboard, ExpressViewPage = ExpressView, DynamicGrid = 10 }
+    public enum wrReportType { Advanced = 0, Simple = 1, ExpressView = 2, Chained = 3, Dashboard = 4, Composite = 5, Cube = 6, Express = Simple, ExpressReport = Simple, wrSimple = Simple, wrExpress = Simple, AdvancedReport = Advanced, wrTypeExpress = Simple, Pivot = 7, ChainedReport = Chained, Json = 8, Olap = 9, DashboardReport = Dashboard, ExpressViewPage = ExpressView, DynamicGrid = 10, Adhoc = Advanced, SqlExpress = 11 }
 
     /// <summary>Data type of a field or filter value.</summary>
     public enum wrDataType { String = 0, Integer = 1, Numeric = 2, Float = 3, Decimal = 4, Date = 5, DateTime = 6, Boolean = 7, Guid = 8 }

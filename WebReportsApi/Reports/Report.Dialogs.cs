@@ -135,6 +135,12 @@ namespace WebReports.Api.Reports
 
 
     /// <summary>A report's joins.</summary>
+    public partial class ReportObject
+    {
+        /// <summary>The data objects of the report object (a linked report's, as the linked fields dialog lists them); none for a composite.</summary>
+        public ReportEntityCollection Entities { get { var report = this as Report; return report != null ? report.Entities : new ReportEntityCollection(); } }
+    }
+
     public partial class ReportJoinCollection : List<Join>
     {
         public string SaveToJson() { return Json.Serialize(this); }

@@ -242,4 +242,54 @@ namespace ASP
             return tab;
         }
     }
+
+    /// <summary>
+    /// The linked report dialog after its code-behind's fields (no compiled class or markup of it ships): the linked report's
+    /// name box and delete button, the report tree, and tabs for the linked fields and the link formula.
+    /// </summary>
+    public class linkedreportctrl_ascx : WebReports.UI.Controls.LinkedReportCtrl
+    {
+        public linkedreportctrl_ascx() { AppRelativeVirtualPath = "~/LinkedReportCtrl.ascx"; }
+
+        static T Child<T>(Page page, string id) where T : UserControl, new()
+        {
+            var c = new T();
+            c.InitializeAsUserControl(page);
+            c.ID = id;
+            return c;
+        }
+
+        static WebReports.UI.Controls.TabItem Tab(string key, string title, params Control[] content)
+        {
+            var tab = new WebReports.UI.Controls.TabItem("TabItem") { Key = key, Name = title };
+            tab.Attributes["data-tabtitle"] = title;
+            foreach (var c in content) ((IParserAccessor)tab).AddParsedSubObject(c);
+            return tab;
+        }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            LinkedReportLbl = new HtmlGenericControl("label") { ID = "LinkedReportLbl", InnerText = "Linked Report" };
+            LinkedReportNameTb = new HtmlInputText { ID = "LinkedReportNameTb" };
+            LinkedReportNameTb.Attributes["readonly"] = "readonly";
+            LinkedReportDeleteBtn = new HtmlImage { ID = "LinkedReportDeleteBtn", Src = "Images/Delete.png", Alt = "" };
+            var reports = Child<reportsctrl_ascx>(Page, "ReportsCtrl");
+            ReportsCtrl = reports;
+            var fields = Child<linkedreportfieldsctrl_ascx>(Page, "LinkedReportFieldsCtrl");
+            LinkedReportFieldsCtrl = fields;
+            var formula = Child<formulaeditorctrl_ascx>(Page, "FormulaEditorCtrl");
+            FormulaEditorCtrl = formula;
+            var tabs = Child<tabctrl_ascx>(Page, "LinkedReportTab");
+            LinkedReportTab = tabs;
+            tabs.IsWizard = false;
+            var report = Tab("report", "LinkedReportReportTabLbl", LinkedReportLbl, LinkedReportNameTb, LinkedReportDeleteBtn, reports);
+            report.Selected = true;
+            tabs.TabItem = report;
+            tabs.TabItem = Tab("fields", "LinkedReportFieldsTabLbl", fields);
+            tabs.TabItem = Tab("formula", "LinkedReportFormulaTabLbl", formula);
+            MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", tabs);
+        }
+    }
 }

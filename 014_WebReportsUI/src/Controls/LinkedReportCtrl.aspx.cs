@@ -4,7 +4,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using WebReports.Api.Common;
 using WebReports.Ajax;
-using WebReports.Api.LinkedReports;
 using WebReports.Api.Data;
 using WebReports.Api.Reports;
 using types;

@@ -3,7 +3,6 @@ namespace WebReports.UI.Controls
     using Api;
     using Api.Common;
     using Api.Reports;
-    using Base;
     using System;
     using System.Web.UI;
     using System.Web.UI.HtmlControls;

@@ -1,6 +1,5 @@
 using WebReports.Ajax;
 using WebReports.Api.Common;
-using WebReports.Base;
 using WebReports.Api.Reports;
 using System;
 using System.Web.UI;
