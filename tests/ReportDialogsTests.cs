@@ -128,9 +128,9 @@ public class ReportDialogsTests
     }
 
     /// <summary>The dialogs that only show the session's choices open (user preferences, advanced layout options, report select with the
-    /// saved report); the crosstab wizard opens on the report and its layout is kept as a theme; a cell links to a report.</summary>
+    /// saved report); the crosstab wizard opens on the report and its layout is kept as a theme; a cell links to a report; a template's field is mapped to a cell.</summary>
     [Fact]
-    public void OtherDialogsCrosstabThemeAndLinkedReport()
+    public void OtherDialogsCrosstabThemeLinkedReportAndTemplate()
     {
         using (var site = new AdminSite())
         {
@@ -151,6 +151,18 @@ public class ReportDialogsTests
             Assert.Contains("LinkedReportName=\"Sales\\Other\"", xml);
             Assert.Contains("data-u-lnkrep", V(site, site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Other", false, null, false)).ToString());
             Assert.StartsWith("Customer\nNorth\nAlder,1", Csv(xml));
+
+            // a Word (rtf) template: its merge field listed, mapped to a report cell, kept with the report
+            Directory.CreateDirectory(Path.Combine(site.Host.Root, "Templates"));
+            File.WriteAllText(Path.Combine(site.Host.Root, "Templates", "Letter.rtf"), @"{\rtf1 Dear {\field{\*\fldinst MERGEFIELD Customer}}}");
+            reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes(xml));
+            Assert.Contains("Letter.rtf", (string)V(site, site.Call("Controls.ReportTemplatesCtrl.LoadCallback", Grid(), reportData))["Html"]);
+            var fields = V(site, site.Call("Controls.ReportTemplatesCtrl.ReloadCallback", Grid(), reportData, "Letter.rtf"));
+            Assert.Equal("Customer", (string)fields["TemplateField"][0]["TemplateField"]);
+            var map = new JArray(new JObject { ["TemplateField"] = "Customer", ["ReportField"] = fields["ReportField"][0]["OptionValue"], ["AllowEdit"] = false });
+            xml = Save(site, "Sales\\Other", (string)V(site, site.Call("Controls.ReportTemplatesCtrl.OkCallback", Grid(), reportData, map.ToString(), "Letter.rtf")));
+            Assert.Contains("<PdfMap FieldName=\"Customer\" CellId=\"" + fields["ReportField"][0]["OptionValue"], xml);
+            Assert.Contains("selected=\"selected\" value=\"Letter.rtf\"", (string)V(site, site.Call("Controls.ReportTemplatesCtrl.LoadCallback", Grid(), Convert.ToBase64String(Encoding.UTF8.GetBytes(xml))))["Html"]);
         }
     }
 }

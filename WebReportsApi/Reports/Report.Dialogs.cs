@@ -48,7 +48,8 @@ namespace WebReports.Api.Reports
 
         partial void WriteDialogs(XElement e)
         {
-            DesignXmlIo.Write(e, this, "AllowColumnHide", "ShowHtmlToolbar", "RowRangeLimit");
+            DesignXmlIo.Write(e, this, "AllowColumnHide", "ShowHtmlToolbar", "RowRangeLimit", "PdfTemplate");
+            e.Add(PdfMaps.Select(m => DesignXmlIo.Write(new XElement("PdfMap"), m)));
             if (Joins.Count > 0) e.Add(new XElement("Joins", Joins.SaveToJson()));
             e.Add(CartesianJoins.Select(c => DesignXmlIo.Write(new XElement("CartesianJoin"), c)));
             e.SetAttributeValue("EnableCartesianProcessing", EnableCartesianProcessing);
@@ -63,6 +64,7 @@ namespace WebReports.Api.Reports
             CartesianJoins.AddRange(e.Elements("CartesianJoin").Select(x => { var c = new CartesianJoin(null, null); DesignXmlIo.Read(x, c); return c; }));
             TopNItems.AddRange(e.Elements("TopN").Select(x => (TopNItem)Json.Deserialize(x.Value, typeof(TopNItem))));
             GroupFilters.AddRange(e.Elements("GroupFilter").Select(x => { var g = new GroupFilter(pageInfo); DesignXmlIo.Read(x, g); return g; }));
+            PdfMaps.AddRange(e.Elements("PdfMap").Select(x => { var m = new PdfMap(); DesignXmlIo.Read(x, m); return m; }));
             CustomOptionValues.AddRange(e.Elements("CustomOption").Select(x => { var o = new CustomOptionValue(); DesignXmlIo.Read(x, o); return o; }));
         }
 

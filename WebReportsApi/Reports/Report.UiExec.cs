@@ -15,7 +15,7 @@ namespace WebReports.Api.Reports
         /// <summary>The file name of the pdf template the report carries within it (EmbeddedPdfTemplate).</summary>
         public string TemplateName { get; set; }
         /// <summary>The pdf template: a name in the templates folder, or the carried template (base64, or text when Dynamic).</summary>
-        public string PdfTemplate { get; set; }
+        public string PdfTemplate { get; set; } = "";
         public string EmbeddedPdfTemplate { get; set; }
     }
 }

@@ -292,4 +292,55 @@ namespace ASP
             MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", tabs);
         }
     }
+
+    /// <summary>The templates dialog after its code-behind's fields (the compiled class that ships predates its upload label and button).</summary>
+    public class reporttemplatesctrl_ascx : WebReports.UI.Controls.ReportTemplatesCtrl
+    {
+        public reporttemplatesctrl_ascx() { AppRelativeVirtualPath = "~/ReportTemplatesCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            ReportTemplatesLbl = new HtmlGenericControl("div") { ID = "ReportTemplatesLbl", InnerText = "Template" };
+            TemplateFileDD = new HtmlSelect { ID = "TemplateFileDD" };
+            TemplateUploadOrLbl = new HtmlGenericControl("span") { ID = "TemplateUploadOrLbl", InnerText = "or" };
+            TemplateUploadBtn = new HtmlButton { ID = "TemplateUploadBtn", InnerText = "Upload" };
+            var upload = new fileuploadctrl_ascx();
+            UploadCtrl = upload;
+            upload.InitializeAsUserControl(Page);
+            upload.ID = "UploadCtrl";
+            var grid = new reporttemplatesgridctrl_ascx();
+            ReportTemplatesGrid = grid;
+            grid.InitializeAsUserControl(Page);
+            grid.ID = "ReportTemplatesGrid";
+            MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", ReportTemplatesLbl, TemplateFileDD, TemplateUploadOrLbl);
+            UploadContainer = SimpleTab.Div(MainDiv, "UploadContainer", "wrReportTemplatesUpload", TemplateUploadBtn, upload);
+            SimpleTab.Div(MainDiv, null, "wrReportTemplatesGridContainer", grid);
+        }
+    }
+
+    /// <summary>The templates grid after its markup (ReportTemplatesGridCtrl.ascx): the grid and the allow-edit menu its code-behind fills.</summary>
+    public class reporttemplatesgridctrl_ascx : WebReports.UI.Controls.ReportTemplatesGridCtrl
+    {
+        public reporttemplatesgridctrl_ascx() { AppRelativeVirtualPath = "~/ReportTemplatesGridCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            var grid = new gridctrl_ascx();
+            TemplatesGrid = grid;
+            grid.InitializeAsUserControl(Page);
+            grid.ID = "TemplatesGrid";
+            grid.DefaultRowHeight = 17;
+            grid.CanResizeColumns = true;
+            var popup = new popupmenuctrl_ascx();
+            wrReportTemplateAllowEditPopup = popup;
+            popup.InitializeAsUserControl(Page);
+            popup.ID = "wrReportTemplateAllowEditPopup";
+            ((IParserAccessor)this).AddParsedSubObject(grid);
+            ((IParserAccessor)this).AddParsedSubObject(popup);
+        }
+    }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using WebReports.Api.Common;
 using WebReports.Api;
-using WebReports.Api.Logging;
 using System.Reflection;
 using WebReports.Api.Scheduler;
 using WebReports.Api.Reports;
@@ -110,7 +109,7 @@ namespace WebReports.UI.Controls
             // Get all the Cells from the Report
             foreach (WebReports.Api.Reports.Cell cell in pageInfo.Report.Cells)
             {
-                if (cell.Type == WebReports.Api.Reports.CellType.ReportCell || cell.Type == WebReports.Api.Reports.CellType.SummaryCell || cell.Type == WebReports.Api.Reports.CellType.FormattingCell)
+                if (cell.Type == WebReports.Api.Reports.CellType.Data || cell.Type == WebReports.Api.Reports.CellType.Formula || cell.Type == WebReports.Api.Reports.CellType.Text)
                 {
                     // No use for empty Cells
                     if (string.IsNullOrEmpty(cell.Text))
