@@ -101,7 +101,7 @@ public class UiExecutionTests : IClassFixture<ExecSite>
         Func<string, string> tree = text =>
         {
             var v = site.Call("Controls.ReportsCtrl.SearchReports", text)["value"];
-            return (bool)v["Data"] + ":" + string.Join("|", Regex.Matches((string)v["Html"], "<span[^>]*>([^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value));
+            return (bool)v["Data"] + ":" + string.Join("|", Regex.Matches((string)v["Html"], "<span(?![^>]*TreeHeaderLbl)[^>]*>([^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value));
         };
         Assert.StartsWith("False:Sales|(empty)|Orders", tree(""));
         Assert.StartsWith("False:Sales\\Orders", tree("ord"));
