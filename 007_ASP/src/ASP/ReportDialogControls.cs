@@ -343,4 +343,17 @@ namespace ASP
             ((IParserAccessor)this).AddParsedSubObject(popup);
         }
     }
+
+    /// <summary>The categories select (no compiled class of it ships): the div its code-behind fills with the data objects' fields.</summary>
+    public class categoriesselectctrl_ascx : WebReports.UI.Controls.CategoriesSelectCtrl
+    {
+        public categoriesselectctrl_ascx() { AppRelativeVirtualPath = "~/CategoriesSelectCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            MainDiv = SimpleTab.Div(this, "MainDiv", "wrCategoriesSelect");
+        }
+    }
 }
