@@ -35,7 +35,7 @@ namespace WebReports.UI.Client
         public EmbeddedVisualizationItem Save(PageInfo pageInfo)
         {
             EmbeddedVisualizationItem result = new EmbeddedVisualizationItem();
-            base.Save(result);
+            SaveBase(result);
             if (this.Visualization == null)
                 result.Visualization = null;
             else

@@ -2,6 +2,7 @@ using System;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using WebReports.Api.Common;
+using WebReports.Api.Reports;
 
 namespace WebReports.UI.Controls
 {

@@ -9,6 +9,7 @@ using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
 using WebReports.Api.Visualization;
+using WebReports.Api.Widgets;
 using WebReports.UI.Client;
 
 namespace WebReports.UI.Controls

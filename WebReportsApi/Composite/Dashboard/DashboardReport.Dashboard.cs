@@ -46,3 +46,14 @@ namespace WebReports.Api.Reports
         public void Validate() { Validate(false); }
     }
 }
+
+namespace WebReports.Api.Reports
+{
+    public partial class EntityCollection
+    {
+        public EntityCollection() { }
+
+        /// <summary>An empty collection for the session (the dashboard filter dialog fills it with the data objects its tiles share).</summary>
+        public EntityCollection(Common.PageInfo pageInfo) { }
+    }
+}
