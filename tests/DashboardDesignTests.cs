@@ -77,12 +77,12 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         // reopened by the viewer: the stored dashboard's report tiles, in order
         var start = site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Overview", "csv", false, true, "")["Data"];
         Assert.Equal(2, start["ReportIds"].Count());
-        // the tiles run as the viewer starts them, the filter tile's value applied to the customers tile and the chart
+        // the tiles run as the viewer starts them, the filter tile's value (North) applied to the customers tile and the chart
         var north = new JObject { ["Filters"] = new JArray(new JObject { ["Id"] = "4", ["Text"] = "Customers.region", ["Type"] = "multichoice", ["SortDirection"] = "ascending", ["Format"] = new JObject(), ["Operator"] = "et", ["Values"] = new JArray("North") }) };
         Func<string, object[], string> run = (m, a) => site.Cells((string)site.Value("Callbacks.Execute." + m, a)["ExecutionId"]);
         Assert.Equal("Alder North Cedar North", run("StartExecuteDashboardReport", new object[] { Wrap("ClientDashboardAdvancedReportItem", Tile(1, "Sales\\Customers")), null, null, Wrap("ClientDashboardExternalFilters", north), null, false, null }));
         Assert.Equal(6, run("StartExecuteDashboardReport", new object[] { Wrap("ClientDashboardAdvancedReportItem", Tile(2, "Sales\\Orders")), null, null, null, null, false, null }).Split(' ').Length / 2);
-        Assert.Contains("North 72.50", run("StartExecuteDashboardVisualization", new object[] { Wrap("ClientDashboardVisualizationItem", Chart), 300, 400, null, null, false }));
+        Assert.EndsWith("Total North 72.50", run("StartExecuteDashboardVisualization", new object[] { Wrap("ClientDashboardVisualizationItem", Chart), 300, 400, Wrap("ClientDashboardExternalFilters", north), null, false }));
         // a chart tile without fields is refused with a message
         Assert.Equal("DashboardVisualizationNoDataMsg", (string)site.Call("Callbacks.Execute.StartExecuteDashboardVisualization", Wrap("ClientDashboardVisualizationItem", new JObject { ["Id"] = 9, ["Format"] = new JObject() }), 300, 400, null, null, false)["messageText"]);
     }
