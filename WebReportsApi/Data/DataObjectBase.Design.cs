@@ -34,6 +34,7 @@ namespace WebReports.Api.Data
             var report = GetDropdownReport(pageInfo, field, value, dataType, Filters, direction);
             DataColumns.ForEach(c => report.Rows[0].Cells.Add(new Cell { Type = CellType.Data, Text = c.FullName }));
             var q = ReportQuery.Build(pageInfo, report, pageInfo.SetupData.Parameters);
+            if (IsSqlGenerationOnly) throw new WrAllSqlStatementsGeneratedException(new[] { q.Sql });
             var table = new DataTable();
             table.Columns.Add(field);
             DataColumns.ForEach(c => table.Columns.Add(c.FullName));

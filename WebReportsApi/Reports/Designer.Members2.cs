@@ -227,6 +227,7 @@ namespace WebReports.Api.Reports
                 var e = pageInfo.SetupData.Entities.GetEntity(name);
                 if (e != null && Entities.GetEntity(e.Name) == null) Entities.Add(e.Clone());
             }
+            CreateReportJoins();
         }
     }
 
@@ -284,7 +285,7 @@ namespace WebReports.Api.Common
 {
     using WebReports.Api.Reports;
 
-    public enum FunctionMode { Design = 0, UserFriendly = 1, Normal = 2, RunReport = 3, Javascript = 4, View = 5, Execute = 6, Suggestion = 7, Report = 8 }
+    public enum FunctionMode { Design = 0, UserFriendly = 1, Normal = 2, RunReport = 3, Javascript = 4, View = 5, Report = 6, Execute = RunReport, Suggestion = 7 }
 
     public partial class PageInfo
     {

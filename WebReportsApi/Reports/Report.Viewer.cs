@@ -185,7 +185,7 @@ namespace WebReports.Api.Reports
         }
     }
 
-    public partial class ReportJoinCollection : List<Join>
+    public partial class ReportJoinCollection
     {
         /// <summary>The setup's joins as a graph of data object ids (both ways).</summary>
         public static Graph<Join> GenerateEntityJoinGraph(PageInfo pageInfo, IEnumerable<Entity> entities, bool directed)
