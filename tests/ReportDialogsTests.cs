@@ -105,6 +105,8 @@ public class ReportDialogsTests
 
             var options = new { Options = new[] { new { Id = "Audience", Value = "Sales" } } };
             reportData = (string)V(site, site.Call("Controls.ReportOptionsCustomDialog.OkCallback", AdminSite.Obj("Client.ClientReportOptionsCustom", options), reportData));
+            // the cache options open on a new daily schedule, in the machine's zone when the setup names none
+            Assert.Contains("ScheduleRecurrenceCtrl", (string)V(site, site.Call("Controls.ReportOptionsCacheDialog.LoadCallback", reportData))["Html"]);
             var html = (JObject)V(site, site.Call("Controls.ReportOptionsHtmlDialog.LoadCallback", reportData))["Data"];
             html["ShowGrid"] = true;
             html["ShowHtmlToolbar"] = "Always";

@@ -42,7 +42,7 @@ namespace WebReports.Api.Scheduler
             return active == null ? null : active.Id;
         }
 
-        /// <summary>A new schedule carries the active report's name, the user and company it is made for, and the client's time zone.</summary>
+        /// <summary>A new schedule carries the active report's name, the user and company it is made for, and the client's time zone (else the machine's, the one a schedule without a zone runs in).</summary>
         internal static void FillFromPageInfo(PageInfo pageInfo, ReportScheduleInfo info)
         {
             if (pageInfo == null) return;
@@ -53,7 +53,8 @@ namespace WebReports.Api.Scheduler
             var company = pageInfo.SetupData.Parameters.GetParameter("companyId");
             info.UserId = user == null ? null : user.Value;
             info.CompanyId = company == null ? null : company.Value;
-            info.ClientTimeZoneName = pageInfo.SetupData.General.ClientTimeZoneName;
+            info.ClientTimeZoneName = string.IsNullOrEmpty(pageInfo.SetupData.General.ClientTimeZoneName)
+                ? NodaTime.DateTimeZoneProviders.Tzdb.GetSystemDefault().Id : pageInfo.SetupData.General.ClientTimeZoneName;
         }
 
         private void LoadReport()
