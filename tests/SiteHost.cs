@@ -40,6 +40,8 @@ namespace WebReports.Tests
             info.UseShellExecute = false;
             info.RedirectStandardOutput = info.RedirectStandardError = true;
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // ASP.NET's compiled and shadow-copied files (some 30 MB a site) go in the copy, which Dispose removes
+            info.EnvironmentVariables["TMPDIR"] = Directory.CreateDirectory(Path.Combine(Root, "tmp")).FullName;
             process = Process.Start(info);
             process.OutputDataReceived += (s, e) => { };
             process.ErrorDataReceived += (s, e) => { };
