@@ -44,13 +44,14 @@ namespace WebReports.Tests
             info.EnvironmentVariables["TMPDIR"] = Directory.CreateDirectory(Path.Combine(Root, "tmp")).FullName;
             process = Process.Start(info);
             process.OutputDataReceived += (s, e) => { };
-            process.ErrorDataReceived += (s, e) => { };
+            var errors = new StringBuilder();
+            process.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             for (DateTime end = DateTime.Now.AddSeconds(90); ; Thread.Sleep(500))
             {
                 if (process.HasExited)
-                    throw new InvalidOperationException("The site host stopped with code " + process.ExitCode);
+                    throw new InvalidOperationException("The site host stopped with code " + process.ExitCode + ": " + errors);
                 try { Send("GET", "", null, out HttpStatusCode status); return; }
                 catch (WebException) when (DateTime.Now < end) { }
             }
