@@ -41,12 +41,18 @@ public class AdvancedDesignerTests
     {
         using (var site = new AdminSite())
         {
-            // a new advanced report on the customers data object, sorted on the region it groups by, saved with one column
-            string reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Report Name=\"Sales\\Advanced\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\"><Design><Entity Name=\"customers\" Category=\"customers\" /></Design></Report>"));
-            var sorts = new { Sorts = new[] { new { SortText = "customers.region", SortAscending = true }, new { SortText = "customers.name", SortAscending = true } } };
-            reportData = (string)JToken.Parse((string)site.Call("Controls.ReportSortsDialog.OkCallback", AdminSite.Obj("Client.ClientReportSorts", sorts), reportData)["value"]);
-            var saved = Save(site, Grid(new[] { 150 }, new object[] { "Page Header", "", "", new[] { "Customer" } }, new object[] { "Detail", "", "", new[] { "customers.name" } }), reportData);
-            Assert.True((bool)saved["value"]["didSaveOccur"]);
+            // an express layout on the customers data object, sorted on the region it groups by, saved as an advanced report
+            var express = new
+            {
+                Name = new { Name = "Sales\\Advanced", OriginalName = "" },
+                Description = new { Description = "" },
+                Categories = new { Categories = new[] { new { Name = "customers", Category = "customers" } } },
+                Filters = new { FilterGridInfo = "<table></table>" },
+                Sorts = new { Sorts = new[] { new { SortText = "customers.region", SortAscending = true }, new { SortText = "customers.name", SortAscending = true } } },
+                Layout = new { Columns = new[] { new { Width = 150, HeaderCell = new { Text = "Customer" }, BodyCell = new { Text = "customers.name" }, AggregateMethod = "none", GroupTotalCells = new object[0] } } },
+                Options = new { ExportType = "csv", NoDataRenderType = "ShowReport", FilterExecutionWindow = "default", AllowExportCsv = true }
+            };
+            Assert.True((bool)site.Call("Controls.SimpleDesignCtrl.SaveExpressCallback", AdminSite.Obj("Client.ClientExpressReport", express), true, true, null)["value"]["didSaveOccur"]);
 
             // opened in the advanced designer, then changed: a column added, a number format, a group on the region,
             // the detail rows shaded and taller; saved and opened again
@@ -58,7 +64,7 @@ public class AdvancedDesignerTests
                 new object[] { "Group Header", "customers.region", "", new[] { "customers.region", "" } },
                 new object[] { "Detail", "", "style=\"height:30px\"", new[] { "customers.name", "data-u-format=\"Number\" data-u-decpl=\"1\"|customers.id" }, "#eeeeee" },
                 new object[] { "Group Footer", "customers.region", "", new[] { "", "data-u-sum=\"1\"|customers.id" } });
-            saved = Save(site, grid, (string)opened["Data"]["reportData"]);
+            var saved = Save(site, grid, (string)opened["Data"]["reportData"]);
             Assert.True((bool)saved["value"]["didSaveOccur"]);
             string html = (string)site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Advanced", false, null, false)["value"]["Html"];
             Assert.Contains("<col style=\"width:80px\"", html);
@@ -68,7 +74,7 @@ public class AdvancedDesignerTests
             Assert.Contains("data-u-format=\"Number\"", html);
 
             // ShowSQL: the dialog, and the SQL the report runs
-            reportData = (string)saved["value"]["reportData"];
+            string reportData = (string)saved["value"]["reportData"];
             Assert.Contains("wrShowSQLInnerDiv", (string)site.Call("Controls.ShowSQLCtrl.LoadCallback", reportData)["value"]["Html"]);
             string sql = (string)site.Call("Callbacks.Execute.GetReportSQL", reportData, null, null, null, "html", false, null)["value"][0]["statement"];
             Assert.Contains("customers", sql);
@@ -84,7 +90,7 @@ public class AdvancedDesignerTests
             // harmless mistakes: a formula the report errors list shows when it opens; no name (a message, nothing stored)
             Save(site, Grid(new[] { 100 }, new object[] { "Detail", "", "", new[] { "=ROUND(" } }), reportData);
             Assert.Contains("wrReportErrorsError", (string)site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Advanced", false, null, false)["value"]["Data"]["reportErrorsCtrlHtml"]);
-            string unnamed = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Report Name=\"\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\" />"));
+            string unnamed = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Report Name=\"\" ReportType=\"Advanced\" />"));
             Assert.Equal("ReportNameEmptyFolderMsg", (string)Save(site, grid, unnamed)["messageText"]);
         }
     }

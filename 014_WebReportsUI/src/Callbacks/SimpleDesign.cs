@@ -45,6 +45,8 @@ namespace WebReports.UI.Callbacks
                     // without columns.
                     if (newReport.Columns.Count == 0)
                         newReport.Columns.Add(new Column(pageInfo));
+                    // stored as an advanced report, designed further in the advanced designer
+                    newReport.ReportType = wrReportType.AdvancedReport;
                 }
                 else
                 {
@@ -127,6 +129,7 @@ namespace WebReports.UI.Callbacks
 
             advancedReport.Save(pageInfo); // this will update the report in the pageInfo
             var newReport = pageInfo.Report;
+            newReport.ReportType = wrReportType.AdvancedReport;
             // Set once Save has filled the report, so later log entries carry its id.
             Log.SetThreadReportId(newReport.Id);
             newReport.CreateJoins(); // go through the created report's shape and create join items
