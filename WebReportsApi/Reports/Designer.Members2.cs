@@ -153,7 +153,7 @@ namespace WebReports.Api.Reports
     public partial class DataValue
     {
         /// <summary>Which form of a value: as stored, as run, as shown.</summary>
-        public enum ValueType { Stored = 0, Execute = 1, Display = 2, Design = Stored, String = Stored, vtString = Stored, vtUndefined = Stored, Formatted = Display }
+        public enum ValueType { Stored = 0, Execute = 1, Display = 2, Design = Stored, String = Stored, vtString = Stored, vtUndefined = Stored, Formatted = Display, Value = Stored }
 
         /// <summary>A value of the filter's data type.</summary>
         public DataValue(PageInfo pageInfo, Filter filter) : this(pageInfo, filter.DataType) { }
@@ -174,7 +174,8 @@ namespace WebReports.Api.Reports
 
         /// <summary>
         /// The values a filter's dropdown offers: the distinct values of the field (the dropdownIdx'th of the
-        /// '|^|'-separated fields), read from its data source, from editValue on.
+        /// '|^|'-separated fields), read from its data source (through the scheduler host when data sources are
+        /// reached remotely), from editValue on.
         /// </summary>
         public static EditCtrlDropDownReturnValue GetDropdownValues(PageInfo pageInfo, string filterDelimitedString, string dataTypeDelimitedString, int dropdownIdx,
             string editValue, DropDownValueSearchDirection direction, bool isExecute, wrReportFilterSearchMode searchMode)
@@ -183,7 +184,9 @@ namespace WebReports.Api.Reports
             var field = dropdownIdx >= 0 && dropdownIdx < fields.Length ? fields[dropdownIdx] : fields.FirstOrDefault();
             var values = new List<EditCtrlValue>();
             if (!string.IsNullOrEmpty(field))
-                foreach (var v in Execute.ReportQuery.GetDistinctValues(pageInfo, field, 100))
+                foreach (var v in pageInfo.IsAccessDataSourcesRemotely
+                    ? new Scheduler.ReportScheduler(pageInfo).GetFilterDropdownData(field, "", 0, new ReportFilterCollection(), direction).Rows.Cast<System.Data.DataRow>().Select(r => (string)r[0])
+                    : Execute.ReportQuery.GetDistinctValues(pageInfo, field, 100))
                     values.Add(new EditCtrlValue { Value = v, Title = v });
             return new EditCtrlDropDownReturnValue(values, values.Count >= 100);
         }
@@ -224,6 +227,7 @@ namespace WebReports.Api.Reports
                 var e = pageInfo.SetupData.Entities.GetEntity(name);
                 if (e != null && Entities.GetEntity(e.Name) == null) Entities.Add(e.Clone());
             }
+            CreateReportJoins();
         }
     }
 
@@ -238,7 +242,9 @@ namespace WebReports.Api.Reports
         /// <summary>A new empty report of the type, made the session's active one when asked.</summary>
         public ReportObject Create(wrReportType type, bool makeActive = true)
         {
-            var report = new Report(pageInfo) { ReportType = type, Id = Guid.NewGuid().ToString() };
+            ReportObject report = type == wrReportType.Chained ? new Composite.Chained.ChainedReport(pageInfo) : type == wrReportType.Dashboard ? new Composite.Dashboard.DashboardReport(pageInfo)
+                : type == wrReportType.ExpressView ? new ExpressView.ExpressView(pageInfo) : (ReportObject)new Report(pageInfo) { ReportType = type };
+            report.Id = Guid.NewGuid().ToString();
             if (Active != null)
                 report.Name = Active.Name;
             if (makeActive) Active = report;
@@ -279,7 +285,7 @@ namespace WebReports.Api.Common
 {
     using WebReports.Api.Reports;
 
-    public enum FunctionMode { Design = 0, UserFriendly = 1, Normal = 2, RunReport = 3, Javascript = 4, View = 5 }
+    public enum FunctionMode { Design = 0, UserFriendly = 1, Normal = 2, RunReport = 3, Javascript = 4, View = 5, Report = 6, Execute = RunReport, Suggestion = 7 }
 
     public partial class PageInfo
     {

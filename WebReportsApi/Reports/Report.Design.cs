@@ -10,7 +10,7 @@ namespace WebReports.Api.Reports
     // options, theme; kept in the report's stored XML under <Design>.
     public partial class Report
     {
-        public enum ReportNoDataRenderType { ShowReport = 0, ShowMessage = 1, NoData = 2, Select = 3 }
+        public enum ReportNoDataRenderType { ShowReport = 0, ShowMessage = 1, NoData = 2, Select = 3, Select100PercentRows = 4 }
         public enum TreeShortcut { Default = 0, Viewer = 1, Export = 2, DirectExport = 3 }
 
         public string ReportTheme { get; set; }
@@ -46,8 +46,10 @@ namespace WebReports.Api.Reports
                 new XAttribute("GroupByFlag", x.GroupByFlag), new XAttribute("ClonedFrom", x.ClonedFrom ?? ""))));
             e.Add(Columns.Select(c => DesignXmlIo.Write(new XElement("Column"), c)));
             e.Add(ShadingPattern.Select(s => new XElement("Shading", s)));
+            e.Add(WriteParameters());
             e.Add(Widgets.Select(w => w.ToXml()));
             ServerEvents.Write(e);
+            WriteDialogs(e);
             for (int r = 0; r < Rows.Count; r++)
             {
                 e.Add(DesignXmlIo.Write(new XElement("Row", new XAttribute("r", r), new XAttribute("Shading", Rows[r].ShadingColors.DelimitedString)), Rows[r], "Role", "Height", "PagebreakFlag", "CollapseHeaderFlag", "RepeatFlag", "SubreportStartFlag", "SubreportEndFlag"));
@@ -73,8 +75,10 @@ namespace WebReports.Api.Reports
             }
             Columns.AddRange(e.Elements("Column").Select(x => { var c = new Column(pageInfo); DesignXmlIo.Read(x, c); return c; }));
             ShadingPattern.AddRange(e.Elements("Shading").Select(x => x.Value));
+            ReadParameters(e);
             Widgets.AddRange(e.Elements("Widget").Select(WebReports.Api.Widgets.Widget.FromXml));
             ServerEvents.Read(e);
+            ReadDialogs(e);
             foreach (var x in e.Elements("Row"))
             {
                 int r = (int)x.Attribute("r");
