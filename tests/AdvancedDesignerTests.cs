@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
@@ -72,6 +73,10 @@ public class AdvancedDesignerTests
             Assert.Contains("data-shading=\"#eeeeee\"", html);
             Assert.Contains("height:30px", html);
             Assert.Contains("data-u-format=\"Number\"", html);
+            // the grid as drawn, its body posted back with a title changed, keeps the layout
+            Func<string, string> body = h => Regex.Replace(Regex.Match(h, "<table id=\"wrGridTbl\".*?</table>", RegexOptions.Singleline).Value, "<tr class=\"wrGridHeader\">.*?</tr>", "");
+            Assert.True((bool)Save(site, body(html).Replace(">Customer<", ">Client<"), (string)saved["value"]["reportData"])["value"]["didSaveOccur"]);
+            Assert.Equal(body(html).Replace(">Customer<", ">Client<"), body((string)site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Advanced", false, null, false)["value"]["Html"]));
 
             // ShowSQL: the dialog, and the SQL the report runs
             string reportData = (string)saved["value"]["reportData"];

@@ -61,6 +61,11 @@ namespace WebReports.Api.Common
                 row.Height = System.Web.UI.WebControls.Unit.Pixel(height);
                 row.Attributes["style"] = "height:" + height + "px";
             }
+            foreach (HtmTableCell cell in row.Cells.Where(c => c.Column.ColumnType == HtmTableColumnType.Normal))
+            {
+                cell.TextAlign = "left";   // an empty place's look until a report cell fills it
+                cell.VerticalAlign = "top";
+            }
             foreach (HtmTableCell cell in row.Cells.Where(c => c.Column.ColumnType != HtmTableColumnType.Normal))
             {
                 cell.IsHeader = true;
