@@ -116,6 +116,13 @@ public class AdvancedDesignerTests
             };
             // the group dialog offers the sorted fields and their data objects to break on
             Assert.Contains(">customers.region</option>", html("Controls.DesignGroupCtrl.LoadCallback", new object[] { reportData, "Header" }));
+            // a repeating group on it, saved, opens again between its start and end rows
+            string marker = "<th></th><th></th><th></th></tr>";
+            string repeating = "<table><col><col><col style=\"width:100px\"><tr><th data-subrep-start=\"1\" data-group=\"customers.region\">" + marker +
+                "<tr><th data-section=\"Detail\"></th><th>1</th><td style=\"text-align:left\">customers.name</td></tr><tr><th data-subrep-end=\"1\">" + marker + "</table>";
+            Assert.True((bool)Save(site, repeating, reportData)["value"]["didSaveOccur"]);
+            string design = html("Client.BaseDesignCtrl.LoadCallback", new object[] { "Sales\\Dialogs", false, null, false });
+            Assert.Matches("data-subrep-start=\"1\" data-group=\"customers.region\".*>customers.name<.*data-subrep-end=\"1\"", design);
             Assert.Contains("CellFormatConditionalAction", html("Controls.CellFormatCtrl.LoadCallback", new object[] { grid, reportData, true }));
             Assert.Contains("RowHeightTB", html("Controls.RowHeightDialog.LoadCallback", new object[0]));
             Assert.Contains("ShadingGrid", html("Controls.SectionShadingDialog.LoadCallback", new object[0]));

@@ -27,6 +27,27 @@ namespace WebReports.Api.Reports
         public bool HasCrossTab { get { return CrossTabId >= 0; } }
     }
 
+    public partial class SectionCollection
+    {
+        /// <summary>Gathers the sections of each repeating group (from its first row's start flag to the end flag) into one sub report section.</summary>
+        void NestSubreports()
+        {
+            for (int i = 0; i < Count; i++)
+            {
+                if (!this[i].Rows[0].SubreportStartFlag)
+                    continue;
+                int end = i;
+                while (end < Count - 1 && !this[end].Rows.Last().SubreportEndFlag)
+                    end++;
+                var inner = GetRange(i, end - i + 1);
+                var subreport = new Section { IsSubreport = true, SectionType = inner[0].SectionType, GroupBreakName = inner[0].GroupBreakName, StartRowNum = inner[0].StartRowNum, EndRowNum = inner[inner.Count - 1].EndRowNum,
+                    Sections = inner, Rows = inner.SelectMany(s => s.Rows).ToList(), Cells = inner.SelectMany(s => s.Cells).ToList() };
+                RemoveRange(i, inner.Count);
+                Insert(i, subreport);
+            }
+        }
+    }
+
     /// <summary>The cell that holds a crosstab (its upper left corner) and its place.</summary>
     public partial class ControlCell
     {

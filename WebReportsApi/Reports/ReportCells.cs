@@ -118,12 +118,14 @@ namespace WebReports.Api.Reports
             for (int r = 0; r < report.Rows.Count; r++)
             {
                 var row = report.Rows[r];
-                if (Count == 0 || report.Rows[r - 1].SectionType != row.SectionType || report.Rows[r - 1].GroupBreakName != row.GroupBreakName)
+                if (Count == 0 || report.Rows[r - 1].SectionType != row.SectionType || report.Rows[r - 1].GroupBreakName != row.GroupBreakName
+                    || row.SubreportStartFlag || report.Rows[r - 1].SubreportEndFlag)
                     Add(new Section { StartRowNum = r, SectionType = row.SectionType, GroupBreakName = row.GroupBreakName });
                 this[Count - 1].EndRowNum = r;
                 this[Count - 1].Rows.Add(row);
             }
             foreach (var s in this) s.Cells = cells.Where(c => c.Row >= s.StartRowNum && c.Row <= s.EndRowNum).ToList();
+            NestSubreports();
         }
 
         /// <summary>The section holding the row; for a row past the end, the last section (or an empty one) when asked, else null.</summary>
