@@ -105,6 +105,8 @@ public class ReportDialogsTests
 
             var options = new { Options = new[] { new { Id = "Audience", Value = "Sales" } } };
             reportData = (string)V(site, site.Call("Controls.ReportOptionsCustomDialog.OkCallback", AdminSite.Obj("Client.ClientReportOptionsCustom", options), reportData));
+            // the cache options open on a new daily schedule, in the machine's zone when the setup names none
+            Assert.Contains("ScheduleRecurrenceCtrl", (string)V(site, site.Call("Controls.ReportOptionsCacheDialog.LoadCallback", reportData))["Html"]);
             var html = (JObject)V(site, site.Call("Controls.ReportOptionsHtmlDialog.LoadCallback", reportData))["Data"];
             html["ShowGrid"] = true;
             html["ShowHtmlToolbar"] = "Always";
@@ -124,6 +126,45 @@ public class ReportDialogsTests
             string csv = Csv(xml);
             Assert.Contains("\nAlder,20.00", csv);
             Assert.Contains("\nCedar,40.00", csv);
+        }
+    }
+
+    /// <summary>The dialogs that only show the session's choices open (user preferences, advanced layout options, report select with the
+    /// saved report); the crosstab wizard opens on the report and its layout is kept as a theme; a cell links to a report; a template's field is mapped to a cell.</summary>
+    [Fact]
+    public void OtherDialogsCrosstabThemeLinkedReportAndTemplate()
+    {
+        using (var site = new AdminSite())
+        {
+            string reportData = SavedReport(site, "Sales\\Other");
+            Assert.Contains("UserPreferencesTabs", (string)V(site, site.Call("Controls.UserPreferencesDialog.LoadCallback"))["Html"]);
+            Assert.Contains("MainDiv", (string)V(site, site.Call("Controls.SimpleLayoutAdvancedOptionsDialog.LoadCallback"))["Html"]);
+            Assert.Contains("Other", (string)V(site, site.Call("Controls.SelectReportDialog.LoadCallback"))["Html"]);
+            var wizard = V(site, site.Call("Controls.CrossTabWizardCtrl.LoadCallback", Grid(), reportData, -1, null));
+            Assert.NotEqual(0L, (long)wizard["Data"]["cellId"]);
+            site.Call("Controls.CrossTabWizardCtrl.SaveAsThemeCallback", Grid(), reportData, 0, "Regions");
+            Assert.Single(Directory.GetFiles(site.Host.Root, "Regions*", SearchOption.AllDirectories));
+
+            // the linked report dialog on the report itself (found and named in its box), the link saved on a cell and run
+            var linked = V(site, site.Call("Controls.LinkedReportCtrl.LoadCallback", "Sales\\Other", reportData, null, "customers.region|^|customers.region"));
+            Assert.True((bool)linked["Data"]["v"]);
+            Assert.Contains("value=\"Sales\\Other\"", (string)linked["Html"]);
+            string xml = Save(site, "Sales\\Other", reportData, "<td style=\"text-align:left\" data-u-lnkrep=\"Sales\\Other\" data-u-lnkflds=\"customers.region|^|customers.region\">customers.id</td>");
+            Assert.Contains("LinkedReportName=\"Sales\\Other\"", xml);
+            Assert.Contains("data-u-lnkrep", V(site, site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Other", false, null, false)).ToString());
+            Assert.StartsWith("Customer\nNorth\nAlder,1", Csv(xml));
+
+            // a Word (rtf) template: its merge field listed, mapped to a report cell, kept with the report
+            Directory.CreateDirectory(Path.Combine(site.Host.Root, "Templates"));
+            File.WriteAllText(Path.Combine(site.Host.Root, "Templates", "Letter.rtf"), @"{\rtf1 Dear {\field{\*\fldinst MERGEFIELD Customer}}}");
+            reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes(xml));
+            Assert.Contains("Letter.rtf", (string)V(site, site.Call("Controls.ReportTemplatesCtrl.LoadCallback", Grid(), reportData))["Html"]);
+            var fields = V(site, site.Call("Controls.ReportTemplatesCtrl.ReloadCallback", Grid(), reportData, "Letter.rtf"));
+            Assert.Equal("Customer", (string)fields["TemplateField"][0]["TemplateField"]);
+            var map = new JArray(new JObject { ["TemplateField"] = "Customer", ["ReportField"] = fields["ReportField"][0]["OptionValue"], ["AllowEdit"] = false });
+            xml = Save(site, "Sales\\Other", (string)V(site, site.Call("Controls.ReportTemplatesCtrl.OkCallback", Grid(), reportData, map.ToString(), "Letter.rtf")));
+            Assert.Contains("<PdfMap FieldName=\"Customer\" CellId=\"" + fields["ReportField"][0]["OptionValue"], xml);
+            Assert.Contains("selected=\"selected\" value=\"Letter.rtf\"", (string)V(site, site.Call("Controls.ReportTemplatesCtrl.LoadCallback", Grid(), Convert.ToBase64String(Encoding.UTF8.GetBytes(xml))))["Html"]);
         }
     }
 }
