@@ -216,7 +216,7 @@ namespace ASP
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n\r\n"));
             // the tree's header with its label (named by TreeHeaderLblId), which this compiled version lacked
             this.TreeHeader = new System.Web.UI.HtmlControls.HtmlGenericControl("div") { ID = "TreeHeader" };
-            this.TreeHeader.Controls.Add(this.TreeHeaderLbl = new System.Web.UI.HtmlControls.HtmlGenericControl("span") { ID = "TreeHeaderLbl" });
+            this.TreeHeader.Controls.Add(this.TreeHeaderLbl = new System.Web.UI.HtmlControls.HtmlGenericControl("div") { ID = "TreeHeaderLbl" });
             @__parser.AddParsedSubObject(this.TreeHeader);
             System.Web.UI.HtmlControls.HtmlGenericControl @__ctrl2;
             @__ctrl2 = this.@__BuildControlSearchBoxContainer();
