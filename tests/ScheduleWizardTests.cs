@@ -22,7 +22,8 @@ public sealed class ScheduleWizardTests : IDisposable
                 "<ScheduleManagerViewLevel>ControlPanel</ScheduleManagerViewLevel><ClientTimeZoneName>Europe/London</ClientTimeZoneName>" +
                 "<IsEmailScheduledReports>true</IsEmailScheduledReports><IsEnableBatchReports>true</IsEnableBatchReports><IsAccessDataSourcesRemotely>true</IsAccessDataSourcesRemotely>" +
                 "<SynchronousRemotingHost>" + host + "</SynchronousRemotingHost><ScheduleRemotingHost>" + host + "</ScheduleRemotingHost></General>")
-                .Replace("</WebReportsConfig>", "<Parameters><Parameter Id=\"Quota\"><PromptText>Quota?</PromptText><Value>10</Value></Parameter></Parameters></WebReportsConfig>"));
+                .Replace("</WebReportsConfig>", "<Parameters><Parameter Id=\"Quota\"><PromptText>Quota?</PromptText><Value>10</Value></Parameter>" +
+                    "<Parameter Id=\"emailAddressList\"><Value>Ann &lt;ann@example.com&gt;; bob@example.com</Value></Parameter><Parameter Id=\"emailDistributionList\"><Value>Sales team</Value></Parameter></Parameters></WebReportsConfig>"));
         });
     }
 
@@ -65,6 +66,11 @@ public sealed class ScheduleWizardTests : IDisposable
         foreach (string part in new[] { "ScheduleRecurrenceCtrl", "ScheduleParametersCtrl", "ScheduleFiltersCtrl", "ScheduleRecipientsCtrl", "BatchReportCtrl", "EmailTo" })
             Assert.Contains(part, html);
         Assert.Equal("10", (string)wizard["Data"]["Parameters"]["Values"].Single(v => (string)v["Name"] == "Quota")["Value"]);
+        // the recipients step offers the session's distribution groups, and its picker the addresses too
+        Assert.Equal("Sales team", (string)wizard["Data"]["emailDistributionGroups"].Single());
+        string picker = (string)Value("Controls.EmailSelectCtrl.LoadCallback")["Html"];
+        Assert.Contains("Sales team", picker);
+        Assert.Contains("bob@example.com", picker);
         string reportData = (string)wizard["Data"]["reportData"];
         foreach (string pattern in new[] { "once", "daily", "weekly" })
             Assert.NotEqual(true, (bool?)Finish(reportData, "Customers " + pattern, pattern)["isError"]);
