@@ -63,7 +63,7 @@ namespace WebReports.Api.Common
     /// <summary>Attributes of a table element, read as text, numbers or flags.</summary>
     public abstract partial class HtmElement
     {
-        public Dictionary<string, string> Attributes { get; } = new Dictionary<string, string>();
+        public HtmAttributeCollection Attributes { get; } = new HtmAttributeCollection();
 
         public string GetAttributeValue(string name, string defaultValue)
         {
@@ -228,11 +228,11 @@ namespace WebReports.Api.Common
 
     public partial class HtmTableCellCollection : List<HtmTableCell>
     {
-        /// <summary>The cell of the column with this key.</summary>
-        /// <summary>The cell of the column with this key, else of the column whose template type this names (an edit or delete column keeps its default key).</summary>
+        /// <summary>The cell of the column with this key, else of the column whose template type this names (an edit or delete column keeps its default key), else (a grid read from html) the cell whose data-key it is.</summary>
         public HtmTableCell GetCell(string key)
         {
-            return Find(c => c.Column != null && c.Column.Key == key) ?? Find(c => c.Column != null && c.Column.Template.TemplateType.ToString().ToLowerInvariant() == key);
+            return Find(c => c.Column != null && c.Column.Key == key) ?? Find(c => c.Column != null && c.Column.Template.TemplateType.ToString().ToLowerInvariant() == key)
+                ?? Find(c => c.Attributes["data-key"] == key);
         }
     }
 
@@ -334,6 +334,13 @@ namespace WebReports.Api.Common
                     {
                         string inner = html.Substring(cellStart, m.Index - cellStart);
                         cell.Text = HttpUtility.HtmlDecode(Regex.Replace(Regex.Replace(inner, @"<br\s*/?>", "\n", RegexOptions.IgnoreCase), "<[^>]*>", ""));
+                        Match option = Regex.Match(inner, @"<option\b[^>]*\bselected\b[^>]*>", RegexOptions.IgnoreCase);
+                        if (option.Success)
+                        {
+                            var selected = new HtmTableCell();
+                            ReadAttributes(selected, option.Value);
+                            cell.SelectedValue = selected.Attributes["value"];
+                        }
                         cell = null;
                     }
                 }
@@ -391,11 +398,20 @@ namespace WebReports.Api.Common
                         column.HeaderCssClass == null ? "" : " class=\"" + column.HeaderCssClass + "\"", column.Label);
                 html.Append("</tr>");
             }
-            foreach (HtmTableRow row in Rows)
+            var covered = new HashSet<Tuple<int, int>>();   // places under an earlier cell's row or column span: not drawn
+            for (int r = 0; r < Rows.Count; r++)
             {
+                HtmTableRow row = Rows[r];
                 html.AppendFormat("<tr{0}>", HtmElement.Attrs(row.Attributes));
-                foreach (HtmTableCell cell in row.Cells)
+                for (int c = 0; c < row.Cells.Count; c++)
                 {
+                    HtmTableCell cell = row.Cells[c];
+                    int col = cell.Column == null ? c : cell.Column.Index;
+                    if (covered.Contains(Tuple.Create(r, col)))
+                        continue;
+                    for (int i = 0; i < cell.RowSpan; i++)
+                        for (int k = 0; k < cell.ColSpan; k++)
+                            covered.Add(Tuple.Create(r + i, col + k));
                     string style = cell.CssText(), tag = cell.IsHeader ? "th" : "td";
                     html.AppendFormat("<" + tag + " data-key=\"{0}\"{1}{2}{3}{4}>{5}</" + tag + ">", cell.Column == null ? "" : cell.Column.Key,
                         cell.RowSpan > 1 ? " rowspan=\"" + cell.RowSpan + "\"" : "", cell.ColSpan > 1 ? " colspan=\"" + cell.ColSpan + "\"" : "",
