@@ -90,7 +90,7 @@ public sealed class ScheduleWizardTests : IDisposable
     }
 
     [Fact]
-    public void BatchReportSchedulesABatch()
+    public void BatchIsScheduledReopenedAndUpdated()
     {
         string reportData = (string)Value("Controls.ScheduleReportCtrl.LoadCallback", "Sales\\Customers", false)["Data"]["reportData"];
         var batch = new { isBatchReport = true, batchEntity = "customers", batchField = "name", batchEmailTo = "lead@example.com", batchEmailCc = "" };
@@ -101,6 +101,9 @@ public sealed class ScheduleWizardTests : IDisposable
         string id = Path.GetFileNameWithoutExtension(Directory.GetFiles(Path.Combine(scheduler.Dir, "jobs")).Single());
         var edit = Value("Controls.ScheduleReportCtrl.LoadEditCallback", id, 0);
         Assert.Equal("lead@example.com;", (string)edit["Data"]["batchTo"]);
+        // finishing the reopened job updates it in place
+        Assert.NotEqual(true, (bool?)Finish((string)edit["Data"]["reportData"], "Customer batch weekly", "weekly", new { jobId = id, hostIdx = 0 })["isError"]);
+        Assert.Contains("Customer batch weekly", Jobs().Single());
     }
 
     [Fact]
