@@ -217,4 +217,143 @@ namespace ASP
             MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", tabs);
         }
     }
+
+    /// <summary>The user preferences' tutorials tab, which this compiled version of the dialog predates (its code-behind sets it up).</summary>
+    public partial class userpreferencesdialog_ascx
+    {
+        WebReports.UI.Controls.TabItem BuildTutorialsTab()
+        {
+            var tab = new WebReports.UI.Controls.TabItem("TabItem") { Key = "tutorials", Name = "Tutorials" };
+            tab.Attributes["data-tabtitle"] = "UserPreferencesTutorialsTabLbl";
+            UserPreferencesTutorialsDescription = new HtmlGenericControl("div") { ID = "UserPreferencesTutorialsDescription" };
+            var overview = new customcheckboxctrl_ascx();
+            UserPrefTutorialsEVOverviewEnableCB = overview;
+            overview.InitializeAsUserControl(Page);
+            overview.ID = "UserPrefTutorialsEVOverviewEnableCB";
+            var tips = new customcheckboxctrl_ascx();
+            UserPrefTutorialsEVTipsEnableCB = tips;
+            tips.InitializeAsUserControl(Page);
+            tips.ID = "UserPrefTutorialsEVTipsEnableCB";
+            UserPrefTutorialsEVTipsResetBtn = new HtmlAnchor { ID = "UserPrefTutorialsEVTipsResetBtn" };
+            UserPrefTutorialsEVTipsResetMsg = new HtmlGenericControl("span") { ID = "UserPrefTutorialsEVTipsResetMsg" };
+            UserPrefTutorialsEVTipsResetUndo = new HtmlAnchor { ID = "UserPrefTutorialsEVTipsResetUndo" };
+            foreach (Control c in new Control[] { UserPreferencesTutorialsDescription, overview, tips, UserPrefTutorialsEVTipsResetBtn, UserPrefTutorialsEVTipsResetMsg, UserPrefTutorialsEVTipsResetUndo })
+                ((IParserAccessor)tab).AddParsedSubObject(c);
+            return tab;
+        }
+    }
+
+    /// <summary>
+    /// The linked report dialog after its code-behind's fields (no compiled class or markup of it ships): the linked report's
+    /// name box and delete button, the report tree, and tabs for the linked fields and the link formula.
+    /// </summary>
+    public class linkedreportctrl_ascx : WebReports.UI.Controls.LinkedReportCtrl
+    {
+        public linkedreportctrl_ascx() { AppRelativeVirtualPath = "~/LinkedReportCtrl.ascx"; }
+
+        static T Child<T>(Page page, string id) where T : UserControl, new()
+        {
+            var c = new T();
+            c.InitializeAsUserControl(page);
+            c.ID = id;
+            return c;
+        }
+
+        static WebReports.UI.Controls.TabItem Tab(string key, string title, params Control[] content)
+        {
+            var tab = new WebReports.UI.Controls.TabItem("TabItem") { Key = key, Name = title };
+            tab.Attributes["data-tabtitle"] = title;
+            foreach (var c in content) ((IParserAccessor)tab).AddParsedSubObject(c);
+            return tab;
+        }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            LinkedReportLbl = new HtmlGenericControl("label") { ID = "LinkedReportLbl", InnerText = "Linked Report" };
+            LinkedReportNameTb = new HtmlInputText { ID = "LinkedReportNameTb" };
+            LinkedReportNameTb.Attributes["readonly"] = "readonly";
+            LinkedReportDeleteBtn = new HtmlImage { ID = "LinkedReportDeleteBtn", Src = "Images/Delete.png", Alt = "" };
+            var reports = Child<reportsctrl_ascx>(Page, "ReportsCtrl");
+            ReportsCtrl = reports;
+            var fields = Child<linkedreportfieldsctrl_ascx>(Page, "LinkedReportFieldsCtrl");
+            LinkedReportFieldsCtrl = fields;
+            var formula = Child<formulaeditorctrl_ascx>(Page, "FormulaEditorCtrl");
+            FormulaEditorCtrl = formula;
+            var tabs = Child<tabctrl_ascx>(Page, "LinkedReportTab");
+            LinkedReportTab = tabs;
+            tabs.IsWizard = false;
+            var report = Tab("report", "LinkedReportReportTabLbl", LinkedReportLbl, LinkedReportNameTb, LinkedReportDeleteBtn, reports);
+            report.Selected = true;
+            tabs.TabItem = report;
+            tabs.TabItem = Tab("fields", "LinkedReportFieldsTabLbl", fields);
+            tabs.TabItem = Tab("formula", "LinkedReportFormulaTabLbl", formula);
+            MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", tabs);
+        }
+    }
+
+    /// <summary>The templates dialog after its code-behind's fields (the compiled class that ships predates its upload label and button).</summary>
+    public class reporttemplatesctrl_ascx : WebReports.UI.Controls.ReportTemplatesCtrl
+    {
+        public reporttemplatesctrl_ascx() { AppRelativeVirtualPath = "~/ReportTemplatesCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            ReportTemplatesLbl = new HtmlGenericControl("div") { ID = "ReportTemplatesLbl", InnerText = "Template" };
+            TemplateFileDD = new HtmlSelect { ID = "TemplateFileDD" };
+            TemplateUploadOrLbl = new HtmlGenericControl("span") { ID = "TemplateUploadOrLbl", InnerText = "or" };
+            TemplateUploadBtn = new HtmlButton { ID = "TemplateUploadBtn", InnerText = "Upload" };
+            var upload = new fileuploadctrl_ascx();
+            UploadCtrl = upload;
+            upload.InitializeAsUserControl(Page);
+            upload.ID = "UploadCtrl";
+            var grid = new reporttemplatesgridctrl_ascx();
+            ReportTemplatesGrid = grid;
+            grid.InitializeAsUserControl(Page);
+            grid.ID = "ReportTemplatesGrid";
+            MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", ReportTemplatesLbl, TemplateFileDD, TemplateUploadOrLbl);
+            UploadContainer = SimpleTab.Div(MainDiv, "UploadContainer", "wrReportTemplatesUpload", TemplateUploadBtn, upload);
+            SimpleTab.Div(MainDiv, null, "wrReportTemplatesGridContainer", grid);
+        }
+    }
+
+    /// <summary>The templates grid after its markup (ReportTemplatesGridCtrl.ascx): the grid and the allow-edit menu its code-behind fills.</summary>
+    public class reporttemplatesgridctrl_ascx : WebReports.UI.Controls.ReportTemplatesGridCtrl
+    {
+        public reporttemplatesgridctrl_ascx() { AppRelativeVirtualPath = "~/ReportTemplatesGridCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            var grid = new gridctrl_ascx();
+            TemplatesGrid = grid;
+            grid.InitializeAsUserControl(Page);
+            grid.ID = "TemplatesGrid";
+            grid.DefaultRowHeight = 17;
+            grid.CanResizeColumns = true;
+            var popup = new popupmenuctrl_ascx();
+            wrReportTemplateAllowEditPopup = popup;
+            popup.InitializeAsUserControl(Page);
+            popup.ID = "wrReportTemplateAllowEditPopup";
+            ((IParserAccessor)this).AddParsedSubObject(grid);
+            ((IParserAccessor)this).AddParsedSubObject(popup);
+        }
+    }
+
+    /// <summary>The categories select (no compiled class of it ships): the div its code-behind fills with the data objects' fields.</summary>
+    public class categoriesselectctrl_ascx : WebReports.UI.Controls.CategoriesSelectCtrl
+    {
+        public categoriesselectctrl_ascx() { AppRelativeVirtualPath = "~/CategoriesSelectCtrl.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            MainDiv = SimpleTab.Div(this, "MainDiv", "wrCategoriesSelect");
+        }
+    }
 }
