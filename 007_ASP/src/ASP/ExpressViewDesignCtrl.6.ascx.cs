@@ -12,6 +12,7 @@
 			{
 				base.FrameworkInitialize();
 				__BuildControlTree(this);
+				__BuildNewerControls(this);
 			}
 			#endregion
 		}

@@ -50,7 +50,9 @@ namespace WebReports.UI.Controls
         Context,
         Slim,
         Custom,
-        Active, List, Link, Form, FilterParameter
+        Active, List, Link, Form, FilterParameter,
+        /// <summary>The standard menu (as the ExpressView visualization menu's markup names it).</summary>
+        Default
     }
 
     /// <summary>

@@ -58,7 +58,7 @@ namespace WebReports.UI.Controls
         protected global::System.Web.UI.HtmlControls.HtmlImage ExpressViewFormatStylingRightBorderimg;
         protected ModernColorChooser ExpressViewFormatStylingRightBorderColor;
         protected NumericEditCtrl ExpressViewFormatStylingRightBorderWeight;
-        protected FontDropDownCtrl ExpressViewFormatStylingFontFamilyDD;
+        protected DropDownCtrl ExpressViewFormatStylingFontFamilyDD;
         protected ModernColorChooser ExpressViewSelectedCellFontColor;
         protected ModernColorChooser ExpressViewFormatBackgroundColor;
         protected NumericEditCtrl ExpressViewFormatStylingFontSizeCtrl;
