@@ -18,8 +18,9 @@ namespace WebReports.Api.Reports
         public wrUiManagedShowType ShowHtmlToolbar { get; set; }
         public bool AllowColumnHide { get; set; }
         public wrParentReportType ParentReportType { get; set; }
-        /// <summary>The setup's server events, which a report's run fires.</summary>
-        public ServerEventCollection ServerEvents { get { return pageInfo.SetupData.ServerEvents; } }
+        /// <summary>The report's own server events, and through them the setup's global ones, which a report's run fires.</summary>
+        public ReportServerEventCollection ServerEvents { get { return serverEvents ?? (serverEvents = new ReportServerEventCollection(() => pageInfo.SetupData)); } }
+        ReportServerEventCollection serverEvents;
 
         /// <summary>The sorts a run uses: the report's sorts then the viewer's interactive ones.</summary>
         public SortCollection ExecSorts { get; private set; } = new SortCollection();
@@ -142,7 +143,7 @@ namespace WebReports.Api.Reports
     public partial class Entity
     {
         /// <summary>The columns a user sees (not set hidden).</summary>
-        [System.Xml.Serialization.XmlIgnore] public IEnumerable<EntityColumn> VisibleColumns { get { return Columns.Where(c => IsVisibleColumn(c.ActualName, true, ColumnTypeFilter.Visible)); } }
+        [System.Xml.Serialization.XmlIgnore] public List<EntityColumn> VisibleColumns { get { return Columns.Where(c => IsVisibleColumn(c.ActualName, true, ColumnTypeFilter.Visible)).ToList(); } }
     }
 
     public partial class ReportEntityCollection
@@ -184,7 +185,7 @@ namespace WebReports.Api.Reports
         }
     }
 
-    public partial class ReportJoinCollection : List<Join>
+    public partial class ReportJoinCollection
     {
         /// <summary>The setup's joins as a graph of data object ids (both ways).</summary>
         public static Graph<Join> GenerateEntityJoinGraph(PageInfo pageInfo, IEnumerable<Entity> entities, bool directed)
@@ -206,7 +207,8 @@ namespace WebReports.Api.Reports
     /// <summary>A cell's conditional format: when the formula holds, the action (a font change: a css class) applies.</summary>
     public partial class CellConditional
     {
-        public enum ActionType { FontChange = 0, SizeChange, BoldChange, ItalicChange, UnderlineChange, WrapTextChange, VerticalAlignChange, HorizontalAlignChange, ForegroundChange, BackgroundChange }
+        public enum ActionType { FontChange = 0, SizeChange, BoldChange, ItalicChange, UnderlineChange, WrapTextChange, VerticalAlignChange, HorizontalAlignChange, ForegroundChange, BackgroundChange,
+            ForeColor, BackColor, FontFamily, FontSize, Bold, Italic, Underline, HorizontalAlign, VerticalAlign, SuppressRow, SuppressSection, PageBreak }
 
         public CellConditional(PageInfo pageInfo, string formula, ActionType action, string value)
         {

@@ -4,6 +4,7 @@ using System.Web.UI.HtmlControls;
 using WebReports.Api.Common;
 using WebReports.Ajax;
 using WebReports.Api;
+using WebReports.Api.Reports;
 
 namespace WebReports.UI.Controls {
     /// <summary>
