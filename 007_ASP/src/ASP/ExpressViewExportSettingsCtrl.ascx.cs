@@ -397,6 +397,13 @@ namespace ASP {
             System.Web.UI.HtmlControls.HtmlGenericControl __ctrl9;
             __ctrl9 = this.__BuildControlAllowedExportTypesContainer();
             @__parser.AddParsedSubObject(__ctrl9);
+            // The report tree shortcut choice, which the code-behind fills (it is newer than this compiled tree).
+            this.ReportTreeShortcutSelect = new System.Web.UI.HtmlControls.HtmlSelect { ID = "ReportTreeShortcutSelect" };
+            this.ReportTreeShortcutContainer = new System.Web.UI.HtmlControls.HtmlGenericControl("div") { ID = "ReportTreeShortcutContainer" };
+            this.ReportTreeShortcutContainer.Attributes["class"] = "wrExpressViewExportSettingsItem";
+            this.ReportTreeShortcutContainer.Controls.Add(new System.Web.UI.LiteralControl("<span data-languageid=\"ReportTreeShortcutLbl\"></span> "));
+            this.ReportTreeShortcutContainer.Controls.Add(this.ReportTreeShortcutSelect);
+            @__parser.AddParsedSubObject(this.ReportTreeShortcutContainer);
             // Closes general options and opens the other-options fieldset.
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n</fieldset>\r\n<fieldset class=\"wrExpressViewSettingsMenuFieldset\">\r\n\t"));
             System.Web.UI.HtmlControls.HtmlGenericControl __ctrl10;

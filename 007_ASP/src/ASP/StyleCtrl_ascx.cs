@@ -48,7 +48,7 @@ namespace ASP {
             __ctrl = new System.Web.UI.HtmlControls.HtmlSelect();
             this.StyleScope = __ctrl;
             __ctrl.ID = "StyleScope";
-            __ctrl.SetAttribute("class", "wrSelect1 wrStyleTbScopeDD");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrSelect1 wrStyleTbScopeDD");
             return __ctrl;
         }
         
@@ -60,9 +60,9 @@ namespace ASP {
             __ctrl.ID = "HtmlViewerStyleFilterBtn";
             __ctrl.Src = "Images/EditFilter.png";
             __ctrl.Alt = "";
-            __ctrl.SetAttribute("class", "");
-            __ctrl.SetAttribute("data-tbtype", "");
-            __ctrl.SetAttribute("data-key", "filter");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "filter");
             return __ctrl;
         }
         
@@ -72,7 +72,7 @@ namespace ASP {
             __ctrl = new System.Web.UI.HtmlControls.HtmlGenericControl("div");
             this.StyleExtraArea = __ctrl;
             __ctrl.ID = "StyleExtraArea";
-            __ctrl.SetAttribute("class", "wrStyleTbExtraArea");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrStyleTbExtraArea");
             System.Web.UI.IParserAccessor __parser = ((System.Web.UI.IParserAccessor)(__ctrl));
             __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n\t\t<div class=\"wrTbSection wrStyleTbSection\">\r\n\t\t\t"));
             global::System.Web.UI.HtmlControls.HtmlSelect __ctrl1;
@@ -97,11 +97,11 @@ namespace ASP {
             __ctrl.ID = "BoldBtn";
             __ctrl.Src = "Images/StyleBold.png";
             __ctrl.Alt = "";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
             // A data-tbtype of "toggle" marks an on/off button. Bold, italic, underline, double
             // underline and wrap text use it, while the alignment buttons leave it empty.
-            __ctrl.SetAttribute("data-tbtype", "toggle");
-            __ctrl.SetAttribute("data-key", "bold");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "toggle");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "bold");
             return __ctrl;
         }
         
@@ -113,9 +113,9 @@ namespace ASP {
             __ctrl.ID = "ItalicBtn";
             __ctrl.Src = "Images/StyleItalic.png";
             __ctrl.Alt = "";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
-            __ctrl.SetAttribute("data-tbtype", "toggle");
-            __ctrl.SetAttribute("data-key", "italic");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "toggle");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "italic");
             return __ctrl;
         }
         
@@ -127,9 +127,9 @@ namespace ASP {
             __ctrl.ID = "UnderlineBtn";
             __ctrl.Src = "Images/StyleUnderline.png";
             __ctrl.Alt = "";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
-            __ctrl.SetAttribute("data-tbtype", "toggle");
-            __ctrl.SetAttribute("data-key", "underline");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "toggle");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "underline");
             return __ctrl;
         }
         
@@ -141,22 +141,23 @@ namespace ASP {
             __ctrl.ID = "DblUnderlineBtn";
             __ctrl.Src = "Images/StyleDoubleUnderline.png";
             __ctrl.Alt = "";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
-            __ctrl.SetAttribute("data-tbtype", "toggle");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "toggle");
             // The key is "doubleunderline", not the DblUnderline spelling used in the ID; client
             // code matches on the key.
-            __ctrl.SetAttribute("data-key", "doubleunderline");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "doubleunderline");
             return __ctrl;
         }
         
         [System.Diagnostics.DebuggerNonUserCode()]
         private global::System.Web.UI.UserControl __BuildControlForegroundColorCtrl() {
-            global::ASP.colorchooserctrl_ascx colorchooserctrl_ascx;
-            colorchooserctrl_ascx = new global::ASP.colorchooserctrl_ascx();
+            // The code-behind's colour choosers are ModernColorChoosers; the image is their button icon.
+            global::ASP.moderncolorchooser_ascx colorchooserctrl_ascx;
+            colorchooserctrl_ascx = new global::ASP.moderncolorchooser_ascx();
             this.ForegroundColorCtrl = colorchooserctrl_ascx;
             colorchooserctrl_ascx.InitializeAsUserControl(this.Page);
             colorchooserctrl_ascx.ID = "ForegroundColorCtrl";
-            colorchooserctrl_ascx.ImgSrc = "Images/ForegroundColor.png";
+            colorchooserctrl_ascx.ButtonIcon = "Images/ForegroundColor.png";
             colorchooserctrl_ascx.CssClass = "wrStyleForegroundColor";
             return colorchooserctrl_ascx;
         }
@@ -167,7 +168,7 @@ namespace ASP {
             __ctrl = new System.Web.UI.HtmlControls.HtmlGenericControl("div");
             this.ForegroundColorBtn = __ctrl;
             __ctrl.ID = "ForegroundColorBtn";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleForegroundColorContainer");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleForegroundColorContainer");
             System.Web.UI.IParserAccessor __parser = ((System.Web.UI.IParserAccessor)(__ctrl));
             __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n\t\t\t\t\t"));
             global::System.Web.UI.UserControl __ctrl1;
@@ -179,12 +180,13 @@ namespace ASP {
         
         [System.Diagnostics.DebuggerNonUserCode()]
         private global::System.Web.UI.UserControl __BuildControlBackgroundColorCtrl() {
-            global::ASP.colorchooserctrl_ascx colorchooserctrl_ascx;
-            colorchooserctrl_ascx = new global::ASP.colorchooserctrl_ascx();
+            // The code-behind's colour choosers are ModernColorChoosers; the image is their button icon.
+            global::ASP.moderncolorchooser_ascx colorchooserctrl_ascx;
+            colorchooserctrl_ascx = new global::ASP.moderncolorchooser_ascx();
             this.BackgroundColorCtrl = colorchooserctrl_ascx;
             colorchooserctrl_ascx.InitializeAsUserControl(this.Page);
             colorchooserctrl_ascx.ID = "BackgroundColorCtrl";
-            colorchooserctrl_ascx.ImgSrc = "Images/BackgroundColor.png";
+            colorchooserctrl_ascx.ButtonIcon = "Images/BackgroundColor.png";
             colorchooserctrl_ascx.CssClass = "wrStyleBackgroundColor";
             return colorchooserctrl_ascx;
         }
@@ -195,7 +197,7 @@ namespace ASP {
             __ctrl = new System.Web.UI.HtmlControls.HtmlGenericControl("div");
             this.BackgroundColorBtn = __ctrl;
             __ctrl.ID = "BackgroundColorBtn";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleBackgroundColorContainer");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleBackgroundColorContainer");
             System.Web.UI.IParserAccessor __parser = ((System.Web.UI.IParserAccessor)(__ctrl));
             __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n\t\t\t\t\t"));
             global::System.Web.UI.UserControl __ctrl1;
@@ -229,19 +231,14 @@ namespace ASP {
         
         [System.Diagnostics.DebuggerNonUserCode()]
         private global::System.Web.UI.UserControl __BuildControlFontNameList() {
-            global::ASP.dropdownctrl_ascx dropdownctrl_ascx;
-            dropdownctrl_ascx = new global::ASP.dropdownctrl_ascx();
+            // The code-behind's font list is a FontDropDownCtrl (the fonts and their drop-down are its own).
+            global::ASP.fontdropdownctrl_ascx dropdownctrl_ascx;
+            dropdownctrl_ascx = new global::ASP.fontdropdownctrl_ascx();
             this.FontNameList = dropdownctrl_ascx;
             dropdownctrl_ascx.InitializeAsUserControl(this.Page);
             dropdownctrl_ascx.ID = "FontNameList";
-            // DropDownID is a fixed string rather than a generated client ID, so two StyleCtrl
-            // instances on one page would share it.
-            dropdownctrl_ascx.DropDownID = "wrFontNameListDD";
+            dropdownctrl_ascx.Id = "wrFontNameListDD";
             dropdownctrl_ascx.CssClass = "wrStyleFontName";
-            dropdownctrl_ascx.DropDownWidth = new Unit(280, UnitType.Pixel);
-            dropdownctrl_ascx.DropDownHeight = new Unit(300, UnitType.Pixel);
-            dropdownctrl_ascx.Format = global::WebReports.UI.Controls.DropDownCtrlFormat.ItemCode;
-            dropdownctrl_ascx.DropDownFontSize = new Unit(10, UnitType.Point);
             // This is only the initial value and is replaced by whatever the base class or
             // postback sets later.
             dropdownctrl_ascx.Value = "Arial";
@@ -256,9 +253,9 @@ namespace ASP {
             __ctrl.ID = "AlignTopBtn";
             __ctrl.Src = "Images/AlignTop.png";
             __ctrl.Alt = "";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
-            __ctrl.SetAttribute("data-tbtype", "");
-            __ctrl.SetAttribute("data-key", "top");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "top");
             return __ctrl;
         }
         
@@ -270,9 +267,9 @@ namespace ASP {
             __ctrl.ID = "AlignMiddleBtn";
             __ctrl.Src = "Images/AlignMiddle.png";
             __ctrl.Alt = "";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
-            __ctrl.SetAttribute("data-tbtype", "");
-            __ctrl.SetAttribute("data-key", "middle");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "middle");
             return __ctrl;
         }
         
@@ -284,9 +281,9 @@ namespace ASP {
             __ctrl.ID = "AlignBottomBtn";
             __ctrl.Src = "Images/AlignBottom.png";
             __ctrl.Alt = "";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
-            __ctrl.SetAttribute("data-tbtype", "");
-            __ctrl.SetAttribute("data-key", "bottom");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "bottom");
             return __ctrl;
         }
         
@@ -298,9 +295,9 @@ namespace ASP {
             __ctrl.ID = "WrapTextBtn";
             __ctrl.Src = "Images/WrapText.png";
             __ctrl.Alt = "";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
-            __ctrl.SetAttribute("data-tbtype", "toggle");
-            __ctrl.SetAttribute("data-key", "wraptext");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "toggle");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "wraptext");
             return __ctrl;
         }
         
@@ -312,9 +309,9 @@ namespace ASP {
             __ctrl.ID = "AlignLeftBtn";
             __ctrl.Src = "Images/AlignLeft.png";
             __ctrl.Alt = "";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
-            __ctrl.SetAttribute("data-tbtype", "");
-            __ctrl.SetAttribute("data-key", "left");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "left");
             return __ctrl;
         }
         
@@ -326,9 +323,9 @@ namespace ASP {
             __ctrl.ID = "AlignCenterBtn";
             __ctrl.Src = "Images/AlignCenter.png";
             __ctrl.Alt = "";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
-            __ctrl.SetAttribute("data-tbtype", "");
-            __ctrl.SetAttribute("data-key", "center");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "center");
             return __ctrl;
         }
         
@@ -340,9 +337,9 @@ namespace ASP {
             __ctrl.ID = "AlignRightBtn";
             __ctrl.Src = "Images/AlignRight.png";
             __ctrl.Alt = "";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
-            __ctrl.SetAttribute("data-tbtype", "");
-            __ctrl.SetAttribute("data-key", "right");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "right");
             return __ctrl;
         }
         
@@ -354,9 +351,9 @@ namespace ASP {
             __ctrl.ID = "AlignJustifyBtn";
             __ctrl.Src = "Images/AlignJustify.png";
             __ctrl.Alt = "";
-            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
-            __ctrl.SetAttribute("data-tbtype", "");
-            __ctrl.SetAttribute("data-key", "justify");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
+            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "justify");
             return __ctrl;
         }
         

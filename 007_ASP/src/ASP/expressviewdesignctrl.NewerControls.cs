@@ -25,6 +25,35 @@ namespace ASP
                 parser.AddParsedSubObject(c);
         }
 
+        /// <summary>
+        /// The controls this tree builds that the code-behind does not initialize (the data fields, the chart tabs' number
+        /// edits, check boxes and colour choosers) get the session as the designer's other controls do, once its page load has
+        /// added its menus and before theirs run.
+        /// </summary>
+        protected override void OnLoad(System.EventArgs e)
+        {
+            base.OnLoad(e);
+            GivePageInfo(this, PageInfo);
+        }
+
+        private static void GivePageInfo(Control parent, WebReports.Api.Common.PageInfo pageInfo)
+        {
+            // splitters and tab controls keep their panes and tabs apart from their children until they render
+            var children = new System.Collections.Generic.List<Control>(System.Linq.Enumerable.Cast<Control>(parent.Controls));
+            if (parent is SplitterCtrl) children.AddRange(((SplitterCtrl)parent).Panes);
+            if (parent is TabCtrl) children.AddRange(((TabCtrl)parent).TabItems);
+            foreach (Control child in children)
+            {
+                var property = child.GetType().GetProperty("PageInfo", typeof(WebReports.Api.Common.PageInfo));
+                var field = child.GetType().GetField("PageInfo");   // the check boxes keep it in a field
+                if (property != null && property.CanWrite)
+                    property.SetValue(child, pageInfo, null);
+                else if (field != null && field.FieldType == typeof(WebReports.Api.Common.PageInfo))
+                    field.SetValue(child, pageInfo);
+                GivePageInfo(child, pageInfo);
+            }
+        }
+
         private popupmenuctrl_ascx Menu(string id)
         {
             var menu = new popupmenuctrl_ascx();

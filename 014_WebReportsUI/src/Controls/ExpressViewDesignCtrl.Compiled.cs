@@ -3,7 +3,7 @@ namespace WebReports.UI.Controls
     /// <summary>
     /// The controls 007's compiled ExpressView designer (expressviewdesignctrl_ascx) builds that the designer file above
     /// does not declare: its toolbar buttons, design splitter, data fields, filters tab and the chart's type, data and
-    /// appearance tabs. DataFieldsCtrl is the nested data fields control (a NestedDataFieldsCtrl).
+    /// appearance tabs.
     /// </summary>
     public partial class ExpressViewDesignCtrl
     {
@@ -15,7 +15,7 @@ namespace WebReports.UI.Controls
         protected System.Web.UI.HtmlControls.HtmlGenericControl ChartTypeMiscDescription;
         protected System.Web.UI.HtmlControls.HtmlGenericControl ChartTypePieandSingleSeriesDescription;
         protected System.Web.UI.HtmlControls.HtmlSelect ColorThemeSelect;
-        protected System.Web.UI.UserControl DataFieldsCtrl;
+        protected NestedDataFieldsCtrl DataFieldsCtrl;
         protected ModernColorChooser EndColorChooser;
         protected System.Web.UI.HtmlControls.HtmlGenericControl EndColorLbl;
         protected System.Web.UI.HtmlControls.HtmlGenericControl ExpressViewAppearanceAxisMaxLbl;

@@ -10,7 +10,7 @@ namespace WebReports.UI.Controls
 	/// The use control for the style (style.ascx).  It allows a user to design a 
 	/// Style tab for a textbox within a report.
 	/// </summary>
-	public class StyleCtrl : System.Web.UI.UserControl
+	public partial class StyleCtrl : System.Web.UI.UserControl
 	{
 		/// <summary>
 		/// FontSizeWidth, ControlFontSize and isShowNewReport are not read by any code in this
