@@ -47,6 +47,12 @@ public class ExpressViewTests
             Assert.Equal(new[] { "Detail:2,20", "Detail:1,10.5", "Group Footer:2,30.5" }, text.SkipWhile(t => !t.StartsWith("Detail")).Take(3));
             Assert.Equal("Report Footer:6,177.74", text.Last());
 
+            // the designer draws a new view (its chart tabs among its parts) and reopens the stored one with its group and chart
+            Assert.Contains("ExpressViewChartAppearanceTab", (string)Value(site.Call("Controls.ExpressViewDesignCtrl.NewReportCallback"))["Html"]);
+            var design = Value(site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Orders by customer", false, null, false));
+            Assert.Equal("orders.customer_id", (string)design["Data"]["report"]["GroupByFields"][0]["BreakText"]);
+            Assert.Equal("column", (string)design["Data"]["report"]["Chart"]["ChartType"]);
+
             // reopened from the store by the viewer and run as the converted report
             var opened = Value(site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Orders by customer", "html", false, true, ""));
             string data = (string)opened["Data"]["ReportData"];

@@ -64,7 +64,7 @@ namespace WebReports.Api.Reports
                 cmd.CommandText = "SELECT * FROM " + from + " WHERE 1=0";
                 using (DbDataReader reader = cmd.ExecuteReader())
                     for (int i = 0; i < reader.FieldCount; i++)
-                        list.Add(new EntityColumn { ActualName = reader.GetName(i), Name = reader.GetName(i), DataTypeEnum = DataTypeOf(reader.GetFieldType(i)), Owner = this });
+                        list.Add(new EntityColumn { ActualName = reader.GetName(i), Name = reader.GetName(i), DataTypeEnum = DataTypeOf(reader.GetFieldType(i)), Entity = this });
             }
             return list;
         }

@@ -22,10 +22,8 @@ namespace WebReports.Api.Reports
 
     public partial class EntityColumn
     {
-        [XmlIgnore] internal Entity Owner;
-
         /// <summary>The data object whose column this is.</summary>
-        public Entity GetEntity() { return Owner; }
+        public Entity GetEntity() { return Entity; }
     }
 
     public partial class EntityCollection

@@ -5,7 +5,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using WebReports.UI.Controls;
-using WebReports.Common.Classes;
 
 namespace ASP {
 /// <summary>

@@ -47,9 +47,7 @@ namespace WebReports.UI.Client
             }
             else
             {
-                // The whole break text is passed as the entity name, unlike the column loader,
-                // which splits it first.
-                WebReports.Api.Reports.Entity entity = pageInfo.SetupData.Entities.GetEntity(groupByField.BreakText, true, true);
+                WebReports.Api.Reports.Entity entity = pageInfo.SetupData.Entities.GetEntity(Utilities.GetEntityName(groupByField.BreakText), true, true);
                 string columnName = groupByField.BreakText.Substring(groupByField.BreakText.IndexOf(".") + 1);
                 EntityColumnMetadata entityColumnMetadata = entity.ColumnMetadatas.GetMetadata(columnName, false);
 
