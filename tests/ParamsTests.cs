@@ -88,11 +88,11 @@ public class ParamsTests : IClassFixture<ParamsSite>
     [Fact]
     public void ReportLevelParametersAreSavedWithTheReportAndPrompt()
     {
-        string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\ByRegion", "html", false, true, "")["Data"]["ReportData"];
+        string reportData = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("<Report Name=\"Sales\\Limit\" ReportType=\"Advanced\" />"));
         Assert.Contains("ReportParametersGrid", (string)Value("Controls.ReportLevelParametersCtrl.LoadCallback", reportData, null)["Html"]);
         var limit = new { Id = "Limit", DataType = 2, Value = "3", Prompt = true, PromptText = "How many?", IsHidden = false };
-        Value("Callbacks.Design.SaveReport", "", reportData, false, true, null, true, false, AdminSite.Obj("Client.ClientReportLevelParameter[]", new[] { limit }));
-        var start = Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\ByRegion", "html", false, true, "")["Data"];
+        Value("Callbacks.Design.SaveReport", "", reportData, true, true, new object[0], true, false, AdminSite.Obj("Client.ClientReportLevelParameter[]", new[] { limit }));
+        var start = Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Limit", "html", false, false, "")["Data"];
         Assert.Equal("3", (string)start["Parameters"]["Values"].Single(v => (string)v["Name"] == "Limit")["Value"]);
     }
 }
