@@ -42,8 +42,8 @@ namespace WebReports.Api.Common
 
     public partial class ParameterCollection
     {
-        /// <summary>Matches a parameter named in text as @Name@.</summary>
-        public static readonly Regex ParamRegex = new Regex(@"@([^@\s]+)@");
+        /// <summary>Matches the name of a parameter named in text as @Name@ (the match is the name, the @s around it are not part of it).</summary>
+        public static readonly Regex ParamRegex = new Regex(@"(?<=@)([^@\s]+)(?=@)");
 
         /// <summary>The value of the parameter with this id; null when there is none.</summary>
         public string GetValue(string id)

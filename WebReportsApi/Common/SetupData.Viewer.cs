@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Xml.Serialization;
 
@@ -34,7 +35,7 @@ namespace WebReports.Api.Common
         /// <summary>The text with each @Id@ of a parameter here replaced by its value.</summary>
         public string SetValues(string text)
         {
-            return text == null ? null : ParamRegex.Replace(text, m => { var p = GetParameter(m.Groups[1].Value); return p == null ? m.Value : p.Value; });
+            return text == null ? null : Regex.Replace(text, "@" + ParamRegex + "@", m => { var p = GetParameter(m.Groups[1].Value); return p == null ? m.Value : p.Value; });
         }
 
         /// <summary>The parameters in id order, the last of each id (what the ReportExecParametersLoad event gets).</summary>

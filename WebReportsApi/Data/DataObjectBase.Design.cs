@@ -34,6 +34,8 @@ namespace WebReports.Api.Data
             var report = GetDropdownReport(pageInfo, field, value, dataType, Filters, direction);
             DataColumns.ForEach(c => report.Rows[0].Cells.Add(new Cell { Type = CellType.Data, Text = c.FullName }));
             var q = ReportQuery.Build(pageInfo, report, pageInfo.SetupData.Parameters);
+            if (entity != null && entity.Id == Parameter.ParamEntityName)
+                pageInfo.SetupData.Entities.Remove(entity); // a parameter dropdown's own data object leaves the setup once its query is built
             var table = new DataTable();
             table.Columns.Add(field);
             DataColumns.ForEach(c => table.Columns.Add(c.FullName));
