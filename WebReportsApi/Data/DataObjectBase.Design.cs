@@ -36,6 +36,7 @@ namespace WebReports.Api.Data
             var q = ReportQuery.Build(pageInfo, report, pageInfo.SetupData.Parameters);
             if (entity != null && entity.Id == Parameter.ParamEntityName)
                 pageInfo.SetupData.Entities.Remove(entity); // a parameter dropdown's own data object leaves the setup once its query is built
+            if (IsSqlGenerationOnly) throw new WrAllSqlStatementsGeneratedException(new[] { q.Sql });
             var table = new DataTable();
             table.Columns.Add(field);
             DataColumns.ForEach(c => table.Columns.Add(c.FullName));
