@@ -95,4 +95,14 @@ public class ParamsTests : IClassFixture<ParamsSite>
         var start = Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Limit", "html", false, false, "")["Data"];
         Assert.Equal("3", (string)start["Parameters"]["Values"].Single(v => (string)v["Name"] == "Limit")["Value"]);
     }
+
+    [Fact]
+    public void DataFieldsTreeListsTheDataObjectsAndFindsTheirFields()
+    {
+        string html = (string)Value("Controls.NestedDataFieldsCtrl.LoadCallback", false, true, null, true, null, null)["Html"];
+        Assert.Equal("customers id name region orders amount customer_id id order_date", string.Join(" ", Regex.Matches(html, "<span[^>]*>([^<]+)</span>").Cast<Match>().Select(m => m.Groups[1].Value)));
+        var found = Value("Controls.NestedDataFieldsCtrl.SearchCallback", "reg", null)["Nodes"].Single();
+        Assert.Equal("customers.region", (string)found["Children"].Single()["Attributes"].Single(a => (string)a["Key"] == "data-fullfieldname")["Value"]);
+        Assert.Equal(4, Value("Controls.NestedDataFieldsCtrl.GetDataFieldNodesCallback", "orders", null, null).Count());
+    }
 }

@@ -60,7 +60,7 @@ namespace WebReports.Api.Reports
     public partial class EntityColumn
     {
         /// <summary>"DataObjectName.Column".</summary>
-        public string FullName { get { return (Entity == null ? "" : Entity.Name + ".") + Name; } }
+        public string FullName { get { var e = Entity ?? Owner; return (e == null ? "" : e.Name + ".") + Name; } }
 
         /// <summary>A column the setup defines by a formula (not a database column).</summary>
         public bool IsLanvalinFormula

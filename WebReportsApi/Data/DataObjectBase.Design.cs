@@ -33,9 +33,12 @@ namespace WebReports.Api.Data
         {
             var report = GetDropdownReport(pageInfo, field, value, dataType, Filters, direction);
             DataColumns.ForEach(c => report.Rows[0].Cells.Add(new Cell { Type = CellType.Data, Text = c.FullName }));
-            var q = ReportQuery.Build(pageInfo, report, pageInfo.SetupData.Parameters);
-            if (entity != null && entity.Id == Parameter.ParamEntityName)
-                pageInfo.SetupData.Entities.Remove(entity); // a parameter dropdown's own data object leaves the setup once its query is built
+            // a parameter dropdown's own data object is one of the setup's only while its query is built
+            bool own = entity != null && entity.Id == Parameter.ParamEntityName;
+            if (own) pageInfo.SetupData.Entities.Add(entity);
+            ReportQuery q;
+            try { q = ReportQuery.Build(pageInfo, report, pageInfo.SetupData.Parameters); }
+            finally { if (own) pageInfo.SetupData.Entities.Remove(entity); }
             if (IsSqlGenerationOnly) throw new WrAllSqlStatementsGeneratedException(new[] { q.Sql });
             var table = new DataTable();
             table.Columns.Add(field);

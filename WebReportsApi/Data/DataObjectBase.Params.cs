@@ -12,13 +12,14 @@ namespace WebReports.Api.Data
     public partial class DataObjectBase
     {
         /// <summary>
-        /// The data object of an entity; a parameter dropdown's own entity (IsParameterEntity, added to the session's
-        /// setup under its id) replaces an earlier one of the same id, so that its query reads this one.
+        /// The data object of an entity. A parameter dropdown's own entity (Parameter.ParamEntityName, which NewEntity
+        /// added to the session's setup) is taken out of the setup again: GetDropdownData adds it only while it builds
+        /// its query, so that it never shows among the setup's data objects.
         /// </summary>
         public static DataObjectBase GetDataObject(PageInfo pageInfo, Entity entity, bool unused, bool unused2)
         {
-            if (entity.IsParameterEntity)
-                pageInfo.SetupData.Entities.RemoveAll(e => e != entity && e.IsParameterEntity && string.Equals(e.Id, entity.Id, StringComparison.OrdinalIgnoreCase));
+            if (entity.IsParameterEntity && entity.Id == Parameter.ParamEntityName)
+                pageInfo.SetupData.Entities.RemoveAll(e => string.Equals(e.Id, entity.Id, StringComparison.OrdinalIgnoreCase));
             return GetDataObject(pageInfo, entity, unused);
         }
 

@@ -276,9 +276,9 @@ namespace WebReports.UI.Controls {
 						continue; // move onto the next entity
 					}
 
-					// Only an empty string counts as uncategorised. An entity with categories gets
+					// No category (empty or none) counts as uncategorised. An entity with categories gets
 					// one node under each category path.
-					if (entity.Category == "") {
+					if (string.IsNullOrEmpty(entity.Category)) {
 						List<TreeNode> columnNodes = null;
 						if (includeAllColumnsLocal || EntitiesToLoad.IndexOf(entity.Name) != -1) {
 							columnNodes = GetEntityColumnTreeNodes(pageInfo, entity.Name);
