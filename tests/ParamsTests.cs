@@ -22,6 +22,9 @@ public sealed class ParamsSite : IDisposable
         File.WriteAllText(Path.Combine(root, "Reports/Sales/ByRegion.wr"), "<Report Name=\"Sales/ByRegion\" ReportType=\"Advanced\"><Filters>" +
             "<Filter FilterText=\"customers.region\" Operator=\"EqualTo\" Prompt=\"true\"><Value>@Region@</Value></Filter></Filters>" +
             "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"customers.name\" /></Row></Rows><Design><Entity Name=\"customers\" /></Design></Report>");
+        File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), "<Report Name=\"Sales/Orders\" ReportType=\"Advanced\"><Filters>" +
+            "<Filter FilterText=\"orders.order_date\" Operator=\"GreaterThan\" Prompt=\"true\"><Value>2024-01-01</Value></Filter></Filters>" +
+            "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"orders.id\" /></Row></Rows><Design><Entity Name=\"orders\" /></Design></Report>");
     });
 
     public void Dispose() { Site.Dispose(); }
@@ -76,6 +79,10 @@ public class ParamsTests : IClassFixture<ParamsSite>
         Assert.Equal("customers.region", (string)dialog["Data"]["Values"][0]["Name"]);
         Assert.Equal(new[] { "East", "North", "South" }, Values(Value("Controls.ReportFiltersStandardTabCtrl.GetDropdownValues", AdminSite.Obj("Client.ClientFilterValueList", filters),
             AdminSite.Obj("Client.ClientFilterValue", filters["Values"][0]), "", null, AdminSite.Obj("Reports.wrReportFilterSearchMode", 0), AdminSite.Obj("Reports.DropDownValueSearchDirection", 0))));
+        // a date column's values from the one typed on
+        filters = Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Orders", "html", false, true, "")["Data"]["Filters"];
+        Assert.Equal(2, Values(Value("Controls.ReportFiltersStandardTabCtrl.GetDropdownValues", AdminSite.Obj("Client.ClientFilterValueList", filters),
+            AdminSite.Obj("Client.ClientFilterValue", filters["Values"][0]), "2024-03-04", null, AdminSite.Obj("Reports.wrReportFilterSearchMode", 0), AdminSite.Obj("Reports.DropDownValueSearchDirection", 0))).Length);
     }
 
     [Fact]

@@ -145,8 +145,8 @@ namespace WebReports.Api.Execute
             var inv = CultureInfo.InvariantCulture;
             switch ((wrDataType)filter.DataType)
             {
-                case wrDataType.Integer: value = long.Parse(text, inv); break;
-                case wrDataType.Numeric: case wrDataType.Float: case wrDataType.Decimal: value = decimal.Parse(text, inv); break;
+                case wrDataType.Integer: case wrDataType.Int64: value = long.Parse(text, inv); break;
+                case wrDataType.Numeric: case wrDataType.Float: case wrDataType.Decimal: case wrDataType.Double: case wrDataType.Currency: value = decimal.Parse(text, inv); break;
                 case wrDataType.Date: case wrDataType.DateTime: value = DateTime.Parse(text, inv); break;
                 case wrDataType.Boolean: value = text == "1" || Eq(text, "true"); break;
                 case wrDataType.Guid: value = new Guid(text); break;
