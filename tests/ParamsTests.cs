@@ -17,7 +17,8 @@ public sealed class ParamsSite : IDisposable
         Func<string, string, string> param = (id, sql) => "<Parameter Id=\"" + id + "\"><PromptText>" + id + "?</PromptText><Value>North</Value><DropdownDataSourceId>1</DropdownDataSourceId>" +
             "<DropdownSqlStmt>" + sql + "</DropdownSqlStmt><DropdownValueField>region</DropdownValueField><DropdownDisplayValueField>region</DropdownDisplayValueField></Parameter>";
         File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", "<Parameters>" + param("Region", "SELECT region FROM customers") +
-            param("Area", "SELECT region FROM customers WHERE '@Quarter@' &lt;&gt; ''") + "<Parameter Id=\"Quarter\" /></Parameters></WebReportsConfig>"));
+            param("Area", "SELECT region FROM customers WHERE '@Quarter@' &lt;&gt; ''") + param("Other", "SELECT region FROM customers WHERE region &lt;&gt; @Region@") +
+            "<Parameter Id=\"Quarter\" /></Parameters></WebReportsConfig>"));
         Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
         File.WriteAllText(Path.Combine(root, "Reports/Sales/ByRegion.wr"), "<Report Name=\"Sales/ByRegion\" ReportType=\"Advanced\"><Filters>" +
             "<Filter FilterText=\"customers.region\" Operator=\"EqualTo\" Prompt=\"true\"><Value>@Region@</Value></Filter></Filters>" +
@@ -60,6 +61,9 @@ public class ParamsTests : IClassFixture<ParamsSite>
         Assert.Equal(new[] { "East", "North", "South" }, Values(Value("Controls.ParameterValuesCtrl.GetDropdownValues", "Region", "", "", false, reportData, null, null,
             AdminSite.Obj("Reports.DropDownValueSearchDirection", 0))));
         Assert.Equal("South", (string)Value("Controls.ParameterValuesCtrl.LookupParameterValue", "Region", "South", false, null, null));
+        // a dropdown whose statement names another parameter reads with that one's value
+        Assert.Equal(new[] { "East", "South" }, Values(Value("Controls.ParameterValuesCtrl.GetDropdownValues", "Other", "", "", false, null, null, null,
+            AdminSite.Obj("Reports.DropDownValueSearchDirection", 0))));
 
         region["Value"] = region["DisplayValue"] = "South";
         var parameters = new JObject { ["Values"] = new JArray(region) };

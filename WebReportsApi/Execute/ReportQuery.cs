@@ -47,6 +47,7 @@ namespace WebReports.Api.Execute
             var setup = pageInfo.SetupData;
             var q = new ReportQuery { entities = setup.Entities };
             parameters = parameters ?? setup.Parameters;
+            q.runParameters = parameters;
             q.Fields.AddRange(GetReportFields(report));
             if (q.Fields.Count == 0) throw new Exception("The report uses no data fields.");
             var entities = new List<Entity>();
@@ -130,7 +131,7 @@ namespace WebReports.Api.Execute
 
         private string Source(Entity e)
         {
-            return (string.IsNullOrWhiteSpace(e.SqlStmt) ? Quote(e.DbName) : "(" + e.SqlStmt + ")") + " " + open + e.Name + close;
+            return (string.IsNullOrWhiteSpace(e.SqlStmt) ? Quote(e.DbName) : "(" + BindSqlParameters(e.SqlStmt) + ")") + " " + open + e.Name + close;
         }
 
         private string AddValue(Filter filter, string text, ParameterCollection parameters)
