@@ -17,11 +17,15 @@ public sealed class ParamsSite : IDisposable
         Func<string, string, string> param = (id, sql) => "<Parameter Id=\"" + id + "\"><PromptText>" + id + "?</PromptText><Value>North</Value><DropdownDataSourceId>1</DropdownDataSourceId>" +
             "<DropdownSqlStmt>" + sql + "</DropdownSqlStmt><DropdownValueField>region</DropdownValueField><DropdownDisplayValueField>region</DropdownDisplayValueField></Parameter>";
         File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", "<Parameters>" + param("Region", "SELECT region FROM customers") +
-            param("Area", "SELECT region FROM customers WHERE '@Quarter@' &lt;&gt; ''") + "<Parameter Id=\"Quarter\" /></Parameters></WebReportsConfig>"));
+            param("Area", "SELECT region FROM customers WHERE '@Quarter@' &lt;&gt; ''") + param("Other", "SELECT region FROM customers WHERE region &lt;&gt; @Region@") +
+            "<Parameter Id=\"Quarter\" /></Parameters></WebReportsConfig>"));
         Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
         File.WriteAllText(Path.Combine(root, "Reports/Sales/ByRegion.wr"), "<Report Name=\"Sales/ByRegion\" ReportType=\"Advanced\"><Filters>" +
             "<Filter FilterText=\"customers.region\" Operator=\"EqualTo\" Prompt=\"true\"><Value>@Region@</Value></Filter></Filters>" +
             "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"customers.name\" /></Row></Rows><Design><Entity Name=\"customers\" /></Design></Report>");
+        File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), "<Report Name=\"Sales/Orders\" ReportType=\"Advanced\"><Filters>" +
+            "<Filter FilterText=\"orders.order_date\" Operator=\"GreaterThan\" Prompt=\"true\"><Value>2024-01-01</Value></Filter></Filters>" +
+            "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"orders.id\" /></Row></Rows><Design><Entity Name=\"orders\" /></Design></Report>");
     });
 
     public void Dispose() { Site.Dispose(); }
@@ -57,6 +61,9 @@ public class ParamsTests : IClassFixture<ParamsSite>
         Assert.Equal(new[] { "East", "North", "South" }, Values(Value("Controls.ParameterValuesCtrl.GetDropdownValues", "Region", "", "", false, reportData, null, null,
             AdminSite.Obj("Reports.DropDownValueSearchDirection", 0))));
         Assert.Equal("South", (string)Value("Controls.ParameterValuesCtrl.LookupParameterValue", "Region", "South", false, null, null));
+        // a dropdown whose statement names another parameter reads with that one's value
+        Assert.Equal(new[] { "East", "South" }, Values(Value("Controls.ParameterValuesCtrl.GetDropdownValues", "Other", "", "", false, null, null, null,
+            AdminSite.Obj("Reports.DropDownValueSearchDirection", 0))));
 
         region["Value"] = region["DisplayValue"] = "South";
         var parameters = new JObject { ["Values"] = new JArray(region) };
@@ -76,6 +83,10 @@ public class ParamsTests : IClassFixture<ParamsSite>
         Assert.Equal("customers.region", (string)dialog["Data"]["Values"][0]["Name"]);
         Assert.Equal(new[] { "East", "North", "South" }, Values(Value("Controls.ReportFiltersStandardTabCtrl.GetDropdownValues", AdminSite.Obj("Client.ClientFilterValueList", filters),
             AdminSite.Obj("Client.ClientFilterValue", filters["Values"][0]), "", null, AdminSite.Obj("Reports.wrReportFilterSearchMode", 0), AdminSite.Obj("Reports.DropDownValueSearchDirection", 0))));
+        // a date column's values from the one typed on
+        filters = Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Orders", "html", false, true, "")["Data"]["Filters"];
+        Assert.Equal(2, Values(Value("Controls.ReportFiltersStandardTabCtrl.GetDropdownValues", AdminSite.Obj("Client.ClientFilterValueList", filters),
+            AdminSite.Obj("Client.ClientFilterValue", filters["Values"][0]), "2024-03-04", null, AdminSite.Obj("Reports.wrReportFilterSearchMode", 0), AdminSite.Obj("Reports.DropDownValueSearchDirection", 0))).Length);
     }
 
     [Fact]
@@ -88,11 +99,21 @@ public class ParamsTests : IClassFixture<ParamsSite>
     [Fact]
     public void ReportLevelParametersAreSavedWithTheReportAndPrompt()
     {
-        string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\ByRegion", "html", false, true, "")["Data"]["ReportData"];
+        string reportData = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("<Report Name=\"Sales\\Limit\" ReportType=\"Advanced\" />"));
         Assert.Contains("ReportParametersGrid", (string)Value("Controls.ReportLevelParametersCtrl.LoadCallback", reportData, null)["Html"]);
         var limit = new { Id = "Limit", DataType = 2, Value = "3", Prompt = true, PromptText = "How many?", IsHidden = false };
         Value("Callbacks.Design.SaveReport", "", reportData, true, true, new object[0], true, false, AdminSite.Obj("Client.ClientReportLevelParameter[]", new[] { limit }));
-        var start = Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\ByRegion", "html", false, true, "")["Data"];
+        var start = Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Limit", "html", false, false, "")["Data"];
         Assert.Equal("3", (string)start["Parameters"]["Values"].Single(v => (string)v["Name"] == "Limit")["Value"]);
+    }
+
+    [Fact]
+    public void DataFieldsTreeListsTheDataObjectsAndFindsTheirFields()
+    {
+        string html = (string)Value("Controls.NestedDataFieldsCtrl.LoadCallback", false, true, null, true, null, null)["Html"];
+        Assert.Equal("customers id name region orders amount customer_id id order_date", string.Join(" ", Regex.Matches(html, "<span[^>]*>([^<]+)</span>").Cast<Match>().Select(m => m.Groups[1].Value)));
+        var found = Value("Controls.NestedDataFieldsCtrl.SearchCallback", "reg", null)["Nodes"].Single();
+        Assert.Equal("customers.region", (string)found["Children"].Single()["Attributes"].Single(a => (string)a["Key"] == "data-fullfieldname")["Value"]);
+        Assert.Equal(4, Value("Controls.NestedDataFieldsCtrl.GetDataFieldNodesCallback", "orders", null, null).Count());
     }
 }
