@@ -102,6 +102,8 @@ public class AdminScreensTests : IClassFixture<AdminSite>
         Assert.Contains("Line", (string)site.Call("Controls.AdminCustomFilterFunctionCtrl.TestConnection", AdminSite.Obj("Controls.AdminCustomFilterFunctionParcel", broken))["messageText"]);
         site.Call("Controls.AdminCustomFilterFunctionCtrl.DeleteCallback", "LastWeek");
         Assert.DoesNotContain("LastWeek", site.Config);
+        Assert.Contains("EndOfMonth", site.Call("Controls.AdminGeneralFilterCtrl.RestoreDateFilterFunctionsCallback")["value"]["Data"].ToString());
+        Assert.Contains("EndOfMonth", site.Config); // the built-in date filter functions are back
 
         object twice = new { Name = "Twice", Description = "", Category = "Math", VariableArguments = true, AvailableIn = 0, codeParcel = Code("return 2;"), OrigName = "",
             Arguments = new[] { new { Name = "value", Description = "The number", Optional = false } } };
