@@ -79,7 +79,9 @@ public class AdminScreensTests : IClassFixture<AdminSite>
         Assert.Contains("<LicenseKey>NOT-A-KEY</LicenseKey>", site.Config);
         Assert.Empty(saved["value"]["RegisteredFeatures"]); // the key grants nothing
         Assert.False((bool)saved["value"]["EtlFolderExists"]);
-        Assert.Contains("value=\"Transforms\"", Html("Controls.AdminGeneralEtlCtrl.LoadCallback"));
+        string etlPage = Html("Controls.AdminGeneralMasterCtrl.LoadCallback", "etl");
+        Assert.Contains("EtlCtrlContainer\" class=\"wrAdminGeneralCtrlDiv\" style=\"display:;\"", etlPage);
+        Assert.Contains("value=\"Transforms\"", etlPage);
         string other = Html("Controls.AdminGeneralOtherCtrl.LoadCallback");
         Assert.Contains("value=\"NOT-A-KEY\"", other);
         Assert.DoesNotContain("max-height:20px", other); // no licence description

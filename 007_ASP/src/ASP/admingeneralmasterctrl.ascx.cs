@@ -440,6 +440,12 @@ namespace ASP {
             // The Other section goes in last, right before the wrapper divs close.
             System.Web.UI.HtmlControls.HtmlGenericControl __ctrl11 = this.__BuildControlOtherCtrlContainer();
             @__parser.AddParsedSubObject(__ctrl11);
+            // this version has no ETL page: it goes last, in its container like the others
+            this.EtlCtrlContainer = new System.Web.UI.HtmlControls.HtmlGenericControl("div") { ID = "EtlCtrlContainer" };
+            this.EtlCtrlContainer.Attributes["class"] = "wrAdminGeneralCtrlDiv";
+            this.EtlCtrl = AdminMarkup.Ctrl<admingeneraletlctrl_ascx>(this, "EtlCtrl");
+            AdminMarkup.Add(this.EtlCtrlContainer, this.EtlCtrl);
+            @__parser.AddParsedSubObject(this.EtlCtrlContainer);
             // Closes both wrapper divs, then opens the button strip. The strip sits outside the
             // scrolling wrappers, so the buttons stay below all the sections.
             @__parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n\t</div>\r\n</div>\r\n<div class=\"wrLine wrAdminOkLine\"></div>\r\n<div class=\" wrIn" +
@@ -458,8 +464,6 @@ namespace ASP {
         protected override void FrameworkInitialize() {
             base.FrameworkInitialize();
             __BuildControlTree(this);
-            // the controls of the code-behind that this compiled version does not build (the ETL page)
-            AdminMarkup.Fields(this, typeof(WebReports.UI.Controls.AdminGeneralMasterCtrl));
         }
     }
 }
