@@ -35,7 +35,8 @@ namespace WebReports.UI.Controls
         Medium,
         Large,
         Time,
-        TextOnly
+        TextOnly,
+        TimeHM = Time
     }
 
     public enum DropDownItemTemplate
@@ -66,6 +67,7 @@ namespace WebReports.UI.Controls
     public enum SplitterPlacement
     {
         Vertical,
-        Horizontal
+        Horizontal,
+        Top = Horizontal
     }
 }

@@ -3,7 +3,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using WebReports.Ajax;
 using WebReports.Api.Common;
-using WebReports.Api.Exceptions;
 using WebReports.UI.Controls;
 using WebReports.UI.Client;
 
@@ -73,9 +72,9 @@ namespace WebReports.UI.Controls
 				ReportsCtrl.PageInfo = value;
 				ReloadIntervalCtrl.PageInfo = value;
 				CompositeReportFilterPromptsCtrl.PageInfo = value;
-				CompositeReportFilterPromptsCtrl.ReportType = Api.wrReportType.Dashboard;
+				CompositeReportFilterPromptsCtrl.ReportType = wrReportType.Dashboard;
 				CompositeReportParameterPromptsCtrl.PageInfo = value;
-				CompositeReportParameterPromptsCtrl.ReportType = Api.wrReportType.Dashboard;
+				CompositeReportParameterPromptsCtrl.ReportType = wrReportType.Dashboard;
 			}
 		}
 

@@ -1,0 +1,126 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+/// <summary>The ExpressView designer and the formula editor over AJAX on the UI site, as the client posts them.</summary>
+public class ExpressViewTests
+{
+    /// <summary>The designer's copy of an ExpressView: order ids counted and amounts summed per customer, the biggest first, a column chart of the sums.</summary>
+    static object View(string name, string firstColumn) => new
+    {
+        Id = "", Name = name, Description = "by customer", ExportType = "html", IncludeDetailRows = true, AllowOutputHtml = true, AllowOutputCsv = true,
+        GroupByFields = new[] { new { BreakText = "orders.customer_id", IsSortedAscending = true } },
+        Columns = new[] { new { ColumnText = firstColumn, Width = 80, AggType = 2 }, new { ColumnText = "orders.amount", Width = 100, AggType = 1 } },
+        Sorts = new[] { new { SortText = "orders.amount", IsAscending = false } },
+        Chart = new { ChartType = "column", ShowChart = true, Appearance = new { NumberFormat = new { DecimalPlaces = 2 }, Style = new { }, DataColorInfo = new { LinearRangeColors = new[] { "#fff", "#00f" }, CustomColors = new string[0] } },
+            LabelsFields = new[] { new { FieldIndex = 0, UseValueOfGroup = "orders.customer_id" } }, ValuesFields = new[] { new { FieldIndex = 1, AggType = 1, UseValueOfGroup = "orders.customer_id" } } },
+        AllFilters = new object[0], AnyFilters = new object[0], TopNFilter = new { Direction = "Top", N = 0 },
+        Formatting = new { }, DataFormatting = new { }, ExportSettings = new { }
+    };
+
+    static JToken Value(JObject response)
+    {
+        Assert.False(response["isError"] != null && (bool)response["isError"], response.ToString());
+        return response["value"];
+    }
+
+    [Fact]
+    public void ExpressViewIsBuiltSavedReopenedAndRun()
+    {
+        using (var site = new AdminSite())
+        {
+            var view = AdminSite.Obj("Client.ClientExpressView", View("Sales\\Orders by customer", "orders.id"));
+            Assert.True((bool)Value(site.Call("Controls.ExpressViewDesignCtrl.ValidateFieldRelationsCallback", view)));
+            Assert.True((bool)Value(site.Call("Controls.ExpressViewDesignCtrl.SaveCallback", view))["didSaveOccur"]);
+            string xml = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Orders by customer.wr"));
+            Assert.Contains("orders.customer_id", xml);
+            Assert.Contains("\"ChartType\":\"column\"", xml);
+
+            string id = (string)Value(site.Call("Controls.ExpressViewDesignCtrl.StartExecuteCallback", view, null, null, null, null))["ExecutionId"];
+            string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+            for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, id, true))["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
+            var rows = JObject.Parse((string)Value(site.Call("Controls.ExpressViewDesignCtrl.GetChunks", id, 0, 100)))["rows"];
+            var text = rows.Select(r => (string)r["section"] + ":" + string.Join(",", r["values"].Select(v => (string)v))).ToList();
+            // the values as they are (the client formats them); customer 1: its orders, the bigger first, then its count and sum; all orders' total at the end
+            Assert.Equal(new[] { "Detail:2,20", "Detail:1,10.5", "Group Footer:2,30.5" }, text.SkipWhile(t => !t.StartsWith("Detail")).Take(3));
+            Assert.Equal("Report Footer:6,177.74", text.Last());
+
+            // reopened from the store by the viewer and run as the converted report
+            var opened = Value(site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Orders by customer", "html", false, true, ""));
+            string data = (string)opened["Data"]["ReportData"];
+            Assert.Contains("GroupBreakName=\"orders.customer_id\"", data.StartsWith("<") ? data : System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(data)));
+
+            // the report info dialog renames the stored view; a name with a character a file name cannot hold is refused
+            Assert.Contains("ExpressViewReportInfoFolders", (string)Value(site.Call("Controls.ExpressViewReportInfoCtrl.LoadCallback", true, null, null))["Html"]);
+            var stored = View("Sales\\Orders by customer", "orders.id");
+            Assert.False((bool)Value(site.Call("Controls.ExpressViewReportInfoCtrl.UpdateReportInfo", AdminSite.Obj("Client.ClientExpressView", stored), "Sales\\Orders*", "by customer"))["IsValidName"]);
+            Assert.True((bool)Value(site.Call("Controls.ExpressViewReportInfoCtrl.UpdateReportInfo", AdminSite.Obj("Client.ClientExpressView", stored), "Sales\\Customer orders", "by customer"))["IsValidName"]);
+            Assert.Equal(new[] { true, false }, new[] { "Customer orders", "Orders by customer" }.Select(n => File.Exists(Path.Combine(site.Host.Root, "Reports/Sales", n + ".wr"))));
+
+            // a view over two data objects that no join links is refused, not run
+            var unjoined = AdminSite.Obj("Client.ClientExpressView", View("Sales\\Unjoined", "customers.name"));
+            Assert.False((bool)Value(site.Call("Controls.ExpressViewDesignCtrl.ValidateFieldRelationsCallback", unjoined)));
+            Assert.True((bool)Value(site.Call("Controls.ExpressViewDesignCtrl.StartExecuteCallback", unjoined, null, null, null, null))["IsError"]);
+        }
+    }
+
+    [Fact]
+    public void FormulaEditorListsFunctionsAndValidatesAFormula()
+    {
+        using (var site = new AdminSite())
+        {
+            var functions = Value(site.Call("Controls.FormulaEditorCtrl.GetAvailableFunctionsAndParameters"))["FormulaInfos"];
+            Assert.Contains("ROUND Math 2", functions.Select(f => (string)f["Name"] + " " + (string)f["Category"] + " " + f["Arguments"].Count()));
+            Assert.StartsWith("ROUND(number, places)", (string)functions.First(f => (string)f["Name"] == "ROUND")["Summary"]);
+            // the editor dialog over the orders data object: its fields and the function tree by category
+            string html = (string)Value(site.Call("Controls.FormulaEditorDialog.LoadEntitiesCallback", AdminSite.Obj("string[]", new[] { "orders" }), "FormulaEditor", true))["Html"];
+            Assert.Contains("drag-text=\"ROUND\"", html);
+            Assert.Contains("FormulaArea", html);
+            var infos = Value(site.Call("Controls.ExpressViewDesignCtrl.GetFormulaFilterInfoBatch", AdminSite.Obj("Client.ClientFormulaFilterInfo[]", new[] {
+                new { FilterText = "=[orders.amount] * 2", ReportName = "", UdfData = "" }, new { FilterText = "=ROUND([orders.amount] *", ReportName = "", UdfData = "" } })));
+            // the good formula is a number the database can compute; the broken one has no type and stays out of SQL
+            Assert.Equal("4 True|0 False", string.Join("|", infos.Select(i => (string)i["dataType"] + " " + (string)i["canTranslateToSql"])));
+        }
+    }
+
+    /// <summary>A suggestion as the visualization editor posts it: orders' amounts summed per customer (grouped), drawn by the widget.</summary>
+    static Tuple<string, object> Suggestion(string widget, bool grouped) => AdminSite.Obj("Client.ClientSuggestion", new
+    {
+        WidgetName = widget, WidgetParcel = new { Id = 1, Name = widget, data = "{}" }, Filters = new object[0],
+        Columns = new[] { new { DataObjectName = "orders", FieldName = "customer_id", AggregateType = "None", GroupBy = grouped }, new { DataObjectName = "orders", FieldName = "amount", AggregateType = "Sum", GroupBy = false } }
+    });
+
+    [Fact]
+    public void VisualizationsGetTheirDataParcelsFromTheReportRun()
+    {
+        using (var site = new AdminSite())
+        {
+            string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+            Func<string, JToken> data = widget =>
+            {
+                var info = Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetExecutionCallback", Suggestion(widget, true), "Sales\\Dash", null, "7"));
+                for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, (string)info["ExecutionId"], true))["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
+                return Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetFromExecutionCallback", AdminSite.Obj("Callbacks.WidgetExecutionInfo", info)))["WidgetParcel"]["data"];
+            };
+            var chart = data("Chart");
+            Assert.Equal(new[] { "1", "2", "3", "4" }, chart["categories"].Select(c => (string)c));
+            Assert.Equal(new[] { 30.5m, 5.25m, 42m, 99.99m }, chart["series"][0]["data"].Select(v => (decimal)v));
+            Assert.Equal(177.74m, (decimal)data("Gauge")["value"]);
+            Assert.Equal("4=99.99", string.Join(";", data("Map")["locations"].Where(l => (string)l["name"] == "4").Select(l => (string)l["name"] + "=" + (decimal)l["value"])));
+
+            // a visualization saved as a report: the chart with its fields, stored
+            Value(site.Call("Callbacks.VisualizationCallbacks.CreateReportCallback", "Sales\\Amounts", AdminSite.Obj("Client.ClientVisualization", new
+            {
+                WidgetName = "Chart", Filters = new object[0],
+                Columns = new[] { new { DataObjectName = "orders", FieldName = "customer_id", AggregateType = "", GroupBy = true }, new { DataObjectName = "orders", FieldName = "amount", AggregateType = "Sum", GroupBy = false } }
+            })));
+            Assert.Contains("\"LabelField\":\"orders.customer_id\"", File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Amounts.wr")));
+
+            // the same chart with sample data for the editor; a chart without a grouped field is the user's to fix
+            Assert.Equal(4, Value(site.Call("Callbacks.VisualizationCallbacks.GetSampleWidgetInfoCallback", Suggestion("Chart", true), true))["WidgetParcel"]["data"]["categories"].Count());
+            Assert.Equal("VisualizationChartNeedsGroupAndValueMsg", (string)Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetExecutionCallback", Suggestion("Chart", false), "", null, ""))["ErrorId"]);
+        }
+    }
+}
