@@ -87,6 +87,18 @@ public class AdminScreensTests : IClassFixture<AdminSite>
         Assert.DoesNotContain("max-height:20px", other); // no licence description
         Assert.Contains("EtlReportTreeReportMenu", Html("Controls.AdminEtlReportsCtrl.LoadCallback", ""));
         Assert.True((bool)site.Call("Controls.AdminEtlReportDesignCtrl.LoadCallback", "", 1)["isMessage"]); // no scheduler service to design for
+
+        // the ETL job screen: its execute button says why it is off, and saving a job is refused
+        string job = Html("Controls.AdminEtlCtrl.LoadCallback", (object)null);
+        Assert.Contains("title=\"ETL needs a licence with the ETL feature.\"", job);
+        Assert.Contains("data-type=\"postgres\">Seed", job);
+        Assert.False((bool)site.Call("Controls.AdminEtlCtrl.IsDataObjectNameValid", 1, "orders")["value"]); // the target exists
+        Assert.True((bool)site.Call("Controls.AdminEtlCtrl.IsDataObjectNameValid", 1, "etl_orders")["value"]);
+        object etl = new { OrigEtlName = "", EtlName = "LoadOrders", ReportName = "Transforms\\Orders", DataSourceId = 1, ObjectName = "etl_orders", IsEnabled = true, ClearExistingData = true };
+        object daily = new { recurrencePattern = "daily", scheduleTime = "2026-12-13T02:00:00", rangeStartDate = "2026-12-13T00:00:00", isRangeNoEnd = true };
+        JObject refused = site.Call("Controls.AdminEtlCtrl.OkCallback", AdminSite.Obj("Controls.AdminEtlParcel", etl), AdminSite.Obj("Controls.ScheduleReportFinishPackage", daily), false);
+        Assert.Equal("ETL needs a licence with the ETL feature.", (string)refused["messageText"]);
+        Assert.DoesNotContain("LoadOrders", site.Config);
     }
 
     static object Code(string code) { return new { Language = 0, ReferenceStr = "", NamespaceStr = "", ProgramCode = code }; }

@@ -25,7 +25,10 @@ namespace WebReports.Api.Common
         public bool IsAggregateAndGroupInDatabase { get; set; }
         public bool EvaluateFormulasInDatabase { get; set; }
         public string EtlReportFolder { get; set; }
-        public string EtlReportPath { get; set; }
+        /// <summary>The report store of the ETL reports (their folder: EtlReportFolder): the report path unless set apart.</summary>
+        public string EtlReportPath { get { return string.IsNullOrEmpty(etlReportPath) ? ReportPath : etlReportPath; } set { etlReportPath = value; } }
+        string etlReportPath;
+        public bool ShouldSerializeEtlReportPath() { return !string.IsNullOrEmpty(etlReportPath); }
         public bool IsShowDashboardNewVisualizationButton { get; set; }
         public bool IsSaveOnFinish { get; set; }
         public bool IsEnableRightClickMenus { get; set; } = true;

@@ -188,7 +188,7 @@ namespace WebReports.Api.Common
         public decimal ServerTimeZoneOffset { get; set; }
         public bool IsShowEnhancedTooltips { get; set; }
         public bool IsSaveOnExecute { get; set; }
-        public string ClientTimeZoneName { get; set; }
+        public string ClientTimeZoneName { get; set; } = "";
         public bool IsShowReportUploadDownloadOptions { get; set; }
     }
 }

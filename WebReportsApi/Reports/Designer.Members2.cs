@@ -200,8 +200,9 @@ namespace WebReports.Api.Reports
             get { var all = new EntityCollection(); all.AddRange(Entities); if (pageInfo != null && pageInfo.SetupData != null) all.AddRange(pageInfo.SetupData.Entities.Where(e => Entities.GetEntity(e.Name) == null)); return all; }
         }
 
-        /// <summary>The parameter values of a run.</summary>
-        public ParameterCollection ExecParameters { get; set; }
+        /// <summary>The parameter values of a run (made from the setup's and the report's parameters when first read).</summary>
+        public ParameterCollection ExecParameters { get { if (execParameters == null) CreateExecParameters(); return execParameters; } set { execParameters = value; } }
+        ParameterCollection execParameters;
         public void CreateExecParameters()
         {
             ExecParameters = new ParameterCollection();

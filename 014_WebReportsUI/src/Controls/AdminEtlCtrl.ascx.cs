@@ -132,6 +132,8 @@ namespace WebReports.UI.Controls
       ctrl.PageInfo = pi;
       var sj = new SchedulerJob(pi);
       var rs = new ReportSchedule(pi);
+      if (pi.ReportObjectFactory.Active == null) // the admin session has no report; the recurrence control reads one
+        pi.ReportObjectFactory.Active = new WebReports.Api.Reports.Report(pi);
 
       ctrl.ScheduleEnabledCB.PageInfo = pi;
       ctrl.EtlClearExistingDataCB.PageInfo = pi;
