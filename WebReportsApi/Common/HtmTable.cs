@@ -395,7 +395,7 @@ namespace WebReports.Api.Common
                 foreach (HtmTableColumn column in Columns)
                     html.AppendFormat("<th data-langid=\"{0}\" data-key=\"{1}\" data-template=\"{2}\" data-width=\"{3}\"{4}>{5}</th>",
                         column.Id, column.Key, column.Template.TemplateType, column.Width.Value,
-                        column.HeaderCssClass == null ? "" : " class=\"" + column.HeaderCssClass + "\"", column.Label);
+                        column.HeaderCssClass == null ? "" : " class=\"" + column.HeaderCssClass + "\"", column.Label + TemplateHtml(column));
                 html.Append("</tr>");
             }
             var covered = new HashSet<Tuple<int, int>>();   // places under an earlier cell's row or column span: not drawn

@@ -40,9 +40,9 @@ namespace WebReports.Api.Export
             var sb = new StringBuilder("<table class=\"wrReportPage\" data-page=\"" + page + "\">");
             foreach (var row in rows)
             {
-                sb.Append("<tr class=\"wr").Append(row.Section.Replace(" ", "")).Append("\">");
+                sb.Append("<tr class=\"wr").Append(row.Section.Replace(" ", "")).Append('"').Append(RowStyle(row)).Append('>');
                 for (int i = 0; i < row.Values.Length; i++)
-                    sb.Append("<td").Append(i == row.Values.Length - 1 && columns > row.Values.Length ? " colspan=\"" + (columns - i) + "\"" : "").Append('>')
+                    sb.Append("<td").Append(i == row.Values.Length - 1 && columns > row.Values.Length ? " colspan=\"" + (columns - i) + "\"" : "").Append(CellStyle(row, i)).Append('>')
                       .Append(WebUtility.HtmlEncode(row.GetText(i))).Append("</td>");
                 sb.Append("</tr>");
             }

@@ -16,7 +16,7 @@ namespace WebReports.Api.Reports
     /// <summary>
     /// A cell formula, evaluated by the engine itself: numbers, "text", fields as [Entity.Column] or
     /// {Entity.Column}, + - * / (arithmetic), &amp; (join text), = &lt;&gt; &lt; &gt; &lt;= &gt;= (compare), and the functions
-    /// SUM COUNT AVG MIN MAX (over the group's rows), IF ROUND ABS UPPER LOWER LEN CONCAT.
+    /// SUM COUNT AVG MIN MAX (over the group's rows), IF ROUND ABS UPPER LOWER LEN CONCAT, CELLVALUE (a conditional format's cell).
     /// </summary>
     public partial class CellFormula
     {
@@ -162,8 +162,8 @@ namespace WebReports.Api.Reports
         private Func<FormulaScope, object> Function(string name, List<Func<FormulaScope, object>> a)
         {
             Func<FormulaScope, IEnumerable<object>> over = s => (s.Rows ?? new object[0][]).Select(r => a[0](new FormulaScope { Row = r, Rows = s.Rows, FieldIndex = s.FieldIndex })).Where(v => v != null && !(v is DBNull));
-            int n = name == "IF" ? 3 : name == "ROUND" ? 2 : name == "CONCAT" ? a.Count : 1;
-            if (a.Count != n || n == 0) throw Error(name + " takes " + n + " argument(s)");
+            int n = name == "IF" ? 3 : name == "ROUND" ? 2 : name == "CONCAT" ? a.Count : name == "CELLVALUE" ? 0 : 1;
+            if (a.Count != n || n == 0 && name != "CELLVALUE") throw Error(name + " takes " + n + " argument(s)");
             switch (name)
             {
                 case "SUM": return s => over(s).Sum(v => Num(v));
@@ -178,6 +178,7 @@ namespace WebReports.Api.Reports
                 case "LOWER": return s => Str(a[0](s)).ToLowerInvariant();
                 case "LEN": return s => (decimal)Str(a[0](s)).Length;
                 case "CONCAT": return s => string.Concat(a.Select(f => Str(f(s))));
+                case "CELLVALUE": return s => s.CellValue;
             }
             throw Error("unknown function " + name);
         }
