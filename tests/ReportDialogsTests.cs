@@ -167,4 +167,24 @@ public class ReportDialogsTests
             Assert.Contains("selected=\"selected\" value=\"Letter.rtf\"", (string)V(site, site.Call("Controls.ReportTemplatesCtrl.LoadCallback", Grid(), Convert.ToBase64String(Encoding.UTF8.GetBytes(xml))))["Html"]);
         }
     }
+
+    /// <summary>A report's own SQL data object (where the setup allows them, the excluded sources left out): the editor opens, a name the setup holds is refused, bad SQL fails.</summary>
+    [Fact]
+    public void ReportLevelCustomSqlObject()
+    {
+        Action<string> allow = root =>
+        {
+            string fn = Path.Combine(root, "Config/WebReports.xml");
+            File.WriteAllText(fn, File.ReadAllText(fn).Replace("<General>", "<General><IsAllowReportCustomSQLObjects>true</IsAllowReportCustomSQLObjects><ExcludeDataSourcesReportCustomSQL>\"Old, Archive\"</ExcludeDataSourcesReportCustomSQL>"));
+        };
+        using (var site = new AdminSite(allow))
+        {
+            Assert.Contains(">Seed</option>", (string)V(site, site.Call("Controls.DataObjectSQLCtrl.LoadReportLevelCallback"))["Html"]);
+            Assert.Contains("Duplicate", (string)V(site, site.Call("Controls.DataObjectSQLCtrl.IsValidDataObjectNameAndConnection", "customers", 1, "SELECT * FROM customers")), StringComparison.OrdinalIgnoreCase);
+            Assert.Null((string)V(site, site.Call("Controls.DataObjectSQLCtrl.IsValidDataObjectNameAndConnection", "big", 1, "SELECT * FROM orders WHERE amount > 40")));
+            Assert.True((bool)site.Call("Controls.DataObjectSQLCtrl.TestReportLevelCustomSQLObjectConnection", "big", 1, "SELECT * FROM nosuchtable")["isError"]);
+        }
+        using (var site = new AdminSite())
+            Assert.True((bool)site.Call("Controls.DataObjectSQLCtrl.LoadReportLevelCallback")["isError"]);
+    }
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Web;
-using Ajax;
+using WebReports.Ajax;
 using WebReports.Api.Common;
 using WebReports.Api.Common.Constants;
 using WebReports.UI.Callbacks;
