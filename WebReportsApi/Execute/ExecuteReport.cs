@@ -103,7 +103,7 @@ namespace WebReports.Api.Execute
                 if (report.MetOrExceededDbRowLimit) data.RemoveAt(limit);
                 if (cancelled) throw new OperationCanceledException();
                 SetPhase(ExecutionPhase.Process);
-                Output = ReportOutput.Render(report, query.Fields, data);
+                Output = ReportOutput.Render(report, query.Fields, ReportOutput.ApplyFilters(report, query.Fields, data));
                 lock (sync) status.rowCnt = Output.DataRowCount;
                 SetPhase(ExecutionPhase.Export);
                 WriteOutput();

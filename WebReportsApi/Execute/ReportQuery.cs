@@ -38,6 +38,7 @@ namespace WebReports.Api.Execute
             }
             (report.ExecFilters ?? report.Filters).ForEach(f => add(f.FilterText));
             report.RunSorts.ForEach(s => add(s.SortText));
+            report.GroupFilters.ForEach(g => add(g.Name));
             return fields;
         }
 

@@ -1,0 +1,62 @@
+using System;
+using System.Linq;
+using WebReports.Api.Common;
+using WebReports.Api.Data;
+using WebReports.Api.Reports;
+using Xunit;
+
+namespace WebReports.Tests
+{
+    /// <summary>What the report dialogs save (top-N, group filters, crosstabs, templates) in a run of the stored report, on the seed data.</summary>
+    public class ReportRunsTests
+    {
+        static PageInfo Setup()
+        {
+            var setup = new SetupData { TempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "wrruns-tests") };
+            setup.DataSources.Add(new DataSource { Id = 1, Name = "Sales", DbType = "postgres", DataConnStr = AdminSite.Pg });
+            setup.Entities.Add(new Entity { Name = "Customers", DbName = "customers", DataSourceId = 1 });
+            setup.Entities.Add(new Entity { Name = "Orders", DbName = "orders", DataSourceId = 1 });
+            var join = new Join { EntityFromName = "Customers", EntityToName = "Orders", Type = JoinType.Inner };
+            join.JoinColumns.Add(new JoinColumn { FromColumn = new KeyColumn("Customers", "id", 0), ToColumn = new KeyColumn("Orders", "customer_id", 0) });
+            setup.Joins.Add(join);
+            return new PageInfo { SetupData = setup };
+        }
+
+        static Cell C(string text, CellType type = CellType.Data, bool sum = false) { return new Cell { Text = text, Type = type, SumFlag = sum, Format = sum ? "0.00" : null }; }
+
+        /// <summary>Each customer's orders with the customer's total; the report as stored and loaded back runs to csv lines.</summary>
+        static string[] Run(PageInfo pageInfo, Action<Report, Cell> set)
+        {
+            var report = new Report(pageInfo) { Name = "Sales\\Runs" };
+            report.Sorts.Add(new Sort(pageInfo, "Customers.region", true));
+            report.Sorts.Add(new Sort(pageInfo, "Customers.name", true));
+            report.Sorts.Add(new Sort(pageInfo, "Orders.amount", true));
+            var total = C("Orders.amount", CellType.Data, true);
+            report.Rows.Add(new Row { SectionType = "Detail", Cells = { C("Customers.name"), C("Orders.amount") } });
+            report.Rows.Add(new Row { SectionType = "Group Footer", GroupBreakName = "Customers.name", Cells = { C("Customers.name"), total } });
+            set(report, total);
+            report = (Report)ReportObject.FromClientSideData(pageInfo, report.GetClientSideData());
+            return report.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        [Fact]
+        public void TopNKeepsTheTopCustomersByOrderTotal()
+        {
+            var csv = Run(Setup(), (r, total) => r.TopNItems.Add(new TopNItem { CellId = total.Id.ToString(), Number = 2, UseTopNItem = true }));
+            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99", "Cedar,2.00", "Cedar,40.00", "Cedar,42.00" }, csv);
+            // per region, the bottom one by its single order amount, ordered by it
+            csv = Run(Setup(), (r, total) => r.TopNItems.Add(new TopNItem { CellId = r.Rows[0].Cells[1].Id.ToString(), Number = 1, Action = "bottom", Direction = "desc", UseTopNItem = true, ForEachGroup = { "Customers.region" } }));
+            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99", "Cedar,2.00", "Cedar,2.00", "Birch,5.25", "Birch,5.25" }, csv);
+        }
+
+        [Fact]
+        public void GroupFilterKeepsEachGroupsMaximum()
+        {
+            // the largest order of each region; the last customer by name across the data set
+            var csv = Run(Setup(), (r, total) => r.GroupFilters.Add(new GroupFilter(null) { Name = "Orders.amount", GroupName = "Customers.region", OperatorText = "max" }));
+            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99", "Cedar,40.00", "Cedar,40.00", "Birch,5.25", "Birch,5.25" }, csv);
+            csv = Run(Setup(), (r, total) => r.GroupFilters.Add(new GroupFilter(null) { Name = "Customers.name", GroupName = GroupFilter.ForEntireDataSet, OperatorText = "max" }));
+            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99" }, csv);
+        }
+    }
+}
