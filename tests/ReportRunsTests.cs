@@ -58,5 +58,33 @@ namespace WebReports.Tests
             csv = Run(Setup(), (r, total) => r.GroupFilters.Add(new GroupFilter(null) { Name = "Customers.name", GroupName = GroupFilter.ForEntireDataSet, OperatorText = "max" }));
             Assert.Equal(new[] { "Damson,99.99", "Damson,99.99" }, csv);
         }
+
+        [Fact]
+        public void CrosstabValuesAppearWithTotals()
+        {
+            // order totals by region (rows) and customer (columns), laid into the report footer as the crosstab wizard does
+            var pageInfo = Setup();
+            var ct = new ReportCrossTab();
+            ct.RowHeaders.Add(new ReportCrossTabHeader { SourceCell = C("Customers.region"), LabelCell = C("Region", CellType.Text), TotalPlacement = ReportCrossTab.TotalPlacement.Bottom });
+            ct.ColumnHeaders.Add(new ReportCrossTabHeader { SourceCell = C("Customers.name"), LabelCell = C("Customer", CellType.Text), TotalPlacement = ReportCrossTab.TotalPlacement.Right, TotalCell = C("All", CellType.Text) });
+            ct.Tabulations.Add(new ReportCrossTabTabulation { SourceCell = C("Orders.amount", CellType.Data, true), LabelCell = C("Amount", CellType.Text), Method = ReportCrossTabTabulation.TabulationMethod.Sum });
+            var report = new Report(pageInfo) { Name = "Sales\\Crosstab" };
+            report.Rows.Add(new Row { SectionType = "Page Header", Cells = { C("Orders by region", CellType.Text) } });
+            var block = new WebReports.Api.CrossTab.CrossTabBuild(pageInfo).Build(ct);
+            for (int r = 0; r < block.RowCnt; r++)
+                report.Rows.Add(new Row { SectionType = "Report Footer", Cells = { } });
+            for (int r = 0; r < block.RowCnt; r++)
+                for (int c = 0; c < block.ColCnt; c++)
+                {
+                    var cell = block.GetCell(r, c);
+                    cell.CrossTabFlag = true;
+                    if (r == 0 && c == 0) cell.CrossTabId = ct.Id;
+                    report.Rows[r + 1].Cells.Add(cell);
+                }
+            report.CrossTabs.Add(ct);
+            report = (Report)ReportObject.FromClientSideData(pageInfo, report.GetClientSideData());
+            Assert.Equal(new[] { "Orders by region", "Customer,Alder,Birch,Cedar,Damson,All", "Region,Amount,Amount,Amount,Amount,Amount", "East,,,,99.99,99.99",
+                "North,30.50,,42.00,,72.50", "South,,5.25,,,5.25", "Total,30.50,5.25,42.00,99.99,177.74" }, report.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
+        }
     }
 }

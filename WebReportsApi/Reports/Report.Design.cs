@@ -50,6 +50,7 @@ namespace WebReports.Api.Reports
             e.Add(Widgets.Select(w => w.ToXml()));
             ServerEvents.Write(e);
             WriteDialogs(e);
+            WriteRuns(e);
             for (int r = 0; r < Rows.Count; r++)
             {
                 e.Add(DesignXmlIo.Write(new XElement("Row", new XAttribute("r", r), new XAttribute("Shading", Rows[r].ShadingColors.DelimitedString)), Rows[r], "Role", "Height", "PagebreakFlag", "CollapseHeaderFlag", "RepeatFlag", "SubreportStartFlag", "SubreportEndFlag"));
@@ -89,6 +90,7 @@ namespace WebReports.Api.Reports
                 int r = (int)x.Attribute("r"), c = (int)x.Attribute("c");
                 if (r < Rows.Count && c < Rows[r].Cells.Count) Rows[r].Cells[c].ReadDesignXml(x);
             }
+            ReadRuns(e);
         }
     }
 
