@@ -25,9 +25,9 @@ namespace WebReports.Tests
         static Cell C(string text, CellType type = CellType.Data, bool sum = false) { return new Cell { Text = text, Type = type, SumFlag = sum, Format = sum ? "0.00" : null }; }
 
         /// <summary>Each customer's orders with the customer's total; the report as stored and loaded back runs to csv lines.</summary>
-        static string[] Run(PageInfo pageInfo, Action<Report, Cell> set)
+        static string[] Run(PageInfo pageInfo, Action<Report, Cell> set, wrExportType type = wrExportType.Csv)
         {
-            var report = new Report(pageInfo) { Name = "Sales\\Runs" };
+            var report = new Report(pageInfo) { Name = "Sales\\Runs", ExportType = type };
             report.Sorts.Add(new Sort(pageInfo, "Customers.region", true));
             report.Sorts.Add(new Sort(pageInfo, "Customers.name", true));
             report.Sorts.Add(new Sort(pageInfo, "Orders.amount", true));
@@ -36,7 +36,7 @@ namespace WebReports.Tests
             report.Rows.Add(new Row { SectionType = "Group Footer", GroupBreakName = "Customers.name", Cells = { C("Customers.name"), total } });
             set(report, total);
             report = (Report)ReportObject.FromClientSideData(pageInfo, report.GetClientSideData());
-            return report.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            return System.Text.Encoding.UTF8.GetString(report.GetExecuteData()).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         [Fact]
@@ -85,6 +85,25 @@ namespace WebReports.Tests
             report = (Report)ReportObject.FromClientSideData(pageInfo, report.GetClientSideData());
             Assert.Equal(new[] { "Orders by region", "Customer,Alder,Birch,Cedar,Damson,All", "Region,Amount,Amount,Amount,Amount,Amount", "East,,,,99.99,99.99",
                 "North,30.50,,42.00,,72.50", "South,,5.25,,,5.25", "Total,30.50,5.25,42.00,99.99,177.74" }, report.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        [Fact]
+        public void RtfTemplateGetsTheMergedValues()
+        {
+            // the templates dialog's maps: the first and second detail rows' customer, the first customer's total
+            var pageInfo = Setup();
+            var dir = System.IO.Path.Combine(pageInfo.SetupData.TempPath, "store");
+            pageInfo.SetupData.General.ReportPath = System.IO.Path.Combine(dir, "Reports");
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "Templates"));
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Templates", "Letter.rtf"), @"{\rtf1 Dear {\field{\*\fldinst MERGEFIELD Customer}{\fldrslt Customer}}, then {\field{\*\fldinst MERGEFIELD Customer[1]}}: {\field{\*\fldinst MERGEFIELD Total}}.}");
+            var rtf = Run(pageInfo, (r, total) =>
+            {
+                r.PdfTemplate = "Letter.rtf";
+                r.PdfMaps.Add(new PdfMap("Customer") { CellId = r.Rows[0].Cells[0].Id });
+                r.PdfMaps.Add(new PdfMap("Customer[1]") { CellId = r.Rows[0].Cells[0].Id });
+                r.PdfMaps.Add(new PdfMap("Total") { CellId = total.Id });
+            }, wrExportType.Rtf);
+            Assert.Equal(@"{\rtf1 Dear Damson, then Alder: 99.99.}", rtf.Single());
         }
     }
 }

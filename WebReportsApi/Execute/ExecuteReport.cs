@@ -122,6 +122,7 @@ namespace WebReports.Api.Execute
             var dir = string.IsNullOrEmpty(pageInfo.SetupData.TempPath) ? Path.GetTempPath() : pageInfo.SetupData.TempPath;
             Directory.CreateDirectory(dir);
             DownloadFn = Path.Combine(dir, Id + "." + GetDownloadExt(ExportType, report.TemplateType, pageInfo));
+            if (MergeTemplate()) return;
             switch (ExportType)
             {
                 case wrExportType.Csv: FileExporter.WriteCsv(Output, DownloadFn); break;

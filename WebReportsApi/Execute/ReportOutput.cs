@@ -49,7 +49,7 @@ namespace WebReports.Api.Execute
                 foreach (var r in rows.Where(r => r.SectionType == section && (group == null || string.Equals(r.GroupBreakName, group, StringComparison.OrdinalIgnoreCase))))
                 {
                     if (output.EmitCrossTabs(report, r, section, scope, index)) continue;
-                    var outRow = new OutputRow { Section = section, Values = new object[r.Cells.Count], Formats = r.Cells.Select(c => (string)c.Format).ToArray() };
+                    var outRow = new OutputRow { Source = r, Section = section, Values = new object[r.Cells.Count], Formats = r.Cells.Select(c => (string)c.Format).ToArray() };
                     for (int i = 0; i < r.Cells.Count; i++)
                     {
                         var cell = r.Cells[i];
