@@ -1,8 +1,12 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
 using WebReports.Api.Reports;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace WebReports.Tests
@@ -12,7 +16,7 @@ namespace WebReports.Tests
     {
         static PageInfo Setup()
         {
-            var setup = new SetupData { TempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "wrruns-tests") };
+            var setup = new SetupData { TempPath = Path.Combine(Path.GetTempPath(), "wrruns-tests") };
             setup.DataSources.Add(new DataSource { Id = 1, Name = "Sales", DbType = "postgres", DataConnStr = AdminSite.Pg });
             setup.Entities.Add(new Entity { Name = "Customers", DbName = "customers", DataSourceId = 1 });
             setup.Entities.Add(new Entity { Name = "Orders", DbName = "orders", DataSourceId = 1 });
@@ -36,7 +40,7 @@ namespace WebReports.Tests
             report.Rows.Add(new Row { SectionType = "Group Footer", GroupBreakName = "Customers.name", Cells = { C("Customers.name"), total } });
             set(report, total);
             report = (Report)ReportObject.FromClientSideData(pageInfo, report.GetClientSideData());
-            return System.Text.Encoding.UTF8.GetString(report.GetExecuteData()).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            return Encoding.UTF8.GetString(report.GetExecuteData()).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         [Fact]
@@ -60,42 +64,14 @@ namespace WebReports.Tests
         }
 
         [Fact]
-        public void CrosstabValuesAppearWithTotals()
-        {
-            // order totals by region (rows) and customer (columns), laid into the report footer as the crosstab wizard does
-            var pageInfo = Setup();
-            var ct = new ReportCrossTab();
-            ct.RowHeaders.Add(new ReportCrossTabHeader { SourceCell = C("Customers.region"), LabelCell = C("Region", CellType.Text), TotalPlacement = ReportCrossTab.TotalPlacement.Bottom });
-            ct.ColumnHeaders.Add(new ReportCrossTabHeader { SourceCell = C("Customers.name"), LabelCell = C("Customer", CellType.Text), TotalPlacement = ReportCrossTab.TotalPlacement.Right, TotalCell = C("All", CellType.Text) });
-            ct.Tabulations.Add(new ReportCrossTabTabulation { SourceCell = C("Orders.amount", CellType.Data, true), LabelCell = C("Amount", CellType.Text), Method = ReportCrossTabTabulation.TabulationMethod.Sum });
-            var report = new Report(pageInfo) { Name = "Sales\\Crosstab" };
-            report.Rows.Add(new Row { SectionType = "Page Header", Cells = { C("Orders by region", CellType.Text) } });
-            var block = new WebReports.Api.CrossTab.CrossTabBuild(pageInfo).Build(ct);
-            for (int r = 0; r < block.RowCnt; r++)
-                report.Rows.Add(new Row { SectionType = "Report Footer", Cells = { } });
-            for (int r = 0; r < block.RowCnt; r++)
-                for (int c = 0; c < block.ColCnt; c++)
-                {
-                    var cell = block.GetCell(r, c);
-                    cell.CrossTabFlag = true;
-                    if (r == 0 && c == 0) cell.CrossTabId = ct.Id;
-                    report.Rows[r + 1].Cells.Add(cell);
-                }
-            report.CrossTabs.Add(ct);
-            report = (Report)ReportObject.FromClientSideData(pageInfo, report.GetClientSideData());
-            Assert.Equal(new[] { "Orders by region", "Customer,Alder,Birch,Cedar,Damson,All", "Region,Amount,Amount,Amount,Amount,Amount", "East,,,,99.99,99.99",
-                "North,30.50,,42.00,,72.50", "South,,5.25,,,5.25", "Total,30.50,5.25,42.00,99.99,177.74" }, report.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
-        }
-
-        [Fact]
         public void RtfTemplateGetsTheMergedValues()
         {
             // the templates dialog's maps: the first and second detail rows' customer, the first customer's total
             var pageInfo = Setup();
-            var dir = System.IO.Path.Combine(pageInfo.SetupData.TempPath, "store");
-            pageInfo.SetupData.General.ReportPath = System.IO.Path.Combine(dir, "Reports");
-            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "Templates"));
-            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Templates", "Letter.rtf"), @"{\rtf1 Dear {\field{\*\fldinst MERGEFIELD Customer}{\fldrslt Customer}}, then {\field{\*\fldinst MERGEFIELD Customer[1]}}: {\field{\*\fldinst MERGEFIELD Total}}.}");
+            var dir = Path.Combine(pageInfo.SetupData.TempPath, "store");
+            pageInfo.SetupData.General.ReportPath = Path.Combine(dir, "Reports");
+            Directory.CreateDirectory(Path.Combine(dir, "Templates"));
+            File.WriteAllText(Path.Combine(dir, "Templates", "Letter.rtf"), @"{\rtf1 Dear {\field{\*\fldinst MERGEFIELD Customer}{\fldrslt Customer}}, then {\field{\*\fldinst MERGEFIELD Customer[1]}}: {\field{\*\fldinst MERGEFIELD Total}}.}");
             var rtf = Run(pageInfo, (r, total) =>
             {
                 r.PdfTemplate = "Letter.rtf";
@@ -104,6 +80,46 @@ namespace WebReports.Tests
                 r.PdfMaps.Add(new PdfMap("Total") { CellId = total.Id });
             }, wrExportType.Rtf);
             Assert.Equal(@"{\rtf1 Dear Damson, then Alder: 99.99.}", rtf.Single());
+        }
+    }
+}
+
+/// <summary>The crosstab wizard over AJAX on the UI site, as the designer's client posts it; the stored report run.</summary>
+public class ReportRunsSiteTests
+{
+    /// <summary>The answer's value; a fault fails with the site's last logged error.</summary>
+    static JToken V(AdminSite site, JObject answer)
+    {
+        if ((bool?)answer["isError"] == true || (bool?)answer["isMessage"] == true)
+        {
+            string log = string.Join("\n", Directory.GetFiles(Path.Combine(site.Host.Root, "Config/Logs")).Select(File.ReadAllText));
+            Assert.True(false, answer + log.Substring(Math.Max(0, log.LastIndexOf(" ERROR "))));
+        }
+        return answer["value"];
+    }
+
+    [Fact]
+    public void CrosstabWizardReportRunsWithItsValues()
+    {
+        using (var site = new AdminSite())
+        {
+            string grid = "<table><col><col><tr><th data-section=\"Page Header\" data-group=\"\"></th><th>1</th><td style=\"text-align:left\">Customers</td></tr>" +
+                "<tr><th data-section=\"Report Footer\" data-group=\"\"></th><th>2</th><td style=\"text-align:left\" data-u-cellid=\"900001\">Crosstab</td></tr></table>";
+            string xml = "<Report Name=\"Sales\\Cross\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\"><Design><Entity Name=\"customers\" Category=\"customers\" /></Design></Report>";
+            string reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes(xml));
+            var crossTab = new { RowGroups = new[] { new { Source = "customers.region", LabelText = "Region" } }, ColumnGroups = new[] { new { Source = "customers.name", LabelText = "Name" } },
+                TabulationGroups = new[] { new { Source = "customers.id", LabelText = "Count", TabMethod = "count", TabValue = "aggregate" } }, RowGrandTotalPlacement = "bottom", ColumnGrandTotalPlacement = "right" };
+            var done = V(site, site.Call("Controls.CrossTabWizardCtrl.FinishCallback", grid, reportData, 900001, AdminSite.Obj("Client.ClientCrossTab", crossTab)));
+            // the grid the designer drew, as its client posts it back (its body rows, every cell with its alignment)
+            var designGrid = Regex.Replace(Regex.Replace((string)done["designGrid"], "<tr class=\"wrGridHeader\">.*?</tr>", ""), "<td data-key=\"(c\\d+)\">", "<td data-key=\"$1\" style=\"text-align:left\">");
+            Assert.True((bool)V(site, site.Call("Callbacks.Design.SaveReport", designGrid, (string)done["reportData"], true, true, new object[0]))["didSaveOccur"]);
+            xml = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Cross.wr"));
+            var pageInfo = new PageInfo { SetupData = new SetupData() };
+            pageInfo.SetupData.DataSources.Add(new DataSource { Id = 1, Name = "Seed", DbType = "postgres", DataConnStr = AdminSite.Pg });
+            pageInfo.SetupData.Entities.Add(new Entity { Id = "customers", Name = "customers", DbName = "customers", DataSourceId = 1 });
+            var csv = ((Report)ReportObject.FromClientSideData(pageInfo, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))).GetExecuteCsv();
+            Assert.Equal(new[] { "Customers", "Name,Alder,Birch,Cedar,Damson,Total", "Region,Count,Count,Count,Count,Count", "East,0,0,0,1,1", "North,1,0,1,0,2",
+                "South,0,1,0,0,1", "Total,1,1,1,1,4" }, csv.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
         }
     }
 }

@@ -74,8 +74,8 @@ namespace WebReports.Api.Reports
         public int WidgetId { get; set; } = -1;
         public bool CrossTabFlag { get; set; }
         public int CrossTabId { get; set; } = -1;
-        /// <summary>The cell that holds a crosstab's settings (its top left cell).</summary>
-        public bool IsCrossTabControl { get; set; }
+        /// <summary>The cell that holds a crosstab's settings (its top left cell, the one that carries the crosstab's id).</summary>
+        public bool IsCrossTabControl { get { return CrossTabFlag && CrossTabId >= 0; } }
         public bool SuppressDuplicatesFlag { get; set; }
         public bool DirtyBit { get; set; }
         public string EntityImage { get; set; }
