@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
@@ -41,12 +42,18 @@ public class AdvancedDesignerTests
     {
         using (var site = new AdminSite())
         {
-            // a new advanced report on the customers data object, sorted on the region it groups by, saved with one column
-            string reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Report Name=\"Sales\\Advanced\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\"><Design><Entity Name=\"customers\" Category=\"customers\" /></Design></Report>"));
-            var sorts = new { Sorts = new[] { new { SortText = "customers.region", SortAscending = true }, new { SortText = "customers.name", SortAscending = true } } };
-            reportData = (string)JToken.Parse((string)site.Call("Controls.ReportSortsDialog.OkCallback", AdminSite.Obj("Client.ClientReportSorts", sorts), reportData)["value"]);
-            var saved = Save(site, Grid(new[] { 150 }, new object[] { "Page Header", "", "", new[] { "Customer" } }, new object[] { "Detail", "", "", new[] { "customers.name" } }), reportData);
-            Assert.True((bool)saved["value"]["didSaveOccur"]);
+            // an express layout on the customers data object, sorted on the region it groups by, saved as an advanced report
+            var express = new
+            {
+                Name = new { Name = "Sales\\Advanced", OriginalName = "" },
+                Description = new { Description = "" },
+                Categories = new { Categories = new[] { new { Name = "customers", Category = "customers" } } },
+                Filters = new { FilterGridInfo = "<table></table>" },
+                Sorts = new { Sorts = new[] { new { SortText = "customers.region", SortAscending = true }, new { SortText = "customers.name", SortAscending = true } } },
+                Layout = new { Columns = new[] { new { Width = 150, HeaderCell = new { Text = "Customer" }, BodyCell = new { Text = "customers.name" }, AggregateMethod = "none", GroupTotalCells = new object[0] } } },
+                Options = new { ExportType = "csv", NoDataRenderType = "ShowReport", FilterExecutionWindow = "default", AllowExportCsv = true }
+            };
+            Assert.True((bool)site.Call("Controls.SimpleDesignCtrl.SaveExpressCallback", AdminSite.Obj("Client.ClientExpressReport", express), true, true, null)["value"]["didSaveOccur"]);
 
             // opened in the advanced designer, then changed: a column added, a number format, a group on the region,
             // the detail rows shaded and taller; saved and opened again
@@ -58,7 +65,7 @@ public class AdvancedDesignerTests
                 new object[] { "Group Header", "customers.region", "", new[] { "customers.region", "" } },
                 new object[] { "Detail", "", "style=\"height:30px\"", new[] { "customers.name", "data-u-format=\"Number\" data-u-decpl=\"1\"|customers.id" }, "#eeeeee" },
                 new object[] { "Group Footer", "customers.region", "", new[] { "", "data-u-sum=\"1\"|customers.id" } });
-            saved = Save(site, grid, (string)opened["Data"]["reportData"]);
+            var saved = Save(site, grid, (string)opened["Data"]["reportData"]);
             Assert.True((bool)saved["value"]["didSaveOccur"]);
             string html = (string)site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Advanced", false, null, false)["value"]["Html"];
             Assert.Contains("<col style=\"width:80px\"", html);
@@ -66,9 +73,13 @@ public class AdvancedDesignerTests
             Assert.Contains("data-shading=\"#eeeeee\"", html);
             Assert.Contains("height:30px", html);
             Assert.Contains("data-u-format=\"Number\"", html);
+            // the grid as drawn, its body posted back with a title changed, keeps the layout
+            Func<string, string> body = h => Regex.Replace(Regex.Match(h, "<table id=\"wrGridTbl\".*?</table>", RegexOptions.Singleline).Value, "<tr class=\"wrGridHeader\">.*?</tr>", "");
+            Assert.True((bool)Save(site, body(html).Replace(">Customer<", ">Client<"), (string)saved["value"]["reportData"])["value"]["didSaveOccur"]);
+            Assert.Equal(body(html).Replace(">Customer<", ">Client<"), body((string)site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Advanced", false, null, false)["value"]["Html"]));
 
             // ShowSQL: the dialog, and the SQL the report runs
-            reportData = (string)saved["value"]["reportData"];
+            string reportData = (string)saved["value"]["reportData"];
             Assert.Contains("wrShowSQLInnerDiv", (string)site.Call("Controls.ShowSQLCtrl.LoadCallback", reportData)["value"]["Html"]);
             string sql = (string)site.Call("Callbacks.Execute.GetReportSQL", reportData, null, null, null, "html", false, null)["value"][0]["statement"];
             Assert.Contains("customers", sql);
@@ -84,7 +95,7 @@ public class AdvancedDesignerTests
             // harmless mistakes: a formula the report errors list shows when it opens; no name (a message, nothing stored)
             Save(site, Grid(new[] { 100 }, new object[] { "Detail", "", "", new[] { "=ROUND(" } }), reportData);
             Assert.Contains("wrReportErrorsError", (string)site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Advanced", false, null, false)["value"]["Data"]["reportErrorsCtrlHtml"]);
-            string unnamed = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Report Name=\"\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\" />"));
+            string unnamed = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Report Name=\"\" ReportType=\"Advanced\" />"));
             Assert.Equal("ReportNameEmptyFolderMsg", (string)Save(site, grid, unnamed)["messageText"]);
         }
     }
@@ -105,6 +116,13 @@ public class AdvancedDesignerTests
             };
             // the group dialog offers the sorted fields and their data objects to break on
             Assert.Contains(">customers.region</option>", html("Controls.DesignGroupCtrl.LoadCallback", new object[] { reportData, "Header" }));
+            // a repeating group on it, saved, opens again between its start and end rows
+            string marker = "<th></th><th></th><th></th></tr>";
+            string repeating = "<table><col><col><col style=\"width:100px\"><tr><th data-subrep-start=\"1\" data-group=\"customers.region\">" + marker +
+                "<tr><th data-section=\"Detail\"></th><th>1</th><td style=\"text-align:left\">customers.name</td></tr><tr><th data-subrep-end=\"1\">" + marker + "</table>";
+            Assert.True((bool)Save(site, repeating, reportData)["value"]["didSaveOccur"]);
+            string design = html("Client.BaseDesignCtrl.LoadCallback", new object[] { "Sales\\Dialogs", false, null, false });
+            Assert.Matches("data-subrep-start=\"1\" data-group=\"customers.region\".*>customers.name<.*data-subrep-end=\"1\"", design);
             Assert.Contains("CellFormatConditionalAction", html("Controls.CellFormatCtrl.LoadCallback", new object[] { grid, reportData, true }));
             Assert.Contains("RowHeightTB", html("Controls.RowHeightDialog.LoadCallback", new object[0]));
             Assert.Contains("ShadingGrid", html("Controls.SectionShadingDialog.LoadCallback", new object[0]));

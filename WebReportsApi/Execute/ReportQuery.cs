@@ -48,6 +48,7 @@ namespace WebReports.Api.Execute
             var setup = pageInfo.SetupData;
             var q = new ReportQuery { entities = setup.Entities };
             parameters = parameters ?? setup.Parameters;
+            q.runParameters = parameters;
             q.Fields.AddRange(GetReportFields(report));
             if (q.Fields.Count == 0) throw new Exception("The report uses no data fields.");
             var entities = new List<Entity>();
@@ -131,7 +132,7 @@ namespace WebReports.Api.Execute
 
         private string Source(Entity e)
         {
-            return (string.IsNullOrWhiteSpace(e.SqlStmt) ? Quote(e.DbName) : "(" + e.SqlStmt + ")") + " " + open + e.Name + close;
+            return (string.IsNullOrWhiteSpace(e.SqlStmt) ? Quote(e.DbName) : "(" + BindSqlParameters(e.SqlStmt) + ")") + " " + open + e.Name + close;
         }
 
         private string AddValue(Filter filter, string text, ParameterCollection parameters)
@@ -146,8 +147,8 @@ namespace WebReports.Api.Execute
             var inv = CultureInfo.InvariantCulture;
             switch ((wrDataType)filter.DataType)
             {
-                case wrDataType.Integer: value = long.Parse(text, inv); break;
-                case wrDataType.Numeric: case wrDataType.Float: case wrDataType.Decimal: value = decimal.Parse(text, inv); break;
+                case wrDataType.Integer: case wrDataType.Int64: value = long.Parse(text, inv); break;
+                case wrDataType.Numeric: case wrDataType.Float: case wrDataType.Decimal: case wrDataType.Double: case wrDataType.Currency: value = decimal.Parse(text, inv); break;
                 case wrDataType.Date: case wrDataType.DateTime: value = DateTime.Parse(text, inv); break;
                 case wrDataType.Boolean: value = text == "1" || Eq(text, "true"); break;
                 case wrDataType.Guid: value = new Guid(text); break;
