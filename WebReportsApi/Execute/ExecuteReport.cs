@@ -103,7 +103,7 @@ namespace WebReports.Api.Execute
                 if (report.MetOrExceededDbRowLimit) data.RemoveAt(limit);
                 if (cancelled) throw new OperationCanceledException();
                 SetPhase(ExecutionPhase.Process);
-                Output = ReportOutput.Render(report, query.Fields, data);
+                Output = ReportOutput.Render(report, query.Fields, ReportOutput.ApplyFilters(report, query.Fields, data));
                 lock (sync) status.rowCnt = Output.DataRowCount;
                 SetPhase(ExecutionPhase.Export);
                 WriteOutput();
@@ -122,6 +122,7 @@ namespace WebReports.Api.Execute
             var dir = string.IsNullOrEmpty(pageInfo.SetupData.TempPath) ? Path.GetTempPath() : pageInfo.SetupData.TempPath;
             Directory.CreateDirectory(dir);
             DownloadFn = Path.Combine(dir, Id + "." + GetDownloadExt(ExportType, report.TemplateType, pageInfo));
+            if (MergeTemplate()) return;
             switch (ExportType)
             {
                 case wrExportType.Csv: FileExporter.WriteCsv(Output, DownloadFn); break;
