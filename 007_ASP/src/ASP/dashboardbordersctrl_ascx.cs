@@ -1,8 +1,5 @@
 namespace ASP
 {
-    using Microsoft.AspNet.FriendlyUrls;
-    using Microsoft.AspNet.FriendlyUrls.ModelBinding;
-    using Microsoft.AspNet.FriendlyUrls.Resolvers;
     using System.Web;
     using System.Web.Caching;
     using System.Web.DynamicData;
