@@ -14,7 +14,7 @@ public sealed class DashSite : ExecSite
         string ws = File.ReadAllText(Path.Combine(SiteHost.Repo, "sites/WebServiceApi/Config/WebReports.xml"));
         string fn = Path.Combine(root, "Config/WebReports.xml");
         File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", ws.Substring(ws.IndexOf("<DataSources>"))));
-        Func<string, string, string, string> report = (name, a, b) => "<Report Name=\"" + name + "\" ReportType=\"Advanced\" ExportType=\"Html\"><Sorts><Sort SortText=\"" + a + "\" AscendingFlag=\"true\" /></Sorts><Rows><Row SectionType=\"Detail\">"
+        Func<string, string, string, string> report = (name, a, b) => "<Report Name=\"" + name + "\" Id=\"" + name.Substring(6) + "\" ReportType=\"Advanced\" ExportType=\"Html\"><Sorts><Sort SortText=\"" + a + "\" AscendingFlag=\"true\" /></Sorts><Rows><Row SectionType=\"Detail\">"
             + "<Cell Type=\"Data\" Text=\"" + a + "\" /><Cell Type=\"Data\" Text=\"" + b + "\" /></Row></Rows></Report>";
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Customers.wr"), report("Sales/Customers", "Customers.name", "Customers.region"));
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), report("Sales/Orders", "Orders.id", "Orders.amount"));
@@ -69,15 +69,26 @@ public class DashboardDesignTests : IClassFixture<DashSite>
             ["CanvasFormat"] = new JObject { ["CanvasWidth"] = 1200 },
             ["Layout"] = new JObject { ["AdvancedReportItems"] = new JArray(Tile(1, "Sales\\Customers"), Tile(2, "Sales\\Orders")), ["VisualizationItems"] = new JArray(Chart),
                 ["FilterItems"] = new JArray(new JObject { ["Id"] = 4, ["FieldName"] = "Customers.region", ["Values"] = new JArray("North"), ["ReportTiles"] = new JArray(1, 3), ["DataFormat"] = new JObject() }) } };
+        // the designer opens on a new dashboard with the canvas, tile and pane controls of its code-behind
+        Assert.Contains("id=\"wr1_DashboardCanvasWidthEdit_NumericEditContainer\"", (string)site.Value("Controls.DashboardDesignCtrl.NewReportCallback")["Html"]);
         var saved = site.Value("Controls.DashboardDesignCtrl.SaveCallback", Wrap("ClientDashboardReport", dash));
         Assert.Contains("Overview", saved.ToString());
         string xml = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Overview.wr"));
         Assert.Contains("Sales\\\\Orders", xml);
 
-        // reopened by the viewer: the stored dashboard's report tiles, in order
-        var start = site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Overview", "csv", false, true, "")["Data"];
-        Assert.Equal(2, start["ReportIds"].Count());
-        // the tiles run as the viewer starts them, the filter tile's value (North) applied to the customers tile and the chart
+        // reopened in the designer; opened in the viewer (from the tree, and as the designer runs it): the stored report tiles, in order
+        var reopened = site.Value("Controls.DashboardDesignCtrl.LoadExecuteCallback", "Sales\\Overview", null, false, "", false, "html");
+        Assert.Contains("DashboardCanvasWidthEdit", (string)reopened["Html"]);
+        Assert.Equal(2, reopened["Data"]["report"]["Layout"]["AdvancedReportItems"].Count());
+        foreach (var viewer in new[] { site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Overview", "html", false, true, ""),
+            site.Value("Controls.DashboardExecuteCtrl.LoadCallback", Wrap("ClientDashboardReport", dash), "html", "") })
+        {
+            Assert.Contains("_DashboardDesignCtrl_DashboardCanvasWidthEdit", (string)viewer["Html"]);
+            Assert.Equal(new[] { "Customers", "Orders" }, viewer["Data"]["ReportIds"].Select(i => (string)i));
+            Assert.Equal("Customers.region", (string)viewer["Data"]["Report"]["Layout"]["FilterItems"].Single()["FieldName"]);
+        }
+        Assert.Equal(2, site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Overview", "csv", false, true, "")["Data"]["ReportIds"].Count()); // as its chained report
+        // the viewer runs the tiles, the filter tile's value (North) applied to the customers tile and the chart
         var north = new JObject { ["Filters"] = new JArray(new JObject { ["Id"] = "4", ["Text"] = "Customers.region", ["Type"] = "multichoice", ["SortDirection"] = "ascending", ["Format"] = new JObject(), ["Operator"] = "et", ["Values"] = new JArray("North") }) };
         Func<string, object[], string> run = (m, a) => site.Cells((string)site.Value("Callbacks.Execute." + m, a)["ExecutionId"]);
         Assert.Equal("Alder North Cedar North", run("StartExecuteDashboardReport", new object[] { Wrap("ClientDashboardAdvancedReportItem", Tile(1, "Sales\\Customers")), null, null, Wrap("ClientDashboardExternalFilters", north), null, false, null }));
