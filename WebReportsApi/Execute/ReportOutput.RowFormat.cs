@@ -50,6 +50,7 @@ namespace WebReports.Api.Execute
                     if (!(held is bool ? (bool)held : held != null && !(held is DBNull) && CellFormula.Num(held) != 0)) continue;
                     CellConditional.ActionType action;
                     if (!Enum.TryParse(parts[1], true, out action)) continue;
+                    outRow.PageBreak |= action == CellConditional.ActionType.PageBreak && IsOn(value);
                     if (action == CellConditional.ActionType.SuppressSection)
                     {
                         suppressed = outRow.Repetition;

@@ -3,7 +3,7 @@ using WebReports.Api.Execute;
 
 namespace WebReports.Api.Export
 {
-    // A row's height and shading and its cells' conditional formats as css on the page's tr and td.
+    // A row's height and shading and its cells' own style and conditional formats as css on the page's tr and td.
     public static partial class HtmlExporter
     {
         static string RowStyle(OutputRow row)
@@ -14,7 +14,7 @@ namespace WebReports.Api.Export
 
         static string CellStyle(OutputRow row, int i)
         {
-            var css = row.Styles == null || i >= row.Styles.Length ? null : row.Styles[i];
+            var css = OwnCss(row, i) + (row.Styles == null || i >= row.Styles.Length ? null : row.Styles[i]);
             return string.IsNullOrEmpty(css) ? "" : " style=\"" + WebUtility.HtmlEncode(css.TrimEnd(';')) + "\"";
         }
     }

@@ -12,7 +12,7 @@ using WebReports.Api.Reports;
 namespace WebReports.Api.Export
 {
     /// <summary>
-    /// Html output in pages for the viewer: the page header rows, then RowsPerPage body rows, then the page
+    /// Html output in pages for the viewer: the page header rows, then RowsPerPage body rows (fewer where a row breaks the page), then the page
     /// footer rows on each page. Beside the run's file (DownloadFn, all pages) lie one file per page
     /// (_page{n}.htm) and the meta file (.meta: page and row counts).
     /// </summary>
@@ -23,11 +23,11 @@ namespace WebReports.Api.Export
             var head = output.Rows.Where(r => r.Section == "Page Header").ToList();
             var foot = output.Rows.Where(r => r.Section == "Page Footer").ToList();
             var body = output.Rows.Where(r => r.Section != "Page Header" && r.Section != "Page Footer").ToList();
-            int per = Math.Max(1, report.RowsPerPage), count = Math.Max(1, (body.Count + per - 1) / per);
+            var pages = Pages(body, Math.Max(1, report.RowsPerPage)); int count = pages.Count;
             var all = new StringBuilder();
             for (int p = 1; p <= count; p++)
             {
-                var html = Table(head.Concat(body.Skip((p - 1) * per).Take(per)).Concat(foot), output.ColumnCount, p);
+                var html = Table(head.Concat(pages[p - 1]).Concat(foot), output.ColumnCount, p);
                 File.WriteAllText(GetPageFn(fileName, p), html);
                 all.Append(html);
             }
@@ -37,7 +37,7 @@ namespace WebReports.Api.Export
 
         private static string Table(IEnumerable<OutputRow> rows, int columns, int page)
         {
-            var sb = new StringBuilder("<table class=\"wrReportPage\" data-page=\"" + page + "\">");
+            var sb = new StringBuilder("<table class=\"wrReportPage\"" + PageStyle + " data-page=\"" + page + "\">");
             foreach (var row in rows)
             {
                 sb.Append("<tr class=\"wr").Append(row.Section.Replace(" ", "")).Append('"').Append(RowStyle(row)).Append('>');
