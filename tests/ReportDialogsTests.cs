@@ -12,7 +12,7 @@ using Xunit;
 public class ReportDialogsTests
 {
     /// <summary>The answer's value; a fault or message fails with the answer and the site's last logged error.</summary>
-    static JToken V(AdminSite site, JObject answer)
+    internal static JToken V(AdminSite site, JObject answer)
     {
         if ((bool?)answer["isError"] == true || (bool?)answer["isMessage"] == true)
         {
@@ -28,27 +28,27 @@ public class ReportDialogsTests
         "<tr data-name=\"" + field + "\" data-operator=\"EqualTo\" data-value=\"" + value + "\" data-andor=\"and\" data-title=\"\" data-group=\"false\" data-groupstart=\"0\" data-groupend=\"0\" data-prompt=\"false\"><td></td><td></td><td></td></tr>";
 
     /// <summary>The advanced designer's grid of the dialogs' report: a header, the customers (and the given detail cells) under their region.</summary>
-    static string Grid(string detail = "") => "<table><col><col><col style=\"width:150px\"><col>" +
+    internal static string Grid(string detail = "") => "<table><col><col><col style=\"width:150px\"><col>" +
         "<tr><th data-section=\"Page Header\" data-group=\"\"></th><th>1</th><td style=\"text-align:left\">Customer</td></tr>" +
         "<tr><th data-section=\"Group Header\" data-group=\"customers.region\"></th><th>2</th><td style=\"text-align:left\">customers.region</td></tr>" +
         "<tr><th data-section=\"Detail\" data-group=\"\"></th><th>3</th><td style=\"text-align:left\">customers.name</td>" + detail + "</tr></table>";
 
     /// <summary>Saves the client's copy with the design grid as the advanced designer's save posts them; gives the stored XML.</summary>
-    static string Save(AdminSite site, string name, string reportData, string detail = "")
+    internal static string Save(AdminSite site, string name, string reportData, string detail = "")
     {
         Assert.True((bool)V(site, site.Call("Callbacks.Design.SaveReport", Grid(detail), reportData, true, true, new object[0]))["didSaveOccur"]);
         return File.ReadAllText(Path.Combine(site.Host.Root, "Reports/" + name.Replace('\\', '/') + ".wr"));
     }
 
     /// <summary>A new advanced report on the customers (sorted on the region it groups by, the North ones), saved; gives its client copy.</summary>
-    static string SavedReport(AdminSite site, string name)
+    internal static string SavedReport(AdminSite site, string name)
     {
         string xml = "<Report Name=\"" + name + "\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\"><Filters><Filter FilterText=\"customers.region\" Operator=\"EqualTo\"><Value>North</Value></Filter></Filters>" +
             "<Sorts><Sort SortText=\"customers.region\" AscendingFlag=\"true\" /><Sort SortText=\"customers.name\" AscendingFlag=\"true\" /></Sorts><Design><Entity Name=\"customers\" Category=\"customers\" /></Design></Report>";
         return Convert.ToBase64String(Encoding.UTF8.GetBytes(Save(site, name, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))));
     }
 
-    static string Csv(string xml)
+    internal static string Csv(string xml)
     {
         var pageInfo = new PageInfo { SetupData = new SetupData() };
         pageInfo.SetupData.DataSources.Add(new DataSource { Id = 1, Name = "Seed", DbType = "postgres", DataConnStr = AdminSite.Pg });

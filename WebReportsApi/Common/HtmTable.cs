@@ -433,6 +433,7 @@ namespace WebReports.Api.Common
                 case HtmlTableColumnTemplateType.Dropdown:
                 case HtmlTableColumnTemplateType.DropDown:
                 case HtmlTableColumnTemplateType.DropDownList:
+                case HtmlTableColumnTemplateType.Combobox:
                     var select = new StringBuilder("<select>");
                     foreach (HtmlTableColumnTemplateDropdownItem item in template.Dropdown.Items)
                         select.AppendFormat("<option value=\"{0}\"{1}>{2}</option>", HttpUtility.HtmlAttributeEncode(item.Value),

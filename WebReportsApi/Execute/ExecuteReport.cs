@@ -86,6 +86,7 @@ namespace WebReports.Api.Execute
             {
                 SetPhase(ExecutionPhase.Initialize);
                 report.ReportExecuteInit();
+                ApplyDynamicFilters();
                 FireReportExecuteStart();
                 if (report.ValidationErrors.Count > 0)
                 {

@@ -56,6 +56,7 @@ namespace WebReports.Api.Reports
             e.Add(TopNItems.Select(t => new XElement("TopN", Json.Serialize(t))));
             e.Add(GroupFilters.Select(g => DesignXmlIo.Write(new XElement("GroupFilter"), g)));
             e.Add(CustomOptionValues.Select(o => DesignXmlIo.Write(new XElement("CustomOption"), o)));
+            WriteDynamic(e);
         }
 
         partial void ReadDialogs(XElement e)
@@ -66,6 +67,7 @@ namespace WebReports.Api.Reports
             GroupFilters.AddRange(e.Elements("GroupFilter").Select(x => { var g = new GroupFilter(pageInfo); DesignXmlIo.Read(x, g); return g; }));
             PdfMaps.AddRange(e.Elements("PdfMap").Select(x => { var m = new PdfMap(); DesignXmlIo.Read(x, m); return m; }));
             CustomOptionValues.AddRange(e.Elements("CustomOption").Select(x => { var o = new CustomOptionValue(); DesignXmlIo.Read(x, o); return o; }));
+            ReadDynamic(e);
         }
 
         partial void WriteDialogs(XElement e);

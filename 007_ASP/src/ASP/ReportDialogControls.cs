@@ -203,7 +203,10 @@ namespace ASP
             DynamicFiltersCtrl = filters;
             filters.InitializeAsUserControl(Page);
             filters.ID = "DynamicFiltersCtrl";
-            DynamicSortsCtrl = new WebReports.UI.Controls.ReportDynamicSortsCtrl { ID = "DynamicSortsCtrl" };
+            var sorts = new reportdynamicsortsctrl_ascx();
+            DynamicSortsCtrl = sorts;
+            sorts.InitializeAsUserControl(Page);
+            sorts.ID = "DynamicSortsCtrl";
             var tabs = new tabctrl_ascx();
             ReportOptionsHtmlTabCtrl = tabs;
             tabs.InitializeAsUserControl(Page);
