@@ -10,10 +10,10 @@ using static ReportDialogsTests;
 /// <summary>The html options' dynamic filters and sorts, the linked report's fields, the custom windows and date popup, remote parameter dropdowns.</summary>
 public class DynamicFiltersTests
 {
-    static AdminSite Site(string general) => new AdminSite(root =>
+    static AdminSite Site(string general, string setup = "") => new AdminSite(root =>
     {
         string fn = Path.Combine(root, "Config/WebReports.xml");
-        File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", general + "</General>"));
+        File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", general + "</General>").Replace("</WebReportsConfig>", setup + "</WebReportsConfig>"));
     });
 
     [Fact]
@@ -79,6 +79,21 @@ public class DynamicFiltersTests
             SavedReport(site, "Sales\\Url");
             var custom = V(site, site.Call("Controls.ReportFiltersDialog.LoadCallback", "Sales\\Url", true, false, null, true));
             Assert.Contains("data-src=\"http://127.0.0.1/filters.html\"", (string)custom["Html"]);
+        }
+    }
+
+    /// <summary>With data sources reached through a scheduler host, a parameter's dropdown lists each value with its display text; a lookup of a display text finds its row.</summary>
+    [Fact]
+    public void RemoteParameterDropdownHasValuesAndDisplayText()
+    {
+        using (var scheduler = new SchedulerProcess())
+        using (var site = Site("<IsAccessDataSourcesRemotely>true</IsAccessDataSourcesRemotely><SynchronousRemotingHost>127.0.0.1:" + scheduler.Port + "</SynchronousRemotingHost>",
+            "<Parameters><Parameter Id=\"Customer\"><Value>2</Value><DropdownDataSourceId>1</DropdownDataSourceId>" +
+                "<DropdownSqlStmt>SELECT id, name FROM customers</DropdownSqlStmt><DropdownValueField>id</DropdownValueField><DropdownDisplayValueField>name</DropdownDisplayValueField></Parameter></Parameters>"))
+        {
+            var values = V(site, site.Call("Controls.ParameterValuesCtrl.GetDropdownValues", "Customer", "", "", false, null, null, null, AdminSite.Obj("Reports.DropDownValueSearchDirection", 0)))["Values"];
+            Assert.Equal("Alder=1 Birch=2 Cedar=3 Damson=4", string.Join(" ", values.Select(v => (string)v["Title"] + "=" + (string)v["Value"])));
+            Assert.Equal("Cedar", (string)V(site, site.Call("Controls.ParameterValuesCtrl.LookupParameterValue", "Customer", "Cedar", false, null, null)));
         }
     }
 }

@@ -19,7 +19,7 @@ namespace WebReports.Api.Scheduler
     {
         public DataTable GetFilterDropdownData(string field, string value, DataType dataType, ReportFilterCollection filters, DropDownValueSearchDirection direction, ParameterDropdownContent content)
         {
-            return GetFilterDropdownData(field, value, (int)CompositeReportUtils.FilterDataType(dataType), filters, direction);
+            return GetParameterDropdownData(field, value, (int)CompositeReportUtils.FilterDataType(dataType), filters, direction, content);
         }
     }
 }
