@@ -48,7 +48,8 @@ namespace WebReports.Api.Execute
             {
                 foreach (var r in rows.Where(r => r.SectionType == section && (group == null || string.Equals(r.GroupBreakName, group, StringComparison.OrdinalIgnoreCase))))
                 {
-                    var outRow = new OutputRow { Section = section, Values = new object[r.Cells.Count], Formats = r.Cells.Select(c => (string)c.Format).ToArray() };
+                    if (output.EmitCrossTabs(report, r, section, scope, index)) continue;
+                    var outRow = new OutputRow { Source = r, Section = section, Values = new object[r.Cells.Count], Formats = r.Cells.Select(c => (string)c.Format).ToArray() };
                     for (int i = 0; i < r.Cells.Count; i++)
                     {
                         var cell = r.Cells[i];
@@ -64,7 +65,7 @@ namespace WebReports.Api.Execute
                             outRow.Values[i] = new CellFormula((cell.AggFunction ?? "Sum") + "([" + cell.Text + "])").Evaluate(s);
                         else outRow.Values[i] = row == null || index(cell.Text) < 0 ? null : row[index(cell.Text)];
                     }
-                    output.Rows.Add(outRow);
+                    if (output.FormatRow(report, r, outRow, new FormulaScope { Row = row, Rows = scope, FieldIndex = index })) output.Rows.Add(outRow);
                 }
             };
 

@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using WebReports.Api.Common;
+using WebReports.Api.Data;
+using WebReports.Api.Reports;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace WebReports.Tests
+{
+    /// <summary>What the report dialogs save (top-N, group filters, crosstabs, templates) in a run of the stored report, on the seed data.</summary>
+    public class ReportRunsTests
+    {
+        static PageInfo Setup()
+        {
+            var setup = new SetupData { TempPath = Path.Combine(Path.GetTempPath(), "wrruns-tests") };
+            setup.DataSources.Add(new DataSource { Id = 1, Name = "Sales", DbType = "postgres", DataConnStr = AdminSite.Pg });
+            setup.Entities.Add(new Entity { Name = "Customers", DbName = "customers", DataSourceId = 1 });
+            setup.Entities.Add(new Entity { Name = "Orders", DbName = "orders", DataSourceId = 1 });
+            var join = new Join { EntityFromName = "Customers", EntityToName = "Orders", Type = JoinType.Inner };
+            join.JoinColumns.Add(new JoinColumn { FromColumn = new KeyColumn("Customers", "id", 0), ToColumn = new KeyColumn("Orders", "customer_id", 0) });
+            setup.Joins.Add(join);
+            return new PageInfo { SetupData = setup };
+        }
+
+        static Cell C(string text, CellType type = CellType.Data, bool sum = false) { return new Cell { Text = text, Type = type, SumFlag = sum, Format = sum ? "0.00" : null }; }
+
+        /// <summary>Each customer's orders with the customer's total; the report as stored and loaded back runs to csv lines.</summary>
+        static string[] Run(PageInfo pageInfo, Action<Report, Cell> set, wrExportType type = wrExportType.Csv)
+        {
+            var report = new Report(pageInfo) { Name = "Sales\\Runs", ExportType = type };
+            report.Sorts.Add(new Sort(pageInfo, "Customers.region", true));
+            report.Sorts.Add(new Sort(pageInfo, "Customers.name", true));
+            report.Sorts.Add(new Sort(pageInfo, "Orders.amount", true));
+            var total = C("Orders.amount", CellType.Data, true);
+            report.Rows.Add(new Row { SectionType = "Detail", Cells = { C("Customers.name"), C("Orders.amount") } });
+            report.Rows.Add(new Row { SectionType = "Group Footer", GroupBreakName = "Customers.name", Cells = { C("Customers.name"), total } });
+            set(report, total);
+            report = (Report)ReportObject.FromClientSideData(pageInfo, report.GetClientSideData());
+            return Encoding.UTF8.GetString(report.GetExecuteData()).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        [Fact]
+        public void TopNKeepsTheTopCustomersByOrderTotal()
+        {
+            var csv = Run(Setup(), (r, total) => r.TopNItems.Add(new TopNItem { CellId = total.Id.ToString(), Number = 2, UseTopNItem = true }));
+            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99", "Cedar,2.00", "Cedar,40.00", "Cedar,42.00" }, csv);
+            // per region, the bottom one by its single order amount, ordered by it
+            csv = Run(Setup(), (r, total) => r.TopNItems.Add(new TopNItem { CellId = r.Rows[0].Cells[1].Id.ToString(), Number = 1, Action = "bottom", Direction = "desc", UseTopNItem = true, ForEachGroup = { "Customers.region" } }));
+            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99", "Cedar,2.00", "Cedar,2.00", "Birch,5.25", "Birch,5.25" }, csv);
+        }
+
+        [Fact]
+        public void GroupFilterKeepsEachGroupsMaximum()
+        {
+            // the largest order of each region; the last customer by name across the data set
+            var csv = Run(Setup(), (r, total) => r.GroupFilters.Add(new GroupFilter(null) { Name = "Orders.amount", GroupName = "Customers.region", OperatorText = "max" }));
+            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99", "Cedar,40.00", "Cedar,40.00", "Birch,5.25", "Birch,5.25" }, csv);
+            csv = Run(Setup(), (r, total) => r.GroupFilters.Add(new GroupFilter(null) { Name = "Customers.name", GroupName = GroupFilter.ForEntireDataSet, OperatorText = "max" }));
+            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99" }, csv);
+        }
+
+        [Fact]
+        public void RtfTemplateGetsTheMergedValues()
+        {
+            // the templates dialog's maps: the first and second detail rows' customer, the first customer's total
+            var pageInfo = Setup();
+            var dir = Path.Combine(pageInfo.SetupData.TempPath, "store");
+            pageInfo.SetupData.General.ReportPath = Path.Combine(dir, "Reports");
+            Directory.CreateDirectory(Path.Combine(dir, "Templates"));
+            File.WriteAllText(Path.Combine(dir, "Templates", "Letter.rtf"), @"{\rtf1 Dear {\field{\*\fldinst MERGEFIELD Customer}{\fldrslt Customer}}, then {\field{\*\fldinst MERGEFIELD Customer[1]}}: {\field{\*\fldinst MERGEFIELD Total}}.}");
+            var rtf = Run(pageInfo, (r, total) =>
+            {
+                r.PdfTemplate = "Letter.rtf";
+                r.PdfMaps.Add(new PdfMap("Customer") { CellId = r.Rows[0].Cells[0].Id });
+                r.PdfMaps.Add(new PdfMap("Customer[1]") { CellId = r.Rows[0].Cells[0].Id });
+                r.PdfMaps.Add(new PdfMap("Total") { CellId = total.Id });
+            }, wrExportType.Rtf);
+            Assert.Equal(@"{\rtf1 Dear Damson, then Alder: 99.99.}", rtf.Single());
+        }
+    }
+}
+
+/// <summary>The crosstab wizard over AJAX on the UI site, as the designer's client posts it; the stored report run.</summary>
+public class ReportRunsSiteTests
+{
+    /// <summary>The answer's value; a fault fails with the site's last logged error.</summary>
+    static JToken V(AdminSite site, JObject answer)
+    {
+        if ((bool?)answer["isError"] == true || (bool?)answer["isMessage"] == true)
+        {
+            string log = string.Join("\n", Directory.GetFiles(Path.Combine(site.Host.Root, "Config/Logs")).Select(File.ReadAllText));
+            Assert.True(false, answer + log.Substring(Math.Max(0, log.LastIndexOf(" ERROR "))));
+        }
+        return answer["value"];
+    }
+
+    [Fact]
+    public void CrosstabWizardReportRunsWithItsValues()
+    {
+        using (var site = new AdminSite())
+        {
+            string grid = "<table><col><col><tr><th data-section=\"Page Header\" data-group=\"\"></th><th>1</th><td style=\"text-align:left\">Customers</td></tr>" +
+                "<tr><th data-section=\"Report Footer\" data-group=\"\"></th><th>2</th><td style=\"text-align:left\" data-u-cellid=\"900001\">Crosstab</td></tr></table>";
+            string xml = "<Report Name=\"Sales\\Cross\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\"><Design><Entity Name=\"customers\" Category=\"customers\" /></Design></Report>";
+            string reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes(xml));
+            var crossTab = new { RowGroups = new[] { new { Source = "customers.region", LabelText = "Region" } }, ColumnGroups = new[] { new { Source = "customers.name", LabelText = "Name" } },
+                TabulationGroups = new[] { new { Source = "customers.id", LabelText = "Count", TabMethod = "count", TabValue = "aggregate" } }, RowGrandTotalPlacement = "bottom", ColumnGrandTotalPlacement = "right" };
+            var done = V(site, site.Call("Controls.CrossTabWizardCtrl.FinishCallback", grid, reportData, 900001, AdminSite.Obj("Client.ClientCrossTab", crossTab)));
+            // the grid the designer drew, as its client posts it back (its body rows, every cell with its alignment)
+            var designGrid = Regex.Replace(Regex.Replace((string)done["designGrid"], "<tr class=\"wrGridHeader\">.*?</tr>", ""), "<td data-key=\"(c\\d+)\">", "<td data-key=\"$1\" style=\"text-align:left\">");
+            Assert.True((bool)V(site, site.Call("Callbacks.Design.SaveReport", designGrid, (string)done["reportData"], true, true, new object[0]))["didSaveOccur"]);
+            xml = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Cross.wr"));
+            var pageInfo = new PageInfo { SetupData = new SetupData() };
+            pageInfo.SetupData.DataSources.Add(new DataSource { Id = 1, Name = "Seed", DbType = "postgres", DataConnStr = AdminSite.Pg });
+            pageInfo.SetupData.Entities.Add(new Entity { Id = "customers", Name = "customers", DbName = "customers", DataSourceId = 1 });
+            var csv = ((Report)ReportObject.FromClientSideData(pageInfo, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))).GetExecuteCsv();
+            Assert.Equal(new[] { "Customers", "Name,Alder,Birch,Cedar,Damson,Total", "Region,Count,Count,Count,Count,Count", "East,0,0,0,1,1", "North,1,0,1,0,2",
+                "South,0,1,0,0,1", "Total,1,1,1,1,4" }, csv.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
+        }
+    }
+}
