@@ -54,6 +54,8 @@ public class DynamicFiltersTests
             string reportData = SavedReport(site, "Sales\\Link");
             string html = (string)V(site, site.Call("Controls.LinkedReportFieldsCtrl.ReloadCallback", "Sales\\Link", reportData, null))["Html"];
             Assert.Contains("<option selected=\"selected\" value=\"customers\">", html);
+            // another pair of data objects chosen: the grid offers their columns for the rows the user adds
+            Assert.Contains("<option value=\"customer_id\">", (string)V(site, site.Call("Controls.LinkedReportFieldsGridCtrl.ReloadCallback", "customers", "orders"))["Html"]);
             // the fields tab of the dialog opened on a link: each linked pair a row, its two fields chosen from their data objects' columns
             html = (string)V(site, site.Call("Controls.LinkedReportCtrl.LoadCallback", "Sales\\Link", reportData, null, "customers.region|^|customers.name"))["Html"];
             Assert.Contains("<option value=\"region\" selected=\"selected\">", html);
