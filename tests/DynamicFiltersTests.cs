@@ -27,7 +27,7 @@ public class DynamicFiltersTests
             Assert.Contains("DynamicSortsFieldTitle", (string)loaded["Html"]);
             var data = (JObject)loaded["Data"];
             data["Filters"]["Filters"] = JArray.FromObject(new[] { new { Id = "", Title = "Region", Text = "customers.region", SortDirection = "descending", Type = "multichoice", Break = "", ShouldDisplay = true,
-                Format = data["Filters"]["Filters"].FirstOrDefault()?["Format"] ?? new JObject { ["Type"] = "General" }, Values = new[] { "South" }, DataType = 0 } });
+                Format = new { Type = "General" }, Values = new[] { "South" }, DataType = 0 } });
             data["Sorts"]["ShowSorts"] = false;
             data["Sorts"]["Sorts"][1]["Title"] = "By name";
             string xml = Save(site, "Sales\\Dyn", (string)V(site, site.Call("Controls.ReportOptionsHtmlDialog.OkCallback", AdminSite.Obj("Client.ClientReportOptionsHtml", data), reportData))["reportData"]);
