@@ -10,8 +10,12 @@ namespace WebReports.Api.Reports
         partial void WriteDynamic(XElement e)
         {
             e.SetAttributeValue("ShowInteractiveSorts", ShowInteractiveSorts);
-            e.Add(DynamicFilters.Select(f => DesignXmlIo.Write(new XElement("DynamicFilter", new XAttribute("Type", f.FilterType)), f, "Id", "Text", "Title", "Operation", "SortDirection", "ShouldDisplay", "Break")
-                .AddChildren(DesignXmlIo.Write(new XElement("Format"), f.Format)).AddChildren(f.Values.Select(v => new XElement("Value", v)))));
+            foreach (var f in DynamicFilters)
+            {
+                var x = DesignXmlIo.Write(new XElement("DynamicFilter", new XAttribute("Type", f.FilterType)), f, "Id", "Text", "Title", "Operation", "SortDirection", "ShouldDisplay", "Break");
+                x.Add(DesignXmlIo.Write(new XElement("Format"), f.Format), f.Values.Select(v => new XElement("Value", v)));
+                e.Add(x);
+            }
             e.Add(Sorts.Where(s => !string.IsNullOrEmpty(s.Title)).Select(s => new XElement("SortTitle", new XAttribute("SortText", s.SortText ?? ""), new XAttribute("Title", s.Title))));
         }
 
@@ -39,10 +43,5 @@ namespace WebReports.Api.Reports
 
         partial void WriteDynamic(XElement e);
         partial void ReadDynamic(XElement e);
-    }
-
-    static class XElementChildren
-    {
-        public static XElement AddChildren(this XElement e, params object[] children) { e.Add(children); return e; }
     }
 }
