@@ -110,8 +110,8 @@ public class ReportRunsSiteTests
             var crossTab = new { RowGroups = new[] { new { Source = "customers.region", LabelText = "Region" } }, ColumnGroups = new[] { new { Source = "customers.name", LabelText = "Name" } },
                 TabulationGroups = new[] { new { Source = "customers.id", LabelText = "Count", TabMethod = "count", TabValue = "aggregate" } }, RowGrandTotalPlacement = "bottom", ColumnGrandTotalPlacement = "right" };
             var done = V(site, site.Call("Controls.CrossTabWizardCtrl.FinishCallback", grid, reportData, 900001, AdminSite.Obj("Client.ClientCrossTab", crossTab)));
-            // the grid the designer drew, as its client posts it back (its body rows, every cell with its alignment)
-            var designGrid = Regex.Replace(Regex.Replace((string)done["designGrid"], "<tr class=\"wrGridHeader\">.*?</tr>", ""), "<td data-key=\"(c\\d+)\">", "<td data-key=\"$1\" style=\"text-align:left\">");
+            // the grid the designer drew, posted back as drawn
+            var designGrid = (string)done["designGrid"];
             Assert.True((bool)V(site, site.Call("Callbacks.Design.SaveReport", designGrid, (string)done["reportData"], true, true, new object[0]))["didSaveOccur"]);
             xml = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Cross.wr"));
             var pageInfo = new PageInfo { SetupData = new SetupData() };

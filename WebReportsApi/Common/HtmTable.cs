@@ -312,6 +312,11 @@ namespace WebReports.Api.Common
                 {
                     row = new HtmTableRow { Index = Rows.Count, IsHeader = true };
                     ReadAttributes(row, m.Groups[3].Value);
+                    if (row.CssClass.Split(' ').Contains(HeaderRow.CssClass))
+                    {
+                        row = null;   // a grid's header row (its column titles, as Render draws it) is none of its rows
+                        continue;
+                    }
                     row.Height = ParseUnit(Style(row.Attributes, "height") ?? row.GetAttributeValue("height", null));
                     Rows.Add(row);
                 }
