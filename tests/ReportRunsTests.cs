@@ -104,12 +104,15 @@ public class ReportRunsSiteTests
         using (var site = new AdminSite())
         {
             string grid = "<table><col><col><tr><th data-section=\"Page Header\" data-group=\"\"></th><th>1</th><td style=\"text-align:left\">Customers</td></tr>" +
-                "<tr><th data-section=\"Report Footer\" data-group=\"\"></th><th>2</th><td style=\"text-align:left\" data-u-cellid=\"900001\">Crosstab</td></tr></table>";
+                "<tr><th data-section=\"Report Footer\" data-group=\"\"></th><th>2</th><td style=\"text-align:left\"></td></tr></table>";
             string xml = "<Report Name=\"Sales\\Cross\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\"><Design><Entity Name=\"customers\" Category=\"customers\" /></Design></Report>";
             string reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes(xml));
             var crossTab = new { RowGroups = new[] { new { Source = "customers.region", LabelText = "Region" } }, ColumnGroups = new[] { new { Source = "customers.name", LabelText = "Name" } },
                 TabulationGroups = new[] { new { Source = "customers.id", LabelText = "Count", TabMethod = "count", TabValue = "aggregate" } }, RowGrandTotalPlacement = "bottom", ColumnGrandTotalPlacement = "right" };
-            var done = V(site, site.Call("Controls.CrossTabWizardCtrl.FinishCallback", grid, reportData, 900001, AdminSite.Obj("Client.ClientCrossTab", crossTab)));
+            // the wizard opened on an empty cell: a new crosstab's id (-1) gets a fresh cell id, which the client gives the selected cell
+            int cellId = (int)V(site, site.Call("Controls.CrossTabWizardCtrl.LoadCallback", grid, reportData, -1, null))["Data"]["cellId"];
+            grid = grid.Replace("left\"></td>", "left\" data-u-cellid=\"" + cellId + "\"></td>");
+            var done = V(site, site.Call("Controls.CrossTabWizardCtrl.FinishCallback", grid, reportData, cellId, AdminSite.Obj("Client.ClientCrossTab", crossTab)));
             // the grid the designer drew, posted back as drawn
             var designGrid = (string)done["designGrid"];
             Assert.True((bool)V(site, site.Call("Callbacks.Design.SaveReport", designGrid, (string)done["reportData"], true, true, new object[0]))["didSaveOccur"]);

@@ -69,7 +69,7 @@ namespace WebReports.Api.Reports
         /// <summary>Part of the express layout the cell holds (title, image, separator, number); null for others.</summary>
         public string Role { get; set; }
 
-        public int Id { get; set; } = Interlocked.Increment(ref lastId);
+        public int Id { get { return id; } set { id = value; IsNamed = true; } }
         static int lastId;
         public int WidgetId { get; set; } = -1;
         public bool CrossTabFlag { get; set; }
@@ -83,8 +83,8 @@ namespace WebReports.Api.Reports
         public DelimitedList ActionItems { get; set; } = new DelimitedList();
         public DelimitedList Conditionals { get; set; } = new DelimitedList();
 
-        /// <summary>A cell worth keeping: one with text or with a look of its own.</summary>
-        public bool IsSaveable { get { return !string.IsNullOrEmpty(Text) || Style.Bold || Style.BackgroundColor != "" || WidgetId != -1 || CrossTabFlag; } }
+        /// <summary>A cell worth keeping: one with text or with a look of its own, or one named by its id (an empty place the designer's client selected).</summary>
+        public bool IsSaveable { get { return !string.IsNullOrEmpty(Text) || Style.Bold || Style.BackgroundColor != "" || WidgetId != -1 || CrossTabFlag || IsNamed; } }
 
         /// <summary>A formula that names other cells (by their ids, as [#id]).</summary>
         public bool HasCellReferences { get { return IsFormula && (Text ?? "").Contains("[#"); } }

@@ -194,9 +194,8 @@ namespace WebReports.Api.Common
 
     public static partial class Utilities
     {
-        static int guidInt;
-        /// <summary>A number unique in this process.</summary>
-        public static int GetGuidInt() { return Interlocked.Increment(ref guidInt); }
+        /// <summary>A positive number from a new guid: unique beside the ids counted up elsewhere (a new crosstab's cell id beside the grid's cell ids).</summary>
+        public static int GetGuidInt() { return Guid.NewGuid().GetHashCode() & int.MaxValue; }
 
         /// <summary>The data object part of a field (Entity.Column).</summary>
         public static string GetEntityName(string field)
