@@ -143,8 +143,6 @@ namespace ASP
 			base.FrameworkInitialize();
 			this.@__BuildControlTree(this);
 			this.AddWrappedFileDependencies(global::ASP.apistatus_aspx.@__fileDependencies);
-			// Request validation is disabled for this page, so posted input is not screened for
-			// markup.
 		}
 		
 		[global::System.Diagnostics.DebuggerNonUserCode()]

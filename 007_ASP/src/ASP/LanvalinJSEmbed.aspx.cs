@@ -148,8 +148,6 @@ namespace ASP
 			base.FrameworkInitialize();
 			this.@__BuildControlTree(this);
 			this.AddWrappedFileDependencies(global::ASP.exagojsembed_aspx.@__fileDependencies);
-			// Request validation is disabled, so markup in posted values reaches the page
-			// unchecked.
 		}
 		
 		[global::System.Diagnostics.DebuggerNonUserCode()]

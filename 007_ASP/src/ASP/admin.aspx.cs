@@ -195,7 +195,6 @@ namespace ASP {
             // Each instance registers the shared dependency list. This must run after the static
             // field is filled in the constructor.
             this.AddWrappedFileDependencies(global::ASP.admin_aspx.@__fileDependencies);
-            // Request validation mode is set after the control tree and dependencies are in place.
         }
         
         /// <summary>

@@ -234,7 +234,7 @@ namespace WebReports.Rest.Services.V1
 			}
 			else if ( reportType == wrReportType.Chained || reportType == wrReportType.Dashboard )
 			{
-				// Both chain and embedded XML are loaded as wrReportType.chain.
+				// Both chain and embedded XML are loaded as wrReportType.Chained.
 				var rpt = pageInfo.ReportObjectFactory.LoadFromXml( reportXml, wrReportType.Chained, scheduleJob.ScheduleInfo.ReportName, true, false ) as WebReports.Api.Composite.Chained.ChainedReport;
 
 				existingSchedule.ExportType = rpt.ExecExportType.ToString().ToLower();
