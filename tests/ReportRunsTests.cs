@@ -103,26 +103,38 @@ public class ReportRunsSiteTests
     {
         using (var site = new AdminSite())
         {
-            string grid = "<table><col><col><tr><th data-section=\"Page Header\" data-group=\"\"></th><th>1</th><td style=\"text-align:left\">Customers</td></tr>" +
+            string grid0 = "<table><col><col><tr><th data-section=\"Page Header\" data-group=\"\"></th><th>1</th><td style=\"text-align:left\">Customers</td></tr>" +
                 "<tr><th data-section=\"Report Footer\" data-group=\"\"></th><th>2</th><td style=\"text-align:left\"></td></tr></table>";
             string xml = "<Report Name=\"Sales\\Cross\" Id=\"\" ReportType=\"Advanced\" ExportType=\"Csv\"><Design><Entity Name=\"customers\" Category=\"customers\" /></Design></Report>";
             string reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes(xml));
-            var crossTab = new { RowGroups = new[] { new { Source = "customers.region", LabelText = "Region" } }, ColumnGroups = new[] { new { Source = "customers.name", LabelText = "Name" } },
-                TabulationGroups = new[] { new { Source = "customers.id", LabelText = "Count", TabMethod = "count", TabValue = "aggregate" } }, RowGrandTotalPlacement = "bottom", ColumnGrandTotalPlacement = "right" };
-            // the wizard opened on an empty cell: a new crosstab's id (-1) gets a fresh cell id, which the client gives the selected cell
-            int cellId = (int)V(site, site.Call("Controls.CrossTabWizardCtrl.LoadCallback", grid, reportData, -1, null))["Data"]["cellId"];
-            grid = grid.Replace("left\"></td>", "left\" data-u-cellid=\"" + cellId + "\"></td>");
-            var done = V(site, site.Call("Controls.CrossTabWizardCtrl.FinishCallback", grid, reportData, cellId, AdminSite.Obj("Client.ClientCrossTab", crossTab)));
-            // the grid the designer drew, posted back as drawn
-            var designGrid = (string)done["designGrid"];
-            Assert.True((bool)V(site, site.Call("Callbacks.Design.SaveReport", designGrid, (string)done["reportData"], true, true, new object[0]))["didSaveOccur"]);
-            xml = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Cross.wr"));
             var pageInfo = new PageInfo { SetupData = new SetupData() };
             pageInfo.SetupData.DataSources.Add(new DataSource { Id = 1, Name = "Seed", DbType = "postgres", DataConnStr = AdminSite.Pg });
             pageInfo.SetupData.Entities.Add(new Entity { Id = "customers", Name = "customers", DbName = "customers", DataSourceId = 1 });
-            var csv = ((Report)ReportObject.FromClientSideData(pageInfo, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))).GetExecuteCsv();
+            pageInfo.SetupData.Entities.Add(new Entity { Id = "orders", Name = "orders", DbName = "orders", DataSourceId = 1 });
+            var join = new Join { EntityFromName = "customers", EntityToName = "orders", Type = JoinType.Inner };
+            join.JoinColumns.Add(new JoinColumn { FromColumn = new KeyColumn("customers", "id", 0), ToColumn = new KeyColumn("orders", "customer_id", 0) });
+            pageInfo.SetupData.Joins.Add(join);
+            Func<object, string[]> run = crossTab =>
+            {
+                // the wizard opened on an empty cell: a new crosstab's id (-1) gets a fresh cell id, which the client gives the selected cell
+                int cellId = (int)V(site, site.Call("Controls.CrossTabWizardCtrl.LoadCallback", grid0, reportData, -1, null))["Data"]["cellId"];
+                var grid = grid0.Replace("left\"></td>", "left\" data-u-cellid=\"" + cellId + "\"></td>");
+                var done = V(site, site.Call("Controls.CrossTabWizardCtrl.FinishCallback", grid, reportData, cellId, AdminSite.Obj("Client.ClientCrossTab", crossTab)));
+                // the grid the designer drew, posted back as drawn
+                Assert.True((bool)V(site, site.Call("Callbacks.Design.SaveReport", (string)done["designGrid"], (string)done["reportData"], true, true, new object[0]))["didSaveOccur"]);
+                xml = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Cross.wr"));
+                var csv = ((Report)ReportObject.FromClientSideData(pageInfo, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))).GetExecuteCsv();
+                return csv.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            };
             Assert.Equal(new[] { "Customers", "Name,Alder,Birch,Cedar,Damson,Total", "Region,Count,Count,Count,Count,Count", "East,0,0,0,1,1", "North,1,0,1,0,2",
-                "South,0,1,0,0,1", "Total,1,1,1,1,4" }, csv.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
+                "South,0,1,0,0,1", "Total,1,1,1,1,4" }, run(new { RowGroups = new[] { new { Source = "customers.region", LabelText = "Region" } }, ColumnGroups = new[] { new { Source = "customers.name", LabelText = "Name" } },
+                TabulationGroups = new[] { new { Source = "customers.id", LabelText = "Count", TabMethod = "count", TabValue = "aggregate" } }, RowGrandTotalPlacement = "bottom", ColumnGrandTotalPlacement = "right" }));
+            // two row headers, hierarchical: each region heads its customers and totals them below (regions by their order total, largest first); shares of the whole column
+            Func<string, string, string, object> header = (source, total, sort) => new { Source = source, TotalPlacement = total, TotalText = "Sub", SortMethod = sort, SortDirection = "descending" };
+            Assert.Equal(new[] { "Customers", ",Amount,Share", "East,,", "Damson,99.99,56.26", "Sub,99.99,56.26", "North,,", "Alder,30.50,17.16", "Cedar,42.00,23.63", "Sub,72.50,40.79",
+                "South,,", "Birch,5.25,2.95", "Sub,5.25,2.95", "Total,177.74,100.00" }, run(new { RowGroups = new[] { header("customers.region", "bottom", "tabulartotal"), header("customers.name", "none", "none") },
+                TabulationGroups = new[] { new { Source = "orders.amount", LabelText = "Amount", TabMethod = "sum", TabValue = "aggregate" }, new { Source = "orders.amount", LabelText = "Share", TabMethod = "sum", TabValue = "percofcol" } },
+                RowGrandTotalPlacement = "bottom" }));
         }
     }
 }

@@ -91,9 +91,7 @@ namespace WebReports.Api.Execute
 
         /// <summary>
         /// A row that holds crosstab cells gives way to its crosstab's values over the section's rows (the row holding the
-        /// crosstab's top left cell writes them, its other rows nothing): a row per column header with the header values
-        /// over the tabulated columns, a row of labels, a row per row header value with the tabulation of the rows of each
-        /// row and column value, and the totals the last row and column header place (Before/Top/Left: first).
+        /// crosstab's top left cell writes them, its other rows nothing; see EmitCrossTab).
         /// </summary>
         bool EmitCrossTabs(Report report, Row row, string section, IList<object[]> scope, Func<string, int> index)
         {
@@ -102,69 +100,10 @@ namespace WebReports.Api.Execute
             {
                 var ct = report.CrossTabs.GetItem(anchor.CrossTabId);
                 if (ct == null) continue;
-                int pad = row.Cells.IndexOf(anchor), nr = ct.RowHeaders.Count;
-                var tabs = ct.Tabulations;
-                Func<Cell, object[], object> val = (c, r) => c == null ? null : c.Type == CellType.Formula ? new CellFormula(c.Text).Evaluate(new FormulaScope { Row = r, Rows = scope, FieldIndex = index })
-                    : c.Type == CellType.Data ? (index(c.Text) < 0 ? null : r[index(c.Text)]) : c.Text;
-                Func<List<ReportCrossTabHeader>, List<object[]>> keys = hs =>
-                {
-                    var list = new List<object[]>();
-                    foreach (var r in scope)
-                    {
-                        var k = hs.Select(h => val(h.SourceCell, r)).ToArray();
-                        if (!list.Any(x => Same(x, k))) list.Add(k);
-                    }
-                    list.Sort((a, b) =>
-                    {
-                        for (int i = 0; i < hs.Count; i++)
-                        {
-                            int c = CellFormula.Compare(a[i], b[i]) * (hs[i].SortDirection == wrSortDirection.Descending ? -1 : 1);
-                            if (c != 0) return c;
-                        }
-                        return 0;
-                    });
-                    return list;
-                };
-                var rowKeys = keys(ct.RowHeaders);
-                var colKeys = keys(ct.ColumnHeaders);
-                Func<ReportCrossTabHeader, bool> first = h => h != null && (h.TotalPlacement == ReportCrossTab.TotalPlacement.Before || h.TotalPlacement == ReportCrossTab.TotalPlacement.Top || h.TotalPlacement == ReportCrossTab.TotalPlacement.Left);
-                Func<ReportCrossTabHeader, bool> has = h => h != null && h.TotalPlacement != ReportCrossTab.TotalPlacement.None && h.TotalPlacement != ReportCrossTab.TotalPlacement.OMIT;
-                var colTotal = ct.ColumnHeaders.LastOrDefault();
-                var rowTotal = ct.RowHeaders.LastOrDefault();
-                // the columns: each column value (null: the total), tabulated by each tabulation
-                var cols = colKeys.Cast<object[]>().ToList();
-                if (has(colTotal)) cols.Insert(first(colTotal) ? 0 : cols.Count, null);
-                var lines = rowKeys.Cast<object[]>().ToList();
-                if (has(rowTotal)) lines.Insert(first(rowTotal) ? 0 : lines.Count, null);
-                Func<object[], object[], ReportCrossTabTabulation, object> cellValue = (rk, ck, t) =>
-                {
-                    Func<object[], object[], List<object[]>> rowsOf = (a, b) => scope.Where(r => (a == null || Same(ct.RowHeaders.Select(h => val(h.SourceCell, r)).ToArray(), a))
-                        && (b == null || Same(ct.ColumnHeaders.Select(h => val(h.SourceCell, r)).ToArray(), b))).ToList();
-                    var v = Aggregate(t, rowsOf(rk, ck).Select(r => val(t.SourceCell, r)));
-                    if (t.Value == ReportCrossTabTabulation.TabulationValue.Aggregate || v == null) return v;
-                    var whole = Aggregate(t, (t.Value == ReportCrossTabTabulation.TabulationValue.TabulationPercentOfRow ? rowsOf(rk, null) : rowsOf(null, ck)).Select(r => val(t.SourceCell, r)));
-                    return whole == null || Convert.ToDecimal(whole) == 0 ? null : (object)Math.Round(Convert.ToDecimal(v) * 100 / Convert.ToDecimal(whole), 2);
-                };
-                Action<IEnumerable<object>, IEnumerable<string>> add = (values, formats) =>
-                {
-                    var v = Enumerable.Repeat<object>(null, pad).Concat(values).ToArray();
-                    Rows.Add(new OutputRow { Section = section, Values = v, Formats = Enumerable.Repeat<string>(null, pad).Concat(formats).ToArray() });
-                    ColumnCount = Math.Max(ColumnCount, v.Length);
-                };
-                Func<Cell, object> text = c => c == null ? null : c.Text;
-                for (int h = 0; h < ct.ColumnHeaders.Count; h++)
-                    add(Enumerable.Range(0, nr).Select(i => i == nr - 1 ? text(ct.ColumnHeaders[h].LabelCell) : null)
-                        .Concat(cols.SelectMany(ck => tabs.Select((t, i) => i > 0 ? null : ck == null ? (h == 0 ? text(colTotal.TotalCell) ?? "Total" : null) : ck[h]))),
-                        Enumerable.Repeat<string>(null, nr).Concat(cols.SelectMany(ck => tabs.Select(t => ck == null ? null : (string)ct.ColumnHeaders[h].SourceCell.Format))));
-                add(ct.RowHeaders.Select(h => text(h.LabelCell)).Concat(cols.SelectMany(ck => tabs.Select(t => text(t.LabelCell)))), new string[nr + cols.Count * tabs.Count]);
-                foreach (var rk in lines)
-                    add(Enumerable.Range(0, nr).Select(i => rk == null ? (i == 0 ? text(rowTotal.TotalCell) ?? "Total" : null) : rk[i]).Concat(cols.SelectMany(ck => tabs.Select(t => cellValue(rk, ck, t)))),
-                        ct.RowHeaders.Select(h => rk == null ? null : (string)h.SourceCell.Format).Concat(cols.SelectMany(ck => tabs.Select(t => t.Value == ReportCrossTabTabulation.TabulationValue.Aggregate ? (string)t.SourceCell.Format : "0.00"))));
+                EmitCrossTab(ct, row.Cells.IndexOf(anchor), section, scope, index);
             }
             return true;
         }
-
-        static bool Same(object[] a, object[] b) { return a.Length == b.Length && a.Zip(b, CellFormula.Compare).All(c => c == 0); }
 
         /// <summary>The tabulation's aggregate (Sum when none is named) of the values; null over no values.</summary>
         static object Aggregate(ReportCrossTabTabulation t, IEnumerable<object> values)

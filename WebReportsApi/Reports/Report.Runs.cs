@@ -16,7 +16,7 @@ namespace WebReports.Api.Reports
                 foreach (var h in ct.RowHeaders.Select(h => new { h, kind = "Row" }).Concat(ct.ColumnHeaders.Select(h => new { h, kind = "Column" })))
                     x.Add(WithCells(DesignXmlIo.Write(new XElement(h.kind + "Header"), h.h, "Text", "TotalPlacement", "SortMethod", "SortDirection"), h.h.SourceCell, h.h.LabelCell, h.h.TotalCell));
                 foreach (var t in ct.Tabulations)
-                    x.Add(WithCells(DesignXmlIo.Write(new XElement("Tabulation"), t, "Method", "Value"), t.SourceCell, t.LabelCell, null));
+                    x.Add(t.WithStyles(WithCells(DesignXmlIo.Write(new XElement("Tabulation"), t, "Method", "Value"), t.SourceCell, t.LabelCell, null), ct));
                 x.Add(ct.CellTypes.Select(kv => new XElement("CellType", new XAttribute("Id", kv.Key), new XAttribute("Type", kv.Value))));
                 e.Add(x);
             }
@@ -38,6 +38,7 @@ namespace WebReports.Api.Reports
                 {
                     var tab = new ReportCrossTabTabulation(ct) { SourceCell = ReadCell(t, "Source"), LabelCell = ReadCell(t, "Label") };
                     DesignXmlIo.Read(t, tab);
+                    tab.ReadStyles(t, ct);
                     ct.Tabulations.Add(tab);
                 }
                 foreach (var c in x.Elements("CellType"))
