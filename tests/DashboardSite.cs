@@ -24,7 +24,7 @@ public sealed class DashboardSite : IDisposable
         l.Start();
         int port = ((IPEndPoint)l.LocalEndpoint).Port;
         l.Stop();
-        new Thread(() => Stubs.Geocoder.Main(new[] { port.ToString() })) { IsBackground = true }.Start();
+        new Thread(() => Stubs.Geocoder.Main(new[] { port.ToString(), System.IO.Path.Combine(WebReports.Tests.SiteHost.Repo, "tests/geocoder-places.tsv") })) { IsBackground = true }.Start();
         Host = new SiteHost("sites/WebReportsUI", root =>
         {
             string file = Path.Combine(root, "Config/WebReports.xml");

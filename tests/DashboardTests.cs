@@ -165,7 +165,7 @@ namespace WebReports.Tests
             l.Start();
             int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
-            new Thread(() => Stubs.Geocoder.Main(new[] { port.ToString() })) { IsBackground = true }.Start();
+            new Thread(() => Stubs.Geocoder.Main(new[] { port.ToString(), System.IO.Path.Combine(WebReports.Tests.SiteHost.Repo, "tests/geocoder-places.tsv") })) { IsBackground = true }.Start();
             Thread.Sleep(300);
             pageInfo.SetupData.General.GoogleMapGeocodeUrl = "http://127.0.0.1:" + port + "/maps/api/geocode/json";
 

@@ -1,7 +1,7 @@
 // Stand-in for Google's Geocoding API (the outside service the Google map designer geocodes locations with).
 // Serves GET /maps/api/geocode/json?address=...&key=... on 127.0.0.1:<port> in the service's JSON form, from a
-// table of places: built-in ones, or a tab-separated file (name, lat, lng, city, zip, county, state, country,
-// type). No key gives REQUEST_DENIED, no address INVALID_REQUEST, an unknown place ZERO_RESULTS.
+// table of places read from a tab-separated file (name, lat, lng, city, zip, county, state, country, type):
+// `Geocoder.exe <port> <places file>`. No key gives REQUEST_DENIED, no address INVALID_REQUEST, an unknown place ZERO_RESULTS.
 // Point the engine at it with General.GoogleMapGeocodeUrl = http://127.0.0.1:<port>/maps/api/geocode/json.
 using System;
 using System.Collections.Generic;
@@ -14,14 +14,7 @@ namespace Stubs
 {
     public static class Geocoder
     {
-        static readonly Dictionary<string, string[]> places = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
-        {
-            { "Boston", new[] { "42.3601", "-71.0589", "Boston", "", "Suffolk County", "Massachusetts", "United States", "locality" } },
-            { "Chicago", new[] { "41.8781", "-87.6298", "Chicago", "", "Cook County", "Illinois", "United States", "locality" } },
-            { "Denver", new[] { "39.7392", "-104.9903", "Denver", "", "Denver County", "Colorado", "United States", "locality" } },
-            { "1 Main St, Springfield, IL", new[] { "39.8017", "-89.6436", "Springfield", "62701", "Sangamon County", "Illinois", "United States", "street_address" } },
-            { "Springfield, IL", new[] { "39.7817", "-89.6501", "Springfield", "", "Sangamon County", "Illinois", "United States", "locality" } },
-        };
+        static readonly Dictionary<string, string[]> places = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
 
         public static int Requests;
 
