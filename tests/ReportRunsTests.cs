@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -7,6 +8,11 @@ using WebReports.Api.Common;
 using WebReports.Api.Data;
 using WebReports.Api.Reports;
 using Newtonsoft.Json.Linq;
+using NPOI.XSSF.UserModel;
+using NPOI.XWPF.UserModel;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.AcroForms;
+using PdfSharp.Pdf.IO;
 using Xunit;
 
 namespace WebReports.Tests
@@ -31,6 +37,11 @@ namespace WebReports.Tests
         /// <summary>Each customer's orders with the customer's total; the report as stored and loaded back runs to csv lines.</summary>
         static string[] Run(PageInfo pageInfo, Action<Report, Cell> set, wrExportType type = wrExportType.Csv)
         {
+            return Encoding.UTF8.GetString(RunData(pageInfo, set, type)).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        static byte[] RunData(PageInfo pageInfo, Action<Report, Cell> set, wrExportType type)
+        {
             var report = new Report(pageInfo) { Name = "Sales\\Runs", ExportType = type };
             report.Sorts.Add(new Sort(pageInfo, "Customers.region", true));
             report.Sorts.Add(new Sort(pageInfo, "Customers.name", true));
@@ -40,7 +51,7 @@ namespace WebReports.Tests
             report.Rows.Add(new Row { SectionType = "Group Footer", GroupBreakName = "Customers.name", Cells = { C("Customers.name"), total } });
             set(report, total);
             report = (Report)ReportObject.FromClientSideData(pageInfo, report.GetClientSideData());
-            return Encoding.UTF8.GetString(report.GetExecuteData()).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            return report.GetExecuteData();
         }
 
         [Fact]
@@ -80,6 +91,59 @@ namespace WebReports.Tests
                 r.PdfMaps.Add(new PdfMap("Total") { CellId = total.Id });
             }, wrExportType.Rtf);
             Assert.Equal(@"{\rtf1 Dear Damson, then Alder: 99.99.}", rtf.Single());
+        }
+
+        [Fact]
+        public void PdfExcelAndDocxTemplatesGetTheMergedValues()
+        {
+            var pageInfo = Setup();
+            var dir = Path.Combine(pageInfo.SetupData.TempPath, "store");
+            pageInfo.SetupData.General.ReportPath = Path.Combine(dir, "Reports");
+            var templates = Directory.CreateDirectory(Path.Combine(dir, "Templates")).FullName;
+            // a pdf form with the text field Customer
+            using (var pdf = new PdfDocument())
+            {
+                var page = pdf.AddPage();
+                var field = new PdfDictionary(pdf);
+                field.Elements["/FT"] = new PdfName("/Tx");
+                field.Elements["/T"] = new PdfString("Customer");
+                field.Elements["/Subtype"] = new PdfName("/Widget");
+                field.Elements["/Rect"] = new PdfArray(pdf, new PdfReal(50), new PdfReal(50), new PdfReal(250), new PdfReal(70));
+                pdf.Internals.AddObject(field);
+                page.Elements["/Annots"] = new PdfArray(pdf, field.Reference);
+                var form = new PdfDictionary(pdf);
+                form.Elements["/Fields"] = new PdfArray(pdf, field.Reference);
+                pdf.Internals.AddObject(form);
+                pdf.Internals.Catalog.Elements["/AcroForm"] = form.Reference;
+                pdf.Save(Path.Combine(templates, "Form.pdf"));
+            }
+            // a workbook with the named cell Total; a Word document with a simple and a complex merge field
+            var book = new XSSFWorkbook();
+            book.CreateSheet("Sheet1");
+            var name = book.CreateName();
+            name.NameName = "Total";
+            name.RefersToFormula = "Sheet1!$B$2";
+            using (var s = File.Create(Path.Combine(templates, "Book.xlsx"))) book.Write(s);
+            var docx = Path.Combine(templates, "Letter.docx");
+            using (var s = File.Create(docx)) { var word = new XWPFDocument(); word.CreateParagraph(); word.Write(s); }
+            using (var zip = ZipFile.Open(docx, ZipArchiveMode.Update))
+            {
+                zip.GetEntry("word/document.xml").Delete();
+                using (var w = new StreamWriter(zip.CreateEntry("word/document.xml").Open()))
+                    w.Write(@"<w:document xmlns:w=""http://schemas.openxmlformats.org/wordprocessingml/2006/main""><w:body><w:p><w:r><w:t xml:space=""preserve"">Dear </w:t></w:r>"
+                        + @"<w:fldSimple w:instr="" MERGEFIELD Customer ""><w:r><w:t>«Customer»</w:t></w:r></w:fldSimple><w:r><w:t xml:space=""preserve"">: </w:t></w:r><w:r><w:fldChar w:fldCharType=""begin""/></w:r>"
+                        + @"<w:r><w:instrText> MERGEFIELD Total </w:instrText></w:r><w:r><w:fldChar w:fldCharType=""separate""/></w:r><w:r><w:t>«Total»</w:t></w:r><w:r><w:fldChar w:fldCharType=""end""/></w:r><w:r><w:t>.</w:t></w:r></w:p></w:body></w:document>");
+            }
+            Func<string, wrExportType, MemoryStream> merge = (template, type) => new MemoryStream(RunData(pageInfo, (r, total) =>
+            {
+                r.PdfTemplate = template;
+                r.PdfMaps.Add(new PdfMap("Customer") { CellId = r.Rows[0].Cells[0].Id });
+                r.PdfMaps.Add(new PdfMap("Total") { CellId = total.Id });
+            }, type));
+            using (var pdf = PdfReader.Open(merge("Form.pdf", wrExportType.Pdf), PdfDocumentOpenMode.Import))
+                Assert.Equal("Damson", ((PdfTextField)pdf.AcroForm.Fields["Customer"]).Text);
+            Assert.Equal(99.99, new XSSFWorkbook(merge("Book.xlsx", wrExportType.Excel)).GetSheet("Sheet1").GetRow(1).GetCell(1).NumericCellValue);
+            Assert.Equal("Dear Damson: 99.99.", new XWPFDocument(merge("Letter.docx", wrExportType.Word)).Paragraphs[0].Text);
         }
     }
 }

@@ -22,17 +22,19 @@ namespace WebReports.Api.Execute
     {
         /// <summary>
         /// Writes the run into the report's template when the template's kind fits the export type (pdf form for pdf,
-        /// rtf/doc for rtf and Word, xls/xlsx for Excel): each mapped field gets its cell's value, a field name[i] the
-        /// value of the cell's i-th laid-out row. False when no template applies.
+        /// rtf/doc/docx for rtf and Word, xls/xlsx for Excel): each mapped field gets its cell's value, a field name[i] the
+        /// value of the cell's i-th laid-out row; the output keeps the template's extension. False when no template applies.
         /// </summary>
         bool MergeTemplate()
         {
             string name = report.PdfTemplate, ext = Path.GetExtension(name ?? "").ToLowerInvariant(), file;
             if (report.PdfMaps.Count == 0 || string.IsNullOrEmpty(name) || Path.GetFileName(name) != name) return false;
             bool pdf = ext == ".pdf" && (ExportType == wrExportType.Pdf || ExportType == wrExportType.PdfSnapshot);
+            bool docx = (ext == ".docx" || ext == ".docm") && (ExportType == wrExportType.Rtf || ExportType == wrExportType.Word);
             bool rtf = (ext == ".rtf" || ext == ".doc") && (ExportType == wrExportType.Rtf || ExportType == wrExportType.Word);
-            bool excel = (ext == ".xlsx" || ext == ".xls") && ExportType == wrExportType.Excel;
-            if (!(pdf || rtf || excel) || !File.Exists(file = ReportMgmtBase.GetObject(pageInfo).GetTemplateFile(name))) return false;
+            bool excel = (ext == ".xlsx" || ext == ".xls" || ext == ".xlsm") && ExportType == wrExportType.Excel;
+            if (!(pdf || rtf || docx || excel) || !File.Exists(file = ReportMgmtBase.GetObject(pageInfo).GetTemplateFile(name))) return false;
+            DownloadFn = Path.ChangeExtension(DownloadFn, ext);
             Func<PdfMap, string> value = map =>
             {
                 var cell = map.CellId < 0 ? null : report.Cells.GetCellById(map.CellId);
@@ -40,8 +42,9 @@ namespace WebReports.Api.Execute
                 var output = row == null ? null : Output.Rows.Where(o => o.Source == row).Skip(map.Index).FirstOrDefault();
                 return output == null ? "" : output.GetText(row.Cells.IndexOf(cell));
             };
-            if (rtf)
-                {
+            if (docx) MergeDocx(file, DownloadFn, n => { var m = report.PdfMaps.Find(x => x.FieldName == n); return m == null ? null : value(m); });
+            else if (rtf)
+            {
                 // rtf is 7-bit text with escapes: read and written byte for byte
                 var latin1 = Encoding.GetEncoding(28591);
                 File.WriteAllText(DownloadFn, MergeRtf(File.ReadAllText(file, latin1), n => { var m = report.PdfMaps.Find(x => x.FieldName == n); return m == null ? null : value(m); }), latin1);
@@ -49,6 +52,7 @@ namespace WebReports.Api.Execute
             else if (pdf)
                 using (var doc = PdfReader.Open(file, PdfDocumentOpenMode.Modify))
                 {
+                    Export.FileExporter.UseFonts();
                     foreach (var map in report.PdfMaps.Where(m => doc.AcroForm != null && doc.AcroForm.Fields[m.FieldName] != null))
                     {
                         var field = doc.AcroForm.Fields[map.FieldName];

@@ -81,10 +81,16 @@ namespace WebReports.Api.Export
             return sb.ToString();
         }
 
-        public static void WritePdf(Report report, ReportOutput output, string fileName)
+        /// <summary>Gives PDFsharp fonts where it has none (before any font is used: writing, a pdf form's text fields).</summary>
+        internal static void UseFonts()
         {
             if (GlobalFontSettings.FontResolver == null && Environment.OSVersion.Platform == PlatformID.Unix)
                 GlobalFontSettings.FontResolver = new UnixFontResolver();
+        }
+
+        public static void WritePdf(Report report, ReportOutput output, string fileName)
+        {
+            UseFonts();
             var doc = new PdfDocument();
             doc.Info.Title = report.BaseName ?? "";
             var font = new XFont("Arial", 9);

@@ -17,6 +17,7 @@ namespace WebReports.Api.Export
         public static ReportPdfMapCollection GetFields(PageInfo pageInfo, string templateName)
         {
             var maps = new ReportPdfMapCollection();
+            FileExporter.UseFonts();
             using (var doc = PdfReader.Open(ReportMgmtBase.GetObject(pageInfo).GetTemplateFile(templateName), PdfDocumentOpenMode.Import))
             {
                 if (doc.AcroForm == null) return maps;
