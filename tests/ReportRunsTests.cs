@@ -134,6 +134,10 @@ namespace WebReports.Tests
                         + @"<w:fldSimple w:instr="" MERGEFIELD Customer ""><w:r><w:t>«Customer»</w:t></w:r></w:fldSimple><w:r><w:t xml:space=""preserve"">: </w:t></w:r><w:r><w:fldChar w:fldCharType=""begin""/></w:r>"
                         + @"<w:r><w:instrText> MERGEFIELD Total </w:instrText></w:r><w:r><w:fldChar w:fldCharType=""separate""/></w:r><w:r><w:t>«Total»</w:t></w:r><w:r><w:fldChar w:fldCharType=""end""/></w:r><w:r><w:t>.</w:t></w:r></w:p></w:body></w:document>");
             }
+            // the templates dialog's field lists
+            Assert.Equal("Customer", WebReports.Api.Export.PdfMerger.GetFields(pageInfo, "Form.pdf").Single().FieldName);
+            Assert.Equal(new[] { "Customer", "Total" }, WebReports.Api.Export.RtfMerger.GetFields(pageInfo, "Letter.docx").Select(m => m.FieldName));
+            Assert.Equal("Total", WebReports.Api.Export.ExcelMerger.GetFields(pageInfo, "Book.xlsx").Single().FieldName);
             Func<string, wrExportType, MemoryStream> merge = (template, type) => new MemoryStream(RunData(pageInfo, (r, total) =>
             {
                 r.PdfTemplate = template;

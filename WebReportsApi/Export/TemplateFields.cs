@@ -44,8 +44,9 @@ namespace WebReports.Api.Export
             string file = ReportMgmtBase.GetObject(pageInfo).GetTemplateFile(templateName), text;
             if (templateName.EndsWith(".docx", StringComparison.OrdinalIgnoreCase) || templateName.EndsWith(".docm", StringComparison.OrdinalIgnoreCase))
                 using (var zip = ZipFile.OpenRead(file))
-                using (var reader = new StreamReader(zip.GetEntry("word/document.xml").Open()))
-                    text = Regex.Replace(reader.ReadToEnd(), "<[^>]+>", "");
+                    // the body, headers and footers; a simple field's instruction is its w:instr attribute
+                    text = string.Concat(zip.Entries.Where(e => Regex.IsMatch(e.FullName, @"^word/(document|header\d*|footer\d*)\.xml$"))
+                        .Select(e => { using (var reader = new StreamReader(e.Open())) return Regex.Replace(Regex.Replace(reader.ReadToEnd(), "<w:fldSimple [^>]*w:instr=\"([^\"]*)\"[^>]*>", " $1 "), "<[^>]+>", ""); }));
             else
                 text = File.ReadAllText(file);
             var maps = new ReportPdfMapCollection();
