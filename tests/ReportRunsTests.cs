@@ -129,6 +129,14 @@ public class ReportRunsSiteTests
             Assert.Equal(new[] { "Customers", "Name,Alder,Birch,Cedar,Damson,Total", "Region,Count,Count,Count,Count,Count", "East,0,0,0,1,1", "North,1,0,1,0,2",
                 "South,0,1,0,0,1", "Total,1,1,1,1,4" }, run(new { RowGroups = new[] { new { Source = "customers.region", LabelText = "Region" } }, ColumnGroups = new[] { new { Source = "customers.name", LabelText = "Name" } },
                 TabulationGroups = new[] { new { Source = "customers.id", LabelText = "Count", TabMethod = "count", TabValue = "aggregate" } }, RowGrandTotalPlacement = "bottom", ColumnGrandTotalPlacement = "right" }));
+            // the html run of the stored report draws the saved looks: a colour on the plain values' look, a background on the grand total line's label look
+            var stored = System.Xml.Linq.XElement.Parse(xml);
+            Func<string, string, System.Xml.Linq.XElement> look = (kind, r) => stored.Descendants(kind).Select(e => e.Element("Cell")).First(c => (string)c.Attribute("r") == r).Element("Style");
+            look("TabStyle", "-1").SetAttributeValue("ForegroundColor", "#00aa00");
+            look("LabelStyle", "0").SetAttributeValue("BackgroundColor", "#ffee00");
+            var html = ((Report)ReportObject.FromClientSideData(pageInfo, Convert.ToBase64String(Encoding.UTF8.GetBytes(stored.ToString())))).GetExecuteHtml();
+            Assert.Equal(12, Regex.Matches(html, "<td style=\"color:#00aa00\">[01]</td>").Count);
+            Assert.Contains("<td style=\"background-color:#ffee00\">Total</td>", html);
             // two row headers, hierarchical: each region heads its customers and totals them below (regions by their order total, largest first); shares of the whole column
             Func<string, string, string, object> header = (source, total, sort) => new { Source = source, TotalPlacement = total, TotalText = "Sub", SortMethod = sort, SortDirection = "descending" };
             Assert.Equal(new[] { "Customers", ",Amount,Share", "East,,", "Damson,99.99,56.26", "Sub,99.99,56.26", "North,,", "Alder,30.50,17.16", "Cedar,42.00,23.63", "Sub,72.50,40.79",

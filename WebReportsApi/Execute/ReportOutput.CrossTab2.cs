@@ -50,6 +50,7 @@ namespace WebReports.Api.Execute
                 Rows.Add(new OutputRow { Section = section, Values = v, Formats = Enumerable.Repeat<string>(null, pad).Concat(formats).ToArray() });
                 ColumnCount = Math.Max(ColumnCount, v.Length);
             };
+            Action<IEnumerable<CellStyle>> looks = l => Rows[Rows.Count - 1].Looks = Enumerable.Repeat<CellStyle>(null, pad).Concat(l).ToArray();
             Func<Cell, object> text = c => c == null ? null : c.Text;
             var blank = new string[nh + cols.Count * tabs.Count];
             for (int h = 0; h < ch.Count; h++)
@@ -58,6 +59,7 @@ namespace WebReports.Api.Execute
             var labels = rh.Select(h => text(h.LabelCell)).ToList();
             if (nh < n) labels = new List<object> { string.Join(" / ", labels.Where(l => l != null)) };
             add(labels.Concat(cols.SelectMany(c => tabs.Select(t => text(t.LabelCell)))), blank);
+            looks(labels.Select(l => (CellStyle)null).Concat(cols.SelectMany(c => tabs.Select(t => Look(t.GetLabelStyle(null))))));
             CrossTabSlot prev = null;
             foreach (var rs in lines)
             {
@@ -70,6 +72,10 @@ namespace WebReports.Api.Execute
                 var headFormats = nh < n ? new[] { rs.Depth == n ? (string)rh[n - 1].SourceCell.Format : null } : Enumerable.Range(0, n).Select(i => headerFormat(rs, rh, i));
                 add(heads.Concat(cols.SelectMany(c => tabs.Select(t => cellValue(rs, c, t)))),
                     headFormats.Concat(cols.SelectMany(c => tabs.Select(t => TabFormat(t, rs.Depth < n ? rh[rs.Depth] : null, c.Depth < ch.Count ? ch[c.Depth] : null)))));
+                // a total line's text takes the first tabulation's label look for that total
+                var totalLook = rs.Depth < n && tabs.Count > 0 ? Look(tabs[0].GetLabelStyle(rh[rs.Depth])) : null;
+                looks(heads.Select((h, i) => nh < n || i == rs.Depth ? totalLook : null)
+                    .Concat(cols.SelectMany(c => tabs.Select(t => Look(TabStyle(t, rs.Depth < n ? rh[rs.Depth] : null, c.Depth < ch.Count ? ch[c.Depth] : null))))));
             }
         }
 
@@ -78,10 +84,15 @@ namespace WebReports.Api.Execute
         static string TabFormat(ReportCrossTabTabulation t, ReportCrossTabHeader row, ReportCrossTabHeader col)
         {
             if (t.Value != ReportCrossTabTabulation.TabulationValue.Aggregate) return "0.00";
-            var style = t.GetTabStyle(row, col) ?? t.GetTabStyle(null, null);
+            var style = TabStyle(t, row, col);
             string f = style == null ? null : (string)style.Format;
             return string.IsNullOrEmpty(f) ? (string)t.SourceCell.Format : f;
         }
+
+        /// <summary>A tabulation's saved look for the total its values are part of, else its plain values' look.</summary>
+        static Cell TabStyle(ReportCrossTabTabulation t, ReportCrossTabHeader row, ReportCrossTabHeader col) { return t.GetTabStyle(row, col) ?? t.GetTabStyle(null, null); }
+
+        static CellStyle Look(Cell c) { return c == null ? null : c.Style; }
 
         /// <summary>
         /// The rows or columns the headers make: each value of the first header, sorted by its sort method, in turn split

@@ -20,8 +20,8 @@ namespace WebReports.Api.Export
         /// </summary>
         static string OwnCss(OutputRow row, int i)
         {
-            if (row.Source == null || i >= row.Source.Cells.Count) return "";
-            var s = row.Source.Cells[i].Style;
+            var s = row.Looks != null ? (i < row.Looks.Length ? row.Looks[i] : null) : row.Source != null && i < row.Source.Cells.Count ? row.Source.Cells[i].Style : null;
+            if (s == null) return "";
             var css = new List<string>();
             if (s.Name != "" && s.Name != defaultStyle.Name) css.Add("font-family:" + s.Name);
             if (s.Size > 0 && s.Size != defaultStyle.Size) css.Add("font-size:" + s.Size + "pt");
