@@ -87,8 +87,10 @@ namespace WebReports.Api.Reports
         public int ReportFilterIndex { get; set; } = -1;
         public int ParentReportIndex { get; set; } = -1;
 
-        /// <summary>The filter's formula (text after '='), for formula filters.</summary>
-        public CellFormula Formula { get { return IsFormula ? new CellFormula(FilterText.Substring(1)) : null; } }
+        /// <summary>The filter's formula (text after '='), for formula filters: compiled by CreateFormula, again when the text changed.</summary>
+        public CellFormula Formula { get { if (formulaText != FilterText) CreateFormula(); return formula; } }
+        CellFormula formula;
+        string formulaText;
 
         /// <summary>The data type a formula filter compares as: numeric when the formula is arithmetic, else text.</summary>
         public int GetFormulaDataType()

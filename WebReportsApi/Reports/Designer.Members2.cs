@@ -147,7 +147,12 @@ namespace WebReports.Api.Reports
         /// <summary>A formula filter made of fields, numbers and arithmetic runs in SQL.</summary>
         public bool CanTranslateFormulaToSql() { return IsFormula && !Formula.HasSyntaxError && Regex.IsMatch(FilterText.Substring(1), @"^[\w\s\.\[\]\{\}\+\-\*/\(\)]*$"); }
 
-        public void CreateFormula() { }
+        /// <summary>Compiles the formula of the filter's text (none for a field filter).</summary>
+        public void CreateFormula()
+        {
+            formulaText = FilterText;
+            formula = IsFormula ? new CellFormula(FilterText.Substring(1)) : null;
+        }
     }
 
     public partial class DataValue
