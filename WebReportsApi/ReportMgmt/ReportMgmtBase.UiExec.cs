@@ -9,6 +9,7 @@ namespace WebReports.Api.ReportMgmt
         /// <summary>The store keeps every report type under one extension (ReportFileExtension); the type is in the XML.</summary>
         public string GetReportExtension(wrReportType reportType) { return ""; }
 
+        /// <summary>A stored name carries no type (see GetReportExtension): Advanced; LoadReport takes the type from the XML.</summary>
         public wrReportType GetReportTypeFromFullName(string fullName) { return wrReportType.Advanced; }
 
         public string GetReportNameFromFullName(string fullName) { return fullName; }

@@ -66,7 +66,7 @@ namespace ASP {
             // Stored in MainDiv so the base class can change the wrapper at run time, for example
             // its attributes or visibility.
             this.MainDiv = __ctrl;
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrAdminObjectNameWrapper");
+            __ctrl.SetAttribute("class", "wrAdminObjectNameWrapper");
             __ctrl.ID = "MainDiv";
             System.Web.UI.IParserAccessor __parser = ((System.Web.UI.IParserAccessor)(__ctrl));
             // The literal opens an inner container div that the second literal closes, so the tree

@@ -70,7 +70,7 @@ namespace ASP {
             __ctrl = new System.Web.UI.HtmlControls.HtmlGenericControl("div");
             this.MainDiv = __ctrl;
             __ctrl.ID = "MainDiv";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrDialogMainDiv");
+            __ctrl.SetAttribute("class", "wrDialogMainDiv");
             System.Web.UI.IParserAccessor __parser = ((System.Web.UI.IParserAccessor)(__ctrl));
             __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n\t<div class=\"wrFullWidth wrDialogTreeContainer\">\r\n\t\t"));
             global::System.Web.UI.UserControl __ctrl1;

@@ -48,7 +48,7 @@ namespace ASP {
             __ctrl = new System.Web.UI.HtmlControls.HtmlSelect();
             this.StyleScope = __ctrl;
             __ctrl.ID = "StyleScope";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrSelect1 wrStyleTbScopeDD");
+            __ctrl.SetAttribute("class", "wrSelect1 wrStyleTbScopeDD");
             return __ctrl;
         }
         
@@ -60,9 +60,9 @@ namespace ASP {
             __ctrl.ID = "HtmlViewerStyleFilterBtn";
             __ctrl.Src = "Images/EditFilter.png";
             __ctrl.Alt = "";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "filter");
+            __ctrl.SetAttribute("class", "");
+            __ctrl.SetAttribute("data-tbtype", "");
+            __ctrl.SetAttribute("data-key", "filter");
             return __ctrl;
         }
         
@@ -72,7 +72,7 @@ namespace ASP {
             __ctrl = new System.Web.UI.HtmlControls.HtmlGenericControl("div");
             this.StyleExtraArea = __ctrl;
             __ctrl.ID = "StyleExtraArea";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrStyleTbExtraArea");
+            __ctrl.SetAttribute("class", "wrStyleTbExtraArea");
             System.Web.UI.IParserAccessor __parser = ((System.Web.UI.IParserAccessor)(__ctrl));
             __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n\t\t<div class=\"wrTbSection wrStyleTbSection\">\r\n\t\t\t"));
             global::System.Web.UI.HtmlControls.HtmlSelect __ctrl1;
@@ -97,11 +97,11 @@ namespace ASP {
             __ctrl.ID = "BoldBtn";
             __ctrl.Src = "Images/StyleBold.png";
             __ctrl.Alt = "";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
             // A data-tbtype of "toggle" marks an on/off button. Bold, italic, underline, double
             // underline and wrap text use it, while the alignment buttons leave it empty.
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "toggle");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "bold");
+            __ctrl.SetAttribute("data-tbtype", "toggle");
+            __ctrl.SetAttribute("data-key", "bold");
             return __ctrl;
         }
         
@@ -113,9 +113,9 @@ namespace ASP {
             __ctrl.ID = "ItalicBtn";
             __ctrl.Src = "Images/StyleItalic.png";
             __ctrl.Alt = "";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "toggle");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "italic");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
+            __ctrl.SetAttribute("data-tbtype", "toggle");
+            __ctrl.SetAttribute("data-key", "italic");
             return __ctrl;
         }
         
@@ -127,9 +127,9 @@ namespace ASP {
             __ctrl.ID = "UnderlineBtn";
             __ctrl.Src = "Images/StyleUnderline.png";
             __ctrl.Alt = "";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "toggle");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "underline");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
+            __ctrl.SetAttribute("data-tbtype", "toggle");
+            __ctrl.SetAttribute("data-key", "underline");
             return __ctrl;
         }
         
@@ -141,11 +141,11 @@ namespace ASP {
             __ctrl.ID = "DblUnderlineBtn";
             __ctrl.Src = "Images/StyleDoubleUnderline.png";
             __ctrl.Alt = "";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "toggle");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
+            __ctrl.SetAttribute("data-tbtype", "toggle");
             // The key is "doubleunderline", not the DblUnderline spelling used in the ID; client
             // code matches on the key.
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "doubleunderline");
+            __ctrl.SetAttribute("data-key", "doubleunderline");
             return __ctrl;
         }
         
@@ -168,7 +168,7 @@ namespace ASP {
             __ctrl = new System.Web.UI.HtmlControls.HtmlGenericControl("div");
             this.ForegroundColorBtn = __ctrl;
             __ctrl.ID = "ForegroundColorBtn";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleForegroundColorContainer");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleForegroundColorContainer");
             System.Web.UI.IParserAccessor __parser = ((System.Web.UI.IParserAccessor)(__ctrl));
             __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n\t\t\t\t\t"));
             global::System.Web.UI.UserControl __ctrl1;
@@ -197,7 +197,7 @@ namespace ASP {
             __ctrl = new System.Web.UI.HtmlControls.HtmlGenericControl("div");
             this.BackgroundColorBtn = __ctrl;
             __ctrl.ID = "BackgroundColorBtn";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleBackgroundColorContainer");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleBackgroundColorContainer");
             System.Web.UI.IParserAccessor __parser = ((System.Web.UI.IParserAccessor)(__ctrl));
             __parser.AddParsedSubObject(new System.Web.UI.LiteralControl("\r\n\t\t\t\t\t"));
             global::System.Web.UI.UserControl __ctrl1;
@@ -253,9 +253,9 @@ namespace ASP {
             __ctrl.ID = "AlignTopBtn";
             __ctrl.Src = "Images/AlignTop.png";
             __ctrl.Alt = "";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "top");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
+            __ctrl.SetAttribute("data-tbtype", "");
+            __ctrl.SetAttribute("data-key", "top");
             return __ctrl;
         }
         
@@ -267,9 +267,9 @@ namespace ASP {
             __ctrl.ID = "AlignMiddleBtn";
             __ctrl.Src = "Images/AlignMiddle.png";
             __ctrl.Alt = "";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "middle");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
+            __ctrl.SetAttribute("data-tbtype", "");
+            __ctrl.SetAttribute("data-key", "middle");
             return __ctrl;
         }
         
@@ -281,9 +281,9 @@ namespace ASP {
             __ctrl.ID = "AlignBottomBtn";
             __ctrl.Src = "Images/AlignBottom.png";
             __ctrl.Alt = "";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "bottom");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
+            __ctrl.SetAttribute("data-tbtype", "");
+            __ctrl.SetAttribute("data-key", "bottom");
             return __ctrl;
         }
         
@@ -295,9 +295,9 @@ namespace ASP {
             __ctrl.ID = "WrapTextBtn";
             __ctrl.Src = "Images/WrapText.png";
             __ctrl.Alt = "";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "toggle");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "wraptext");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
+            __ctrl.SetAttribute("data-tbtype", "toggle");
+            __ctrl.SetAttribute("data-key", "wraptext");
             return __ctrl;
         }
         
@@ -309,9 +309,9 @@ namespace ASP {
             __ctrl.ID = "AlignLeftBtn";
             __ctrl.Src = "Images/AlignLeft.png";
             __ctrl.Alt = "";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "left");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
+            __ctrl.SetAttribute("data-tbtype", "");
+            __ctrl.SetAttribute("data-key", "left");
             return __ctrl;
         }
         
@@ -323,9 +323,9 @@ namespace ASP {
             __ctrl.ID = "AlignCenterBtn";
             __ctrl.Src = "Images/AlignCenter.png";
             __ctrl.Alt = "";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "center");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
+            __ctrl.SetAttribute("data-tbtype", "");
+            __ctrl.SetAttribute("data-key", "center");
             return __ctrl;
         }
         
@@ -337,9 +337,9 @@ namespace ASP {
             __ctrl.ID = "AlignRightBtn";
             __ctrl.Src = "Images/AlignRight.png";
             __ctrl.Alt = "";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "right");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
+            __ctrl.SetAttribute("data-tbtype", "");
+            __ctrl.SetAttribute("data-key", "right");
             return __ctrl;
         }
         
@@ -351,9 +351,9 @@ namespace ASP {
             __ctrl.ID = "AlignJustifyBtn";
             __ctrl.Src = "Images/AlignJustify.png";
             __ctrl.Alt = "";
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("class", "wrTbImg wrStyleTbImg");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-tbtype", "");
-            ((System.Web.UI.IAttributeAccessor)__ctrl).SetAttribute("data-key", "justify");
+            __ctrl.SetAttribute("class", "wrTbImg wrStyleTbImg");
+            __ctrl.SetAttribute("data-tbtype", "");
+            __ctrl.SetAttribute("data-key", "justify");
             return __ctrl;
         }
         
