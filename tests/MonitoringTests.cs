@@ -77,6 +77,8 @@ namespace WebReports.Tests
                     Assert.Equal(0, Rows(siteDb, "SELECT * FROM Audit").Rows.Count);
                     Assert.Contains("ConnectFailure", File.ReadAllText(Path.Combine(dir, "Monitoring.log")));
                     Assert.Contains("JobCount", Rows(db, "SELECT type FROM SystemStatistics WHERE hostId = @host", "127.0.0.1:" + schedulerPort).Rows.Cast<DataRow>().Select(r => r[0]));
+                    string workingSet = "SELECT value FROM SystemStatistics WHERE hostId = @host AND type = 'WorkingSet'";
+                    Assert.True(long.Parse(Rows(db, workingSet, "127.0.0.1:" + schedulerPort).Rows[0][0].ToString()) > 0);
                 }
                 finally { StopService(dir); scheduler.Kill(); }
             }

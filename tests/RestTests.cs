@@ -188,6 +188,9 @@ namespace WebReports.Tests
             Rest("PATCH", "Settings/General/DbTimeout" + q, new { Value = "45" }, HttpStatusCode.NoContent);
             Assert.Equal(45, (int)Rest("GET", "Settings/General/DbTimeout" + q, null, HttpStatusCode.OK)["Value"]);
             Rest("GET", "Settings/NoSuchSetting" + q, null, HttpStatusCode.BadRequest);
+            // the shape GET answers in
+            Rest("PATCH", "Settings" + q, new { General = new { DefaultFontSize = 11 } }, HttpStatusCode.NoContent);
+            Assert.Equal(11, (int)Rest("GET", "Settings" + q, null, HttpStatusCode.OK)["General"]["DefaultFontSize"]);
         }
 
         [Fact]

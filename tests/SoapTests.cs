@@ -132,6 +132,10 @@ namespace WebReports.Tests
             Assert.Equal(true, (bool)results[2]);
             Assert.Equal("yyyy", (string)site.Rest("GET", "Settings/General/DateFormat?sid=" + (string)results[0], null, HttpStatusCode.OK)["Value"]);
             Assert.Contains("NoSuchMethod", Call("BatchCallJson", true, "functionJsonStr", "[[\"InitializeApi\"],[\"NoSuchMethod\",\"\"]]"));
+            // integer arguments
+            json = "[[\"InitializeApi\"],[\"Role_SetDbTimeout\",\"\",77]]";
+            results = Newtonsoft.Json.Linq.JArray.Parse(Call("BatchCallJson", false, "functionJsonStr", json));
+            Assert.True((bool)results[1]);
         }
     }
 }

@@ -32,7 +32,13 @@ namespace WebReports.Api.Common
             if (jarr != null)
                 return jarr.ToObject<string[]>();
             var jval = value as JValue;
-            return jval != null ? jval.Value : value;
+            object plain = jval != null ? jval.Value : value;
+            if (plain is long && (long)plain >= int.MinValue && (long)plain <= int.MaxValue)
+            {
+                // as the framework's JavaScriptSerializer reads them: an integer that fits is an int, so reflection calls find int parameters
+                return (int)(long)plain;
+            }
+            return plain;
         }
     }
 }

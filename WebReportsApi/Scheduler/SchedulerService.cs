@@ -325,7 +325,7 @@ namespace WebReports.Api.Scheduler
                 stats.Rows.Add(host, "JobCount", jobs.Count, ts);
                 stats.Rows.Add(host, "ExecutingJobCount", jobs.Values.Count(j => j.JobInfo.Status == JobStatus.Executing), ts);
             }
-            stats.Rows.Add(host, "WorkingSet", Environment.WorkingSet, ts);
+            stats.Rows.Add(host, "WorkingSet", System.Diagnostics.Process.GetCurrentProcess().WorkingSet64, ts);
             var result = new Dictionary<string, DataSet> { { "SystemStatistics", new DataSet() } };
             result["SystemStatistics"].Tables.Add(stats);
             if (!statsOnly)

@@ -361,6 +361,7 @@ namespace WebReports.Rest.Services
         }
     }
 
+    [ModelBinder(typeof(SettingsResourceBinder))]
     public class SettingsResource : Accessors.IClientResource
     {
         private Api currentApi;
@@ -805,6 +806,26 @@ namespace WebReports.Rest.Services
         }
 
         public string Id { get; set; }
+    }
+
+    /// <summary>
+    /// Binds a settings body of the shape GET answers ({"General":{"Name":value}}) as well as MVC's dictionary form: MVC's binder
+    /// leaves General null for a JSON object.
+    /// </summary>
+    public class SettingsResourceBinder : DefaultModelBinder
+    {
+        public override object BindModel(ControllerContext controllerContext, ModelBindingContext bindingContext)
+        {
+            var resource = base.BindModel(controllerContext, bindingContext) as SettingsResource;
+            if (resource != null && resource.General == null)
+            {
+                System.IO.Stream body = controllerContext.HttpContext.Request.InputStream;
+                body.Position = 0;
+                var json = Newtonsoft.Json.Linq.JObject.Parse(new System.IO.StreamReader(body).ReadToEnd());
+                resource.General = json["General"].ToObject<Dictionary<string, object>>();
+            }
+            return resource;
+        }
     }
 
     public class SettingsAccessor : Accessors.PrimarySingleResourceAccessor<SettingsResource>
