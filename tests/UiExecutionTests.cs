@@ -18,7 +18,8 @@ public class ExecSite : IDisposable
 
     public ExecSite() : this(null) { }
 
-    protected ExecSite(Action<string> prepare)
+    /// <param name="home">Gives the home page to open (an Api session's url) in the prepared copy; null: LanvalinHome.aspx.</param>
+    protected ExecSite(Action<string> prepare, Func<string, string> home = null)
     {
         Host = new SiteHost("sites/WebReportsUI", root =>
         {
@@ -26,7 +27,7 @@ public class ExecSite : IDisposable
             File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), ReportXml);
             prepare?.Invoke(root);
         });
-        SessionNum = Regex.Match(Send("LanvalinHome.aspx", null, null, out _), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+        SessionNum = Regex.Match(Send(home?.Invoke(Host.Root) ?? "LanvalinHome.aspx", null, null, out _), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
     }
 
     public string Send(string path, string contentType, byte[] body, out HttpWebResponse response)
@@ -149,9 +150,11 @@ public class UiExportDownloadTests : IClassFixture<ExecSite>
 }
 
 /// <summary>The UI site with the web service site's PostgreSQL data source (tests/seed.sql) and two stored reports on it.</summary>
-public sealed class ViewerSite : ExecSite
+public class ViewerSite : ExecSite
 {
-    public ViewerSite() : base(root =>
+    public ViewerSite() : this(null) { }
+
+    protected ViewerSite(Func<string, string> home) : base(root =>
     {
         string ws = File.ReadAllText(Path.Combine(SiteHost.Repo, "sites/WebServiceApi/Config/WebReports.xml"));
         string fn = Path.Combine(root, "Config/WebReports.xml");
@@ -159,7 +162,31 @@ public sealed class ViewerSite : ExecSite
         string detail = "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Customers.name\" /><Cell Type=\"Data\" Text=\"Customers.region\" /></Row></Rows></Report>";
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Customers.wr"), "<Report Name=\"Sales/Customers\" ReportType=\"Advanced\" ExportType=\"Html\">" + detail);
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Region.wr"), "<Report Name=\"Sales/Region\" ReportType=\"Advanced\"><Filters><Filter FilterText=\"Customers.region\" Operator=\"EqualTo\" /></Filters>" + detail);
-    }) { }
+    }, home) { }
+
+    /// <summary>An AJAX call that must not fail; its value.</summary>
+    public JToken Value(string method, params object[] args)
+    {
+        var r = Call(method, args);
+        Assert.False(r["isError"] != null && (bool)r["isError"], r.ToString());
+        return r["value"];
+    }
+
+    /// <summary>Runs the report (the client's data) in the viewer to the end; the run's id.</summary>
+    public string Run(string reportData, string exportType)
+    {
+        return Wait((string)Value("Callbacks.Execute.StartExecute", reportData, "", "", null, exportType, true, null, null, null, null)["ExecutionId"]);
+    }
+
+    public string Wait(string id)
+    {
+        string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+        for (int i = 0; i < 60 && (bool)Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
+        return id;
+    }
+
+    /// <summary>The texts of a page's plain cells, space-separated.</summary>
+    public static string Cells(string html) => string.Join(" ", Regex.Matches(html, "<td>([^<]*)</td>").Cast<Match>().Select(m => m.Groups[1].Value));
 }
 
 /// <summary>The viewer: a stored report opened, run, polled, paged and exported through the UI's AJAX calls; the Core callbacks.</summary>
@@ -169,26 +196,10 @@ public class UiViewerTests : IClassFixture<ViewerSite>
 
     public UiViewerTests(ViewerSite site) { this.site = site; }
 
-    JToken Value(string method, params object[] args)
-    {
-        var r = site.Call(method, args);
-        Assert.False(r["isError"] != null && (bool)r["isError"], r.ToString());
-        return r["value"];
-    }
-
-    string Run(string reportData, string exportType)
-    {
-        return Wait((string)Value("Callbacks.Execute.StartExecute", reportData, "", "", null, exportType, true, null, null, null, null)["ExecutionId"]);
-    }
-
-    string Wait(string id)
-    {
-        string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
-        for (int i = 0; i < 60 && (bool)Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
-        return id;
-    }
-
-    static string Cells(string html) => string.Join(" ", Regex.Matches(html, "<td>([^<]*)</td>").Cast<Match>().Select(m => m.Groups[1].Value));
+    JToken Value(string method, params object[] args) => site.Value(method, args);
+    string Run(string reportData, string exportType) => site.Run(reportData, exportType);
+    string Wait(string id) => site.Wait(id);
+    static string Cells(string html) => ViewerSite.Cells(html);
 
     [Fact]
     public void StoredReportRunsPagesAndExportsThroughTheViewer()

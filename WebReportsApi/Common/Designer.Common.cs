@@ -148,14 +148,20 @@ namespace WebReports.Api.Roles
         /// <summary>The role's rights in a folder: those of the folder (or of a parent that passes its rights down), else the collection's own.</summary>
         public FolderAttributes GetFolderAttributes(string folderName)
         {
-            folderName = (folderName ?? "").Trim('\\', '/');
+            folderName = Normal(folderName);
             for (string name = folderName; ; name = name.Substring(0, Math.Max(0, name.LastIndexOf('\\'))))
             {
-                var folder = Find(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase) && (name == folderName || f.Propagate));
+                var folder = Find(f => string.Equals(Normal(f.Name), name, StringComparison.OrdinalIgnoreCase) && (name == folderName || f.Propagate));
                 if (folder != null) return new FolderAttributes { ReadOnly = ReadOnly || folder.ReadOnly };
                 if (name.Length == 0) break;
             }
             return new FolderAttributes { ReadOnly = ReadOnly, Visible = IncludeAll };
+        }
+
+        /// <summary>A folder name as the role's folders are compared: parts joined by a backslash (the REST API writes '/').</summary>
+        public static string Normal(string folderName)
+        {
+            return (folderName ?? "").Replace('/', '\\').Trim('\\');
         }
     }
 

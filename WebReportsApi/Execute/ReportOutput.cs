@@ -18,6 +18,7 @@ namespace WebReports.Api.Execute
             var v = i < Values.Length ? Values[i] : null;
             if (v == null || v is DBNull) return "";
             var f = Formats[i];
+            if (f == null && Defaults != null) return Defaults.GetText(v);
             if (v is DateTime) return ((DateTime)v).ToString(f ?? "yyyy-MM-dd", CultureInfo.InvariantCulture);
             var formattable = v as IFormattable;
             return formattable != null && f != null ? formattable.ToString(f, CultureInfo.InvariantCulture) : Convert.ToString(v, CultureInfo.InvariantCulture);
@@ -96,6 +97,7 @@ namespace WebReports.Api.Execute
             }
             emit("Report Footer", null, data.LastOrDefault(), data);
             emit("Page Footer", null, data.LastOrDefault(), data);
+            output.UseSettingsFormats(report);
             return output;
         }
     }

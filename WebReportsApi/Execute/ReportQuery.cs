@@ -61,6 +61,7 @@ namespace WebReports.Api.Execute
             q.DataSource = setup.DataSources.GetItem(entities[0].DataSourceId);
             if (q.DataSource == null) throw new Exception("Unknown data source " + entities[0].DataSourceId + " of data object " + entities[0].Name);
             if (entities.Any(e => e.DataSourceId != q.DataSource.Id)) throw new Exception("The report's data objects lie in more than one data source.");
+            q.ApplyRole(setup.Roles, entities);
             switch ((q.DataSource.DbType ?? "").ToLowerInvariant())
             {
                 case "mysql": q.open = q.close = "`"; break;
@@ -133,7 +134,7 @@ namespace WebReports.Api.Execute
 
         private string Source(Entity e)
         {
-            return (string.IsNullOrWhiteSpace(e.SqlStmt) ? Quote(e.DbName) : "(" + BindSqlParameters(e.SqlStmt) + ")") + " " + open + e.Name + close;
+            return RoleRows(e, string.IsNullOrWhiteSpace(e.SqlStmt) ? Quote(e.DbName) : "(" + BindSqlParameters(e.SqlStmt) + ")") + " " + open + e.Name + close;
         }
 
         private string AddValue(Filter filter, string text, ParameterCollection parameters)

@@ -94,7 +94,7 @@ namespace WebReports.Api.ReportMgmt
         /// <summary>The service keeps no read-only folders.</summary>
         public override bool IsReadOnly(string folderName) { return false; }
 
-        public override string GetReportListXml() { return (string)Call("GetReportListXml"); }
+        protected override string GetStoreListXml() { return (string)Call("GetReportListXml"); }
         public override string GetReportXml(string reportName) { return (string)Call("GetReportXml", reportName); }
         public override void SaveReportXml(string reportName, string xml) { Check("SaveReport", reportName, xml); }
         public override void DeleteReport(string reportName) { Check("DeleteReport", reportName); }

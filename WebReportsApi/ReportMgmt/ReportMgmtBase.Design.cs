@@ -22,11 +22,11 @@ namespace WebReports.Api.ReportMgmt
 
         /// <summary>
         /// The folder tree with its reports (see GetReportListXml); with searchText, only the reports whose name
-        /// holds it, each with its folder path as its name.
+        /// holds it, each with its folder path as its name. With includeAllFolders, all folders whatever the active role.
         /// </summary>
         public XmlDocument GetReportList(string searchText, bool includeAllFolders, string reportPath, bool includeReports)
         {
-            var list = XElement.Parse(GetReportListXml());
+            var list = XElement.Parse(includeAllFolders ? GetStoreListXml() : GetReportListXml());
             if (!string.IsNullOrEmpty(searchText))
             {
                 list = new XElement("reportlist", list.Descendants("entity").Where(e => (string)e.Element("leaf_flag") == "true" && ((string)e.Element("name")).IndexOf(searchText, StringComparison.OrdinalIgnoreCase) >= 0)

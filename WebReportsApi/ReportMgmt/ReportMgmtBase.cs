@@ -128,8 +128,15 @@ namespace WebReports.Api.ReportMgmt
         /// <summary>
         /// The folder tree with its reports: &lt;reportlist&gt;&lt;entity&gt;&lt;name/&gt;&lt;leaf_flag/&gt;&lt;readonly_flag/&gt;&lt;type/&gt;&lt;user/&gt;
         /// [child entities]&lt;/entity&gt;...&lt;/reportlist&gt;; a report's type is its root element's ReportType.
+        /// Only the folders of the active role are listed (see ForActiveRole).
         /// </summary>
-        public virtual string GetReportListXml()
+        public string GetReportListXml()
+        {
+            return ForActiveRole(XElement.Parse(GetStoreListXml())).ToString(SaveOptions.DisableFormatting);
+        }
+
+        /// <summary>The list of the whole store, whatever the active role (see GetReportListXml).</summary>
+        protected virtual string GetStoreListXml()
         {
             return new XElement("reportlist", ListEntities(new DirectoryInfo(RootPath))).ToString(SaveOptions.DisableFormatting);
         }

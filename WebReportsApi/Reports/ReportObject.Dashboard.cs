@@ -24,13 +24,13 @@ namespace WebReports.Api.Reports
         /// <summary>The id of the composite report (dashboard, chained) this report runs in.</summary>
         public string ParentId { get; set; }
 
-        /// <summary>The report sits in a read-only folder of the report store.</summary>
+        /// <summary>The report sits in a read-only folder of the report store, or of the active role.</summary>
         public bool IsReadOnly
         {
-            get { return !string.IsNullOrEmpty(Name) && ReportMgmtBase.GetObject(pageInfo).ExistReport(Name) && ReportMgmtBase.GetObject(pageInfo).IsReadOnly(FolderName.TrimEnd(new[] { (char)47, (char)92 })); }
+            get { return !string.IsNullOrEmpty(Name) && ReportMgmtBase.GetObject(pageInfo).ExistReport(Name) && (ReportMgmtBase.GetObject(pageInfo).IsReadOnly(FolderName.TrimEnd(new[] { (char)47, (char)92 })) || IsRoleReadOnly); }
         }
 
-        public bool IsEditAllowed { get { return true; } }
-        public bool IsExecuteAllowed { get { return true; } }
+        public bool IsEditAllowed { get { return IsRoleAllowed; } }
+        public bool IsExecuteAllowed { get { return IsRoleAllowed; } }
     }
 }

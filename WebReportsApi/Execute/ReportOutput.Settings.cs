@@ -1,0 +1,86 @@
+using System;
+using System.Globalization;
+using WebReports.Api.Common;
+using WebReports.Api.Roles;
+
+namespace WebReports.Api.Execute
+{
+    /// <summary>
+    /// How a run shows a value of a cell without a format of its own: the date, time and number settings of the
+    /// active role, else the general ones.
+    /// </summary>
+    public partial class OutputFormats
+    {
+        public string DateFormat = "yyyy-MM-dd";
+        public string TimeFormat;
+        public string DateTimeFormat;
+        public string DecimalSymbol;
+        /// <summary>Date and time values show their date alone (General.DateTimeTreatedAs).</summary>
+        public bool AsDate;
+        /// <summary>The decimals numbers show (General.DecimalPlaces when ApplyGeneralFormatDecimalPlaces), null: as they come.</summary>
+        public int? DecimalPlaces;
+
+        public static OutputFormats Of(SetupData setup)
+        {
+            var formats = new OutputFormats();
+            if (setup == null || setup.General == null)
+            {
+                return formats;
+            }
+            General general = setup.General;
+            RoleGeneral role = setup.Roles != null && setup.Roles.IsActiveRole ? setup.Roles.ActiveRole.General : new RoleGeneral();
+            formats.DateFormat = Pick(role.DateFormat, general.DateFormat) ?? formats.DateFormat;
+            formats.TimeFormat = Pick(role.TimeFormat, general.TimeFormat);
+            formats.DateTimeFormat = Pick(role.DateTimeFormat, general.DateTimeFormat);
+            formats.DecimalSymbol = Pick(role.DecimalSymbol, general.DecimalSymbol);
+            formats.AsDate = general.DateTimeTreatedAs == wrDateTimeTreatedAs.AsDate;
+            formats.DecimalPlaces = general.ApplyGeneralFormatDecimalPlaces ? Math.Max(0, general.DecimalPlaces) : (int?)null;
+            return formats;
+        }
+
+        static string Pick(string own, string general)
+        {
+            return !string.IsNullOrEmpty(own) ? own : !string.IsNullOrEmpty(general) ? general : null;
+        }
+
+        public string GetText(object v)
+        {
+            var inv = CultureInfo.InvariantCulture;
+            if (v is DateTime)
+            {
+                var d = (DateTime)v;
+                if (AsDate || d.TimeOfDay == TimeSpan.Zero || (DateTimeFormat == null && TimeFormat == null))
+                {
+                    return d.ToString(DateFormat, inv);
+                }
+                return d.ToString(DateTimeFormat ?? DateFormat + " " + TimeFormat, inv);
+            }
+            if (v is TimeSpan && TimeFormat != null)
+            {
+                return DateTime.MinValue.Add((TimeSpan)v).ToString(TimeFormat, inv);
+            }
+            if (v is decimal || v is double || v is float)
+            {
+                string text = DecimalPlaces.HasValue ? ((IFormattable)v).ToString("F" + DecimalPlaces.Value, inv) : Convert.ToString(v, inv);
+                return DecimalSymbol == null ? text : text.Replace(".", DecimalSymbol);
+            }
+            return Convert.ToString(v, inv);
+        }
+    }
+
+    public partial class OutputRow
+    {
+        /// <summary>The formats of the run's settings, for cells without their own.</summary>
+        public OutputFormats Defaults;
+    }
+
+    public partial class ReportOutput
+    {
+        /// <summary>Gives every row the formats of the settings of the report's session.</summary>
+        void UseSettingsFormats(Reports.Report report)
+        {
+            var formats = OutputFormats.Of(report.PageInfo == null ? null : report.PageInfo.SetupData);
+            Rows.ForEach(r => r.Defaults = formats);
+        }
+    }
+}
