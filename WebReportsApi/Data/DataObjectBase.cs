@@ -49,6 +49,11 @@ namespace WebReports.Api.Data
                 Programmability.AssemblyServerCode.GetWorker(connectStr); // an assembly source is reached by loading it
                 return;
             }
+            if (dbType == "file" || dbType == "websvc")
+            {
+                GetObjectNamesBase(dbType == "file" ? "xmltable" : "websvc", dbType, connectStr, false); // reached by reading its tables or methods
+                return;
+            }
             using (DbConnection conn = ReportQuery.Open(new DataSource { DbType = dbType, DataConnStr = connectStr }))
             {
                 if (string.IsNullOrWhiteSpace(sqlStmt))
@@ -66,6 +71,10 @@ namespace WebReports.Api.Data
         {
             if (objectType == "assembly")
                 return GetAssemblyMethodNames(connectStr, sort);
+            if (objectType == "xmltable")
+                return FileSource.GetTableNames(pageInfo == null ? null : pageInfo.SetupData.AppPath, connectStr, sort);
+            if (objectType == "websvc")
+                return WebServiceSource.GetMethodNames(connectStr, sort);
             var names = new List<string>();
             var source = new DataSource { DbType = dbType, DataConnStr = connectStr };
             using (DbConnection conn = ReportQuery.Open(source))
@@ -82,6 +91,8 @@ namespace WebReports.Api.Data
                     cmd.CommandText += " AND " + (objectType == "function" || objectType == "procedure" ? "routine_schema" : "table_schema") + " = DATABASE()";
                 else if (type != "sqlite")
                     cmd.CommandText += " AND " + (objectType == "function" || objectType == "procedure" ? "routine_schema" : "table_schema") + " NOT IN ('pg_catalog', 'information_schema', 'sys', 'INFORMATION_SCHEMA')";
+                if (conn is System.Data.Odbc.OdbcConnection)
+                    cmd.CommandText = cmd.CommandText.Replace("@type", "?"); // ODBC marks parameters by place
                 DbParameter p = cmd.CreateParameter();
                 p.ParameterName = "@type";
                 p.Value = type == "sqlite" ? (objectType == "view" ? "view" : "table") : objectType == "view" ? "VIEW" : objectType == "table" || objectType == null ? "BASE TABLE" : objectType;

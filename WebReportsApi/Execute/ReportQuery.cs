@@ -61,13 +61,9 @@ namespace WebReports.Api.Execute
             q.DataSource = setup.DataSources.GetItem(entities[0].DataSourceId);
             if (q.DataSource == null) throw new Exception("Unknown data source " + entities[0].DataSourceId + " of data object " + entities[0].Name);
             if (entities.Any(e => e.DataSourceId != q.DataSource.Id)) throw new Exception("The report's data objects lie in more than one data source.");
-            switch ((q.DataSource.DbType ?? "").ToLowerInvariant())
-            {
-                case "mysql": q.open = q.close = "`"; break;
-                case "mssql": q.open = "["; q.close = "]"; break;
-                case "odbc": q.paramPrefix = "?"; break;
-                case "oracle": q.paramPrefix = ":"; break;
-            }
+            q.setup = setup;
+            if (entities.Any(e => IsReadWhole(q.DataSource, e))) q.loaded = entities;
+            else q.SetDialect();
 
             var sql = new StringBuilder("SELECT ");
             sql.Append(string.Join(", ", q.Fields.Select(q.Column)));
@@ -114,6 +110,18 @@ namespace WebReports.Api.Execute
             return q;
         }
 
+        /// <summary>The source's quotes and parameter marks.</summary>
+        private void SetDialect()
+        {
+            switch ((DataSource.DbType ?? "").ToLowerInvariant())
+            {
+                case "mysql": open = close = "`"; break;
+                case "mssql": open = "["; close = "]"; break;
+                case "odbc": case "db2": case "informix": paramPrefix = "?"; break;
+                case "oracle": paramPrefix = ":"; break;
+            }
+        }
+
         private static bool Eq(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
 
         private static string[] Split(string field)
@@ -133,7 +141,7 @@ namespace WebReports.Api.Execute
 
         private string Source(Entity e)
         {
-            return (string.IsNullOrWhiteSpace(e.SqlStmt) ? Quote(e.DbName) : "(" + BindSqlParameters(e.SqlStmt) + ")") + " " + open + e.Name + close;
+            return (OwnSource(e) ?? (string.IsNullOrWhiteSpace(e.SqlStmt) ? Quote(e.DbName) : "(" + BindSqlParameters(e.SqlStmt) + ")")) + " " + open + e.Name + close;
         }
 
         private string AddValue(Filter filter, string text, ParameterCollection parameters)
@@ -218,7 +226,8 @@ namespace WebReports.Api.Execute
                 case "postgres": conn = new Npgsql.NpgsqlConnection(dataSource.DataConnStr); break;
                 case "mysql": conn = new MySqlConnector.MySqlConnection(dataSource.DataConnStr); break;
                 case "mssql": conn = new System.Data.SqlClient.SqlConnection(dataSource.DataConnStr); break;
-                case "odbc": conn = new System.Data.Odbc.OdbcConnection(dataSource.DataConnStr); break;
+                case "odbc": case "db2": case "informix": conn = new System.Data.Odbc.OdbcConnection(dataSource.DataConnStr); break;
+                case "oracle": conn = new Oracle.DataAccess.Client.OracleConnection(dataSource.DataConnStr); break;
                 case "sqlite":
                     var type = Type.GetType("Mono.Data.Sqlite.SqliteConnection, Mono.Data.Sqlite", true);
                     conn = (DbConnection)Activator.CreateInstance(type, dataSource.DataConnStr);
@@ -233,10 +242,10 @@ namespace WebReports.Api.Execute
         /// Runs the statement; onCommand receives the running command so that a cancel can stop it. With a
         /// limit, rows from skip on are read up to one past the limit (so the caller sees that more exist).
         /// </summary>
-        public List<object[]> Run(Action<DbCommand> onCommand, int skip = 0, int limit = 0)
+        public List<object[]> Run(Action<DbCommand> onCommand, int skip = 0, int limit = 0, Action<DbDataReader> onReader = null)
         {
             var rows = new List<object[]>();
-            using (var conn = Open(DataSource))
+            using (var conn = loaded != null ? OpenLoaded() : Open(DataSource))
             using (var cmd = conn.CreateCommand())
             {
                 cmd.CommandText = Sql;
@@ -244,13 +253,15 @@ namespace WebReports.Api.Execute
                 {
                     var p = cmd.CreateParameter();
                     p.ParameterName = paramPrefix == "?" ? v.Key : paramPrefix + v.Key;
-                    p.Value = v.Value;
+                    p.Value = v.Value ?? DBNull.Value;
                     // A text value (a filter of no given data type) goes untyped, so PostgreSQL reads it as the column's type.
                     if (p is Npgsql.NpgsqlParameter && v.Value is string) ((Npgsql.NpgsqlParameter)p).NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Unknown;
                     cmd.Parameters.Add(p);
                 }
                 if (onCommand != null) onCommand(cmd);
                 using (var reader = cmd.ExecuteReader())
+                {
+                    if (onReader != null) onReader(reader);
                     for (int n = 0; reader.Read() && (limit == 0 || rows.Count <= limit); n++)
                     {
                         if (n < skip) continue;
@@ -258,6 +269,7 @@ namespace WebReports.Api.Execute
                         reader.GetValues(row);
                         rows.Add(row);
                     }
+                }
             }
             return rows;
         }
