@@ -83,7 +83,7 @@ namespace Oracle.DataAccess.Client
         internal MySqlParameter HandOn()
         {
             object value = Value is string[] ? string.Join(",", (string[])Value) : Value;
-            Handed = new MySqlParameter("@" + ParameterName.TrimStart(':'), value ?? DBNull.Value) { Size = Size, Direction = Direction };
+            Handed = new MySqlParameter("@" + ParameterName.TrimStart(':', '@'), value ?? DBNull.Value) { Size = Size, Direction = Direction };
             // a parameter of no Oracle type (one the engine makes) takes its value's type
             if (typed)
                 Handed.MySqlDbType = OracleDbType == OracleDbType.Date ? MySqlDbType.Date : OracleDbType == OracleDbType.Decimal ? MySqlDbType.Decimal
