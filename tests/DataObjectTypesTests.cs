@@ -15,17 +15,19 @@ using Xunit;
 /// </summary>
 public sealed class DataObjectTypesSite : IDisposable
 {
-    public readonly SiteHost Service = new SiteHost("stubs/DataWebService/site", root => File.Copy(Path.Combine(SiteHost.Repo, "tests/shop-data.xml"), Path.Combine(root, "data.xml")));
+    static readonly string Data = Path.Combine(SiteHost.Repo, "tests/shop-data.xml");
+    public readonly SiteHost Service = new SiteHost("stubs/DataWebService/site", root => File.Copy(Data, Path.Combine(root, "data.xml")));
     public readonly AdminSite Site;
     public readonly string Assembly;
 
     public DataObjectTypesSite()
     {
-        Site = new AdminSite(root => File.Copy(Path.Combine(SiteHost.Repo, "tests/shop-data.xml"), Path.Combine(root, "shop-data.xml")));
+        Site = new AdminSite(root => File.Copy(Data, Path.Combine(root, "shop-data.xml")));
         var p = new CompilerParameters(new[] { "System.dll", "System.Data.dll", "System.Xml.dll" }, Path.Combine(Site.Host.Root, "Stock.dll"));
         var compiled = new CSharpCodeProvider().CompileAssemblyFromSource(p, "using System.Data; public class Stock { public DataTable Items(string store) {" +
             " var t = new DataTable(); t.Columns.Add(\"item\"); t.Columns.Add(\"qty\", typeof(int)); t.Columns.Add(\"store\");" +
-            " foreach (var r in new object[][] { new object[] { \"bolt\", 40, \"A\" }, new object[] { \"nut\", 8, \"A\" }, new object[] { \"washer\", 25, \"A\" }, new object[] { \"screw\", 90, \"B\" } })" +
+            " foreach (var r in new object[][] { new object[] { \"bolt\", 40, \"A\" }, new object[] { \"nut\", 8, \"A\" }," +
+            " new object[] { \"washer\", 25, \"A\" }, new object[] { \"screw\", 90, \"B\" } })" +
             " if ((string)r[2] == store) t.Rows.Add(r); return t; } }");
         Assert.False(compiled.Errors.HasErrors);
         Assembly = p.OutputAssembly;
@@ -61,7 +63,8 @@ public class DataObjectTypesTests : IClassFixture<DataObjectTypesSite>
     int AddSource(string name, string type, string conn, out string names)
     {
         var source = new { Name = name, Type = type, Conn = conn, OdbcDelimiter = "", SchemaName = "", OrigName = name };
-        int id = (int)JArray.Parse((string)Value("Controls.AdminDataSourceMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminSourceParcelList", new { parcels = new[] { source } })))[0]["SourceId"];
+        string saved = (string)Value("Controls.AdminDataSourceMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminSourceParcelList", new { parcels = new[] { source } }));
+        int id = (int)JArray.Parse(saved)[0]["SourceId"];
         names = (string)Value("Controls.AdminDataObjectNameCtrl.LoadCallback", id.ToString(), false)["Html"];
         Assert.DoesNotContain("data-error", names);
         return id;
@@ -69,8 +72,8 @@ public class DataObjectTypesTests : IClassFixture<DataObjectTypesSite>
 
     void AddObject(string alias, string name, string type, int sourceId, string parameters = "")
     {
-        var parcel = new { Name = name, Alias = alias, Type = type, SourceId = sourceId, IdString = alias, ParameterString = parameters, SchemaAccessString = "Default",
-            SchemaName = "", FilterDataSourceId = -1, OrigAlias = "", OrigId = "" };
+        var parcel = new { Name = name, Alias = alias, Type = type, SourceId = sourceId, IdString = alias, ParameterString = parameters,
+            SchemaAccessString = "Default", SchemaName = "", FilterDataSourceId = -1, OrigAlias = "", OrigId = "" };
         Value("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList", new { parcels = new[] { parcel } }));
     }
 
@@ -82,7 +85,8 @@ public class DataObjectTypesTests : IClassFixture<DataObjectTypesSite>
 
     void AddJoin(string from, string to, string columns)
     {
-        var join = new { EntityFromName = from, EntityToName = to, ColumnString = columns, JoinType = 1, RelationType = 1, Weight = 0, OrigFromName = "", OrigToName = "" };
+        var join = new { EntityFromName = from, EntityToName = to, ColumnString = columns, JoinType = 1, RelationType = 1, Weight = 0,
+            OrigFromName = "", OrigToName = "" };
         Value("Controls.AdminJoinMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminJoinParcelList", new { parcels = new[] { join } }));
     }
 
@@ -155,14 +159,17 @@ public class DataObjectTypesTests : IClassFixture<DataObjectTypesSite>
         Assert.Contains(">GetTable<", names);
         Assert.Contains(">FindRows<", names);
         AddObject("ServiceProducts", "GetTable", "websvc", ws, "ShopTable");
-        Assert.Equal("Kettle 45 Spade 31.2 Saw 24", Run("WebService", new[] { "ServiceProducts.name", "ServiceProducts.price" }, "ServiceProducts.price", "20", "ServiceProducts.price"));
+        string[] cells = { "ServiceProducts.name", "ServiceProducts.price" };
+        Assert.Equal("Kettle 45 Spade 31.2 Saw 24", Run("WebService", cells, "ServiceProducts.price", "20", "ServiceProducts.price"));
     }
 
     [Fact]
     public void OracleDb2AndInformixSourcesRunThroughTheirStandIns()
     {
-        foreach (var source in new[] { new[] { "Ora", "oracle", "DATA SOURCE=127.0.0.1/wrtest;USER ID=wrtest;PASSWORD=wrtest", "wrtest.orders" },
-            new[] { "Db2", "db2", "DSN=wrtest;UID=wrtest;PWD=wrtest", "orders" }, new[] { "Ifx", "informix", "DSN=wrtest;UID=wrtest;PWD=wrtest", "orders" } })
+        // the Oracle client's stand-in on MariaDB; PostgreSQL's ODBC driver (the DSN wrtest of tests/services.sh) for DB2 and Informix
+        var sources = new[] { new[] { "Ora", "oracle", "DATA SOURCE=127.0.0.1/wrtest;USER ID=wrtest;PASSWORD=wrtest", "wrtest.orders" },
+            new[] { "Db2", "db2", "DSN=wrtest;UID=wrtest;PWD=wrtest", "orders" }, new[] { "Ifx", "informix", "DSN=wrtest;UID=wrtest;PWD=wrtest", "orders" } };
+        foreach (var source in sources)
         {
             int id = AddSource(source[0], source[1], source[2], out string names);
             Assert.Contains(">" + source[3] + "<", names);

@@ -68,7 +68,8 @@ namespace WebReports.Api.Data
                 catch (WebException e) when (e.Response != null)
                 {
                     string fault = new StreamReader(e.Response.GetResponseStream()).ReadToEnd();
-                    throw new Exception("The web service answered: " + (XDocument.Parse(fault).Descendants("faultstring").Select(f => f.Value).FirstOrDefault() ?? e.Message));
+                    string reason = XDocument.Parse(fault).Descendants("faultstring").Select(f => f.Value).FirstOrDefault();
+                    throw new Exception("The web service answered: " + (reason ?? e.Message));
                 }
             }
             XElement result = XDocument.Parse(answer).Root.Element(Envelope + "Body").Elements().First().Elements().FirstOrDefault();

@@ -115,7 +115,8 @@ namespace WebReports.Api.Execute
             using (var cmd = conn.CreateCommand())
             {
                 cmd.Transaction = transaction;
-                cmd.CommandText = "CREATE TABLE " + quote(name) + " (" + string.Join(", ", columns.Select(c => quote(c.ColumnName) + " " + SqliteType(c.DataType))) + ")";
+                string definitions = string.Join(", ", columns.Select(c => quote(c.ColumnName) + " " + SqliteType(c.DataType)));
+                cmd.CommandText = "CREATE TABLE " + quote(name) + " (" + definitions + ")";
                 cmd.ExecuteNonQuery();
                 cmd.CommandText = "INSERT INTO " + quote(name) + " VALUES (" + string.Join(", ", columns.Select(c => "@c" + c.Ordinal)) + ")";
                 foreach (DataRow row in table.Rows)

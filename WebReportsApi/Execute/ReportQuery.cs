@@ -141,7 +141,8 @@ namespace WebReports.Api.Execute
 
         private string Source(Entity e)
         {
-            return (OwnSource(e) ?? (string.IsNullOrWhiteSpace(e.SqlStmt) ? Quote(e.DbName) : "(" + BindSqlParameters(e.SqlStmt) + ")")) + " " + open + e.Name + close;
+            string own = OwnSource(e);
+            return (own ?? (string.IsNullOrWhiteSpace(e.SqlStmt) ? Quote(e.DbName) : "(" + BindSqlParameters(e.SqlStmt) + ")")) + " " + open + e.Name + close;
         }
 
         private string AddValue(Filter filter, string text, ParameterCollection parameters)

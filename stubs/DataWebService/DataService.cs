@@ -5,7 +5,6 @@
 using System;
 using System.Configuration;
 using System.Data;
-using System.Linq;
 using System.Web.Services;
 
 namespace Stubs
@@ -44,8 +43,9 @@ namespace Stubs
             if (!table.Columns.Contains(columnName ?? ""))
                 throw new ArgumentException("No column " + columnName + " in table " + tableName + ".");
             DataTable found = table.Clone();
-            foreach (DataRow row in table.Rows.Cast<DataRow>().Where(r => Convert.ToString(r[columnName], System.Globalization.CultureInfo.InvariantCulture) == value))
-                found.ImportRow(row);
+            foreach (DataRow row in table.Rows)
+                if (Convert.ToString(row[columnName], System.Globalization.CultureInfo.InvariantCulture) == value)
+                    found.ImportRow(row);
             return Answer(found);
         }
     }

@@ -202,9 +202,15 @@ namespace Oracle.DataAccess.Client
         public override DataTable GetSchemaTable() { return reader.GetSchemaTable(); }
         public override bool GetBoolean(int ordinal) { return reader.GetBoolean(ordinal); }
         public override byte GetByte(int ordinal) { return reader.GetByte(ordinal); }
-        public override long GetBytes(int ordinal, long offset, byte[] buffer, int bufferOffset, int length) { return reader.GetBytes(ordinal, offset, buffer, bufferOffset, length); }
+        public override long GetBytes(int ordinal, long offset, byte[] buffer, int bufferOffset, int length)
+        {
+            return reader.GetBytes(ordinal, offset, buffer, bufferOffset, length);
+        }
         public override char GetChar(int ordinal) { return reader.GetChar(ordinal); }
-        public override long GetChars(int ordinal, long offset, char[] buffer, int bufferOffset, int length) { return reader.GetChars(ordinal, offset, buffer, bufferOffset, length); }
+        public override long GetChars(int ordinal, long offset, char[] buffer, int bufferOffset, int length)
+        {
+            return reader.GetChars(ordinal, offset, buffer, bufferOffset, length);
+        }
         public override string GetDataTypeName(int ordinal) { return reader.GetDataTypeName(ordinal); }
         public override DateTime GetDateTime(int ordinal) { return reader.GetDateTime(ordinal); }
         public override decimal GetDecimal(int ordinal) { return reader.GetDecimal(ordinal); }
