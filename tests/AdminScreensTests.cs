@@ -137,10 +137,13 @@ public class AdminScreensTests : IClassFixture<AdminSite>
         Assert.Contains("orders already has metadata", Html("Controls.AdminBulkMetaDataCtrl.LoadCallback", "1"));
 
         Assert.Contains("MapTermsSignatureInput", Html("Controls.AdminMapTermsDialogCtrl.LoadCallback"));
-        SaveGeneral(new { FeatureParcel = new { ShowMapWizard = true, MapTermsSignature = "Ada Lovelace", DockPlacement = "left", ShowHtmlToolbar = "AutoHide" } });
+        SaveGeneral(new { FeatureParcel = new { ShowMapWizard = true, MapTermsSignature = "Ada Lovelace", DockPlacement = "left", ShowHtmlToolbar = "AutoHide", VisualizationDbRowLimit = 777 } });
         Assert.Contains("<MapTermsSignature>", site.Config);
         Assert.DoesNotContain("Ada Lovelace", site.Config); // kept encrypted
-        Assert.Contains("id=\"wr", Html("Controls.AdminGeneralFeatureCtrl.LoadCallback"));
+        Assert.Contains("<VisualizationDbRowLimit>777</VisualizationDbRowLimit>", site.Config);
+        string feature = Html("Controls.AdminGeneralFeatureCtrl.LoadCallback");
+        Assert.Contains("id=\"wr", feature);
+        Assert.Matches("id=\"[^\"]*VisualizationDbRowLimit[^>]*value=\"777\"", feature);
     }
 
     [Fact]

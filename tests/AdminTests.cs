@@ -76,9 +76,16 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.Contains("<option value=\"customer_id\" selected=\"selected\">", html);
         object missing = new { Name = "nosuchtable", Alias = "nosuchtable", Type = "table", SourceId = 1, IdString = "", OrigAlias = "", SchemaAccessString = "Default", FilterDataSourceId = -1 };
         Assert.True((bool)site.Call("Controls.AdminDataObjectTenantCtrl.LoadCallback", AdminSite.Obj("Callbacks.Data.AdminObjectParcel", missing))["isMessage"]);
-        // loading the columns applies the edited parcel to the session's object (with a placeholder id); OK puts it right
-        site.Call("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList", new { parcels = new[] { orders } }));
+        // opening the key, tenant and column metadata screens (of an object and of a new one) leaves the setup as it was
+        object fresh = new { Name = "customers", Alias = "NewClients", Type = "table", SourceId = 1, IdString = "", OrigAlias = "", SchemaAccessString = "Default", FilterDataSourceId = -1 };
+        foreach (string screen in new[] { "Key", "Tenant", "ColumnMetadata" })
+            foreach (object parcel in new[] { orders, fresh })
+                Assert.Null(site.Call("Controls.AdminDataObject" + screen + "Ctrl.LoadCallback", AdminSite.Obj("Callbacks.Data.AdminObjectParcel", parcel))["isMessage"]);
+        site.Call("Controls.AdminCustomOptionMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminCustomOptionParcelList", new { parcels = new[] { new { Id = "Saved", Type = "Boolean", ItemString = "", OrigId = "" } } }));
         Assert.Contains("<Entity Id=\"orders\"", site.Config);
+        Assert.DoesNotContain("NewClients", site.Config);
+        Assert.DoesNotContain("wrLanvalinInternalDummyObjectId", site.Config);
+        site.Call("Controls.AdminCustomOptionMasterCtrl.DeleteCallback", "Saved");
         Assert.False((bool)site.Call("Core.AjaxCallbacks.TestConnection", site.SessionNum, "postgres", AdminSite.Pg, "SELECT * FROM orders")["isError"]);
         // discovery lists the source's tables with their primary keys
         string discovery = (string)site.Call("Controls.AdminDataDiscoveryCtrl.LoadCallback", "Seed")["value"]["Html"];
@@ -148,6 +155,7 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.Contains("data-key=\"sources\"", site.AdminPage);
         Assert.Contains("data-key=\"general\"", site.AdminPage);
         Assert.Contains(">Seed<", site.AdminPage);
+        Assert.DoesNotContain("unable to write to the current temp directory", site.AdminPage); // the build makes Temp/
     }
 
     [Fact]

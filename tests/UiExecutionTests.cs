@@ -15,6 +15,8 @@ public class ExecSite : IDisposable
     public readonly SiteHost Host;
     readonly CookieContainer cookies = new CookieContainer();
     public readonly string SessionNum;
+    /// <summary>The temp folder as the home page hands it to the client (encrypted), for Callbacks.Execute.GetStatus.</summary>
+    public readonly string TempPath;
 
     public ExecSite() : this(null) { }
 
@@ -26,7 +28,9 @@ public class ExecSite : IDisposable
             File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), ReportXml);
             prepare?.Invoke(root);
         });
-        SessionNum = Regex.Match(Send("LanvalinHome.aspx", null, null, out _), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+        string home = Send("LanvalinHome.aspx", null, null, out _);
+        SessionNum = Regex.Match(home, "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+        TempPath = System.Net.WebUtility.HtmlDecode(Regex.Match(home, "data-temppath=\"([^\"]+)\"").Groups[1].Value);
     }
 
     public string Send(string path, string contentType, byte[] body, out HttpWebResponse response)
@@ -93,6 +97,19 @@ public class UiExecutionTests : IClassFixture<ExecSite>
         Assert.StartsWith("201 Orders.wr", upload("report", "Orders.wr", Encoding.UTF8.GetBytes(ExecSite.ReportXml)));
         Assert.Contains("Name=\"Uploaded/Orders\"", File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Uploaded/Orders.wr")));
         Assert.StartsWith("500 An error occurred.", upload("macro", "Orders.wr", new byte[] { 1 }));
+        // an image goes to the site's temp folder (Temp/, made by the build) and is served from there
+        string png = upload("image", "dot.png", Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
+        Assert.StartsWith("201 WrImageResource.axd?t=", png);
+        Assert.Single(Directory.GetFiles(Path.Combine(site.Host.Root, "Temp"), "img_*.png"));
+    }
+
+    [Fact]
+    public void AdminOnlyCallbackRefusesAHomeSessionWith401()
+    {
+        string settings = new JObject { ["SessionNum"] = site.SessionNum, ["Language"] = "en-us" }.ToString();
+        byte[] body = Encoding.UTF8.GetBytes(new JObject { ["args"] = new JArray(new JObject { ["className"] = "Settings", ["value"] = settings }) }.ToString());
+        site.Send("Controls.AdminGeneralFeatureCtrl.LoadCallback.ajax", "application/json", body, out var response);
+        Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode); // not a redirect to a login page
     }
 
     [Fact]
@@ -183,8 +200,8 @@ public class UiViewerTests : IClassFixture<ViewerSite>
 
     string Wait(string id)
     {
-        string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
-        for (int i = 0; i < 60 && (bool)Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
+        Assert.Equal(Path.Combine(site.Host.Root, "Temp"), WebReports.Api.Common.SymmetricCryptography.DecryptData(site.TempPath, false));
+        for (int i = 0; i < 60 && (bool)Value("Callbacks.Execute.GetStatus", site.TempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
         return id;
     }
 

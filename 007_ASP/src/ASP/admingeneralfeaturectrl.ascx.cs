@@ -34,7 +34,6 @@ namespace ASP
         protected global::System.Web.UI.HtmlControls.HtmlSelect ShowExpressReportsGrouping;
         protected global::System.Web.UI.HtmlControls.HtmlSelect ShowExpressReportsStylingToolbar;
         protected global::System.Web.UI.HtmlControls.HtmlSelect ShowExpressReportsThemes;
-        protected global::ASP.numericeditctrl_ascx VisualizationDbRowLimit;
         /// <summary>
         /// Shared by the dropdowns and the numeric editors, so the settings column lines up across
         /// both kinds of control.
@@ -412,13 +411,6 @@ namespace ASP
         /// Numeric editors use the same full-width class as the dropdowns. With BlankWhenZero
         /// false, a stored value of 0 shows as "0" and not as an empty box.
         /// </summary>
-        /// <summary>The code-behind does not know this version's VisualizationDbRowLimit: it gets the page info before it loads.</summary>
-        protected override void OnLoad(System.EventArgs e)
-        {
-            VisualizationDbRowLimit.PageInfo = PageInfo;
-            base.OnLoad(e);
-        }
-
         private numericeditctrl_ascx CreateNumericEdit(string id)
         {
             numericeditctrl_ascx edit = new numericeditctrl_ascx();

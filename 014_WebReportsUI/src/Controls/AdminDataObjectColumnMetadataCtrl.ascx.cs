@@ -173,11 +173,13 @@ namespace WebReports.UI.Controls
             //
             pageInfo.LoadLanguageDict();
 
+            AdminDataObjectCtrlManager manager = new AdminDataObjectCtrlManager(pageInfo);
+            EntityCollection live = manager.UseCopyOfEntities();
             try
             {
                 // Any exception other than a duplicate key leaves this method unchanged and
                 // reaches the caller.
-                Entity entity = new AdminDataObjectCtrlManager(pageInfo).ApplyParcel(parcel);
+                Entity entity = manager.ApplyParcel(parcel);
 
                 foreach (EntityColumn entityColumn in entity.SortedColumns)
                 {
@@ -269,6 +271,10 @@ namespace WebReports.UI.Controls
             {
                 Log.GetLogger("Lanvalin Logger").Error("Exception in LoadColumnsProcess", dke);
                 throw new WrUserMessage("AdminErrorLoadingColumnsMsg", parcel.Name, pageInfo.LanguageDict.GetInfo("AdminErrorDuplicateId", false).Html);
+            }
+            finally
+            {
+                pageInfo.SetupData.Entities = live;
             }
         }
 

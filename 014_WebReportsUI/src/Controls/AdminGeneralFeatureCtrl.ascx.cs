@@ -119,6 +119,7 @@ namespace WebReports.UI.Controls
         protected NumericEditCtrl MinTileWdith;
         protected HtmlGenericControl AdminGeneralMinDesktopWidth;
         protected NumericEditCtrl MinDesktopWidth;
+        protected NumericEditCtrl VisualizationDbRowLimit;
         protected HtmlGenericControl AdminGeneralCommonFeatureSettings;
         protected HtmlGenericControl AdminGeneralDefaultFont;
         protected FontDropDownCtrl DefaultFont;
@@ -298,6 +299,7 @@ namespace WebReports.UI.Controls
             // NumericEditCtrl takes decimal values, so each numeric setting is cast.
             MinTileWdith.Value = (decimal)general.MinTileWidth;
             MinDesktopWidth.Value = (decimal)general.MinDesktopWidth;
+            VisualizationDbRowLimit.Value = general.VisualizationDbRowLimit;
 
             SetDropdownValue(ShowChartWizard, general.IsShowChartWizard.ToString().ToLower());
             SetDropdownValue(ShowMapWizard, general.MapsEnabled.ToString().ToLower());
@@ -520,6 +522,7 @@ namespace WebReports.UI.Controls
                 CrossTabMaximumFields.PageInfo = value;
                 MinTileWdith.PageInfo = value;
                 MinDesktopWidth.PageInfo = value;
+                VisualizationDbRowLimit.PageInfo = value;
             }
         }
 

@@ -83,6 +83,8 @@ namespace WebReports.UI.Controls
             MainTabCtrl.PageInfo = pageInfo;
             ReportUploadCtrl.PageInfo = pageInfo;
             wrWebReportsContainer.Attributes["data-sessionnum"] = pageInfo.SessionNum;
+            // the temp folder as Callbacks.Execute.GetStatus takes it, for the client to poll its runs
+            wrWebReportsContainer.Attributes["data-temppath"] = SymmetricCryptography.EncryptData(pageInfo.SetupData.TempPath, false);
         }
 
         protected override void LoadJavascript()

@@ -69,6 +69,23 @@ namespace WebReports.UI.Callbacks.Data
         }
         #endregion
 
+        #region UseCopyOfEntities()
+        private static readonly System.Xml.Serialization.XmlSerializer entitiesSerializer = new System.Xml.Serialization.XmlSerializer(typeof(EntityCollection));
+
+        /// <summary>
+        /// Puts a copy of the setup's data objects in their place and returns the setup's own, which the caller puts
+        /// back when done: a screen that only loads applies its parcel to the copy and leaves the setup as it was.
+        /// </summary>
+        public EntityCollection UseCopyOfEntities()
+        {
+            EntityCollection live = pageInfo.SetupData.Entities;
+            var text = new System.IO.StringWriter();
+            entitiesSerializer.Serialize(text, live);
+            pageInfo.SetupData.Entities = (EntityCollection)entitiesSerializer.Deserialize(new System.IO.StringReader(text.ToString()));
+            return live;
+        }
+        #endregion
+
         #region ApplyParcel()
         /// <summary>
         /// Turns an admin parcel into an Entity. An empty OrigAlias means a new entity, and a
@@ -287,6 +304,7 @@ namespace WebReports.UI.Callbacks.Data
         #region LoadColumnsProcess()
         public void LoadColumnsProcess(HtmTableColumn tableColumn, AdminObjectParcel parcel)
         {
+            EntityCollection live = UseCopyOfEntities();
             try
             {
                 // for json type of data (raw and assembly), the id will be always be reset to '' during rendering, so set to a dummy value
@@ -326,6 +344,10 @@ namespace WebReports.UI.Callbacks.Data
             {
                 logger.Error("Exception in LoadColumnsProcess", ex);
                 throw new WrUserMessage("AdminErrorLoadingColumnsMsg", parcel.Name, ex.Message);
+            }
+            finally
+            {
+                pageInfo.SetupData.Entities = live;
             }
         }
         #endregion
