@@ -72,6 +72,16 @@ public class AdminScreensTests : IClassFixture<AdminSite>
     }
 
     [Fact]
+    public void ScreensShowTheLanguageFileText()
+    {
+        Assert.Contains(">Data<", site.AdminPage); // the tree's AdminDataNode
+        foreach (string page in new[] { "Main", "Feature", "Filter", "Database", "User", "Other", "RemoteExecution", "Culture" })
+            Assert.DoesNotMatch("<option value=\"[^\"]+\"[^>]*></option>", Html("Controls.AdminGeneral" + page + "Ctrl.LoadCallback"));
+        Assert.DoesNotMatch("<option value=\"[^\"]+\"[^>]*></option>", Html("Controls.AdminServerEventMasterCtrl.LoadCallback", 0));
+        Assert.Contains(">New Data Source<", Html("Controls.AdminDataSourceMasterCtrl.LoadCallback", "", "", "", "", ""));
+    }
+
+    [Fact]
     public void EtlScreensLoadAndTheLicenceRefuses()
     {
         JObject saved = SaveGeneral(new { EtlParcel = new { ReportFolder = "Transforms" }, OtherParcel = new { LicenseKey = "NOT-A-KEY", ExcelExportTarget = "Xlsx", WriteLog = "false", SchemaAccessType = "Default" } });
