@@ -72,6 +72,16 @@ public class AdminScreensTests : IClassFixture<AdminSite>
     }
 
     [Fact]
+    public void ScreensShowTheLanguageFileText()
+    {
+        Assert.Contains(">Data<", site.AdminPage); // the tree's AdminDataNode
+        foreach (string page in new[] { "Main", "Feature", "Filter", "Database", "User", "Other", "RemoteExecution", "Culture" })
+            Assert.DoesNotMatch("<option value=\"[^\"]+\"[^>]*></option>", Html("Controls.AdminGeneral" + page + "Ctrl.LoadCallback"));
+        Assert.DoesNotMatch("<option value=\"[^\"]+\"[^>]*></option>", Html("Controls.AdminServerEventMasterCtrl.LoadCallback", 0));
+        Assert.Contains(">New Data Source<", Html("Controls.AdminDataSourceMasterCtrl.LoadCallback", "", "", "", "", ""));
+    }
+
+    [Fact]
     public void EtlScreensLoadAndTheLicenceRefuses()
     {
         JObject saved = SaveGeneral(new { EtlParcel = new { ReportFolder = "Transforms" }, OtherParcel = new { LicenseKey = "NOT-A-KEY", ExcelExportTarget = "Xlsx", WriteLog = "false", SchemaAccessType = "Default" } });
@@ -137,10 +147,13 @@ public class AdminScreensTests : IClassFixture<AdminSite>
         Assert.Contains("orders already has metadata", Html("Controls.AdminBulkMetaDataCtrl.LoadCallback", "1"));
 
         Assert.Contains("MapTermsSignatureInput", Html("Controls.AdminMapTermsDialogCtrl.LoadCallback"));
-        SaveGeneral(new { FeatureParcel = new { ShowMapWizard = true, MapTermsSignature = "Ada Lovelace", DockPlacement = "left", ShowHtmlToolbar = "AutoHide" } });
+        SaveGeneral(new { FeatureParcel = new { ShowMapWizard = true, MapTermsSignature = "Ada Lovelace", DockPlacement = "left", ShowHtmlToolbar = "AutoHide", VisualizationDbRowLimit = 777 } });
         Assert.Contains("<MapTermsSignature>", site.Config);
         Assert.DoesNotContain("Ada Lovelace", site.Config); // kept encrypted
-        Assert.Contains("id=\"wr", Html("Controls.AdminGeneralFeatureCtrl.LoadCallback"));
+        Assert.Contains("<VisualizationDbRowLimit>777</VisualizationDbRowLimit>", site.Config);
+        string feature = Html("Controls.AdminGeneralFeatureCtrl.LoadCallback");
+        Assert.Contains("id=\"wr", feature);
+        Assert.Matches("id=\"[^\"]*VisualizationDbRowLimit[^>]*value=\"777\"", feature);
     }
 
     [Fact]
