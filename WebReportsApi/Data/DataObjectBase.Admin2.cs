@@ -10,13 +10,14 @@ namespace WebReports.Api.Data
     {
         /// <summary>
         /// The methods an assembly data source offers, as "Class.Method" (the form server and action events name
-        /// them in): its public classes, each one's methods as the assembly interface worker lists them.
+        /// them in): its public classes the worker can make (not abstract or open generic, with a public parameterless
+        /// constructor), each one's methods as the worker lists them.
         /// </summary>
         static string[] GetAssemblyMethodNames(string assemblyFile, bool sort)
         {
             var worker = AssemblyServerCode.GetWorker(assemblyFile);
             var names = Assembly.ReflectionOnlyLoad(File.ReadAllBytes(AssemblyServerCode.ResolvePath(assemblyFile))).GetExportedTypes()
-                .Where(t => t.IsClass).SelectMany(t => worker.GetMethods(t.FullName).Select(m => t.FullName + "." + m.Name)).Distinct().ToList();
+                .Where(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters && t.GetConstructor(Type.EmptyTypes) != null).SelectMany(t => worker.GetMethods(t.FullName).Select(m => t.FullName + "." + m.Name)).Distinct().ToList();
             if (sort)
                 names.Sort(StringComparer.OrdinalIgnoreCase);
             return names.ToArray();

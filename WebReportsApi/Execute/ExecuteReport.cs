@@ -96,7 +96,7 @@ namespace WebReports.Api.Execute
                 }
                 SetPhase(ExecutionPhase.Query);
                 if (ExecuteRemotely()) return;
-                var query = ReportQuery.Build(pageInfo, report, parameters);
+                var query = ReportQuery.Build(pageInfo, report, parameters, true);
                 report.DataSources = new[] { query.DataSource.Name };
                 var limit = report.RangeEnd > report.RangeStart && report.RangeStart > 0 ? report.RangeEnd - report.RangeStart : 0;
                 var data = query.Run(c => { command = c; if (cancelled) c.Cancel(); }, Math.Max(0, report.RangeStart - 1), limit);

@@ -44,7 +44,8 @@ namespace WebReports.Api.Execute
         }
 
         /// <param name="parameters">The run's parameter values; null: the setup's.</param>
-        public static ReportQuery Build(PageInfo pageInfo, Report report, ParameterCollection parameters)
+        /// <param name="isRun">a run's statement: its filter SQL and statement go through the SQL server events</param>
+        public static ReportQuery Build(PageInfo pageInfo, Report report, ParameterCollection parameters, bool isRun = false)
         {
             var setup = pageInfo.SetupData;
             var q = new ReportQuery { entities = setup.Entities };
@@ -107,10 +108,11 @@ namespace WebReports.Api.Execute
                 previous = filter;
             }
             if (withNext && previous != null) where.Append(')', previous.GroupStartCnt);
-            if (where.Length > 0) sql.Append(" WHERE ").Append(where);
+            string filterSql = isRun ? q.FireSqlEvent(pageInfo, report, Programmability.ServerEventType.OnFilterSqlStatmentConstructed, where.ToString()) : where.ToString();
+            if (filterSql.Length > 0) sql.Append(" WHERE ").Append(filterSql);
             if (report.RunSorts.Count > 0)
                 sql.Append(" ORDER BY ").Append(string.Join(", ", report.RunSorts.Select(s => q.Column(s.SortText) + (s.AscendingFlag ? " ASC" : " DESC"))));
-            q.Sql = sql.ToString();
+            q.Sql = isRun ? q.FireSqlEvent(pageInfo, report, Programmability.ServerEventType.OnExecuteSqlStatementConstructed, sql.ToString()) : sql.ToString();
             return q;
         }
 

@@ -26,10 +26,15 @@ namespace WebReports.Api.Programmability
                 throw new Exception(string.Format("Server code {0} has no assembly data source", serverCode.FunctionName));
             }
             int dot = serverCode.FunctionName.LastIndexOf('.');
-            object[] param = new object[] { sessionInfo }.Concat(args ?? new object[0]).ToArray();
+            string className = serverCode.FunctionName.Substring(0, dot), methodName = serverCode.FunctionName.Substring(dot + 1);
+            AssemblyInterfaceWorker worker = GetWorker(source.DataConnStr);
+            // arguments the caller has not (an action called with fewer values than the method takes) go as null
+            AssemblyInterfaceShared.Method method = worker.GetMethod(className, methodName);
+            int count = method == null ? 0 : Math.Max(method.Parameters.Count - 1, args == null ? 0 : args.Length);
+            object[] param = new object[] { sessionInfo }.Concat((args ?? new object[0]).Concat(new object[count]).Take(count)).ToArray();
             try
             {
-                return GetWorker(source.DataConnStr).Invoke(serverCode.FunctionName.Substring(0, dot), serverCode.FunctionName.Substring(dot + 1), param);
+                return worker.Invoke(className, methodName, param);
             }
             catch (TargetInvocationException e)
             {

@@ -8,15 +8,15 @@ namespace WebReports.Api.Programmability
     public partial class ServerEventCollection
     {
         /// <summary>
-        /// Runs every event of the type, in order, with the session first and then args; returns the
-        /// last event's result, or defaultReturn when none is defined.
+        /// Runs every event of the type, in order (an assembly method with the session first and then args, own code
+        /// with args); returns the last event's result, or defaultReturn when none is defined.
         /// </summary>
         public object Execute(SessionInfo sessionInfo, ServerEventType type, object defaultReturn, params object[] args)
         {
             object result = defaultReturn;
             foreach (ServerEvent serverEvent in GetItems(type))
             {
-                result = AssemblyServerCode.Invoke(sessionInfo, serverEvent.ServerCode, args);
+                result = serverEvent.Execute(sessionInfo, args);
             }
             return result;
         }

@@ -63,9 +63,20 @@ namespace WebReports.Api.Programmability
         }
         ServerCode serverCode;
 
-        /// <summary>Runs the event's own code (compiled on first use: the body of a method taking object[] args).</summary>
+        /// <summary>Runs the event on the session of the running request (see Execute(SessionInfo, object[])).</summary>
         public object Execute(object[] args)
         {
+            return Execute(Common.PageInfo.Active == null ? null : new Common.SessionInfo(Common.PageInfo.Active), args);
+        }
+
+        /// <summary>
+        /// Runs the event: the method FunctionName of its assembly data source (the session first, then args), else
+        /// its own code (compiled on first use: the body of a method taking object[] args).
+        /// </summary>
+        public object Execute(Common.SessionInfo sessionInfo, object[] args)
+        {
+            if (!string.IsNullOrEmpty(ServerCode.FunctionName))
+                return AssemblyServerCode.Invoke(sessionInfo, ServerCode, args);
             CustomCode code = ServerCode.CustomCode;
             if (Method == null && !string.IsNullOrEmpty(code.ProgramCode))
                 Method = CompilerBase.GetCompiler(null, code.Language.ToString(), code.ProgramCode, false, code.References.ToArray(), code.Namespaces.ToArray())

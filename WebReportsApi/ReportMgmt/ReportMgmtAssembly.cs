@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Xml.Linq;
 using WebReports.Api.Common;
 using WebReports.Api.Programmability;
 
@@ -63,7 +64,7 @@ namespace WebReports.Api.ReportMgmt
         }
 
         /// <summary>Builds the plug-in class once, which reads its configuration.</summary>
-        public void TestConnection()
+        public override void TestConnection()
         {
             try
             {
@@ -99,19 +100,28 @@ namespace WebReports.Api.ReportMgmt
         public override void SaveReportXml(string reportName, string xml) { Check("SaveReport", reportName, xml); }
         public override void DeleteReport(string reportName) { Check("DeleteReport", reportName); }
 
-        // What the plug-in adds to the file-system store's members.
-        public void MoveFolder(string oldName, string newName) { Check("MoveFolder", oldName, newName); }
-        public void RenameReport(string oldName, string newName) { Check("RenameReport", oldName, newName); }
+        /// <summary>The plug-in has no such call: a report is there when the report list holds it (by its folder path).</summary>
+        public override bool ExistReport(string reportName)
+        {
+            string[] path = (reportName ?? "").Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
+            IEnumerable<XElement> level = new[] { XElement.Parse(GetReportListXml()) };
+            for (int i = 0; i < path.Length; i++)
+                level = level.Elements("entity").Where(e => (string)e.Element("name") == path[i] && ((string)e.Element("leaf_flag") == "true") == (i == path.Length - 1));
+            return path.Length > 0 && level.Any();
+        }
+
+        public override void MoveFolder(string oldName, string newName) { Check("MoveFolder", oldName, newName); }
+        public override void RenameReport(string oldName, string newName) { Check("RenameReport", oldName, newName); }
         public override List<string> GetTemplateList() { return (List<string>)Call("GetTemplateList"); }
 
-        public string GetTemplate(string templateName)
+        public override string GetTemplate(string templateName)
         {
             byte[] data = (byte[])Call("GetTemplate", templateName);
             if (data == null) throw new Exception(string.Format("Template {0} does not exist", templateName));
             return Encoding.UTF8.GetString(data);
         }
 
-        public void SaveTemplate(string templateName, byte[] templateData) { Check("SaveTemplate", templateName, templateData); }
+        public override void SaveTemplate(string templateName, byte[] templateData) { Check("SaveTemplate", templateName, templateData); }
         public List<string> GetThemeList(string themeType) { return (List<string>)Call("GetThemeList", themeType); }
         public bool ExistTheme(string themeType, string themeName) { return (bool)Call("ExistTheme", themeType, themeName); }
         public string GetThemeXml(string themeType, string themeName) { return (string)Call("GetThemeXml", themeType, themeName); }

@@ -43,7 +43,7 @@ namespace WebReports.Api.ReportMgmt
         }
 
         /// <summary>Moves a folder (with its reports) to another path.</summary>
-        public void MoveFolder(string oldFullName, string newFullName)
+        public virtual void MoveFolder(string oldFullName, string newFullName)
         {
             string to = GetFullPath(newFullName);
             if (Directory.Exists(to)) throw new WrUserMessage("FolderExistsMsg", newFullName);

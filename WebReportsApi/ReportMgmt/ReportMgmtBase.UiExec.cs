@@ -24,9 +24,9 @@ namespace WebReports.Api.ReportMgmt
         }
 
         /// <summary>The template file's text; throws when there is none.</summary>
-        public string GetTemplate(string name) { return File.ReadAllText(TemplatePath(name)); }
+        public virtual string GetTemplate(string name) { return File.ReadAllText(TemplatePath(name)); }
 
-        public void SaveTemplate(string name, byte[] data)
+        public virtual void SaveTemplate(string name, byte[] data)
         {
             var fn = TemplatePath(name);
             Directory.CreateDirectory(Path.GetDirectoryName(fn));

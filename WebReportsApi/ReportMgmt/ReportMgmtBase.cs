@@ -101,7 +101,7 @@ namespace WebReports.Api.ReportMgmt
             return GetFullPath(reportName) + ReportFileExtension;
         }
 
-        public bool ExistReport(string reportName)
+        public virtual bool ExistReport(string reportName)
         {
             return File.Exists(GetReportFile(reportName));
         }
@@ -123,6 +123,14 @@ namespace WebReports.Api.ReportMgmt
         public virtual void DeleteReport(string reportName)
         {
             File.Delete(GetReportFile(reportName));
+        }
+
+        /// <summary>Moves the stored report oldName to newName (a name in any folder).</summary>
+        public virtual void RenameReport(string oldName, string newName)
+        {
+            string fn = GetReportFile(newName);
+            Directory.CreateDirectory(Path.GetDirectoryName(fn));
+            File.Move(GetReportFile(oldName), fn);
         }
 
         /// <summary>

@@ -273,8 +273,7 @@ namespace WebReports.Api.Reports
             var store = ReportMgmtBase.GetObject(pageInfo);
             if (!store.ExistReport(oldName) || string.Equals(oldName, newName, StringComparison.OrdinalIgnoreCase)) return;
             if (store.ExistReport(newName)) throw new WrUserMessage("ReportNameExistsMsg", newName);
-            store.SaveReportXml(newName, store.GetReportXml(oldName));
-            store.DeleteReport(oldName);
+            store.RenameReport(oldName, newName);
         }
 
         /// <summary>Gives the report a new name, moving its stored copy when it has one.</summary>
