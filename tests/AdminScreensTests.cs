@@ -183,19 +183,58 @@ public class AdminScreensTests : IClassFixture<AdminSite>
     [Fact]
     public void AssemblySourceListsItsMethodsForServerEvents()
     {
+        // classes the worker cannot make (open generic, abstract) are left out of the list
+        int id = AddAssemblySource("Hooks", "public class Hooks { public static string OnStart(object s) { return null; } public string Audit(string r) { return r; } }"
+            + " public class Box<T> { public T Get() { return default(T); } } public abstract class Base { public void Run() { } }");
         string dll = Path.Combine(site.Host.Root, "Hooks.dll");
-        var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new System.CodeDom.Compiler.CompilerParameters { OutputAssembly = dll },
-            "public class Hooks { public static string OnStart(object s) { return null; } public string Audit(string r) { return r; } }");
-        Assert.False(compiled.Errors.HasErrors);
         Assert.False((bool)site.Call("Controls.AdminDataSourceCtrl.TestConnection", "assembly", dll)["isError"]);
         Assert.True((bool)site.Call("Controls.AdminDataSourceCtrl.TestConnection", "assembly", dll + ".missing")["isError"]);
-        JObject saved = site.Call("Controls.AdminDataSourceMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminSourceParcelList",
-            new { parcels = new[] { new { Name = "Hooks", Type = "assembly", Conn = dll, OdbcDelimiter = "", SchemaName = "", OrigName = "Hooks" } } }));
-        string id = (string)JArray.Parse((string)saved["value"])[0]["SourceId"];
-        string tree = Html("Controls.AdminServerEventNameCtrl.LoadCallback", id);
+        string tree = Html("Controls.AdminServerEventNameCtrl.LoadCallback", id.ToString());
         Assert.Contains("Hooks.OnStart", tree);
         Assert.Contains("Hooks.Audit", tree);
+        Assert.DoesNotContain("Box", tree);
+        Assert.DoesNotContain("Base.Run", tree);
         Assert.DoesNotContain("data-error", tree);
+    }
+
+    /// <summary>A new assembly data source of the .dll compiled from code into the site's root; its id.</summary>
+    int AddAssemblySource(string name, string code)
+    {
+        string dll = Path.Combine(site.Host.Root, name + ".dll");
+        var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new System.CodeDom.Compiler.CompilerParameters { OutputAssembly = dll }, code);
+        Assert.False(compiled.Errors.HasErrors);
+        JObject saved = site.Call("Controls.AdminDataSourceMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminSourceParcelList",
+            new { parcels = new[] { new { Name = name, Type = "assembly", Conn = dll, OdbcDelimiter = "", SchemaName = "", OrigName = name } } }));
+        return (int)JArray.Parse((string)saved["value"])[0]["SourceId"];
+    }
+
+    [Fact]
+    public void AssemblyMethodsAndOwnCodeRunOnEveryEventPath()
+    {
+        int source = AddAssemblySource("Events", "public class Events { public static string Params(object session) { return \"Checked \" + session.GetType().Name; }"
+            + " public static string Act(object session, string a, string b) { return a + \"|\" + (b ?? \"none\"); }"
+            + " public static string Filter(object session, string sql, object sqlObject) { return sql.Length == 0 ? \"customers.id > 2\" : sql; }"
+            + " public static string Statement(object session, string sql, object sqlObject) { return sql + \" LIMIT 1\"; } }");
+        // the dialog and SQL events name methods of the assembly; the run's start event has code of its own
+        Func<string, int, object> method = (name, type) => new { Name = name, FuncName = "Events." + name, DataSourceId = source, CodeParcel = (object)null, EventType = type, Id = 0 };
+        object start = new { Name = "Start", FuncName = "", DataSourceId = -1, CodeParcel = Code("return null;"), EventType = 12, Id = 0 };
+        JArray saved = JArray.Parse((string)site.Call("Controls.AdminServerEventMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminServerEventParcelList",
+            new { parcels = new[] { method("Params", 5), method("Filter", 14), method("Statement", 13), start } }))["value"]);
+        object act = new { Name = "Act", FuncName = "Events.Act", DataSourceId = source, CodeParcel = (object)null, UserActionType = 0, ActionEventType = 0, ActionItemString = "", Id = 0 };
+        int actId = (int)JArray.Parse((string)site.Call("Controls.AdminActionEventMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminActionEventParcelList",
+            new { parcels = new[] { act } }))["value"])[0]["Id"];
+
+        Assert.Equal("Checked SessionInfo", (string)site.Call("Callbacks.ServerEvents.OnOkParametersDialog", "<Report Name=\"X\" ReportType=\"Advanced\" />", null)["value"]["UserMessage"]);
+        Assert.Equal("x|none", (string)site.Call("Callbacks.Core.ExecuteAction", "{\"EventName\":\"Act\"}", new object[] { "x" })["value"]["UserResponse"]);
+        string folder = Directory.CreateDirectory(Path.Combine(site.Host.Root, "Reports", "Hooked")).FullName;
+        File.WriteAllText(Path.Combine(folder, "Names.wr"), "<Report Name=\"Hooked/Names\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\">" +
+            "<Cell Type=\"Data\" Text=\"customers.name\" /></Row></Rows></Report>");
+        JObject csv = JObject.Parse((string)site.Call("Callbacks.JavaScriptApi.GetExecuteData", "Hooked\\Names", "csv", "", null, null, null)["value"]);
+        Assert.Equal("Cedar\r\n", (string)csv["ExecuteData"]); // the filter event's condition, the statement event's limit
+
+        foreach (JToken e in saved)
+            site.Call("Controls.AdminServerEventMasterCtrl.DeleteCallback", (int)e["Id"]);
+        site.Call("Controls.AdminActionEventMasterCtrl.DeleteCallback", actId);
     }
 
     [Fact]
