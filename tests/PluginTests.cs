@@ -62,15 +62,21 @@ namespace WebReports.Tests
             public override string MapPath(string path) { return Path.Combine(dir, path.TrimStart('/')); }
         }
 
+        /// <summary>The plug-in and what it needs in a site copy's bin/, and its config naming the service.</summary>
+        static void AddPlugin(string root, ReportService service)
+        {
+            foreach (string f in new[] { "Tordarix.ReportFolderManagement.dll", "System.Net.Http.Formatting.dll", "Oracle.DataAccess.dll" })
+                File.Copy(Path.Combine(Bin, f), Path.Combine(root, "bin", f), true);
+            File.WriteAllText(Path.Combine(root, "TordarixAppConfig.xml"), service.Config);
+        }
+
         [Fact]
         public void RestFoldersReportsAndServerEventThroughPlugin()
         {
             using (var service = new ReportService())
             using (var host = new SiteHost("sites/WebServiceApi", root =>
             {
-                foreach (string f in new[] { "Tordarix.ReportFolderManagement.dll", "System.Net.Http.Formatting.dll", "Oracle.DataAccess.dll" })
-                    File.Copy(Path.Combine(Bin, f), Path.Combine(root, "bin", f), true);
-                File.WriteAllText(Path.Combine(root, "TordarixAppConfig.xml"), service.Config);
+                AddPlugin(root, service);
                 // the plug-in keeps the reports; its OnReportExecuteStart runs as a server event with the document ids
                 string config = Path.Combine(root, "Config", "WebReports.xml");
                 File.WriteAllText(config, File.ReadAllText(config).Replace("<ReportPath>Reports</ReportPath>", "<ReportPath>Tordarix.ReportFolderManagement.dll</ReportPath>")
@@ -145,6 +151,56 @@ namespace WebReports.Tests
                     HttpContext.Current = null;
                     AppDomain.CurrentDomain.SetData(".appVPath", null);
                 }
+            }
+        }
+
+        [Fact]
+        public void UiSiteKeepsReportsThroughPluginAndRunsItsSqlEvent()
+        {
+            // a MariaDB source whose connection string the plug-in's Oracle client reads too (DATA SOURCE host/database)
+            const string maria = "Data Source=127.0.0.1/wrtest;Server=127.0.0.1;Database=wrtest;User ID=wrtest;Password=wrtest";
+            using (var service = new ReportService())
+            using (var site = new AdminSite(root =>
+            {
+                AddPlugin(root, service);
+                string config = Path.Combine(root, "Config", "WebReports.xml");
+                File.WriteAllText(config, File.ReadAllText(config).Replace("<ReportPath>Reports</ReportPath>", "<ReportPath>Tordarix.ReportFolderManagement.dll</ReportPath>")
+                    .Replace("</DataSources>", "<DataSource Id=\"2\" Name=\"Versions\" DbType=\"mysql\"><DataConnStr>" + maria + "</DataConnStr></DataSource>"
+                        + "<DataSource Id=\"3\" Name=\"Plugin\" DbType=\"assembly\"><DataConnStr>Tordarix.ReportFolderManagement.dll</DataConnStr></DataSource></DataSources>")
+                    .Replace("</Entities>", "<Entity Id=\"Versions\" Name=\"Versions\"><DbName>TV_ORDERS</DbName><DataSourceId>2</DataSourceId></Entity></Entities>")
+                    .Replace("</WebReportsConfig>", "<ServerEvents><ServerEvent Id=\"1\" Name=\"Versions\"><GlobalEventType>OnExecuteSqlStatementConstructed</GlobalEventType>"
+                        + "<DataSourceId>3</DataSourceId><FunctionName>Tordarix.ReportFolderManagement.ServerEvents.OnExecuteSqlStatementConstructed</FunctionName></ServerEvent>"
+                        + "</ServerEvents></WebReportsConfig>"));
+            }))
+            {
+                string store = Path.Combine(service.Folder, "store", "Reports");
+                Directory.CreateDirectory(Path.Combine(store, "Sales"));
+                Directory.CreateDirectory(Path.Combine(store, "Archive"));
+                File.WriteAllText(Path.Combine(store, "Sales", "Orders.xml"), "<Report Name=\"Sales/Orders\" ReportType=\"Advanced\" />");
+                File.WriteAllText(Path.Combine(store, "Versions.xml"), "<Report Name=\"Versions\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\">"
+                    + "<Cell Type=\"Data\" Text=\"Versions.id\" /></Row></Rows><Design><Entity Name=\"Versions\" /></Design></Report>");
+
+                // the event name screen lists the plug-in's methods, without its open generic AjaxResponse`1
+                string tree = (string)site.Call("Controls.AdminServerEventNameCtrl.LoadCallback", "3")["value"]["Html"];
+                Assert.Contains("Tordarix.ReportFolderManagement.ServerEvents.OnExecuteSqlStatementConstructed", tree);
+                Assert.DoesNotContain("data-error", tree);
+
+                site.Call("Controls.ReportsCtrl.RenameReport", "Sales\\Orders", "Sales\\Q1", null);
+                Assert.True(File.Exists(Path.Combine(store, "Sales", "Q1.xml")));
+                site.Call("Controls.ReportsCtrl.MoveFolder", "Sales", "Archive\\Sales");
+                Assert.True(File.Exists(Path.Combine(store, "Archive", "Sales", "Q1.xml")));
+                Assert.Contains("ReportNameExistsMsg", site.Call("Controls.ReportNameCtrl.ValidateReportName", "Archive\\Sales\\Q1", false).ToString());
+                site.Call("Controls.ReportsCtrl.DeleteReport", "Archive\\Sales\\Q1", null);
+                Assert.False(File.Exists(Path.Combine(store, "Archive", "Sales", "Q1.xml")));
+
+                // the plug-in's handler gets the run's statement: it reads the version table's metadata from MariaDB and asks for a financial year
+                string reportData = (string)site.Call("Client.BaseExecuteCtrl.LoadCallback", "Versions", "html", false, true, "")["value"]["Data"]["ReportData"];
+                string id = (string)site.Call("Callbacks.Execute.StartExecute", reportData, "", "", null, "html", true, null, null, null, null)["value"]["ExecutionId"];
+                string tempPath = SymmetricCryptography.EncryptData("", false);
+                JToken status = null;
+                for (int i = 0; i < 60 && (status == null || (bool)status["isExecuting"]); i++, System.Threading.Thread.Sleep(200))
+                    status = site.Call("Callbacks.Execute.GetStatus", tempPath, id, true)["value"];
+                Assert.Equal("No Financial does not exists.<br/>", (string)status["msg"]);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -10,17 +11,30 @@ namespace WebReports.Api.Data
     {
         /// <summary>
         /// The methods an assembly data source offers, as "Class.Method" (the form server and action events name
-        /// them in): its public classes the worker can make (not abstract or open generic, with a public parameterless
-        /// constructor), each one's methods as the worker lists them.
+        /// them in): its public classes, each one's methods as the assembly interface worker lists them (the classes it
+        /// cannot make are skipped).
         /// </summary>
         static string[] GetAssemblyMethodNames(string assemblyFile, bool sort)
         {
             var worker = AssemblyServerCode.GetWorker(assemblyFile);
             var names = Assembly.ReflectionOnlyLoad(File.ReadAllBytes(AssemblyServerCode.ResolvePath(assemblyFile))).GetExportedTypes()
-                .Where(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters && t.GetConstructor(Type.EmptyTypes) != null).SelectMany(t => worker.GetMethods(t.FullName).Select(m => t.FullName + "." + m.Name)).Distinct().ToList();
+                .Where(t => t.IsClass).SelectMany(t => GetWorkerMethodNames(worker, t.FullName)).Distinct().ToList();
             if (sort)
                 names.Sort(StringComparer.OrdinalIgnoreCase);
             return names.ToArray();
+        }
+
+        /// <summary>The class's methods as "Class.Method"; none when the worker cannot make the class (open generic, abstract, no parameterless constructor).</summary>
+        static IEnumerable<string> GetWorkerMethodNames(AssemblyInterface.AssemblyInterfaceWorker worker, string className)
+        {
+            try
+            {
+                return worker.GetMethods(className).Select(m => className + "." + m.Name).ToList();
+            }
+            catch (Exception)
+            {
+                return new string[0];
+            }
         }
     }
 }

@@ -106,7 +106,11 @@ namespace WebReports.Api.ReportMgmt
             string[] path = (reportName ?? "").Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
             IEnumerable<XElement> level = new[] { XElement.Parse(GetReportListXml()) };
             for (int i = 0; i < path.Length; i++)
-                level = level.Elements("entity").Where(e => (string)e.Element("name") == path[i] && ((string)e.Element("leaf_flag") == "true") == (i == path.Length - 1));
+            {
+                string name = path[i];
+                bool leaf = i == path.Length - 1;
+                level = level.Elements("entity").Where(e => (string)e.Element("name") == name && ((string)e.Element("leaf_flag") == "true") == leaf).ToList();
+            }
             return path.Length > 0 && level.Any();
         }
 
