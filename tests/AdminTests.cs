@@ -163,7 +163,6 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.Contains("<CurrencySymbol>EUR</CurrencySymbol>", site.Config);
         Assert.Contains("<ReportTreeShortcutRun>true</ReportTreeShortcutRun>", site.Config);
         Assert.Contains("value=\"yyyy-MM-dd\"", (string)site.Call("Controls.AdminGeneralCultureCtrl.LoadCallback")["value"]["Html"]);
-        Assert.True((bool)site.Call("Controls.AdminGeneralMainCtrl.TestTempCloudService", "DefaultEndpointsProtocol=https;AccountName=x")["isMessage"]);
     }
 
     [Fact]

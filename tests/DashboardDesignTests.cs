@@ -7,9 +7,11 @@ using WebReports.Tests;
 using Xunit;
 
 /// <summary>The UI site with the seed's PostgreSQL source (Customers, Orders and their join) and two stored reports on it.</summary>
-public sealed class DashSite : ExecSite
+public class DashSite : ExecSite
 {
-    public DashSite() : base(root =>
+    public DashSite() : this(null) { }
+
+    protected DashSite(Action<string> prepare) : base(root =>
     {
         string ws = File.ReadAllText(Path.Combine(SiteHost.Repo, "sites/WebServiceApi/Config/WebReports.xml"));
         string fn = Path.Combine(root, "Config/WebReports.xml");
@@ -18,6 +20,7 @@ public sealed class DashSite : ExecSite
             + "<Cell Type=\"Data\" Text=\"" + a + "\" /><Cell Type=\"Data\" Text=\"" + b + "\" /></Row></Rows></Report>";
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Customers.wr"), report("Sales/Customers", "Customers.name", "Customers.region"));
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), report("Sales/Orders", "Orders.id", "Orders.amount"));
+        prepare?.Invoke(root);
     }) { }
 
     /// <summary>An AJAX call as the client posts it: objects as {"className", JSON text} (see Wrap), plain values as they are.</summary>
@@ -94,7 +97,8 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         Assert.Equal("Alder North Cedar North", run("StartExecuteDashboardReport", new object[] { Wrap("ClientDashboardAdvancedReportItem", Tile(1, "Sales\\Customers")), null, null, Wrap("ClientDashboardExternalFilters", north), null, false, null }));
         Assert.Equal(6, run("StartExecuteDashboardReport", new object[] { Wrap("ClientDashboardAdvancedReportItem", Tile(2, "Sales\\Orders")), null, null, null, null, false, null }).Split(' ').Length / 2);
         Assert.EndsWith("Total North 72.50", run("StartExecuteDashboardVisualization", new object[] { Wrap("ClientDashboardVisualizationItem", Chart), 300, 400, Wrap("ClientDashboardExternalFilters", north), null, false }));
-        // a chart tile without fields is refused with a message
+        // a tile whose report is gone, and a chart tile without fields, are refused with a message
+        Assert.Equal("ReportNotFoundMsg", (string)site.Call("Callbacks.Execute.StartExecuteDashboardReport", Wrap("ClientDashboardAdvancedReportItem", Tile(5, "Sales\\Gone")), null, null, null, null, false, null)["messageText"]);
         Assert.Equal("DashboardVisualizationNoDataMsg", (string)site.Call("Callbacks.Execute.StartExecuteDashboardVisualization", Wrap("ClientDashboardVisualizationItem", new JObject { ["Id"] = 9, ["Format"] = new JObject() }), 300, 400, null, null, false)["messageText"]);
     }
 
@@ -121,8 +125,14 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         string id = (string)site.Value("Callbacks.Execute.StartExecuteChained", Wrap("ClientChainedReport", chained), "csv", "", null)["ExecutionId"];
         string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
         for (int i = 0; i < 60 && (bool)site.Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
+        var lines = new[] { "Birch,South", "1,10.50", "2,20.00", "3,5.25", "4,40.00", "5,2.00", "6,99.99" };
+        // fetched in the session (the AJAX answer follows the file), then through the export page
+        string sent = site.Send("Callbacks.Execute.TransmitExecution.ajax", "application/json", System.Text.Encoding.UTF8.GetBytes(new JObject { ["args"] = new JArray(new JObject { ["value"] = id },
+            new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = site.SessionNum, ["Language"] = "en-us" }.ToString() }) }.ToString()), out var response);
+        Assert.Equal(lines, sent.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries).Take(lines.Length));
+        Assert.Equal("attachment;filename*=UTF-8''Both.csv", response.Headers["Content-Disposition"]);
         string csv = site.Send("ExecuteExport.aspx?eid=" + id + "&l=en-us&bt=Chrome", null, null, out _);
-        Assert.Equal(new[] { "Birch,South", "1,10.50", "2,20.00", "3,5.25", "4,40.00", "5,2.00", "6,99.99" }, csv.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries));
+        Assert.Equal(lines, csv.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries));
     }
 
     static JObject Strings(params string[] values) => new JObject { ["className"] = "string", ["isArray"] = true, ["value"] = new JArray(values).ToString() };

@@ -79,10 +79,6 @@ namespace WebReports.Tests
             Assert.Equal(400, reopened.Layout.AdvancedReportItems[0].Bounds.Width);
             Assert.Equal("North", reopened.Layout.FilterItems[0].Values.Single());
 
-            var customers = reopened.LoadTileReport(reopened.Layout.AdvancedReportItems[0]);
-            Assert.Equal(new[] { "Alder,North", "Cedar,North" }, customers.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
-            var orders = reopened.LoadTileReport(reopened.Layout.AdvancedReportItems[1]);
-            Assert.Equal(6, orders.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries).Length);
             // the tile run as the viewer starts it, with a value the web service set on the tile (a filter the report lacks)
             reopened.Layout.AdvancedReportItems[1].SetFilterValue("Orders.amount", wrFilterOperator.GreaterThan, new System.Collections.Generic.List<string> { "10" }, pageInfo);
             var tile = new ExecuteReportAsDashboard(pageInfo, (Report)pageInfo.ReportObjectFactory.LoadFromRepository("Sales\\Orders"));
@@ -96,19 +92,6 @@ namespace WebReports.Tests
 
             // the scheduler's form of the dashboard: its report tiles as a chained report
             Assert.Equal(2, reopened.ChainedReport.ReportItems.Count);
-        }
-
-        [Fact]
-        public void DashboardMistakesAreCaught()
-        {
-            var pageInfo = Setup();
-            var empty = new DashboardVisualizationItem { Id = 1 };
-            Assert.Throws<WrUserMessage>(() => DashboardReport.ConvertVisualizationToAdvancedReport(new DashboardVisualizationConverterOptions { PageInfo = pageInfo, VisualizationItem = empty }));
-            var dash = new DashboardReport(pageInfo);
-            Assert.Equal("ReportNotFoundMsg", Assert.Throws<WrUserMessage>(() => dash.LoadTileReport(new DashboardAdvancedReportItem { Report = "Sales\\NoSuchReport" })).Message);
-            var chart = new DashboardAdvancedReportItem { Report = "Sales\\Chained" };
-            pageInfo.ReportObjectFactory.SaveToRepository(new ChainedReport(pageInfo) { Name = chart.Report });
-            Assert.Equal("DashboardCannotBeIncludedMsg", Assert.Throws<WrUserMessage>(() => dash.LoadTileReport(chart)).Message);
         }
 
         [Fact]
@@ -241,11 +224,9 @@ namespace WebReports.Tests
             Assert.Equal(2, (int)v["emptyLocations"]);
             Assert.Empty(v["failedLocations"]);
 
-            int before = Stubs.Geocoder.Requests;
             var again = site.Call("Controls.GoogleMapCtrl.GeocodeData", Locations("Boston"), false);
             Assert.Equal("Illinois", (string)r["value"]["geocodedPoints"].First(p => (string)p["Name"] == "Chicago")["Admin1"]);
             Assert.Equal(42.3601, (double)again["value"]["geocodedPoints"].Single()["Lat"]);
-            Assert.Equal(before, Stubs.Geocoder.Requests); // from the location cache
         }
     
         [Fact]

@@ -107,7 +107,7 @@ namespace WebReports.HttpResource
                             throw new Exception("File does not exist");
                         }
 
-                        PageInfo pageInfo = new PageInfo(true, true, false);
+                        PageInfo pageInfo = new PageInfo(true, true, false) { SetupData = new SetupData() };
                         pageInfo.SetupData.SetTempPath(tempPath);
                         pageInfo.SetupData.General.TempCloudService = decryptedCloudService;
                         CloudStorageBase.RetrieveTempFile(pageInfo, fullImageFilepath, CloudStoragePathType.Temp, false);

@@ -1,4 +1,4 @@
-using System;
+using System.IO;
 using WebReports.Api.Common;
 
 namespace WebReports.Api.CloudStorage
@@ -11,14 +11,15 @@ namespace WebReports.Api.CloudStorage
     public partial class CloudStorageBase
     {
         /// <summary>
-        /// Fetches a temp file that another server stored in the cloud service General.TempCloudService names.
-        /// The cloud clients (Azure, Amazon S3) are not in this build, so this says so; with no service named the file is local.
+        /// Fetches a temp file that is not here (another server stored it) from the cloud service General.TempCloudService
+        /// names, as it was stored; with no service named, or the file here, there is nothing to fetch.
         /// </summary>
         public static void RetrieveTempFile(PageInfo pageInfo, string fullFilepath, CloudStoragePathType pathType, bool encrypted)
         {
-            if (string.IsNullOrEmpty(pageInfo.SetupData.General.TempCloudService))
+            if (string.IsNullOrEmpty(pageInfo.SetupData.General.TempCloudService) || File.Exists(fullFilepath))
                 return;
-            throw new NotSupportedException("No cloud storage client in this build for " + pageInfo.SetupData.General.TempCloudServiceType + ": " + fullFilepath);
+            Directory.CreateDirectory(Path.GetDirectoryName(fullFilepath));
+            GetTempBlob(pageInfo, fullFilepath).DownloadToFile(fullFilepath, FileMode.CreateNew);
         }
     }
 }

@@ -1,15 +1,18 @@
-using System;
+using System.IO;
 using WebReports.Api.Common;
 
 namespace WebReports.Api.CloudStorage
 {
     public partial class CloudStorageBase
     {
-        /// <summary>Stores a temp file in the cloud service General.TempCloudService names; none named: the file stays local.</summary>
+        /// <summary>Stores a temp file (a full path, or a name in the temp folder) in the cloud service General.TempCloudService names; none named: the file stays local.</summary>
         public static void StoreTempFile(PageInfo pageInfo, string fileName, CloudStoragePathType pathType)
         {
-            if (!string.IsNullOrEmpty(pageInfo.SetupData.General.TempCloudService))
-                throw new NotSupportedException("No cloud storage client in this build for " + pageInfo.SetupData.General.TempCloudServiceType + ": " + fileName);
+            if (string.IsNullOrEmpty(pageInfo.SetupData.General.TempCloudService))
+                return;
+            var blob = GetTempBlob(pageInfo, fileName);
+            blob.Container.CreateIfNotExists();
+            blob.UploadFromFile(Path.IsPathRooted(fileName) ? fileName : Path.Combine(pageInfo.SetupData.TempPath, fileName));
         }
 
         public static void RetrieveTempFile(PageInfo pageInfo, string fullFilepath)

@@ -90,7 +90,8 @@ namespace WebReports.Api.Common
         public bool IsDetectJoinedObjects { get; set; }
         public string TempPath { get; set; }
         public string TempCloudService { get; set; }
-        public wrCloudServiceType TempCloudServiceType { get; set; }
+        /// <summary>The kind of store TempCloudService names (Local when none).</summary>
+        [XmlIgnore] public wrCloudServiceType TempCloudServiceType { get { return CloudStorage.CloudStorageBase.GetServiceType(TempCloudService); } }
         public bool IsShowScheduleReports { get; set; }
         public bool IsShowScheduleReportsManager { get; set; }
         public wrScheduleManagerViewLevel ScheduleManagerViewLevel { get; set; }

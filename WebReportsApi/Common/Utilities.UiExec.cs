@@ -13,10 +13,15 @@ namespace WebReports.Api.Common
             return Path.Combine(folder, name);
         }
 
-        /// <summary>The URL the image handler (WrImageResource.axd) serves a file of the temp folder under.</summary>
+        /// <summary>
+        /// The URL the image handler (WrImageResource.axd) serves a file of the temp folder under; with a cloud temp store
+        /// (General.TempCloudService) named in it too, so that the handler fetches a file that is not here.
+        /// </summary>
         public static string GetFullImageSrc(PageInfo pageInfo, string fileName)
         {
-            return "WrImageResource.axd?t=" + SymmetricCryptography.EncryptData(pageInfo.SetupData.TempPath) + "&f=" + SymmetricCryptography.EncryptData(fileName);
+            string cloud = pageInfo.SetupData.General.TempCloudService;
+            string src = "WrImageResource.axd?t=" + SymmetricCryptography.EncryptData(pageInfo.SetupData.TempPath) + "&f=" + SymmetricCryptography.EncryptData(fileName);
+            return string.IsNullOrEmpty(cloud) ? src : src + "&c=" + SymmetricCryptography.EncryptData(cloud);
         }
     }
 }

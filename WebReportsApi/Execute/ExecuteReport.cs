@@ -4,6 +4,7 @@ using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Web;
+using WebReports.Api.CloudStorage;
 using WebReports.Api.Common;
 using WebReports.Api.Export;
 using WebReports.Api.Reports;
@@ -108,6 +109,8 @@ namespace WebReports.Api.Execute
                 lock (sync) status.rowCnt = Output.DataRowCount;
                 SetPhase(ExecutionPhase.Export);
                 WriteOutput();
+                if (File.Exists(DownloadFn))
+                    CloudStorageBase.StoreTempFile(pageInfo, DownloadFn, CloudStoragePathType.Temp);
                 report.ExecuteReturnValue = wrExecuteReturnValue.Success;
                 SetPhase(ExecutionPhase.Complete);
             }
@@ -163,12 +166,23 @@ namespace WebReports.Api.Execute
         /// <summary>Sends the output file of a finished run to the current web response (in-session mode).</summary>
         public void Transmit(PageInfo pageInfo)
         {
+            if (GetStatus().phase == ExecutionPhase.Complete && ExportType != wrExportType.Html)
+                Transmit(pageInfo, DownloadFn, report.BaseName);
+        }
+
+        /// <summary>
+        /// Sends a run's output file to the current web response, named after its report; a file that is not here is
+        /// fetched from the cloud temp store (General.TempCloudService).
+        /// </summary>
+        internal static void Transmit(PageInfo pageInfo, string downloadFn, string baseName)
+        {
             var context = HttpContext.Current;
-            if (context == null || GetStatus().phase != ExecutionPhase.Complete || ExportType == wrExportType.Html || DownloadFn == null) return;
-            var fileName = report.BaseName + Path.GetExtension(DownloadFn);
+            if (context == null || downloadFn == null) return;
+            CloudStorageBase.RetrieveTempFile(pageInfo, downloadFn);
+            var fileName = baseName + Path.GetExtension(downloadFn);
             context.Response.AppendHeader("Content-Disposition", "attachment;filename*=UTF-8''" + Uri.EscapeDataString(fileName));
-            context.Response.ContentType = "application/" + Path.GetExtension(DownloadFn).Substring(1);
-            context.Response.TransmitFile(DownloadFn);
+            context.Response.ContentType = "application/" + Path.GetExtension(downloadFn).Substring(1);
+            context.Response.TransmitFile(downloadFn);
         }
 
         public static string GetDownloadExt(wrExportType exportType, string templateType, PageInfo pageInfo)

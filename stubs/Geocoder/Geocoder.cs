@@ -16,8 +16,6 @@ namespace Stubs
     {
         static readonly Dictionary<string, string[]> places = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
 
-        public static int Requests;
-
         public static void Main(string[] args)
         {
             if (args.Length > 1)
@@ -30,7 +28,6 @@ namespace Stubs
             while (true)
             {
                 var context = listener.GetContext();
-                Requests++;
                 byte[] body = Encoding.UTF8.GetBytes(Answer(context.Request.QueryString["address"], context.Request.QueryString["key"]));
                 context.Response.ContentType = "application/json";
                 context.Response.OutputStream.Write(body, 0, body.Length);

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Newtonsoft.Json;
+using WebReports.Api.CloudStorage;
 using WebReports.Api.Common;
 using WebReports.Api.Execute;
 using WebReports.Api.Reports;
@@ -202,6 +203,7 @@ namespace WebReports.Api.Composite.Chained
             var fn = Path.Combine(Path.GetDirectoryName(parts[0]), Id + Path.GetExtension(parts[0]));
             var sep = exportType == wrExportType.Html ? (report.PageBreak ? "<div style=\"page-break-after:always\"></div>" : "") : Environment.NewLine;
             File.WriteAllText(fn, string.Join(sep, parts.Select(File.ReadAllText)));
+            CloudStorageBase.StoreTempFile(pageInfo, fn, CloudStoragePathType.Temp);
             return fn;
         }
 
@@ -222,7 +224,12 @@ namespace WebReports.Api.Composite.Chained
             if (c != null) c.Cancel();
         }
 
-        public void Transmit(PageInfo pageInfo) { }
+        /// <summary>Sends the joined output of a finished run to the current web response (in-session mode), as ExecuteReport does.</summary>
+        public void Transmit(PageInfo pageInfo)
+        {
+            if (GetStatus().phase == ExecutionPhase.Complete && exportType != wrExportType.Html)
+                ExecuteReport.Transmit(pageInfo, DownloadFn, report.BaseName);
+        }
 
         /// <summary>The joined output of the finished run, null when it did not finish.</summary>
         public byte[] GetOutputBytes()

@@ -229,13 +229,6 @@ namespace WebReports.Api.Composite.Dashboard
         public string FilterTitle { get; set; } = "";
         public string SelectorColor { get; set; }
         public bool HasReportLevelParameter { get; set; }
-
-        /// <summary>The report filter this tile sets, or null when it has no values (an empty tile filters nothing).</summary>
-        public Filter ToFilter(PageInfo pageInfo)
-        {
-            if (string.IsNullOrEmpty(FieldName) || Values.Count == 0) return null;
-            return new Filter(pageInfo, FieldName) { Operator = (wrFilterOperator)Operator, Values = new List<string>(Values), DataType = DataType };
-        }
     }
 }
 

@@ -76,26 +76,6 @@ namespace WebReports.Api.Composite.Dashboard
             return dashboard;
         }
 
-        /// <summary>The filter tiles that apply to tile id, as report filters (tiles without values are left out).</summary>
-        public List<Filter> GetTileFilters(int tileId)
-        {
-            return Layout.FilterItems.Where(f => f.ReportTiles.Contains(tileId)).Select(f => f.ToFilter(pageInfo)).Where(f => f != null).ToList();
-        }
-
-        /// <summary>Loads the stored report of a report tile with the tile's and the filter tiles' filters added.</summary>
-        public Report LoadTileReport(DashboardAdvancedReportItem item)
-        {
-            var stored = pageInfo.ReportObjectFactory.LoadFromRepository(item.Report, item.UdfData, false);
-            if (stored == null)
-                throw new WrUserMessage("ReportNotFoundMsg", item.Report);
-            var report = stored as Report;
-            if (report == null)
-                throw new WrUserMessage("DashboardCannotBeIncludedMsg");
-            CompositeReportUtils.ApplyValues(pageInfo, report, item.FilterValues, item.ParameterValues);
-            report.Filters.AddRange(GetTileFilters(item.Id));
-            return report;
-        }
-
         /// <summary>Builds the advanced report that gives a visualization its data: one row per label group, values aggregated.</summary>
         public static Report ConvertVisualizationToAdvancedReport(DashboardVisualizationConverterOptions options)
         {
