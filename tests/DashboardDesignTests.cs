@@ -125,6 +125,43 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         Assert.Equal(new[] { "Birch,South", "1,10.50", "2,20.00", "3,5.25", "4,40.00", "5,2.00", "6,99.99" }, csv.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries));
     }
 
+    [Fact]
+    public void ChartWidgetAndOptionScreensRenderForAStoredReport()
+    {
+        string reportData = (string)site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Customers", "html", false, true, "")["Data"]["ReportData"];
+        var region = new JObject { ["DataObjectName"] = "customers", ["FieldName"] = "region", ["AggregateType"] = "", ["GroupBy"] = true };
+        var viz = Wrap("ClientDashboardEmbeddedVisualizationItem", new JObject { ["Id"] = 5, ["Visualization"] = new JObject { ["Columns"] = new JArray(region), ["Filters"] = new JArray() } });
+        var screens = new (string, object[], string)[] {
+            ("ChartAxesDialog.LoadCallback", new object[0], "_ChartXAxisTitle\""),
+            ("ChartBenchmarkLineDialog.LoadCallback", new object[0], "_BenchmarkLineGrid_GridContainer\""),
+            ("ChartNumberFormatDialog.LoadCallback", new object[0], "_ChartNumberFormatDecimalPlaces_NumericEditContainer\""),
+            ("ConditionalWidgetFormatDialog.LoadChartCallback", new object[0], "_ConditionalGrid_GridContainer\""),
+            ("ConditionalWidgetFormatDialog.LoadMapCallback", new object[0], "_ConditionalGrid_GridContainer\""),
+            ("MobileChartOptionsCtrl.LoadCallback", new object[0], "id=\"view-mobilechartoptions\""),
+            ("GoogleMapNumberFormatDialog.LoadCallback", new object[0], "_GoogleMapNumberFormatDecimalPlaces_NumericEditContainer\""),
+            ("ReportCategoryFieldsCtrl.LoadCallback", new object[] { "Customers", "customers" }, "<span>region</span>"),
+            ("DashboardOptionsDialog.LoadCallback", new object[] { reportData }, "_PromptAtExecutionDD\""),
+            ("DashboardVisualizationOptionsDialog.LoadCallback", new object[] { viz }, "_ReportFiltersStandardTabCtrl_") };
+        foreach (var (method, args, id) in screens)
+            Assert.Contains(id, (string)site.Value("Controls." + method, args)["Html"]);
+        // the filters the visualization options post are the visualization's; an empty one has none
+        string north = "<table><tr data-name=\"customers.region\" data-operator=\"EqualTo\" data-value=\"North\" data-andor=\"and\" data-title=\"\" data-group=\"false\""
+            + " data-groupstart=\"0\" data-groupend=\"0\" data-prompt=\"false\"><td></td><td></td><td></td></tr></table>";
+        var filters = Wrap("ClientReportFilters", new JObject { ["FilterGridInfo"] = north });
+        Assert.Equal("customers.region", (string)site.Value("Controls.DashboardVisualizationOptionsDialog.GetFiltersCallback", viz, filters).Single()["FilterText"]);
+        var empty = Wrap("ClientDashboardEmbeddedVisualizationItem", new JObject { ["Id"] = 6, ["Visualization"] = new JObject { ["Columns"] = new JArray() } });
+        Assert.Empty(site.Value("Controls.DashboardVisualizationOptionsDialog.GetFiltersCallback", empty, filters));
+
+        // the run's progress shows for a report the host application opens with its status shown (as Report_SetParams does)
+        var api = new WebReports.Api.Api(site.Host.Root, "WebReports.xml", null, true);
+        ((WebReports.Api.Reports.Report)api.ReportObjectFactory.LoadFromRepository("Sales\\Customers")).ShowStatus = true;
+        api.SaveData();
+        string sessionNum = Regex.Match(site.Send(api.GetUrlParamString("LanvalinHome.aspx"), null, null, out _), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+        var body = new JArray(new JObject { ["value"] = true }, new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = sessionNum, ["Language"] = "en-us" }.ToString() });
+        string progress = site.Send("Controls.ExecuteProgressCtrl.LoadCallback.ajax", "application/json", System.Text.Encoding.UTF8.GetBytes(new JObject { ["args"] = body }.ToString()), out _);
+        Assert.Contains("_ProgressTopBarCtrl", (string)JToken.Parse(progress)["value"]["Html"]);
+    }
+
     static JObject Strings(params string[] values) => new JObject { ["className"] = "string", ["isArray"] = true, ["value"] = new JArray(values).ToString() };
 
     static JObject Wrap(string className, JObject value) => new JObject { ["className"] = "Client." + className, ["value"] = value.ToString() };

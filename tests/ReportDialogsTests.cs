@@ -119,6 +119,9 @@ public class ReportDialogsTests
             reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes(xml));
             var join = V(site, site.Call("Controls.ReportJoinsCtrl.LoadCallback", reportData))["Data"]["Joins"][0];
             Assert.Equal(new object[] { "orders", 1L, "customer_id" }, new object[] { (string)join["EntityToName"], (long)join["Type"], (string)join["JoinColumns"][0]["toColumn"]["keyName"] });
+            var edit = V(site, site.Call("Controls.ReportJoinEditCtrl.LoadCallback", reportData, 0, "customers", "orders")); // the join's edit dialog
+            Assert.Contains("_JoinEditFromGrid_GridContainer\"", (string)edit["Html"]);
+            Assert.Contains("customer_id", (string)edit["Html"]);
             Assert.Contains("orders", (string)V(site, site.Call("Controls.ReportCategoriesDialog.LoadCallback", reportData))["Html"]);
             html = (JObject)V(site, site.Call("Controls.ReportOptionsHtmlDialog.LoadCallback", reportData))["Data"];
             Assert.Equal(new object[] { true, "Always", 25L }, new object[] { (bool)html["ShowGrid"], (string)html["ShowHtmlToolbar"], (long)html["RowRangeLimit"] });

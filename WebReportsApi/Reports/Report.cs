@@ -138,7 +138,7 @@ namespace WebReports.Api.Reports
         public override XElement ToXml()
         {
             var e = base.ToXml();
-            e.Add(new XAttribute("RowsPerPage", RowsPerPage),
+            e.Add(new XAttribute("RowsPerPage", RowsPerPage), ShowStatus ? new XAttribute("ShowStatus", true) : null,
                 new XElement("Filters", Filters.Select(f => f.ToXml())),
                 new XElement("Sorts", Sorts.Select(s => new XElement("Sort", new XAttribute("SortText", s.SortText ?? ""), new XAttribute("AscendingFlag", s.AscendingFlag)))),
                 new XElement("Rows", Rows.Select(r => new XElement("Row", new XAttribute("SectionType", r.SectionType ?? ""),
@@ -153,6 +153,7 @@ namespace WebReports.Api.Reports
         {
             base.LoadXml(e);
             RowsPerPage = (int?)e.Attribute("RowsPerPage") ?? 50;
+            ShowStatus = (bool?)e.Attribute("ShowStatus") ?? false;
             Filters.AddRange(e.Elements("Filters").Elements("Filter").Select(f => Filter.FromXml(pageInfo, f)));
             Sorts.AddRange(e.Elements("Sorts").Elements("Sort").Select(s => new Sort(pageInfo, (string)s.Attribute("SortText"), (bool?)s.Attribute("AscendingFlag") ?? true)));
             Rows.AddRange(e.Elements("Rows").Elements("Row").Select(r => new Row

@@ -107,6 +107,8 @@ namespace WebReports.Api.Visualization
             foreach (var f in suggestion.Filters)
                 report.Filters.Add(new Filter(pageInfo, f.FilterText) { Operator = f.Operator, AndFlag = f.AndFlag, Values = new List<string>(f.Values ?? new List<string>()) });
             var names = suggestion.Columns.Select(c => c.DataObjectName).Distinct().ToList();
+            foreach (var name in names)
+                report.Entities.Add(pageInfo.SetupData.Entities.GetEntity(name, false, false), true);
             foreach (var join in pageInfo.SetupData.Joins.Where(j => names.Contains(j.EntityFromName) && names.Contains(j.EntityToName)))
             {
                 join.Setup = pageInfo.SetupData;

@@ -163,18 +163,6 @@ namespace ASP
         }
     }
 
-    public class adminrolefoldersctrl_ascx : global::WebReports.UI.Controls.AdminRoleFoldersCtrl
-    {
-        public adminrolefoldersctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminRoleFoldersCtrl.ascx"; }
-
-        protected override void FrameworkInitialize()
-        {
-            base.FrameworkInitialize();
-            CtrlWrapper = AdminMarkup.GridItem(this, CloseBtn = AdminMarkup.CloseBtn(), AdminRoleFolders = AdminMarkup.Tag("span", "AdminRoleFolders", "Folders"),
-                (gridctrl_ascx)(FoldersGrid = AdminMarkup.Ctrl<gridctrl_ascx>(this, "FoldersGrid")), (imagebtn_ascx)(AddBtn = AdminMarkup.Ctrl<imagebtn_ascx>(this, "AddBtn")));
-        }
-    }
-
     public class adminroleobjectsctrl_ascx : global::WebReports.UI.Controls.AdminRoleObjectsCtrl
     {
         public adminroleobjectsctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminRoleObjectsCtrl.ascx"; }

@@ -212,17 +212,14 @@ namespace ASP {
         }
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        private global::ASP.dropdownctrl_ascx __BuildControlChartWizardLabelFont() {
-            global::ASP.dropdownctrl_ascx @__ctrl;
-            @__ctrl = new global::ASP.dropdownctrl_ascx();
+        private global::ASP.fontdropdownctrl_ascx __BuildControlChartWizardLabelFont() {
+            // The code-behind's label font is a FontDropDownCtrl (the fonts and their drop-down are its own).
+            global::ASP.fontdropdownctrl_ascx @__ctrl;
+            @__ctrl = new global::ASP.fontdropdownctrl_ascx();
             this.ChartWizardLabelFont = @__ctrl;
             @__ctrl.InitializeAsUserControl(this.Page);
             @__ctrl.ID = "ChartWizardLabelFont";
             @__ctrl.CssClass = "wrChartWizardLabelFontDD";
-            @__ctrl.DropDownWidth = new global::System.Web.UI.WebControls.Unit(280D, global::System.Web.UI.WebControls.UnitType.Pixel);
-            @__ctrl.DropDownHeight = new global::System.Web.UI.WebControls.Unit(300D, global::System.Web.UI.WebControls.UnitType.Pixel);
-            @__ctrl.Format = global::WebReports.UI.Controls.DropDownCtrlFormat.Default;
-            @__ctrl.DropDownFontSize = new global::System.Web.UI.WebControls.Unit(10D, global::System.Web.UI.WebControls.UnitType.Point);
             return @__ctrl;
         }
         
@@ -412,7 +409,7 @@ namespace ASP {
             global::System.Web.UI.HtmlControls.HtmlGenericControl __ctrl17 = this.__BuildControlChartWizardLabelFontLbl();
             @__parser.AddParsedSubObject(__ctrl17);
             @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n\t\t\t\t\t"));
-            global::ASP.dropdownctrl_ascx __ctrl18 = this.__BuildControlChartWizardLabelFont();
+            global::ASP.fontdropdownctrl_ascx __ctrl18 = this.__BuildControlChartWizardLabelFont();
             @__parser.AddParsedSubObject(__ctrl18);
             @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n\t\t\t\t</div>\r\n\t\t\t\t<div class=\"wrLineBreak1\"></div>\r\n\t\t\t\t<div id=\"ChartAxesButtonContainer\" class=\"wrFormatButtonContainer\" style=\"display:none\">\r\n\t\t\t\t\t"));
             global::System.Web.UI.HtmlControls.HtmlGenericControl __ctrl19 = this.__BuildControlDiv1();

@@ -131,32 +131,6 @@ namespace ASP
     }
 
     /// <summary>
-    /// The join edit dialog after its code-behind's fields (the compiled class that ships, ReportJoinEditCtrl.ascx.cs, is
-    /// of another version of the control): hidden help marker, the column pairs grid with its add button, the summary select.
-    /// </summary>
-    public class reportjoineditctrl_ascx : WebReports.UI.Controls.ReportJoinEditCtrl
-    {
-        public reportjoineditctrl_ascx() { AppRelativeVirtualPath = "~/ReportJoinEditCtrl.ascx"; }
-
-        protected override void FrameworkInitialize()
-        {
-            base.FrameworkInitialize();
-            EnableViewState = false;
-            dialogJoinEdit = new HtmlGenericControl("var") { ID = "dialogJoinEdit", InnerText = "dialogJoinEdit" };
-            dialogJoinEdit.Style["display"] = "none";
-            ((IParserAccessor)this).AddParsedSubObject(dialogJoinEdit);
-            var grid = new gridctrl_ascx();
-            JoinEditGrid = grid;
-            grid.InitializeAsUserControl(Page);
-            grid.ID = "JoinEditGrid";
-            JoinEditAddBtn = SimpleTab.Button(Page, "JoinEditAddBtn", "Add2.png");
-            JoinEditSummaryLbl = new HtmlGenericControl("label") { ID = "JoinEditSummaryLbl", InnerText = "Summary" };
-            JoinEditSummarySelect = new HtmlSelect { ID = "JoinEditSummarySelect" };
-            MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", grid, JoinEditAddBtn, JoinEditSummaryLbl, JoinEditSummarySelect);
-        }
-    }
-
-    /// <summary>
     /// The html options dialog after its code-behind's fields (its markup ships for another version, on a list control): tabs for
     /// the display options (grid, simulated pdf, column hiding, toolbar, row range), the dynamic filters and the dynamic sorts.
     /// </summary>
@@ -293,33 +267,6 @@ namespace ASP
             tabs.TabItem = Tab("fields", "LinkedReportFieldsTabLbl", fields);
             tabs.TabItem = Tab("formula", "LinkedReportFormulaTabLbl", formula);
             MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", tabs);
-        }
-    }
-
-    /// <summary>The templates dialog after its code-behind's fields (the compiled class that ships predates its upload label and button).</summary>
-    public class reporttemplatesctrl_ascx : WebReports.UI.Controls.ReportTemplatesCtrl
-    {
-        public reporttemplatesctrl_ascx() { AppRelativeVirtualPath = "~/ReportTemplatesCtrl.ascx"; }
-
-        protected override void FrameworkInitialize()
-        {
-            base.FrameworkInitialize();
-            EnableViewState = false;
-            ReportTemplatesLbl = new HtmlGenericControl("div") { ID = "ReportTemplatesLbl", InnerText = "Template" };
-            TemplateFileDD = new HtmlSelect { ID = "TemplateFileDD" };
-            TemplateUploadOrLbl = new HtmlGenericControl("span") { ID = "TemplateUploadOrLbl", InnerText = "or" };
-            TemplateUploadBtn = new HtmlButton { ID = "TemplateUploadBtn", InnerText = "Upload" };
-            var upload = new fileuploadctrl_ascx();
-            UploadCtrl = upload;
-            upload.InitializeAsUserControl(Page);
-            upload.ID = "UploadCtrl";
-            var grid = new reporttemplatesgridctrl_ascx();
-            ReportTemplatesGrid = grid;
-            grid.InitializeAsUserControl(Page);
-            grid.ID = "ReportTemplatesGrid";
-            MainDiv = SimpleTab.Div(this, "MainDiv", "wrDialogMainDiv", ReportTemplatesLbl, TemplateFileDD, TemplateUploadOrLbl);
-            UploadContainer = SimpleTab.Div(MainDiv, "UploadContainer", "wrReportTemplatesUpload", TemplateUploadBtn, upload);
-            SimpleTab.Div(MainDiv, null, "wrReportTemplatesGridContainer", grid);
         }
     }
 

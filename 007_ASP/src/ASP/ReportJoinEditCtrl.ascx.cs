@@ -7,6 +7,13 @@ namespace ASP {
     /// class works with and assigns each named child to the matching field the base class exposes.
     /// </summary>
     public class reportjoineditctrl_ascx : WebReports.UI.Controls.ReportJoinEditCtrl {
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl ReportJoinEditLbl;
+        protected global::ASP.datafieldsctrl_ascx DataFieldsCtrl;
+        protected global::ASP.imagebtn_ascx JoinEditAddFromBtn;
+        protected global::ASP.imagebtn_ascx JoinEditAddToBtn;
+        protected global::ASP.gridctrl_ascx JoinEditFromGrid;
+        protected global::ASP.gridctrl_ascx JoinEditToGrid;
+        protected global::ASP.splitterctrl_ascx ReportJoinEditSplitter;
         
         #line hidden
         
@@ -371,6 +378,13 @@ namespace ASP {
         protected override void FrameworkInitialize() {
             base.FrameworkInitialize();
             this.@__BuildControlTree(this);
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.ReportJoinEditCtrl));
+        }
+        
+        /// <summary>The data fields tree, which the code-behind does not know, gets the session before it loads.</summary>
+        protected override void OnLoad(global::System.EventArgs e) {
+            base.OnLoad(e);
+            this.DataFieldsCtrl.PageInfo = global::WebReports.Api.Common.SessionVar.GetPageInfo(true);
         }
     }
 }

@@ -132,7 +132,7 @@ namespace ASP
 					"s=\"wrGoogleMapDataContainer\"></div>\r\n\t<div data-seriestemplate=\"1\" style=\"displa" +
 					"y:none\" id=\"GoogleMapDataRowTemplate\">\r\n\t\t<div class=\"wrDialogFormSideBySideDiv\">" +
 					"\r\n\t\t\t"));
-			global::WebReports.UI.Controls.DataDropdownCtrl __ctrl2 = this.__BuildControlGoogleMapDataMetric();
+			global::WebReports.UI.Controls.DataDropDownCtrl __ctrl2 = this.__BuildControlGoogleMapDataMetric();
 			@__parser.AddParsedSubObject(__ctrl2);
 			@__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n\t\t</div>\r\n\t\t<div class=\"wrDialogFormSideBySideDiv\">\r\n\t\t\t<select ID = \"GoogleMa" +
 					"pDataAgg_DD\">\r\n\t\t\t\t<option value=\"Sum\"  class =\"wrChartDataDropdownSelectOption" +

@@ -13,6 +13,7 @@ namespace ASP
     /// <seealso cref="T:WebReports.UI.Controls.ReportTemplatesCtrl" />
     public class reporttemplatesctrl_ascx : WebReports.UI.Controls.ReportTemplatesCtrl
     {
+        protected global::System.Web.UI.HtmlControls.HtmlImage BrowseImage;
         
         private static bool @__initialized;
         
@@ -141,7 +142,7 @@ namespace ASP
             __ctrl.CssClass = "wrTemplateUploadCtrl";
             // Tells the upload control to treat the uploaded file as a report template and not as
             // another kind of file.
-            __ctrl.UploadType = WebReports.UI.Controls.FileUploadCtrl.FileUploadType.ReportTemplate;
+            __ctrl.UploadType = WebReports.UI.Controls.FileUploadCtrl.FileUploadType.Template;
             // The tooltip is tied to an element with this ID; it has to stay unique on the page.
             __ctrl.TooltipId = "ReportTemplatesImportBtn";
             // Must match BrowseImage's ID exactly, or the tooltip has nothing to attach to.
@@ -237,6 +238,7 @@ namespace ASP
             // EnableViewState is applied.
             base.FrameworkInitialize();
             this.__BuildControlTree(this);
+            AdminMarkup.Fields(this, typeof(global::WebReports.UI.Controls.ReportTemplatesCtrl));
         }
     }
 }

@@ -70,6 +70,8 @@ namespace WebReports.UI.Controls
     {
         Vertical,
         Horizontal,
-        Top = Horizontal
+        Top = Horizontal,
+        Bottom = Horizontal,
+        Right = Vertical
     }
 }

@@ -52,15 +52,15 @@ namespace WebReports.UI.Controls
             PageInfo pageInfo = SessionVar.GetPageInfo();
 
             var visualization = new Visualization();
-            reportItem.Visualization.Save(visualization, null);
 
-            if (visualization.Columns.Count == 0)
+            if (reportItem.Visualization.Columns.Count == 0)
             {
                 // Nothing to show.
                 return new List<ClientSerializableFilter>();
             }
             else
             {
+                reportItem.Visualization.Save(visualization, null);
                 var report = BuildReportFromVisualization(pageInfo, visualization);
                 pageInfo.ReportObjectFactory.Active = report;
 
