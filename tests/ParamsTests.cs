@@ -18,6 +18,7 @@ public sealed class ParamsSite : IDisposable
             "<DropdownSqlStmt>" + sql + "</DropdownSqlStmt><DropdownValueField>region</DropdownValueField><DropdownDisplayValueField>region</DropdownDisplayValueField></Parameter>";
         File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", "<Parameters>" + param("Region", "SELECT region FROM customers") +
             param("Area", "SELECT region FROM customers WHERE '@Quarter@' &lt;&gt; ''") + param("Other", "SELECT region FROM customers WHERE region &lt;&gt; @Region@") +
+            param("Kept", "SELECT region FROM customers WHERE region &lt;&gt; '@SkipRegion@'") + "<Parameter Id=\"SkipRegion\"><Value>North</Value></Parameter>" +
             "<Parameter Id=\"Quarter\" /></Parameters></WebReportsConfig>"));
         Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
         File.WriteAllText(Path.Combine(root, "Reports/Sales/ByRegion.wr"), "<Report Name=\"Sales/ByRegion\" ReportType=\"Advanced\"><Filters>" +
@@ -72,6 +73,25 @@ public class ParamsTests : IClassFixture<ParamsSite>
         for (int i = 0; i < 60 && (bool)Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
         string html = (string)Value("Controls.HtmlViewer.GetPage", id, 1)["Html"];
         Assert.Equal("Birch", string.Join(" ", Regex.Matches(html, "<td>([^<]*)</td>").Cast<Match>().Select(m => m.Groups[1].Value)));
+    }
+
+    [Fact]
+    public void LookupFollowsTheValueTheDropdownsStatementReadsAsTheDropdownDoes()
+    {
+        var parameters = Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\ByRegion", "html", false, true, "")["Data"]["Parameters"];
+        var region = parameters["Values"].Single(v => (string)v["Name"] == "Region");
+        region["Value"] = region["DisplayValue"] = "East";
+        var client = AdminSite.Obj("Client.ClientParameterValueList", new JObject { ["Values"] = new JArray(region) });
+        var listed = Values(Value("Controls.ParameterValuesCtrl.GetDropdownValues", "Other", "", "", false, null, client, null, AdminSite.Obj("Reports.DropDownValueSearchDirection", 0)));
+        Assert.Equal(new[] { "North", "South" }, listed);
+        Assert.Equal("North", (string)Value("Controls.ParameterValuesCtrl.LookupParameterValue", "Other", "North", false, client, null));
+        Assert.Equal("South", (string)Value("Controls.ParameterValuesCtrl.LookupParameterValue", "Other", "South", false, null, null));
+        var skip = new JObject { ["Name"] = "SkipRegion", ["Value"] = "East", ["DisplayValue"] = "East", ["Reports"] = region["Reports"] };
+        client = AdminSite.Obj("Client.ClientParameterValueList", new JObject { ["Values"] = new JArray(skip) });
+        listed = Values(Value("Controls.ParameterValuesCtrl.GetDropdownValues", "Kept", "", "", false, null, client, null, AdminSite.Obj("Reports.DropDownValueSearchDirection", 0)));
+        Assert.Equal(new[] { "North", "South" }, listed);
+        Assert.Equal("North", (string)Value("Controls.ParameterValuesCtrl.LookupParameterValue", "Kept", "North", false, client, null));
+        Assert.Equal("North", (string)Value("Controls.ParameterValuesCtrl.LookupParameterValue", "Kept", "North", false, null, null));
     }
 
     [Fact]

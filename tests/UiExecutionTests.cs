@@ -44,11 +44,13 @@ public class ExecSite : IDisposable
         using (var reader = new StreamReader(response.GetResponseStream())) return reader.ReadToEnd();
     }
 
-    /// <summary>An AJAX call as the client posts it, with the session's Settings last.</summary>
+    /// <summary>An AJAX call as the client posts it (objects as AdminSite.Obj), with the session's Settings last.</summary>
     public JToken Call(string classAndMethod, params object[] args)
     {
         var list = new JArray();
-        foreach (var a in args) list.Add(new JObject { ["value"] = a == null ? JValue.CreateNull() : JToken.FromObject(a) });
+        foreach (var a in args)
+            list.Add(a is Tuple<string, object> o ? new JObject { ["className"] = o.Item1, ["value"] = JToken.FromObject(o.Item2).ToString() }
+                : new JObject { ["value"] = a == null ? JValue.CreateNull() : JToken.FromObject(a) });
         list.Add(new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = SessionNum, ["Language"] = "en-us" }.ToString() });
         return JToken.Parse(Send(classAndMethod + ".ajax", "application/json", Encoding.UTF8.GetBytes(new JObject { ["args"] = list }.ToString()), out _));
     }
@@ -158,6 +160,10 @@ public sealed class ViewerSite : ExecSite
         File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", ws.Substring(ws.IndexOf("<DataSources>"))));
         string detail = "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Customers.name\" /><Cell Type=\"Data\" Text=\"Customers.region\" /></Row></Rows></Report>";
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Customers.wr"), "<Report Name=\"Sales/Customers\" ReportType=\"Advanced\" ExportType=\"Html\">" + detail);
+        File.WriteAllText(Path.Combine(root, "Reports/Sales/Linked.wr"), "<Report Name=\"Sales/Linked\" ReportType=\"Advanced\">" + detail.Replace("</Report>",
+            "<Design><Cell r=\"0\" c=\"0\"><Link LinkedReportName=\"Sales\\CustOrders\" Fields=\"Customers.id|^|Orders.customer_id\" /></Cell></Design></Report>"));
+        File.WriteAllText(Path.Combine(root, "Reports/Sales/CustOrders.wr"), "<Report Name=\"Sales/CustOrders\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\">" +
+            "<Cell Type=\"Data\" Text=\"Orders.id\" /><Cell Type=\"Data\" Text=\"Orders.amount\" /></Row></Rows></Report>");
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Region.wr"), "<Report Name=\"Sales/Region\" ReportType=\"Advanced\"><Filters><Filter FilterText=\"Customers.region\" Operator=\"EqualTo\" /></Filters>" + detail);
     }) { }
 }
@@ -176,9 +182,9 @@ public class UiViewerTests : IClassFixture<ViewerSite>
         return r["value"];
     }
 
-    string Run(string reportData, string exportType)
+    string Run(string reportData, string exportType, string filterStr = "", string groupFilterStr = "")
     {
-        return Wait((string)Value("Callbacks.Execute.StartExecute", reportData, "", "", null, exportType, true, null, null, null, null)["ExecutionId"]);
+        return Wait((string)Value("Callbacks.Execute.StartExecute", reportData, filterStr, groupFilterStr, null, exportType, true, null, null, null, null)["ExecutionId"]);
     }
 
     string Wait(string id)
@@ -209,6 +215,29 @@ public class UiViewerTests : IClassFixture<ViewerSite>
             Assert.StartsWith(t[2], body);
             Assert.Equal("attachment;filename*=UTF-8''Customers." + t[1], response.Headers["Content-Disposition"]);
         }
+    }
+
+    [Fact]
+    public void RunTakesTheClientsFilterAndGroupFilterStrings()
+    {
+        string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Customers", "html", false, true, "")["Data"]["ReportData"];
+        string northOrEast = "Customers.region|^|oo|^|North|~|East|^||^|true|^||^|0|^|0";
+        Assert.Equal("Alder North Cedar North Damson East", Cells((string)Value("Controls.HtmlViewer.GetPage", Run(reportData, "html", northOrEast), 1)["Html"]));
+        string lastName = "Customers.name|^|wrEntireDataSet|^|max|^|true";
+        Assert.Equal("Damson East", Cells((string)Value("Controls.HtmlViewer.GetPage", Run(reportData, "html", northOrEast, lastName), 1)["Html"]));
+    }
+
+    [Fact]
+    public void LinkedCellRunsTheLinkedReportForItsRow()
+    {
+        string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Linked", "html", false, true, "")["Data"]["ReportData"];
+        string parent = Run(reportData, "html");
+        string html = (string)Value("Controls.HtmlViewer.GetPage", parent, 1)["Html"];
+        var link = Regex.Match(html, "<td class=\"wrLinkedCell\" data-lnkrep=\"([^\"]*)\" data-lnkudf=\"([^\"]*)\" data-lnkfld=\"([^\"]*)\" data-lnkval=\"([^\"]*)\">Cedar</td>");
+        Assert.True(link.Success, html);
+        Func<int, string> attr = n => WebUtility.HtmlDecode(link.Groups[n].Value);
+        var linked = Value("Callbacks.Execute.StartExecuteLinked", null, AdminSite.Obj("Client.ClientReportAdjustments", new JObject()), null, attr(1), attr(3), attr(4), false, parent, attr(2));
+        Assert.Equal("4 40.00 5 2.00", Cells((string)Value("Controls.HtmlViewer.GetPage", Wait((string)linked["ExecutionId"]), 1)["Html"]));
     }
 
     [Fact]

@@ -36,12 +36,22 @@ namespace WebReports.Api.Execute
             ExportType = exportType == wrExportType.Default || exportType == wrExportType.None ? report.ExecExportType : exportType;
         }
 
-        /// <param name="filterStr">The client's filter string; the filters the report holds are used.</param>
+        /// <param name="filterStr">The client's filter string (the form ReportFilterCollection.SetFilters reads): the run's filters; none: the report's.</param>
+        /// <param name="groupFilterStr">The client's group filter string (GroupFilterCollection.SetFilters): the run's group filters; none: the report's.</param>
         public ExecuteReport(PageInfo pageInfo, Report report, wrExportType exportType, ParameterCollection parameters, string filterStr, string groupFilterStr)
             : this(pageInfo, report, exportType, false)
         {
             this.parameters = parameters;
             report.ExecFilters = report.Filters;
+            if (!string.IsNullOrWhiteSpace(filterStr))
+            {
+                report.ExecFilters = new ReportFilterCollection();
+                report.ExecFilters.SetFilters(filterStr);
+            }
+            if (!string.IsNullOrWhiteSpace(groupFilterStr))
+            {
+                report.GroupFilters.SetFilters(groupFilterStr);
+            }
         }
 
         /// <param name="filters">Filters with the values to run with, in place of the report's.</param>

@@ -65,6 +65,7 @@ namespace WebReports.Api.Execute
                             outRow.Values[i] = new CellFormula((cell.AggFunction ?? "Sum") + "([" + cell.Text + "])").Evaluate(s);
                         else outRow.Values[i] = row == null || index(cell.Text) < 0 ? null : row[index(cell.Text)];
                     }
+                    SetLinks(outRow, r, row, index);
                     if (output.FormatRow(report, r, outRow, new FormulaScope { Row = row, Rows = scope, FieldIndex = index })) output.Rows.Add(outRow);
                 }
             };

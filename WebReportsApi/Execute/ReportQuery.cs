@@ -36,6 +36,7 @@ namespace WebReports.Api.Execute
                 if (cell.Type == CellType.Data) add(cell.Text);
                 else if (cell.Type == CellType.Formula) new CellFormula(cell.Text).Fields.ForEach(add);
                 foreach (var conditional in cell.ConditionalFormats) new CellFormula(conditional[0]).Fields.ForEach(add);
+                if (cell.LinkedReportData.HasData) cell.LinkedReportData.FieldPairs.ForEach(p => add(p[0]));
             }
             (report.ExecFilters ?? report.Filters).ForEach(f => add(f.FilterText));
             report.RunSorts.ForEach(s => add(s.SortText));

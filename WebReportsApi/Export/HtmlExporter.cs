@@ -42,7 +42,7 @@ namespace WebReports.Api.Export
             {
                 sb.Append("<tr class=\"wr").Append(row.Section.Replace(" ", "")).Append('"').Append(RowStyle(row)).Append('>');
                 for (int i = 0; i < row.Values.Length; i++)
-                    sb.Append("<td").Append(i == row.Values.Length - 1 && columns > row.Values.Length ? " colspan=\"" + (columns - i) + "\"" : "").Append(CellStyle(row, i)).Append('>')
+                    sb.Append("<td").Append(i == row.Values.Length - 1 && columns > row.Values.Length ? " colspan=\"" + (columns - i) + "\"" : "").Append(CellStyle(row, i)).Append(LinkAttributes(row, i)).Append('>')
                       .Append(WebUtility.HtmlEncode(row.GetText(i))).Append("</td>");
                 sb.Append("</tr>");
             }

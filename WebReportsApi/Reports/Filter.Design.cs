@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using WebReports.Api.Common;
 
@@ -37,7 +38,22 @@ namespace WebReports.Api.Reports
         public bool IgnoreOtherGroups { get; set; }
     }
 
-    public partial class GroupFilterCollection : List<GroupFilter> { }
+    public partial class GroupFilterCollection : List<GroupFilter>
+    {
+        /// <summary>
+        /// Sets the group filters from a run's group filter string: rows joined by "|*{*}*|", each row's fields by "|^|"
+        /// (field, group name, operator "min" or "max", ignore-other-groups flag), as the group filters grid's rows hold them.
+        /// </summary>
+        public void SetFilters(string groupFilterStr)
+        {
+            Clear();
+            foreach (var row in groupFilterStr.Split(new[] { "|*{*}*|" }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var f = row.Split(new[] { "|^|" }, StringSplitOptions.None);
+                Add(new GroupFilter(PageInfo.Active) { Name = f[0], GroupName = f[1], OperatorText = f[2], IgnoreOtherGroups = f.Length > 3 && f[3] == "true" });
+            }
+        }
+    }
 
     public partial class ReportFilterCollection
     {
