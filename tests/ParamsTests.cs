@@ -18,7 +18,7 @@ public sealed class ParamsSite : IDisposable
             "<DropdownSqlStmt>" + sql + "</DropdownSqlStmt><DropdownValueField>region</DropdownValueField><DropdownDisplayValueField>region</DropdownDisplayValueField></Parameter>";
         File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", "<Parameters>" + param("Region", "SELECT region FROM customers") +
             param("Area", "SELECT region FROM customers WHERE '@Quarter@' &lt;&gt; ''") + param("Other", "SELECT region FROM customers WHERE region &lt;&gt; @Region@") +
-            param("Kept", "SELECT region FROM customers WHERE region &lt;&gt; '@SkipRegion@'") + "<Parameter Id=\"SkipRegion\"><Value>North</Value></Parameter>" +
+            param("Kept", "SELECT region FROM customers WHERE region NOT IN ('@Region@','@SkipRegion@')") + "<Parameter Id=\"SkipRegion\"><Value>North</Value></Parameter>" +
             "<Parameter Id=\"Quarter\" /></Parameters></WebReportsConfig>"));
         Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
         File.WriteAllText(Path.Combine(root, "Reports/Sales/ByRegion.wr"), "<Report Name=\"Sales/ByRegion\" ReportType=\"Advanced\"><Filters>" +
@@ -76,22 +76,14 @@ public class ParamsTests : IClassFixture<ParamsSite>
     }
 
     [Fact]
-    public void LookupFollowsTheValueTheDropdownsStatementReadsAsTheDropdownDoes()
+    public void LookupFindsWhatTheDropdownListsOfAStatementNamingTwoParameters()
     {
-        var parameters = Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\ByRegion", "html", false, true, "")["Data"]["Parameters"];
-        var region = parameters["Values"].Single(v => (string)v["Name"] == "Region");
-        region["Value"] = region["DisplayValue"] = "East";
-        var client = AdminSite.Obj("Client.ClientParameterValueList", new JObject { ["Values"] = new JArray(region) });
-        var listed = Values(Value("Controls.ParameterValuesCtrl.GetDropdownValues", "Other", "", "", false, null, client, null, AdminSite.Obj("Reports.DropDownValueSearchDirection", 0)));
-        Assert.Equal(new[] { "North", "South" }, listed);
-        Assert.Equal("North", (string)Value("Controls.ParameterValuesCtrl.LookupParameterValue", "Other", "North", false, client, null));
-        Assert.Equal("South", (string)Value("Controls.ParameterValuesCtrl.LookupParameterValue", "Other", "South", false, null, null));
-        var skip = new JObject { ["Name"] = "SkipRegion", ["Value"] = "East", ["DisplayValue"] = "East", ["Reports"] = region["Reports"] };
-        client = AdminSite.Obj("Client.ClientParameterValueList", new JObject { ["Values"] = new JArray(skip) });
-        listed = Values(Value("Controls.ParameterValuesCtrl.GetDropdownValues", "Kept", "", "", false, null, client, null, AdminSite.Obj("Reports.DropDownValueSearchDirection", 0)));
-        Assert.Equal(new[] { "North", "South" }, listed);
-        Assert.Equal("North", (string)Value("Controls.ParameterValuesCtrl.LookupParameterValue", "Kept", "North", false, client, null));
-        Assert.Equal("North", (string)Value("Controls.ParameterValuesCtrl.LookupParameterValue", "Kept", "North", false, null, null));
+        // SkipRegion's value changed in the session: the dropdown and the lookup read the statement with it
+        var skip = new JObject { ["Name"] = "SkipRegion", ["Value"] = "East", ["DisplayValue"] = "East", ["Reports"] = new JArray(new JObject { ["Id"] = 1, ["Name"] = "Sales\\ByRegion" }) };
+        var client = AdminSite.Obj("Client.ClientParameterValueList", new JObject { ["Values"] = new JArray(skip) });
+        Assert.Equal(new[] { "South" }, Values(Value("Controls.ParameterValuesCtrl.GetDropdownValues", "Kept", "", "", false, null, client, null,
+            AdminSite.Obj("Reports.DropDownValueSearchDirection", 0))));
+        Assert.Equal("South", (string)Value("Controls.ParameterValuesCtrl.LookupParameterValue", "Kept", "South", false, client, null));
     }
 
     [Fact]

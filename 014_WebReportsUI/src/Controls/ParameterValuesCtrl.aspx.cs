@@ -143,14 +143,13 @@ namespace WebReports.UI.Controls
                         okToRun = false;
                 }
             }
-            // Same rule for parameters embedded in the dropdown SQL: each match must name a
-            // parameter with a value.
+            // Same rule for parameters embedded in the dropdown SQL, as GetDropdownValues reads them:
+            // each parameter the SQL names must have a value.
             if(!String.IsNullOrEmpty(param.DropdownSqlStmt))
             {
-                MatchCollection matches = ParameterCollection.ParamRegex.Matches(param.DropdownSqlStmt);
-                foreach(Match match in matches)
+                foreach(string paramName in pageInfo.SetupData.Parameters.GetEmbeddedParameterIds(param.DropdownSqlStmt))
                 {
-                    Parameter realParam = pageInfo.SetupData.Parameters.GetParameter(match.Value);
+                    Parameter realParam = pageInfo.SetupData.Parameters.GetParameter(paramName);
                     if(realParam == null || String.IsNullOrEmpty(realParam.Value))
                         okToRun = false;
                 }
