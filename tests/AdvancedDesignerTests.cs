@@ -55,16 +55,16 @@ public class AdvancedDesignerTests
             };
             Assert.True((bool)site.Call("Controls.SimpleDesignCtrl.SaveExpressCallback", AdminSite.Obj("Client.ClientExpressReport", express), true, true, null)["value"]["didSaveOccur"]);
 
-            // opened in the advanced designer, then changed: a column added, a number format, a group on the region,
+            // opened in the advanced designer, then changed: columns added (one a formula), a number format, a group on the region,
             // the detail rows shaded and taller; saved and opened again
             var opened = site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Advanced", false, null, false)["value"];
             Assert.Equal("advanced", (string)opened["Data"]["reportType"]);
             Assert.Contains(">customers.name<", (string)opened["Html"]);
-            string grid = Grid(new[] { 150, 80 },
-                new object[] { "Page Header", "", "", new[] { "Customer", "Id" } },
-                new object[] { "Group Header", "customers.region", "", new[] { "customers.region", "" } },
-                new object[] { "Detail", "", "style=\"height:30px\"", new[] { "customers.name", "data-u-format=\"Number\" data-u-decpl=\"1\"|customers.id" }, "#eeeeee" },
-                new object[] { "Group Footer", "customers.region", "", new[] { "", "data-u-sum=\"1\"|customers.id" } });
+            string grid = Grid(new[] { 150, 80, 60 },
+                new object[] { "Page Header", "", "", new[] { "Customer", "Id", "Twice" } },
+                new object[] { "Group Header", "customers.region", "", new[] { "customers.region", "", "" } },
+                new object[] { "Detail", "", "style=\"height:30px\"", new[] { "customers.name", "data-u-format=\"Number\" data-u-decpl=\"1\"|customers.id", "=[customers.id] * 2" }, "#eeeeee" },
+                new object[] { "Group Footer", "customers.region", "", new[] { "", "data-u-sum=\"1\"|customers.id", "" } });
             var saved = Save(site, grid, (string)opened["Data"]["reportData"]);
             Assert.True((bool)saved["value"]["didSaveOccur"]);
             string html = (string)site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Advanced", false, null, false)["value"]["Html"];
@@ -90,7 +90,7 @@ public class AdvancedDesignerTests
             pageInfo.SetupData.DataSources.Add(new DataSource { Id = 1, Name = "Seed", DbType = "postgres", DataConnStr = AdminSite.Pg });
             pageInfo.SetupData.Entities.Add(new Entity { Id = "customers", Name = "customers", DbName = "customers", DataSourceId = 1 });
             var csv = ((Report)ReportObject.FromClientSideData(pageInfo, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))).GetExecuteCsv().Replace("\r\n", "\n");
-            Assert.Contains("North\nAlder,1.0\nCedar,3.0\n,4", csv);
+            Assert.Contains("North\nAlder,1.0,2\nCedar,3.0,6\n,4", csv);
 
             // harmless mistakes: a formula the report errors list shows when it opens; no name (a message, nothing stored)
             Save(site, Grid(new[] { 100 }, new object[] { "Detail", "", "", new[] { "=ROUND(" } }), reportData);

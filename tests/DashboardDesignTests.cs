@@ -20,11 +20,14 @@ public sealed class DashSite : ExecSite
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), report("Sales/Orders", "Orders.id", "Orders.amount"));
     }) { }
 
+    /// <summary>The session the calls use: the first page's, or (when set) another page's.</summary>
+    public string Session;
+
     /// <summary>An AJAX call as the client posts it: objects as {"className", JSON text} (see Wrap), plain values as they are.</summary>
     public new JToken Call(string classAndMethod, params object[] args)
     {
         var list = new JArray(args.Select(a => a is JObject o && o["className"] != null ? o : new JObject { ["value"] = a == null ? JValue.CreateNull() : JToken.FromObject(a) }));
-        list.Add(new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = SessionNum, ["Language"] = "en-us", ["ShowErrorDetail"] = true }.ToString() });
+        list.Add(new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = Session ?? SessionNum, ["Language"] = "en-us", ["ShowErrorDetail"] = true }.ToString() });
         return JToken.Parse(Send(classAndMethod + ".ajax", "application/json", System.Text.Encoding.UTF8.GetBytes(new JObject { ["args"] = list }.ToString()), out _));
     }
 
@@ -76,8 +79,16 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         string xml = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Overview.wr"));
         Assert.Contains("Sales\\\\Orders", xml);
 
+        // the chart tile runs first thing in a new page's session, and in the designer's session once the dashboard is reopened
+        Func<string, object[], string> run = (m, a) => site.Cells((string)site.Value("Callbacks.Execute." + m, a)["ExecutionId"]);
+        var chart = new object[] { Wrap("ClientDashboardVisualizationItem", Chart), 300, 400, null, null, false };
+        site.Session = Regex.Match(site.Send("LanvalinHome.aspx", null, null, out _), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+        Assert.EndsWith("Total East 99.99 North 72.50 South 5.25", run("StartExecuteDashboardVisualization", chart));
+        site.Session = null;
+
         // reopened in the designer; opened in the viewer (from the tree, and as the designer runs it): the stored report tiles, in order
         var reopened = site.Value("Controls.DashboardDesignCtrl.LoadExecuteCallback", "Sales\\Overview", null, false, "", false, "html");
+        Assert.EndsWith("Total East 99.99 North 72.50 South 5.25", run("StartExecuteDashboardVisualization", chart));
         Assert.Contains("DashboardCanvasWidthEdit", (string)reopened["Html"]);
         Assert.Equal(2, reopened["Data"]["report"]["Layout"]["AdvancedReportItems"].Count());
         foreach (var viewer in new[] { site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Overview", "html", false, true, ""),
@@ -90,7 +101,6 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         Assert.Equal(2, site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Overview", "csv", false, true, "")["Data"]["ReportIds"].Count()); // as its chained report
         // the viewer runs the tiles, the filter tile's value (North) applied to the customers tile and the chart
         var north = new JObject { ["Filters"] = new JArray(new JObject { ["Id"] = "4", ["Text"] = "Customers.region", ["Type"] = "multichoice", ["SortDirection"] = "ascending", ["Format"] = new JObject(), ["Operator"] = "et", ["Values"] = new JArray("North") }) };
-        Func<string, object[], string> run = (m, a) => site.Cells((string)site.Value("Callbacks.Execute." + m, a)["ExecutionId"]);
         Assert.Equal("Alder North Cedar North", run("StartExecuteDashboardReport", new object[] { Wrap("ClientDashboardAdvancedReportItem", Tile(1, "Sales\\Customers")), null, null, Wrap("ClientDashboardExternalFilters", north), null, false, null }));
         Assert.Equal(6, run("StartExecuteDashboardReport", new object[] { Wrap("ClientDashboardAdvancedReportItem", Tile(2, "Sales\\Orders")), null, null, null, null, false, null }).Split(' ').Length / 2);
         Assert.EndsWith("Total North 72.50", run("StartExecuteDashboardVisualization", new object[] { Wrap("ClientDashboardVisualizationItem", Chart), 300, 400, Wrap("ClientDashboardExternalFilters", north), null, false }));
@@ -117,6 +127,7 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         var reopened = site.Value("Client.BaseDesignCtrl.LoadCallback", "Sales\\Both", false, "", false)["Data"]["report"];
         Assert.Equal(new[] { "Sales\\Customers", "Sales\\Orders" }, reopened["ReportItems"].Select(i => (string)i["ReportName"]));
         Assert.Equal("South", (string)reopened["ReportItems"][0]["FilterValues"]["Values"][0]["Values"][0]);
+        Assert.Equal("customers, then orders", (string)reopened["Description"]["Description"]);
         Assert.Equal(2, site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Both", "csv", false, true, "")["Data"]["ReportIds"].Count());
         string id = (string)site.Value("Callbacks.Execute.StartExecuteChained", Wrap("ClientChainedReport", chained), "csv", "", null)["ExecutionId"];
         string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);

@@ -117,7 +117,9 @@ public class ReportDialogsTests
 
             // reopened: the join as saved, left outer on the customer's id
             reportData = Convert.ToBase64String(Encoding.UTF8.GetBytes(xml));
-            var join = V(site, site.Call("Controls.ReportJoinsCtrl.LoadCallback", reportData))["Data"]["Joins"][0];
+            var joinsDialog = V(site, site.Call("Controls.ReportJoinsCtrl.LoadCallback", reportData));
+            Assert.Contains("customers joined to orders", (string)joinsDialog["Html"]);
+            var join = joinsDialog["Data"]["Joins"][0];
             Assert.Equal(new object[] { "orders", 1L, "customer_id" }, new object[] { (string)join["EntityToName"], (long)join["Type"], (string)join["JoinColumns"][0]["toColumn"]["keyName"] });
             Assert.Contains("orders", (string)V(site, site.Call("Controls.ReportCategoriesDialog.LoadCallback", reportData))["Html"]);
             html = (JObject)V(site, site.Call("Controls.ReportOptionsHtmlDialog.LoadCallback", reportData))["Data"];
@@ -126,6 +128,14 @@ public class ReportDialogsTests
             string csv = Csv(xml);
             Assert.Contains("\nAlder,20.00", csv);
             Assert.Contains("\nCedar,40.00", csv);
+            // saved with each toolbar choice (Default, Auto, Always, Never), the report opens in the viewer
+            foreach (var choice in new[] { "", "Auto", "Always", "Never" })
+            {
+                html["ShowHtmlToolbar"] = choice;
+                reportData = (string)V(site, site.Call("Controls.ReportOptionsHtmlDialog.OkCallback", AdminSite.Obj("Client.ClientReportOptionsHtml", html), reportData))["reportData"];
+                Save(site, "Sales\\Joins", reportData, "<td style=\"text-align:left\">orders.amount</td>");
+                V(site, site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Joins", "html", false, true, ""));
+            }
         }
     }
 

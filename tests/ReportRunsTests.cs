@@ -182,17 +182,22 @@ public class ReportRunsSiteTests
             var join = new Join { EntityFromName = "customers", EntityToName = "orders", Type = JoinType.Inner };
             join.JoinColumns.Add(new JoinColumn { FromColumn = new KeyColumn("customers", "id", 0), ToColumn = new KeyColumn("orders", "customer_id", 0) });
             pageInfo.SetupData.Joins.Add(join);
+            JToken done = null;
+            Func<string[]> saveAndRun = () =>
+            {
+                // the grid the designer drew, posted back as drawn
+                Assert.True((bool)V(site, site.Call("Callbacks.Design.SaveReport", (string)done["designGrid"], (string)done["reportData"], true, true, new object[0]))["didSaveOccur"]);
+                xml = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Cross.wr"));
+                var csv = ((Report)ReportObject.FromClientSideData(pageInfo, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))).GetExecuteCsv();
+                return csv.TrimEnd().Split(new[] { "\r\n" }, StringSplitOptions.None);
+            };
             Func<object, string[]> run = crossTab =>
             {
                 // the wizard opened on an empty cell: a new crosstab's id (-1) gets a fresh cell id, which the client gives the selected cell
                 int cellId = (int)V(site, site.Call("Controls.CrossTabWizardCtrl.LoadCallback", grid0, reportData, -1, null))["Data"]["cellId"];
                 var grid = grid0.Replace("left\"></td>", "left\" data-u-cellid=\"" + cellId + "\"></td>");
-                var done = V(site, site.Call("Controls.CrossTabWizardCtrl.FinishCallback", grid, reportData, cellId, AdminSite.Obj("Client.ClientCrossTab", crossTab)));
-                // the grid the designer drew, posted back as drawn
-                Assert.True((bool)V(site, site.Call("Callbacks.Design.SaveReport", (string)done["designGrid"], (string)done["reportData"], true, true, new object[0]))["didSaveOccur"]);
-                xml = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Cross.wr"));
-                var csv = ((Report)ReportObject.FromClientSideData(pageInfo, Convert.ToBase64String(Encoding.UTF8.GetBytes(xml)))).GetExecuteCsv();
-                return csv.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                done = V(site, site.Call("Controls.CrossTabWizardCtrl.FinishCallback", grid, reportData, cellId, AdminSite.Obj("Client.ClientCrossTab", crossTab)));
+                return saveAndRun();
             };
             Assert.Equal(new[] { "Customers", "Name,Alder,Birch,Cedar,Damson,Total", "Region,Count,Count,Count,Count,Count", "East,0,0,0,1,1", "North,1,0,1,0,2",
                 "South,0,1,0,0,1", "Total,1,1,1,1,4" }, run(new { RowGroups = new[] { new { Source = "customers.region", LabelText = "Region" } }, ColumnGroups = new[] { new { Source = "customers.name", LabelText = "Name" } },
@@ -211,6 +216,12 @@ public class ReportRunsSiteTests
                 "South,,", "Birch,5.25,2.95", "Sub,5.25,2.95", "Total,177.74,100.00" }, run(new { RowGroups = new[] { header("customers.region", "bottom", "tabulartotal"), header("customers.name", "none", "none") },
                 TabulationGroups = new[] { new { Source = "orders.amount", LabelText = "Amount", TabMethod = "sum", TabValue = "aggregate" }, new { Source = "orders.amount", LabelText = "Share", TabMethod = "sum", TabValue = "percofcol" } },
                 RowGrandTotalPlacement = "bottom" }));
+            // made smaller in place (one row group, one value): no row of the old block stays behind as an empty line
+            var anchor = Regex.Match((string)done["designGrid"], "data-u-cellid=\"(-?\\d+)\"[^>]*data-u-crosstabid=\"(\\d+)\"");
+            var smaller = new { Id = anchor.Groups[2].Value, RowGroups = new[] { new { Source = "customers.region", LabelText = "" } },
+                TabulationGroups = new[] { new { Source = "orders.amount", LabelText = "Amount", TabMethod = "sum", TabValue = "aggregate" } }, RowGrandTotalPlacement = "bottom" };
+            done = V(site, site.Call("Controls.CrossTabWizardCtrl.FinishCallback", (string)done["designGrid"], (string)done["reportData"], int.Parse(anchor.Groups[1].Value), AdminSite.Obj("Client.ClientCrossTab", smaller)));
+            Assert.Equal(new[] { "Customers", ",Amount", "East,99.99", "North,72.50", "South,5.25", "Total,177.74" }, saveAndRun());
         }
     }
 }

@@ -446,6 +446,7 @@ namespace WebReports.Api.Common
                     return select.Append("</select>").ToString();
                 case HtmlTableColumnTemplateType.Custom:
                 case HtmlTableColumnTemplateType.CustomTemplate:
+                case HtmlTableColumnTemplateType.UserControl:
                     var control = template.Custom.UserControl as CustomUserControl;
                     if (control == null)
                         return HttpUtility.HtmlEncode(cell.Value);

@@ -89,8 +89,8 @@ namespace WebReports.Api.Reports
         /// <summary>A formula that names other cells (by their ids, as [#id]).</summary>
         public bool HasCellReferences { get { return IsFormula && (Text ?? "").Contains("[#"); } }
 
-        /// <summary>The text as the designer shows it.</summary>
-        public string DisplayText { get { return Text ?? ""; } }
+        /// <summary>The text as the designer shows it (a formula with its leading "=", as SetType reads it back).</summary>
+        public string DisplayText { get { return (IsFormula ? "=" : "") + (Text ?? ""); } }
 
         /// <summary>The data objects of the setup the cell's fields name.</summary>
         public Entity[] Entities

@@ -11,7 +11,7 @@ namespace WebReports.Api.Reports
         /// <summary>The database names of the joined data objects (the setup's, when it holds them).</summary>
         [XmlIgnore] public string DbFromName { get { return DbName(EntityFromName); } }
         [XmlIgnore] public string DbToName { get { return DbName(EntityToName); } }
-        [XmlIgnore] public SetupData Setup { get; set; }
+        [XmlIgnore, Newtonsoft.Json.JsonIgnore] public SetupData Setup { get; set; }
 
         string DbName(string entityName)
         {

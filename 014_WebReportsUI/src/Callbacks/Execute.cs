@@ -286,7 +286,7 @@ namespace WebReports.UI.Callbacks
             pageInfo.FunctionMode = FunctionMode.Normal;
             pageInfo.LoadLanguageDict();
 
-            string newReportName = string.Format("{0} (Visualization)", pageInfo.ReportObjectFactory.Active.Name);
+            string newReportName = string.Format("{0} (Visualization)", pageInfo.ReportObjectFactory.Active?.Name);
 
             var viz = new DashboardVisualizationItem();
             reportItem.Save(pageInfo, viz);

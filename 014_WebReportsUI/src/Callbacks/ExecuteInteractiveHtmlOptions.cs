@@ -90,7 +90,7 @@ namespace WebReports.UI.Callbacks
         /// <param name="report">Report - Report object.</param>
         public ExecuteInteractiveHtmlOptions(PageInfo pageInfo, Report report)
         {
-            bool showToolbar = ExecuteParamsHelper.GetExecShowHtmlToolbar(pageInfo);
+            bool showToolbar = ExecuteParamsHelper.GetExecShowHtmlToolbar(pageInfo, report);
 
             IsInteractive = pageInfo.SetupData.General.AllowInteractiveHtml;
             // Every user permission below also needs the HTML toolbar, so hiding the toolbar turns

@@ -8,19 +8,37 @@ namespace WebReports.UI.Callbacks
   public static class ExecuteParamsHelper
   {
     /// <summary>
-    /// Decides whether the HTML toolbar shows when a report runs. Managed defers to the site
-    /// setting, and AutoHide shows it only when there is body content.
+    /// The show type in force for the report: Managed (and the report dialog's Default, saved as Toggle) defers to the
+    /// site setting; the dialogs' choices Auto, Always and Never are the viewer's AutoHide, VisualyHide and Hide.
     /// </summary>
-    public static bool GetExecShowHtmlToolbar(PageInfo pageInfo)
+    public static Api.wrUiManagedShowType GetShowType(PageInfo pageInfo, Report report)
     {
-      var showType = pageInfo.Report.ShowHtmlToolbar == Api.wrUiManagedShowType.Managed ? pageInfo.SetupData.General.IsShowHtmlToolbar : pageInfo.Report.ShowHtmlToolbar;
+      bool managed = report.ShowHtmlToolbar == Api.wrUiManagedShowType.Managed || report.ShowHtmlToolbar == Api.wrUiManagedShowType.Toggle;
+      var showType = managed ? pageInfo.SetupData.General.IsShowHtmlToolbar : report.ShowHtmlToolbar;
+      switch (showType)
+      {
+        case Api.wrUiManagedShowType.Auto: return Api.wrUiManagedShowType.AutoHide;
+        case Api.wrUiManagedShowType.Always: return Api.wrUiManagedShowType.VisualyHide;
+        case Api.wrUiManagedShowType.Never: return Api.wrUiManagedShowType.Hide;
+      }
+      return showType;
+    }
+
+    /// <summary>
+    /// Decides whether the HTML toolbar shows when a report (the page's when none is given) runs. AutoHide shows it
+    /// only when there is body content.
+    /// </summary>
+    public static bool GetExecShowHtmlToolbar(PageInfo pageInfo, Report report = null)
+    {
+      report = report ?? pageInfo.Report;
+      var showType = GetShowType(pageInfo, report);
       switch (showType)
       {
         case Api.wrUiManagedShowType.VisualyHide: return true;
         case Api.wrUiManagedShowType.Hide: return false;
         case Api.wrUiManagedShowType.AutoHide:
           {
-            foreach (Row row in pageInfo.Report.Rows)
+            foreach (Row row in report.Rows)
             {
               // Any unsuppressed row outside the report and page headers and footers counts as
               // body content.
@@ -29,7 +47,7 @@ namespace WebReports.UI.Callbacks
 
               // This check is inside the loop, so a report with no rows returns false even when
               // the row limit was hit.
-              if (pageInfo.Report.MetOrExceededDbRowLimit)
+              if (report.MetOrExceededDbRowLimit)
                 return true;
             }
             return false;
@@ -68,11 +86,11 @@ namespace WebReports.UI.Callbacks
       this.ShowDock = report.DynamicFilters.Count > 0;
       this.PrintPdf = exportType == wrExportType.Pdf;
 
-      var showType = pageInfo.Report.ShowHtmlToolbar == Api.wrUiManagedShowType.Managed ? pageInfo.SetupData.General.IsShowHtmlToolbar : pageInfo.Report.ShowHtmlToolbar;
+      var showType = ExecuteParamsHelper.GetShowType(pageInfo, report);
       this.ShowHtmlToolbar = showType.ToString();
       // True only when AutoHide is in effect and no body content was found, so the client hides
       // the toolbar.
-      this.ShowHtmlToolbarIsAutoHide = showType == Api.wrUiManagedShowType.AutoHide && !ExecuteParamsHelper.GetExecShowHtmlToolbar(pageInfo);
+      this.ShowHtmlToolbarIsAutoHide = showType == Api.wrUiManagedShowType.AutoHide && !ExecuteParamsHelper.GetExecShowHtmlToolbar(pageInfo, report);
     }
   }
 }

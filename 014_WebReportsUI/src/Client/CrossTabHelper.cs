@@ -1,6 +1,7 @@
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
 using System.Collections.Generic;
+using System.Linq;
 using WebReports.Api.CrossTab;
 
 namespace WebReports.UI.Client
@@ -172,6 +173,13 @@ namespace WebReports.UI.Client
                     if (remove) {
                         report.Cells.Remove(cell);
                     }
+                }
+            }
+
+            // Rows of an old cross-tab below the new one's last row, now empty, go: each would run as an empty line.
+            foreach (int row in section.Cells.Where(c => c.CrossTabFlag && c.Row >= rowIdx + numRows).Select(c => c.Row).Distinct().OrderByDescending(r => r)) {
+                if (!report.Rows[row].Cells.Any(c => c.IsSaveable)) {
+                    report.Rows.RemoveAt(row);
                 }
             }
         }

@@ -61,7 +61,6 @@ namespace WebReports.Api.Composite.Chained
             ExportType = wrExportType.Pdf;
         }
 
-        public string Description { get; set; }
         public ChainedMain Main { get; set; } = new ChainedMain();
         public List<ReportItem> ReportItems { get; set; } = new List<ReportItem>();
         public bool Collate { get; set; }
