@@ -91,22 +91,30 @@ public class ExpressViewTests
         }
     }
 
-    /// <summary>A suggestion as the visualization editor posts it: orders' amounts summed per customer (grouped), drawn by the widget.</summary>
-    static Tuple<string, object> Suggestion(string widget, bool grouped) => AdminSite.Obj("Client.ClientSuggestion", new
+    /// <summary>A suggestion as the visualization editor posts it: orders' amounts summed per customer (or per the label field; grouped), drawn by the widget.</summary>
+    static Tuple<string, object> Suggestion(string widget, bool grouped, string label = "orders.customer_id") => AdminSite.Obj("Client.ClientSuggestion", new
     {
         WidgetName = widget, WidgetParcel = new { Id = 1, Name = widget, data = "{}" }, Filters = new object[0],
-        Columns = new[] { new { DataObjectName = "orders", FieldName = "customer_id", AggregateType = "None", GroupBy = grouped }, new { DataObjectName = "orders", FieldName = "amount", AggregateType = "Sum", GroupBy = false } }
+        Columns = new[] { new { DataObjectName = label.Split('.')[0], FieldName = label.Split('.')[1], AggregateType = "None", GroupBy = grouped }, new { DataObjectName = "orders", FieldName = "amount", AggregateType = "Sum", GroupBy = false } }
     });
+
+    /// <summary>The setup's join of the orders to their customers.</summary>
+    static void Join(string root)
+    {
+        string fn = Path.Combine(root, "Config/WebReports.xml");
+        File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", "<Joins><Join EntityFromName=\"orders\" EntityToName=\"customers\" Type=\"Inner\" RelationType=\"1\" Weight=\"0\"><JoinColumns><JoinColumn>" +
+            "<FromColumn EntityName=\"orders\" KeyName=\"customer_id\" ExpressionType=\"InnerJoin\" /><ToColumn EntityName=\"customers\" KeyName=\"id\" ExpressionType=\"InnerJoin\" /></JoinColumn></JoinColumns></Join></Joins></WebReportsConfig>"));
+    }
 
     [Fact]
     public void VisualizationsGetTheirDataParcelsFromTheReportRun()
     {
-        using (var site = new AdminSite())
+        using (var site = new AdminSite(Join))
         {
             string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
             Func<string, JToken> data = widget =>
             {
-                var info = Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetExecutionCallback", Suggestion(widget, true), "Sales\\Dash", null, "7"));
+                var info = Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetExecutionCallback", Suggestion(widget.Split(' ')[0], true, widget.Contains(" ") ? widget.Split(' ')[1] : "orders.customer_id"), "Sales\\Dash", null, "7"));
                 for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, (string)info["ExecutionId"], true))["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
                 return Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetFromExecutionCallback", AdminSite.Obj("Callbacks.WidgetExecutionInfo", info)))["WidgetParcel"]["data"];
             };
@@ -115,14 +123,16 @@ public class ExpressViewTests
             Assert.Equal(new[] { 30.5m, 5.25m, 42m, 99.99m }, chart["series"][0]["data"].Select(v => (decimal)v));
             Assert.Equal(177.74m, (decimal)data("Gauge")["value"]);
             Assert.Equal("4=99.99", string.Join(";", data("Map")["locations"].Where(l => (string)l["name"] == "4").Select(l => (string)l["name"] + "=" + (decimal)l["value"])));
+            // over two joined data objects: the orders' amounts per their customers' region
+            Assert.Equal(new[] { 99.99m, 72.5m, 5.25m }, data("Chart customers.region")["series"][0]["data"].Select(v => (decimal)v));
 
-            // a visualization saved as a report: the chart with its fields, stored
+            // a visualization over the two saved as a report: the chart with its fields, stored
             Value(site.Call("Callbacks.VisualizationCallbacks.CreateReportCallback", "Sales\\Amounts", AdminSite.Obj("Client.ClientVisualization", new
             {
                 WidgetName = "Chart", Filters = new object[0],
-                Columns = new[] { new { DataObjectName = "orders", FieldName = "customer_id", AggregateType = "", GroupBy = true }, new { DataObjectName = "orders", FieldName = "amount", AggregateType = "Sum", GroupBy = false } }
+                Columns = new[] { new { DataObjectName = "customers", FieldName = "region", AggregateType = "", GroupBy = true }, new { DataObjectName = "orders", FieldName = "amount", AggregateType = "Sum", GroupBy = false } }
             })));
-            Assert.Contains("\"LabelField\":\"orders.customer_id\"", File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Amounts.wr")));
+            Assert.Contains("\"LabelField\":\"customers.region\"", File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Amounts.wr")));
 
             // the same chart with sample data for the editor; a chart without a grouped field is the user's to fix
             Assert.Equal(4, Value(site.Call("Callbacks.VisualizationCallbacks.GetSampleWidgetInfoCallback", Suggestion("Chart", true), true))["WidgetParcel"]["data"]["categories"].Count());
