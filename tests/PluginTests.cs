@@ -135,6 +135,11 @@ namespace WebReports.Tests
                     Assert.Equal("<report>q1</report>", store.GetReportXml("Sales\\Q1"));
                     store.RenameReport("Sales\\Q1", "Sales\\Q2");
                     Assert.Equal("Report does not exist: Sales\\Q1", store.GetReportXml("Sales\\Q1"));
+                    // a report is in the store whatever folders the active role lists
+                    var role = pageInfo.SetupData.Roles.NewRole("Clerks");
+                    role.Security.Folders.IncludeAll = false;
+                    role.Activate();
+                    Assert.True(store.ExistReport("Sales\\Q2"));
 
                     store.SaveTemplate("letter.xml", Encoding.UTF8.GetBytes("<template/>"));
                     Assert.Equal(new[] { "letter.xml" }, store.GetTemplateList());

@@ -100,11 +100,11 @@ namespace WebReports.Api.ReportMgmt
         public override void SaveReportXml(string reportName, string xml) { Check("SaveReport", reportName, xml); }
         public override void DeleteReport(string reportName) { Check("DeleteReport", reportName); }
 
-        /// <summary>The plug-in has no such call: a report is there when the report list holds it (by its folder path).</summary>
+        /// <summary>The plug-in has no such call: a report is there when the plug-in's report list holds it (by its folder path, whatever the active role).</summary>
         public override bool ExistReport(string reportName)
         {
             string[] path = (reportName ?? "").Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
-            IEnumerable<XElement> level = new[] { XElement.Parse(GetReportListXml()) };
+            IEnumerable<XElement> level = new[] { XElement.Parse(GetStoreListXml()) };
             for (int i = 0; i < path.Length; i++)
             {
                 string name = path[i];
