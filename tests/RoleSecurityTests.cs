@@ -109,6 +109,9 @@ public sealed class RoleViewerSite : ViewerSite
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Dates.wr"), WebReports.Tests.RoleSecurityTests.DatesXml);
         Directory.CreateDirectory(Path.Combine(root, "Reports/Other"));
         File.WriteAllText(Path.Combine(root, "Reports/Other/Hidden.wr"), WebReports.Tests.RoleSecurityTests.DatesXml.Replace("Sales/Dates", "Other/Hidden"));
+        // a config without the html toolbar setting, as the web service site's sample
+        string config = Path.Combine(root, "Config/WebReports.xml");
+        File.WriteAllText(config, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(config), "<IsShowHtmlToolbar>.*</IsShowHtmlToolbar>", ""));
         var api = new WebReports.Api.Api(root, "WebReports.xml", null, true);
         Role role = api.Roles.NewRole("Clerks");
         role.General.DateFormat = "dd.MM.yyyy";

@@ -179,7 +179,7 @@ namespace WebReports.Api.Common
         public bool IsShowTemplateUploadButton { get; set; }
         public int CrossTabMaximumFields { get; set; }
         public bool IsShowExportsInTab { get; set; }
-        public wrUiManagedShowType IsShowHtmlToolbar { get; set; }
+        public wrUiManagedShowType IsShowHtmlToolbar { get; set; } = wrUiManagedShowType.Auto;
         public bool IsEnableScheduling { get; set; }
         public bool IsShowFilterDescription { get; set; }
         public wrFilterExecutionWindow DefaultFilterExecutionWindow { get; set; }
