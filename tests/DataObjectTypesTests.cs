@@ -28,7 +28,9 @@ public sealed class DataObjectTypesSite : IDisposable
             " var t = new DataTable(); t.Columns.Add(\"item\"); t.Columns.Add(\"qty\", typeof(int)); t.Columns.Add(\"store\");" +
             " foreach (var r in new object[][] { new object[] { \"bolt\", 40, \"A\" }, new object[] { \"nut\", 8, \"A\" }," +
             " new object[] { \"washer\", 25, \"A\" }, new object[] { \"screw\", 90, \"B\" } })" +
-            " if ((string)r[2] == store) t.Rows.Add(r); return t; } }");
+            " if ((string)r[2] == store) t.Rows.Add(r); return t; }" +
+            " public System.Collections.Generic.List<Item> Orders(string store) { return new System.Collections.Generic.List<Item>(); } }" +
+            " public class Item { public string Name { get; set; } public int Qty { get; set; } }");
         Assert.False(compiled.Errors.HasErrors);
         Assembly = p.OutputAssembly;
     }
@@ -149,6 +151,9 @@ public class DataObjectTypesTests : IClassFixture<DataObjectTypesSite>
         Assert.Contains(">Stock.Items<", names);
         AddObject("Items", "Stock.Items", "assembly", asm, "Store");
         Assert.Equal("bolt 40 washer 25", Run("Assembly", new[] { "Items.item", "Items.qty" }, "Items.qty", "10", "Items.qty"));
+        // a list of objects: their properties are the columns, also when it is empty
+        AddObject("NoOrders", "Stock.Orders", "assembly", asm, "Store");
+        Assert.Equal("", Run("EmptyList", new[] { "NoOrders.Name", "NoOrders.Qty" }, "NoOrders.Qty", "0", "NoOrders.Name"));
     }
 
     [Fact]

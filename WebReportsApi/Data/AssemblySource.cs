@@ -49,14 +49,16 @@ namespace WebReports.Api.Data
             var table = new DataTable();
             if (!(result is IEnumerable) || result is string)
                 throw new Exception("The assembly method gives no rows.");
-            foreach (object item in (IEnumerable)result)
-            {
-                PropertyInfo[] properties = item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
-                if (table.Columns.Count == 0)
-                    foreach (PropertyInfo p in properties)
-                        table.Columns.Add(p.Name, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType);
+            var items = ((IEnumerable)result).Cast<object>().ToList();
+            // the columns: the public properties of the list's item type (so that an empty list has them too), else of its first item
+            Type itemType = result.GetType().GetInterfaces()
+                .Where(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(System.Collections.Generic.IEnumerable<>))
+                .Select(i => i.GetGenericArguments()[0]).FirstOrDefault(t => t != typeof(object)) ?? items.Select(i => i.GetType()).FirstOrDefault();
+            PropertyInfo[] properties = itemType == null ? new PropertyInfo[0] : itemType.GetProperties(BindingFlags.Public | BindingFlags.Instance);
+            foreach (PropertyInfo p in properties)
+                table.Columns.Add(p.Name, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType);
+            foreach (object item in items)
                 table.Rows.Add(properties.Select(p => p.GetValue(item) ?? DBNull.Value).ToArray());
-            }
             return table;
         }
     }
