@@ -189,8 +189,9 @@ namespace WebReports.Tests
             Assert.Equal(45, (int)Rest("GET", "Settings/General/DbTimeout" + q, null, HttpStatusCode.OK)["Value"]);
             Rest("GET", "Settings/NoSuchSetting" + q, null, HttpStatusCode.BadRequest);
             // the shape GET answers in
-            Rest("PATCH", "Settings" + q, new { General = new { DefaultFontSize = 11 } }, HttpStatusCode.NoContent);
+            Rest("PATCH", "Settings" + q, new { General = new { DefaultFontSize = 11 }, DateFormat = "yy-MM" }, HttpStatusCode.NoContent);
             Assert.Equal(11, (int)Rest("GET", "Settings" + q, null, HttpStatusCode.OK)["General"]["DefaultFontSize"]);
+            Assert.Equal("yy-MM", (string)Rest("GET", "Settings" + q, null, HttpStatusCode.OK)["General"]["DateFormat"]);
         }
 
         [Fact]

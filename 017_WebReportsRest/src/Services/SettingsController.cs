@@ -809,22 +809,25 @@ namespace WebReports.Rest.Services
     }
 
     /// <summary>
-    /// Binds a settings body of the shape GET answers ({"General":{"Name":value}}) as well as MVC's dictionary form: MVC's binder
-    /// leaves General null for a JSON object.
+    /// Binds a settings body of the shape GET answers ({"General":{"Name":value}}, with or without the named settings beside it) as
+    /// well as MVC's dictionary form: MVC's binder leaves General null for a JSON object, before the named settings add to it.
     /// </summary>
     public class SettingsResourceBinder : DefaultModelBinder
     {
-        public override object BindModel(ControllerContext controllerContext, ModelBindingContext bindingContext)
+        protected override void BindProperty(ControllerContext controllerContext, ModelBindingContext bindingContext, System.ComponentModel.PropertyDescriptor propertyDescriptor)
         {
-            var resource = base.BindModel(controllerContext, bindingContext) as SettingsResource;
-            if (resource != null && resource.General == null)
+            HttpRequestBase request = controllerContext.HttpContext.Request;
+            if (propertyDescriptor.Name == "General" && (request.ContentType ?? "").StartsWith("application/json"))
             {
-                System.IO.Stream body = controllerContext.HttpContext.Request.InputStream;
-                body.Position = 0;
-                var json = Newtonsoft.Json.Linq.JObject.Parse(new System.IO.StreamReader(body).ReadToEnd());
-                resource.General = json["General"].ToObject<Dictionary<string, object>>();
+                request.InputStream.Position = 0;
+                var general = Newtonsoft.Json.Linq.JObject.Parse(new System.IO.StreamReader(request.InputStream).ReadToEnd())["General"] as Newtonsoft.Json.Linq.JObject;
+                if (general != null)
+                {
+                    ((SettingsResource)bindingContext.Model).General = general.ToObject<Dictionary<string, object>>();
+                    return;
+                }
             }
-            return resource;
+            base.BindProperty(controllerContext, bindingContext, propertyDescriptor);
         }
     }
 
