@@ -63,7 +63,7 @@ namespace WebReports.UI.Callbacks
             report.ParentReportType = wrParentReportType.Dashboard;
 
             // Execute
-            var executeReport = new ExecuteReport(pageInfo, report, wrExportType.FHTM, null, pageInfo.Report.Filters);
+            var executeReport = new ExecuteReport(pageInfo, report, wrExportType.FHTM, null, report.Filters);
             executionId = ExecutionManager.ExecuteAsync(pageInfo, executeReport);
             // Return to client.
             return new WidgetExecutionInfo
