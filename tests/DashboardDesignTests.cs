@@ -91,12 +91,16 @@ public class DashboardDesignTests : IClassFixture<DashSite>
 
         // reopened in the designer; opened in the viewer (from the tree, and as the designer runs it): the stored report tiles, in order
         var reopened = site.Value("Controls.DashboardDesignCtrl.LoadExecuteCallback", "Sales\\Overview", null, false, "", false, "html");
-        Assert.EndsWith("Total East 99.99 North 72.50 South 5.25", run("StartExecuteDashboardVisualization", chart));
-        // there too, the visualization editor's chart over both data objects runs with its own filter
-        var suggestion = new JObject { ["WidgetName"] = "Chart", ["WidgetParcel"] = new JObject { ["Id"] = 1, ["Name"] = "Chart", ["data"] = "{}" },
+        // there too, the visualization editor's table over both data objects is drawn at once with sample data, as the new report's client report
+        var suggestion = new JObject { ["WidgetName"] = "TabularReport", ["WidgetParcel"] = new JObject { ["Id"] = 1, ["Name"] = "Chart", ["data"] = "{}" },
             ["Filters"] = new JArray(new JObject { ["FilterText"] = "customers.region", ["Operator"] = "Equal", ["AndFlag"] = true, ["Values"] = new JArray("North") }),
             ["Columns"] = new JArray(new JObject { ["DataObjectName"] = "customers", ["FieldName"] = "region", ["AggregateType"] = "None", ["GroupBy"] = true },
                 new JObject { ["DataObjectName"] = "orders", ["FieldName"] = "amount", ["AggregateType"] = "Sum", ["GroupBy"] = false }) };
+        var sample = site.Value("Callbacks.VisualizationCallbacks.GetSampleWidgetInfoCallback", Wrap("ClientSuggestion", suggestion), true);
+        Assert.Equal(new[] { "Customers", "Orders" }, sample["WidgetParcel"]["data"]["Report"]["Categories"]["Categories"].Select(c => (string)c["Name"]));
+        Assert.EndsWith("Total East 99.99 North 72.50 South 5.25", run("StartExecuteDashboardVisualization", chart));
+        // and its chart runs with its own filter
+        suggestion["WidgetName"] = "Chart";
         var info = site.Value("Callbacks.VisualizationCallbacks.GetWidgetExecutionCallback", Wrap("ClientSuggestion", suggestion), "Sales\\Overview", null, "7");
         site.Cells((string)info["ExecutionId"]);
         var widget = site.Value("Callbacks.VisualizationCallbacks.GetWidgetFromExecutionCallback", new JObject { ["className"] = "Callbacks.WidgetExecutionInfo", ["value"] = info.ToString() });

@@ -156,6 +156,7 @@ public class UiExportDownloadTests : IClassFixture<ExecSite>
     [InlineData("Csv", "csv", "Alder,North")]
     [InlineData("Pdf", "pdf", "%PDF")]
     [InlineData("Excel", "xlsx", "PK")]
+    [InlineData("Rtf", "docx", "PK")]
     public void RestRunDownloadsOnceFromTheUiSite(string type, string ext, string start)
     {
         string url = (string)ws.Rest("POST", "Reports/Execute/" + type + "?sid=" + ws.NewSession(), new { ReportPath = "Sales/Customers", DataType = "Url" }, HttpStatusCode.OK)["ExecuteData"];

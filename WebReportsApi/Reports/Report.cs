@@ -120,11 +120,15 @@ namespace WebReports.Api.Reports
         public string GetExecuteCsv() { return RunText(wrExportType.Csv); }
         public string GetExecuteJson() { return RunText(wrExportType.Json); }
 
+        /// <summary>The file the last GetExecuteData run wrote (a merged template's keeps the template's extension).</summary>
+        public string ExecuteDataFile { get; private set; }
+
         /// <summary>Runs the report to its own export type and returns the file bytes, or null when it fails (see ExecuteReturnValue).</summary>
         public byte[] GetExecuteData()
         {
             var execution = new ExecuteReport(pageInfo, this, ExecExportType, true);
             execution.Execute();
+            ExecuteDataFile = execution.DownloadFn;
             return execution.GetOutputBytes();
         }
 

@@ -93,7 +93,11 @@ namespace WebReports.UI.Callbacks
             else
             {
                 data.ExecuteParams = null;
+                // ClientAdvancedReport.Load reads the session's active report: the new one meanwhile (a dashboard's session has no report)
+                var active = pageInfo.ReportObjectFactory.Active;
+                pageInfo.ReportObjectFactory.Active = report;
                 data.Report = ClientAdvancedReport.Load(pageInfo);
+                pageInfo.ReportObjectFactory.Active = active;
 
             }
             data.NumPages = numPages;

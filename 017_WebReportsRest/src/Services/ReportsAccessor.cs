@@ -283,7 +283,7 @@ namespace WebReports.Rest.Services
                         // The .syncexec file holds the execution details keyed by the GUID that
                         // the download page receives as eid.
                         var execInfoFile = Path.Combine(pageInfo.SetupData.TempPath, uniqueId.ToString() + ".syncexec");
-                        var ext = ExecuteReport.GetDownloadExt(exportType, report.TemplateType, pageInfo);
+                        var ext = useTextOutput ? ExecuteReport.GetDownloadExt(exportType, report.TemplateType, pageInfo) : Path.GetExtension(report.ExecuteDataFile).Substring(1);
                         var execData = new SynchronousExecutionData()
                         {
                             deleteOnLoad = deleteOnLoad,
