@@ -192,6 +192,11 @@ namespace WebReports.Tests
             Rest("PATCH", "Settings" + q, new { General = new { DefaultFontSize = 11 }, DateFormat = "yy-MM" }, HttpStatusCode.NoContent);
             Assert.Equal(11, (int)Rest("GET", "Settings" + q, null, HttpStatusCode.OK)["General"]["DefaultFontSize"]);
             Assert.Equal("yy-MM", (string)Rest("GET", "Settings" + q, null, HttpStatusCode.OK)["General"]["DateFormat"]);
+            // the whole body GET answers, sent back with one value changed (DateFormat stands in General and by its own name)
+            var all = Rest("GET", "Settings" + q, null, HttpStatusCode.OK);
+            all["General"]["DbTimeout"] = 60;
+            Rest("PATCH", "Settings" + q, all, HttpStatusCode.NoContent);
+            Assert.Equal(60, (int)Rest("GET", "Settings/General/DbTimeout" + q, null, HttpStatusCode.OK)["Value"]);
         }
 
         [Fact]

@@ -18,13 +18,15 @@ namespace WebReports.Api.Common
     {
         /// <summary>The role named here is the session's active one and cannot be deleted.</summary>
         public string ActiveRoleId { get; set; }
-        public ProviderSettings DB2 { get; set; } = new ProviderSettings();
-        public ProviderSettings Informix { get; set; } = new ProviderSettings();
-        public ProviderSettings MsSql { get; set; } = new ProviderSettings();
-        public ProviderSettings MySql { get; set; } = new ProviderSettings();
-        public ProviderSettings ODBC { get; set; } = new ProviderSettings();
-        public ProviderSettings Oracle { get; set; } = new ProviderSettings();
-        public ProviderSettings Postgres { get; set; } = new ProviderSettings();
+        // The database types' provider settings are fields: the config keeps them (XmlSerializer writes public fields), but they are
+        // no general setting of their own, so REST Settings (General's read-write properties) neither lists nor takes them.
+        public ProviderSettings DB2 = new ProviderSettings();
+        public ProviderSettings Informix = new ProviderSettings();
+        public ProviderSettings MsSql = new ProviderSettings();
+        public ProviderSettings MySql = new ProviderSettings();
+        public ProviderSettings ODBC = new ProviderSettings();
+        public ProviderSettings Oracle = new ProviderSettings();
+        public ProviderSettings Postgres = new ProviderSettings();
         public bool AreDateFunctionsLoaded { get; set; }
         public bool AreFormulaFunctionsLoaded { get; set; }
         public string VersionNumber { get; set; }

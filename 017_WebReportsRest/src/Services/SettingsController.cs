@@ -413,6 +413,8 @@ namespace WebReports.Rest.Services
 
         public Dictionary<string, object> General { get; set; }
 
+        // The named settings below are General's keys under their (legacy) names. GET answers each in General too, so in a GET body sent
+        // back General holds the key already: its value stands and the named one is skipped (adding it again threw).
         public string DateFormat
         {
             get
@@ -426,6 +428,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("DateFormat"))
+                    return;
                 General.Add("DateFormat", value);
             }
         }
@@ -443,6 +447,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("TimeFormat"))
+                    return;
                 General.Add("TimeFormat", value);
             }
         }
@@ -460,6 +466,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("DateTimeFormat"))
+                    return;
                 General.Add("DateTimeFormat", value);
             }
         }
@@ -477,6 +485,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("SeparatorSymbol"))
+                    return;
                 General.Add("SeparatorSymbol", value);
             }
         }
@@ -494,6 +504,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("CurrencySymbol"))
+                    return;
                 General.Add("CurrencySymbol", value);
             }
         }
@@ -511,6 +523,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("DecimalSymbol"))
+                    return;
                 General.Add("DecimalSymbol", value);
             }
         }
@@ -528,6 +542,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("IsShowGrid"))
+                    return;
                 General.Add("IsShowGrid", value);
             }
         }
@@ -545,6 +561,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("IsShowCrosstabReports"))
+                    return;
                 General.Add("IsShowCrosstabReports", value);
             }
         }
@@ -562,6 +580,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("IsShowExpressReports"))
+                    return;
                 General.Add("IsShowExpressReports", value);
             }
         }
@@ -579,6 +599,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("IsShowExpressReportsGrouping"))
+                    return;
                 General.Add("IsShowExpressReportsGrouping", value);
             }
         }
@@ -596,6 +618,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("IsShowExpressReportsFormulaButton"))
+                    return;
                 General.Add("IsShowExpressReportsFormulaButton", value);
             }
         }
@@ -613,6 +637,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("IsShowExpressReportsStylingToolbar"))
+                    return;
                 General.Add("IsShowExpressReportsStylingToolbar", value);
             }
         }
@@ -630,6 +656,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("IsShowExpressReportsThemes"))
+                    return;
                 General.Add("IsShowExpressReportsThemes", value);
             }
         }
@@ -649,6 +677,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("IsShowAdvancedReports"))
+                    return;
                 General.Add("IsShowAdvancedReports", value);
             }
         }
@@ -666,6 +696,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("IsShowAdvancedReports"))
+                    return;
                 General.Add("IsShowAdvancedReports", value);
             }
         }
@@ -683,6 +715,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("IsShowScheduleReports"))
+                    return;
                 General.Add("IsShowScheduleReports", value);
             }
         }
@@ -700,6 +734,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("IsShowScheduleReportsManager"))
+                    return;
                 General.Add("IsShowScheduleReportsManager", value);
             }
         }
@@ -717,6 +753,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("IsShowScheduleReportsEmail"))
+                    return;
                 General.Add("IsShowScheduleReportsEmail", value);
             }
         }
@@ -734,6 +772,8 @@ namespace WebReports.Rest.Services
             }
             set
             {
+                if (General.ContainsKey("IsReadFilterValues"))
+                    return;
                 General.Add("IsReadFilterValues", value);
             }
         }
