@@ -75,6 +75,7 @@ public class AdminScreensTests : IClassFixture<AdminSite>
     public void ScreensShowTheLanguageFileText()
     {
         Assert.Contains(">Data<", site.AdminPage); // the tree's AdminDataNode
+        Assert.Contains("wrTrSearchBox\" onkeyup=\"Utilities.TreeCtrl.OnSearchKeyUp(event);\" placeholder=\"Search\"", site.AdminPage); // the tree's search box
         Assert.DoesNotMatch("data-isgeneralsubnode=\"1\">(Admin|DefaultOutput)[A-Za-z]+<", site.AdminPage); // the settings under each general page
         foreach (string page in new[] { "Main", "Feature", "Filter", "Database", "User", "Other", "RemoteExecution", "Culture" })
             Assert.DoesNotMatch("<option value=\"[^\"]+\"[^>]*></option>", Html("Controls.AdminGeneral" + page + "Ctrl.LoadCallback"));

@@ -94,6 +94,28 @@ public class AdminTests : IClassFixture<AdminSite>
     }
 
     [Fact]
+    public void ReadSchemaListsTheColumnsAndLeavesTheSetupAsItWas()
+    {
+        // the column metadata screen reads the schema of a new, unsaved object and of an object with unsaved edits in its form
+        object draft = new { Name = "customers", Alias = "DraftBuyers", Type = "table", SourceId = 1, IdString = "draft_buyers", OrigAlias = "",
+            SchemaAccessString = "Default", FilterDataSourceId = -1 };
+        object edited = new { Name = "orders", Alias = "orders", Type = "table", SourceId = 1, IdString = "orders", OrigAlias = "orders", OrigId = "orders",
+            CategoryString = "Unsaved", KeyString = "customer_id", TenantString = "customer_id-DraftTenant", SchemaAccessString = "Default", FilterDataSourceId = -1 };
+        var none = AdminSite.Obj("Controls.AdminColumnMetadataParcelList", new { parcels = new object[0] });
+        JToken read = site.Call("Controls.AdminDataObjectColumnMetadataCtrl.ReadSchemaCallback", none, AdminSite.Obj("Callbacks.Data.AdminObjectParcel", draft))["value"];
+        Assert.Contains(read["Data"], c => (string)c["Name"] == "region");
+        read = site.Call("Controls.AdminDataObjectColumnMetadataCtrl.ReadSchemaCallback", none, AdminSite.Obj("Callbacks.Data.AdminObjectParcel", edited))["value"];
+        Assert.Contains(read["Data"], c => (string)c["Name"] == "order_date");
+        // the next, unrelated save writes neither
+        site.Call("Controls.AdminCustomOptionMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminCustomOptionParcelList", new { parcels = new[] { new { Id = "AfterSchema", Type = "Boolean", ItemString = "", OrigId = "" } } }));
+        Assert.Contains("AfterSchema", site.Config);
+        Assert.DoesNotContain("DraftBuyers", site.Config);
+        Assert.DoesNotContain("Unsaved", site.Config);
+        Assert.DoesNotContain("DraftTenant", site.Config);
+        site.Call("Controls.AdminCustomOptionMasterCtrl.DeleteCallback", "AfterSchema");
+    }
+
+    [Fact]
     public void ParametersSaveCheckFieldsAndReload()
     {
         object plain = new { Name = "Region", Type = "string", Value = "North", PromptText = "Region?", FilterDataSourceId = -1, OrigName = "" };

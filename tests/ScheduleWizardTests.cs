@@ -65,6 +65,8 @@ public sealed class ScheduleWizardTests : IDisposable
         string html = (string)wizard["Html"];
         foreach (string part in new[] { "ScheduleRecurrenceCtrl", "ScheduleParametersCtrl", "ScheduleFiltersCtrl", "ScheduleRecipientsCtrl", "BatchReportCtrl", "EmailTo" })
             Assert.Contains(part, html);
+        foreach (string button in new[] { "PrevButton\">Previous<", "NextButton\">Next<", "CancelButton\">Cancel<", "FinishButton\">Finish<" })
+            Assert.Contains("wrMenuButtonStripButton wr" + button, html); // the wizard's buttons
         Assert.Equal("10", (string)wizard["Data"]["Parameters"]["Values"].Single(v => (string)v["Name"] == "Quota")["Value"]);
         // the recipients step offers the session's distribution groups, and its picker the addresses too
         Assert.Equal("Sales team", (string)wizard["Data"]["emailDistributionGroups"].Single());

@@ -302,12 +302,16 @@ namespace WebReports.UI.Controls
 
             PageInfo pageInfo = SessionVar.GetPageInfo(true);
 
-            // This runs outside the try, so a failure while applying the parcel is not turned into
-            // the column-loading message below.
-            Entity entity = new AdminDataObjectCtrlManager(pageInfo).ApplyParcel(parcel);
-
+            // Reading the schema leaves the setup as it was: the parcel goes to a copy of its data objects.
+            AdminDataObjectCtrlManager manager = new AdminDataObjectCtrlManager(pageInfo);
+            EntityCollection live = manager.UseCopyOfEntities();
+            Entity entity = null;
             try
             {
+                // A failure while applying the parcel (entity still null) is not turned into the
+                // column-loading message below.
+                entity = manager.ApplyParcel(parcel);
+
                 // Reading schema means connecting to a remote database and getting the column data.
                 //
                 var eDO = pageInfo.SetupData.DataSources.GetItem(entity.DataSourceId);
@@ -328,9 +332,13 @@ namespace WebReports.UI.Controls
                     columnAliases.Add(columnData);
                 }
             }
-            catch (System.Exception exc)
+            catch (System.Exception exc) when (entity != null)
             {
                 throw new WrUserMessage("AdminErrorLoadingColumnsMsg", entity.DbName, exc.Message);
+            }
+            finally
+            {
+                pageInfo.SetupData.Entities = live;
             }
 
             // On success the data is a list of name/type pairs, empty when the source reports no
