@@ -143,5 +143,43 @@ public class RoleViewerTests : IClassFixture<RoleViewerSite>
         Assert.Contains("data-ro=\"1\"", tree);
         Assert.Equal("ReportReadOnlyMsg", (string)site.Call("Controls.ReportsCtrl.DeleteReport", "Sales\\Dates", "")["messageText"]);
         Assert.True(File.Exists(Path.Combine(site.Host.Root, "Reports/Sales/Dates.wr")));
+        // a folder the role hides can't be changed from the tree either
+        Assert.Equal("ReportReadOnlyMsg", (string)site.Call("Controls.ReportsCtrl.DeleteReport", "Other\\Hidden", "")["messageText"]);
+        Assert.Equal("ReportFolderReadOnlyMsg", (string)site.Call("Controls.ReportsCtrl.AddFolder", "Other", "New")["messageText"]);
+        Assert.True(File.Exists(Path.Combine(site.Host.Root, "Reports/Other/Hidden.wr")));
+        Assert.False(Directory.Exists(Path.Combine(site.Host.Root, "Reports/Other/New")));
+    }
+}
+
+/// <summary>The UI site with the report Sales/Dates; no role yet.</summary>
+public sealed class DatesViewerSite : ViewerSite
+{
+    public DatesViewerSite() : base(root =>
+    {
+        File.WriteAllText(Path.Combine(root, "Reports/Sales/Dates.wr"), WebReports.Tests.RoleSecurityTests.DatesXml);
+        return "LanvalinHome.aspx";
+    }) { }
+}
+
+public class GeneralActiveRoleTests : IClassFixture<DatesViewerSite>
+{
+    readonly DatesViewerSite site;
+
+    public GeneralActiveRoleTests(DatesViewerSite site) { this.site = site; }
+
+    [Fact]
+    public void ActiveRoleOfTheAdminGeneralPageAppliesToANewUiSession()
+    {
+        // the admin console: role Tallymen (South customers, dates yy/MM/dd), then the general page's Active role
+        site.NewSession("Admin.aspx");
+        object role = new { ClientName = "Tallymen", MainParcel = new { Name = "Tallymen", AllFolders = true, AllObjects = true }, GeneralParcel = new { DateFormat = "yy/MM/dd" },
+            RowStr = "customers|^|region = 'South'" };
+        site.Value("Controls.AdminRoleMasterCtrl.OkCallback", AdminSite.Obj("Callbacks.Data.AdminRoleWrapperOkParcel", role));
+        object main = new { ReportPath = "Reports", AllowHtmlOutput = true, DefaultOutputType = "html", ActiveRoleId = "Tallymen" };
+        site.Value("Controls.AdminGeneralMasterCtrl.OkCallback", AdminSite.Obj("Callbacks.Data.AdminGeneralWrapperOkParcel", new { MainParcel = main }));
+
+        site.NewSession();
+        string reportData = (string)site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Dates", "html", false, true, "")["Data"]["ReportData"];
+        Assert.Equal("Birch 24/01/20 5.25", ViewerSite.Cells((string)site.Value("Controls.HtmlViewer.GetPage", site.Run(reportData, "html"), 1)["Html"]));
     }
 }

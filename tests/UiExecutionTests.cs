@@ -13,10 +13,10 @@ public class ExecSite : IDisposable
 {
     public const string ReportXml = "<Report Name=\"Orders\" ReportType=\"Advanced\" />";
     public readonly SiteHost Host;
-    readonly CookieContainer cookies = new CookieContainer();
-    public readonly string SessionNum;
+    CookieContainer cookies;
+    public string SessionNum { get; private set; }
     /// <summary>The temp folder as the home page hands it to the client (encrypted), for Callbacks.Execute.GetStatus.</summary>
-    public readonly string TempPath;
+    public string TempPath { get; private set; }
 
     public ExecSite() : this(null) { }
 
@@ -29,7 +29,14 @@ public class ExecSite : IDisposable
             File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), ReportXml);
             prepare?.Invoke(root);
         });
-        string page = Send(home?.Invoke(Host.Root) ?? "LanvalinHome.aspx", null, null, out _);
+        NewSession(home?.Invoke(Host.Root) ?? "LanvalinHome.aspx");
+    }
+
+    /// <summary>Opens a new session (new cookies) on a page, Admin.aspx for an admin session; later calls go to it.</summary>
+    public void NewSession(string page = "LanvalinHome.aspx")
+    {
+        cookies = new CookieContainer();
+        page = Send(page, null, null, out _);
         SessionNum = Regex.Match(page, "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
         TempPath = System.Net.WebUtility.HtmlDecode(Regex.Match(page, "data-temppath=\"([^\"]+)\"").Groups[1].Value);
     }
@@ -38,6 +45,7 @@ public class ExecSite : IDisposable
     {
         var request = (HttpWebRequest)WebRequest.Create(Host.BaseUrl + path);
         request.CookieContainer = cookies;
+        request.UserAgent = "Mozilla/5.0"; // the admin page reads it
         if (body != null)
         {
             request.Method = "POST";

@@ -145,7 +145,10 @@ namespace WebReports.Api.Roles
 
     public partial class FolderCollection
     {
-        /// <summary>The role's rights in a folder: those of the folder (or of a parent that passes its rights down), else the collection's own.</summary>
+        /// <summary>
+        /// The role's rights in a folder: those of the folder (or of a parent that passes its rights down), else the collection's own;
+        /// a folder the role hides is read-only (it can't be changed from the report tree).
+        /// </summary>
         public FolderAttributes GetFolderAttributes(string folderName)
         {
             folderName = Normal(folderName);
@@ -155,7 +158,7 @@ namespace WebReports.Api.Roles
                 if (folder != null) return new FolderAttributes { ReadOnly = ReadOnly || folder.ReadOnly };
                 if (name.Length == 0) break;
             }
-            return new FolderAttributes { ReadOnly = ReadOnly, Visible = IncludeAll };
+            return new FolderAttributes { ReadOnly = ReadOnly || !IncludeAll, Visible = IncludeAll };
         }
 
         /// <summary>A folder name as the role's folders are compared: parts joined by a backslash (the REST API writes '/').</summary>
@@ -173,7 +176,7 @@ namespace WebReports.Api.Roles
 
     public partial class RoleCollection
     {
-        [XmlIgnore] public bool IsActiveRole { get { return Exists(r => r.IsActive); } }
+        [XmlIgnore] public bool IsActiveRole { get { return Exists(r => r.IsActive) || GeneralActiveRole != null; } }
     }
 
     public partial class Role

@@ -31,7 +31,9 @@ namespace WebReports.Api.Common
         EntityCollection entities = new EntityCollection();
         public JoinCollection Joins { get; set; } = new JoinCollection();
         public ParameterCollection Parameters { get; set; } = new ParameterCollection();
-        public RoleCollection Roles { get; set; } = new RoleCollection();
+        /// <summary>The roles; outside the admin console the role General.ActiveRoleId names is active where no other is.</summary>
+        public RoleCollection Roles { get { roles.GeneralActiveRoleId = IsAdmin ? null : General.ActiveRoleId; return roles; } set { roles = value; } }
+        RoleCollection roles = new RoleCollection();
         public ServerEventCollection ServerEvents { get; set; } = new ServerEventCollection();
         public UdfFunctionCollection Functions { get; set; } = new UdfFunctionCollection();
 

@@ -159,9 +159,11 @@ namespace WebReports.Api.Roles
             return role;
         }
 
-        /// <summary>The first active role, or null.</summary>
-        /// <summary>The session's active role; without one, a role that restricts nothing.</summary>
-        [XmlIgnore] public Role ActiveRole { get { return Find(r => r.IsActive) ?? (unrestricted ?? (unrestricted = new Role())); } }
+        /// <summary>The session's active role, else the general active role; without one, a role that restricts nothing.</summary>
+        [XmlIgnore] public Role ActiveRole { get { return Find(r => r.IsActive) ?? GeneralActiveRole ?? (unrestricted ?? (unrestricted = new Role())); } }
+        /// <summary>The role General.ActiveRoleId names (set by SetupData.Roles; none in the admin console), or null.</summary>
+        [XmlIgnore] public string GeneralActiveRoleId { get; set; }
+        Role GeneralActiveRole { get { return string.IsNullOrEmpty(GeneralActiveRoleId) ? null : GetRole(GeneralActiveRoleId); } }
         Role unrestricted;
 
         public void Deactivate()
