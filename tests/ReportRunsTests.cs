@@ -54,52 +54,14 @@ namespace WebReports.Tests
             return report.GetExecuteData();
         }
 
-        [Fact]
-        public void TopNKeepsTheTopCustomersByOrderTotal()
+        /// <summary>
+        /// The templates under root/Templates: a pdf form, a workbook with a named cell, a Word document and an rtf with merge fields; with
+        /// entity, stored reports Templated/Book, Letter and Word under root/Reports, filling the workbook, the rtf and the docx with the first
+        /// customer by name (Customer, Total) and the next (Customer[1]).
+        /// </summary>
+        internal static void WriteTemplates(string root, string entity = null)
         {
-            var csv = Run(Setup(), (r, total) => r.TopNItems.Add(new TopNItem { CellId = total.Id.ToString(), Number = 2, UseTopNItem = true }));
-            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99", "Cedar,2.00", "Cedar,40.00", "Cedar,42.00" }, csv);
-            // per region, the bottom one by its single order amount, ordered by it
-            csv = Run(Setup(), (r, total) => r.TopNItems.Add(new TopNItem { CellId = r.Rows[0].Cells[1].Id.ToString(), Number = 1, Action = "bottom", Direction = "desc", UseTopNItem = true, ForEachGroup = { "Customers.region" } }));
-            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99", "Cedar,2.00", "Cedar,2.00", "Birch,5.25", "Birch,5.25" }, csv);
-        }
-
-        [Fact]
-        public void GroupFilterKeepsEachGroupsMaximum()
-        {
-            // the largest order of each region; the last customer by name across the data set
-            var csv = Run(Setup(), (r, total) => r.GroupFilters.Add(new GroupFilter(null) { Name = "Orders.amount", GroupName = "Customers.region", OperatorText = "max" }));
-            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99", "Cedar,40.00", "Cedar,40.00", "Birch,5.25", "Birch,5.25" }, csv);
-            csv = Run(Setup(), (r, total) => r.GroupFilters.Add(new GroupFilter(null) { Name = "Customers.name", GroupName = GroupFilter.ForEntireDataSet, OperatorText = "max" }));
-            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99" }, csv);
-        }
-
-        [Fact]
-        public void RtfTemplateGetsTheMergedValues()
-        {
-            // the templates dialog's maps: the first and second detail rows' customer, the first customer's total
-            var pageInfo = Setup();
-            var dir = Path.Combine(pageInfo.SetupData.TempPath, "store");
-            pageInfo.SetupData.General.ReportPath = Path.Combine(dir, "Reports");
-            Directory.CreateDirectory(Path.Combine(dir, "Templates"));
-            File.WriteAllText(Path.Combine(dir, "Templates", "Letter.rtf"), @"{\rtf1 Dear {\field{\*\fldinst MERGEFIELD Customer}{\fldrslt Customer}}, then {\field{\*\fldinst MERGEFIELD Customer[1]}}: {\field{\*\fldinst MERGEFIELD Total}}.}");
-            var rtf = Run(pageInfo, (r, total) =>
-            {
-                r.PdfTemplate = "Letter.rtf";
-                r.PdfMaps.Add(new PdfMap("Customer") { CellId = r.Rows[0].Cells[0].Id });
-                r.PdfMaps.Add(new PdfMap("Customer[1]") { CellId = r.Rows[0].Cells[0].Id });
-                r.PdfMaps.Add(new PdfMap("Total") { CellId = total.Id });
-            }, wrExportType.Rtf);
-            Assert.Equal(@"{\rtf1 Dear Damson, then Alder: 99.99.}", rtf.Single());
-        }
-
-        [Fact]
-        public void PdfExcelAndDocxTemplatesGetTheMergedValues()
-        {
-            var pageInfo = Setup();
-            var dir = Path.Combine(pageInfo.SetupData.TempPath, "store");
-            pageInfo.SetupData.General.ReportPath = Path.Combine(dir, "Reports");
-            var templates = Directory.CreateDirectory(Path.Combine(dir, "Templates")).FullName;
+            var templates = Directory.CreateDirectory(Path.Combine(root, "Templates")).FullName;
             // a pdf form with the text field Customer
             using (var pdf = new PdfDocument())
             {
@@ -134,6 +96,74 @@ namespace WebReports.Tests
                         + @"<w:fldSimple w:instr="" MERGEFIELD Customer ""><w:r><w:t>«Customer»</w:t></w:r></w:fldSimple><w:r><w:t xml:space=""preserve"">: </w:t></w:r><w:r><w:fldChar w:fldCharType=""begin""/></w:r>"
                         + @"<w:r><w:instrText> MERGEFIELD Total </w:instrText></w:r><w:r><w:fldChar w:fldCharType=""separate""/></w:r><w:r><w:t>«Total»</w:t></w:r><w:r><w:fldChar w:fldCharType=""end""/></w:r><w:r><w:t>.</w:t></w:r></w:p></w:body></w:document>");
             }
+            File.WriteAllText(Path.Combine(templates, "Letter.rtf"), @"{\rtf1 Dear {\field{\*\fldinst MERGEFIELD Customer}{\fldrslt Customer}}, then {\field{\*\fldinst MERGEFIELD Customer[1]}}: {\field{\*\fldinst MERGEFIELD Total}}.}");
+            if (entity == null) return;
+            var reports = Directory.CreateDirectory(Path.Combine(root, "Reports", "Templated")).FullName;
+            string sort = "<Sorts><Sort SortText=\"" + entity + ".name\" AscendingFlag=\"true\" /></Sorts>";
+            string rows = "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"" + entity + ".name\" /></Row></Rows>";
+            string maps = string.Concat(new[] { "Customer", "Customer[1]", "Total" }.Select(f => "<PdfMap FieldName=\"" + f + "\" CellId=\"7\" />"));
+            foreach (var report in new[] { "Book|Book.xlsx", "Letter|Letter.rtf", "Word|Letter.docx" }.Select(r => r.Split('|')))
+                File.WriteAllText(Path.Combine(reports, report[0] + ".wr"), "<Report Name=\"Templated/" + report[0] + "\" ReportType=\"Advanced\">" + sort + rows
+                    + "<Design PdfTemplate=\"" + report[1] + "\"><Cell r=\"0\" c=\"0\" Id=\"7\" />" + maps
+                    + "<Entity Name=\"" + entity + "\" /></Design></Report>");
+        }
+
+        /// <summary>The templated reports' scheduled runs in dir, named by what they hold, filled as the viewer fills them (next: the second customer).</summary>
+        internal static void AssertTemplatedOutput(string dir, string next)
+        {
+            Func<string, string, string> file = (name, ext) => Directory.GetFiles(dir, name + "_*").Single(f => Path.GetExtension(f) == ext);
+            using (var s = File.OpenRead(file("Book", ".xlsx")))
+                Assert.Equal("Alder", new XSSFWorkbook(s).GetSheet("Sheet1").GetRow(1).GetCell(1).StringCellValue);
+            Assert.Equal(@"{\rtf1 Dear Alder, then " + next + ": Alder.}", File.ReadAllText(file("Letter", ".rtf")));
+            using (var s = File.OpenRead(file("Word", ".docx")))
+                Assert.Equal("Dear Alder: Alder.", new XWPFDocument(s).Paragraphs[0].Text);
+        }
+
+        [Fact]
+        public void TopNKeepsTheTopCustomersByOrderTotal()
+        {
+            var csv = Run(Setup(), (r, total) => r.TopNItems.Add(new TopNItem { CellId = total.Id.ToString(), Number = 2, UseTopNItem = true }));
+            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99", "Cedar,2.00", "Cedar,40.00", "Cedar,42.00" }, csv);
+            // per region, the bottom one by its single order amount, ordered by it
+            csv = Run(Setup(), (r, total) => r.TopNItems.Add(new TopNItem { CellId = r.Rows[0].Cells[1].Id.ToString(), Number = 1, Action = "bottom", Direction = "desc", UseTopNItem = true, ForEachGroup = { "Customers.region" } }));
+            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99", "Cedar,2.00", "Cedar,2.00", "Birch,5.25", "Birch,5.25" }, csv);
+        }
+
+        [Fact]
+        public void GroupFilterKeepsEachGroupsMaximum()
+        {
+            // the largest order of each region; the last customer by name across the data set
+            var csv = Run(Setup(), (r, total) => r.GroupFilters.Add(new GroupFilter(null) { Name = "Orders.amount", GroupName = "Customers.region", OperatorText = "max" }));
+            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99", "Cedar,40.00", "Cedar,40.00", "Birch,5.25", "Birch,5.25" }, csv);
+            csv = Run(Setup(), (r, total) => r.GroupFilters.Add(new GroupFilter(null) { Name = "Customers.name", GroupName = GroupFilter.ForEntireDataSet, OperatorText = "max" }));
+            Assert.Equal(new[] { "Damson,99.99", "Damson,99.99" }, csv);
+        }
+
+        [Fact]
+        public void RtfTemplateGetsTheMergedValues()
+        {
+            // the templates dialog's maps: the first and second detail rows' customer, the first customer's total
+            var pageInfo = Setup();
+            var dir = Path.Combine(pageInfo.SetupData.TempPath, "store");
+            pageInfo.SetupData.General.ReportPath = Path.Combine(dir, "Reports");
+            WriteTemplates(dir);
+            var rtf = Run(pageInfo, (r, total) =>
+            {
+                r.PdfTemplate = "Letter.rtf";
+                r.PdfMaps.Add(new PdfMap("Customer") { CellId = r.Rows[0].Cells[0].Id });
+                r.PdfMaps.Add(new PdfMap("Customer[1]") { CellId = r.Rows[0].Cells[0].Id });
+                r.PdfMaps.Add(new PdfMap("Total") { CellId = total.Id });
+            }, wrExportType.Rtf);
+            Assert.Equal(@"{\rtf1 Dear Damson, then Alder: 99.99.}", rtf.Single());
+        }
+
+        [Fact]
+        public void PdfExcelAndDocxTemplatesGetTheMergedValues()
+        {
+            var pageInfo = Setup();
+            var dir = Path.Combine(pageInfo.SetupData.TempPath, "store");
+            pageInfo.SetupData.General.ReportPath = Path.Combine(dir, "Reports");
+            WriteTemplates(dir);
             // the templates dialog's field lists
             Assert.Equal("Customer", WebReports.Api.Export.PdfMerger.GetFields(pageInfo, "Form.pdf").Single().FieldName);
             Assert.Equal(new[] { "Customer", "Total" }, WebReports.Api.Export.RtfMerger.GetFields(pageInfo, "Letter.docx").Select(m => m.FieldName));

@@ -18,8 +18,7 @@ namespace WebReports.Tests
             File.WriteAllText(Path.Combine(root, "Reports", "Sales", "Customers.wr"), "<Report Name=\"Sales/Customers\" Id=\"r2\" ReportType=\"Advanced\" ExportType=\"Csv\">" +
                 "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Customers.name\" /><Cell Type=\"Data\" Text=\"Customers.region\" /></Row></Rows>" +
                 "<Design PdfTemplate=\"Letter.docx\"><PdfMap FieldName=\"Customer\" /></Design></Report>"); // an rtf/Word run of it writes its docx template
-            using (var s = File.Create(Path.Combine(Directory.CreateDirectory(Path.Combine(root, "Templates")).FullName, "Letter.docx")))
-                new NPOI.XWPF.UserModel.XWPFDocument().Write(s);
+            ReportRunsTests.WriteTemplates(root, "Customers");
         });
 
         public static readonly string Auth = "Authorization: Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("restuser:restkey"));

@@ -81,6 +81,21 @@ namespace WebReports.Tests
         }
 
         [Fact]
+        public void RestV2_TemplatedReportsRunMergedNow()
+        {
+            string q = "?sid=" + Session();
+            foreach (var job in new[] { "Book|Excel", "Letter|Rtf", "Word|Rtf" }.Select(j => j.Split('|')))
+            {
+                var body = new { ScheduleName = job[0], ReportName = "Templated/" + job[0], ExportType = job[1], Recurrence = new { IsImmediate = true } };
+                string id = (string)site.Rest("POST", "SchedulesV2" + q, body, HttpStatusCode.Created)["JobId"];
+                Func<JToken, bool> ran = j => (string)j["Status"] == "Completed" || (string)j["Status"] == "Error";
+                Assert.Equal("Completed", (string)WaitFor(() => site.Rest("GET", "SchedulesV2/" + id + q, null, HttpStatusCode.OK), ran)["Status"]);
+            }
+            ReportRunsTests.AssertTemplatedOutput(Path.Combine(scheduler.Dir, "output"), "Birch");
+            Assert.False(Directory.Exists(Path.Combine(scheduler.Dir, "Reports"))); // the site's store was read, not one in the service's folder
+        }
+
+        [Fact]
         public void RestV1_CreateRunListGetPatchFlushDelete()
         {
             string q = "?sid=" + Session();

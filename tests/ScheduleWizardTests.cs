@@ -89,6 +89,22 @@ public sealed class ScheduleWizardTests : IDisposable
         Assert.Equal(3, Jobs().Length);
     }
 
+    /// <summary>Reports filled into an Excel, an rtf and a docx template, scheduled to run now (the North customers): merged as the viewer does.</summary>
+    [Fact]
+    public void TemplatedReportsRunMergedNow()
+    {
+        ReportRunsTests.WriteTemplates(site.Host.Root, "customers");
+        foreach (var job in new[] { "Book|excel", "Letter|rtf", "Word|rtf" }.Select(j => j.Split('|')))
+        {
+            string reportData = (string)Value("Controls.ScheduleReportCtrl.LoadCallback", "Templated\\" + job[0], false)["Data"]["reportData"];
+            var now = new { isImmediate = true, exportType = job[1], isEmailOutput = false };
+            Assert.NotEqual(true, (bool?)Finish(reportData, job[0], "once", now)["isError"]);
+        }
+        for (int i = 0; i < 100 && Jobs().Count(j => j.Contains("Status=\"Completed\"")) < 3; i++)
+            System.Threading.Thread.Sleep(200);
+        ReportRunsTests.AssertTemplatedOutput(Path.Combine(scheduler.Dir, "output"), "Cedar");
+    }
+
     [Fact]
     public void BatchIsScheduledReopenedAndUpdated()
     {

@@ -8,7 +8,19 @@ namespace WebReports.Api.Scheduler
     /// <summary>Where a job meets the report engine: taking the active report, loading it back, running it.</summary>
     public partial class SchedulerJob
     {
-        private static readonly XmlSerializer configSerializer = new XmlSerializer(typeof(SetupData), new XmlRootAttribute("config"));
+        private static readonly XmlSerializer configSerializer
+            = new XmlSerializer(typeof(SetupData), ConfigOverrides(), null, new XmlRootAttribute("config"), null);
+
+        /// <summary>
+        /// The job's config also keeps RawData (the web app's engine folder, which the setup file leaves out), so the host
+        /// reads the report store, templates and files of the app that scheduled the job, not its own working folder.
+        /// </summary>
+        private static XmlAttributeOverrides ConfigOverrides()
+        {
+            var overrides = new XmlAttributeOverrides();
+            overrides.Add(typeof(SetupData), "RawData", new XmlAttributes());
+            return overrides;
+        }
 
         /// <summary>The web side's setup (data sources, data objects, joins...) as the job's "config" element, so the host runs the report against it.</summary>
         private static string GetConfigXml(PageInfo pageInfo)
@@ -78,22 +90,14 @@ namespace WebReports.Api.Scheduler
             report.ExecParameters.SetFromCollection(values, true);
         }
 
-        /// <summary>Runs the job's report to its export type; gives the file bytes and extension.</summary>
+        /// <summary>Runs the job's report to its export type; gives the file bytes and the extension of the file the run wrote.</summary>
         internal byte[] RunReport(out string extension)
         {
             var report = ReportObject.FromXml(pageInfo, ReportXml) as Report;
             if (report == null) throw new System.InvalidOperationException("The job holds no report to run.");
-            switch (report.ExecExportType)
-            {
-                case wrExportType.Pdf: extension = "pdf"; break;
-                case wrExportType.Excel: extension = "xlsx"; break;
-                case wrExportType.Csv: extension = "csv"; break;
-                case wrExportType.Json: extension = "json"; break;
-                case wrExportType.Rtf: case wrExportType.Word: extension = "rtf"; break;
-                default: extension = "html"; break;
-            }
             var data = report.GetExecuteData();
             if (data == null) throw new System.InvalidOperationException("The report '" + report.Name + "' did not run.");
+            extension = Path.GetExtension(report.ExecuteDataFile).Substring(1); // as the run wrote it: a merged docx/xlsm template keeps its own
             return data;
         }
     }
