@@ -198,24 +198,30 @@ public class AdminScreensTests : IClassFixture<AdminSite>
     public void AssemblySourceListsItsMethodsForServerEvents()
     {
         // classes the worker cannot make (open generic, abstract) are left out of the list
-        int id = AddAssemblySource("Hooks", "public class Hooks { public static string OnStart(object s) { return null; } public string Audit(string r) { return r; } }"
+        int id = AddAssemblySource("Hooks", "public class Hooks { System.Uri home = new System.Uri(\"http://x/\");"
+            + " public static string OnStart(object s) { return null; } public string Audit(string r) { return r; } }"
             + " public class Box<T> { public T Get() { return default(T); } } public abstract class Base { public void Run() { } }");
         string dll = Path.Combine(site.Host.Root, "Hooks.dll");
         Assert.False((bool)site.Call("Controls.AdminDataSourceCtrl.TestConnection", "assembly", dll)["isError"]);
         Assert.True((bool)site.Call("Controls.AdminDataSourceCtrl.TestConnection", "assembly", dll + ".missing")["isError"]);
-        string tree = Html("Controls.AdminServerEventNameCtrl.LoadCallback", id.ToString());
-        Assert.Contains("Hooks.OnStart", tree);
-        Assert.Contains("Hooks.Audit", tree);
-        Assert.DoesNotContain("Box", tree);
-        Assert.DoesNotContain("Base.Run", tree);
-        Assert.DoesNotContain("data-error", tree);
+        // both name screens list them each time they open (the worker made Hooks with its System.Uri at the first)
+        for (int i = 0; i < 6; i++)
+        {
+            string tree = Html("Controls.Admin" + (i % 2 == 0 ? "Server" : "Action") + "EventNameCtrl.LoadCallback", id.ToString());
+            Assert.Contains("Hooks.OnStart", tree);
+            Assert.Contains("Hooks.Audit", tree);
+            Assert.DoesNotContain("Box", tree);
+            Assert.DoesNotContain("Base.Run", tree);
+            Assert.DoesNotContain("data-error", tree);
+        }
     }
 
-    /// <summary>A new assembly data source of the .dll compiled from code into the site's root; its id.</summary>
-    int AddAssemblySource(string name, string code)
+    /// <summary>A new assembly data source of the .dll compiled from code (with System and the references) into the site's root; its id.</summary>
+    int AddAssemblySource(string name, string code, params string[] references)
     {
         string dll = Path.Combine(site.Host.Root, name + ".dll");
-        var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new System.CodeDom.Compiler.CompilerParameters { OutputAssembly = dll }, code);
+        var parameters = new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll" }.Concat(references).ToArray()) { OutputAssembly = dll };
+        var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters, code);
         Assert.False(compiled.Errors.HasErrors);
         JObject saved = site.Call("Controls.AdminDataSourceMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminSourceParcelList",
             new { parcels = new[] { new { Name = name, Type = "assembly", Conn = dll, OdbcDelimiter = "", SchemaName = "", OrigName = name } } }));
@@ -249,6 +255,36 @@ public class AdminScreensTests : IClassFixture<AdminSite>
         foreach (JToken e in saved)
             site.Call("Controls.AdminServerEventMasterCtrl.DeleteCallback", (int)e["Id"]);
         site.Call("Controls.AdminActionEventMasterCtrl.DeleteCallback", actId);
+    }
+
+    [Fact]
+    public void DialogOkEventsOfTheSetupAndOfTheReportRunWithThePostedValues()
+    {
+        // the global OnOkParametersDialog event; the report names the other for its filters dialog's OK (its own type, Exception, fires nowhere)
+        int source = AddAssemblySource("Dialogs", "using WebReports.Api.Common; public class Dialogs {"
+            + " public static string Params(SessionInfo s) { return \"Zone=\" + s.Report.ExecParameters.GetParameter(\"Zone\").Value; }"
+            + " public static string Filters(SessionInfo s) { return s.Report.ExecFilters[0].FilterText + \"=\" + s.Report.ExecFilters[0].Value; } }",
+            Path.Combine(site.Host.Root, "bin", "WebReportsApi.dll"));
+        Func<string, int, object> method = (name, type) => new { Name = name, FuncName = "Dialogs." + name, DataSourceId = source, CodeParcel = (object)null,
+            EventType = type, Id = 0 };
+        JArray saved = JArray.Parse((string)site.Call("Controls.AdminServerEventMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminServerEventParcelList",
+            new { parcels = new[] { method("Params", 5), method("Filters", 0) } }))["value"]);
+        string folder = Directory.CreateDirectory(Path.Combine(site.Host.Root, "Reports", "Dialogs")).FullName;
+        File.WriteAllText(Path.Combine(folder, "Zones.wr"), "<Report Name=\"Dialogs/Zones\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\">"
+            + "<Cell Type=\"Data\" Text=\"customers.name\" /></Row></Rows><Design><Parameter Id=\"Zone\" Value=\"Inland\" Prompt=\"true\" />"
+            + "<ServerEvent EventType=\"ReportFiltersDialogOkAction\" EventId=\"" + saved[1]["Id"] + "\" /></Design></Report>");
+
+        JToken data = site.Call("Client.BaseExecuteCtrl.LoadCallback", "Dialogs\\Zones", "html", false, true, "")["value"]["Data"];
+        Assert.True((bool)data["HasOnOkParametersDialogEvent"]);
+        Assert.True((bool)data["HasOnOkFiltersDialogEvent"]);
+        var zone = AdminSite.Obj("Client.ClientParameterValueList", new { Values = new[] { new { Name = "Zone", Value = "Delta" } } });
+        JToken ok = site.Call("Callbacks.ServerEvents.OnOkParametersDialog", (string)data["ReportData"], zone)["value"];
+        Assert.Equal("Zone=Delta", (string)ok["UserMessage"]);
+        string cedar = "customers.name|^|et|^|Cedar|^||^|true|^||^|0|^|0";
+        ok = site.Call("Callbacks.ServerEvents.OnOkFiltersDialog", (string)data["ReportData"], cedar, zone)["value"];
+        Assert.Equal("customers.name=Cedar", (string)ok["UserMessage"]);
+        foreach (JToken e in saved)
+            site.Call("Controls.AdminServerEventMasterCtrl.DeleteCallback", (int)e["Id"]);
     }
 
     [Fact]

@@ -12,12 +12,13 @@ namespace WebReports.Api.Data
         /// <summary>
         /// The methods an assembly data source offers, as "Class.Method" (the form server and action events name
         /// them in): its public classes, each one's methods as the assembly interface worker lists them (the classes it
-        /// cannot make are skipped).
+        /// cannot make are skipped). The classes are read from the file loaded as the worker loads it (a reflection-only
+        /// copy fails under Mono once the worker has loaded what a class's fields need).
         /// </summary>
         static string[] GetAssemblyMethodNames(string assemblyFile, bool sort)
         {
             var worker = AssemblyServerCode.GetWorker(assemblyFile);
-            var names = Assembly.ReflectionOnlyLoad(File.ReadAllBytes(AssemblyServerCode.ResolvePath(assemblyFile))).GetExportedTypes()
+            var names = Assembly.Load(File.ReadAllBytes(AssemblyServerCode.ResolvePath(assemblyFile))).GetExportedTypes()
                 .Where(t => t.IsClass).SelectMany(t => GetWorkerMethodNames(worker, t.FullName)).Distinct().ToList();
             if (sort)
                 names.Sort(StringComparer.OrdinalIgnoreCase);

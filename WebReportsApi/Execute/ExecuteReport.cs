@@ -43,6 +43,7 @@ namespace WebReports.Api.Execute
             : this(pageInfo, report, exportType, false)
         {
             this.parameters = parameters;
+            if (parameters != null) report.ExecParameters = parameters;
             report.ExecFilters = report.Filters;
             if (!string.IsNullOrWhiteSpace(filterStr))
             {
@@ -61,6 +62,7 @@ namespace WebReports.Api.Execute
             : this(pageInfo, report, exportType, false)
         {
             this.parameters = parameters;
+            if (parameters != null) report.ExecParameters = parameters;
             if (filters != null && filters != report.Filters)
             {
                 report.ExecFilters = new ReportFilterCollection();

@@ -185,18 +185,32 @@ namespace WebReports.Api.Reports
         readonly Func<SetupData> setup;
         public ReportServerEventCollection(Func<SetupData> setup) { this.setup = setup; }
 
-        public bool IsEventDefined(ServerEventType type)
+        /// <summary>The points of a dialog's OK: the setup's global event and the report's own one are the same point.</summary>
+        static readonly ServerEventType[][] dialogOkPoints =
         {
-            return this.Any(e => e.EventType == type) || setup().ServerEvents.GetItems(type).Count > 0;
+            new[] { ServerEventType.OnOkParametersDialog, ServerEventType.ReportParametersDialogOkAction },
+            new[] { ServerEventType.OnOkFiltersDialog, ServerEventType.ReportFiltersDialogOkAction }
+        };
+
+        static ServerEventType[] SamePoint(ServerEventType type)
+        {
+            return dialogOkPoints.FirstOrDefault(p => p.Contains(type)) ?? new[] { type };
         }
 
-        /// <summary>Runs the report's events of the type, then the global ones; returns the last result (null when none ran).</summary>
+        public bool IsEventDefined(ServerEventType type)
+        {
+            return SamePoint(type).Any(t => this.Any(e => e.EventType == t) || setup().ServerEvents.GetItems(t).Count > 0);
+        }
+
+        /// <summary>Runs the report's events of the point, then the global ones (each event once); returns the last result (null: none ran).</summary>
         public object Execute(ServerEventType type, bool? isReportEvent, params object[] args)
         {
             object result = null;
-            foreach (var serverEvent in this.Where(e => e.EventType == type).Select(e => setup().ServerEvents.GetItem(e.EventId)).Where(e => e != null))
+            ServerEventType[] types = SamePoint(type);
+            var reportEvents = this.Where(e => types.Contains(e.EventType)).Select(e => setup().ServerEvents.GetItem(e.EventId)).Where(e => e != null);
+            foreach (var serverEvent in reportEvents.Concat(types.SelectMany(t => setup().ServerEvents.GetItems(t))).Distinct())
                 result = serverEvent.Execute(args);
-            return setup().ServerEvents.GetItems(type).Count > 0 ? setup().ServerEvents.Execute(type, isReportEvent, args) : result;
+            return result;
         }
 
         internal void Write(XElement design)
