@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using WebReports.Tests;
@@ -146,17 +147,31 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         Assert.Equal("South", (string)reopened["ReportItems"][0]["FilterValues"]["Values"][0]["Values"][0]);
         Assert.Equal("customers, then orders", (string)reopened["Description"]["Description"]);
         Assert.Equal(2, site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Both", "csv", false, true, "")["Data"]["ReportIds"].Count());
-        string id = (string)site.Value("Callbacks.Execute.StartExecuteChained", Wrap("ClientChainedReport", chained), "csv", "", null)["ExecutionId"];
-        string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
-        for (int i = 0; i < 60 && (bool)site.Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
+        // a run to each type, fetched in the session: the run's file alone (no AJAX answer after it)
+        string id = null;
+        HttpWebResponse response = null;
+        Func<string, byte[]> run = type =>
+        {
+            id = (string)site.Value("Callbacks.Execute.StartExecuteChained", Wrap("ClientChainedReport", chained), type, "", null)["ExecutionId"];
+            string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+            for (int i = 0; i < 60 && (bool)site.Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
+            var sent = site.Fetch("Callbacks.Execute.TransmitExecution.ajax", "application/json", System.Text.Encoding.UTF8.GetBytes(new JObject { ["args"] = new JArray(new JObject { ["value"] = id },
+                new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = site.SessionNum, ["Language"] = "en-us" }.ToString() }) }.ToString()), out response);
+            Assert.Equal(File.ReadAllBytes(Directory.GetFiles(Path.Combine(site.Host.Root, "Temp"), id + ".*").Single()), sent);
+            return sent;
+        };
         var lines = new[] { "Birch,South", "1,10.50", "2,20.00", "3,5.25", "4,40.00", "5,2.00", "6,99.99" };
-        // fetched in the session (the AJAX answer follows the file), then through the export page
-        string sent = site.Send("Callbacks.Execute.TransmitExecution.ajax", "application/json", System.Text.Encoding.UTF8.GetBytes(new JObject { ["args"] = new JArray(new JObject { ["value"] = id },
-            new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = site.SessionNum, ["Language"] = "en-us" }.ToString() }) }.ToString()), out var response);
-        Assert.Equal(lines, sent.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries).Take(lines.Length));
+        Assert.Equal(lines, System.Text.Encoding.UTF8.GetString(run("csv")).Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries));
         Assert.Equal("attachment;filename*=UTF-8''Both.csv", response.Headers["Content-Disposition"]);
         string csv = site.Send("ExecuteExport.aspx?eid=" + id + "&l=en-us&bt=Chrome", null, null, out _);
         Assert.Equal(lines, csv.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries));
+        // pdf: a page of each report, a text per cell (the customer's two, the orders' twelve); Excel: a sheet of each
+        using (var pdf = PdfSharp.Pdf.IO.PdfReader.Open(new MemoryStream(run("pdf")), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
+            Assert.Equal(new[] { 2, 12 }, pdf.Pages.Cast<PdfSharp.Pdf.PdfPage>().Select(p => PdfSharp.Pdf.Content.ContentReader.ReadContent(p)
+                .OfType<PdfSharp.Pdf.Content.Objects.COperator>().Count(o => o.OpCode.Name == "Tj")));
+        var book = NPOI.SS.UserModel.WorkbookFactory.Create(new MemoryStream(run("excel")));
+        Assert.Equal(new[] { "Customers: Birch South", "Orders: 1 10.5 2 20 3 5.25 4 40 5 2 6 99.99" }, Enumerable.Range(0, book.NumberOfSheets).Select(i => book.GetSheetAt(i))
+            .Select(sheet => sheet.SheetName + ": " + string.Join(" ", sheet.Cast<NPOI.SS.UserModel.IRow>().SelectMany(r => r.Cells).Select(c => c.ToString()))));
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -133,6 +134,14 @@ public class ExpressViewTests
                 Columns = new[] { new { DataObjectName = "customers", FieldName = "region", AggregateType = "", GroupBy = true }, new { DataObjectName = "orders", FieldName = "amount", AggregateType = "Sum", GroupBy = false } }
             })));
             Assert.Contains("\"LabelField\":\"customers.region\"", File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Amounts.wr")));
+            // opened in the advanced designer (a design column per field), saved there as drawn, and run
+            var design = Value(site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Amounts", false, null, false));
+            string grid = Regex.Replace(Regex.Match((string)design["Html"], "<table id=\"wrGridTbl\".*?</table>", RegexOptions.Singleline).Value, "<tr class=\"wrGridHeader\">.*?</tr>", "");
+            Assert.Contains(">orders.amount<", grid);
+            string saved = (string)Value(site.Call("Callbacks.Design.SaveReport", grid, (string)design["Data"]["reportData"], true, true, new object[0]))["reportData"];
+            string id = (string)Value(site.Call("Callbacks.Execute.StartExecute", saved, "", "", null, "html", true, null, null, null, null))["ExecutionId"];
+            for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, id, true))["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
+            Assert.Contains("<td>East</td><td>99.99</td>", Regex.Replace((string)Value(site.Call("Controls.HtmlViewer.GetPage", id, 1))["Html"], "<td [^>]*>", "<td>"));
 
             // the same chart with sample data for the editor; a chart without a grouped field is the user's to fix
             Assert.Equal(4, Value(site.Call("Callbacks.VisualizationCallbacks.GetSampleWidgetInfoCallback", Suggestion("Chart", true), true))["WidgetParcel"]["data"]["categories"].Count());

@@ -36,6 +36,12 @@ public class ExecSite : IDisposable
 
     public string Send(string path, string contentType, byte[] body, out HttpWebResponse response)
     {
+        using (var reader = new StreamReader(new MemoryStream(Fetch(path, contentType, body, out response)))) return reader.ReadToEnd();
+    }
+
+    /// <summary>A request's answer as it came (a run's file).</summary>
+    public byte[] Fetch(string path, string contentType, byte[] body, out HttpWebResponse response)
+    {
         var request = (HttpWebRequest)WebRequest.Create(Host.BaseUrl + path);
         request.CookieContainer = cookies;
         if (body != null)
@@ -46,7 +52,12 @@ public class ExecSite : IDisposable
         }
         try { response = (HttpWebResponse)request.GetResponse(); }
         catch (WebException e) when (e.Response != null) { response = (HttpWebResponse)e.Response; }
-        using (var reader = new StreamReader(response.GetResponseStream())) return reader.ReadToEnd();
+        using (var stream = response.GetResponseStream())
+        using (var answer = new MemoryStream())
+        {
+            stream.CopyTo(answer);
+            return answer.ToArray();
+        }
     }
 
     /// <summary>An AJAX call as the client posts it (objects as AdminSite.Obj), with the session's Settings last.</summary>

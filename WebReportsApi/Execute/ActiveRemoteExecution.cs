@@ -52,6 +52,9 @@ namespace WebReports.Api.Execute
             context.Response.AppendHeader("Content-Disposition", "attachment;filename*=UTF-8''" + Uri.EscapeDataString(Path.GetFileName(Name) + Path.GetExtension(DownloadFn)));
             context.Response.ContentType = "application/" + Path.GetExtension(DownloadFn).Substring(1);
             context.Response.TransmitFile(DownloadFn);
+            // the file alone, as ExecuteReport.Transmit sends it
+            context.Response.Flush();
+            context.Response.SuppressContent = true;
         }
     }
 }

@@ -193,6 +193,9 @@ namespace WebReports.Api.Execute
             context.Response.AppendHeader("Content-Disposition", "attachment;filename*=UTF-8''" + Uri.EscapeDataString(fileName));
             context.Response.ContentType = "application/" + Path.GetExtension(downloadFn).Substring(1);
             context.Response.TransmitFile(downloadFn);
+            // the file is the whole response: sent now, and the AJAX handler's answer written after it is not sent
+            context.Response.Flush();
+            context.Response.SuppressContent = true;
         }
 
         public static string GetDownloadExt(wrExportType exportType, string templateType, PageInfo pageInfo)

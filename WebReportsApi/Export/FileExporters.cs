@@ -57,9 +57,12 @@ namespace WebReports.Api.Export
             using (var fs = File.Create(fileName)) book.Write(fs);
         }
 
+        /// <summary>What an rtf output opens with before its rows (a chained run joins the rows after one head).</summary>
+        internal const string RtfHead = @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\fs18 ";
+
         public static void WriteRtf(ReportOutput output, string fileName)
         {
-            var sb = new StringBuilder(@"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\fs18 ");
+            var sb = new StringBuilder(RtfHead);
             int width = 9000 / Math.Max(1, output.ColumnCount);
             foreach (var row in output.Rows)
             {

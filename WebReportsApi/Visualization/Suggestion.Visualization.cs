@@ -103,6 +103,8 @@ namespace WebReports.Api.Visualization
             if (suggestion.Columns.Count == 0) throw new WrVisualizationNonCriticalException("VisualizationNoFieldsMsg");
             var report = new Report(pageInfo) { Name = "Visualization" };
             report.Rows.Add(new Row { SectionType = "Detail", Cells = suggestion.Columns.Select(c => new Cell { Type = CellType.Data, Text = c.FieldText }).ToList() });
+            // a design column per field, as the designers' reports have (the advanced designer draws the cells in them)
+            report.Columns.AddRange(suggestion.Columns.Select(c => new Column(pageInfo)));
             foreach (var c in suggestion.Columns.Where(c => c.OrderBy || c.GroupBy)) report.Sorts.Add(new Sort(pageInfo, c.FieldText, c.AscendingOrder));
             foreach (var f in suggestion.Filters)
                 report.Filters.Add(new Filter(pageInfo, f.FilterText) { Operator = f.Operator, AndFlag = f.AndFlag, Values = new List<string>(f.Values ?? new List<string>()) });

@@ -2,11 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml.Linq;
 using Newtonsoft.Json;
+using NPOI.SS.UserModel;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
 using WebReports.Api.CloudStorage;
 using WebReports.Api.Common;
 using WebReports.Api.Execute;
+using WebReports.Api.Export;
 using WebReports.Api.Reports;
 
 namespace WebReports.Api.Composite.Chained
@@ -137,9 +142,9 @@ namespace WebReports.Api.Composite.Chained
     }
 
     /// <summary>
-    /// Runs a chained report: each child report in turn to the export type; html and text outputs are joined in
-    /// order (html with a page break between reports when PageBreak is set), other types keep the first child's
-    /// file. A child without rows is left out when the no-data action is NoPage.
+    /// Runs a chained report: each child report in turn to the export type; the outputs are joined in order (html and
+    /// rtf with a page break between reports when PageBreak is set, pdf pages, Excel sheets). A child without rows is left
+    /// out when the no-data action is NoPage.
     /// </summary>
     public partial class ExecuteChained : IExecution
     {
@@ -197,13 +202,52 @@ namespace WebReports.Api.Composite.Chained
 
         string Join(List<string> parts)
         {
-            bool text = exportType == wrExportType.Html || exportType == wrExportType.Csv || exportType == wrExportType.Json;
-            if (!text || parts.Count == 1) return parts[0];
+            // every type is joined (pdf and Excel kept only the first child's file)
+            if (parts.Count == 1) return parts[0];
             var fn = Path.Combine(Path.GetDirectoryName(parts[0]), Id + Path.GetExtension(parts[0]));
             var sep = exportType == wrExportType.Html ? (report.PageBreak ? "<div style=\"page-break-after:always\"></div>" : "") : Environment.NewLine;
-            File.WriteAllText(fn, string.Join(sep, parts.Select(File.ReadAllText)));
+            var rtfBodies = parts.Select(p => File.ReadAllText(p).Replace(FileExporter.RtfHead, "").TrimEnd('}'));
+            if (exportType == wrExportType.Pdf || exportType == wrExportType.PdfSnapshot)
+                JoinPdf(parts, fn);
+            else if (exportType == wrExportType.Excel)
+                JoinExcel(parts, fn);
+            else if (exportType == wrExportType.Rtf || exportType == wrExportType.Word)
+                File.WriteAllText(fn, FileExporter.RtfHead + string.Join(report.PageBreak ? @"\page " : "", rtfBodies) + "}", Encoding.ASCII);
+            else
+                File.WriteAllText(fn, string.Join(sep, parts.Select(File.ReadAllText)));
             CloudStorageBase.StoreTempFile(pageInfo, fn, CloudStoragePathType.Temp);
             return fn;
+        }
+
+        /// <summary>The children's pdf pages in order (PDFsharp).</summary>
+        static void JoinPdf(List<string> parts, string fn)
+        {
+            var doc = new PdfDocument();
+            foreach (var part in parts)
+                using (var child = PdfReader.Open(part, PdfDocumentOpenMode.Import))
+                    foreach (var page in child.Pages)
+                        doc.AddPage(page);
+            doc.Save(fn);
+        }
+
+        /// <summary>The first child's workbook with the others' sheets after its own, in order (NPOI); a name taken twice gets a number.</summary>
+        static void JoinExcel(List<string> parts, string fn)
+        {
+            IWorkbook book;
+            using (var fs = File.OpenRead(parts[0])) book = WorkbookFactory.Create(fs);
+            foreach (var part in parts.Skip(1))
+                using (var fs = File.OpenRead(part))
+                {
+                    var child = WorkbookFactory.Create(fs);
+                    for (int i = 0; i < child.NumberOfSheets; i++)
+                    {
+                        var name = child.GetSheetName(i);
+                        if (book.GetSheet(name) != null)
+                            name = name.Substring(0, Math.Min(name.Length, 27)) + " " + (book.NumberOfSheets + 1);
+                        child.GetSheetAt(i).CopyTo(book, name, true, true);
+                    }
+                }
+            using (var fs = File.Create(fn)) book.Write(fs);
         }
 
         void Set(ExecutionPhase phase, string msg)
