@@ -134,14 +134,19 @@ public class ExpressViewTests
                 Columns = new[] { new { DataObjectName = "customers", FieldName = "region", AggregateType = "", GroupBy = true }, new { DataObjectName = "orders", FieldName = "amount", AggregateType = "Sum", GroupBy = false } }
             })));
             Assert.Contains("\"LabelField\":\"customers.region\"", File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Amounts.wr")));
-            // opened in the advanced designer (a design column per field), saved there as drawn, and run
+            // opened in the advanced designer (a design column per field), saved there as drawn with its widget parcels, and run:
+            // the chart is kept (its data from the run)
             var design = Value(site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Amounts", false, null, false));
             string grid = Regex.Replace(Regex.Match((string)design["Html"], "<table id=\"wrGridTbl\".*?</table>", RegexOptions.Singleline).Value, "<tr class=\"wrGridHeader\">.*?</tr>", "");
             Assert.Contains(">orders.amount<", grid);
-            string saved = (string)Value(site.Call("Callbacks.Design.SaveReport", grid, (string)design["Data"]["reportData"], true, true, new object[0]))["reportData"];
+            var parcels = design["Data"]["widgetParcels"].Select(p => p.ToString()).ToArray();
+            string saved = (string)Value(site.Call("Callbacks.Design.SaveReport", grid, (string)design["Data"]["reportData"], true, true, parcels))["reportData"];
             string id = (string)Value(site.Call("Callbacks.Execute.StartExecute", saved, "", "", null, "html", true, null, null, null, null))["ExecutionId"];
             for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, id, true))["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
             Assert.Contains("<td>East</td><td>99.99</td>", Regex.Replace((string)Value(site.Call("Controls.HtmlViewer.GetPage", id, 1))["Html"], "<td [^>]*>", "<td>"));
+            var run = new { ExecutionId = id, ReportData = saved, WidgetType = "Chart" };
+            Assert.Equal(new[] { "East", "North", "South" }, Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetFromExecutionCallback",
+                AdminSite.Obj("Callbacks.WidgetExecutionInfo", run)))["WidgetParcel"]["data"]["categories"].Select(c => (string)c));
 
             // the same chart with sample data for the editor; a chart without a grouped field is the user's to fix
             Assert.Equal(4, Value(site.Call("Callbacks.VisualizationCallbacks.GetSampleWidgetInfoCallback", Suggestion("Chart", true), true))["WidgetParcel"]["data"]["categories"].Count());

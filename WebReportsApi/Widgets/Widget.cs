@@ -25,7 +25,9 @@ namespace WebReports.Api.Widgets
         public WidgetParcel GetWidgetParcel(bool forDesign, object context, bool forExecution = false)
         {
             var report = context as Reports.Report;
-            return new WidgetParcel { Id = Id, Name = Name, JavascriptClassName = JavascriptClassName, Settings = Settings, data = report == null ? null : GetData(report.PageInfo, report) };
+            // a widget without settings of its own (a visualization's chart) sends its properties, so a save rebuilds it
+            var settings = Settings ?? JsonConvert.SerializeObject(this);
+            return new WidgetParcel { Id = Id, Name = Name, JavascriptClassName = JavascriptClassName, Settings = settings, data = report == null ? null : GetData(report.PageInfo, report) };
         }
 
         public static WidgetParcel LoadWidgetParcelFromJson(PageInfo pageInfo, string json)
@@ -41,7 +43,8 @@ namespace WebReports.Api.Widgets
         public static ReportWidgetCollection LoadFromParcels(WidgetParcel[] parcels, PageInfo pageInfo)
         {
             var widgets = new ReportWidgetCollection();
-            widgets.AddRange(parcels.Select(p => new Widget { Id = p.Id, Name = p.Name, JavascriptClassName = p.JavascriptClassName, Settings = p.Settings }));
+            // the chart, gauge or map the parcel names, with its settings (a plain widget lost a chart's fields on a designer save)
+            widgets.AddRange(parcels.Select(p => WidgetFactory.LoadFromWidgetParcel(new SessionInfo(pageInfo), p.Name, p)));
             return widgets;
         }
     }
