@@ -170,13 +170,15 @@ public class GeneralActiveRoleTests : IClassFixture<DatesViewerSite>
     [Fact]
     public void ActiveRoleOfTheAdminGeneralPageAppliesToANewUiSession()
     {
-        // the admin console: role Tallymen (South customers, dates yy/MM/dd), then the general page's Active role
+        // the admin console: the general page's Active role and an ETL folder, the ETL report tree (it makes no role that a save
+        // would store active), then role Tallymen (South customers, dates yy/MM/dd)
         site.NewSession("Admin.aspx");
+        object main = new { ReportPath = "Reports", AllowHtmlOutput = true, DefaultOutputType = "html", ActiveRoleId = "Tallymen" };
+        site.Value("Controls.AdminGeneralMasterCtrl.OkCallback", AdminSite.Obj("Callbacks.Data.AdminGeneralWrapperOkParcel", new { MainParcel = main, EtlParcel = new { ReportFolder = "Etl" } }));
+        site.Value("Controls.AdminEtlReportsCtrl.LoadCallback", (object)null);
         object role = new { ClientName = "Tallymen", MainParcel = new { Name = "Tallymen", AllFolders = true, AllObjects = true }, GeneralParcel = new { DateFormat = "yy/MM/dd" },
             RowStr = "customers|^|region = 'South'" };
         site.Value("Controls.AdminRoleMasterCtrl.OkCallback", AdminSite.Obj("Callbacks.Data.AdminRoleWrapperOkParcel", role));
-        object main = new { ReportPath = "Reports", AllowHtmlOutput = true, DefaultOutputType = "html", ActiveRoleId = "Tallymen" };
-        site.Value("Controls.AdminGeneralMasterCtrl.OkCallback", AdminSite.Obj("Callbacks.Data.AdminGeneralWrapperOkParcel", new { MainParcel = main }));
 
         site.NewSession();
         string reportData = (string)site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Dates", "html", false, true, "")["Data"]["ReportData"];

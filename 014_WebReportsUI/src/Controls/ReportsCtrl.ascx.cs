@@ -270,8 +270,9 @@ namespace WebReports.UI.Controls
         /// </summary>
         private void ApplyEtlFolder()
         {
-            // With no ETL folder configured the role's folders are left as they are.
-            if (string.IsNullOrWhiteSpace(this.pageInfo.SetupData.General.EtlReportFolder))
+            // With no ETL folder configured the role's folders are left as they are; in the admin console too, whose setup is
+            // saved to the config (a role made here would be stored active and then apply to every session).
+            if (string.IsNullOrWhiteSpace(this.pageInfo.SetupData.General.EtlReportFolder) || this.pageInfo.SetupData.IsAdmin)
             {
                 return;
             }
