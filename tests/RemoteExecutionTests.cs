@@ -39,6 +39,9 @@ namespace WebReports.Tests
             Assert.Equal(csv, File.ReadAllText(Directory.GetFiles(Path.Combine(scheduler.Dir, "output"), "*.csv").Single()));
             string job = File.ReadAllText(Directory.GetFiles(Path.Combine(scheduler.Dir, "jobs"), "*.xml").Single());
             Assert.Contains("Completed", job);
+            // a Word run of the report with a docx template, merged on the host, is named as the host wrote it
+            string url = (string)site.Rest("POST", "Reports/Execute/Rtf" + q, new { ReportPath = "Sales/Customers", DataType = "Url" }, HttpStatusCode.OK)["ExecuteData"];
+            Assert.Single(Directory.GetFiles(Path.Combine(site.Host.Root, "Temp"), url.Split('=', '&')[1] + "_Customers.docx"));
 
             scheduler.Stop();
             Assert.Equal("Connection refused", (string)site.Rest("POST", "Reports/Execute/Csv" + q, body, HttpStatusCode.InternalServerError)["reason"]);

@@ -15,11 +15,12 @@ namespace WebReports.Api.Execute
         {
             var general = pageInfo.SetupData.General;
             if (!general.IsExecuteRemotely || string.IsNullOrWhiteSpace(general.SynchronousRemotingHost)) return false;
-            var data = new ReportScheduler(pageInfo, true).ExecuteSynchronous(report, ExportType, () => cancelled);
+            var scheduler = new ReportScheduler(pageInfo, true);
+            var data = scheduler.ExecuteSynchronous(report, ExportType, () => cancelled);
             SetPhase(ExecutionPhase.Export);
             var dir = string.IsNullOrEmpty(pageInfo.SetupData.TempPath) ? Path.GetTempPath() : pageInfo.SetupData.TempPath;
             Directory.CreateDirectory(dir);
-            DownloadFn = Path.Combine(dir, Id + "." + GetDownloadExt(ExportType, report.TemplateType, pageInfo));
+            DownloadFn = Path.Combine(dir, Id + Path.GetExtension(scheduler.SynchronousOutputFile)); // as the host's run wrote it
             File.WriteAllBytes(DownloadFn, data);
             report.ExecuteReturnValue = wrExecuteReturnValue.Success;
             SetPhase(ExecutionPhase.Complete);

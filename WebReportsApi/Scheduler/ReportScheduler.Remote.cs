@@ -10,6 +10,9 @@ namespace WebReports.Api.Scheduler
 {
     public partial class ReportScheduler
     {
+        /// <summary>The output file the host wrote for the last ExecuteSynchronous run, named as the run wrote it (a merged docx/xlsm template keeps its extension).</summary>
+        public string SynchronousOutputFile { get; private set; }
+
         /// <summary>
         /// Runs the report to the export type as an immediate job of the first synchronous host that takes it, waits
         /// for the job and gives the bytes of the output file the host wrote (reached as a shared path, as the files
@@ -36,7 +39,7 @@ namespace WebReports.Api.Scheduler
             {
                 var state = GetRemote(hostIdx).GetJobList().FirstOrDefault(j => j.JobId == id);
                 if (state == null) throw new InvalidOperationException("The job " + id + " left the scheduler host " + GetHost(hostIdx) + ".");
-                if (state.Status == JobStatus.Completed) return File.ReadAllBytes(state.OutputFile);
+                if (state.Status == JobStatus.Completed) return File.ReadAllBytes(SynchronousOutputFile = state.OutputFile);
                 if (state.Status == JobStatus.Error) throw new InvalidOperationException(state.LastError);
                 if (isCancelled()) { KillJob(hostIdx, id); throw new OperationCanceledException(); }
                 Thread.Sleep(200);
