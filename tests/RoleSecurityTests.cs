@@ -183,5 +183,7 @@ public class GeneralActiveRoleTests : IClassFixture<DatesViewerSite>
         site.NewSession();
         string reportData = (string)site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Dates", "html", false, true, "")["Data"]["ReportData"];
         Assert.Equal("Birch 24/01/20 5.25", ViewerSite.Cells((string)site.Value("Controls.HtmlViewer.GetPage", site.Run(reportData, "html"), 1)["Html"]));
+        // the ETL folder restricts only the ETL designer's tree: the session's tree lists the role's folders
+        Assert.Contains("Dates", (string)site.Value("Controls.ReportsCtrl.SearchReports", "")["Html"]);
     }
 }
