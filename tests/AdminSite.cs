@@ -61,6 +61,20 @@ public sealed class AdminSite : IDisposable
             return reader.ReadToEnd();
     }
 
+    /// <summary>A page's answer as it came (a run's file), in the admin session.</summary>
+    public byte[] Fetch(string path)
+    {
+        var request = (HttpWebRequest)WebRequest.Create(Host.BaseUrl + path);
+        request.CookieContainer = cookies;
+        request.UserAgent = "Mozilla/5.0";
+        using (var response = request.GetResponse())
+        using (var answer = new MemoryStream())
+        {
+            response.GetResponseStream().CopyTo(answer);
+            return answer.ToArray();
+        }
+    }
+
     /// <summary>An AJAX call as the client posts it: plain values as they are, objects (Obj) as {"className", JSON text} (a list: className ending in []).</summary>
     public JObject Call(string classAndMethod, params object[] args)
     {
