@@ -80,7 +80,14 @@ public class AdminScreensTests : IClassFixture<AdminSite>
         foreach (string page in new[] { "Main", "Feature", "Filter", "Database", "User", "Other", "RemoteExecution", "Culture" })
             Assert.DoesNotMatch("<option value=\"[^\"]+\"[^>]*></option>", Html("Controls.AdminGeneral" + page + "Ctrl.LoadCallback"));
         Assert.DoesNotMatch("<option value=\"[^\"]+\"[^>]*></option>", Html("Controls.AdminServerEventMasterCtrl.LoadCallback", 0));
-        Assert.Contains(">New Data Source<", Html("Controls.AdminDataSourceMasterCtrl.LoadCallback", "", "", "", "", ""));
+        string source = Html("Controls.AdminDataSourceMasterCtrl.LoadCallback", "", "", "", "", "");
+        Assert.Contains(">New Data Source<", source);
+        Assert.Contains(">OK</span>", source); // an admin screen's OK button
+        Assert.Contains(">Database Timeout</span>", Html("Controls.AdminGeneralDatabaseCtrl.LoadCallback")); // the Database page's labels
+        // the export menu's items (keys built from the export type) and a formula function's argument and example
+        Assert.Matches("data-key=\"csv\"[^>]*><span class=\"wrPopupMenuItemText\"[^>]*>CSV<", Html("Controls.NewReportCtrl.LoadCallback", "express", "", false));
+        JToken round = site.Call("Controls.FormulaEditorCtrl.GetAvailableFunctionsAndParameters")["value"]["FormulaInfos"].First(f => (string)f["Name"] == "ROUND");
+        Assert.Equal("places: ROUND(2.345, 2)", (string)round["Arguments"][1]["Name"] + ": " + (string)round["Example"]);
     }
 
     [Fact]
