@@ -80,6 +80,7 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         Assert.Contains("id=\"wr1_DashboardCanvasWidthEdit_NumericEditContainer\"", (string)site.Value("Controls.DashboardDesignCtrl.NewReportCallback")["Html"]);
         var saved = site.Value("Controls.DashboardDesignCtrl.SaveCallback", Wrap("ClientDashboardReport", dash));
         Assert.Contains("Overview", saved.ToString());
+        Assert.Equal("two reports, a chart, a filter", (string)saved["reportInfo"]["Description"]); // the report info's description is the dashboard's
         string xml = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Overview.wr"));
         Assert.Contains("Sales\\\\Orders", xml);
 
@@ -147,6 +148,10 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         Assert.Equal("South", (string)reopened["ReportItems"][0]["FilterValues"]["Values"][0]["Values"][0]);
         Assert.Equal("customers, then orders", (string)reopened["Description"]["Description"]);
         Assert.Equal(2, site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Both", "csv", false, true, "")["Data"]["ReportIds"].Count());
+        // the reports' sorts, as the designer's report list asks for them; a report that is gone is named a message (not the session)
+        Func<string[], JObject> ids = names => Wrap("ClientReportIdentifierList", new JObject { ["ReportIdentifiers"] = new JArray(names.Select(n => new JObject { ["FullReportName"] = n, ["UdfData"] = "" })) });
+        Assert.Equal("Customers.name|Orders.id", string.Join("|", site.Value("Controls.ChainedReportsCtrl.GetReportSorts", ids(new[] { "Sales\\Customers", "Sales\\Orders" })).Select(l => (string)l.Single())));
+        Assert.DoesNotContain("PageInfo", (string)site.Call("Controls.ChainedReportsCtrl.GetReportSorts", ids(new[] { "Sales\\Gone" }))["messageText"]);
         // a run to each type, fetched in the session: the run's file alone (no AJAX answer after it)
         string id = null;
         HttpWebResponse response = null;

@@ -148,6 +148,11 @@ public class ExpressViewTests
             Assert.Equal(new[] { "East", "North", "South" }, Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetFromExecutionCallback",
                 AdminSite.Obj("Callbacks.WidgetExecutionInfo", run)))["WidgetParcel"]["data"]["categories"].Select(c => (string)c));
 
+            // typed words suggest the chart of the columns they name, drawn with its data (the client names it by its chart type); the best for the fields is that chart too
+            var suggested = Value(site.Call("Callbacks.VisualizationCallbacks.SuggestCallback", "amount region", null)).Single();
+            Assert.Equal("Column Chart with group by region, amount (sum)", (string)suggested["Html"]);
+            Assert.Equal(new[] { "East", "North", "South" }, suggested["WidgetParcel"]["data"]["categories"].Select(c => (string)c));
+            Assert.Equal("Chart", (string)Value(site.Call("Callbacks.VisualizationCallbacks.GetBestSuggestionCallback", Suggestion("TabularReport", true, "customers.region"), "Chart"))["WidgetName"]);
             // the same chart with sample data for the editor; a chart without a grouped field is the user's to fix
             Assert.Equal(4, Value(site.Call("Callbacks.VisualizationCallbacks.GetSampleWidgetInfoCallback", Suggestion("Chart", true), true))["WidgetParcel"]["data"]["categories"].Count());
             Assert.Equal("VisualizationChartNeedsGroupAndValueMsg", (string)Value(site.Call("Callbacks.VisualizationCallbacks.GetWidgetExecutionCallback", Suggestion("Chart", false), "", null, ""))["ErrorId"]);

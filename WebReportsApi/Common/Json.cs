@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -14,7 +15,20 @@ namespace WebReports.Api.Common
         {
             var settings = new JsonSerializerSettings { MissingMemberHandling = isStrict ? MissingMemberHandling.Error : MissingMemberHandling.Ignore };
             object value = JsonConvert.DeserializeObject(json, type, settings);
+            var parcel = value as Widgets.WidgetParcel;
+            // a parcel's data (an object) as plain values, as the AJAX answer's serializer writes them (it writes a JObject's strings unquoted)
+            if (parcel != null && parcel.data is JToken)
+                parcel.data = PlainTree((JToken)parcel.data);
             return type == typeof(object[][]) ? Plain(value) : value;
+        }
+
+        static object PlainTree(JToken token)
+        {
+            var obj = token as JObject;
+            if (obj != null)
+                return obj.Properties().ToDictionary(p => p.Name, p => PlainTree(p.Value));
+            var arr = token as JArray;
+            return arr != null ? arr.Select(PlainTree).ToArray() : ((JValue)token).Value;
         }
 
         /// <summary>Turns the JToken values Json.NET leaves in object arrays into plain .NET values.</summary>

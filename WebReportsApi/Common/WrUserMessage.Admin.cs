@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace WebReports.Api.Common
 {
     public enum WrUserMessageType { Standard = 0, Warning = 1, Error = 2, Fatal = 3, Text = 4, Internal = 5 }
@@ -23,6 +25,9 @@ namespace WebReports.Api.Common
         static string Text(string languageKey, object[] args)
         {
             string text = LanguageDictionary.GetLanguageInfo(languageKey).Html;
+            // callers may name the session first (key, type, pageInfo, args...): the page info is no placeholder value
+            if (args != null && args.Length > 0 && args[0] is PageInfo)
+                args = args.Skip(1).ToArray();
             try { return args == null || args.Length == 0 ? text : string.Format(text, args); }
             catch (System.FormatException) { return text; }
         }

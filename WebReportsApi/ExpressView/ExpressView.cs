@@ -55,7 +55,7 @@ namespace WebReports.Api.ExpressView
     // An ExpressView: columns, groups, sorts, filters and a chart; stored as report XML whose ExpressView element holds them as JSON.
     public partial class ExpressView
     {
-        public string Description { get; set; }
+        // Description is ReportObject's: the report info (ClientReportInfo) reads it there
         public List<ExpressViewColumn> Columns { get; set; } = new List<ExpressViewColumn>();
         public List<ExpressViewGroupByField> GroupByFields { get; set; } = new List<ExpressViewGroupByField>();
         public List<ExpressViewSort> Sorts { get; set; } = new List<ExpressViewSort>();

@@ -161,16 +161,17 @@ namespace WebReports.Api.Visualization
             return new TabularReport(new SessionInfo(pageInfo)) { Id = 1, Name = "TabularReport", JavascriptClassName = "wrTabularReportWidgetClass", Report = report };
         }
 
-        /// <summary>The widget that suits the fields: grouped and aggregated fields a chart, only aggregated ones a gauge, else a tabular report.</summary>
+        /// <summary>The widget that suits the fields: grouped and aggregated fields a chart (its parcel with the report's data), else a tabular report
+        /// (the two kinds the client names a suggestion by: ClientSuggestion.GetWidgetHtmlName).</summary>
         public static Suggestion InferBestSuggestion(PageInfo pageInfo, Suggestion suggestion)
         {
             var best = new Suggestion(pageInfo) { RelatedSuggestions = suggestion.RelatedSuggestions };
             best.Columns.AddRange(suggestion.Columns);
             best.Filters.AddRange(suggestion.Filters);
             bool values = best.Values.Count > 0, labels = best.Labels.Count > 0;
-            best.WidgetType = labels && values ? BuiltInWidgetType.Chart : values ? BuiltInWidgetType.Gauge : BuiltInWidgetType.TabularReport;
+            best.WidgetType = labels && values ? BuiltInWidgetType.Chart : BuiltInWidgetType.TabularReport;
             var report = CreateReport(pageInfo, best, false);
-            best.WidgetParcel = report.Widgets.Count > 0 ? report.Widgets[0].GetWidgetParcel(true, null) : CreateTabularReportWidget(pageInfo, report).GetWidgetParcel(true, null);
+            best.WidgetParcel = report.Widgets.Count > 0 ? report.Widgets[0].GetWidgetParcel(true, report) : CreateTabularReportWidget(pageInfo, report).GetWidgetParcel(true, null);
             return best;
         }
     }

@@ -42,7 +42,7 @@ namespace WebReports.Api.Composite.Dashboard
             Id = Guid.NewGuid().ToString();
         }
 
-        public string Description { get; set; }
+        // Description is ReportObject's: the report info (ClientReportInfo) reads it there
         public DashboardMain Main { get; set; } = new DashboardMain();
         public DashboardCanvasFormat CanvasFormat { get; set; } = new DashboardCanvasFormat();
         public DashboardLayout Layout { get; set; } = new DashboardLayout();
