@@ -139,6 +139,13 @@ public class DesignerTests
 
             // the wizard draws the express designer; the stored report reopens showing its field, filter and sort
             Assert.Contains("SimpleDesignCtrl", (string)site.Call("Controls.NewReportCtrl.LoadCallback", "express", "Sales", false)["value"]["Html"]);
+            // the crosstab wizard's row header placements: a column each, or hierarchical
+            Assert.Contains("<option value=\"column\">", (string)site.Call("Controls.NewReportCtrl.LoadCallback", "crosstab", "Sales", false)["value"]["Html"]);
+            // the express designer's tabs drawn again on the client's report (layout, its preview, filters)
+            var layoutTab = site.Call("Controls.SimpleLayoutAdvancedCtrl.ReloadCallback", AdminSite.Obj("Client.ClientAdvancedReport", express("Sales\\North", "customers.region")), "express");
+            Assert.Equal("customers.name", (string)layoutTab["value"]["Data"]["Columns"][0]["BodyCell"]["Text"]);
+            Assert.False((bool)site.Call("Controls.SimpleLayoutAdvancedPreviewCtrl.LoadCallback", true)["isError"]);
+            Assert.Contains("ReportFiltersStandardTabCtrl", (string)site.Call("Controls.SimpleFiltersCtrl.ReloadCallback", AdminSite.Obj("Client.ClientSimpleReport", express("Sales\\North", "customers.region")), "express")["value"]["Html"]);
             string design = site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\North", false, null, false).ToString();
             Assert.Contains("customers.name", design);
             Assert.Contains("customers.region", design);

@@ -245,7 +245,7 @@ public class ReportRunsSiteTests
             Assert.Equal(new[] { "Customers", ",Amount,Share", "East,,", "Damson,99.99,56.26", "Sub,99.99,56.26", "North,,", "Alder,30.50,17.16", "Cedar,42.00,23.63", "Sub,72.50,40.79",
                 "South,,", "Birch,5.25,2.95", "Sub,5.25,2.95", "Total,177.74,100.00" }, run(new { RowGroups = new[] { header("customers.region", "bottom", "tabulartotal"), header("customers.name", "none", "none") },
                 TabulationGroups = new[] { new { Source = "orders.amount", LabelText = "Amount", TabMethod = "sum", TabValue = "aggregate" }, new { Source = "orders.amount", LabelText = "Share", TabMethod = "sum", TabValue = "percofcol" } },
-                RowGrandTotalPlacement = "bottom" }));
+                RowGrandTotalPlacement = "bottom", RowHeaderPlacement = "hierarchical" }));
             // made smaller in place (one row group, one value): no row of the old block stays behind as an empty line
             var anchor = Regex.Match((string)done["designGrid"], "data-u-cellid=\"(-?\\d+)\"[^>]*data-u-crosstabid=\"(\\d+)\"");
             var smaller = new { Id = anchor.Groups[2].Value, RowGroups = new[] { new { Source = "customers.region", LabelText = "" } },

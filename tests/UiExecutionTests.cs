@@ -248,6 +248,8 @@ public class UiViewerTests : IClassFixture<ViewerSite>
     public void StoredReportRunsPagesAndExportsThroughTheViewer()
     {
         string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Customers", "html", false, true, "")["Data"]["ReportData"];
+        // the viewer's own markup (toolbar, menus), drawn for the report
+        Assert.Equal("Customers", (string)Value("Controls.HtmlViewer.LoadFromDataCallback", reportData)["LanguageData"]["Html"]);
         string first = Run(reportData, "html");
         string html = (string)Value("Controls.HtmlViewer.GetPage", first, 1)["Html"];
         Assert.Equal("Alder North Birch South Cedar North Damson East", Cells(html));

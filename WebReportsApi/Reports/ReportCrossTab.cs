@@ -9,7 +9,8 @@ namespace WebReports.Api.Reports
     public partial class ReportCrossTab
     {
         public enum CrossTabCellType { Normal = 0, Original = 1, Header = 2, Total = 3, None = 4 }
-        public enum RowHeaderPlacement { Hierarchical = 0, Column = 1, NewColumn = 2, SeparateColumn = 3 }
+        // NewColumn and SeparateColumn are Column: the designers offer and default to a column each by those names
+        public enum RowHeaderPlacement { Hierarchical = 0, Column = 1, NewColumn = Column, SeparateColumn = Column }
         public enum TotalPlacement { None = 0, Before = 1, After = 2, Top = 3, Bottom = 4, Left = 5, Right = 6, OMIT = 7 }
     }
 

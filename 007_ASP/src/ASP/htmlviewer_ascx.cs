@@ -135,6 +135,18 @@ namespace ASP {
             return @__ctrl;
         }
         
+        /// <summary>The truncated-data menu the code-behind fills, which this compiled version lacks.</summary>
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        private popupmenuctrl_ascx @__BuildControlwrTruncatedDataMenu() {
+            popupmenuctrl_ascx @__ctrl;
+            @__ctrl = new popupmenuctrl_ascx();
+            this.wrTruncatedDataMenu = @__ctrl;
+            @__ctrl.InitializeAsUserControl(this.Page);
+            @__ctrl.ID = "wrTruncatedDataMenu";
+            @__ctrl.MenuType = WebReports.UI.Controls.PopupMenuType.List;
+            return @__ctrl;
+        }
+        
         /// <summary>
         /// Every toolbar image follows the same pattern: the field is assigned first, then ID,
         /// tabindex 0 so the image can take keyboard focus, an empty Alt, a shared class, an empty
@@ -570,6 +582,7 @@ namespace ASP {
             popupmenuctrl_ascx @__ctrl7;
             @__ctrl7 = this.@__BuildControlwrExecuteColumnMenu();
             @__parser.AddParsedSubObject(@__ctrl7);
+            @__parser.AddParsedSubObject(this.@__BuildControlwrTruncatedDataMenu());
             @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("\r\n\r\n"));
             global::System.Web.UI.HtmlControls.HtmlGenericControl @__ctrl8;
             @__ctrl8 = this.@__BuildControlHtmlViewerToolbarContainer();
