@@ -62,6 +62,10 @@ namespace WebReports.Tests
             var put = Rest("PUT", "Sessions/" + sid, new { ApiAction = "RunReport", ReportSettings = new { ReportPath = "Sales/Orders" } }, HttpStatusCode.OK);
             Assert.Equal("r1", (string)put["ReportSettings"]["Id"]);
             Assert.Equal("Sales/Orders", (string)Rest("GET", "Sessions/" + sid, null, HttpStatusCode.OK)["ReportSettings"]["ReportPath"]);
+            // a filter's data type is answered by the name a PATCH takes
+            var filter = new { EntityName = "Orders", ColumnName = "order_date", DataType = "Date", Operator = 2, Values = new[] { "2024-01-01" } };
+            Rest("PATCH", "Sessions/" + sid, new { ReportSettings = new { ReportPath = "Sales/Orders", FilterItems = new[] { filter } } }, HttpStatusCode.OK);
+            Assert.Equal("date", (string)Rest("GET", "Sessions/" + sid, null, HttpStatusCode.OK)["ReportSettings"]["FilterItems"][0]["DataType"]);
             // A report that is not stored, a wrong key and a deleted session are refused.
             Rest("PATCH", "Sessions/" + sid, new { ReportSettings = new { ReportPath = "Sales/None" } }, HttpStatusCode.BadRequest);
             site.Rest("POST", "Sessions", new { }, HttpStatusCode.Unauthorized, "Authorization: Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("restuser:wrong")));

@@ -126,6 +126,30 @@ namespace WebReports.Tests
                 Recurrence = new { IsImmediate = false, RecurrenceType = "fortnightly", RecurrenceRange = "NoEndDate", ScheduleTime = "06:30" } }, HttpStatusCode.BadRequest).ToString());
             site.Rest("DELETE", "Schedules/" + id + q, null, HttpStatusCode.NoContent);
             site.Rest("GET", "Schedules/" + id + q, null, HttpStatusCode.NotFound);
+
+            // A GET answers the recurrence the job was saved with, so a name-only PATCH (which saves what GET reads) keeps it.
+            var patterns = new object[]
+            {
+                new { Monthly = new { IsOnSpecificDayOfMonth = false, MonthlyDayPosition = "second", MonthlyDayOfWeek = "Tuesday", MonthlyRelativeEveryNMonths = 2 } },
+                new { Yearly = new { IsOnSpecificDayOfYear = true, YearlySpecificMonth = "March", YearlySpecificDayNumber = 3 } },
+                new { Daily = new { IsEveryWeekday = true } }
+            };
+            var expected = new[]
+            {
+                "{\"Monthly\":{\"IsOnSpecificDayOfMonth\":false,\"MonthlyDayPosition\":\"Second\",\"MonthlyDayOfWeek\":\"Tuesday\",\"MonthlyRelativeEveryNMonths\":2}}",
+                "{\"Yearly\":{\"IsOnSpecificDayOfYear\":true,\"YearlySpecificMonth\":\"March\",\"YearlySpecificDayNumber\":3}}",
+                "{\"Daily\":{\"IsEveryWeekday\":true,\"IsDailyEveryNDays\":false}}"
+            };
+            for (int i = 0; i < patterns.Length; i++)
+            {
+                var recurrence = new { IsImmediate = false, RecurrenceType = patterns[i].GetType().GetProperties()[0].Name, RecurrenceRange = "NoEndDate", ScheduleTime = "06:30",
+                    RangeStartDate = "2030-01-07", RecurrencePattern = patterns[i] };
+                id = (string)site.Rest("POST", "Schedules" + q, new { ScheduleName = "Kept", ReportName = "Sales/Customers", ExportType = "csv", Recurrence = recurrence },
+                    HttpStatusCode.Created)["Id"];
+                site.Rest("PATCH", "Schedules/" + id + q, new { ScheduleName = "Kept too" }, HttpStatusCode.NoContent);
+                var got = site.Rest("GET", "Schedules/" + id + q, null, HttpStatusCode.OK);
+                Assert.Equal(expected[i], got["Recurrence"]["RecurrencePattern"].ToString(Newtonsoft.Json.Formatting.None));
+            }
         }
 
         private const string Ns = "http://www.reportservice.example/";

@@ -622,7 +622,8 @@ namespace WebReports.Rest.Services
                         fitem.ColumnName = currentFilter.ColumnName;
                         fitem.AndFlag = currentFilter.AndFlag;
                         fitem.Prompt = currentFilter.Prompt;
-                        fitem.DataType = currentFilter.DataType.ToString();
+                        // by name, as a PATCH/PUT of FilterItems takes it (GetDataTypeFromName)
+                        fitem.DataType = GetNameFromDataType(currentFilter.DataType);
                         fitem.GroupWithNext = currentFilter.GroupWithNext;
                         fitem.Operator = (int)currentFilter.Operator;
                         List<string> lst = new List<string>();

@@ -1144,7 +1144,8 @@ namespace WebReports.Rest.Services.V1
 
         private ReportScheduleInfo.WeekOfMonthType GetWeekOfMonth(string tag)
         {
-            switch (tag)
+            // any case, as GetDayOfWeek: a GET answers "Second", which a PATCH sends back
+            switch (tag?.ToLower())
             {
                 case "first":
                     return ReportScheduleInfo.WeekOfMonthType.First;
