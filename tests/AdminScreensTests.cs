@@ -61,13 +61,25 @@ public class AdminScreensTests : IClassFixture<AdminSite>
         JObject saved = SaveGeneral(new
         {
             ProgrammableParcel = new { CallTypeParamName = "calltype", ColumnParamName = "cols", FilterParamName = "flt", SortParamName = "srt" },
-            RemoteExecutionParcel = new { EnableScheduling = true, ScheduleRemotingHost = "127.0.0.1:8189", ScheduleManagerViewLevel = "UserOnly", CacheVisibilityLevel = "Global", PasswordRequirement = "8" },
+            RemoteExecutionParcel = new { EnableScheduling = true, ScheduleRemotingHost = "127.0.0.1:8189", ScheduleManagerViewLevel = "company", CacheVisibilityLevel = "global", PasswordRequirement = "8" },
+            // the pages' own option values
+            CultureParcel = new { DateTimeTreatedAs = "Date" },
+            FilterParcel = new { DefaultFilterExecutionWindow = "simpleop" },
+            UserParcel = new { UserPreferenceStorage = "se" },
+            OtherParcel = new { ExcelExportTarget = "v2010", SchemaAccessType = "Metadata" },
         });
         Assert.False((bool)saved["isError"] || saved["isMessage"] != null, saved.ToString());
         Assert.Contains("<ColumnParamName>cols</ColumnParamName>", site.Config);
         Assert.Contains("<ScheduleRemotingHost>127.0.0.1:8189</ScheduleRemotingHost>", site.Config);
         Assert.Contains("value=\"calltype\"", Html("Controls.AdminGeneralProgrammableObjectCtrl.LoadCallback"));
         Assert.Contains("value=\"127.0.0.1:8189\"", Html("Controls.AdminGeneralRemoteExecutionCtrl.LoadCallback"));
+        // each page shows the option saved
+        Assert.Contains("selected=\"selected\" value=\"company\"", Html("Controls.AdminGeneralRemoteExecutionCtrl.LoadCallback"));
+        Assert.Contains("selected=\"selected\" value=\"Date\"", Html("Controls.AdminGeneralCultureCtrl.LoadCallback"));
+        Assert.Contains("selected=\"selected\" value=\"simpleop\"", Html("Controls.AdminGeneralFilterCtrl.LoadCallback"));
+        Assert.Contains("selected=\"selected\" value=\"se\"", Html("Controls.AdminGeneralUserCtrl.LoadCallback"));
+        Assert.Contains("selected=\"selected\" value=\"v2010\"", Html("Controls.AdminGeneralOtherCtrl.LoadCallback"));
+        Assert.Contains("selected=\"selected\" value=\"Metadata\"", Html("Controls.AdminGeneralOtherCtrl.LoadCallback"));
         Assert.True((bool)site.Call("Controls.AdminGeneralRemoteExecutionCtrl.TestScheduler", "127.0.0.1:1")["isMessage"]); // nothing listens there
     }
 

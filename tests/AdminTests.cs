@@ -198,8 +198,11 @@ public class AdminTests : IClassFixture<AdminSite>
     [Fact]
     public void DataObjectsSaveRenameAndDelete()
     {
+        // a column's visibility left unset (empty) is shown unset again
+        object region = new { ColumnName = "region", Alias = "Area", DataType = "string", IsVisibleStr = "", IsFilterableStr = "", IsSortableStr = "false", Source = "Physical" };
         object customers = new { Name = "customers", Alias = "Clients", Type = "table", SourceId = 1, KeyString = "id", CategoryString = "Sales", IdString = "customers",
-            SchemaAccessString = "Default", SchemaName = "", FilterDataSourceId = -1, OrigAlias = "customers", OrigId = "customers" };
+            SchemaAccessString = "Datasource", SchemaName = "", FilterDataSourceId = -1, OrigAlias = "customers", OrigId = "customers",
+            ColumnMetaDataParcels = new { parcels = new[] { region } } };
         object view = new { Name = "big_orders", Alias = "Big orders", Type = "sql", SourceId = 1, SQLText = "SELECT * FROM orders WHERE amount > 20", IdString = "big_orders",
             SchemaAccessString = "Default", SchemaName = "", FilterDataSourceId = -1, OrigAlias = "", OrigId = "" };
         JObject saved = site.Call("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList", new { parcels = new[] { customers, view } }));
@@ -207,6 +210,10 @@ public class AdminTests : IClassFixture<AdminSite>
         Assert.Contains("Name=\"Clients\"", site.Config);
         Assert.Contains("<SqlStmt>SELECT * FROM orders WHERE amount &gt; 20</SqlStmt>", site.Config);
         Assert.Contains("Big orders", (string)site.Call("Controls.AdminDataObjectMasterCtrl.LoadCallback", "Big orders", false)["value"]["Html"]);
+        Assert.Contains("selected=\"selected\" value=\"Datasource\"", (string)site.Call("Controls.AdminDataObjectMasterCtrl.LoadCallback", "Clients", false)["value"]["Html"]);
+        Assert.Contains("data-alias=\"Area\" data-type=\"string\" data-source=\"physical\" data-visible=\"\" data-filterable=\"AllowAll\" data-sortable=\"false\"",
+            (string)site.Call("Controls.AdminDataObjectColumnMetadataCtrl.LoadCallback", AdminSite.Obj("Callbacks.Data.AdminObjectParcel", new { Name = "customers", Alias = "Clients",
+            Type = "table", SourceId = 1, IdString = "customers", SchemaAccessString = "Datasource", FilterDataSourceId = -1, OrigAlias = "Clients", OrigId = "customers" }))["value"]["Html"]);
         Assert.Contains("amount &gt; 20", (string)site.Call("Controls.AdminDataObjectSQLCtrl.LoadCallback", "big_orders", 1)["value"]["Html"]);
         string metadata = (string)site.Call("Controls.AdminDataObjectColumnMetadataCtrl.LoadCallback", AdminSite.Obj("Callbacks.Data.AdminObjectParcel", new { Name = "big_orders", Alias = "Big orders", Type = "sql", SourceId = 1,
             SQLText = "SELECT * FROM orders WHERE amount > 20", IdString = "big_orders", SchemaAccessString = "Default", FilterDataSourceId = -1, OrigAlias = "Big orders", OrigId = "big_orders" }))["value"]["Html"];
@@ -252,6 +259,11 @@ public class AdminTests : IClassFixture<AdminSite>
         site.Call("Controls.AdminFieldPanelItemMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminFieldPanelItemParcelList", new { parcels = new[] { text, formula } }));
         Assert.Contains("<Value>=10*2</Value>", site.Config);
         Assert.Contains("Figures in EUR", (string)site.Call("Controls.AdminFieldPanelItemMasterCtrl.LoadCallback", "Note")["value"]["Html"]);
+        // an image uploaded to the temp folder (its url names it encrypted) is kept embedded
+        File.WriteAllBytes(Path.Combine(site.Host.Root, "Temp", "img_logo.png"), new byte[] { 137, 80, 78, 71 });
+        object logo = new { Id = "Logo", Type = "Image", Value = "<img src=\"WrImageResource.axd?t=x&f=" + WebReports.Api.Common.SymmetricCryptography.EncryptData("img_logo.png") + "\" />", OrigId = "" };
+        site.Call("Controls.AdminFieldPanelItemMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminFieldPanelItemParcelList", new { parcels = new[] { logo } }));
+        Assert.Contains("<Value>data:image/png;base64,iVBORw==</Value>", site.Config);
         site.Call("Controls.AdminFieldPanelItemMasterCtrl.DeleteCallback", "Margin");
         Assert.DoesNotContain("Margin", site.Config);
         Assert.True((bool)site.Call("Controls.AdminFieldPanelItemMasterCtrl.DeleteCallback", "Margin")["isMessage"]);

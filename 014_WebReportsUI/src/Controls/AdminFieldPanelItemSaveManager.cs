@@ -90,7 +90,8 @@ namespace WebReports.UI.Controls
 				return "";
 
 			var val = SymmetricCryptography.DecryptData(matches[0].Groups["value"].Value, true);
-			return pageInfo.SetupData.TempPath + val;
+			// The temp path has no trailing separator: joined, so that the uploaded image is found and embedded
+			return Utilities.CombinePath(pageInfo.SetupData.TempPath, val);
 		}
 
 		//	****************************************************************
