@@ -18,7 +18,7 @@ public sealed class ScheduleWizardTests : IDisposable
             Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
             File.WriteAllText(Path.Combine(root, "Reports/Sales/Customers.wr"), "<Report Name=\"Sales/Customers\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"customers.name\" /></Row></Rows><Design><Entity Name=\"customers\" /></Design></Report>");
             string fn = Path.Combine(root, "Config/WebReports.xml"), host = "127.0.0.1:" + scheduler.Port;
-            File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReports>true</IsShowScheduleReports><IsShowScheduleReportsManager>true</IsShowScheduleReportsManager>" +
+            File.WriteAllText(fn, File.ReadAllText(fn).Replace("<AllowRtfOutput>false", "<AllowRtfOutput>true").Replace("</General>", "<IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReports>true</IsShowScheduleReports><IsShowScheduleReportsManager>true</IsShowScheduleReportsManager>" +
                 "<ScheduleManagerViewLevel>ControlPanel</ScheduleManagerViewLevel><ClientTimeZoneName>Europe/London</ClientTimeZoneName>" +
                 "<IsEmailScheduledReports>true</IsEmailScheduledReports><IsEnableBatchReports>true</IsEnableBatchReports><IsAccessDataSourcesRemotely>true</IsAccessDataSourcesRemotely>" +
                 "<SynchronousRemotingHost>" + host + "</SynchronousRemotingHost><ScheduleRemotingHost>" + host + "</ScheduleRemotingHost></General>")
@@ -111,7 +111,7 @@ public sealed class ScheduleWizardTests : IDisposable
     public void BatchIsScheduledReopenedAndUpdated()
     {
         string reportData = (string)Value("Controls.ScheduleReportCtrl.LoadCallback", "Sales\\Customers", false)["Data"]["reportData"];
-        var batch = new { isBatchReport = true, batchEntity = "customers", batchField = "name", batchEmailTo = "lead@example.com", batchEmailCc = "" };
+        var batch = new { isBatchReport = true, batchEntity = "customers", batchField = "name", batchEmailTo = "lead@example.com", batchEmailCc = "", exportType = "rtf" };
         Assert.NotEqual(true, (bool?)Finish(reportData, "Customer batch", "daily", batch)["isError"]);
         string job = Jobs().Single();
         Assert.Contains("BatchFull", job);
@@ -119,6 +119,7 @@ public sealed class ScheduleWizardTests : IDisposable
         string id = Path.GetFileNameWithoutExtension(Directory.GetFiles(Path.Combine(scheduler.Dir, "jobs")).Single());
         var edit = Value("Controls.ScheduleReportCtrl.LoadEditCallback", id, 0);
         Assert.Equal("lead@example.com;", (string)edit["Data"]["batchTo"]);
+        Assert.Contains("<option selected=\"selected\" value=\"rtf\">", (string)edit["Html"]); // and its output type
         // finishing the reopened job updates it in place
         Assert.NotEqual(true, (bool?)Finish((string)edit["Data"]["reportData"], "Customer batch weekly", "weekly", new { jobId = id, hostIdx = 0 })["isError"]);
         Assert.Contains("Customer batch weekly", Jobs().Single());

@@ -901,6 +901,7 @@ namespace WebReports.UI.Controls {
                         break;
 
                     case wrExportType.Rtf:
+                    case wrExportType.Word: // the wizard's "rtf" is saved as Word (ScheduleReportSupport.GetExportTypeFromString)
                         ExportTypeDD.Value = "rtf";
                         break;
 
