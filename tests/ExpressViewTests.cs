@@ -70,6 +70,20 @@ public class ExpressViewTests
             var unjoined = AdminSite.Obj("Client.ClientExpressView", View("Sales\\Unjoined", "customers.name"));
             Assert.False((bool)Value(site.Call("Controls.ExpressViewDesignCtrl.ValidateFieldRelationsCallback", unjoined)));
             Assert.True((bool)Value(site.Call("Controls.ExpressViewDesignCtrl.StartExecuteCallback", unjoined, null, null, null, null))["IsError"]);
+
+            // a column the admin makes not filterable and not sortable is neither in the designer's columns nor in its data fields tree
+            Func<string> amountFlags = () =>
+            {
+                var column = Value(site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Customer orders", false, null, false))["Data"]["report"]["Columns"][1];
+                var node = Value(site.Call("Controls.NestedDataFieldsCtrl.GetDataFieldNodesCallback", "orders", null, null)).Single(n => (string)n["Html"] == "amount");
+                return column["IsFilterable"] + " " + column["IsSortable"] + " " + string.Join(" ", node["Attributes"].Select(a => (string)a["Key"]).Where(k => k.EndsWith("able")));
+            };
+            Assert.Equal("True True data-isfilterable data-issortable", amountFlags());
+            object amount = new { ColumnName = "amount", IsVisibleStr = "", IsFilterableStr = "NotAllowed", IsSortableStr = "false", Source = "Physical" };
+            Value(site.Call("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList", new { parcels = new[] { new { Name = "orders",
+                Alias = "orders", Type = "table", SourceId = 1, IdString = "orders", SchemaAccessString = "Default", SchemaName = "", FilterDataSourceId = -1, OrigAlias = "orders",
+                OrigId = "orders", ColumnMetaDataParcels = new { parcels = new[] { amount } } } } })));
+            Assert.Equal("False False ", amountFlags());
         }
     }
 

@@ -127,7 +127,8 @@ namespace WebReports.Tests
             site.Rest("DELETE", "Schedules/" + id + q, null, HttpStatusCode.NoContent);
             site.Rest("GET", "Schedules/" + id + q, null, HttpStatusCode.NotFound);
 
-            // A GET answers the recurrence the job was saved with, so a name-only PATCH (which saves what GET reads) keeps it.
+            // A GET answers the recurrence the job was saved with (its range as a POST names it), so a name-only PATCH (which saves what GET reads)
+            // keeps it, and a PATCH of GET's recurrence as it came is taken.
             var patterns = new object[]
             {
                 new { Monthly = new { IsOnSpecificDayOfMonth = false, MonthlyDayPosition = "second", MonthlyDayOfWeek = "Tuesday", MonthlyRelativeEveryNMonths = 2 } },
@@ -142,13 +143,15 @@ namespace WebReports.Tests
             };
             for (int i = 0; i < patterns.Length; i++)
             {
-                var recurrence = new { IsImmediate = false, RecurrenceType = patterns[i].GetType().GetProperties()[0].Name, RecurrenceRange = "NoEndDate", ScheduleTime = "06:30",
-                    RangeStartDate = "2030-01-07", RecurrencePattern = patterns[i] };
+                var recurrence = new { IsImmediate = false, RecurrenceType = patterns[i].GetType().GetProperties()[0].Name, RecurrenceRange = i == 2 ? "EndByDate" : "NoEndDate",
+                    ScheduleTime = "06:30", RangeStartDate = "2030-01-07", RangeEndDate = i == 2 ? "2031-06-30" : null, RecurrencePattern = patterns[i] };
                 id = (string)site.Rest("POST", "Schedules" + q, new { ScheduleName = "Kept", ReportName = "Sales/Customers", ExportType = "csv", Recurrence = recurrence },
                     HttpStatusCode.Created)["Id"];
                 site.Rest("PATCH", "Schedules/" + id + q, new { ScheduleName = "Kept too" }, HttpStatusCode.NoContent);
                 var got = site.Rest("GET", "Schedules/" + id + q, null, HttpStatusCode.OK);
                 Assert.Equal(expected[i], got["Recurrence"]["RecurrencePattern"].ToString(Newtonsoft.Json.Formatting.None));
+                Assert.Equal(recurrence.RecurrenceRange + " " + recurrence.RangeEndDate, got["Recurrence"]["RecurrenceRange"] + " " + got["Recurrence"]["RangeEndDate"]);
+                site.Rest("PATCH", "Schedules/" + id + q, new { Recurrence = got["Recurrence"] }, HttpStatusCode.NoContent);
             }
         }
 

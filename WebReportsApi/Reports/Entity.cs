@@ -7,9 +7,13 @@ using WebReports.Api.Common;
 
 namespace WebReports.Api.Reports
 {
-    public enum FilterableType { Yes = 0, Partial = 1, NotFilterable = 2, No = 3, NotSet = 4, None = 5, False = 6, NotAllowed = 7, NotAllowedToFilter = 8, AllowAll = 9, DynamicOnly = 10, StaticOnly = 11, HasQualificationOnly = 12 }
-    // NotSet: the admin's name for the unset (Inherit) state its column metadata grid shows empty.
-    public enum ConditionalBoolean { Inherit = 0, True = 1, False = 2, NotSet = Inherit, Conditional = 4, No = 5, NotAllowedToSort = 6 }
+    // Aliases: the admin saves AllowAll/DynamicOnly/StaticOnly/NotAllowed (declared in this order ToString gives them, as its dropdown selects),
+    // the run paths test the others (Yes/Partial: dashboards, HasQualificationOnly: not in dashboard filters, No/False/NotAllowedToFilter).
+    public enum FilterableType { AllowAll = 0, DynamicOnly = 1, StaticOnly = 2, NotAllowed = 3, NotSet = 4, Yes = AllowAll, Partial = DynamicOnly,
+        HasQualificationOnly = StaticOnly, NotFilterable = NotAllowed, No = NotAllowed, False = NotAllowed, NotAllowedToFilter = NotAllowed, None = NotSet }
+    // NotSet: the admin's name for the unset (Inherit) state its column metadata grid shows empty; No/NotAllowedToSort (the designer's and
+    // ExpressView's tests) are the admin's False.
+    public enum ConditionalBoolean { Inherit = 0, True = 1, False = 2, NotSet = Inherit, Conditional = 4, No = False, NotAllowedToSort = False }
     public enum EntityColumnSource { Physical = 0, Calculated = 1, UserDefinedSQL = 2, ColumnData = 3, Lanvalin = 4, NonPersisted = 5 }
     public enum JoinExpressionType { Undefined = 0, InnerJoin = 1, Value = 2, Literal = 3, Expression = 4, SubQuery = 5 }
 

@@ -15,7 +15,8 @@ namespace WebReports.Api.Scheduler
     public partial class ReportScheduleInfo
     {
         public enum RecurrencePatternType { Once, Daily, Weekly, Monthly, Yearly, RunOnce = Once }
-        public enum RecurrenceRangeType { NoEnd, NOccurances, EndDate, NoEndDate = NoEnd, EndAfterNOccurences = NOccurances, OccurrenceCount = NOccurances, EndByDate = EndDate }
+        // Declared in this order ToString gives the names REST V1 POST/PATCH take (NoEndDate, EndAfterNOccurences, EndByDate).
+        public enum RecurrenceRangeType { NoEnd, NOccurances, EndByDate, NoEndDate = NoEnd, EndAfterNOccurences = NOccurances, OccurrenceCount = NOccurances, EndDate = EndByDate }
         public enum OncePatternType { Immediate, SpecificDate, Manual, Immediately = Immediate, Date = SpecificDate }
         public enum DailyPatternType { NDays, WeekDays, EveryNDays = NDays, EveryDayOrNDays = NDays, EveryWeekday = WeekDays, Weekday = WeekDays }
         public enum MonthlyPatternType { SpecificDay, RelativeDay, SpecificDayOfMonth = SpecificDay, RelativeDayOfMonth = RelativeDay, SpecificDayOfWeek = RelativeDay, Relative = RelativeDay }
