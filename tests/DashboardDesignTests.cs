@@ -17,7 +17,8 @@ public class DashSite : ExecSite
         string ws = File.ReadAllText(Path.Combine(SiteHost.Repo, "sites/WebServiceApi/Config/WebReports.xml"));
         string fn = Path.Combine(root, "Config/WebReports.xml");
         File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", ws.Substring(ws.IndexOf("<DataSources>"))));
-        Func<string, string, string, string> report = (name, a, b) => "<Report Name=\"" + name + "\" Id=\"" + name.Substring(6) + "\" ReportType=\"Advanced\" ExportType=\"Html\"><Sorts><Sort SortText=\"" + a + "\" AscendingFlag=\"true\" /></Sorts><Rows><Row SectionType=\"Detail\">"
+        Func<string, string, string, string> report = (name, a, b) => "<Report Name=\"" + name + "\" Id=\"" + name.Substring(6) + "\" ReportType=\"Advanced\" ExportType=\"Html\"><Sorts><Sort SortText=\"" + a + "\" AscendingFlag=\"true\" /></Sorts>"
+            + "<Design><Entity Name=\"" + name.Substring(6) + "\" /></Design><Rows><Row SectionType=\"Detail\">"
             + "<Cell Type=\"Data\" Text=\"" + a + "\" /><Cell Type=\"Data\" Text=\"" + b + "\" /></Row></Rows></Report>";
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Customers.wr"), report("Sales/Customers", "Customers.name", "Customers.region"));
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), report("Sales/Orders", "Orders.id", "Orders.amount"));
@@ -75,9 +76,21 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         var dash = new JObject { ["Name"] = "Sales\\Overview", ["Description"] = "two reports, a chart, a filter", ["PromptAtExecution"] = "default", ["ParameterModels"] = new JArray(),
             ["CanvasFormat"] = new JObject { ["CanvasWidth"] = 1200 },
             ["Layout"] = new JObject { ["AdvancedReportItems"] = new JArray(Tile(1, "Sales\\Customers"), Tile(2, "Sales\\Orders")), ["VisualizationItems"] = new JArray(Chart),
-                ["FilterItems"] = new JArray(new JObject { ["Id"] = 4, ["FieldName"] = "Customers.region", ["Values"] = new JArray("North"), ["ReportTiles"] = new JArray(1, 3), ["DataFormat"] = new JObject() }) } };
+                ["FilterItems"] = new JArray(new JObject { ["Id"] = 4, ["FieldName"] = "Customers.region", ["Values"] = new JArray("North"), ["ReportTiles"] = new JArray(1, 3), ["DataFormat"] = new JObject() }),
+                ["UrlItems"] = new JArray(new JObject { ["Id"] = 6, ["Url"] = "https://example.org/status", ["Bounds"] = new JObject { ["Width"] = 400, ["Height"] = 300 } }) } };
         // the designer opens on a new dashboard with the canvas, tile and pane controls of its code-behind
         Assert.Contains("id=\"wr1_DashboardCanvasWidthEdit_NumericEditContainer\"", (string)site.Value("Controls.DashboardDesignCtrl.NewReportCallback")["Html"]);
+        // its web page tile's and filter tile's dialogs: the url box; the filter's options over the columns common to the chosen report and
+        // visualization (the code-behind's lists), a selection with none in common being refused, and the reports grid
+        Assert.Contains("_DashboardUrlOptionsUrl\" type=\"text\"", (string)site.Value("Controls.DashboardUrlOptionsDialog.LoadCallback")["Html"]);
+        Func<string, JObject> reports = name => Wrap("ClientReportIdentifierList", new JObject { ["ReportIdentifiers"] = new JArray(new JObject { ["FullReportName"] = name, ["UdfData"] = "" }) });
+        var regionViz = Wrap("ClientVisualizationCollection", new JObject { ["Visualizations"] = new JArray(new JObject { ["WidgetName"] = "TabularReport", ["Filters"] = new JArray(),
+            ["Columns"] = new JArray(new JObject { ["DataObjectName"] = "customers", ["FieldName"] = "region", ["AggregateType"] = "", ["GroupBy"] = true }) }) });
+        var filterOptions = site.Value("Controls.DashboardFilterOptionsDialog.LoadCallback", reports("Sales\\Customers"), regionViz);
+        Assert.Equal("Customers", (string)filterOptions["Data"].Single());
+        foreach (var part in new[] { "<option value=\"Customers.region\"", "<option value=\"rangeslider\">", "<option value=\"descending\">", "data-langid=\"DashboardFilterOptionsReportsIsControlledText\"" })
+            Assert.Contains(part, (string)filterOptions["Html"]);
+        Assert.False((bool)site.Value("Controls.DashboardFilterOptionsCtrl.IsValid", reports("Sales\\Orders"), regionViz));
         var saved = site.Value("Controls.DashboardDesignCtrl.SaveCallback", Wrap("ClientDashboardReport", dash));
         Assert.Contains("Overview", saved.ToString());
         Assert.Equal("two reports, a chart, a filter", (string)saved["reportInfo"]["Description"]); // the report info's description is the dashboard's
@@ -109,6 +122,7 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         Assert.Equal("North", (string)widget["WidgetParcel"]["data"]["categories"].Single());
         Assert.Contains("DashboardCanvasWidthEdit", (string)reopened["Html"]);
         Assert.Equal(2, reopened["Data"]["report"]["Layout"]["AdvancedReportItems"].Count());
+        Assert.Equal("https://example.org/status", (string)reopened["Data"]["report"]["Layout"]["UrlItems"].Single()["Url"]);
         foreach (var viewer in new[] { site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Overview", "html", false, true, ""),
             site.Value("Controls.DashboardExecuteCtrl.LoadCallback", Wrap("ClientDashboardReport", dash), "html", "") })
         {
@@ -132,6 +146,10 @@ public class DashboardDesignTests : IClassFixture<DashSite>
     {
         // the designer opens on a new chained report with its info, reports and options tabs
         Assert.Contains("Select reports to include in the output.", (string)site.Value("Controls.ChainedDesignCtrl.NewReportCallback", "Sales")["Html"]);
+        // a child report's options dialog: the filter and parameter prompt grids and the edit control their value cells copy
+        string options = (string)site.Value("Controls.ChainedReportOptionsDialog.LoadCallback", Wrap("ClientChainedReportItem", new JObject { ["ReportName"] = "Sales\\Customers" }))["Html"];
+        foreach (var part in new[] { "_CompositeReportFilterPromptsCtrl_ReportFiltersGrid_GridContainer\"", "_CompositeReportParameterPromptsCtrl_ReportParametersGrid_GridContainer\"", "_DummyEditCtrl_TextTbl\"" })
+            Assert.Contains(part, options);
         var item = new Func<string, JObject, JObject>((report, filter) => new JObject { ["ReportName"] = report,
             ["FilterValues"] = new JObject { ["Values"] = filter == null ? new JArray() : new JArray(filter) } });
         var chained = new JObject { ["Id"] = "", ["Name"] = new JObject { ["Name"] = "Sales\\Both" }, ["Description"] = new JObject { ["Description"] = "customers, then orders" },

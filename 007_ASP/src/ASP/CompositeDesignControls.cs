@@ -76,4 +76,82 @@ namespace ASP
             return pane;
         }
     }
+
+    /// <summary>The chained designer's report options dialog after its code-behind's fields (no markup or compiled class of it ships): tabs
+    /// for the report's filter prompts and parameter prompts, and the hidden edit control the prompts' value cells copy.</summary>
+    public class chainedreportoptionsdialog_ascx : ChainedReportOptionsDialog
+    {
+        const string Instructions = "For each promptable {0}: prompt once for the chained report, prompt for this report or give a value.";
+
+        public chainedreportoptionsdialog_ascx() { AppRelativeVirtualPath = "~/ChainedReportOptionsDialog.ascx"; }
+
+        /// <summary>A tab (its title looked up by its id) holding the given controls.</summary>
+        internal static TabItem Tab(string id, string key, string name, params Control[] content)
+        {
+            var tab = new TabItem("TabItem") { ID = id, Key = key, Name = name };
+            tab.Attributes["data-tabtitle"] = id;
+            AdminMarkup.Add(tab, content);
+            return tab;
+        }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            ChainedReportOptionsFiltersLbl = AdminMarkup.Tag("div", "ChainedReportOptionsFiltersLbl",
+                string.Format(Instructions, "filter"), "wrLabel1");
+            var filterPrompts = AdminMarkup.Ctrl<compositereportfilterpromptsctrl_ascx>(this, "CompositeReportFilterPromptsCtrl");
+            CompositeReportFilterPromptsCtrl = filterPrompts;
+            ChainedReportOptionsFiltersContainer = AdminMarkup.Tag("div", "ChainedReportOptionsFiltersContainer");
+            AdminMarkup.Add(ChainedReportOptionsFiltersContainer, filterPrompts);
+            ChainedReportOptionsParametersLbl = AdminMarkup.Tag("div", "ChainedReportOptionsParametersLbl",
+                string.Format(Instructions, "parameter"), "wrLabel1");
+            var parameterPrompts = AdminMarkup.Ctrl<compositereportparameterpromptsctrl_ascx>(this, "CompositeReportParameterPromptsCtrl");
+            CompositeReportParameterPromptsCtrl = parameterPrompts;
+            ChainedReportOptionsParametersContainer = AdminMarkup.Tag("div", "ChainedReportOptionsParametersContainer");
+            AdminMarkup.Add(ChainedReportOptionsParametersContainer, parameterPrompts);
+            var tabs = AdminMarkup.Ctrl<tabctrl_ascx>(this, "ReportOptionsTabCtrl");
+            ReportOptionsTabCtrl = tabs;
+            var filters = Tab("ChainedReportOptionsFiltersTab", "filters", "Filters",
+                ChainedReportOptionsFiltersLbl, ChainedReportOptionsFiltersContainer);
+            filters.Selected = true;
+            ChainedReportOptionsFiltersTab = filters;
+            tabs.TabItem = filters;
+            var parameters = Tab("ChainedReportOptionsParametersTab", "parameters", "Parameters",
+                ChainedReportOptionsParametersLbl, ChainedReportOptionsParametersContainer);
+            ChainedReportOptionsParametersTab = parameters;
+            tabs.TabItem = parameters;
+            DummyEditCtrl = AdminMarkup.Ctrl<editctrl_ascx>(this, "DummyEditCtrl");
+            MainDiv = AdminMarkup.Tag("div", "MainDiv", null, "wrDialogMainDiv");
+            AdminMarkup.Add(MainDiv, tabs, "<div style=\"display:none\">", DummyEditCtrl, "</div>");
+            AdminMarkup.Add(this, MainDiv);
+        }
+    }
+
+    /// <summary>The dashboard filter dialog after its code-behind's fields (no markup or compiled class of it ships): a tab with the filter's
+    /// options (DashboardFilterOptionsCtrl, compiled from its markup) and a tab with the grid of the reports the filter drives.</summary>
+    public class dashboardfilteroptionsdialog_ascx : DashboardFilterOptionsDialog
+    {
+        public dashboardfilteroptionsdialog_ascx() { AppRelativeVirtualPath = "~/DashboardFilterOptionsDialog.ascx"; }
+
+        protected override void FrameworkInitialize()
+        {
+            base.FrameworkInitialize();
+            EnableViewState = false;
+            DashboardFilterOptionsCtrl = (DashboardFilterOptionsCtrl)LoadControl("~/DashboardFilterOptionsCtrl.ascx");
+            DashboardFilterOptionsCtrl.ID = "DashboardFilterOptionsCtrl";
+            DashboardFilterOptionsReportsLbl = AdminMarkup.Tag("div", "DashboardFilterOptionsReportsLbl", "Reports the filter applies to", "wrLabel1");
+            ReportsGrid = AdminMarkup.Ctrl<gridctrl_ascx>(this, "ReportsGrid");
+            var tabs = AdminMarkup.Ctrl<tabctrl_ascx>(this, "FilterOptionsTabCtrl");
+            FilterOptionsTabCtrl = tabs;
+            var filter = chainedreportoptionsdialog_ascx.Tab("DashboardFilterOptionsFilterTab", "filter", "Filter", DashboardFilterOptionsCtrl);
+            filter.Selected = true;
+            tabs.TabItem = filter;
+            tabs.TabItem = chainedreportoptionsdialog_ascx.Tab("DashboardFilterOptionsReportsTab", "reports", "Reports",
+                DashboardFilterOptionsReportsLbl, ReportsGrid);
+            MainDiv = AdminMarkup.Tag("div", "MainDiv", null, "wrDialogMainDiv");
+            AdminMarkup.Add(MainDiv, tabs);
+            AdminMarkup.Add(this, MainDiv);
+        }
+    }
 }

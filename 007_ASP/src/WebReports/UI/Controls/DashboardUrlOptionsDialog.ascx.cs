@@ -4,21 +4,15 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using WebReports;
-using WebReports.ExpressionItems;
-using WebReports.Ext.Json;
 
-namespace WebReports.UI.Controls
+namespace ASP
 {
 	/// <summary>
-	/// Dialog with a single "Location:" text box for a dashboard item's web address.
+	/// Dialog with a single "Location:" text box for a dashboard item's web address. The compiled form of 014's
+	/// DashboardUrlOptionsDialog (its fields are the code-behind's).
 	/// </summary>
-	public class DashboardUrlOptionsDialog : System.Web.UI.UserControl
+	public class dashboardurloptionsdialog_ascx : WebReports.UI.Controls.DashboardUrlOptionsDialog
 	{
-		protected HtmlGenericControl MainDiv;
-		protected HtmlGenericControl DashboardUrlOptionsContainer;
-		protected HtmlGenericControl DashboardUrlOptionsUrlLbl;
-		protected HtmlInputText DashboardUrlOptionsUrl;
-
 		protected override void FrameworkInitialize()
 		{
 			base.FrameworkInitialize();
