@@ -19,7 +19,9 @@ public sealed class ParamsSite : IDisposable
         File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", "<Parameters>" + param("Region", "SELECT region FROM customers") +
             param("Area", "SELECT region FROM customers WHERE '@Quarter@' &lt;&gt; ''") + param("Other", "SELECT region FROM customers WHERE region &lt;&gt; @Region@") +
             param("Kept", "SELECT region FROM customers WHERE region NOT IN ('@Region@','@SkipRegion@')") + "<Parameter Id=\"SkipRegion\"><Value>North</Value></Parameter>" +
-            "<Parameter Id=\"Quarter\" /></Parameters></WebReportsConfig>"));
+            "<Parameter Id=\"Quarter\" /><Parameter Id=\"Customer\"><PromptText>Customer?</PromptText><Value>2</Value>" +
+            "<DropdownDataSourceId>1</DropdownDataSourceId><DropdownDbName>customers</DropdownDbName><DropdownObjectType>table</DropdownObjectType>" +
+            "<DropdownValueField>id</DropdownValueField><DropdownDisplayValueField>name</DropdownDisplayValueField></Parameter></Parameters></WebReportsConfig>"));
         Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
         File.WriteAllText(Path.Combine(root, "Reports/Sales/ByRegion.wr"), "<Report Name=\"Sales/ByRegion\" ReportType=\"Advanced\"><Filters>" +
             "<Filter FilterText=\"customers.region\" Operator=\"EqualTo\" Prompt=\"true\"><Value>@Region@</Value></Filter></Filters>" +
@@ -56,6 +58,10 @@ public class ParamsTests : IClassFixture<ParamsSite>
         Assert.True((bool)start["ShowParameters"]);
         var region = start["Parameters"]["Values"].Single(v => (string)v["Name"] == "Region");
         Assert.Equal("North", (string)region["MappedValues"][0]["Value"]); // the dropdown's row of the parameter's value
+        // a dropdown of a data object's rows: the parameter's value and the text shown for it, as the run reads them back
+        var customer = start["Parameters"]["Values"].Single(v => (string)v["Name"] == "Customer");
+        Assert.Equal(new object[] { true, "2", "Birch" },
+            new object[] { (bool)customer["ShowDropdown"], (string)customer["Value"], (string)customer["DisplayValue"] });
         Assert.Contains("ParameterValuesGrid", (string)Value("Controls.ParameterValuesDialog.LoadCallback")["Html"]);
 
         // the dropdown lists the distinct values of the parameter's statement, in order; a display value looks its title up

@@ -150,7 +150,9 @@ public class ReportDialogsTests
         using (var site = new AdminSite())
         {
             string reportData = SavedReport(site, "Sales\\Other");
-            Assert.Contains("UserPreferencesTabs", (string)V(site, site.Call("Controls.UserPreferencesDialog.LoadCallback"))["Html"]);
+            string preferences = (string)V(site, site.Call("Controls.UserPreferencesDialog.LoadCallback"))["Html"];
+            Assert.Contains("UserPreferencesTabs", preferences);
+            Assert.Contains(">Show ExpressView tips</span>", preferences); // the tutorials tab's checkboxes have their labels
             Assert.Contains("MainDiv", (string)V(site, site.Call("Controls.SimpleLayoutAdvancedOptionsDialog.LoadCallback"))["Html"]);
             Assert.Contains("Other", (string)V(site, site.Call("Controls.SelectReportDialog.LoadCallback"))["Html"]);
             var wizard = V(site, site.Call("Controls.CrossTabWizardCtrl.LoadCallback", Grid(), reportData, -1, null));

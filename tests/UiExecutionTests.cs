@@ -151,6 +151,9 @@ public class UiExecutionTests : IClassFixture<ExecSite>
         Assert.Equal("ReportFolderInvalidCharacterMsg", (string)site.Call("Controls.ReportsCtrl.AddFolder", "Sales", "a/b")["messageText"]);
         site.Call("Controls.ReportsCtrl.RenameFolder", "Sales\\2024", "2025");
         Assert.Equal(new[] { "2025" }, Directory.GetDirectories(sales).Select(Path.GetFileName));
+        site.Call("Controls.ReportsCtrl.AddFolder", "Sales", "Old");
+        Assert.Equal("FolderExistsMsg", (string)site.Call("Controls.ReportsCtrl.RenameFolder", "Sales\\Old", "2025")["messageText"]);
+        site.Call("Controls.ReportsCtrl.DeleteFolder", "Sales\\Old");
         site.Call("Controls.ReportsCtrl.MoveFolder", "Sales\\2025", "Archive");
         Assert.Empty(Directory.GetDirectories(sales));
         File.WriteAllText(Path.Combine(sales, "Draft.wr"), ExecSite.ReportXml);

@@ -21,7 +21,8 @@ namespace WebReports.Api.Common
         [XmlIgnore] public bool IsEnabled { get; set; } = true;
         [XmlIgnore] public int DisplayDataType { get; set; }
         [XmlIgnore] public string DisplayValue { get; set; }
-        [XmlIgnore] public bool HasDropdownData { get { return !string.IsNullOrEmpty(DropdownSqlStmt); } }
+        /// <summary>Its dropdown lists the rows of its statement or of the data object it names.</summary>
+        [XmlIgnore] public bool HasDropdownData { get { return !string.IsNullOrEmpty(DropdownSqlStmt) || !string.IsNullOrEmpty(DropdownDbName); } }
         [XmlIgnore] public List<string> DependencyList { get; set; } = new List<string>();
         /// <summary>Defined by a report rather than the setup.</summary>
         [XmlIgnore] public bool IsReportLevelParameter { get; set; }

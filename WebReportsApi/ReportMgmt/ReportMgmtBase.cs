@@ -72,7 +72,7 @@ namespace WebReports.Api.ReportMgmt
             string from = GetFullPath(oldName);
             string to = Path.Combine(Path.GetDirectoryName(from), Path.GetFileName(newName.Replace('\\', '/').TrimEnd('/')));
             if (Directory.Exists(to))
-                throw new IOException("Folder '" + newName + "' already exists.");
+                throw new WrUserMessage("FolderExistsMsg", newName);
             Directory.Move(from, to);
         }
 

@@ -207,10 +207,12 @@ namespace ASP
             UserPrefTutorialsEVOverviewEnableCB = overview;
             overview.InitializeAsUserControl(Page);
             overview.ID = "UserPrefTutorialsEVOverviewEnableCB";
+            overview.LabelLanguageId = "UserPrefTutorialsEVOverviewEnableLbl";
             var tips = new customcheckboxctrl_ascx();
             UserPrefTutorialsEVTipsEnableCB = tips;
             tips.InitializeAsUserControl(Page);
             tips.ID = "UserPrefTutorialsEVTipsEnableCB";
+            tips.LabelLanguageId = "UserPrefTutorialsEVTipsEnableLbl";
             UserPrefTutorialsEVTipsResetBtn = new HtmlAnchor { ID = "UserPrefTutorialsEVTipsResetBtn" };
             UserPrefTutorialsEVTipsResetMsg = new HtmlGenericControl("span") { ID = "UserPrefTutorialsEVTipsResetMsg" };
             UserPrefTutorialsEVTipsResetUndo = new HtmlAnchor { ID = "UserPrefTutorialsEVTipsResetUndo" };

@@ -118,11 +118,12 @@ namespace WebReports.UI.Controls
                     if (parameter.HasDropdownData)
                     {
                         // If the parameter has a dropdown, set it to the first default value and display value.  
+                        // (the row's Value is the value, its Title the text shown, as ClientParameterValueList.Save reads them back)
                         parameterValue.MappedValues = ParameterValuesCtrl.GetDropdownValues(parameterValue.Name, parameter.CultureInvariantValue, "", true, report.GetClientSideData(), null, null, DropDownValueSearchDirection.Forward).EditCtrlValues;
                         if (parameterValue.MappedValues.Count > 0)
                         {
-                            parameterValue.Value = parameterValue.MappedValues[0].Title;
-                            parameterValue.DisplayValue = parameterValue.MappedValues[0].Value;
+                            parameterValue.Value = parameterValue.MappedValues[0].Value;
+                            parameterValue.DisplayValue = parameterValue.MappedValues[0].Title;
                         }
                         else
                         {
