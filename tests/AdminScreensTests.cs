@@ -234,9 +234,26 @@ public class AdminScreensTests : IClassFixture<AdminSite>
             Assert.DoesNotContain("Base.Run", tree);
             Assert.DoesNotContain("data-error", tree);
         }
+        // a second source, in a folder of its own beside the helper dll its class needs, is listed and called once Hooks is in use
+        string helper = Path.Combine(Directory.CreateDirectory(Path.Combine(site.Host.Root, "Plugins")).FullName, "Helper.dll");
+        var parameters = new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll" }, helper);
+        string code = "public class Helper { public string Name = \"helped\"; }";
+        Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters, code).Errors.HasErrors);
+        int helped = AddAssemblySource("Plugins/Helped", "public class Helped { Helper helper = new Helper();"
+            + " public string Greet(object s) { return helper.Name; } }", helper);
+        Assert.Contains("Helped.Greet", Html("Controls.AdminServerEventNameCtrl.LoadCallback", helped.ToString()));
+        object act = new { Name = "Greet", FuncName = "Helped.Greet", DataSourceId = helped, CodeParcel = (object)null, UserActionType = 0, ActionEventType = 0,
+            ActionItemString = "", Id = 0 };
+        int actId = (int)JArray.Parse((string)site.Call("Controls.AdminActionEventMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminActionEventParcelList",
+            new { parcels = new[] { act } }))["value"])[0]["Id"];
+        Assert.Equal("helped", (string)site.Call("Callbacks.Core.ExecuteAction", "{\"EventName\":\"Greet\"}", new object[0])["value"]["UserResponse"]);
+        site.Call("Controls.AdminActionEventMasterCtrl.DeleteCallback", actId);
     }
 
-    /// <summary>A new assembly data source of the .dll compiled from code (with System and the references) into the site's root; its id.</summary>
+    /// <summary>
+    /// A new assembly data source of the .dll compiled from code (with System and the references) into the site's root (or the folder
+    /// the name leads with); its id.
+    /// </summary>
     int AddAssemblySource(string name, string code, params string[] references)
     {
         string dll = Path.Combine(site.Host.Root, name + ".dll");
@@ -244,7 +261,8 @@ public class AdminScreensTests : IClassFixture<AdminSite>
         var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters, code);
         Assert.False(compiled.Errors.HasErrors);
         JObject saved = site.Call("Controls.AdminDataSourceMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminSourceParcelList",
-            new { parcels = new[] { new { Name = name, Type = "assembly", Conn = dll, OdbcDelimiter = "", SchemaName = "", OrigName = name } } }));
+            new { parcels = new[] { new { Name = Path.GetFileName(name), Type = "assembly", Conn = dll, OdbcDelimiter = "", SchemaName = "",
+                OrigName = Path.GetFileName(name) } } }));
         return (int)JArray.Parse((string)saved["value"])[0]["SourceId"];
     }
 

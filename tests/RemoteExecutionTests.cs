@@ -46,5 +46,32 @@ namespace WebReports.Tests
             scheduler.Stop();
             Assert.Equal("Connection refused", (string)site.Rest("POST", "Reports/Execute/Csv" + q, body, HttpStatusCode.InternalServerError)["reason"]);
         }
+
+        [Fact]
+        public void ViewerHtmlRunMadeOnSynchronousHostPages()
+        {
+            using (var ui = new RemoteViewerSite(scheduler.Port))
+            {
+                string reportData = (string)ui.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Customers", "html", false, true, "")["Data"]["ReportData"];
+                string id = ui.Run(reportData, "html");
+                Assert.Equal(1, (int)ui.Value("Callbacks.Execute.GetStatus", ui.TempPath, id, true)["pageCnt"]);
+                string html = (string)ui.Value("Controls.HtmlViewer.GetPage", id, 1)["Html"];
+                Assert.Equal("Alder North Birch South Cedar North Damson East", ViewerSite.Cells(html));
+                Assert.Single(Directory.GetFiles(Path.Combine(scheduler.Dir, "output"), "*.htm")); // the job's output is the whole file alone
+            }
+        }
+    }
+
+    /// <summary>The viewer site on an Api session whose runs are made on the synchronous scheduler host at the port given.</summary>
+    public sealed class RemoteViewerSite : ViewerSite
+    {
+        public RemoteViewerSite(int port) : base(root =>
+        {
+            var api = new WebReports.Api.Api(root, "WebReports.xml", null, true);
+            api.General.IsExecuteRemotely = true;
+            api.General.SynchronousRemotingHost = "127.0.0.1:" + port;
+            api.SaveData();
+            return api.GetUrlParamString("LanvalinHome.aspx");
+        }) { }
     }
 }

@@ -1,5 +1,6 @@
 using System.IO;
 using WebReports.Api.Common;
+using WebReports.Api.Export;
 using WebReports.Api.Reports;
 using WebReports.Api.Scheduler;
 
@@ -9,7 +10,9 @@ namespace WebReports.Api.Execute
     {
         /// <summary>
         /// With General.IsExecuteRemotely and a synchronous host named, the run is made on that scheduler host and
-        /// waited for; its output becomes this run's DownloadFn. False when the run is made here.
+        /// waited for; its output becomes this run's DownloadFn, and the files of the host's run (html pages, meta file: the
+        /// temp folder beside the host's output folder, under the job's id) lie beside it under this run's id, as the viewer
+        /// reads them. False when the run is made here.
         /// </summary>
         private bool ExecuteRemotely()
         {
@@ -22,6 +25,10 @@ namespace WebReports.Api.Execute
             Directory.CreateDirectory(dir);
             DownloadFn = Path.Combine(dir, Id + Path.GetExtension(scheduler.SynchronousOutputFile)); // as the host's run wrote it
             File.WriteAllBytes(DownloadFn, data);
+            var jobId = scheduler.SynchronousJobId.ToString();
+            foreach (var fn in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(scheduler.SynchronousOutputFile), "temp"), jobId + "*"))
+                File.Copy(fn, Path.Combine(dir, Path.GetFileName(fn).Replace(jobId, Id.ToString())), true);
+            lock (sync) status.pageCnt = HtmlExporter.GetPageCount(this);
             report.ExecuteReturnValue = wrExecuteReturnValue.Success;
             SetPhase(ExecutionPhase.Complete);
             return true;

@@ -18,6 +18,28 @@ namespace WebReports.Api.Programmability
     {
         private static readonly Dictionary<string, AssemblyInterfaceWorker> workers = new Dictionary<string, AssemblyInterfaceWorker>();
 
+        /// <summary>
+        /// Each worker's Initialize subscribes its own AssemblyResolve to this AppDomain, which reads the dependency from its
+        /// assembly's folder and throws where that folder lacks it; the first such throw would end the resolve before the
+        /// worker whose folder holds the file. This resolver, subscribed before any worker, answers first (the first assembly
+        /// a handler gives ends the resolve) from every worker's folder, loading the file as the workers do.
+        /// </summary>
+        static AssemblyServerCode()
+        {
+            AppDomain.CurrentDomain.AssemblyResolve += ResolveFromWorkerFolders;
+        }
+
+        private static Assembly ResolveFromWorkerFolders(object sender, ResolveEventArgs args)
+        {
+            string[] paths;
+            lock (workers)
+            {
+                paths = workers.Keys.ToArray();
+            }
+            string file = paths.Select(p => Path.Combine(Path.GetDirectoryName(p), args.Name.Split(',')[0] + ".dll")).FirstOrDefault(File.Exists);
+            return file == null ? null : Assembly.Load(File.ReadAllBytes(file));
+        }
+
         public static object Invoke(SessionInfo sessionInfo, ServerCode serverCode, object[] args)
         {
             DataSource source = sessionInfo.SetupData.DataSources.GetItem(serverCode.DataSourceId);

@@ -124,9 +124,10 @@ namespace WebReports.Api.Reports
         public string ExecuteDataFile { get; private set; }
 
         /// <summary>Runs the report to its own export type and returns the file bytes, or null when it fails (see ExecuteReturnValue).</summary>
-        public byte[] GetExecuteData()
+        /// <param name="runId">The run's id (its files' name under the temp folder); none: a new one.</param>
+        public byte[] GetExecuteData(Guid? runId = null)
         {
-            var execution = new ExecuteReport(pageInfo, this, ExecExportType, true);
+            var execution = new ExecuteReport(pageInfo, runId ?? Guid.NewGuid(), this, ExecExportType, true, false);
             execution.Execute();
             ExecuteDataFile = execution.DownloadFn;
             return execution.GetOutputBytes();

@@ -13,6 +13,9 @@ namespace WebReports.Api.Scheduler
         /// <summary>The output file the host wrote for the last ExecuteSynchronous run, named as the run wrote it (a merged docx/xlsm template keeps its extension).</summary>
         public string SynchronousOutputFile { get; private set; }
 
+        /// <summary>The job of the last ExecuteSynchronous run (the host's run of it writes its files under the job's id in its temp folder).</summary>
+        public Guid SynchronousJobId { get; private set; }
+
         /// <summary>
         /// Runs the report to the export type as an immediate job of the first synchronous host that takes it, waits
         /// for the job and gives the bytes of the output file the host wrote (reached as a shared path, as the files
@@ -34,7 +37,7 @@ namespace WebReports.Api.Scheduler
             job.ReportXml = reportXml.ToString(SaveOptions.DisableFormatting);
             job.JobInfo.ReportId = report.Id;
             AddJob(job.GetXml(), out string jobId, out int hostIdx);
-            var id = Guid.Parse(jobId);
+            var id = SynchronousJobId = Guid.Parse(jobId);
             while (true)
             {
                 var state = GetRemote(hostIdx).GetJobList().FirstOrDefault(j => j.JobId == id);
