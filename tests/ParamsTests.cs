@@ -58,10 +58,13 @@ public class ParamsTests : IClassFixture<ParamsSite>
         Assert.True((bool)start["ShowParameters"]);
         var region = start["Parameters"]["Values"].Single(v => (string)v["Name"] == "Region");
         Assert.Equal("North", (string)region["MappedValues"][0]["Value"]); // the dropdown's row of the parameter's value
+        // the prompts whose dropdown statement names Region: the client lists their dropdowns again when Region's value changes
+        Assert.Equal(new[] { "Other", "Kept" }, region["DependentParameters"].Select(d => (string)d));
         // a dropdown of a data object's rows: the parameter's value and the text shown for it, as the run reads them back
         var customer = start["Parameters"]["Values"].Single(v => (string)v["Name"] == "Customer");
         Assert.Equal(new object[] { true, "2", "Birch" },
             new object[] { (bool)customer["ShowDropdown"], (string)customer["Value"], (string)customer["DisplayValue"] });
+        Assert.Empty(customer["DependentParameters"]);
         Assert.Contains("ParameterValuesGrid", (string)Value("Controls.ParameterValuesDialog.LoadCallback")["Html"]);
 
         // the dropdown lists the distinct values of the parameter's statement, in order; a display value looks its title up

@@ -200,7 +200,11 @@ public class ViewerSite : ExecSite
     {
         string ws = File.ReadAllText(Path.Combine(SiteHost.Repo, "sites/WebServiceApi/Config/WebReports.xml"));
         string fn = Path.Combine(root, "Config/WebReports.xml");
-        File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", ws.Substring(ws.IndexOf("<DataSources>"))));
+        // an action event whose code answers the session's active report (as the event sees it after a save from the viewer)
+        string activeReport = "<ActionEvents><ActionEvent Id=\"1\" Name=\"ActiveReport\"><ServerCode><CustomCode><ProgramCode>return " +
+            "WebReports.Api.Common.PageInfo.Active.ReportObjectFactory.Active.GetOuterXml();</ProgramCode><References><string>" +
+            Path.Combine(root, "bin", "WebReportsApi.dll") + "</string></References></CustomCode></ServerCode></ActionEvent></ActionEvents>";
+        File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", activeReport + ws.Substring(ws.IndexOf("<DataSources>"))));
         string detail = "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Customers.name\" /><Cell Type=\"Data\" Text=\"Customers.region\" /></Row></Rows></Report>";
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Customers.wr"), "<Report Name=\"Sales/Customers\" ReportType=\"Advanced\" ExportType=\"Html\">" + detail);
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Linked.wr"), "<Report Name=\"Sales/Linked\" ReportType=\"Advanced\">" + detail.Replace("</Report>",
@@ -278,6 +282,22 @@ public class UiViewerTests : IClassFixture<ViewerSite>
         Assert.Equal("Alder North Cedar North Damson East", Cells((string)Value("Controls.HtmlViewer.GetPage", Run(reportData, "html", northOrEast), 1)["Html"]));
         string lastName = "Customers.name|^|wrEntireDataSet|^|max|^|true";
         Assert.Equal("Damson East", Cells((string)Value("Controls.HtmlViewer.GetPage", Run(reportData, "html", northOrEast, lastName), 1)["Html"]));
+    }
+
+    [Fact]
+    public void ViewerSaveKeepsTheFiltersTheClientChanged()
+    {
+        string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Customers", "html", false, true, "")["Data"]["ReportData"];
+        string run = Run(reportData, "html");
+        var adjustments = new JObject { ["filterStr"] = "Customers.region|^|oo|^|North|~|East|^||^|true|^||^|0|^|0" };
+        // saved through an action: the action event sees the report with the client's filters
+        var action = new JObject { ["EventName"] = "ActiveReport", ["ReportType"] = "htmlviewer", ["ReportData"] = reportData, ["ExecutionId"] = run,
+            ["ReportSaveDataJson"] = new JObject { ["Adjustments"] = adjustments }.ToString() };
+        Assert.Contains("FilterText=\"Customers.region\"", (string)Value("Callbacks.Core.ExecuteAction", action.ToString(), new object[0])["UserResponse"]);
+        // the viewer's Save As stores it with them: the stored report runs filtered
+        Assert.True((bool)Value("Callbacks.Execute.SaveReport", "Sales\\NorthOrEast", reportData, AdminSite.Obj("Client.ClientReportAdjustments", adjustments), run, true));
+        string saved = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/NorthOrEast.wr"));
+        Assert.Equal("Alder North Cedar North Damson East", Cells((string)Value("Controls.HtmlViewer.GetPage", Run(saved, "html"), 1)["Html"]));
     }
 
     [Fact]

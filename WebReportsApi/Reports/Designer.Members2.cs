@@ -213,6 +213,10 @@ namespace WebReports.Api.Reports
             ExecParameters = new ParameterCollection();
             if (pageInfo != null && pageInfo.SetupData != null) ExecParameters.AddRange(pageInfo.SetupData.Parameters);
             ExecParameters.AddRange(Parameters);
+            // Each one lists the parameters whose dropdown statement names it as @Id@ (the client lists their dropdowns again when its value changes).
+            foreach (Parameter p in ExecParameters)
+                p.DependencyList = ExecParameters.Where(d => ExecParameters.GetEmbeddedParameterIds(d.DropdownSqlStmt).Contains(p.Id, StringComparer.OrdinalIgnoreCase))
+                    .Select(d => d.Id).Distinct().ToList();
         }
 
         public string GetXml() { return GetOuterXml(); }

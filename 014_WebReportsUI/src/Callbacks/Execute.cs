@@ -1017,6 +1017,8 @@ namespace WebReports.UI.Callbacks
 
             // Currently, the adjustment service will add in filters (even if governed set to prompt) that were NOT originally prompt if they are in the url
             // Hitting "Run Report" not from the url therefore will not include these filters.
+            // The run-time filters below start as the report's own where a loaded report has none yet (a save from the viewer).
+            report.CreateExecFilters(true);
             if (adjustments.filters != null)
             {
                 report.ExecFilters.SetFromCollection(adjustments.filters.Save(pageInfo));
