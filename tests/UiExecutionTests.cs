@@ -296,7 +296,8 @@ public class UiViewerTests : IClassFixture<ViewerSite>
         Assert.Contains("FilterText=\"Customers.region\"", (string)Value("Callbacks.Core.ExecuteAction", action.ToString(), new object[0])["UserResponse"]);
         // the viewer's Save As stores it with them: the stored report runs filtered
         Assert.True((bool)Value("Callbacks.Execute.SaveReport", "Sales\\NorthOrEast", reportData, AdminSite.Obj("Client.ClientReportAdjustments", adjustments), run, true));
-        string saved = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/NorthOrEast.wr"));
+        // reopened in the viewer (the client's filters are no prompting ones)
+        string saved = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\NorthOrEast", "html", false, true, "")["Data"]["ReportData"];
         Assert.Equal("Alder North Cedar North Damson East", Cells((string)Value("Controls.HtmlViewer.GetPage", Run(saved, "html"), 1)["Html"]));
     }
 

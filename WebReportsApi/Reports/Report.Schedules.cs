@@ -62,9 +62,9 @@ namespace WebReports.Api.Reports
         /// <summary>
         /// Sets the filters from a schedule's filter grid string: rows joined by "|*{*}*|", each row's fields by "|^|"
         /// (field, operator code such as "gte", values joined by "|~|", display text, and-flag, group-with-next, group
-        /// start and end counts).
+        /// start and end counts); setPromptFiltersFlag: the filters prompt.
         /// </summary>
-        public void SetFilters(string filterGridInfo, bool clear = true, bool isDesign = false)
+        public void SetFilters(string filterGridInfo, bool clear = true, bool setPromptFiltersFlag = true)
         {
             if (clear) Clear();
             if (string.IsNullOrWhiteSpace(filterGridInfo)) return;
@@ -76,7 +76,7 @@ namespace WebReports.Api.Reports
                 {
                     Operator = op >= 0 ? (wrFilterOperator)op : Filter.FilterOperatorEnum(f[1]),
                     Values = f[2].Split(new[] { "|~|" }, StringSplitOptions.None).ToList(),
-                    AndFlag = f[4] != "false", GroupStartCnt = int.Parse(f[6]), GroupEndCnt = int.Parse(f[7]), Prompt = true
+                    AndFlag = f[4] != "false", GroupStartCnt = int.Parse(f[6]), GroupEndCnt = int.Parse(f[7]), Prompt = setPromptFiltersFlag
                 });
             }
         }
