@@ -76,6 +76,7 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         var dash = new JObject { ["Name"] = "Sales\\Overview", ["Description"] = "two reports, a chart, a filter", ["PromptAtExecution"] = "default", ["ParameterModels"] = new JArray(),
             ["CanvasFormat"] = new JObject { ["CanvasWidth"] = 1200 },
             ["Layout"] = new JObject { ["AdvancedReportItems"] = new JArray(Tile(1, "Sales\\Customers"), Tile(2, "Sales\\Orders")), ["VisualizationItems"] = new JArray(Chart),
+                ["ExpressViewItems"] = new JArray(new JObject { ["Id"] = 8, ["ReportName"] = "Sales\\Amounts" }),
                 ["FilterItems"] = new JArray(new JObject { ["Id"] = 4, ["FieldName"] = "Customers.region", ["Values"] = new JArray("North"), ["ReportTiles"] = new JArray(1, 3), ["DataFormat"] = new JObject() }),
                 ["UrlItems"] = new JArray(new JObject { ["Id"] = 6, ["Url"] = "https://example.org/status", ["Bounds"] = new JObject { ["Width"] = 400, ["Height"] = 300 } }) } };
         // the designer opens on a new dashboard with the canvas, tile and pane controls of its code-behind
@@ -91,6 +92,10 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         foreach (var part in new[] { "<option value=\"Customers.region\"", "<option value=\"rangeslider\">", "<option value=\"descending\">", "data-langid=\"DashboardFilterOptionsReportsIsControlledText\"" })
             Assert.Contains(part, (string)filterOptions["Html"]);
         Assert.False((bool)site.Value("Controls.DashboardFilterOptionsCtrl.IsValid", reports("Sales\\Orders"), regionViz));
+        // an ExpressView tile's view
+        site.Value("Controls.ExpressViewDesignCtrl.SaveCallback", Wrap("ClientExpressView", new JObject { ["Id"] = "amounts", ["Name"] = "Sales\\Amounts", ["Description"] = "", ["ExportType"] = "html",
+            ["Columns"] = new JArray(new JObject { ["ColumnText"] = "Orders.amount" }), ["GroupByFields"] = new JArray(), ["Sorts"] = new JArray(), ["AllFilters"] = new JArray(), ["AnyFilters"] = new JArray(),
+            ["TopNFilter"] = new JObject { ["Direction"] = "Top" }, ["Formatting"] = new JObject(), ["DataFormatting"] = new JObject(), ["ExportSettings"] = new JObject() }));
         var saved = site.Value("Controls.DashboardDesignCtrl.SaveCallback", Wrap("ClientDashboardReport", dash));
         Assert.Contains("Overview", saved.ToString());
         Assert.Equal("two reports, a chart, a filter", (string)saved["reportInfo"]["Description"]); // the report info's description is the dashboard's
@@ -127,7 +132,7 @@ public class DashboardDesignTests : IClassFixture<DashSite>
             site.Value("Controls.DashboardExecuteCtrl.LoadCallback", Wrap("ClientDashboardReport", dash), "html", "") })
         {
             Assert.Contains("_DashboardDesignCtrl_DashboardCanvasWidthEdit", (string)viewer["Html"]);
-            Assert.Equal(new[] { "Customers", "Orders" }, viewer["Data"]["ReportIds"].Select(i => (string)i));
+            Assert.Equal(new[] { "Customers", "Orders", "amounts" }, viewer["Data"]["ReportIds"].Select(i => (string)i)); // the report tiles', then the ExpressView tile's
             Assert.Equal("Customers.region", (string)viewer["Data"]["Report"]["Layout"]["FilterItems"].Single()["FieldName"]);
         }
         Assert.Equal(2, site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Overview", "csv", false, true, "")["Data"]["ReportIds"].Count()); // as its chained report

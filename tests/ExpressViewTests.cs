@@ -58,6 +58,9 @@ public class ExpressViewTests
             var opened = Value(site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Orders by customer", "html", false, true, ""));
             string data = (string)opened["Data"]["ReportData"];
             Assert.Contains("GroupBreakName=\"orders.customer_id\"", data.StartsWith("<") ? data : System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(data)));
+            // with the view's description and output choices (html and csv only), kept by the store
+            var info = opened["Data"]["ReportInfo"];
+            Assert.Equal("by customer True False False", (string)info["Description"] + " " + info["AllowCsv"] + " " + info["AllowPdf"] + " " + info["AllowExcel"]);
 
             // the report info dialog renames the stored view; a name with a character a file name cannot hold is refused
             Assert.Contains("ExpressViewReportInfoFolders", (string)Value(site.Call("Controls.ExpressViewReportInfoCtrl.LoadCallback", true, null, null))["Html"]);

@@ -54,7 +54,9 @@ namespace WebReports.Api.ExpressView
         /// <summary>The report carries the ExpressView's export type and its filters: the "all" ones and-ed, the "any" ones or-ed.</summary>
         public static Report ConvertToAdvancedReport(PageInfo pageInfo, ExpressView expressView, ExpressViewConverterOptions options, bool forExecution)
         {
-            var report = new Report(pageInfo) { Name = expressView.Name, Id = expressView.Id, ExportType = expressView.ExportType };
+            var report = new Report(pageInfo) { Name = expressView.Name, Id = expressView.Id, ExportType = expressView.ExportType, Description = expressView.Description,
+                AllowOutputHtml = expressView.AllowOutputHtml, AllowOutputPdf = expressView.AllowOutputPdf, AllowOutputRtf = expressView.AllowOutputRtf,
+                AllowOutputExcel = expressView.AllowOutputExcel, AllowOutputCsv = expressView.AllowOutputCsv };
             AddLayout(pageInfo, expressView, report);
             foreach (var f in expressView.AllFilters)
                 report.Filters.Add(Convert(pageInfo, f, true));

@@ -72,7 +72,8 @@ namespace WebReports.Api.ExpressView
                 Columns = Columns, GroupByFields = GroupByFields, Sorts = Sorts, ColumnHeaderLabels = ColumnHeaderLabels, IncludeDetailRows = IncludeDetailRows,
                 Chart = Chart, AllFilters = AllFilters, AnyFilters = AnyFilters, ExportSettings = ExportSettings,
                 Formatting = Formatting, DataFormatting = DataFormatting, TopNFilter = TopNFilter, UseTopN = UseTopN,
-                SingleCategoryId = SingleCategoryId, ApiReportOptions = ApiReportOptions, CustomEntitiesXml = CustomEntitiesXml, CustomJoinsXml = CustomJoinsXml
+                SingleCategoryId = SingleCategoryId, ApiReportOptions = ApiReportOptions, CustomEntitiesXml = CustomEntitiesXml, CustomJoinsXml = CustomJoinsXml,
+                AllowOutputHtml = AllowOutputHtml, AllowOutputPdf = AllowOutputPdf, AllowOutputRtf = AllowOutputRtf, AllowOutputExcel = AllowOutputExcel, AllowOutputCsv = AllowOutputCsv
             })));
             return e;
         }
@@ -99,6 +100,11 @@ namespace WebReports.Api.ExpressView
             ApiReportOptions = s.ApiReportOptions;
             CustomEntitiesXml = s.CustomEntitiesXml;
             CustomJoinsXml = s.CustomJoinsXml;
+            AllowOutputHtml = s.AllowOutputHtml;
+            AllowOutputPdf = s.AllowOutputPdf;
+            AllowOutputRtf = s.AllowOutputRtf;
+            AllowOutputExcel = s.AllowOutputExcel;
+            AllowOutputCsv = s.AllowOutputCsv;
         }
 
         class Stored
@@ -117,6 +123,8 @@ namespace WebReports.Api.ExpressView
             public bool UseTopN;
             public string SingleCategoryId, CustomEntitiesXml, CustomJoinsXml;
             public Common.wrApiReportOptions ApiReportOptions;
+            // the designer's output choices (ClientExpressView.AllowOutput*), all allowed in views stored without them
+            public bool AllowOutputHtml = true, AllowOutputPdf = true, AllowOutputRtf = true, AllowOutputExcel = true, AllowOutputCsv = true;
         }
     }
 
