@@ -134,7 +134,7 @@ namespace WebReports.Tests
                     store.SaveReportXml("Sales\\Q1", "<report>q1</report>");
                     Assert.Equal("<report>q1</report>", store.GetReportXml("Sales\\Q1"));
                     store.RenameReport("Sales\\Q1", "Sales\\Q2");
-                    Assert.Equal("Report does not exist: Sales\\Q1", store.GetReportXml("Sales\\Q1"));
+                    Assert.Null(store.GetReportXml("Sales\\Q1"));
                     // a report is in the store whatever folders the active role lists
                     var role = pageInfo.SetupData.Roles.NewRole("Clerks");
                     role.Security.Folders.IncludeAll = false;
@@ -194,6 +194,10 @@ namespace WebReports.Tests
                 Assert.True(File.Exists(Path.Combine(store, "Sales", "Q1.xml")));
                 site.Call("Controls.ReportsCtrl.MoveFolder", "Sales", "Archive\\Sales");
                 Assert.True(File.Exists(Path.Combine(store, "Archive", "Sales", "Q1.xml")));
+                // a move or rename onto an existing folder is a message, as the file-system store answers
+                site.Call("Controls.ReportsCtrl.AddFolder", null, "Sales");
+                Assert.Equal("FolderExistsMsg", (string)site.Call("Controls.ReportsCtrl.MoveFolder", "Sales", "Archive\\Sales")["messageText"]);
+                Assert.Equal("FolderExistsMsg", (string)site.Call("Controls.ReportsCtrl.RenameFolder", "Sales", "Archive")["messageText"]);
                 Assert.Contains("ReportNameExistsMsg", site.Call("Controls.ReportNameCtrl.ValidateReportName", "Archive\\Sales\\Q1", false).ToString());
                 site.Call("Controls.ReportsCtrl.DeleteReport", "Archive\\Sales\\Q1", null);
                 Assert.False(File.Exists(Path.Combine(store, "Archive", "Sales", "Q1.xml")));

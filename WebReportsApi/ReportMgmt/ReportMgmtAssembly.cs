@@ -86,7 +86,10 @@ namespace WebReports.Api.ReportMgmt
         {
             int parent = oldName.LastIndexOfAny(new[] { '\\', '/' });
             string name = newName.Substring(newName.LastIndexOfAny(new[] { '\\', '/' }) + 1);
-            Check("RenameFolder", oldName, parent < 0 ? name : oldName.Substring(0, parent + 1) + name);
+            string to = parent < 0 ? name : oldName.Substring(0, parent + 1) + name;
+            if (ExistFolder(to))
+                throw new WrUserMessage("FolderExistsMsg", newName);
+            Check("RenameFolder", oldName, to);
         }
 
         public override void DeleteFolder(string folderName) { Check("DeleteFolder", folderName); }
@@ -96,7 +99,8 @@ namespace WebReports.Api.ReportMgmt
         public override bool IsReadOnly(string folderName) { return false; }
 
         protected override string GetStoreListXml() { return (string)Call("GetReportListXml"); }
-        public override string GetReportXml(string reportName) { return (string)Call("GetReportXml", reportName); }
+        /// <summary>Null when the store lacks the report (the plug-in answers its error text in place of the XML).</summary>
+        public override string GetReportXml(string reportName) { return ExistReport(reportName) ? (string)Call("GetReportXml", reportName) : null; }
         public override void SaveReportXml(string reportName, string xml) { Check("SaveReport", reportName, xml); }
         public override void DeleteReport(string reportName) { Check("DeleteReport", reportName); }
 
@@ -114,7 +118,14 @@ namespace WebReports.Api.ReportMgmt
             return path.Length > 0 && level.Any();
         }
 
-        public override void MoveFolder(string oldName, string newName) { Check("MoveFolder", oldName, newName); }
+        /// <summary>Onto an existing folder: FolderExistsMsg, as the file-system store answers (rename too).</summary>
+        public override void MoveFolder(string oldName, string newName)
+        {
+            if (ExistFolder(newName))
+                throw new WrUserMessage("FolderExistsMsg", newName);
+            Check("MoveFolder", oldName, newName);
+        }
+
         public override void RenameReport(string oldName, string newName) { Check("RenameReport", oldName, newName); }
         public override List<string> GetTemplateList() { return (List<string>)Call("GetTemplateList"); }
 
