@@ -136,6 +136,8 @@ public class DesignerTests
             string file = Path.Combine(site.Host.Root, "Reports/Sales/North.wr");
             string xml = File.ReadAllText(file);
             Assert.Contains("customers.region", xml);
+            // the report tree shows it as an express report
+            Assert.Contains("TreeExpressReport.png", (string)site.Call("Controls.ReportsCtrl.SearchReports", "North")["value"]["Html"]);
 
             // the wizard draws the express designer; the stored report reopens showing its field, filter and sort
             Assert.Contains("SimpleDesignCtrl", (string)site.Call("Controls.NewReportCtrl.LoadCallback", "express", "Sales", false)["value"]["Html"]);

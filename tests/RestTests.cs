@@ -250,7 +250,7 @@ namespace WebReports.Tests
             var list = Rest("GET", "Reports/List" + q, null, HttpStatusCode.OK)["entity"];
             var orders = list.First(e => (string)e["name"] == "Sales")["entity"].First(e => (string)e["name"] == "Orders");
             Assert.True((bool)orders["leaf_flag"]);
-            Assert.Equal("Advanced", (string)orders["type"]);
+            Assert.Equal("advanced", (string)orders["type"]);
             Assert.Equal("2025", (string)list.First(e => (string)e["name"] == "Year")["entity"][0]["name"]);
             Rest("DELETE", "Folders/Year/2025" + q, null, HttpStatusCode.NoContent);
             Rest("DELETE", "Folders/Year/2025" + q, null, HttpStatusCode.NotFound);

@@ -166,8 +166,33 @@ namespace WebReports.Api.ReportMgmt
 
         static string ReportTypeOf(string fn)
         {
-            try { return (string)XElement.Load(fn).Attribute("ReportType") ?? ""; }
+            try { return TreeType((string)XElement.Load(fn).Attribute("ReportType") ?? ""); }
             catch (Exception) { return ""; }
+        }
+
+        /// <summary>The report tree's name of a stored report type (any of the type's names): express, advanced, chained, dashboard, expressview.</summary>
+        static string TreeType(string stored)
+        {
+            wrReportType type;
+            if (!Enum.TryParse(stored, out type))
+            {
+                return stored;
+            }
+            switch (type)
+            {
+                case wrReportType.Simple:
+                    return "express";
+                case wrReportType.Advanced:
+                    return "advanced";
+                case wrReportType.Chained:
+                    return "chained";
+                case wrReportType.Dashboard:
+                    return "dashboard";
+                case wrReportType.ExpressView:
+                    return "expressview";
+                default:
+                    return stored;
+            }
         }
     }
 }
