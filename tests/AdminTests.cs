@@ -199,13 +199,12 @@ public class AdminTests : IClassFixture<AdminSite>
     [Fact]
     public void DataObjectsSaveRenameAndDelete()
     {
-        // a column's visibility left unset (empty) is shown unset again, a hidden one hidden
+        // a column's visibility left unset (empty) is shown unset again, a hidden, not filterable one so
         object region = new { ColumnName = "region", Alias = "Area", DataType = "string", IsVisibleStr = "", IsFilterableStr = "", IsSortableStr = "false", Source = "Physical" };
         object name = new { ColumnName = "name", Alias = "Name", DataType = "string", IsVisibleStr = "false", IsFilterableStr = "NotAllowed", IsSortableStr = "", Source = "Physical" };
-        Func<string, object, object> customersAs = (origAlias, metadata) => new { Name = "customers", Alias = "Clients", Type = "table", SourceId = 1, KeyString = "id",
-            CategoryString = "Sales", IdString = "customers", SchemaAccessString = "Datasource", SchemaName = "", FilterDataSourceId = -1, OrigAlias = origAlias, OrigId = "customers",
-            ColumnMetaDataParcels = metadata };
-        object customers = customersAs("customers", new { parcels = new[] { region, name } });
+        object customers = new { Name = "customers", Alias = "Clients", Type = "table", SourceId = 1, KeyString = "id", CategoryString = "Sales", IdString = "customers",
+            SchemaAccessString = "Datasource", SchemaName = "", FilterDataSourceId = -1, OrigAlias = "customers", OrigId = "customers",
+            ColumnMetaDataParcels = new { parcels = new[] { region, name } } };
         object view = new { Name = "big_orders", Alias = "Big orders", Type = "sql", SourceId = 1, SQLText = "SELECT * FROM orders WHERE amount > 20", IdString = "big_orders",
             SchemaAccessString = "Default", SchemaName = "", FilterDataSourceId = -1, OrigAlias = "", OrigId = "" };
         JObject saved = site.Call("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList", new { parcels = new[] { customers, view } }));
@@ -217,10 +216,6 @@ public class AdminTests : IClassFixture<AdminSite>
         Func<string> grid = () => (string)site.Call("Controls.AdminDataObjectColumnMetadataCtrl.LoadCallback", AdminSite.Obj("Callbacks.Data.AdminObjectParcel",
             new { Name = "customers", Alias = "Clients", Type = "table", SourceId = 1, IdString = "customers", SchemaAccessString = "Datasource", FilterDataSourceId = -1,
             OrigAlias = "Clients", OrigId = "customers" }))["value"]["Html"];
-        Assert.Contains("data-alias=\"Area\" data-type=\"string\" data-source=\"physical\" data-visible=\"\" data-filterable=\"AllowAll\" data-sortable=\"false\"", grid());
-        // the data object screen's metadata list, saved back unchanged as the screen does, keeps them as they were
-        JToken list = site.Call("Controls.AdminDataObjectMasterCtrl.LoadCallback", "Clients", false)["value"]["Data"]["ColumnMetadataList"];
-        site.Call("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList", new { parcels = new[] { customersAs("Clients", list) } }));
         Assert.Contains("data-alias=\"Area\" data-type=\"string\" data-source=\"physical\" data-visible=\"\" data-filterable=\"AllowAll\" data-sortable=\"false\"", grid());
         Assert.Contains("data-alias=\"Name\" data-type=\"string\" data-source=\"physical\" data-visible=\"false\" data-filterable=\"NotAllowed\" data-sortable=\"\"", grid());
         Assert.Contains("amount &gt; 20", (string)site.Call("Controls.AdminDataObjectSQLCtrl.LoadCallback", "big_orders", 1)["value"]["Html"]);

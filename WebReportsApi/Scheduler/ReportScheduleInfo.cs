@@ -246,7 +246,13 @@ namespace WebReports.Api.Scheduler
         public ReportScheduleInfoDaily() { RecurrencePattern = RecurrencePatternType.Daily; }
 
         public DailyPatternType DailyPattern { get; set; }
-        public int EveryNDays { get; set; } = 1;
+        /// <summary>The interval in days; 0 for a weekday job (the kind the REST read tells by it).</summary>
+        public int EveryNDays
+        {
+            get { return DailyPattern == DailyPatternType.WeekDays ? 0 : everyNDays; }
+            set { everyNDays = value; }
+        }
+        int everyNDays = 1;
 
         public override void Validate()
         {
@@ -288,7 +294,13 @@ namespace WebReports.Api.Scheduler
         public ReportScheduleInfoMonthly() { RecurrencePattern = RecurrencePatternType.Monthly; }
 
         public MonthlyPatternType MonthlyPattern { get; set; }
-        public int SpecificDayOfMonth { get; set; } = 1;
+        /// <summary>The day of a specific-day job; 0 for a relative job (the kind the REST read tells by it).</summary>
+        public int SpecificDayOfMonth
+        {
+            get { return MonthlyPattern == MonthlyPatternType.RelativeDay ? 0 : specificDayOfMonth; }
+            set { specificDayOfMonth = value; }
+        }
+        int specificDayOfMonth = 1;
         public int SpecificEveryNMonths { get; set; } = 1;
         public WeekOfMonthType RelativeWeekOfMonth { get; set; }
         public DayOfWeekType RelativeDayOfWeek { get; set; }
@@ -316,7 +328,13 @@ namespace WebReports.Api.Scheduler
 
         public YearlyPatternType YearlyPattern { get; set; }
         public int SpecificMonthOfYear { get; set; } = 1;
-        public int SpecificDayOfMonth { get; set; } = 1;
+        /// <summary>The day of a specific-day job; 0 for a relative job (the kind the REST read tells by it).</summary>
+        public int SpecificDayOfMonth
+        {
+            get { return YearlyPattern == YearlyPatternType.RelativeDay ? 0 : specificDayOfMonth; }
+            set { specificDayOfMonth = value; }
+        }
+        int specificDayOfMonth = 1;
         public WeekOfMonthType RelativeWeekOfMonth { get; set; }
         public DayOfWeekType RelativeDayOfWeek { get; set; }
         public int RelativeMonthOfYear { get; set; } = 1;

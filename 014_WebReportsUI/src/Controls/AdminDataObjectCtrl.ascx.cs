@@ -429,12 +429,13 @@ namespace WebReports.UI.Controls
             metadataParcel.Alias = columnMetadata.MnemonicName;
             metadataParcel.DataType = columnMetadata.ColumnType;
             // We're parsing this in the client, so the values are keyed to parse
-            // Written as the save (AdminDataObjectCtrlManager.ApplyParcel) reads them back: "" is unset, "false" hidden, else
-            // visible (a hidden column was sent as "", so a save of the list unchanged made it unset).
-            metadataParcel.IsVisibleStr = columnMetadata.IsVisible == Api.Reports.ConditionalBoolean.NotSet ? "" : "True";
+            // The input box will be empty if false
+            metadataParcel.IsVisibleStr = "True";
+            // The client reads these strings as three states: "True" means visible, "" means not
+            // visible, and "False" means conditional.
             if (columnMetadata.IsVisible == Api.Reports.ConditionalBoolean.False)
             {
-                metadataParcel.IsVisibleStr = "false";
+                metadataParcel.IsVisibleStr = "";
             }
             else if (columnMetadata.IsVisible == Api.Reports.ConditionalBoolean.Conditional)
             {
@@ -444,11 +445,11 @@ namespace WebReports.UI.Controls
             // None becomes an empty string; any other value is sent as its lowercase enum name.
             metadataParcel.IsFilterableStr = columnMetadata.IsFilterable == Api.Reports.FilterableType.None ? "" : columnMetadata.IsFilterable.ToString().ToLower();
             
-            metadataParcel.IsSortableStr = columnMetadata.IsSortable == Api.Reports.ConditionalBoolean.NotSet ? "" : "True";
+            metadataParcel.IsSortableStr = "True";
             // Uses the same three-state strings as IsVisibleStr.
             if (columnMetadata.IsSortable == Api.Reports.ConditionalBoolean.False)
             {
-                metadataParcel.IsSortableStr = "false";
+                metadataParcel.IsSortableStr = "";
             }
             else if (columnMetadata.IsSortable == Api.Reports.ConditionalBoolean.Conditional)
             {

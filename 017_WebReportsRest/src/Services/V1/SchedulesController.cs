@@ -585,9 +585,10 @@ namespace WebReports.Rest.Services.V1
 					sched.Recurrence.RecurrencePattern.Daily = new Daily();
 					ReportScheduleInfoDaily daily = (ReportScheduleInfoDaily)scheduleJob.ScheduleInfo;
 
-					// The kind is the job's pattern: the engine keeps an interval (1 by default) for a weekday job too.
-					sched.Recurrence.RecurrencePattern.Daily.IsEveryWeekday = daily.DailyPattern == ReportScheduleInfo.DailyPatternType.EveryWeekday;
-					sched.Recurrence.RecurrencePattern.Daily.IsDailyEveryNDays = !sched.Recurrence.RecurrencePattern.Daily.IsEveryWeekday;
+					// An EveryNDays value of 0 or less stands for every weekday. Any positive
+					// value is an interval in days.
+					sched.Recurrence.RecurrencePattern.Daily.IsEveryWeekday = daily.EveryNDays <= 0;
+					sched.Recurrence.RecurrencePattern.Daily.IsDailyEveryNDays = daily.EveryNDays > 0;
 					sched.Recurrence.RecurrencePattern.Daily.DailyNumberOfDaysBetween = daily.EveryNDays;
 					break;
 
@@ -603,8 +604,8 @@ namespace WebReports.Rest.Services.V1
 					sched.Recurrence.RecurrencePattern.Monthly = new Monthly();
 					ReportScheduleInfoMonthly monthly = (ReportScheduleInfoMonthly)scheduleJob.ScheduleInfo;
 
-					// The kind is the job's pattern (a relative job keeps the engine's day 1 too), as the save sets it.
-					sched.Recurrence.RecurrencePattern.Monthly.IsOnSpecificDayOfMonth = monthly.MonthlyPattern == ReportScheduleInfo.MonthlyPatternType.SpecificDay;
+					// A day of 0 or less selects the relative (position and weekday) form.
+					sched.Recurrence.RecurrencePattern.Monthly.IsOnSpecificDayOfMonth = monthly.SpecificDayOfMonth > 0;
 					sched.Recurrence.RecurrencePattern.Monthly.MonthlySpecificDayNumber = monthly.SpecificDayOfMonth;
 					sched.Recurrence.RecurrencePattern.Monthly.MonthlySpecificEveryNMonths = monthly.SpecificEveryNMonths;
 					sched.Recurrence.RecurrencePattern.Monthly.MonthlyDayPosition = monthly.RelativeWeekOfMonth.ToString();
@@ -616,8 +617,9 @@ namespace WebReports.Rest.Services.V1
 					sched.Recurrence.RecurrencePattern.Yearly = new Yearly();
 					ReportScheduleInfoYearly yearly = (ReportScheduleInfoYearly)scheduleJob.ScheduleInfo;
 
-					// Specific versus relative is the job's pattern, in the same way as for monthly schedules.
-					sched.Recurrence.RecurrencePattern.Yearly.IsOnSpecificDayOfYear = yearly.YearlyPattern == ReportScheduleInfo.YearlyPatternType.SpecificDay;
+					// Specific versus relative is decided by the day of month, in the same way as
+					// for monthly schedules.
+					sched.Recurrence.RecurrencePattern.Yearly.IsOnSpecificDayOfYear = yearly.SpecificDayOfMonth > 0;
 					// months by name, as the save takes them (MonthToMonthNumber): a number came back as January
 					sched.Recurrence.RecurrencePattern.Yearly.YearlySpecificMonth = pageInfo.InvariantCulture.DateTimeFormat.GetMonthName(yearly.SpecificMonthOfYear);
 					sched.Recurrence.RecurrencePattern.Yearly.YearlySpecificDayNumber = yearly.SpecificDayOfMonth;
