@@ -86,7 +86,7 @@ namespace WebReports.Api
         public Scheduler.ReportScheduler ReportScheduler { get { return reportScheduler ?? (reportScheduler = new Scheduler.ReportScheduler(PageInfo)); } }
         /// <summary>The url that opens the web UI on this session.</summary>
         public string AppUrl { get { return (WebReportsBaseUrl ?? "").TrimEnd('/') + "/" + GetUrlParamString(DefaultWebPage); } }
-        public const string DefaultWebPage = "WebReports.aspx";
+        public const string DefaultWebPage = "ApiHome.aspx";
         public General General { get { return SetupData.General; } }
         public EntityCollection Entities { get { return SetupData.Entities; } }
         public JoinCollection Joins { get { return SetupData.Joins; } }

@@ -315,6 +315,25 @@ public class UiViewerTests : IClassFixture<ViewerSite>
     }
 
     [Fact]
+    public void ReportOpenedFromExecuteToUrlsUrlRunsWithItsFilter()
+    {
+        var north = AdminSite.Obj("Client.ClientExternalFilters", new { Filters = new[] { new { Text = "Customers.region", Values = new[] { "North" } } } });
+        string url = (string)Value("Callbacks.Execute.ExecuteToUrl", "Sales\\Customers", north, null, "html", site.Host.BaseUrl, "LanvalinHome.aspx", "");
+        Assert.StartsWith(site.Host.BaseUrl + "LanvalinHome.aspx?api=", url);
+        site.NewSession(url.Substring(site.Host.BaseUrl.Length));
+        try
+        {
+            // the url's Api session: the viewer opens its report (isApi) and runs it
+            string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "", "html", true, true, "")["Data"]["ReportData"];
+            Assert.Equal("Alder North Cedar North", Cells((string)Value("Controls.HtmlViewer.GetPage", Run(reportData, "html"), 1)["Html"]));
+        }
+        finally
+        {
+            site.NewSession();
+        }
+    }
+
+    [Fact]
     public void ViewerRefusesAMissingReportAndAFilterWithoutValue()
     {
         Assert.Equal("ReportNotFoundMsg", (string)site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Nope", "html", false, true, "")["messageText"]);

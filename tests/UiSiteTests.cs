@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using Newtonsoft.Json.Linq;
 using WebReports.Tests;
@@ -65,6 +66,39 @@ public class UiSiteTests : IClassFixture<UiSite>
         string refused = site.Get(query.Replace("apikey=", "apikey=x"));
         Assert.Contains("You are not authorized to view this page.", refused);
         Assert.DoesNotContain("MainSplitter", refused);
+    }
+
+    [Fact]
+    public void RestSessionsAppUrlOpensTheDesignersOnItsActionAndReport()
+    {
+        using (var ui = new ExecSite())
+        {
+            // the web service site's engine folder is the UI site's (as the two are installed), with the REST user
+            string config = Path.Combine(ui.Host.Root, "Config/WebReports.xml");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("<General>", "<General><UserId>restuser</UserId><RESTKey>restkey</RESTKey>"));
+            using (var ws = new SiteHost("sites/WebServiceApi", root => File.WriteAllText(Path.Combine(root, "Config/WebReportsApi.xml"),
+                "<NewDataSet><webreportsapi><apppath>" + ui.Host.Root + "</apppath><webreportsbaseurl>" + ui.Host.BaseUrl + "</webreportsbaseurl></webreportsapi></NewDataSet>")))
+            {
+                Func<string, string, string, string> rest = (method, path, body) =>
+                    ws.Send(method, "rest/" + path, body, out _, "application/json", WebServiceSite.Auth, "Accept: application/json");
+                Func<string, string> expressView = session =>
+                {
+                    string appUrl = (string)JObject.Parse(session)["AppUrl"];
+                    Assert.StartsWith(ui.Host.BaseUrl + "ApiHome.aspx?api=", appUrl);
+                    ui.NewSession(appUrl.Substring(ui.Host.BaseUrl.Length));
+                    return (string)ui.Call("Controls.ExpressViewDesignCtrl.NewReportCallback")["value"]["Html"];
+                };
+                // action View: the ExpressView designer is read-only (its right pane buttons hidden)
+                string created = rest("POST", "Sessions", "{\"ApiAction\":\"View\"}");
+                string html = expressView(created);
+                Assert.Contains("ExpressViewRightPaneButtonDiv\" style=\"display:none;\"", html);
+                Assert.Contains("ExpressViewReportInfoContainer", html);
+                // a default report name: no report info panel to rename it
+                string sid = (string)JObject.Parse(created)["Id"];
+                rest("PATCH", "Settings?sid=" + sid, "{\"DefaultReportName\":\"Sales\\\\Orders\"}");
+                Assert.DoesNotContain("ExpressViewReportInfoContainer", expressView(rest("GET", "Sessions/" + sid, null)));
+            }
+        }
     }
 
     [Fact]

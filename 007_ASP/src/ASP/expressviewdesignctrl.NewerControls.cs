@@ -1,4 +1,5 @@
 using System.Web.UI;
+using System.Web.UI.HtmlControls;
 using WebReports.UI.Controls;
 
 namespace ASP
@@ -7,7 +8,8 @@ namespace ASP
     {
         /// <summary>
         /// The controls the code-behind uses that this compiled tree predates: the toolbar buttons, truncated data and
-        /// cell edit menus, the formula text editor and the visualization menu (from its markup, ExpressViewVizMenuCtrl.ascx).
+        /// cell edit menus, the formula text editor and the visualization menu (from its markup, ExpressViewVizMenuCtrl.ascx), the right pane
+        /// buttons' div.
         /// </summary>
         private void __BuildNewerControls(expressviewdesignctrl_ascx __ctrl)
         {
@@ -23,6 +25,13 @@ namespace ASP
             ExpressViewVizMenuCtrl.ID = "ExpressViewVizMenuCtrl";
             foreach (Control c in new Control[] { wrEVToolbarButtonsMenu, wrEVTruncatedDataMenu, ExecuteCellEditPopupMenu, FormulaEditorCtrl, ExpressViewVizMenuCtrl })
                 parser.AddParsedSubObject(c);
+            // the top bar's right pane buttons (settings, chart, filters, sorts, format) in the div read-only mode hides
+            ExpressViewRightPaneButtonDiv = new HtmlGenericControl("div");
+            ExpressViewRightPaneButtonDiv.ID = "ExpressViewRightPaneButtonDiv";
+            Control topBar = ExpressViewSettingsButton.Parent;
+            topBar.Controls.AddAt(topBar.Controls.IndexOf(ExpressViewSettingsButton), ExpressViewRightPaneButtonDiv);
+            foreach (Control c in new Control[] { ExpressViewSettingsButton, ExpressViewChartButton, ExpressViewFilterButton, ExpressViewSortsButton, ExpressViewFormatButton })
+                ExpressViewRightPaneButtonDiv.Controls.Add(c);
         }
 
         /// <summary>

@@ -63,6 +63,9 @@ namespace WebReports.UI.Controls
                 if (UIUtilities.GetUrlParam("apikey") != api.GetApiKey())
                     throw new WrUnauthorizedException();
                 pageInfo = api.PageInfo;
+                // the designers read the Api's action (read-only modes) and default report name (rename, report info)
+                pageInfo.SetupData.ApiAction = api.Action;
+                pageInfo.SetupData.DefaultReportName = api.DefaultReportName;
                 pageInfo.LanguageDict = new LanguageDictionary(languageFile, HttpContext.Current);
                 SessionVar.SetPageInfo(pageInfo, new SessionData());
                 return true;
