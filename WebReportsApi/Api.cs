@@ -176,9 +176,10 @@ namespace WebReports.Api
             }
         }
 
-        /// <summary>The url query that opens the web UI's page on this session.</summary>
+        /// <summary>The url query that opens the web UI's page on this session (stored by its id, where the page loads it).</summary>
         public string GetUrlParamString(string webPageName = null, bool showErrorDetail = false)
         {
+            SaveData();
             string s = "api=" + HttpUtility.UrlEncode(UrlData) + "&apikey=" + GetApiKey();
             if (showErrorDetail)
                 s += "&showerrordetail=true";

@@ -1570,8 +1570,6 @@ namespace WebReports.UI.Callbacks
             api.ReportObjectFactory.SaveToApi(report);
             api.Action = wrApiAction.RunReport;
             api.SetupData.SetSetupTypeToApi();
-            // stored by its id, where the home page (WebReportsCtrl.CreateSession) loads the url's session
-            api.SaveData();
             var tail = api.GetUrlParamString(webPageName , false);
 
             return Utilities.CombinePath(baseUrl, tail);
