@@ -215,6 +215,35 @@ public class AdminScreensTests : IClassFixture<AdminSite>
     }
 
     [Fact]
+    public void TestButtonsReportAMissingFolderAndMakeNone()
+    {
+        Assert.StartsWith("Folder not found", (string)site.Call("Controls.AdminGeneralMainCtrl.TestReportPath", "NoReports")["messageText"]);
+        Assert.False(Directory.Exists(Path.Combine(site.Host.Root, "NoReports")));
+        Directory.CreateDirectory(Path.Combine(site.Host.Root, "Reports"));
+        Assert.Null(site.Call("Controls.AdminGeneralMainCtrl.TestReportPath", "Reports")["messageText"]);
+        string theme = Path.Combine(site.Host.Root, "ApplicationThemes", "Mine");
+        Assert.Equal("css", (string)site.Call("Controls.AdminGeneralMainCtrl.TestThemeFolder", "Mine")["value"]);
+        Assert.False(Directory.Exists(theme));
+        Directory.CreateDirectory(Path.Combine(theme, "Css"));
+        Assert.Equal("images", (string)site.Call("Controls.AdminGeneralMainCtrl.TestThemeFolder", "Mine")["value"]);
+        Assert.False(Directory.Exists(Path.Combine(theme, "Images")));
+    }
+
+    [Fact]
+    public void ReportTreeLoadEventAddsItsNodeToTheHomeTree()
+    {
+        object code = new { Language = 0, ReferenceStr = Path.Combine(site.Host.Root, "bin", "WebReports.dll"), NamespaceStr = "WebReports.UI.Controls",
+            ProgramCode = "((TreeNodeCollection)args[0]).Add(new TreeNode(\"Shared with me\")); return null;" };
+        object nodes = new { Name = "SharedNodes", FuncName = "", DataSourceId = -1, CodeParcel = code, Id = 0,
+            EventType = (int)WebReports.Api.Programmability.ServerEventType.ReportsCtrlLoadData };
+        JArray saved = JArray.Parse((string)site.Call("Controls.AdminServerEventMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminServerEventParcelList",
+            new { parcels = new[] { nodes } }))["value"]);
+        string home = site.Host.Send("GET", "LanvalinHome.aspx", null, out HttpStatusCode _, null); // a new session's home page
+        site.Call("Controls.AdminServerEventMasterCtrl.DeleteCallback", (int)saved[0]["Id"]);
+        Assert.Contains("<span>Shared with me</span>", home);
+    }
+
+    [Fact]
     public void AssemblySourceListsItsMethodsForServerEvents()
     {
         // classes the worker cannot make (open generic, abstract) are left out of the list

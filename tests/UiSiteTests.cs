@@ -1,5 +1,8 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using WebReports.Tests;
 using Xunit;
@@ -56,6 +59,18 @@ public class UiSiteTests : IClassFixture<UiSite>
     }
 
     [Fact]
+    public void HomePageListsTheSessionsFoldersAndReports()
+    {
+        string folder = Directory.CreateDirectory(Path.Combine(site.Host.Root, "Reports", "Library", "Sales")).FullName;
+        File.WriteAllText(Path.Combine(folder, "Orders.wr"), "<Report Name=\"Library/Sales/Orders\" ReportType=\"Advanced\" />");
+        string html = site.Get("LanvalinHome.aspx");
+        Assert.Contains("<span>Library</span>", html);
+        Assert.Contains("<span>Sales</span>", html);
+        Assert.Contains("data-reporttype=\"advanced\">Orders</span>", html);
+        Assert.Contains("id=\"wrReportTreeExportTypeMenu\"", html); // the export menu of the tree's export buttons
+    }
+
+    [Fact]
     public void HomePageOpensTheApiSessionOnlyWithItsKey()
     {
         var api = new WebReports.Api.Api(site.Host.Root, "WebReports.xml", null, true);
@@ -85,6 +100,24 @@ public class UiSiteTests : IClassFixture<UiSite>
         Assert.Equal("Getting started with reports", (string)text["GettingStartedTab"]["Tooltip"]);
         Assert.Null(text["UnauthorizedMsg"]["Tooltip"]); // empty members are left out
         Assert.Equal("Error loading language file; unable to continue properly", site.Get("WrLanguageResource.axd?language=xx-none"));
+    }
+
+    /// <summary>No item shows its key's words with the screen's machinery in them ("Function name placeholder", "Btn ETL", "Action event none").</summary>
+    [Fact]
+    public void LanguageItemsReadAsScreenTextsNotAsTheirKeys()
+    {
+        var machinery = new[] { "ctrl", "btn", "lbl", "placeholder", "checkbox", "dd", "menu", "dialog", "radial", "none", "txt", "msg" };
+        Func<string, string[]> words = s => Regex.Matches(s, "[A-Z]+(?![a-z])|[A-Z]?[a-z]+|[0-9]+").Cast<Match>().Select(m => m.Value.ToLowerInvariant()).ToArray();
+        JObject text = JObject.Parse(site.Get("WrLanguageResource.axd?language=en-us"));
+        var named = text.Properties().Where(p =>
+        {
+            string[] key = words(p.Name);
+            string[] shown = words((string)p.Value["Html"] ?? "");
+            bool fromKey = shown.Length > 0 && shown.Length <= key.Length
+                && Enumerable.Range(0, key.Length - shown.Length + 1).Any(i => key.Skip(i).Take(shown.Length).SequenceEqual(shown));
+            return fromKey && (shown.Length > 1 ? shown.Intersect(machinery).Any() : shown[0] != "none" && machinery.Contains(shown[0]));
+        }).Select(p => p.Name + ": " + p.Value["Html"]);
+        Assert.Empty(named);
     }
 
     [Theory]

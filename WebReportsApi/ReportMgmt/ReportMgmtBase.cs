@@ -23,7 +23,10 @@ namespace WebReports.Api.ReportMgmt
             RootPath = reportPath;
         }
 
-        /// <summary>The store of reportPath (relative to the engine folder), or of the setup's report path when null.</summary>
+        /// <summary>
+        /// The store of reportPath (relative to the engine folder), or of the setup's report path when null. Its folder is not
+        /// made here (TestConnection reports a missing one): a store without its folder lists nothing and makes it on a write.
+        /// </summary>
         public static ReportMgmtBase GetObject(PageInfo pageInfo, string reportPath = null)
         {
             ReportMgmtBase plugin = GetAssemblyObject(pageInfo, reportPath);
@@ -32,7 +35,6 @@ namespace WebReports.Api.ReportMgmt
             SetupData setup = pageInfo.SetupData;
             string path = string.IsNullOrWhiteSpace(reportPath) ? setup.ReportPath
                 : Path.IsPathRooted(reportPath) || setup.AppPath == null ? reportPath : Path.Combine(setup.AppPath, reportPath);
-            Directory.CreateDirectory(path);
             return new ReportMgmtBase(pageInfo, path);
         }
 
@@ -61,7 +63,7 @@ namespace WebReports.Api.ReportMgmt
         {
             if (string.IsNullOrWhiteSpace(name) || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
                 throw new ArgumentException("Invalid folder name: " + name);
-            if (!ExistFolder(parentName))
+            if (!ExistFolder(parentName) && GetFullPath(parentName) != Path.GetFullPath(RootPath).TrimEnd(Path.DirectorySeparatorChar))
                 throw new DirectoryNotFoundException("Folder '" + parentName + "' does not exist.");
             Directory.CreateDirectory(Path.Combine(GetFullPath(parentName), name));
         }
@@ -146,7 +148,8 @@ namespace WebReports.Api.ReportMgmt
         /// <summary>The list of the whole store, whatever the active role (see GetReportListXml).</summary>
         protected virtual string GetStoreListXml()
         {
-            return new XElement("reportlist", ListEntities(new DirectoryInfo(RootPath))).ToString(SaveOptions.DisableFormatting);
+            object[] entities = Directory.Exists(RootPath) ? ListEntities(new DirectoryInfo(RootPath)) : new object[0];
+            return new XElement("reportlist", entities).ToString(SaveOptions.DisableFormatting);
         }
 
         static object[] ListEntities(DirectoryInfo dir)

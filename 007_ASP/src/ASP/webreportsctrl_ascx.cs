@@ -2,7 +2,8 @@ namespace ASP
 {
     /// <summary>
     /// ~/WebReportsCtrl.ascx: the home layout. A splitter holds the left pane (logo, toolbar with the report
-    /// upload entry, report library) and the main tabs, whose first tab is Getting Started.
+    /// upload entry and the new report button, the report library with its export type menu) and the main tabs,
+    /// whose first tab is Getting Started.
     /// </summary>
     public class webreportsctrl_ascx : global::WebReports.UI.Controls.WebReportsCtrl
     {
@@ -29,7 +30,28 @@ namespace ASP
             upload.UploadType = global::WebReports.UI.Controls.FileUploadCtrl.FileUploadType.Report;
             upload.CssClass = "wrMainTbUploadCtrl";
             @__parser.AddParsedSubObject(upload);
+            global::ASP.imagebtn_ascx newReport = new global::ASP.imagebtn_ascx();
+            this.NewReportBtn = newReport;
+            newReport.InitializeAsUserControl(this.Page);
+            newReport.ID = "NewReportBtn";
+            newReport.ImageName = "NewReport.png";
+            newReport.CssClass = "wrMainTbNewReportBtn";
+            @__parser.AddParsedSubObject(newReport);
+            @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("</div><div class=\"wrMainReportsTreeContainer\">"));
+            global::ASP.reportsctrl_ascx reports = new global::ASP.reportsctrl_ascx();
+            this.ReportsCtrl = reports;
+            reports.InitializeAsUserControl(this.Page);
+            reports.ID = "ReportsCtrl";
+            @__parser.AddParsedSubObject(reports);
             @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("</div>"));
+            // the export type menu of the tree's export buttons
+            global::ASP.exportselectctrl_ascx export = new global::ASP.exportselectctrl_ascx();
+            this.ExportSelectCtrl = export;
+            export.InitializeAsUserControl(this.Page);
+            export.ID = "ExportSelectCtrl";
+            export.PopupMenuId = "wrReportTreeExportTypeMenu";
+            export.RenderButtons = false;
+            @__parser.AddParsedSubObject(export);
             return @__ctrl;
         }
 

@@ -19,6 +19,9 @@ namespace WebReports.UI.Controls
         protected TabCtrl MainTabCtrl;
         protected GettingStartedCtrl GettingStartedCtrl;
         protected FileUploadCtrl ReportUploadCtrl;
+        protected ImageBtn NewReportBtn;
+        protected ReportsCtrl ReportsCtrl;
+        protected ExportSelectCtrl ExportSelectCtrl;
 
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -82,6 +85,16 @@ namespace WebReports.UI.Controls
         {
             MainTabCtrl.PageInfo = pageInfo;
             ReportUploadCtrl.PageInfo = pageInfo;
+            ExportSelectCtrl.PageInfo = pageInfo;
+            // the report library: the session's folders and reports, as ReportsCtrl.SearchReports lists them again,
+            // with the nodes of the ReportsCtrlLoadData server events
+            ReportsCtrl.PageInfo = pageInfo;
+            ReportsCtrl.SearchMode = TreeCtrl.SearchModes.FilterTree | TreeCtrl.SearchModes.Callback;
+            ReportsCtrl.IncludeHamburgerButton = true;
+            ReportsCtrl.IncludeExportButton = true;
+            ReportsCtrl.IncludeAddRootFolderButton = pageInfo.SetupData.Roles.ActiveRole.Security.Folders.AllowManagement;
+            ReportsCtrl.IncludeCustomReports = true;
+            ReportsCtrl.LoadData("");
             wrWebReportsContainer.Attributes["data-sessionnum"] = pageInfo.SessionNum;
             // the temp folder as Callbacks.Execute.GetStatus takes it, for the client to poll its runs
             wrWebReportsContainer.Attributes["data-temppath"] = SymmetricCryptography.EncryptData(pageInfo.SetupData.TempPath, false);
