@@ -202,4 +202,68 @@ public class ReportDialogsTests
         using (var site = new AdminSite())
             Assert.True((bool)site.Call("Controls.DataObjectSQLCtrl.LoadReportLevelCallback")["isError"]);
     }
+
+    /// <summary>A stored report on the customers with two prompted filters that have no title: region North, name Alder.</summary>
+    static void PromptedReport(string root)
+    {
+        Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
+        File.WriteAllText(Path.Combine(root, "Reports/Sales/Prompted.wr"),
+            "<Report Name=\"Sales\\Prompted\" Id=\"prompted\" ReportType=\"Advanced\" ExportType=\"Csv\"><Filters>" +
+            "<Filter FilterText=\"customers.region\" Operator=\"EqualTo\" Prompt=\"true\"><Value>North</Value></Filter>" +
+            "<Filter FilterText=\"customers.name\" Operator=\"EqualTo\" Prompt=\"true\"><Value>Alder</Value></Filter></Filters>" +
+            "<Design><Entity Name=\"customers\" /></Design><Rows><Row SectionType=\"Detail\">" +
+            "<Cell Type=\"Data\" Text=\"customers.name\" /><Cell Type=\"Data\" Text=\"customers.region\" /></Row></Rows></Report>");
+    }
+
+    /// <summary>Both tabs' value dropdowns of the filters dialog list the names of the region chosen before
+    /// (psql: Alder and Cedar are North), from a typed value either way.</summary>
+    [Fact]
+    public void FilterDropdownsListTheValuesUnderTheFiltersBefore()
+    {
+        using (var site = new AdminSite(PromptedReport))
+        {
+            V(site, site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Prompted", "html", false, true, ""));
+            string filters = "customers.region|^|et|^|North|^|customers.region|^|true|^|false|^|0|^|0|*{*}*|"
+                + "customers.name|^|et|^||^|customers.name|^|true|^|false|^|0|^|0";
+            var categories = AdminSite.Obj("Client.ClientReportCategories", new { Categories = new[] { new { Name = "customers", Category = "customers" } } });
+            Func<string, int, string[]> standard = (typed, direction) => V(site, site.Call("Controls.ReportFiltersStandardTabCtrl.GetDropdownValuesFromGrid",
+                filters, "0|^|0", 1, typed, categories, null, true, AdminSite.Obj("Reports.wrReportFilterSearchMode", 0),
+                AdminSite.Obj("Reports.DropDownValueSearchDirection", direction)))["Values"].Select(v => (string)v["Value"]).ToArray();
+            Assert.Equal(new[] { "Alder", "Cedar" }, standard("", 0));
+            Assert.Equal(new[] { "Cedar" }, standard("B", 0));
+            Assert.Equal(new[] { "Alder" }, standard("C", 1));
+            var group = V(site, site.Call("Controls.ReportFiltersGroupTabCtrl.GetDropdownValuesFromGrid", filters, "0|^|0", 1, "", categories, null, true,
+                AdminSite.Obj("Reports.DropDownValueSearchDirection", 1)));
+            Assert.Equal(new[] { "Cedar/Cedar", "Alder/Alder" }, group["Values"].Select(v => (string)v["Value"] + "/" + (string)v["Title"]));
+        }
+    }
+
+    /// <summary>A chained report's prompted filter without a title: its filter values dialog opens (the field names the prompt),
+    /// and the value given there runs.</summary>
+    [Fact]
+    public void ChainedReportsUntitledFilterPromptOpensAndRunsWithItsValue()
+    {
+        using (var site = new AdminSite(PromptedReport))
+        {
+            var prompts = (JObject)V(site, site.Call("Controls.CompositeReportFilterPromptsCtrl.LoadReportFilterPrompts", "Sales\\Prompted", 0, ""));
+            var item = new JObject { ["ReportName"] = "Sales\\Prompted", ["UdfData"] = "", ["FilterValues"] = new JObject { ["Values"] = new JArray() } };
+            var chained = new JObject { ["Id"] = "", ["Name"] = new JObject { ["Name"] = "Sales\\Chained" }, ["Description"] = new JObject { ["Description"] = "" },
+                ["FilterPrompts"] = new JObject { ["Values"] = new JArray() }, ["ParameterPrompts"] = new JObject { ["Values"] = new JArray() },
+                ["ReportItems"] = new JArray(item), ["Options"] = new JObject { ["ExportType"] = "csv", ["AllowExportCsv"] = true, ["ReportNoDataRenderAction"] = "show" } };
+            var dialog = V(site, site.Call("Controls.FilterValuesDialog.LoadChainedCallback", AdminSite.Obj("Client.ClientFilterValueList", prompts), null,
+                AdminSite.Obj("Client.ClientChainedReport", chained), null));
+            Assert.Equal("customers.region", (string)dialog["Data"]["Values"][0]["Description"]);
+
+            // OK: the values given (South, Birch) become the report's filter values, and the chained run lists that customer
+            foreach (JObject filter in dialog["Data"]["Values"])
+                ((JArray)item["FilterValues"]["Values"]).Add(new JObject { ["Name"] = filter["Name"], ["Operator"] = filter["Operator"],
+                    ["ReportFilterIndex"] = filter["ReportFilterIndex"], ["Values"] = new JArray((string)filter["Name"] == "customers.region" ? "South" : "Birch") });
+            var run = AdminSite.Obj("Client.ClientChainedReport", chained);
+            string id = (string)V(site, site.Call("Callbacks.Execute.StartExecuteChained", run, "csv", "", null))["ExecutionId"];
+            string tempPath = SymmetricCryptography.EncryptData("", false);
+            for (int i = 0; i < 60 && (bool)V(site, site.Call("Callbacks.Execute.GetStatus", tempPath, id, true))["isExecuting"]; i++)
+                System.Threading.Thread.Sleep(300);
+            Assert.Equal("Birch,South", File.ReadAllText(Directory.GetFiles(Path.Combine(site.Host.Root, "Temp"), "*.csv").Single()).Trim());
+        }
+    }
 }

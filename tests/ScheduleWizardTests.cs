@@ -129,9 +129,11 @@ public sealed class ScheduleWizardTests : IDisposable
     public void FilterDropdownIsReadThroughTheSchedulerHost()
     {
         string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Customers", "html", false, true, "")["Data"]["ReportData"];
-        var values = Value("Controls.ReportFiltersStandardTabCtrl.GetDropdownValuesFromReport", "customers.name", "0", 0, "", reportData, null, true,
+        // the dialog's two filters: the names listed are the North ones
+        string filters = "customers.region|^|et|^|North|^|customers.region|^|true|^|false|^|0|^|0|*{*}*|customers.name|^|et|^||^|customers.name|^|true|^|false|^|0|^|0";
+        var values = Value("Controls.ReportFiltersStandardTabCtrl.GetDropdownValuesFromReport", filters, "0|^|0", 1, "", reportData, null, true,
             AdminSite.Obj("Reports.wrReportFilterSearchMode", 0), AdminSite.Obj("Reports.DropDownValueSearchDirection", 0));
-        Assert.Equal(new[] { "Alder", "Birch", "Cedar", "Damson" }, values["Values"].Select(v => (string)v["Value"]));
+        Assert.Equal(new[] { "Alder", "Cedar" }, values["Values"].Select(v => (string)v["Value"]));
         // the host ran the dropdown report: its job is done and its output is there
         Assert.Single(Directory.GetFiles(Path.Combine(scheduler.Dir, "output"), "*.json"));
         Assert.Contains("Completed", File.ReadAllText(Directory.GetFiles(Path.Combine(scheduler.Dir, "jobs"), "*.xml").Single()));

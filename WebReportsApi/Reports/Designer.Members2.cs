@@ -178,21 +178,43 @@ namespace WebReports.Api.Reports
         }
 
         /// <summary>
-        /// The values a filter's dropdown offers: the distinct values of the field (the dropdownIdx'th of the
-        /// '|^|'-separated fields), read from its data source (through the scheduler host when data sources are
-        /// reached remotely), from editValue on.
+        /// The values a filter's dropdown offers: the distinct values of the field of the filter at dropdownIdx in the dialog's
+        /// filter string (as DelimitedString writes it), under the filters before it, from editValue on in the direction asked,
+        /// read from its data object (through the scheduler host when data sources are reached remotely); the lookup
+        /// ReportFiltersGroupTabCtrl builds from the same arguments. sqlGenerationOnly: the data object throws its statements.
         /// </summary>
         public static EditCtrlDropDownReturnValue GetDropdownValues(PageInfo pageInfo, string filterDelimitedString, string dataTypeDelimitedString, int dropdownIdx,
-            string editValue, DropDownValueSearchDirection direction, bool isExecute, wrReportFilterSearchMode searchMode)
+            string editValue, DropDownValueSearchDirection direction, bool sqlGenerationOnly, wrReportFilterSearchMode searchMode)
         {
-            var fields = Utilities.SplitString(filterDelimitedString, "|^|");
-            var field = dropdownIdx >= 0 && dropdownIdx < fields.Length ? fields[dropdownIdx] : fields.FirstOrDefault();
+            ReportFilterCollection filters = new ReportFilterCollection(pageInfo);
+            filters.DelimitedString = filterDelimitedString;
+            filters.DataTypeDelimitedString = dataTypeDelimitedString;
+            Filter filterToDrop = filters[dropdownIdx];
+            filters.RemoveAllAfter(dropdownIdx);
+            filters.Remove(filterToDrop);
+
+            DataTable resultTable;
+            if (pageInfo.IsAccessDataSourcesRemotely)
+            {
+                resultTable = new Scheduler.ReportScheduler(pageInfo).GetFilterDropdownData(filterToDrop.FilterText, editValue, filterToDrop.DataType, filters, direction);
+            }
+            else
+            {
+                Data.DataObjectBase dataObject = Data.DataObjectBase.GetDataObject(pageInfo, filterToDrop.Entities[0], false, true);
+                dataObject.IsSqlGenerationOnly = sqlGenerationOnly;
+                dataObject.Filters.Copy(filters);
+                resultTable = dataObject.GetDropdownData(filterToDrop.FilterText, editValue, filterToDrop.DataType, direction, searchMode);
+            }
+
             var values = new List<EditCtrlValue>();
-            if (!string.IsNullOrEmpty(field))
-                foreach (var v in pageInfo.IsAccessDataSourcesRemotely
-                    ? new Scheduler.ReportScheduler(pageInfo).GetFilterDropdownData(field, "", 0, new ReportFilterCollection(), direction).Rows.Cast<System.Data.DataRow>().Select(r => (string)r[0])
-                    : Execute.ReportQuery.GetDistinctValues(pageInfo, field, 100))
-                    values.Add(new EditCtrlValue { Value = v, Title = v });
+            foreach (DataRow row in resultTable.Rows)
+            {
+                string value = row[0].ToString();
+                if (!values.Any(v => v.Value == value))
+                {
+                    values.Add(new EditCtrlValue { Value = value, Title = value });
+                }
+            }
             return new EditCtrlDropDownReturnValue(values, values.Count >= 100);
         }
     }

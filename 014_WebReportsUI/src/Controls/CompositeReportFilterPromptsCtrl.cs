@@ -105,7 +105,7 @@ namespace WebReports.UI.Controls {
                         var clientFilterValue = new Client.ClientFilterValue();
 
                         clientFilterValue.Name = filter.FilterText;
-                        clientFilterValue.Description = filter.Title;
+                        clientFilterValue.Description = filter.Title ?? filter.FilterText;
                         clientFilterValue.Values = filter.ValueArray(DataValue.ValueType.Value);
                         clientFilterValue.Operator = ClientHelper.FilterOperatorToString(filter.Operator);
 

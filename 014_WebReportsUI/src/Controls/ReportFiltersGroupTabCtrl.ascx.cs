@@ -388,9 +388,9 @@ namespace WebReports.UI.Controls
                 var val = row[0].ToString();
                 if (!seenValues.Contains(val))
                 {
-                    // The second column supplies the display title, so the result table must have
-                    // at least two columns here, unlike the single-column group lookup.
-                    var title = row[1].ToString();
+                    // A second column supplies the display title; a one-column table (the field's
+                    // values alone) gives the value as its title.
+                    var title = resultTable.Columns.Count > 1 ? row[1].ToString() : val;
                     seenValues.Add(val);
                     values.Add(new ReportFilterCollection.EditCtrlValue()
                     {
