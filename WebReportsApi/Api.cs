@@ -119,7 +119,7 @@ namespace WebReports.Api
             string fn = SetupData.ApiFile(Id);
             Directory.CreateDirectory(Path.GetDirectoryName(fn));
             using (var stream = File.Create(fn))
-                sessionSerializer.Serialize(stream, data);
+                General.AsStored(() => sessionSerializer.Serialize(stream, data));
             return Id;
         }
 

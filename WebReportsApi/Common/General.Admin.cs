@@ -29,7 +29,11 @@ namespace WebReports.Api.Common
         public string EtlReportPath { get { return string.IsNullOrEmpty(etlReportPath) ? ReportPath : etlReportPath; } set { etlReportPath = value; } }
         string etlReportPath;
         public bool ShouldSerializeEtlReportPath() { return !string.IsNullOrEmpty(etlReportPath); }
-        public bool IsShowDashboardNewVisualizationButton { get; set; }
+        public bool IsShowDashboardNewVisualizationButton
+        {
+            get { return Own(isShowDashboardNewVisualizationButton, r => r.ShowDashboardNewVisualizationButtonStr); }
+            set { isShowDashboardNewVisualizationButton = value; }
+        }
         public bool IsSaveOnFinish { get; set; }
         public bool IsEnableRightClickMenus { get; set; } = true;
         public bool IsEnableReportsTreeDragAndDrop { get; set; } = true;
@@ -50,7 +54,11 @@ namespace WebReports.Api.Common
         public bool IsReportXmlCacheEnabled { get; set; }
         public int ReportXmlCacheTimeout { get; set; }
         public string LicenseKey { get; set; }
-        public wrCacheVisibility CacheVisibilityLevel { get; set; }
+        public wrCacheVisibility CacheVisibilityLevel
+        {
+            get { return Own(cacheVisibilityLevel, r => r.CacheVisibilityLevelStr); }
+            set { cacheVisibilityLevel = value; }
+        }
         public bool IsAccessDataSourcesRemotely { get; set; }
         public bool UseExecutionCache { get; set; }
         public bool UserAllowUserReports { get; set; }

@@ -32,7 +32,7 @@ namespace WebReports.Api.Common
         public string VersionNumber { get; set; }
         public string UserId { get; set; }
         public string Password { get; set; }
-        public string ReportPath { get; set; }
+        public string ReportPath { get { return Own(reportPath, r => r.ReportPath); } set { reportPath = value; } }
         public bool AllowHomeDirect { get; set; }
         public bool AllowHtmlOutput { get; set; } = true;
         public bool AllowExcelOutput { get; set; } = true;
@@ -44,12 +44,12 @@ namespace WebReports.Api.Common
         public bool IsWriteLog { get; set; }
         public string LoggingLevel { get; set; }
         public string CustomCode { get; set; }
-        public string DateFormat { get; set; }
-        public string TimeFormat { get; set; }
-        public string DateTimeFormat { get; set; }
+        public string DateFormat { get { return Own(dateFormat, r => r.DateFormat); } set { dateFormat = value; } }
+        public string TimeFormat { get { return Own(timeFormat, r => r.TimeFormat); } set { timeFormat = value; } }
+        public string DateTimeFormat { get { return Own(dateTimeFormat, r => r.DateTimeFormat); } set { dateTimeFormat = value; } }
         public wrDateTimeTreatedAs DateTimeTreatedAs { get; set; }
-        public bool IsReadFilterValues { get; set; }
-        public int DbTimeout { get; set; }
+        public bool IsReadFilterValues { get { return Own(isReadFilterValues, r => r.ReadFilterValuesStr); } set { isReadFilterValues = value; } }
+        public int DbTimeout { get { return Own(dbTimeout, r => r.DbTimeoutStr); } set { dbTimeout = value; } }
         public int DbRowLimit { get; set; }
         public int VisualizationDbRowLimit { get; set; }
         public string CallTypeParamName { get; set; }
@@ -62,7 +62,7 @@ namespace WebReports.Api.Common
         public string DbRowLimitParamName { get; set; }
         public string DbRowRangeStartParamName { get; set; }
         public string DbRowRangeEndParamName { get; set; }
-        public bool IsShowGrid { get; set; }
+        public bool IsShowGrid { get { return Own(isShowGrid, r => r.ShowGridStr); } set { isShowGrid = value; } }
         public bool IsDebugging { get; set; }
         public string DebugExtractionPassword { get; set; }
         public string RESTKey { get; set; }
@@ -84,9 +84,9 @@ namespace WebReports.Api.Common
         public bool IsHtmlPaging { get; set; }
         public int WindowHeight { get; set; }
         public int WindowWidth { get; set; }
-        public string SeparatorSymbol { get; set; }
-        public string CurrencySymbol { get; set; }
-        public string DecimalSymbol { get; set; }
+        public string SeparatorSymbol { get { return Own(separatorSymbol, r => r.SeparatorSymbol); } set { separatorSymbol = value; } }
+        public string CurrencySymbol { get { return Own(currencySymbol, r => r.CurrencySymbol); } set { currencySymbol = value; } }
+        public string DecimalSymbol { get { return Own(decimalSymbol, r => r.DecimalSymbol); } set { decimalSymbol = value; } }
         public bool IsDataMapping { get; set; }
         public bool IsShowJoinFields { get; set; }
         public bool IsDetectJoinedObjects { get; set; }
@@ -94,10 +94,26 @@ namespace WebReports.Api.Common
         public string TempCloudService { get; set; }
         /// <summary>The kind of store TempCloudService names (Local when none).</summary>
         [XmlIgnore] public wrCloudServiceType TempCloudServiceType { get { return CloudStorage.CloudStorageBase.GetServiceType(TempCloudService); } }
-        public bool IsShowScheduleReports { get; set; }
-        public bool IsShowScheduleReportsManager { get; set; }
-        public wrScheduleManagerViewLevel ScheduleManagerViewLevel { get; set; }
-        public bool IsShowScheduleReportsEmail { get; set; }
+        public bool IsShowScheduleReports
+        {
+            get { return Own(isShowScheduleReports, r => r.ShowScheduleReportsStr); }
+            set { isShowScheduleReports = value; }
+        }
+        public bool IsShowScheduleReportsManager
+        {
+            get { return Own(isShowScheduleReportsManager, r => r.ShowScheduleReportsManagerStr); }
+            set { isShowScheduleReportsManager = value; }
+        }
+        public wrScheduleManagerViewLevel ScheduleManagerViewLevel
+        {
+            get { return Own(scheduleManagerViewLevel, r => r.ScheduleManagerViewLevelStr); }
+            set { scheduleManagerViewLevel = value; }
+        }
+        public bool IsShowScheduleReportsEmail
+        {
+            get { return Own(isShowScheduleReportsEmail, r => r.ShowScheduleReportsEmailStr); }
+            set { isShowScheduleReportsEmail = value; }
+        }
         public string ScheduleRemotingHost { get; set; } = "";
         public string SynchronousRemotingHost { get; set; } = "";
         public string SchedulerQueueService { get; set; }
@@ -126,28 +142,76 @@ namespace WebReports.Api.Common
         public bool IsShowEventsWindow { get; set; }
         public bool IsShowSQLWindow { get; set; }
         public bool IsShowReportParametersWindow { get; set; }
-        public bool IsShowCrosstabReports { get; set; }
-        public bool IsShowCrosstabWizard { get; set; }
-        public bool IsShowDashboardReports { get; set; }
-        public bool IsShowChainedReports { get; set; }
-        public bool IsShowExpressViews { get; set; }
+        public bool IsShowCrosstabReports
+        {
+            get { return Own(isShowCrosstabReports, r => r.ShowCrosstabReportsStr); }
+            set { isShowCrosstabReports = value; }
+        }
+        public bool IsShowCrosstabWizard
+        {
+            get { return Own(isShowCrosstabWizard, r => r.ShowCrosstabWizardStr); }
+            set { isShowCrosstabWizard = value; }
+        }
+        public bool IsShowDashboardReports
+        {
+            get { return Own(isShowDashboardReports, r => r.ShowDashboardReportsStr); }
+            set { isShowDashboardReports = value; }
+        }
+        public bool IsShowChainedReports
+        {
+            get { return Own(isShowChainedReports, r => r.ShowChainedReportsStr); }
+            set { isShowChainedReports = value; }
+        }
+        public bool IsShowExpressViews { get { return Own(isShowExpressViews, r => r.ShowExpressViewStr); } set { isShowExpressViews = value; } }
         public wrTutorialAvailability IsShowTutorialExpressView { get; set; }
         public wrTutorialAvailability IsShowTipsExpressView { get; set; }
-        public bool IsAllowExpressViewLiveEdit { get; set; }
+        public bool IsAllowExpressViewLiveEdit
+        {
+            get { return Own(isAllowExpressViewLiveEdit, r => r.AllowExpressViewLiveEditStr); }
+            set { isAllowExpressViewLiveEdit = value; }
+        }
         public DataFieldsDisplay ExpressViewDataFieldsDisplay { get; set; }
         public wrExpressViewJoinAlgorithm ExpressviewJoinAlgorithm { get; set; }
         public bool IsShowDashboardExistingVisualizationReportButton { get; set; }
         public wrDataFieldsSearchMode DataFieldsSearchMode { get; set; }
         public bool IsUseSampleDataForDashboardVisualizationDesign { get; set; }
         public bool IsDashboardPromptKeywordByDefault { get; set; }
-        public bool IsShowExpressReports { get; set; }
-        public bool IsShowExpressReportsGrouping { get; set; }
-        public bool IsShowExpressReportsFormulaButton { get; set; }
-        public bool IsShowExpressReportsStylingToolbar { get; set; }
-        public bool IsShowExpressReportsThemes { get; set; }
-        public bool IsShowAdvancedReports { get; set; }
+        public bool IsShowExpressReports
+        {
+            get { return Own(isShowExpressReports, r => r.ShowExpressReportsStr); }
+            set { isShowExpressReports = value; }
+        }
+        public bool IsShowExpressReportsGrouping
+        {
+            get { return Own(isShowExpressReportsGrouping, r => r.ShowExpressReportsGroupingStr); }
+            set { isShowExpressReportsGrouping = value; }
+        }
+        public bool IsShowExpressReportsFormulaButton
+        {
+            get { return Own(isShowExpressReportsFormulaButton, r => r.ShowExpressReportsFormulaButtonStr); }
+            set { isShowExpressReportsFormulaButton = value; }
+        }
+        public bool IsShowExpressReportsStylingToolbar
+        {
+            get { return Own(isShowExpressReportsStylingToolbar, r => r.ShowExpressReportsStylingToolbarStr); }
+            set { isShowExpressReportsStylingToolbar = value; }
+        }
+        public bool IsShowExpressReportsThemes
+        {
+            get { return Own(isShowExpressReportsThemes, r => r.ShowExpressReportsThemesStr); }
+            set { isShowExpressReportsThemes = value; }
+        }
+        public bool IsShowAdvancedReports
+        {
+            get { return Own(isShowAdvancedReports, r => r.ShowAdvancedReportsStr); }
+            set { isShowAdvancedReports = value; }
+        }
         public bool IsShowGroupHeadersFormulaButton { get; set; }
-        public bool IsAllowReportCustomSQLObjects { get; set; }
+        public bool IsAllowReportCustomSQLObjects
+        {
+            get { return Own(isAllowReportCustomSQLObjects, r => r.AllowReportCustomSQLObjectsStr); }
+            set { isAllowReportCustomSQLObjects = value; }
+        }
         public string ExcludeDataSourcesReportCustomSQL { get; set; }
         public bool IsSilentDashboardRefresh { get; set; }
         public int MinTileWidth { get; set; }
@@ -171,7 +235,7 @@ namespace WebReports.Api.Common
         public bool AllowDependantFilters { get; set; }
         public wrLinkedReportDisplay LinkedReportDisplay { get; set; }
         public string LoadImageFuncParamPrefix { get; set; }
-        public string LanguageFile { get; set; }
+        public string LanguageFile { get { return Own(languageFile, r => r.LanguageFile); } set { languageFile = value; } }
         public bool IsShowHelp { get; set; }
         public string CustomHelpSource { get; set; }
         public bool IsEmailScheduledReports { get; set; }
@@ -188,10 +252,14 @@ namespace WebReports.Api.Common
         public bool IsChangeableFilterExecutionWindow { get; set; }
         public bool IgnoreInaccessibleReportFolders { get; set; }
         public wrSchemaAccessType SchemaAccessType { get; set; }
-        public decimal ServerTimeZoneOffset { get; set; }
+        public decimal ServerTimeZoneOffset
+        {
+            get { return Own(serverTimeZoneOffset, r => r.ServerTimeZoneOffsetStr); }
+            set { serverTimeZoneOffset = value; }
+        }
         public bool IsShowEnhancedTooltips { get; set; }
         public bool IsSaveOnExecute { get; set; }
-        public string ClientTimeZoneName { get; set; }
+        public string ClientTimeZoneName { get { return Own(clientTimeZoneName, r => r.ClientTimeZoneName); } set { clientTimeZoneName = value; } }
         public bool IsShowReportUploadDownloadOptions { get; set; }
     }
 }

@@ -24,7 +24,9 @@ namespace WebReports.Api.Common
     {
         public const string DefaultConfigFn = "WebReports.xml";
 
-        public General General { get; set; } = new General();
+        /// <summary>The general settings; while a role is active, each one it sets reads as the role's (General.RoleSettings).</summary>
+        public General General { get { general.Setup = this; return general; } set { general = value; } }
+        General general = new General();
         public DataSourceCollection DataSources { get { dataSources.Entities = Entities; return dataSources; } set { dataSources = value; } }
         DataSourceCollection dataSources = new DataSourceCollection();
         public EntityCollection Entities { get { entities.ForEach(e => e.Setup = this); return entities; } set { entities = value; } }
@@ -96,7 +98,7 @@ namespace WebReports.Api.Common
             string fn = DerivedConfigFn;
             Directory.CreateDirectory(Path.GetDirectoryName(fn));
             using (var stream = File.Create(fn))
-                serializer.Serialize(stream, this);
+                General.AsStored(() => serializer.Serialize(stream, this));
         }
 
         /// <summary>The file an Api session with this id is saved in.</summary>

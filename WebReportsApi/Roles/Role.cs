@@ -7,7 +7,8 @@ using System.Xml.Serialization;
 namespace WebReports.Api.Roles
 {
     /// <summary>
-    /// A role's own settings over the general ones. A setting left null (its *Str form) is not set by the role.
+    /// A role's own settings over the general ones (General reads them in place of its own while the role is active). A setting
+    /// left null (its *Str form) is not set by the role; a DbTimeout of 0 neither (the admin's role screen writes 0 for none).
     /// </summary>
     public partial class RoleGeneral
     {
@@ -50,7 +51,7 @@ namespace WebReports.Api.Roles
         public string ShowExpressViewStr { get; set; }
         [XmlIgnore] public bool ShowExpressViews { get { return Bool(ShowExpressViewStr); } set { ShowExpressViewStr = value.ToString(); } }
         public string DbTimeoutStr { get; set; }
-        [XmlIgnore] public int DbTimeout { get { return string.IsNullOrEmpty(DbTimeoutStr) ? default(int) : int.Parse(DbTimeoutStr); } set { DbTimeoutStr = value.ToString(); } }
+        [XmlIgnore] public int DbTimeout { get { return string.IsNullOrEmpty(DbTimeoutStr) ? default(int) : int.Parse(DbTimeoutStr); } set { DbTimeoutStr = value == 0 ? null : value.ToString(); } }
         public string CacheVisibilityLevelStr { get; set; }
         [XmlIgnore] public wrCacheVisibility CacheVisibilityLevel { get { return string.IsNullOrEmpty(CacheVisibilityLevelStr) ? default(wrCacheVisibility) : (wrCacheVisibility)Enum.Parse(typeof(wrCacheVisibility), CacheVisibilityLevelStr, true); } set { CacheVisibilityLevelStr = value.ToString(); } }
         public string ScheduleManagerViewLevelStr { get; set; }

@@ -28,7 +28,7 @@ namespace WebReports.Api.Scheduler
             if (pageInfo == null || pageInfo.SetupData == null) return null;
             using (var w = new StringWriter())
             {
-                configSerializer.Serialize(w, pageInfo.SetupData);
+                General.AsStored(() => configSerializer.Serialize(w, pageInfo.SetupData));
                 return w.ToString();
             }
         }
