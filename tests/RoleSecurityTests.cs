@@ -4,6 +4,8 @@ using System.Linq;
 using System.Net;
 using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
+using NodaTime;
+using WebReports.Api.Common;
 using WebReports.Api.Roles;
 using Xunit;
 
@@ -26,6 +28,11 @@ namespace WebReports.Tests
             Directory.CreateDirectory(Path.Combine(site.Host.Root, "Reports", "Arch", "2023"));
             File.WriteAllText(Path.Combine(site.Host.Root, "Reports", "Arch", "Old.wr"), DatesXml.Replace("Sales/Dates", "Arch/Old"));
             File.WriteAllText(Path.Combine(site.Host.Root, "Reports", "Arch", "2023", "Q1.wr"), DatesXml.Replace("Sales/Dates", "Arch/2023/Q1"));
+            // a store of its own (a role's report path): the orders' amounts times 1000 with a thousands separator
+            Directory.CreateDirectory(Path.Combine(site.Host.Root, "Store", "Kept"));
+            File.WriteAllText(Path.Combine(site.Host.Root, "Store", "Kept", "Big.wr"), "<Report Name=\"Kept/Big\" ReportType=\"Advanced\"><Sorts><Sort SortText=\"Orders.id\" " +
+                "AscendingFlag=\"true\" /></Sorts><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Customers.name\" />" +
+                "<Cell Type=\"Formula\" Text=\"[Orders.amount] * 1000\" Format=\"#,##0.00\" /></Row></Rows></Report>");
         }
 
         private JToken Rest(string method, string path, object body, HttpStatusCode expected) { return site.Rest(method, path, body, expected); }
@@ -72,6 +79,39 @@ namespace WebReports.Tests
         }
 
         [Fact]
+        public void RoleSeparatorAndStoreStandInForTheGeneralOnesWhileItIsActive()
+        {
+            string api = Soap("InitializeApi");
+            Soap("Role_Add", "apiId", api, "includeAllFolders", "true", "foldersReadOnly", "false", "allowFolderManagement", "true",
+                "includeAllDataObjects", "true");
+            Soap("Role_SetSeparatorSymbol", "apiId", api, "separatorSymbol", "'");
+            Soap("Role_SetDecimalSymbol", "apiId", api, "decimalSymbol", ",");
+            Soap("Role_SetReportVirtualPath", "apiId", api, "reportPath", "Store");
+            Assert.Equal("true", Soap("ReportObject_Activate", "apiId", api, "reportName", "Kept/Big"));
+            Assert.Contains("<td>Alder</td><td>10&#39;500,00</td>", Soap("Report_GetExecuteHtml", "apiId", api));
+
+            // the session kept the general settings as they were: without the role, its store and symbols
+            Soap("Role_Activate", "apiId", api, "roleId", "");
+            Assert.Contains("<td>Alder</td><td>10,500.00</td>", Soap("Report_GetExecuteHtml", "apiId", api));
+            Assert.DoesNotContain("Kept", Soap("Report_GetReportListXml", "apiId", api));
+        }
+
+        [Fact]
+        public void RoleTimeZoneOffsetMovesTheTimesShownUnlessUnset()
+        {
+            // the offset the schedule manager shows its jobs' times in
+            var pageInfo = new PageInfo { SetupData = new SetupData() };
+            pageInfo.SetupData.General.ServerTimeZoneOffset = 1;
+            Role role = pageInfo.SetupData.Roles.NewRole("Far");
+            role.General.ServerTimeZoneOffset = 5.5m;
+            role.Activate();
+            Func<LocalDateTime> shown = () => TZConverterFactory.GetConverter(pageInfo).GetLocalDateTime(Instant.FromUtc(2030, 1, 7, 10, 0));
+            Assert.Equal(new LocalDateTime(2030, 1, 7, 15, 30), shown());
+            role.General.ServerTimeZoneOffset = null;
+            Assert.Equal(new LocalDateTime(2030, 1, 7, 11, 0), shown());
+        }
+
+        [Fact]
         public void DataObjectTheRoleDoesNotListIsRefused()
         {
             string q = ClerksSession(new { IncludeAll = true, ReadOnly = false });
@@ -109,12 +149,14 @@ public sealed class RoleViewerSite : ViewerSite
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Dates.wr"), WebReports.Tests.RoleSecurityTests.DatesXml);
         Directory.CreateDirectory(Path.Combine(root, "Reports/Other"));
         File.WriteAllText(Path.Combine(root, "Reports/Other/Hidden.wr"), WebReports.Tests.RoleSecurityTests.DatesXml.Replace("Sales/Dates", "Other/Hidden"));
-        // a config without the html toolbar setting, as the web service site's sample
+        // a config without the html toolbar setting, as the web service site's sample; its schedule screens shown
         string config = Path.Combine(root, "Config/WebReports.xml");
-        File.WriteAllText(config, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(config), "<IsShowHtmlToolbar>.*</IsShowHtmlToolbar>", ""));
+        File.WriteAllText(config, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(config), "<IsShowHtmlToolbar>.*</IsShowHtmlToolbar>",
+            "<IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReports>true</IsShowScheduleReports><IsShowScheduleReportsManager>true</IsShowScheduleReportsManager>"));
         var api = new WebReports.Api.Api(root, "WebReports.xml", null, true);
         Role role = api.Roles.NewRole("Clerks");
         role.General.DateFormat = "dd.MM.yyyy";
+        role.General.ShowScheduleReports = false;
         role.Security.DataObjectRows.Add(new DataObjectRow { ObjectName = "customers", FilterString = "region = 'South'" });
         role.Security.Folders.IncludeAll = false;
         role.Security.Folders.Add(new Folder { Name = "Sales", ReadOnly = true });
@@ -148,6 +190,13 @@ public class RoleViewerTests : IClassFixture<RoleViewerSite>
         Assert.Equal("ReportFolderReadOnlyMsg", (string)site.Call("Controls.ReportsCtrl.AddFolder", "Other", "New")["messageText"]);
         Assert.True(File.Exists(Path.Combine(site.Host.Root, "Reports/Other/Hidden.wr")));
         Assert.False(Directory.Exists(Path.Combine(site.Host.Root, "Reports/Other/New")));
+    }
+
+    [Fact]
+    public void ScheduleSwitchTheRoleSetsRefusesItsScreenAndOneItLeavesKeepsTheGeneral()
+    {
+        Assert.Equal("ReportAccessDeniedMsg", (string)site.Call("Controls.ScheduleReportCtrl.LoadCallback", "Sales\\Dates", false)["messageText"]);
+        Assert.Equal("TabScheduleManageSelected.png", (string)site.Value("Controls.ScheduleReportManagerCtrl.LoadCallback")["ImageName"]);
     }
 }
 

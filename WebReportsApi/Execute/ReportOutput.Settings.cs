@@ -15,6 +15,9 @@ namespace WebReports.Api.Execute
         public string TimeFormat;
         public string DateTimeFormat;
         public string DecimalSymbol;
+        public string SeparatorSymbol;
+        /// <summary>The general thousands and decimal symbols as stored: the designer writes them on each number cell's format.</summary>
+        public string GeneralSeparatorSymbol, GeneralDecimalSymbol;
         /// <summary>Date and time values show their date alone (General.DateTimeTreatedAs).</summary>
         public bool AsDate;
         /// <summary>The decimals numbers show (General.DecimalPlaces when ApplyGeneralFormatDecimalPlaces), null: as they come.</summary>
@@ -33,6 +36,12 @@ namespace WebReports.Api.Execute
             formats.TimeFormat = Pick(role.TimeFormat, general.TimeFormat);
             formats.DateTimeFormat = Pick(role.DateTimeFormat, general.DateTimeFormat);
             formats.DecimalSymbol = Pick(role.DecimalSymbol, general.DecimalSymbol);
+            formats.SeparatorSymbol = Pick(role.SeparatorSymbol, general.SeparatorSymbol);
+            General.AsStored(() =>
+            {
+                formats.GeneralSeparatorSymbol = general.SeparatorSymbol;
+                formats.GeneralDecimalSymbol = general.DecimalSymbol;
+            });
             formats.AsDate = general.DateTimeTreatedAs == wrDateTimeTreatedAs.AsDate;
             formats.DecimalPlaces = general.ApplyGeneralFormatDecimalPlaces ? Math.Max(0, general.DecimalPlaces) : (int?)null;
             return formats;
@@ -41,6 +50,23 @@ namespace WebReports.Api.Execute
         static string Pick(string own, string general)
         {
             return !string.IsNullOrEmpty(own) ? own : !string.IsNullOrEmpty(general) ? general : null;
+        }
+
+        /// <summary>
+        /// The symbols a number cell's format shows: the cell's own where it has one apart from the default and the general one,
+        /// else the role's, else the general one, else the default ("," and ".").
+        /// </summary>
+        public IFormatProvider Numbers(Reports.CellFormat cell)
+        {
+            var numbers = (NumberFormatInfo)CultureInfo.InvariantCulture.NumberFormat.Clone();
+            numbers.NumberGroupSeparator = Symbol(cell == null ? null : cell.SeparatorSymbol, ",", GeneralSeparatorSymbol, SeparatorSymbol);
+            numbers.NumberDecimalSeparator = Symbol(cell == null ? null : cell.DecimalSymbol, ".", GeneralDecimalSymbol, DecimalSymbol);
+            return numbers;
+        }
+
+        static string Symbol(string own, string dflt, string general, string setting)
+        {
+            return !string.IsNullOrEmpty(own) && own != dflt && own != general ? own : setting ?? dflt;
         }
 
         public string GetText(object v)
@@ -72,6 +98,16 @@ namespace WebReports.Api.Execute
     {
         /// <summary>The formats of the run's settings, for cells without their own.</summary>
         public OutputFormats Defaults;
+
+        /// <summary>The number symbols of cell i (a cross-tab row has no cells of its own: the settings').</summary>
+        IFormatProvider Numbers(int i)
+        {
+            if (Defaults == null)
+            {
+                return CultureInfo.InvariantCulture;
+            }
+            return Defaults.Numbers(Source != null && i < Source.Cells.Count ? Source.Cells[i].Format : null);
+        }
     }
 
     public partial class ReportOutput

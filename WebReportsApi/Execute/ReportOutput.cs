@@ -21,7 +21,7 @@ namespace WebReports.Api.Execute
             if (f == null && Defaults != null) return Defaults.GetText(v);
             if (v is DateTime) return ((DateTime)v).ToString(f ?? "yyyy-MM-dd", CultureInfo.InvariantCulture);
             var formattable = v as IFormattable;
-            return formattable != null && f != null ? formattable.ToString(f, CultureInfo.InvariantCulture) : Convert.ToString(v, CultureInfo.InvariantCulture);
+            return formattable != null && f != null ? formattable.ToString(f, Numbers(i)) : Convert.ToString(v, CultureInfo.InvariantCulture);
         }
     }
 
