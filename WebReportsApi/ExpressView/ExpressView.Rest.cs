@@ -51,7 +51,7 @@ namespace WebReports.Api.ExpressView
     /// <summary>Turns an ExpressView into an advanced report to run it.</summary>
     public static partial class ExpressViewConverter
     {
-        /// <summary>The report carries the ExpressView's export type and its filters: the "all" ones and-ed, the "any" ones or-ed.</summary>
+        /// <summary>The report carries the ExpressView's export type, its filters (the "all" ones and-ed, the "any" ones or-ed) and data objects.</summary>
         public static Report ConvertToAdvancedReport(PageInfo pageInfo, ExpressView expressView, ExpressViewConverterOptions options, bool forExecution)
         {
             var report = new Report(pageInfo) { Name = expressView.Name, Id = expressView.Id, ExportType = expressView.ExportType, Description = expressView.Description,
@@ -63,6 +63,8 @@ namespace WebReports.Api.ExpressView
             foreach (var f in expressView.AnyFilters)
                 report.Filters.Add(Convert(pageInfo, f, false));
             ApplyViewerOptions(pageInfo, report, options);
+            // the data objects its fields name and the setup's joins between them, as a designer's report holds them
+            report.CreateJoins();
             CheckJoinPath(pageInfo, report);
             return report;
         }

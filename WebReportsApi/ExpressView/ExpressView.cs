@@ -133,7 +133,7 @@ namespace WebReports.Api.ExpressView
         /// <summary>
         /// The report's layout: groups sort first (outermost first) with a header row each, then the sorts;
         /// a header row of column titles, the detail row of the columns (suppressed without detail rows), and
-        /// group and report footers with the aggregated columns.
+        /// group and report footers with the aggregated columns; a design column each.
         /// </summary>
         static void AddLayout(PageInfo pageInfo, ExpressView expressView, Report report)
         {
@@ -152,6 +152,8 @@ namespace WebReports.Api.ExpressView
                 Cells = expressView.Columns.Select((c, i) => new Cell { Type = CellType.Text, Text = i < expressView.ColumnHeaderLabels.Count && !string.IsNullOrEmpty(expressView.ColumnHeaderLabels[i]) ? expressView.ColumnHeaderLabels[i] : c.FormulaTitle ?? c.ColumnText }).ToList()
             });
             report.Rows.Add(new Row { SectionType = "Detail", SuppressFlag = !expressView.IncludeDetailRows, Cells = expressView.Columns.Select(c => Field(c.ColumnText)).ToList() });
+            // a design column per view column (its width), as the designers' reports have (the advanced designer draws the cells in them)
+            report.Columns.AddRange(expressView.Columns.Select(c => new Column(pageInfo) { Width = c.Width }));
             if (expressView.Columns.All(c => c.AggType == CellAggFunction.AggMethod.None)) return;
             foreach (var g in Enumerable.Reverse(expressView.GroupByFields))
                 report.Rows.Add(new Row { SectionType = "Group Footer", GroupBreakName = g.BreakText, Cells = Totals(expressView) });
@@ -165,9 +167,13 @@ namespace WebReports.Api.ExpressView
 
         static List<Cell> Totals(ExpressView expressView)
         {
+            // a sum is a summed data cell; another aggregate is its formula (Count([field])), as the advanced designer holds it
+            // (its grid keeps a total's sum flag only), with the same value
             return expressView.Columns.Select(c => c.AggType == CellAggFunction.AggMethod.None || c.ColumnText.StartsWith("=")
                 ? new Cell { Type = CellType.Text, Text = "" }
-                : new Cell { Type = CellType.Data, Text = c.ColumnText, SumFlag = true, AggFunction = CellAggFunction.FunctionName(c.AggType) ?? "Sum" }).ToList();
+                : (CellAggFunction.FunctionName(c.AggType) ?? "Sum") == "Sum"
+                ? new Cell { Type = CellType.Data, Text = c.ColumnText, SumFlag = true, AggFunction = "Sum" }
+                : new Cell { Type = CellType.Formula, Text = CellAggFunction.FunctionName(c.AggType) + "([" + c.ColumnText + "])" }).ToList();
         }
     }
 }
