@@ -161,6 +161,26 @@ public class AdminScreensTests : IClassFixture<AdminSite>
     }
 
     [Fact]
+    public void BuiltInDateFunctionsEvaluateInTheEditorAndInARun()
+    {
+        site.Call("Controls.AdminGeneralFilterCtrl.RestoreDateFilterFunctionsCallback");
+        Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd") + " 00:00:00.000", (string)site.Call("Controls.EditCtrl.GetDateFunctionValue", "=Today()")["value"]);
+        // a run filtered on the start of the year (the value in its statement): the orders before it, none from it on, as psql finds them
+        string report = "<Report Name=\"Dated\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"orders.id\" /></Row></Rows></Report>";
+        string filter = "orders.order_date|^|{0}|^|=StartOfYear()|^||^|true|^||^|0|^|0";
+        Assert.EndsWith(" < '" + DateTime.Today.Year + "-01-01 00:00:00'", (string)site.Call("Callbacks.Execute.GetReportSQL", report, string.Format(filter, "lt"), "", null, "html", false, null)["value"][0]["statement"]);
+        string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+        Func<string, string> run = op =>
+        {
+            string id = (string)site.Call("Callbacks.Execute.StartExecute", report, string.Format(filter, op), "", null, "html", true, null, null, null, null)["value"]["ExecutionId"];
+            for (int i = 0; i < 60 && (bool)site.Call("Callbacks.Execute.GetStatus", tempPath, id, true)["value"]["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
+            return string.Join(" ", Regex.Matches((string)site.Call("Controls.HtmlViewer.GetPage", id, 1)["value"]["Html"], "<td[^>]*>([^<]*)</td>").Cast<Match>().Select(m => m.Groups[1].Value));
+        };
+        Assert.Equal("1 2 3 4 5 6", run("lt"));
+        Assert.Equal("", run("gte"));
+    }
+
+    [Fact]
     public void BulkMetadataAndMapTerms()
     {
         Assert.Contains("order_date (", Html("Controls.AdminBulkMetaDataCtrl.LoadCallback", "1"));

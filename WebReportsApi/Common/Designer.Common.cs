@@ -54,25 +54,22 @@ namespace WebReports.Api.Common
 
 
         /// <summary>
-        /// Runs the function with no arguments: its C# code is the body of a method returning object, compiled with
-        /// its namespaces and references; the result is converted to the return type (Date, Integer, Decimal, String).
+        /// Runs the function with no arguments: its code is the body of a method returning object, compiled as the admin's
+        /// Test compiles it (CompilerBase: its language, references and namespaces, and System, which the built-in date
+        /// functions use); the result is converted to the return type (Date, Integer, Decimal, String).
         /// </summary>
         public object EvaluateFunction(string returnType)
         {
-            var source = string.Concat(Namespaces.Select(n => "using " + n + ";\n")) + "public static class UdfFunctionHost { public static object Run() { " + ProgramCode + "\n} }";
-            using (var provider = CodeDomProvider.CreateProvider("CSharp"))
+            var references = new[] { "System.Core.dll", "System.Data.dll" }.Concat(References).ToArray();
+            var results = CompilerBase.GetCompiler(null, Language, ProgramCode, false, references, Namespaces.ToArray(), false).Results;
+            if (results.Errors.HasErrors) throw new WrUserMessage("FormulaErrorCustomFunction", Name);
+            object value = results.CompiledAssembly.GetType("WrCode").GetMethod("Run").Invoke(null, new object[] { new object[0] });
+            switch (returnType)
             {
-                var options = new CompilerParameters(new[] { "System.dll", "System.Core.dll", "System.Data.dll" }.Concat(References).ToArray()) { GenerateInMemory = true };
-                var result = provider.CompileAssemblyFromSource(options, source);
-                if (result.Errors.HasErrors) throw new WrUserMessage("FormulaErrorCustomFunction", Name);
-                object value = result.CompiledAssembly.GetType("UdfFunctionHost").GetMethod("Run").Invoke(null, null);
-                switch (returnType)
-                {
-                    case "Date": return Convert.ToDateTime(value);
-                    case "Integer": return Convert.ToInt32(value);
-                    case "Decimal": return Convert.ToDecimal(value);
-                    default: return Convert.ToString(value);
-                }
+                case "Date": return Convert.ToDateTime(value);
+                case "Integer": return Convert.ToInt32(value);
+                case "Decimal": return Convert.ToDecimal(value);
+                default: return Convert.ToString(value);
             }
         }
     }

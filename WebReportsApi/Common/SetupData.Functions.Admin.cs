@@ -27,6 +27,19 @@ namespace WebReports.Api.Common
         }
 
         /// <summary>
+        /// A filter value written as a filter function (=Today(), as the filter value editor offers them): the function's value
+        /// (a date as yyyy-MM-dd HH:mm:ss, numbers invariant); any other value as it is.
+        /// </summary>
+        public string GetFilterFunctionValue(string value)
+        {
+            var function = value != null && value.StartsWith("=") && value.EndsWith("()") ? Functions.GetItem(value.Substring(1, value.Length - 3)) : null;
+            if (function == null || function.AvailableIn != UdfFunctionAvailableType.Filters) return value;
+            object result = function.EvaluateFunction(function.FilterReturnType);
+            var invariant = System.Globalization.CultureInfo.InvariantCulture;
+            return result is System.DateTime ? ((System.DateTime)result).ToString("yyyy-MM-dd HH:mm:ss", invariant) : System.Convert.ToString(result, invariant);
+        }
+
+        /// <summary>
         /// The engine's formula functions are part of its formula evaluator (CellFormula), not custom code in the
         /// setup, so restoring them leaves the custom functions as they are and marks them loaded.
         /// </summary>

@@ -157,6 +157,8 @@ namespace WebReports.Api.Execute
                 if (p == null) throw new Exception("No value for parameter " + text);
                 text = p.Value;
             }
+            // a filter function's value (=StartOfYear()) is the function's result
+            text = setup == null ? text : setup.GetFilterFunctionValue(text);
             object value = text;
             var inv = CultureInfo.InvariantCulture;
             switch ((wrDataType)filter.DataType)

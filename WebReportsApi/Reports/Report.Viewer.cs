@@ -136,7 +136,11 @@ namespace WebReports.Api.Reports
         public void ConvertFilterFunctionValues(PageInfo pageInfo)
         {
             for (int i = 0; i < Values.Count; i++)
+            {
+                // a filter function of the setup by its code, another formula by the engine's formulas
+                Values[i] = pageInfo.SetupData.GetFilterFunctionValue(Values[i]);
                 if (Values[i] != null && Values[i].StartsWith("=")) Values[i] = Convert.ToString(new CellFormula(Values[i].Substring(1)).Evaluate(new FormulaScope { Row = new object[0], Rows = new List<object[]>(), FieldIndex = f => -1 }));
+            }
         }
     }
 
