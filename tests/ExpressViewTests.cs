@@ -134,6 +134,25 @@ public class ExpressViewTests
         }
     }
 
+    [Fact]
+    public void ConditionalChartAndMapFormulaEditorsListTheirParameters()
+    {
+        using (var site = new AdminSite())
+        {
+            // the designer's report and grid as the chart and map wizards post them: a region cell and an amount cell
+            string report = "<Report Name=\"Pins\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"customers.region\" />" +
+                "<Cell Type=\"Data\" Text=\"orders.amount\" /></Row></Rows></Report>";
+            string grid = "<table><col><col><col><col><tr><th data-section=\"Detail\"></th><th>1</th><td style=\"text-align:left\" data-u-cellid=\"11\">customers.region</td>" +
+                "<td style=\"text-align:left\" data-u-cellid=\"12\">orders.amount</td></tr></table>";
+            Func<string, object, string> parameters = (callback, info) => string.Join(" ", Regex.Matches((string)Value(site.Call("Controls.FormulaEditorDialog." + callback, report,
+                JToken.FromObject(info).ToString(), grid))["Html"], "data-dataCellInfo=\"([^\"]*)\" data-title=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[2].Value + "=" + m.Groups[1].Value));
+            var chart = new { dataMethod = 2, seriesNames = new[] { "Sales" }, dataLabels = new[] { 11 }, dataValues = new[] { 12 }, bubbleLabels = new int[0], bubbleSizes = new int[0], seriesLegacy = new[] { -1 } };
+            Assert.Equal("data_label=customers.region data_value=orders.amount", parameters("LoadDesignerConditionalChartFormatCallback", chart));
+            var map = new { regionTypes = new[] { "city" }, regionCellIds = new[] { 11 }, metricValueCellIds = new[] { 12 }, metricAggTypes = new[] { "Sum" }, metricLabels = new[] { "Sales" } };
+            Assert.Equal("city_value=customers.region metric_value_1=Sales: Sum: orders.amount", parameters("LoadDesignerConditionalMapDropPinFormatCallback", map));
+        }
+    }
+
     /// <summary>A suggestion as the visualization editor posts it: orders' amounts summed per customer (or per the label field; grouped), drawn by the widget.</summary>
     static Tuple<string, object> Suggestion(string widget, bool grouped, string label = "orders.customer_id") => AdminSite.Obj("Client.ClientSuggestion", new
     {

@@ -27,9 +27,11 @@ namespace WebReports.UI.Callbacks
         Linked,
         ConditionalFormat,
         FormulaEntities,
-        None,
-        Base,
-        FormulaEditor,
-        ConditionalWidgetUI
+        // the names other code reads windows under: the unset window is the default (Design, where the designer's data
+        // fields start), the formula editor's is Formula, and a conditional widget format's is ConditionalFormat
+        None = Design,
+        Base = Design,
+        FormulaEditor = Formula,
+        ConditionalWidgetUI = ConditionalFormat
     }
 }
