@@ -89,8 +89,8 @@ namespace WebReports.UI.Controls
             MainTabCtrl.PageInfo = pageInfo;
             ReportUploadCtrl.PageInfo = pageInfo;
             ExportSelectCtrl.PageInfo = pageInfo;
-            // the report library: the session's folders and reports, as ReportsCtrl.SearchReports lists them again,
-            // with the nodes of the ReportsCtrlLoadData server events
+            // the report library: the session's folders and reports with the nodes of the ReportsCtrlLoadData server events
+            // (ReportsCtrl.SearchReports lists the folders and reports again, without those nodes)
             ReportsCtrl.PageInfo = pageInfo;
             ReportsCtrl.SearchMode = TreeCtrl.SearchModes.FilterTree | TreeCtrl.SearchModes.Callback;
             ReportsCtrl.IncludeHamburgerButton = true;
