@@ -216,7 +216,7 @@ public class ReportDialogsTests
     }
 
     /// <summary>Both tabs' value dropdowns of the filters dialog list the names of the region chosen before
-    /// (psql: Alder and Cedar are North), from a typed value either way.</summary>
+    /// (psql: Alder and Cedar are North), from a typed value either way, or those starting with or containing it (the mode menu's values).</summary>
     [Fact]
     public void FilterDropdownsListTheValuesUnderTheFiltersBefore()
     {
@@ -226,12 +226,14 @@ public class ReportDialogsTests
             string filters = "customers.region|^|et|^|North|^|customers.region|^|true|^|false|^|0|^|0|*{*}*|"
                 + "customers.name|^|et|^||^|customers.name|^|true|^|false|^|0|^|0";
             var categories = AdminSite.Obj("Client.ClientReportCategories", new { Categories = new[] { new { Name = "customers", Category = "customers" } } });
-            Func<string, int, string[]> standard = (typed, direction) => V(site, site.Call("Controls.ReportFiltersStandardTabCtrl.GetDropdownValuesFromGrid",
-                filters, "0|^|0", 1, typed, categories, null, true, AdminSite.Obj("Reports.wrReportFilterSearchMode", 0),
+            Func<string, int, object, string[]> standard = (typed, direction, mode) => V(site,
+                site.Call("Controls.ReportFiltersStandardTabCtrl.GetDropdownValuesFromGrid", filters, "0|^|0", 1, typed, categories, null, true, AdminSite.Obj("Reports.wrReportFilterSearchMode", mode),
                 AdminSite.Obj("Reports.DropDownValueSearchDirection", direction)))["Values"].Select(v => (string)v["Value"]).ToArray();
-            Assert.Equal(new[] { "Alder", "Cedar" }, standard("", 0));
-            Assert.Equal(new[] { "Cedar" }, standard("B", 0));
-            Assert.Equal(new[] { "Alder" }, standard("C", 1));
+            Assert.Equal(new[] { "Alder", "Cedar" }, standard("", 0, 0));
+            Assert.Equal(new[] { "Cedar" }, standard("B", 0, 0));
+            Assert.Equal(new[] { "Alder" }, standard("C", 1, 0));
+            Assert.Equal(new[] { "Cedar" }, standard("C", 1, "\"StartsWith\""));
+            Assert.Equal(new[] { "Alder", "Cedar" }, standard("e", 0, "\"Contains\""));
             var group = V(site, site.Call("Controls.ReportFiltersGroupTabCtrl.GetDropdownValuesFromGrid", filters, "0|^|0", 1, "", categories, null, true,
                 AdminSite.Obj("Reports.DropDownValueSearchDirection", 1)));
             Assert.Equal(new[] { "Cedar/Cedar", "Alder/Alder" }, group["Values"].Select(v => (string)v["Value"] + "/" + (string)v["Title"]));

@@ -27,11 +27,12 @@ namespace WebReports.Api.Data
 
         /// <summary>
         /// The distinct values of the field (Entity.Column) under the object's filters, from value on (or up to it,
-        /// searching up), as a one-column table; the values of its DataColumns follow in the next columns.
+        /// searching up; or those starting with or containing it, as searchMode asks), as a one-column table; the values
+        /// of its DataColumns follow in the next columns.
         /// </summary>
         public DataTable GetDropdownData(string field, string value, int dataType, DropDownValueSearchDirection direction, wrReportFilterSearchMode searchMode = wrReportFilterSearchMode.MinValue)
         {
-            var report = GetDropdownReport(pageInfo, field, value, dataType, Filters, direction);
+            var report = GetDropdownReport(pageInfo, field, value, dataType, Filters, direction, searchMode);
             DataColumns.ForEach(c => report.Rows[0].Cells.Add(new Cell { Type = CellType.Data, Text = c.FullName }));
             // a parameter dropdown's own data object is one of the setup's only while its query is built
             bool own = entity != null && entity.Id == Parameter.ParamEntityName;
@@ -51,14 +52,25 @@ namespace WebReports.Api.Data
         }
 
         /// <summary>The one-column report whose run gives a dropdown's values (see GetDropdownData).</summary>
-        public static Report GetDropdownReport(PageInfo pageInfo, string field, string value, int dataType, ReportFilterCollection filters, DropDownValueSearchDirection direction)
+        public static Report GetDropdownReport(PageInfo pageInfo, string field, string value, int dataType, ReportFilterCollection filters, DropDownValueSearchDirection direction,
+            wrReportFilterSearchMode searchMode = wrReportFilterSearchMode.MinValue)
         {
             var report = new Report(pageInfo);
             report.Rows.Add(new Row { SectionType = "Detail", Cells = { new Cell { Type = CellType.Data, Text = field } } });
             report.Sorts.Add(new Sort(pageInfo, field, direction != DropDownValueSearchDirection.Descending));
             report.Filters.AddRange(filters);
+            bool down = direction == DropDownValueSearchDirection.Descending;
+            wrFilterOperator op = down ? wrFilterOperator.LessThanOrEqualTo : wrFilterOperator.GreaterThanOrEqualTo;
+            if (searchMode == wrReportFilterSearchMode.StartsWith)
+            {
+                op = wrFilterOperator.StartsWith;
+            }
+            else if (searchMode == wrReportFilterSearchMode.Contains)
+            {
+                op = wrFilterOperator.Contains;
+            }
             if (!string.IsNullOrEmpty(value))
-                report.Filters.Add(new Filter(pageInfo, dataType) { FilterText = field, Operator = direction == DropDownValueSearchDirection.Descending ? wrFilterOperator.LessThanOrEqualTo : wrFilterOperator.GreaterThanOrEqualTo, Value = value });
+                report.Filters.Add(new Filter(pageInfo, dataType) { FilterText = field, Operator = op, Value = value });
             return report;
         }
     }

@@ -39,8 +39,9 @@ namespace WebReports.Api.Reports
 
 namespace WebReports.Api.Reports
 {
-    /// <summary>Which values a filter dropdown starts from.</summary>
-    public enum wrReportFilterSearchMode { MinValue = 0, MaxValue = 1, Value = 2 }
+    /// <summary>How a filter dropdown matches the typed value: from it on in the search direction (MinValue), or the values
+    /// that start with it or contain it (the filter edit's search mode menu).</summary>
+    public enum wrReportFilterSearchMode { MinValue = 0, StartsWith = 1, Contains = 2 }
     /// <summary>Which way a filter dropdown pages through values.</summary>
     public enum DropDownValueSearchDirection { Ascending = 0, Descending = 1, Forward = Ascending, SearchDown = Ascending, SearchUp = Descending }
 }
