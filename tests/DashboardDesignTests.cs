@@ -203,6 +203,31 @@ public class DashboardDesignTests : IClassFixture<DashSite>
     }
 
     [Fact]
+    public void LinkedCellOpensADashboardWhoseTilesRunWithTheLinksFilter()
+    {
+        // a customers report whose name cell links to a dashboard of the orders, on the customer's id
+        File.WriteAllText(Path.Combine(site.Host.Root, "Reports/Sales/ToDash.wr"), "<Report Name=\"Sales/ToDash\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\">"
+            + "<Cell Type=\"Data\" Text=\"Customers.name\" /></Row></Rows><Design><Cell r=\"0\" c=\"0\">"
+            + "<Link LinkedReportName=\"Sales\\ByCustomer\" Fields=\"Customers.id|^|Orders.customer_id\" /></Cell></Design></Report>");
+        site.Value("Controls.DashboardDesignCtrl.SaveCallback", Wrap("ClientDashboardReport", new JObject { ["Name"] = "Sales\\ByCustomer", ["Description"] = "",
+            ["PromptAtExecution"] = "default", ["CanvasFormat"] = new JObject(), ["ParameterModels"] = new JArray(),
+            ["Layout"] = new JObject { ["AdvancedReportItems"] = new JArray(Tile(1, "Sales\\Orders")) } }));
+        string parent = (string)site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\ToDash", "html", false, true, "")["Data"]["ReportData"];
+        string run = (string)site.Value("Callbacks.Execute.StartExecute", parent, "", "", null, "html", true, null, null, null, null)["ExecutionId"];
+        site.Cells(run);
+        // the click on Cedar's cell (id 3), the parent's filters as they were: the dashboard comes with the link's filter on its tile
+        var linked = site.Value("Callbacks.Execute.StartExecuteLinkedDashboard", "Sales\\ByCustomer", "", "Orders.customer_id", "3", false, null, "",
+            Wrap("ClientReportAdjustments", new JObject()), null, run);
+        var filter = linked["Data"]["Report"]["Layout"]["FilterItems"].Single();
+        Assert.Equal(new[] { 1 }, filter["ReportTiles"].Select(t => (int)t));
+        var external = new JObject { ["Filters"] = new JArray(new JObject { ["Id"] = filter["Id"].ToString(), ["Text"] = filter["FieldName"], ["Type"] = "multichoice",
+            ["SortDirection"] = filter["SortDirection"], ["Operator"] = "et", ["Format"] = new JObject(), ["Values"] = filter["Values"], ["LinkingInfo"] = filter["LinkingInfo"] }) };
+        var tile = site.Value("Callbacks.Execute.StartExecuteDashboardReport", Wrap("ClientDashboardAdvancedReportItem", Tile(1, "Sales\\Orders")), null, null,
+            Wrap("ClientDashboardExternalFilters", external), null, false, null);
+        Assert.Equal("4 40.00 5 2.00", site.Cells((string)tile["ExecutionId"]));
+    }
+
+    [Fact]
     public void ChartWidgetAndOptionScreensRenderForAStoredReport()
     {
         string reportData = (string)site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Customers", "html", false, true, "")["Data"]["ReportData"];

@@ -609,6 +609,8 @@ namespace WebReports.UI.Callbacks
 
             if (parentReport != null)
             {
+                // a parent run whose filters the user left as they were has no run-time filters yet: they are the report's own
+                parentReport.CreateExecFilters(true);
                 if( parentReport.DynamicFilters.Count > 0)
                 { 
                     for (int i = parentReport.DynamicFilters.Count - 1; i >= 0; i--)

@@ -18,11 +18,14 @@ namespace WebReports.Api.Composite.Dashboard
         {
             this.pageInfo = pageInfo;
             this.report = report;
+            report.CreateExecFilters(false); // the run's filters, to which the callers add a linked dashboard's filters
         }
 
+        /// <summary>Puts the values on the report's filters (adding the missing ones asked for); the run's filters are then those.</summary>
         public void CreateExecFilters(List<FilterValue> filterValues)
         {
             CompositeReportUtils.ApplyValues(pageInfo, report, filterValues, null);
+            report.CreateExecFilters(false);
         }
 
         public void CreateExecParameters(List<ParameterValue> parameterValues)
