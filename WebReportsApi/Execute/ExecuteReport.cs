@@ -56,13 +56,14 @@ namespace WebReports.Api.Execute
             }
         }
 
-        /// <param name="filters">Filters with the values to run with, in place of the report's.</param>
+        /// <param name="filters">Filters with the values to run with, in place of the report's; none: the report's.</param>
         /// <param name="newFilters">Filters the caller added to the report; they are run too.</param>
         public ExecuteReport(PageInfo pageInfo, Report report, wrExportType exportType, ParameterCollection parameters, ReportFilterCollection filters, ReportFilterCollection newFilters = null)
             : this(pageInfo, report, exportType, false)
         {
             this.parameters = parameters;
             if (parameters != null) report.ExecParameters = parameters;
+            report.ExecFilters = report.Filters;
             if (filters != null && filters != report.Filters)
             {
                 report.ExecFilters = new ReportFilterCollection();
