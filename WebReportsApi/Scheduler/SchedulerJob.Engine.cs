@@ -90,10 +90,25 @@ namespace WebReports.Api.Scheduler
             report.ExecParameters.SetFromCollection(values, true);
         }
 
-        /// <summary>Runs the job's report to its export type; gives the file bytes and the extension of the file the run wrote.</summary>
+        /// <summary>
+        /// Runs the job's report to its export type (a chained report: its children in turn, joined); gives the file bytes and the
+        /// extension of the file the run wrote.
+        /// </summary>
         internal byte[] RunReport(out string extension)
         {
-            var report = ReportObject.FromXml(pageInfo, ReportXml) as Report;
+            var reportObject = ReportObject.FromXml(pageInfo, ReportXml);
+            var chained = reportObject as Composite.Chained.ChainedReport;
+            if (chained != null)
+            {
+                var execution = new Composite.Chained.ExecuteChained(pageInfo, chained, wrExportType.Default, null, null);
+                execution.Execute();
+                var output = execution.GetOutputBytes();
+                if (output == null)
+                    throw new System.InvalidOperationException("The report '" + chained.Name + "' did not run: " + execution.GetStatus().msg);
+                extension = Path.GetExtension(execution.DownloadFn).Substring(1);
+                return output;
+            }
+            var report = reportObject as Report;
             if (report == null) throw new System.InvalidOperationException("The job holds no report to run.");
             var data = report.GetExecuteData(JobInfo.JobId); // under the job's id: a synchronous caller takes the run's html pages and meta file
             if (data == null) throw new System.InvalidOperationException("The report '" + report.Name + "' did not run.");
