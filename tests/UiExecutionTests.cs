@@ -315,6 +315,23 @@ public class UiViewerTests : IClassFixture<ViewerSite>
     }
 
     [Fact]
+    public void ExpressReportOfTheClientRunsAsPosted()
+    {
+        Func<string, object> column = field => new { Width = 100, HeaderCell = new { Text = "" }, BodyCell = new { Text = field }, AggregateMethod = "none", GroupTotalCells = new object[0] };
+        var express = AdminSite.Obj("Client.ClientExpressReport", new { Name = new { Name = "", OriginalName = "" }, Description = new { Description = "" },
+            Categories = new { Categories = new[] { new { Name = "customers", Category = "customers" } } }, Filters = new { FilterGridInfo = "<table></table>" },
+            Sorts = new { Sorts = new[] { new { SortText = "customers.name", SortAscending = true } } },
+            Layout = new { Columns = new[] { column("customers.name"), column("customers.region") } }, Options = new { ExportType = "html", NoDataRenderType = "ShowReport", FilterExecutionWindow = "default", AllowExportHtml = true } });
+        Func<string> run = () => Cells((string)Value("Controls.HtmlViewer.GetPage",
+            Run((string)Value("Client.BaseExecuteCtrl.ExpressLoadCallback", "", "html", false, true, express, "")["Data"]["ReportData"], "html"), 1)["Html"]).Trim();
+        // the session's first call, and after another report was opened: the posted columns alone
+        site.NewSession();
+        Assert.Equal("Alder North Birch South Cedar North Damson East", run());
+        Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\CustOrders", "html", false, true, "");
+        Assert.Equal("Alder North Birch South Cedar North Damson East", run());
+    }
+
+    [Fact]
     public void ViewerRefusesAMissingReportAndAFilterWithoutValue()
     {
         Assert.Equal("ReportNotFoundMsg", (string)site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Nope", "html", false, true, "")["messageText"]);

@@ -249,15 +249,16 @@ namespace WebReports.Api.Reports
 
     public partial class ReportObjectFactory
     {
-        /// <summary>A new empty report of the type, made the session's active one when asked.</summary>
-        public ReportObject Create(wrReportType type, bool makeActive = true)
+        /// <summary>A new empty report of the type, made the session's active one (the callers then fill pageInfo.Report).</summary>
+        /// <param name="isDesign">True from the designers, false from a run (as LoadFromRepository's); the report is made active either way.</param>
+        public ReportObject Create(wrReportType type, bool isDesign = true)
         {
             ReportObject report = type == wrReportType.Chained ? new Composite.Chained.ChainedReport(pageInfo) : type == wrReportType.Dashboard ? new Composite.Dashboard.DashboardReport(pageInfo)
                 : type == wrReportType.ExpressView ? new ExpressView.ExpressView(pageInfo) : (ReportObject)new Report(pageInfo) { ReportType = type };
             report.Id = Guid.NewGuid().ToString();
             if (Active != null)
                 report.Name = Active.Name;
-            if (makeActive) Active = report;
+            Active = report;
             return report;
         }
 
