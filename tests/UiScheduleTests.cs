@@ -23,7 +23,7 @@ namespace WebReports.Tests
         private readonly string host;
         private readonly SiteHost site;
         private readonly CookieContainer cookies = new CookieContainer();
-        private readonly string sessionNum;
+        private string sessionNum;
         private readonly Stubs.SmtpServer smtp;
 
         public UiScheduleTests()
@@ -47,10 +47,12 @@ namespace WebReports.Tests
             {
                 Directory.CreateDirectory(Path.Combine(root, "Reports/Sales"));
                 File.WriteAllText(Path.Combine(root, "Reports/Sales/Customers.wr"), "<Report Name=\"Sales/Customers\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Customers.name\" /></Row></Rows></Report>");
+                File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), "<Report Name=\"Sales/Orders\" ReportType=\"Advanced\"><Sorts><Sort SortText=\"Orders.id\" AscendingFlag=\"true\" /></Sorts>"
+                    + "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Orders.id\" /><Cell Type=\"Data\" Text=\"Orders.amount\" /></Row></Rows></Report>");
                 string ws = File.ReadAllText(Path.Combine(SiteHost.Repo, "sites/WebServiceApi/Config/WebReports.xml"));
                 string fn = Path.Combine(root, "Config/WebReports.xml");
                 File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", ws.Substring(ws.IndexOf("<DataSources>"))));
-                File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReportsManager>true</IsShowScheduleReportsManager>" +
+                File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<IsReportSchedulingActive>true</IsReportSchedulingActive><IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReportsManager>true</IsShowScheduleReportsManager>" +
                     "<ScheduleManagerViewLevel>ControlPanel</ScheduleManagerViewLevel><SynchronousRemotingHost>" + host + "</SynchronousRemotingHost><ScheduleRemotingHost>" + host + "</ScheduleRemotingHost></General>"));
             });
             sessionNum = Regex.Match(Send("Admin.aspx", null), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
@@ -88,9 +90,9 @@ namespace WebReports.Tests
         /// <summary>An AJAX call as the client posts it, with the session's settings last.</summary>
         private JObject Call(string classAndMethod, params object[] args)
         {
-            var list = new JArray(args.Select(a => new JObject { ["value"] = a == null ? JValue.CreateNull() : JToken.FromObject(a) }));
+            var list = new JArray(args.Select(a => a is JObject o && o["className"] != null ? o : new JObject { ["value"] = a == null ? JValue.CreateNull() : JToken.FromObject(a) }));
             list.Add(new JObject { ["className"] = "Settings", ["value"] = new JObject { ["SessionNum"] = sessionNum, ["Language"] = "en-us" }.ToString() });
-            return JObject.Parse(Send((classAndMethod.StartsWith("Callbacks.") ? "" : "Controls.") + classAndMethod + ".ajax", new JObject { ["args"] = list }.ToString()));
+            return JObject.Parse(Send((classAndMethod.StartsWith("Callbacks.") || classAndMethod.StartsWith("Client.") ? "" : "Controls.") + classAndMethod + ".ajax", new JObject { ["args"] = list }.ToString()));
         }
 
         /// <summary>A job as the web side's scheduler posts it to the synchronous host.</summary>
@@ -106,6 +108,18 @@ namespace WebReports.Tests
             info.RangeStartDate = new NodaTime.LocalDate(2030, 1, 7);
             new ReportScheduler(pageInfo, true).AddReport(schedule, out string jobId, out int hostIdx);
             return jobId;
+        }
+
+        /// <summary>An object argument as the client posts it: its class and its JSON text.</summary>
+        private static JObject Obj(string className, object value) => new JObject { ["className"] = className, ["value"] = JToken.FromObject(value).ToString() };
+
+        /// <summary>The lines of the file attached to the one mail the SMTP stand-in received (waits for it).</summary>
+        private string[] MailedLines()
+        {
+            string mail = Path.Combine(dir, "mail");
+            for (int i = 0; i < 100 && (!Directory.Exists(mail) || Directory.GetFiles(mail).Length == 0); i++) Thread.Sleep(200);
+            var attachment = Regex.Match(File.ReadAllText(Directory.GetFiles(mail).Single()), "content-disposition: attachment[^\r\n]*\r?\n\r?\n([A-Za-z0-9+/=\r\n]+)", RegexOptions.IgnoreCase);
+            return Encoding.UTF8.GetString(Convert.FromBase64String(attachment.Groups[1].Value)).Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         [Fact]
@@ -140,6 +154,61 @@ namespace WebReports.Tests
             Assert.Contains("boss@example.com", File.ReadAllText(Directory.GetFiles(mail).Single()));
             // a report that isn't stored is refused with a message
             Assert.True((bool)Call("Callbacks.Execute.ScheduleImmediate", "Sales/Missing", "csv", "", null, "boss@example.com", null)["isMessage"]);
+        }
+
+        [Fact]
+        public void EmailNowWithoutFilterValuesMailsTheReportsRows()
+        {
+            Assert.NotEqual(true, (bool?)Call("Callbacks.Execute.ScheduleImmediateSimple", "Sales/Customers", "csv", null, null, "boss@example.com", null)["isError"]);
+            Assert.Equal(new[] { "Alder", "Birch", "Cedar", "Damson" }, MailedLines().OrderBy(l => l));
+        }
+
+        [Fact]
+        public void EmailNowOfAChainedReportMailsBothReports()
+        {
+            Func<string, object[], object> item = (name, filters) => new { ReportName = name, FilterValues = new { Values = filters } };
+            var south = new { Name = "Customers.region", Operator = "et", Values = new[] { "South" }, AddFilterWhenMissing = true };
+            var chained = Obj("Client.ClientChainedReport", new { Id = "", Name = new { Name = "Sales\\Both" }, Description = new { Description = "" }, FilterPrompts = new { Values = new object[0] },
+                ParameterPrompts = new { Values = new object[0] }, ReportItems = new[] { item("Sales\\Customers", new object[] { south }), item("Sales\\Orders", new object[0]) },
+                Options = new { ExportType = "csv", AllowExportCsv = true, ReportNoDataRenderAction = "show" } });
+            Assert.NotEqual(true, (bool?)Call("Callbacks.Execute.ScheduleChainedImmediate", chained, "csv", "", "boss@example.com")["isError"]);
+            Assert.Equal(new[] { "Birch", "1,10.50", "2,20.00", "3,5.25", "4,40.00", "5,2.00", "6,99.99" }, MailedLines());
+        }
+
+        [Fact]
+        public void ReportWithAValidCacheRunsFromIt()
+        {
+            // an advanced report made in the designer, saved with a cache job that runs now
+            var column = new { Width = 150, HeaderCell = new { Text = "" }, BodyCell = new { Text = "customers.name" }, AggregateMethod = "none", GroupTotalCells = new object[0] };
+            Call("SimpleDesignCtrl.SaveExpressCallback", Obj("Client.ClientExpressReport", new { Name = new { Name = "Sales\\Cached", OriginalName = "" },
+                Description = new { Description = "" }, Categories = new { Categories = new[] { new { Name = "customers", Category = "customers" } } },
+                Filters = new { FilterGridInfo = "<table></table>" }, Sorts = new { Sorts = new[] { new { SortText = "customers.name", SortAscending = true } } },
+                Layout = new { Columns = new[] { column } }, Options = new { ExportType = "html", NoDataRenderType = "ShowReport", FilterExecutionWindow = "default", AllowExportHtml = true } }), true, true, null);
+            var design = Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Cached", false, null, false)["value"];
+            string grid = Regex.Replace(Regex.Match((string)design["Html"], "<table id=\"wrGridTbl\".*?</table>", RegexOptions.Singleline).Value, "<tr class=\"wrGridHeader\">.*?</tr>", "");
+            var package = new { reportType = 0, scheduleName = "cache", exportType = "csv", cacheVisibility = "0", recurrencePattern = "once", isImmediate = true,
+                isExecutionCache = true, scheduleTime = "2030-01-07T08:30:00", onceDate = "2020-01-07T00:00:00", rangeStartDate = "2020-01-07T00:00:00", isRangeNoEnd = true };
+            Assert.NotEqual(true, (bool?)Call("Callbacks.Design.ScheduleCacheJobAndSave", grid, (string)design["Data"]["reportData"], new object[0],
+                Obj("Controls.ScheduleReportFinishPackage", package))["isError"]);
+            JToken info = null;
+            for (int i = 0; i < 50 && !(bool)(info = Call("ReportsCtrl.GetReportInfo", "Sales\\Cached", "")["value"])["IsCacheValid"]; i++) Thread.Sleep(200);
+            Assert.True((bool)info["UseCacheExecution"]);
+            Assert.True((bool)info["IsCacheValid"]);
+
+            // with the data source gone (a new page reads the setup again), the report runs from the cache; one without a cache fails
+            string fn = Path.Combine(site.Root, "Config/WebReports.xml");
+            File.WriteAllText(fn, File.ReadAllText(fn).Replace("Port=5432", "Port=1"));
+            sessionNum = Regex.Match(Send("LanvalinHome.aspx", null), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+            Func<string, JToken> run = name =>
+            {
+                var reportData = (string)Call("Client.BaseExecuteCtrl.LoadCallback", name, "html", false, true, "")["value"]["Data"]["ReportData"];
+                string id = (string)Call("Callbacks.Execute.StartExecute", reportData, "", "", null, "html", true, null, null, null, null)["value"]["ExecutionId"];
+                JToken status = null;
+                for (int i = 0; i < 50 && (bool)(status = Call("Callbacks.Execute.GetStatus", SymmetricCryptography.EncryptData("", false), id, true)["value"])["isExecuting"]; i++) Thread.Sleep(200);
+                return status["msg"] != null && status["msg"].Type != JTokenType.Null ? status["msg"] : Call("HtmlViewer.GetPage", id, 1)["value"]["Html"];
+            };
+            Assert.Equal("Alder Birch Cedar Damson", string.Join(" ", Regex.Matches((string)run("Sales\\Cached"), "<td>([^<]+)</td>").Cast<Match>().Select(m => m.Groups[1].Value)));
+            Assert.DoesNotContain("<td>", (string)run("Sales\\Customers"));
         }
     }
 }

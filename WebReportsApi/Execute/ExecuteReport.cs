@@ -113,7 +113,8 @@ namespace WebReports.Api.Execute
                 var query = ReportQuery.Build(pageInfo, report, parameters, true);
                 report.DataSources = new[] { query.DataSource.Name };
                 var limit = report.RangeEnd > report.RangeStart && report.RangeStart > 0 ? report.RangeEnd - report.RangeStart : 0;
-                var data = query.Run(c => { command = c; if (cancelled) c.Cancel(); }, Math.Max(0, report.RangeStart - 1), limit);
+                var data = (limit == 0 ? ReadCache(query) : null) ?? query.Run(c => { command = c; if (cancelled) c.Cancel(); }, Math.Max(0, report.RangeStart - 1), limit);
+                WriteCache(query, data);
                 report.MetOrExceededDbRowLimit = limit > 0 && data.Count > limit;
                 if (report.MetOrExceededDbRowLimit) data.RemoveAt(limit);
                 if (cancelled) throw new OperationCanceledException();

@@ -37,7 +37,8 @@ namespace WebReports.Api.Reports
 
         static readonly string[] designProperties = { "Description", "FilterDescription", "ReportTheme", "IncludeSetupInfo", "ShowExecuteForm",
             "NoDataRenderType", "ShowGrid", "SuppressFormatting", "PageSize", "PageOrientation", "FitToPageWidth", "SimulatePdf", "AllowOutputHtml",
-            "AllowOutputExcel", "AllowOutputPdf", "AllowOutputRtf", "AllowOutputCsv", "ReportTreeShortcut", "FilterExecutionWindow", "ExcelFreezeRows", "ExcelFreezeColumns", "ExcelShowGridLines" };
+            "AllowOutputExcel", "AllowOutputPdf", "AllowOutputRtf", "AllowOutputCsv", "ReportTreeShortcut", "FilterExecutionWindow", "ExcelFreezeRows", "ExcelFreezeColumns", "ExcelShowGridLines",
+            "UseCacheExecution" };
 
         XElement WriteDesign()
         {
@@ -160,7 +161,10 @@ namespace WebReports.Api.Reports
         public ReportCrossTabCollection CrossTabs { get; set; } = new ReportCrossTabCollection();
         public ReportWidgetCollection Widgets { get; set; } = new ReportWidgetCollection();
         public ReportLevelParameterCollection Parameters { get; set; } = new ReportLevelParameterCollection();
+        /// <summary>Runs read the rows the report's cache job kept while its cache is valid (see ExecuteReport.ReadCache).</summary>
         public bool UseCacheExecution { get; set; }
+        /// <summary>Set for a cache job's run: the file it keeps its rows in (not stored with the report).</summary>
+        public string ExecutionCacheFile { get; set; }
         public SortCollection InteractiveSorts { get; set; } = new SortCollection();
     }
 
