@@ -56,13 +56,14 @@ namespace WebReports.Api.Execute
             }
         }
 
-        /// <param name="filters">Filters with the values to run with, in place of the report's.</param>
+        /// <param name="filters">Filters with the values to run with, in place of the report's; none: the report's.</param>
         /// <param name="newFilters">Filters the caller added to the report; they are run too.</param>
         public ExecuteReport(PageInfo pageInfo, Report report, wrExportType exportType, ParameterCollection parameters, ReportFilterCollection filters, ReportFilterCollection newFilters = null)
             : this(pageInfo, report, exportType, false)
         {
             this.parameters = parameters;
             if (parameters != null) report.ExecParameters = parameters;
+            report.ExecFilters = report.Filters;
             if (filters != null && filters != report.Filters)
             {
                 report.ExecFilters = new ReportFilterCollection();
@@ -112,7 +113,8 @@ namespace WebReports.Api.Execute
                 var query = ReportQuery.Build(pageInfo, report, parameters, true);
                 report.DataSources = new[] { query.DataSource.Name };
                 var limit = report.RangeEnd > report.RangeStart && report.RangeStart > 0 ? report.RangeEnd - report.RangeStart : 0;
-                var data = query.Run(c => { command = c; if (cancelled) c.Cancel(); }, Math.Max(0, report.RangeStart - 1), limit);
+                var data = (limit == 0 ? ReadCache(query) : null) ?? query.Run(c => { command = c; if (cancelled) c.Cancel(); }, Math.Max(0, report.RangeStart - 1), limit);
+                WriteCache(query, data);
                 report.MetOrExceededDbRowLimit = limit > 0 && data.Count > limit;
                 if (report.MetOrExceededDbRowLimit) data.RemoveAt(limit);
                 if (cancelled) throw new OperationCanceledException();
