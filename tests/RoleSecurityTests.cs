@@ -97,6 +97,21 @@ namespace WebReports.Tests
         }
 
         [Fact]
+        public void SettingsSentBackAsGetAnswersThemKeepTheGeneralOnesWhileARoleIsActive()
+        {
+            string q = "?sid=" + site.NewSession();
+            Rest("POST", "Roles" + q, new { Id = "Far" }, HttpStatusCode.Created);
+            Rest("PATCH", "Roles/Far/Settings" + q, new { DateFormat = "dd.MM.yyyy", ReportPath = "Store" }, HttpStatusCode.NoContent);
+            Rest("PATCH", "Settings" + q, Rest("GET", "Settings" + q, null, HttpStatusCode.OK), HttpStatusCode.NoContent);
+            Rest("PATCH", "Settings/General/ReportPath" + q, Rest("GET", "Settings/General/ReportPath" + q, null, HttpStatusCode.OK), HttpStatusCode.NoContent);
+            var general = Rest("GET", "Settings" + q, null, HttpStatusCode.OK)["General"];
+            Assert.Equal("yyyy-MM-dd", (string)general["DateFormat"]);
+            Assert.Equal("Reports", (string)general["ReportPath"]);
+            // the role's store still open
+            Assert.StartsWith("Alder,\"10,500.00\"", (string)Rest("POST", "Reports/Execute/Csv" + q, new { ReportPath = "Kept/Big", DataType = "Data" }, HttpStatusCode.OK)["ExecuteData"]);
+        }
+
+        [Fact]
         public void RoleTimeZoneOffsetMovesTheTimesShownUnlessUnset()
         {
             // the offset the schedule manager shows its jobs' times in

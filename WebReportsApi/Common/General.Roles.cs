@@ -10,10 +10,10 @@ namespace WebReports.Api.Common
         /// <summary>The setup whose general settings these are (its General property sets it).</summary>
         internal SetupData Setup;
 
-        /// <summary>Set on a thread while a setup is written: the settings read as stored, without the role's.</summary>
+        /// <summary>Set on a thread within AsStored: the settings read as stored, without the role's.</summary>
         [ThreadStatic] static bool storing;
 
-        /// <summary>The active role's settings; none in the admin console (whose setup is the config) or while a setup is written.</summary>
+        /// <summary>The active role's settings; none in the admin console (whose setup is the config) or within AsStored.</summary>
         internal RoleGeneral RoleSettings
         {
             get
@@ -22,7 +22,10 @@ namespace WebReports.Api.Common
             }
         }
 
-        /// <summary>Writes a setup with the general settings as stored (not the active role's in their place).</summary>
+        /// <summary>
+        /// Runs write with the general settings read as stored (not the active role's in their place): a setup written, REST
+        /// Settings answered (PATCH and PUT write them back), the general symbols a run tells a cell's own from.
+        /// </summary>
         public static void AsStored(Action write)
         {
             bool outer = storing;

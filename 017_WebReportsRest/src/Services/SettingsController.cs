@@ -44,7 +44,8 @@ namespace WebReports.Rest.Services
         public ActionResult GetPropertyValue(string id, string sid)
         {
             PropertyAccessor p = new PropertyAccessor(sid);
-            PropertyResource pr = p.GetPropertyValue(id);
+            PropertyResource pr = null;
+            WebReports.Api.Common.General.AsStored(() => pr = p.GetPropertyValue(id));
             
             RESTResponse.IndicateOk();
 
@@ -56,7 +57,8 @@ namespace WebReports.Rest.Services
         public PropertyResource GetPropertyValue(string id, Api api)
         {
             PropertyAccessor p = new PropertyAccessor(api);
-            PropertyResource pr = p.GetPropertyValue(id);
+            PropertyResource pr = null;
+            WebReports.Api.Common.General.AsStored(() => pr = p.GetPropertyValue(id));
 
             RESTResponse.IndicateOk();
 
@@ -898,7 +900,8 @@ namespace WebReports.Rest.Services
         protected override SettingsResource CreateClientResource(Api apiResource, bool isAuthorized)
         {
             var resource = new SettingsResource(apiResource);
-            resource.LoadValuesFromApi();
+            // the general settings as stored, as PATCH and PUT write them (a role's own are Roles/{id}/Settings)
+            WebReports.Api.Common.General.AsStored(() => resource.LoadValuesFromApi());
             resource.Id = "Settings";
             return resource;
         }
