@@ -133,7 +133,7 @@ namespace WebReports.Tests
             Assert.Equal("pie", reopened.Chart.ChartType);
             Assert.Equal(1, reopened.Chart.ValuesFields.Single().FieldIndex);
             var report = ExpressViewConverter.ConvertToAdvancedReport(pageInfo, reopened, new ExpressViewConverterOptions(), true);
-            Assert.Equal(new[] { "Customers.name,Orders.amount", "North", "Cedar,40.00", "Alder,20.00", "Alder,10.50", "Cedar,2.00", ",72.50",
+            Assert.Equal(new[] { "name,amount", "North", "Cedar,40.00", "Alder,20.00", "Alder,10.50", "Cedar,2.00", ",72.50",
                 "South", "Birch,5.25", ",5.25", ",77.75" }, report.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.None).Where(l => l.Length > 0));
 
             reopened.Columns.Clear();   // an ExpressView without columns cannot run

@@ -96,9 +96,10 @@ public class ExpressViewTests
         using (var site = new AdminSite(root => File.WriteAllText(Path.Combine(root, "Config/WebReports.xml"), File.ReadAllText(Path.Combine(root, "Config/WebReports.xml"))
             .Replace("</General>", "<IsShowAdvancedReports>true</IsShowAdvancedReports></General>"))))
         {
-            // the view's copy as an advanced report, opened in the advanced designer (its columns, data objects and totals), saved there as drawn, and run
+            // the view's copy as an advanced report, opened in the advanced designer (its columns, data objects and totals), saved there as drawn, and run;
+            // a column without a header label is titled by its column's name
             var view = JObject.FromObject(View("Sales\\Orders by customer", "orders.id"));
-            view["ColumnHeaderLabels"] = new JArray("Order", "Amount");
+            view["ColumnHeaderLabels"] = new JArray("Order");
             Assert.True((bool)Value(site.Call("Controls.ExpressViewDesignCtrl.SaveCopyAsAdvancedReport", "Sales\\Orders copy", AdminSite.Obj("Client.ClientExpressView", view), null))["IsValidName"]);
             var design = Value(site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Orders copy", false, null, false));
             string grid = Regex.Replace(Regex.Match((string)design["Html"], "<table id=\"wrGridTbl\".*?</table>", RegexOptions.Singleline).Value, "<tr class=\"wrGridHeader\">.*?</tr>", "");
@@ -109,7 +110,7 @@ public class ExpressViewTests
             for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, id, true))["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
             string page = Regex.Replace((string)Value(site.Call("Controls.HtmlViewer.GetPage", id, 1))["Html"], "<td [^>]*>", "<td>");
             // as psql counts and sums the orders per customer and in all
-            Assert.Contains("<td>Order</td><td>Amount</td>", page);
+            Assert.Contains("<td>Order</td><td>amount</td>", page);
             Assert.Equal(new[] { "2 30.50", "1 5.25", "2 42.00", "1 99.99", "6 177.74" }, Regex.Matches(page, "class=\"wr(?:Group|Report)Footer\"><td>(.*?)</td><td>(.*?)</td>")
                 .Cast<Match>().Select(m => m.Groups[1].Value + " " + m.Groups[2].Value));
         }

@@ -149,7 +149,7 @@ namespace WebReports.Api.ExpressView
             report.Rows.Insert(0, new Row
             {
                 SectionType = "Page Header",
-                Cells = expressView.Columns.Select((c, i) => new Cell { Type = CellType.Text, Text = i < expressView.ColumnHeaderLabels.Count && !string.IsNullOrEmpty(expressView.ColumnHeaderLabels[i]) ? expressView.ColumnHeaderLabels[i] : c.FormulaTitle ?? c.ColumnText }).ToList()
+                Cells = expressView.Columns.Select((c, i) => new Cell { Type = CellType.Text, Text = i < expressView.ColumnHeaderLabels.Count && !string.IsNullOrEmpty(expressView.ColumnHeaderLabels[i]) ? expressView.ColumnHeaderLabels[i] : c.FormulaTitle ?? Title(pageInfo, c.ColumnText) }).ToList()
             });
             report.Rows.Add(new Row { SectionType = "Detail", SuppressFlag = !expressView.IncludeDetailRows, Cells = expressView.Columns.Select(c => Field(c.ColumnText)).ToList() });
             // a design column per view column (its width), as the designers' reports have (the advanced designer draws the cells in them)
@@ -158,6 +158,21 @@ namespace WebReports.Api.ExpressView
             foreach (var g in Enumerable.Reverse(expressView.GroupByFields))
                 report.Rows.Add(new Row { SectionType = "Group Footer", GroupBreakName = g.BreakText, Cells = Totals(expressView) });
             report.Rows.Add(new Row { SectionType = "Report Footer", Cells = Totals(expressView) });
+        }
+
+        /// <summary>
+        /// A field's title as the designers list it (Entity.GetDataSourceForDisplay): its column's alias, else its name; the field
+        /// itself would be a data cell once the advanced designer saves the copy.
+        /// </summary>
+        static string Title(PageInfo pageInfo, string field)
+        {
+            var column = pageInfo.SetupData.Entities.GetColumn(field, false);
+            if (column == null)
+            {
+                return field;
+            }
+            var metadata = column.Entity.ColumnMetadatas.GetMetadata(column.ActualName, false);
+            return metadata != null && !string.IsNullOrEmpty(metadata.MnemonicName) ? metadata.MnemonicName : column.Name;
         }
 
         static Cell Field(string text)
