@@ -27,6 +27,9 @@ namespace WebReports.Api
             public string DefaultReportName;
             public bool ShowTabs;
             public string WebReportsBaseUrl;
+            /// <summary>The session's web page and error detail (REST Sessions' Page and ShowErrorDetail).</summary>
+            public string Page;
+            public bool ShowErrorDetail;
             public SetupData SetupData;
             /// <summary>The active report's XML.</summary>
             public string ActiveReport;
@@ -84,8 +87,15 @@ namespace WebReports.Api
         Scheduler.ReportScheduler reportScheduler;
         /// <summary>The scheduler of the session's setup (its schedule remoting hosts).</summary>
         public Scheduler.ReportScheduler ReportScheduler { get { return reportScheduler ?? (reportScheduler = new Scheduler.ReportScheduler(PageInfo)); } }
-        /// <summary>The url that opens the web UI on this session.</summary>
-        public string AppUrl { get { return (WebReportsBaseUrl ?? "").TrimEnd('/') + "/" + GetUrlParamString(DefaultWebPage); } }
+        /// <summary>The url that opens the web UI on this session: its page (REST Sessions' Page), else DefaultWebPage.</summary>
+        public string AppUrl
+        {
+            get
+            {
+                string page = string.IsNullOrEmpty(SetupData.Page) ? DefaultWebPage : SetupData.Page;
+                return (WebReportsBaseUrl ?? "").TrimEnd('/') + "/" + GetUrlParamString(page, SetupData.ShowErrorDetail);
+            }
+        }
         public const string DefaultWebPage = "ApiHome.aspx";
         public General General { get { return SetupData.General; } }
         public EntityCollection Entities { get { return SetupData.Entities; } }
@@ -114,6 +124,7 @@ namespace WebReports.Api
             {
                 ConfigFn = SetupData.RawData.configFn, Action = Action, DefaultFolderName = DefaultFolderName,
                 DefaultReportName = DefaultReportName, ShowTabs = ShowTabs, WebReportsBaseUrl = WebReportsBaseUrl, SetupData = SetupData,
+                Page = SetupData.Page, ShowErrorDetail = SetupData.ShowErrorDetail,
                 ActiveReport = ReportObjectFactory.Active == null ? null : ReportObjectFactory.Active.GetOuterXml()
             };
             string fn = SetupData.ApiFile(Id);
@@ -159,6 +170,8 @@ namespace WebReports.Api
             WebReportsBaseUrl = data.WebReportsBaseUrl;
             data.SetupData.RawData = new SetupRawData { appPath = appPath, configFn = data.ConfigFn };
             data.SetupData.ApiId = apiId;
+            data.SetupData.Page = data.Page;
+            data.SetupData.ShowErrorDetail = data.ShowErrorDetail;
             PageInfo = new PageInfo(true, isWebServiceApi, false) { SetupData = data.SetupData };
             if (data.ActiveReport != null)
                 ReportObjectFactory.Active = ReportObject.FromXml(PageInfo, data.ActiveReport);
@@ -180,6 +193,9 @@ namespace WebReports.Api
         public string GetUrlParamString(string webPageName = null, bool showErrorDetail = false)
         {
             SaveData();
+            // a page named without its extension (the ETL screens' "LanvalinHome") is the site's .aspx page
+            if (!string.IsNullOrEmpty(webPageName) && !Path.HasExtension(webPageName))
+                webPageName += ".aspx";
             string s = "api=" + HttpUtility.UrlEncode(UrlData) + "&apikey=" + GetApiKey();
             if (showErrorDetail)
                 s += "&showerrordetail=true";

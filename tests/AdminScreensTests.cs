@@ -113,6 +113,9 @@ public class AdminScreensTests : IClassFixture<AdminSite>
         string etlPage = Html("Controls.AdminGeneralMasterCtrl.LoadCallback", "etl");
         Assert.Contains("EtlCtrlContainer\" class=\"wrAdminGeneralCtrlDiv\" style=\"display:;\"", etlPage);
         Assert.Contains("value=\"Transforms\"", etlPage);
+        // the schedule manager's frame opens the home page on the page's Api session
+        string frame = WebUtility.HtmlDecode(Regex.Match(etlPage, "data-src=\"([^\"]+)\"").Groups[1].Value);
+        Assert.Contains("data-sessionnum", Encoding.UTF8.GetString(site.Fetch(frame)));
         string other = Html("Controls.AdminGeneralOtherCtrl.LoadCallback");
         Assert.Contains("value=\"NOT-A-KEY\"", other);
         Assert.DoesNotContain("max-height:20px", other); // no licence description

@@ -56,9 +56,13 @@ namespace WebReports.Tests
         {
             string sid = site.NewSession();
             Assert.Equal(sid, (string)Rest("GET", "Sessions/" + sid, null, HttpStatusCode.OK)["Id"]);
-            var patched = Rest("PATCH", "Sessions/" + sid, new { ApiAction = "NewReport", ShowTabs = true }, HttpStatusCode.OK);
+            var patched = Rest("PATCH", "Sessions/" + sid, new { ApiAction = "NewReport", ShowTabs = true, Page = "LanvalinHome" }, HttpStatusCode.OK);
             Assert.Equal("NewReport", (string)patched["ApiAction"]);
-            Assert.True((bool)Rest("GET", "Sessions/" + sid, null, HttpStatusCode.OK)["ShowTabs"]);
+            var got = Rest("GET", "Sessions/" + sid, null, HttpStatusCode.OK);
+            Assert.True((bool)got["ShowTabs"]);
+            // the session keeps its page, which its url names (a name without extension: the site's .aspx page)
+            Assert.Equal("LanvalinHome", (string)got["Page"]);
+            Assert.Contains("/LanvalinHome.aspx?api=" + sid + "&", (string)got["AppUrl"]);
             var put = Rest("PUT", "Sessions/" + sid, new { ApiAction = "RunReport", ReportSettings = new { ReportPath = "Sales/Orders" } }, HttpStatusCode.OK);
             Assert.Equal("r1", (string)put["ReportSettings"]["Id"]);
             Assert.Equal("Sales/Orders", (string)Rest("GET", "Sessions/" + sid, null, HttpStatusCode.OK)["ReportSettings"]["ReportPath"]);
