@@ -172,6 +172,10 @@ public sealed class RoleViewerSite : ViewerSite
         Role role = api.Roles.NewRole("Clerks");
         role.General.DateFormat = "dd.MM.yyyy";
         role.General.ShowScheduleReports = false;
+        // the role's language file: the site's words with the home tab's title its own
+        string words = File.ReadAllText(Path.Combine(root, "Config/Languages/en-us.xml"));
+        File.WriteAllText(Path.Combine(root, "Config/Languages/de-ch.xml"), words.Replace(">Getting Started</Item>", ">Erste Schritte</Item>"));
+        role.General.LanguageFile = "de-ch";
         role.Security.DataObjectRows.Add(new DataObjectRow { ObjectName = "customers", FilterString = "region = 'South'" });
         role.Security.Folders.IncludeAll = false;
         role.Security.Folders.Add(new Folder { Name = "Sales", ReadOnly = true });
@@ -205,6 +209,12 @@ public class RoleViewerTests : IClassFixture<RoleViewerSite>
         Assert.Equal("ReportFolderReadOnlyMsg", (string)site.Call("Controls.ReportsCtrl.AddFolder", "Other", "New")["messageText"]);
         Assert.True(File.Exists(Path.Combine(site.Host.Root, "Reports/Other/Hidden.wr")));
         Assert.False(Directory.Exists(Path.Combine(site.Host.Root, "Reports/Other/New")));
+    }
+
+    [Fact]
+    public void RoleLanguageFileGivesTheSessionsWords()
+    {
+        Assert.Equal("Erste Schritte", (string)site.Value("Controls.GettingStartedCtrl.LoadCallback", "wrStart", "")["LanguageData"]["Html"]);
     }
 
     [Fact]

@@ -69,7 +69,7 @@ namespace WebReports.UI.Controls
                 // the designers read the Api's action (read-only modes) and default report name (rename, report info)
                 pageInfo.SetupData.ApiAction = api.Action;
                 pageInfo.SetupData.DefaultReportName = api.DefaultReportName;
-                pageInfo.LanguageDict = new LanguageDictionary(languageFile, HttpContext.Current);
+                pageInfo.LanguageDict = new LanguageDictionary(LanguageOf(pageInfo), HttpContext.Current);
                 SessionVar.SetPageInfo(pageInfo, new SessionData());
                 return true;
             }
@@ -78,10 +78,17 @@ namespace WebReports.UI.Controls
             {
                 pageInfo = new PageInfo(false, true, false);
                 SessionData sessionData = pageInfo.LoadFromConfig(configFile, languageFile);
+                pageInfo.LanguageDict = new LanguageDictionary(LanguageOf(pageInfo), HttpContext.Current);
                 SessionVar.SetPageInfo(pageInfo, sessionData);
                 logger.DebugFormat("Created SessionNum: {0}", pageInfo.SessionNum);
             }
             return true;
+        }
+
+        /// <summary>The session's language: the url's, else the setup's language file (the active role's where it sets one), else the request's.</summary>
+        string LanguageOf(PageInfo pageInfo)
+        {
+            return string.IsNullOrEmpty(languageFile) ? pageInfo.SetupData.General.LanguageFile : languageFile;
         }
 
         protected override void LoadData()
