@@ -211,7 +211,7 @@ public class DashboardDesignTests : IClassFixture<DashSite>
             + "<Link LinkedReportName=\"Sales\\ByCustomer\" Fields=\"Customers.id|^|Orders.customer_id\" /></Cell></Design></Report>");
         site.Value("Controls.DashboardDesignCtrl.SaveCallback", Wrap("ClientDashboardReport", new JObject { ["Name"] = "Sales\\ByCustomer", ["Description"] = "",
             ["PromptAtExecution"] = "default", ["CanvasFormat"] = new JObject(), ["ParameterModels"] = new JArray(),
-            ["Layout"] = new JObject { ["AdvancedReportItems"] = new JArray(Tile(1, "Sales\\Orders")) } }));
+            ["Layout"] = new JObject { ["AdvancedReportItems"] = new JArray(Tile(1, "Sales\\Orders")), ["VisualizationItems"] = new JArray(Chart) } }));
         string parent = (string)site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\ToDash", "html", false, true, "")["Data"]["ReportData"];
         string run = (string)site.Value("Callbacks.Execute.StartExecute", parent, "", "", null, "html", true, null, null, null, null)["ExecutionId"];
         site.Cells(run);
@@ -219,12 +219,17 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         var linked = site.Value("Callbacks.Execute.StartExecuteLinkedDashboard", "Sales\\ByCustomer", "", "Orders.customer_id", "3", false, null, "",
             Wrap("ClientReportAdjustments", new JObject()), null, run);
         var filter = linked["Data"]["Report"]["Layout"]["FilterItems"].Single();
-        Assert.Equal(new[] { 1 }, filter["ReportTiles"].Select(t => (int)t));
+        Assert.Equal(new[] { 1, 3 }, filter["ReportTiles"].Select(t => (int)t));
         var external = new JObject { ["Filters"] = new JArray(new JObject { ["Id"] = filter["Id"].ToString(), ["Text"] = filter["FieldName"], ["Type"] = "multichoice",
             ["SortDirection"] = filter["SortDirection"], ["Operator"] = "et", ["Format"] = new JObject(), ["Values"] = filter["Values"], ["LinkingInfo"] = filter["LinkingInfo"] }) };
         var tile = site.Value("Callbacks.Execute.StartExecuteDashboardReport", Wrap("ClientDashboardAdvancedReportItem", Tile(1, "Sales\\Orders")), null, null,
             Wrap("ClientDashboardExternalFilters", external), null, false, null);
         Assert.Equal("4 40.00 5 2.00", site.Cells((string)tile["ExecutionId"]));
+        // the chart tile too: its report has the data objects the link's filter names
+        var chart = site.Value("Callbacks.Execute.StartExecuteDashboardVisualization", Wrap("ClientDashboardVisualizationItem", Chart), 300, 400,
+            Wrap("ClientDashboardExternalFilters", external), null, false);
+        Assert.Empty(chart["NonValidLinkingFilters"]);
+        Assert.EndsWith("Total North 42.00", site.Cells((string)chart["ExecutionId"]));
     }
 
     [Fact]

@@ -108,6 +108,8 @@ namespace WebReports.Api.Composite.Dashboard
             report.Rows.Add(header);
             report.Rows.Add(new Row { SectionType = "Detail", SuppressFlag = true, Cells = labels.Select(l => new Cell { Type = CellType.Data, Text = l.FieldText }).ToList() });
             report.Rows.Add(body);
+            // the data objects its fields name and their joins (a linked filter's data object is checked against them)
+            report.CreateJoins();
             return report;
         }
 
