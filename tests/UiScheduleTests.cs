@@ -52,7 +52,7 @@ namespace WebReports.Tests
                 string ws = File.ReadAllText(Path.Combine(SiteHost.Repo, "sites/WebServiceApi/Config/WebReports.xml"));
                 string fn = Path.Combine(root, "Config/WebReports.xml");
                 File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", ws.Substring(ws.IndexOf("<DataSources>"))));
-                File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<IsReportSchedulingActive>true</IsReportSchedulingActive><IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReportsManager>true</IsShowScheduleReportsManager>" +
+                File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<UseExecutionCache>true</UseExecutionCache><IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReportsManager>true</IsShowScheduleReportsManager>" +
                     "<ScheduleManagerViewLevel>ControlPanel</ScheduleManagerViewLevel><SynchronousRemotingHost>" + host + "</SynchronousRemotingHost><ScheduleRemotingHost>" + host + "</ScheduleRemotingHost></General>"));
             });
             sessionNum = Regex.Match(Send("Admin.aspx", null), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;

@@ -191,7 +191,8 @@ namespace WebReports.Api.Common
 
     public partial class SetupData
     {
-        public bool IsUseCacheReportingActive { get { return General.IsReportSchedulingActive; } }
+        /// <summary>The admin's Enable Execution Cache (UseExecutionCache): cache jobs, cache options and runs from a valid cache.</summary>
+        public bool IsUseCacheReportingActive { get { return General.UseExecutionCache; } }
     }
 
     public static partial class Utilities
