@@ -90,6 +90,25 @@ public class ExpressViewTests
         }
     }
 
+    /// <summary>A view's filters as its designer writes them (short operators): the rows that meet its "all" filter and any of its "any" ones, as psql finds them.</summary>
+    [Fact]
+    public void ViewRunsOnItsAllFiltersAndAnyOfItsAnyFilters()
+    {
+        using (var site = new AdminSite(Join))
+        {
+            var view = JObject.FromObject(View("Sales\\Filtered", "customers.name"));
+            Func<string, string, string, JObject> filter = (field, op, value) => new JObject { ["FilterText"] = field, ["Operator"] = op, ["Values"] = new JArray(value) };
+            view["AllFilters"] = new JArray(filter("orders.amount", "gt", "5"));
+            view["AnyFilters"] = new JArray(filter("customers.name", "et", "Alder"), filter("customers.name", "et", "Cedar"));
+            string id = (string)Value(site.Call("Controls.ExpressViewDesignCtrl.StartExecuteCallback", AdminSite.Obj("Client.ClientExpressView", view), null, null, null, null))["ExecutionId"];
+            string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+            for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, id, true))["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
+            var rows = JObject.Parse((string)Value(site.Call("Controls.ExpressViewDesignCtrl.GetChunks", id, 0, 100)))["rows"];
+            Assert.Equal(new[] { "Alder,20", "Alder,10.5", "Cedar,40" },
+                rows.Where(r => (string)r["section"] == "Detail").Select(r => string.Join(",", r["values"].Select(v => (string)v))));
+        }
+    }
+
     [Fact]
     public void AdvancedCopyOpensInTheDesignerAndRuns()
     {

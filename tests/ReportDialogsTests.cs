@@ -24,8 +24,8 @@ public class ReportDialogsTests
 
     static string Xml(string reportData) { return Encoding.UTF8.GetString(Convert.FromBase64String(reportData)); }
 
-    static string FilterRow(string field, string value) =>
-        "<tr data-name=\"" + field + "\" data-operator=\"EqualTo\" data-value=\"" + value + "\" data-andor=\"and\" data-title=\"\" data-group=\"false\" data-groupstart=\"0\" data-groupend=\"0\" data-prompt=\"false\"><td></td><td></td><td></td></tr>";
+    static string FilterRow(string field, string value, string title = "") =>
+        "<tr data-name=\"" + field + "\" data-operator=\"EqualTo\" data-value=\"" + value + "\" data-andor=\"and\" data-title=\"" + title + "\" data-group=\"false\" data-groupstart=\"0\" data-groupend=\"0\" data-prompt=\"false\"><td></td><td></td><td></td></tr>";
 
     /// <summary>The advanced designer's grid of the dialogs' report: a header, the customers (and the given detail cells) under their region.</summary>
     internal static string Grid(string detail = "") => "<table><col><col><col style=\"width:150px\"><col>" +
@@ -66,15 +66,16 @@ public class ReportDialogsTests
             var dialog = site.Call("Controls.ReportFiltersDialog.LoadCallback", "Sales\\Filters", true, false, null, false);
             Assert.Contains("customers.region", (string)V(site, dialog)["Html"]);
 
-            var filters = new { FilterGridInfo = "<table>" + FilterRow("customers.region", "South") + "</table>", GroupFilterGridHtml = "<table><tr data-name=\"customers.name\" data-groupname=\"customers.region\" data-operator=\"max\" data-ignoreothergroups=\"true\"><td></td></tr></table>" };
+            var filters = new { FilterGridInfo = "<table>" + FilterRow("customers.region", "South", "Region") + "</table>", GroupFilterGridHtml = "<table><tr data-name=\"customers.name\" data-groupname=\"customers.region\" data-operator=\"max\" data-ignoreothergroups=\"true\"><td></td></tr></table>" };
             var topN = new { CellId = "4,0", Number = 3, Action = "bottom", Direction = "desc", UseTopNItem = true, ForEachGroup = new[] { "customers.region" } };
             var answer = JArray.Parse((string)V(site, site.Call("Controls.ReportFiltersDialog.OkCallback", AdminSite.Obj("Client.ClientReportFilters", filters), reportData, JToken.FromObject(topN).ToString())));
             string xml = Save(site, "Sales\\Filters", (string)answer[0]);
             Assert.Contains("South", xml);
 
-            // reopened: the dialog shows the new filter, the top-N tab its setting
+            // reopened: the dialog shows the new filter with its title, the top-N tab its setting
             string html = (string)V(site, site.Call("Controls.ReportFiltersDialog.LoadCallback", "Sales\\Filters", true, false, null, false))["Html"];
             Assert.Contains("South", html);
+            Assert.Contains("data-title=\"Region\"", html);
             Assert.Contains("data-foreach=\"customers.region\"", html);
             Assert.Equal("Customer\nSouth\nBirch", Csv(xml));
 
@@ -237,6 +238,14 @@ public class ReportDialogsTests
             var group = V(site, site.Call("Controls.ReportFiltersGroupTabCtrl.GetDropdownValuesFromGrid", filters, "0|^|0", 1, "", categories, null, true,
                 AdminSite.Obj("Reports.DropDownValueSearchDirection", 1)));
             Assert.Equal(new[] { "Cedar/Cedar", "Alder/Alder" }, group["Values"].Select(v => (string)v["Value"] + "/" + (string)v["Title"]));
+
+            // the viewer's filter values dialog: the name's dropdown lists the customers of the region chosen there (psql: South is Birch's)
+            var prompts = V(site, site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Prompted", "html", false, true, ""))["Data"]["Filters"];
+            prompts["Values"][0]["Values"] = new JArray("South");
+            var viewer = V(site, site.Call("Controls.ReportFiltersStandardTabCtrl.GetDropdownValues", AdminSite.Obj("Client.ClientFilterValueList", prompts),
+                AdminSite.Obj("Client.ClientFilterValue", prompts["Values"][1]), "", null, AdminSite.Obj("Reports.wrReportFilterSearchMode", 0),
+                AdminSite.Obj("Reports.DropDownValueSearchDirection", 0)));
+            Assert.Equal(new[] { "Birch" }, viewer["Values"].Select(v => (string)v["Value"]));
         }
     }
 

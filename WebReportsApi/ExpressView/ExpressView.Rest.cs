@@ -62,6 +62,13 @@ namespace WebReports.Api.ExpressView
                 report.Filters.Add(Convert(pageInfo, f, true));
             foreach (var f in expressView.AnyFilters)
                 report.Filters.Add(Convert(pageInfo, f, false));
+            // the "any" filters, "or"ed together, are one condition "and"ed with the "all" ones
+            if (expressView.AllFilters.Count > 0 && expressView.AnyFilters.Count > 0)
+            {
+                report.Filters[expressView.AllFilters.Count].AndFlag = true;
+                report.Filters[expressView.AllFilters.Count].GroupStartCnt = 1;
+                report.Filters[report.Filters.Count - 1].GroupEndCnt = 1;
+            }
             ApplyViewerOptions(pageInfo, report, options);
             // the data objects its fields name and the setup's joins between them, as a designer's report holds them
             report.CreateJoins();

@@ -42,9 +42,11 @@ namespace WebReports.Api.Reports
         /// <summary>The operator's name as the designers show it.</summary>
         public static string FilterUIOperatorText(wrFilterOperator op) { return op.ToString(); }
 
+        /// <summary>The operator of a name ("GreaterThanOrEqualTo") or of the short code the designers and filter values write ("gte").</summary>
         public static wrFilterOperator FilterOperatorEnum(string text)
         {
-            return (wrFilterOperator)Enum.Parse(typeof(wrFilterOperator), text, true);
+            int op = Array.IndexOf(ReportFilterCollection.shortOperators, text);
+            return op >= 0 ? (wrFilterOperator)op : (wrFilterOperator)Enum.Parse(typeof(wrFilterOperator), text, true);
         }
     }
 

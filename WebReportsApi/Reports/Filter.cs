@@ -54,7 +54,7 @@ namespace WebReports.Api.Reports
         {
             return new XElement("Filter", new XAttribute("FilterText", FilterText ?? ""), new XAttribute("Operator", Operator),
                 new XAttribute("DataType", DataType), new XAttribute("Prompt", Prompt), new XAttribute("AndFlag", AndFlag), new XAttribute("AndOrWithNext", AndOrWithNext),
-                new XAttribute("GroupStartCnt", GroupStartCnt), new XAttribute("GroupEndCnt", GroupEndCnt),
+                new XAttribute("GroupStartCnt", GroupStartCnt), new XAttribute("GroupEndCnt", GroupEndCnt), Title == null ? null : new XAttribute("Title", Title),
                 Values.Select(v => new XElement("Value", v)));
         }
 
@@ -69,6 +69,7 @@ namespace WebReports.Api.Reports
                 AndOrWithNext = ReportObject.Enum<wrFilterAndOrWithNext>(e, "AndOrWithNext"),
                 GroupStartCnt = (int?)e.Attribute("GroupStartCnt") ?? 0,
                 GroupEndCnt = (int?)e.Attribute("GroupEndCnt") ?? 0,
+                Title = (string)e.Attribute("Title"),
                 Values = e.Elements("Value").Select(v => v.Value).ToList()
             };
         }

@@ -57,7 +57,7 @@ namespace WebReports.Api.Reports
 
     public partial class ReportFilterCollection
     {
-        static readonly string[] shortOperators = { "et", "net", "gt", "gte", "lt", "lte", "bt", "nbt", "oo", "noo", "sw", "nsw", "ew", "new", "ct", "nct" };
+        internal static readonly string[] shortOperators = { "et", "net", "gt", "gte", "lt", "lte", "bt", "nbt", "oo", "noo", "sw", "nsw", "ew", "new", "ct", "nct" };
 
         /// <summary>
         /// Sets the filters from a schedule's filter grid string: rows joined by "|*{*}*|", each row's fields by "|^|"

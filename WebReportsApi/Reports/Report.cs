@@ -160,6 +160,11 @@ namespace WebReports.Api.Reports
             RowsPerPage = (int?)e.Attribute("RowsPerPage") ?? 50;
             ShowStatus = (bool?)e.Attribute("ShowStatus") ?? false;
             Filters.AddRange(e.Elements("Filters").Elements("Filter").Select(f => Filter.FromXml(pageInfo, f)));
+            // a filter's place in the report: the viewer's filter values carry it, and a value dropdown lists under the filters before it
+            for (int i = 0; i < Filters.Count; i++)
+            {
+                Filters[i].ReportFilterIndex = i;
+            }
             Sorts.AddRange(e.Elements("Sorts").Elements("Sort").Select(s => new Sort(pageInfo, (string)s.Attribute("SortText"), (bool?)s.Attribute("AscendingFlag") ?? true)));
             Rows.AddRange(e.Elements("Rows").Elements("Row").Select(r => new Row
             {
