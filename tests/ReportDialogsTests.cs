@@ -241,11 +241,15 @@ public class ReportDialogsTests
 
             // the viewer's filter values dialog: the name's dropdown lists the customers of the region chosen there (psql: South is Birch's)
             var prompts = V(site, site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Prompted", "html", false, true, ""))["Data"]["Filters"];
-            prompts["Values"][0]["Values"] = new JArray("South");
-            var viewer = V(site, site.Call("Controls.ReportFiltersStandardTabCtrl.GetDropdownValues", AdminSite.Obj("Client.ClientFilterValueList", prompts),
-                AdminSite.Obj("Client.ClientFilterValue", prompts["Values"][1]), "", null, AdminSite.Obj("Reports.wrReportFilterSearchMode", 0),
-                AdminSite.Obj("Reports.DropDownValueSearchDirection", 0)));
-            Assert.Equal(new[] { "Birch" }, viewer["Values"].Select(v => (string)v["Value"]));
+            Func<string, string[]> viewer = region =>
+            {
+                prompts["Values"][0]["Values"] = region == null ? new JArray() : new JArray(region);
+                return V(site, site.Call("Controls.ReportFiltersStandardTabCtrl.GetDropdownValues", AdminSite.Obj("Client.ClientFilterValueList", prompts),
+                    AdminSite.Obj("Client.ClientFilterValue", prompts["Values"][1]), "", null, AdminSite.Obj("Reports.wrReportFilterSearchMode", 0),
+                    AdminSite.Obj("Reports.DropDownValueSearchDirection", 0)))["Values"].Select(v => (string)v["Value"]).ToArray();
+            };
+            Assert.Equal(new[] { "Birch" }, viewer("South"));
+            Assert.Equal(new[] { "Alder", "Birch", "Cedar", "Damson" }, viewer(null)); // the region cleared: no narrowing
         }
     }
 

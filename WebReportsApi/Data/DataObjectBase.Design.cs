@@ -58,7 +58,8 @@ namespace WebReports.Api.Data
             var report = new Report(pageInfo);
             report.Rows.Add(new Row { SectionType = "Detail", Cells = { new Cell { Type = CellType.Data, Text = field } } });
             report.Sorts.Add(new Sort(pageInfo, field, direction != DropDownValueSearchDirection.Descending));
-            report.Filters.AddRange(filters);
+            // a filter before it that has no value yet (the user cleared it) narrows nothing
+            report.Filters.AddRange(filters.Where(f => f.HasEnoughValues));
             bool down = direction == DropDownValueSearchDirection.Descending;
             wrFilterOperator op = down ? wrFilterOperator.LessThanOrEqualTo : wrFilterOperator.GreaterThanOrEqualTo;
             if (searchMode == wrReportFilterSearchMode.StartsWith)
