@@ -163,6 +163,25 @@ public class UiExecutionTests : IClassFixture<ExecSite>
         site.Call("Controls.ReportsCtrl.DeleteFolder", "Archive");
         Assert.False(Directory.Exists(Path.Combine(site.Host.Root, "Reports/Archive")) || File.Exists(Path.Combine(sales, "Draft.wr")));
     }
+
+    [Fact]
+    public void TreeSearchesDescriptionsAndItsNewReportAndDuplicateFollowAnyOpenedReport()
+    {
+        string shared = Directory.CreateDirectory(Path.Combine(site.Host.Root, "Reports/Shared")).FullName;
+        File.WriteAllText(Path.Combine(shared, "Board.wr"), "<Report Name=\"Shared/Board\" ReportType=\"Dashboard\"><Description>Monthly pack</Description></Report>");
+        File.WriteAllText(Path.Combine(shared, "Ledger.wr"), "<Report Name=\"Shared/Ledger\" ReportType=\"Advanced\"><Design Description=\"Monthly totals\" /></Report>");
+        // the search of names and descriptions
+        string found = (string)site.Call("Controls.ReportsCtrl.SearchReports", "monthly")["value"]["Html"];
+        Assert.Contains(">Shared\\Board</span>", found);
+        Assert.Contains(">Shared\\Ledger</span>", found);
+        // a node's report info opens its report: a new report starts empty, also after a dashboard, which a duplicate follows too
+        site.Call("Controls.ReportsCtrl.GetReportInfo", "Shared\\Ledger", "");
+        Assert.DoesNotContain("Monthly totals", (string)site.Call("Controls.NewReportCtrl.LoadCallback", "express", "Shared", false)["value"]["Html"]);
+        site.Call("Controls.ReportsCtrl.GetReportInfo", "Shared\\Board", "");
+        Assert.False((bool)site.Call("Controls.ReportNameDialog.DuplicateReportCallback", "Shared\\Ledger")["isError"]);
+        Assert.False((bool)site.Call("Controls.NewReportCtrl.LoadCallback", "advanced", "Shared", false)["isError"]);
+        Directory.Delete(shared, true);
+    }
 }
 
 /// <summary>A report run on the web service site (REST Reports/Execute, DataType Url) is downloaded from the UI site's ExecuteExport page.</summary>

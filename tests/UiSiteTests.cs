@@ -68,6 +68,7 @@ public class UiSiteTests : IClassFixture<UiSite>
         Assert.Contains("<span>Sales</span>", html);
         Assert.Contains("data-reporttype=\"advanced\">Orders</span>", html);
         Assert.Contains("id=\"wrReportTreeExportTypeMenu\"", html); // the export menu of the tree's export buttons
+        Assert.Contains("class=\"wrExportSelectContainer\" style=\"display:none\"", html); // without buttons of its own
     }
 
     [Fact]

@@ -21,16 +21,20 @@ namespace WebReports.Api.ReportMgmt
         public wrReportListResult ReportListResult { get; private set; } = new wrReportListResult();
 
         /// <summary>
-        /// The folder tree with its reports (see GetReportListXml); with searchText, only the reports whose name
-        /// holds it, each with its folder path as its name. With includeAllFolders, all folders whatever the active role.
+        /// The folder tree with its reports (see GetReportListXml); with searchText, only the reports whose name or
+        /// description holds it (the report tree's search of names and descriptions), each with its folder path as its name.
+        /// With includeAllFolders, all folders whatever the active role.
         /// </summary>
         public XmlDocument GetReportList(string searchText, bool includeAllFolders, string reportPath, bool includeReports)
         {
             var list = XElement.Parse(includeAllFolders ? GetStoreListXml() : GetReportListXml());
             if (!string.IsNullOrEmpty(searchText))
             {
-                list = new XElement("reportlist", list.Descendants("entity").Where(e => (string)e.Element("leaf_flag") == "true" && ((string)e.Element("name")).IndexOf(searchText, StringComparison.OrdinalIgnoreCase) >= 0)
-                    .Select(e => { var copy = new XElement(e); copy.Element("name").Value = string.Join("\\", e.AncestorsAndSelf("entity").Reverse().Select(a => (string)a.Element("name"))); return copy; }));
+                Func<XElement, string> path = e => string.Join("\\", e.AncestorsAndSelf("entity").Reverse().Select(a => (string)a.Element("name")));
+                list = new XElement("reportlist", list.Descendants("entity").Where(e => (string)e.Element("leaf_flag") == "true"
+                        && (((string)e.Element("name")).IndexOf(searchText, StringComparison.OrdinalIgnoreCase) >= 0
+                        || GetReportDescription(path(e)).IndexOf(searchText, StringComparison.OrdinalIgnoreCase) >= 0))
+                    .Select(e => { var copy = new XElement(e); copy.Element("name").Value = path(e); return copy; }));
             }
             ReportListResult = new wrReportListResult
             {
@@ -40,6 +44,20 @@ namespace WebReports.Api.ReportMgmt
             var doc = new XmlDocument();
             doc.LoadXml(list.ToString(SaveOptions.DisableFormatting));
             return doc;
+        }
+
+        /// <summary>The stored report's description (a report's Design attribute, a composite report's or ExpressView's element); "" without one.</summary>
+        string GetReportDescription(string reportName)
+        {
+            try
+            {
+                XElement report = XElement.Parse(GetReportXml(reportName) ?? "<Report />");
+                return (string)report.Element("Design")?.Attribute("Description") ?? (string)report.Element("Description") ?? "";
+            }
+            catch (XmlException)
+            {
+                return "";
+            }
         }
 
         /// <summary>Moves a folder (with its reports) to another path.</summary>

@@ -44,11 +44,12 @@ namespace ASP
             reports.ID = "ReportsCtrl";
             @__parser.AddParsedSubObject(reports);
             @__parser.AddParsedSubObject(new global::System.Web.UI.LiteralControl("</div>"));
-            // the export type menu of the tree's export buttons
+            // the export type menu of the tree's export buttons, without buttons of its own (as ExpressView's export menu)
             global::ASP.exportselectctrl_ascx export = new global::ASP.exportselectctrl_ascx();
             this.ExportSelectCtrl = export;
             export.InitializeAsUserControl(this.Page);
             export.ID = "ExportSelectCtrl";
+            export.UsesClientCode = true;
             export.PopupMenuId = "wrReportTreeExportTypeMenu";
             export.RenderButtons = false;
             @__parser.AddParsedSubObject(export);

@@ -76,6 +76,9 @@ namespace WebReports.UI.Controls
             NewReportCtrl ctrl = (NewReportCtrl)controlLoader.UserControl;
             ctrl.Initialize(pageInfo);
             ctrl.IsApi = isApi;
+            // A fresh report is made the session's, not the one opened before (a dashboard, or a stored report whose
+            // description the wizard would show).
+            pageInfo.ReportObjectFactory.Create(wrReportType.Advanced, true);
             // The name is a backslash path to the chosen folder, for example Sales gives
             // Sales\NewReport.
             pageInfo.Report.Name = initialReportPath + "\\NewReport";

@@ -104,8 +104,8 @@ namespace WebReports.UI.Controls
 		{
 			PageInfo pageInfo = SessionVar.GetPageInfo();
 			// Setting the session report's name changes what the name dialog shows. It does not
-			// rename any stored file.
-			pageInfo.Report.Name = reportName;
+			// rename any stored file. The session's report may be a dashboard, chained report or ExpressView.
+			(pageInfo.ReportObjectFactory.Active ?? pageInfo.Report).Name = reportName;
 
 			//  Set up our page content and return it
 			ControlLoader controlLoader = new ControlLoader(pageInfo);
