@@ -205,6 +205,8 @@ public class RoleViewerTests : IClassFixture<RoleViewerSite>
         Assert.Equal("ReportFolderReadOnlyMsg", (string)site.Call("Controls.ReportsCtrl.AddFolder", "Other", "New")["messageText"]);
         Assert.True(File.Exists(Path.Combine(site.Host.Root, "Reports/Other/Hidden.wr")));
         Assert.False(Directory.Exists(Path.Combine(site.Host.Root, "Reports/Other/New")));
+        // nor offers a root folder, which the role would not see
+        Assert.DoesNotContain("AddRootFolderButton", site.Home);
     }
 
     [Fact]

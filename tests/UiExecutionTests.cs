@@ -17,6 +17,8 @@ public class ExecSite : IDisposable
     public string SessionNum { get; private set; }
     /// <summary>The temp folder as the home page hands it to the client (encrypted), for Callbacks.Execute.GetStatus.</summary>
     public string TempPath { get; private set; }
+    /// <summary>The home page the session opened with.</summary>
+    public string Home { get; private set; }
 
     public ExecSite() : this(null) { }
 
@@ -37,6 +39,7 @@ public class ExecSite : IDisposable
     {
         cookies = new CookieContainer();
         page = Send(page, null, null, out _);
+        Home = page;
         SessionNum = Regex.Match(page, "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
         TempPath = System.Net.WebUtility.HtmlDecode(Regex.Match(page, "data-temppath=\"([^\"]+)\"").Groups[1].Value);
     }

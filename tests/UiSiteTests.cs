@@ -69,6 +69,7 @@ public class UiSiteTests : IClassFixture<UiSite>
         Assert.Contains("data-reporttype=\"advanced\">Orders</span>", html);
         Assert.Contains("id=\"wrReportTreeExportTypeMenu\"", html); // the export menu of the tree's export buttons
         Assert.Contains("class=\"wrExportSelectContainer\" style=\"display:none\"", html); // without buttons of its own
+        Assert.Contains("AddRootFolderButton", html); // the default role manages every folder
     }
 
     [Fact]

@@ -95,7 +95,9 @@ namespace WebReports.UI.Controls
             ReportsCtrl.SearchMode = TreeCtrl.SearchModes.FilterTree | TreeCtrl.SearchModes.Callback;
             ReportsCtrl.IncludeHamburgerButton = true;
             ReportsCtrl.IncludeExportButton = true;
-            ReportsCtrl.IncludeAddRootFolderButton = pageInfo.SetupData.Roles.ActiveRole.Security.Folders.AllowManagement;
+            // a root folder is the role's only when it sees every folder (as ReportsCtrl's empty-library hint and MoveFolder to the root)
+            WebReports.Api.Roles.FolderCollection folders = pageInfo.SetupData.Roles.ActiveRole.Security.Folders;
+            ReportsCtrl.IncludeAddRootFolderButton = folders.AllowManagement && folders.IncludeAll && !folders.ReadOnly;
             ReportsCtrl.IncludeCustomReports = true;
             ReportsCtrl.LoadData("");
             wrWebReportsContainer.Attributes["data-sessionnum"] = pageInfo.SessionNum;
