@@ -136,6 +136,34 @@ public class ExpressViewTests
     }
 
     [Fact]
+    public void CustomFunctionOfTheAdminRunsInAFormulaWithItsArguments()
+    {
+        using (var site = new AdminSite())
+        {
+            // the admin's function: an amount with tax, the rate an optional argument (10% without it)
+            Value(site.Call("Controls.AdminCustomFunctionCtrl.OkCallback", AdminSite.Obj("Controls.AdminCustomFunctionParcel", new
+            {
+                Name = "AddTax", Description = "amount with tax", Category = "Financial", VariableArguments = false, AvailableIn = 0, FilterReturnType = "Decimal", OrigName = "",
+                Arguments = new[] { new { Name = "amount", Description = "", Optional = false }, new { Name = "rate", Description = "", Optional = true } },
+                codeParcel = new { Language = 0, ReferenceStr = "", NamespaceStr = "", ProgramCode = "return Convert.ToDecimal(args[0]) * (1 + (args.Length > 1 ? Convert.ToDecimal(args[1]) : 0.1m));" }
+            })));
+            var functions = Value(site.Call("Controls.FormulaEditorCtrl.GetAvailableFunctionsAndParameters"))["FormulaInfos"];
+            Assert.Equal("amount rate", string.Join(" ", functions.Single(f => (string)f["Name"] == "AddTax")["Arguments"].Select(a => (string)a["Name"])));
+
+            var view = JObject.FromObject(View("Sales\\Taxed", "orders.id"));
+            view["GroupByFields"] = new JArray();
+            view["Chart"] = null;
+            view["Columns"] = JArray.FromObject(new[] { new { ColumnText = "=AddTax([orders.amount], 0.2)", Width = 80, AggType = 0 }, new { ColumnText = "=AddTax([orders.amount])", Width = 80, AggType = 0 } });
+            string id = (string)Value(site.Call("Controls.ExpressViewDesignCtrl.StartExecuteCallback", AdminSite.Obj("Client.ClientExpressView", view), null, null, null, null))["ExecutionId"];
+            string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+            for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, id, true))["isExecuting"]; i++) System.Threading.Thread.Sleep(500);
+            var rows = JObject.Parse((string)Value(site.Call("Controls.ExpressViewDesignCtrl.GetChunks", id, 0, 100)))["rows"].Where(r => (string)r["section"] == "Detail");
+            // the amounts (as psql has them, the biggest first) with 20% and 10%
+            Assert.Equal(new[] { 119.988m, 109.989m, 48m, 44m, 24m, 22m }, rows.SelectMany(r => r["values"].Select(v => (decimal)v)).Take(6));
+        }
+    }
+
+    [Fact]
     public void ConditionalChartAndMapFormulaEditorsListTheirParameters()
     {
         using (var site = new AdminSite())

@@ -53,17 +53,26 @@ namespace WebReports.Api.Common
         [XmlIgnore] public int MinArguments { get; set; }
 
 
+        static readonly System.Collections.Concurrent.ConcurrentDictionary<string, System.Reflection.MethodInfo> compiled =
+            new System.Collections.Concurrent.ConcurrentDictionary<string, System.Reflection.MethodInfo>();
+
         /// <summary>
-        /// Runs the function with no arguments: its code is the body of a method returning object, compiled as the admin's
-        /// Test compiles it (CompilerBase: its language, references and namespaces, and System, which the built-in date
-        /// functions use); the result is converted to the return type (Date, Integer, Decimal, String).
+        /// Runs the function with its arguments (args[], none when null): its code is the body of a method returning object, compiled
+        /// (once for its code) as the admin's Test compiles it (CompilerBase: its language, references and namespaces, and System,
+        /// which the built-in date functions use); the result is converted to the return type (Date, Integer, Decimal, String).
         /// </summary>
-        public object EvaluateFunction(string returnType)
+        public object EvaluateFunction(string returnType, object[] args = null)
         {
             var references = new[] { "System.Core.dll", "System.Data.dll" }.Concat(References).ToArray();
-            var results = CompilerBase.GetCompiler(null, Language, ProgramCode, false, references, Namespaces.ToArray(), false).Results;
-            if (results.Errors.HasErrors) throw new WrUserMessage("FormulaErrorCustomFunction", Name);
-            object value = results.CompiledAssembly.GetType("WrCode").GetMethod("Run").Invoke(null, new object[] { new object[0] });
+            string key = Language + "|" + string.Join(";", references) + "|" + string.Join(";", Namespaces) + "|" + ProgramCode;
+            System.Reflection.MethodInfo run;
+            if (!compiled.TryGetValue(key, out run))
+            {
+                var results = CompilerBase.GetCompiler(null, Language, ProgramCode, false, references, Namespaces.ToArray(), false).Results;
+                if (results.Errors.HasErrors) throw new WrUserMessage("FormulaErrorCustomFunction", Name);
+                run = compiled[key] = results.CompiledAssembly.GetType("WrCode").GetMethod("Run");
+            }
+            object value = run.Invoke(null, new object[] { args ?? new object[0] });
             switch (returnType)
             {
                 case "Date": return Convert.ToDateTime(value);

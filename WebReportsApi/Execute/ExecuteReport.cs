@@ -96,6 +96,8 @@ namespace WebReports.Api.Execute
 
         public void Execute()
         {
+            // the run's page info is the thread's (a formula's custom functions are the setup's)
+            using (new PageInfoActive(pageInfo, "ExecuteReport.Execute"))
             try
             {
                 SetPhase(ExecutionPhase.Initialize);

@@ -162,6 +162,10 @@ namespace WebReports.Api.Reports
         private Func<FormulaScope, object> Function(string name, List<Func<FormulaScope, object>> a)
         {
             Func<FormulaScope, IEnumerable<object>> over = s => (s.Rows ?? new object[0][]).Select(r => a[0](new FormulaScope { Row = r, Rows = s.Rows, FieldIndex = s.FieldIndex })).Where(v => v != null && !(v is DBNull));
+            if (name != "CELLVALUE" && !BuiltIns.Any(f => f[0] == name))
+            {
+                return CustomFunction(name, a);
+            }
             int n = name == "IF" ? 3 : name == "ROUND" ? 2 : name == "CONCAT" ? a.Count : name == "CELLVALUE" ? 0 : 1;
             if (a.Count != n || n == 0 && name != "CELLVALUE") throw Error(name + " takes " + n + " argument(s)");
             switch (name)
@@ -181,6 +185,27 @@ namespace WebReports.Api.Reports
                 case "CELLVALUE": return s => s.CellValue;
             }
             throw Error("unknown function " + name);
+        }
+
+        /// <summary>
+        /// A custom function of the setup (of the thread's page info: the request's or the run's) that formulas may use (the
+        /// formula editor lists them), called with its arguments' values and its return type.
+        /// </summary>
+        private Func<FormulaScope, object> CustomFunction(string name, List<Func<FormulaScope, object>> a)
+        {
+            var setup = Common.PageInfo.Active == null ? null : Common.PageInfo.Active.SetupData;
+            var function = setup == null ? null : setup.Functions.Find(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase)
+                && f.AvailableIn == Common.UdfFunctionAvailableType.Formulas);
+            if (function == null)
+            {
+                throw Error("unknown function " + name);
+            }
+            int required = function.ArgumentsList.Count(x => x.Required);
+            if (a.Count < required || a.Count > function.ArgumentsList.Count && !function.VariableArguments)
+            {
+                throw Error(name + " takes " + required + " to " + function.ArgumentsList.Count + " argument(s)");
+            }
+            return s => function.EvaluateFunction(function.FilterReturnType, a.Select(f => f(s)).ToArray());
         }
 
         internal static decimal Num(object v)
