@@ -53,6 +53,8 @@ public class ExpressViewTests
             var design = Value(site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\Orders by customer", false, null, false));
             Assert.Equal("orders.customer_id", (string)design["Data"]["report"]["GroupByFields"][0]["BreakText"]);
             Assert.Equal("column", (string)design["Data"]["report"]["Chart"]["ChartType"]);
+            // its whole-number column (the order id) can be filtered and sorted
+            Assert.Equal("True True", design["Data"]["report"]["Columns"][0]["IsFilterable"] + " " + design["Data"]["report"]["Columns"][0]["IsSortable"]);
 
             // reopened from the store by the viewer and run as the converted report
             var opened = Value(site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Orders by customer", "html", false, true, ""));

@@ -27,8 +27,11 @@ namespace WebReports.Api.Reports
 
     public partial class EntityColumn
     {
-        /// <summary>The column's data type as the filters and formats number it.</summary>
-        public int FormatDataType { get { return (int)DataTypeEnum; } }
+        /// <summary>
+        /// The column's data type as the filters and formats number it; a whole number's is Integer: its DataType Int64 is 10, the
+        /// number the first-commit screens take for an image's (DataFieldsCtrl.ExcludeImages, an ExpressView column neither filterable nor sortable).
+        /// </summary>
+        public int FormatDataType { get { return DataTypeEnum == DataType.Int64 ? (int)DataType.Integer : (int)DataTypeEnum; } }
     }
 
     public partial class EntityObjectManager
