@@ -351,6 +351,20 @@ public class UiViewerTests : IClassFixture<ViewerSite>
     }
 
     [Fact]
+    public void ChainedReportsInfoAndViewerTakeItsOwnOutputChoices()
+    {
+        var chained = new { Id = "", Name = new { Name = "Sales\\Chain" }, Description = new { Description = "" }, FilterPrompts = new { Values = new object[0] },
+            ParameterPrompts = new { Values = new object[0] }, ReportItems = new[] { new { ReportName = "Sales\\Customers", FilterValues = new { Values = new object[0] } } },
+            Options = new { ExportType = "default", AllowExportCsv = true, AllowExportExcel = false, AllowExportPdf = false, AllowExportRtf = false, ReportNoDataRenderAction = "show" } };
+        Value("Controls.ChainedDesignCtrl.SaveCallback", AdminSite.Obj("Client.ClientChainedReport", chained), true);
+        var info = Value("Controls.ReportsCtrl.GetReportInfo", "Sales\\Chain", "");
+        Assert.Equal("chained False True", info["Type"] + " " + info["AllowPdf"] + " " + info["AllowCsv"]);
+        // opened in its default type: the site's pdf is not allowed, nor rtf, so csv; its options as the designer offers them
+        var start = Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Chain", "default", false, true, "")["Data"];
+        Assert.Equal("csv default False", start["ExportType"] + " " + start["Report"]["Options"]["ExportType"] + " " + start["Report"]["Options"]["AllowExportPdf"]);
+    }
+
+    [Fact]
     public void ViewerRefusesAMissingReportAndAFilterWithoutValue()
     {
         Assert.Equal("ReportNotFoundMsg", (string)site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Nope", "html", false, true, "")["messageText"]);

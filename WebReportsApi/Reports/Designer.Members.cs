@@ -208,9 +208,13 @@ namespace WebReports.Api.Common
             return dot < 0 ? field : field.Substring(0, dot);
         }
 
-        /// <summary>The client's name of an export type (html, pdf, excel, rtf, csv, json).</summary>
+        /// <summary>The client's name of an export type (default, html, pdf, excel, rtf, csv, json): the options dialogs' values.</summary>
         public static string GetExportTypeText(wrExportType type)
         {
+            if (type == wrExportType.Default)
+            {
+                return "default";
+            }
             return type.ToString().ToLowerInvariant();
         }
 

@@ -110,7 +110,8 @@ namespace WebReports.Api.Composite.Chained
                 new XElement("Chained", JsonConvert.SerializeObject(new Stored
                 {
                     Main = Main, ReportItems = ReportItems, FilterPrompts = FilterPrompts, ParameterPrompts = ParameterPrompts,
-                    Collate = Collate, CollateColumn = CollateColumn, PageBreak = PageBreak
+                    Collate = Collate, CollateColumn = CollateColumn, PageBreak = PageBreak,
+                    AllowOutputPdf = AllowOutputPdf, AllowOutputRtf = AllowOutputRtf, AllowOutputExcel = AllowOutputExcel, AllowOutputCsv = AllowOutputCsv
                 })));
             return e;
         }
@@ -127,6 +128,10 @@ namespace WebReports.Api.Composite.Chained
             Collate = s.Collate;
             CollateColumn = s.CollateColumn;
             PageBreak = s.PageBreak;
+            AllowOutputPdf = s.AllowOutputPdf;
+            AllowOutputRtf = s.AllowOutputRtf;
+            AllowOutputExcel = s.AllowOutputExcel;
+            AllowOutputCsv = s.AllowOutputCsv;
         }
 
         class Stored
@@ -138,6 +143,8 @@ namespace WebReports.Api.Composite.Chained
             public bool Collate;
             public string CollateColumn;
             public bool PageBreak = true;
+            // the designer's output choices (ClientChainedOptions.AllowExport*), all allowed in chained reports stored without them
+            public bool AllowOutputPdf = true, AllowOutputRtf = true, AllowOutputExcel = true, AllowOutputCsv = true;
         }
     }
 
