@@ -116,6 +116,36 @@ public class UiSiteTests : IClassFixture<UiSite>
     }
 
     [Fact]
+    public void SoapSessionsStatementDataObjectIsDesignedAndRunInTheUiSession()
+    {
+        using (var ui = new ViewerSite())
+        using (var ws = new SiteHost("sites/WebServiceApi", root => File.WriteAllText(Path.Combine(root, "Config/WebReportsApi.xml"),
+            "<NewDataSet><webreportsapi><apppath>" + ui.Host.Root + "</apppath><writelog>false</writelog><throwexceptiononerror>true</throwexceptiononerror></webreportsapi></NewDataSet>")))
+        {
+            // a report on the session's statement data object, its amount named by the alias
+            File.WriteAllText(Path.Combine(ui.Host.Root, "Reports/Sales/Big.wr"), "<Report Name=\"Sales/Big\" ReportType=\"Advanced\" ExportType=\"Html\"><Sorts>" +
+                "<Sort SortText=\"BigOrders.id\" AscendingFlag=\"true\" /></Sorts><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Customers.name\" />" +
+                "<Cell Type=\"Data\" Text=\"BigOrders.Amount\" /></Row></Rows><Design><Entity Name=\"BigOrders\" Category=\"BigOrders\" /><Column Width=\"150\" />" +
+                "<Column Width=\"80\" /></Design></Report>");
+            string batch = "[[\"InitializeApi\"],[\"Parameter_Add\",\"\",\"minamt\",\"3\",4,false,\"Min\"],[\"DataObject_Add2\",\"\",\"Sales\",4,\"BigOrders\"," +
+                "\"bigorders\",\"BigOrders\",\"id\",\"Sales\",\"select id, customer_id, amount from orders where amount > @minamt@\",\"minamt\",\"\"]," +
+                "[\"DataObject_SetColumnAlias\",\"\",\"BigOrders\",\"amount\",\"Amount\"],[\"Join_Add\",\"\",\"BigOrders\",\"customer_id\",\"Customers\",\"id\",0,1,0]," +
+                "[\"ReportObject_Activate\",\"\",\"Sales/Big\"],[\"SetAction\",\"\",2,\"Sales\"],[\"GetUrlParamString\",\"\"]]";
+            const string ns = "http://www.reportservice.example/";
+            string envelope = "<Envelope xmlns=\"http://schemas.xmlsoap.org/soap/envelope/\"><Body><BatchCallJson xmlns=\"" + ns + "\"><functionJsonStr>" +
+                WebUtility.HtmlEncode(batch) + "</functionJsonStr></BatchCallJson></Body></Envelope>";
+            string answer = ws.Send("POST", "Api.asmx", envelope, out _, "text/xml; charset=utf-8", "SOAPAction: \"" + ns + "BatchCallJson\"");
+            string result = WebUtility.HtmlDecode(Regex.Match(answer, "<BatchCallJsonResult>(.*)</BatchCallJsonResult>").Groups[1].Value);
+            ui.NewSession("LanvalinHome.aspx?" + (string)JArray.Parse(result).Last);
+            // under EditReport the designer lists the statement's columns (its parameter bound), the aliased one by its alias
+            Assert.Contains("data-data=\"BigOrders.Amount\"", (string)ui.Value("Client.BaseDesignCtrl.LoadCallback", "", true, "", false)["Html"]);
+            // the viewer runs the session's report: orders over the parameter's 3.00 (psql), the alias read as its column
+            string reportData = (string)ui.Value("Client.BaseExecuteCtrl.LoadCallback", "", "html", true, true, "")["Data"]["ReportData"];
+            Assert.Equal("Alder 10.50 Alder 20.00 Birch 5.25 Cedar 40.00 Damson 99.99", ViewerSite.Cells((string)ui.Value("Controls.HtmlViewer.GetPage", ui.Run(reportData, "html"), 1)["Html"]));
+        }
+    }
+
+    [Fact]
     public void AjaxCallLoadsAControlWithItsLanguageText()
     {
         JObject response = JObject.Parse(site.Ajax("Controls.GettingStartedCtrl.LoadCallback", "[{\"value\":\"wrStart\"},{\"value\":\"\"}," + Settings + "]"));

@@ -140,7 +140,10 @@ namespace WebReports.Api.Execute
         private string Column(string field)
         {
             var p = Split(field.Trim().TrimStart('[', '{').TrimEnd(']', '}'));
-            return open + entities.GetMnemonicFromId(p[0]) + close + "." + open + p[1] + close;
+            // a column named by its alias (as the designers' field lists name it) is read as its column
+            var entity = entities.GetEntity(p[0], false, true);
+            var alias = entity == null ? null : entity.ColumnMetadatas.Find(m => Eq(m.MnemonicName, p[1]));
+            return open + entities.GetMnemonicFromId(p[0]) + close + "." + open + (alias == null ? p[1] : alias.ColumnName) + close;
         }
 
         private string Source(Entity e)

@@ -62,7 +62,8 @@ namespace WebReports.Api.Reports
             var dataSource = Setup == null ? null : Setup.DataSources.GetItem(DataSourceId);
             if (dataSource == null)
                 return list;
-            if (ObjectType == "function" || Execute.ReportQuery.IsReadWhole(dataSource, this))
+            // a statement's @Name@ parameters are bound to their values (ReportQuery.Source), as a run binds them
+            if (ObjectType == "function" || ObjectType == "sql" || Execute.ReportQuery.IsReadWhole(dataSource, this))
                 return Execute.ReportQuery.ReadTable(Setup, dataSource, this, Setup.Parameters, true).Columns.Cast<System.Data.DataColumn>()
                     .Select(c => new EntityColumn { ActualName = c.ColumnName, Name = c.ColumnName, DataTypeEnum = DataTypeOf(c.DataType), Entity = this }).ToList();
             string from = ObjectType == "sql" ? "(" + SqlStmt + ") t" : string.IsNullOrEmpty(Schema) || DbName.Contains(".") ? DbName : Schema + "." + DbName;
