@@ -119,6 +119,8 @@ namespace WebReports.Tests
             Assert.Equal("r1", (string)XElement.Parse(Call("Report_GetReportXml", false, "apiId", api)).Attribute("Id"));
             Call("ReportObject_Duplicate", false, "apiId", api, "srcReportName", "Sales/Orders", "destReportName", "Sales/Copy");
             Assert.Contains("<name>Copy</name>", Call("Report_GetReportListXml", false, "apiId", api));
+            Call("ReportObject_Activate", false, "apiId", api, "reportName", "Sales/Copy");
+            Assert.NotEqual("r1", (string)XElement.Parse(Call("Report_GetReportXml", false, "apiId", api)).Attribute("Id"));
             Call("ReportObject_Delete", false, "apiId", api, "reportName", "Sales/Copy");
             Assert.DoesNotContain("<name>Copy</name>", Call("Report_GetReportListXml", false, "apiId", api));
             Assert.Contains("does not exist", Call("ReportObject_Delete", true, "apiId", api, "reportName", "Sales/Copy"));

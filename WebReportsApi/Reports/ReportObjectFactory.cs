@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Linq;
 using WebReports.Api.Common;
 using WebReports.Api.ReportMgmt;
 
@@ -68,7 +69,10 @@ namespace WebReports.Api.Reports
             string xml = store.GetReportXml(srcName);
             if (xml == null)
                 throw new Exception("Report '" + srcName + "' does not exist.");
-            store.SaveReportXml(destName, xml);
+            // the copy is a report of its own: schedules and cache jobs name a report by its id
+            var copy = XElement.Parse(xml);
+            copy.SetAttributeValue("Id", Guid.NewGuid().ToString());
+            store.SaveReportXml(destName, copy.ToString(SaveOptions.DisableFormatting));
         }
 
         /// <summary>Builds a report from the client's copy of it and makes it the session's active one (the one the designers change).</summary>
