@@ -49,9 +49,12 @@ namespace WebReports.Tests
                 File.WriteAllText(Path.Combine(root, "Reports/Sales/Customers.wr"), "<Report Name=\"Sales/Customers\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Customers.name\" /></Row></Rows></Report>");
                 File.WriteAllText(Path.Combine(root, "Reports/Sales/Orders.wr"), "<Report Name=\"Sales/Orders\" ReportType=\"Advanced\"><Sorts><Sort SortText=\"Orders.id\" AscendingFlag=\"true\" /></Sorts>"
                     + "<Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Orders.id\" /><Cell Type=\"Data\" Text=\"Orders.amount\" /></Row></Rows></Report>");
+                File.WriteAllText(Path.Combine(root, "Reports/Sales/ByRegion.wr"), "<Report Name=\"Sales/ByRegion\" ReportType=\"Advanced\"><Filters><Filter FilterText=\"Customers.region\" Operator=\"EqualTo\">"
+                    + "<Value>@Region@</Value></Filter></Filters><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Customers.name\" /></Row></Rows></Report>");
                 string ws = File.ReadAllText(Path.Combine(SiteHost.Repo, "sites/WebServiceApi/Config/WebReports.xml"));
                 string fn = Path.Combine(root, "Config/WebReports.xml");
-                File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", ws.Substring(ws.IndexOf("<DataSources>"))));
+                File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", ws.Substring(ws.IndexOf("<DataSources>")))
+                    .Replace("</WebReportsConfig>", "<Parameters><Parameter Id=\"Region\"><PromptText>Region?</PromptText><Value>North</Value></Parameter></Parameters></WebReportsConfig>"));
                 File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<UseExecutionCache>true</UseExecutionCache><IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReportsManager>true</IsShowScheduleReportsManager>" +
                     "<ScheduleManagerViewLevel>ControlPanel</ScheduleManagerViewLevel><SynchronousRemotingHost>" + host + "</SynchronousRemotingHost><ScheduleRemotingHost>" + host + "</ScheduleRemotingHost></General>"));
             });
@@ -161,6 +164,26 @@ namespace WebReports.Tests
         {
             Assert.NotEqual(true, (bool?)Call("Callbacks.Execute.ScheduleImmediateSimple", "Sales/Customers", "csv", null, null, "boss@example.com", null)["isError"]);
             Assert.Equal(new[] { "Alder", "Birch", "Cedar", "Damson" }, MailedLines().OrderBy(l => l));
+        }
+
+        [Fact]
+        public void EmailNowWithParameterValuesMailsTheirRows()
+        {
+            var south = Obj("Client.ClientParameterValueList", new { Values = new[] { new { Name = "Region", Value = "South", DisplayValue = "South" } } });
+            Assert.NotEqual(true, (bool?)Call("Callbacks.Execute.ScheduleImmediate", "Sales/ByRegion", "csv", "", south, "boss@example.com", null)["isError"]);
+            Assert.Equal(new[] { "Birch" }, MailedLines());
+        }
+
+        [Fact]
+        public void EmailNowOfAnExpressViewMailsItsRows()
+        {
+            var view = new { Id = "", Name = "Sales\\North", Description = "", ExportType = "html", IncludeDetailRows = true, AllowOutputCsv = true, GroupByFields = new object[0],
+                Columns = new[] { new { ColumnText = "Customers.name", Width = 80, AggType = 0 } }, Sorts = new[] { new { SortText = "Customers.name", IsAscending = true } },
+                AllFilters = new[] { new { FilterText = "Customers.region", Operator = "EqualTo", Values = new[] { "North" } } }, AnyFilters = new object[0],
+                TopNFilter = new { Direction = "Top", N = 0 }, Formatting = new { }, DataFormatting = new { }, ExportSettings = new { } };
+            Call("ExpressViewDesignCtrl.SaveCallback", Obj("Client.ClientExpressView", view));
+            Assert.NotEqual(true, (bool?)Call("Callbacks.Execute.ScheduleImmediate", "Sales/North", "csv", "", null, "boss@example.com", null)["isError"]);
+            Assert.Equal(new[] { "name", "Alder", "Cedar" }, MailedLines());
         }
 
         [Fact]

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml.Serialization;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
@@ -22,14 +24,38 @@ namespace WebReports.Api.Scheduler
             return overrides;
         }
 
-        /// <summary>The web side's setup (data sources, data objects, joins...) as the job's "config" element, so the host runs the report against it.</summary>
+        /// <summary>
+        /// The web side's setup (data sources, data objects, joins...) as the job's "config" element, so the host runs the report against it;
+        /// its parameters hold the values the active report runs with (its ExecParameters, as e-mail now and the schedule screens set them).
+        /// </summary>
         private static string GetConfigXml(PageInfo pageInfo)
         {
             if (pageInfo == null || pageInfo.SetupData == null) return null;
-            using (var w = new StringWriter())
+            var parameters = pageInfo.SetupData.Parameters.ToList();
+            var kept = parameters.Select(p => p.Value).ToList();
+            var report = pageInfo.ReportObjectFactory.Active as Report;
+            foreach (var p in report == null ? new List<Parameter>() : parameters)
             {
-                General.AsStored(() => configSerializer.Serialize(w, pageInfo.SetupData));
-                return w.ToString();
+                var value = report.ExecParameters.GetParameter(p.Id);
+                if (value != null)
+                {
+                    p.Value = value.Value;
+                }
+            }
+            try
+            {
+                using (var w = new StringWriter())
+                {
+                    General.AsStored(() => configSerializer.Serialize(w, pageInfo.SetupData));
+                    return w.ToString();
+                }
+            }
+            finally
+            {
+                for (int i = 0; i < parameters.Count; i++)
+                {
+                    parameters[i].Value = kept[i];
+                }
             }
         }
 
@@ -86,6 +112,11 @@ namespace WebReports.Api.Scheduler
             if (stored == null) return;
             if (report.ExecParameters == null) report.CreateExecParameters();
             var values = new ParameterCollection();
+            // the job's setup holds the values of the setup's parameters, its report those of its own
+            if (ConfigXml != null)
+            {
+                values.AddRange(CreateRunPageInfo(ConfigXml, null).SetupData.Parameters);
+            }
             values.AddRange(stored.Parameters);
             report.ExecParameters.SetFromCollection(values, true);
         }

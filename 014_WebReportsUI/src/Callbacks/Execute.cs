@@ -1446,6 +1446,8 @@ namespace WebReports.UI.Callbacks
                 report = ExpressViewConverter.ConvertToAdvancedReport(pageInfo, expressView, options, true);
                 report.Name = expressView.Name;
                 report.Id = expressView.Id;
+                // the converted report is the one scheduled (CreateScheduleImmediate takes the active report)
+                pageInfo.ReportObjectFactory.Active = report;
             }
             else
             {
