@@ -126,6 +126,36 @@ public sealed class ScheduleWizardTests : IDisposable
     }
 
     [Fact]
+    public void ReopenedJobShowsItsOwnParameterValue()
+    {
+        string reportData = (string)Value("Controls.ScheduleReportCtrl.LoadCallback", "Sales\\Customers", false)["Data"]["reportData"];
+        Assert.NotEqual(true, (bool?)Finish(reportData, "Quota 75", "daily")["isError"]);
+        string id = Path.GetFileNameWithoutExtension(Directory.GetFiles(Path.Combine(scheduler.Dir, "jobs")).Single());
+        // another job with another value: the session's own value is now that one, the first job keeps its 75
+        reportData = (string)Value("Controls.ScheduleReportCtrl.LoadCallback", "Sales\\Customers", false)["Data"]["reportData"];
+        Assert.NotEqual(true, (bool?)Finish(reportData, "Quota 20", "daily", new { parameters = new { Values = new[] { new { Name = "Quota", Value = "20" } } } })["isError"]);
+        var edit = Value("Controls.ScheduleReportCtrl.LoadEditCallback", id, 0);
+        Assert.Equal("75", (string)edit["Data"]["Parameters"]["Values"].Single(v => (string)v["Name"] == "Quota")["Value"]);
+    }
+
+    /// <summary>A chained report scheduled through the wizard runs both its reports (each with its own filter) into one output.</summary>
+    [Fact]
+    public void ChainedReportScheduledNowRunsBothReports()
+    {
+        Func<string, object> item = region => new { ReportName = "Sales\\Customers", FilterValues = new { Values = new[] { new { Name = "customers.region", Operator = "et", Values = new[] { region }, AddFilterWhenMissing = true } } } };
+        Value("Controls.ChainedDesignCtrl.SaveCallback", AdminSite.Obj("Client.ClientChainedReport", new { Id = "", Name = new { Name = "Sales\\Both" }, Description = new { Description = "" },
+            FilterPrompts = new { Values = new object[0] }, ParameterPrompts = new { Values = new object[0] }, ReportItems = new[] { item("South"), item("East") },
+            Options = new { ExportType = "csv", AllowExportCsv = true, ReportNoDataRenderAction = "show" } }), true);
+        var wizard = Value("Controls.ScheduleReportCtrl.LoadCallback", "Sales\\Both", false)["Data"];
+        var now = new { reportType = (int)wizard["reportType"], reportName = (string)wizard["reportName"], isImmediate = true, isEmailOutput = false };
+        Assert.NotEqual(true, (bool?)Finish((string)wizard["reportData"], "Both now", "once", now)["isError"]);
+        for (int i = 0; i < 100 && !Jobs().Any(j => j.Contains("Status=\"Completed\"")); i++)
+            System.Threading.Thread.Sleep(200);
+        string output = File.ReadAllText(Directory.GetFiles(Path.Combine(scheduler.Dir, "output"), "*.csv").Single());
+        Assert.Equal(new[] { "Birch", "Damson" }, output.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries));
+    }
+
+    [Fact]
     public void FilterDropdownIsReadThroughTheSchedulerHost()
     {
         string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Customers", "html", false, true, "")["Data"]["ReportData"];

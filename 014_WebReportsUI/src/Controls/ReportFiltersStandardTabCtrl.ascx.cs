@@ -97,7 +97,8 @@ namespace WebReports.UI.Controls
             FiltersStandardGrid.Columns.AddNewColumn().Template.TemplateType = HtmlTableColumnTemplateType.CheckBox;
             FiltersStandardGrid.Columns.AddNewColumn().Template.TemplateType = HtmlTableColumnTemplateType.Blank;
 
-            if (pageInfo.ReportObjectFactory.Active?.ReportType != wrReportType.Pivot)
+            // a chained report (the schedule wizard's, whose filters tab hides this tab) has no filters of its own
+            if (pageInfo.ReportObjectFactory.Active?.ReportType != wrReportType.Pivot && pageInfo.ReportObjectFactory.Active?.ReportType != wrReportType.Chained)
             {
                 ReportFilterCollection filters = pageInfo.ReportObjectFactory.Active?.ReportType == wrReportType.ExpressView ? ((WebReports.Api.ExpressView.ExpressView)pageInfo.ReportObjectFactory.Active).AdvancedFilters : pageInfo.Report.Filters;
                 ReportEntityCollection entities = pageInfo.ReportObjectFactory.Active?.ReportType == wrReportType.ExpressView ? ((WebReports.Api.ExpressView.ExpressView)pageInfo.ReportObjectFactory.Active).Entities : pageInfo.Report.Entities;

@@ -433,6 +433,8 @@ namespace WebReports.UI.Controls {
             // allows it; one member that disallows a format removes it for the whole chain.
             // Members that fail to load as a Report are skipped and do not restrict anything.
             if (pageInfo.ReportObjectFactory.Active.ReportType == wrReportType.ChainedReport) {
+				// loading a member makes it the active report: the chained report is made active again after the loop
+				ReportObject chainedReport = pageInfo.ReportObjectFactory.Active;
 				foreach (WebReports.Api.Composite.Chained.ReportItem reportItem in ((WebReports.Api.Composite.Chained.ChainedReport)pageInfo.ReportObjectFactory.Active).ReportItems) {
 					Report reportRef = pageInfo.ReportObjectFactory.LoadFromRepository(reportItem.Report, reportItem.UdfData, false) as Report;
 					if (reportRef != null) {
@@ -453,6 +455,7 @@ namespace WebReports.UI.Controls {
                         }
                     }
 				}
+				pageInfo.ReportObjectFactory.Active = chainedReport;
 			}
 
 			// A format is added only when three conditions hold: the active report allows it, the
