@@ -92,7 +92,8 @@ public class ExpressViewTests
         }
     }
 
-    /// <summary>A view's filters as its designer writes them (short operators): the rows that meet its "all" filter and any of its "any" ones, as psql finds them.</summary>
+    /// <summary>A view's filters as its designer writes them (short operators): the rows that meet its "all" filters (one on a formula column,
+    /// evaluated on each row) and any of its "any" ones, as psql finds them.</summary>
     [Fact]
     public void ViewRunsOnItsAllFiltersAndAnyOfItsAnyFilters()
     {
@@ -100,13 +101,15 @@ public class ExpressViewTests
         {
             var view = JObject.FromObject(View("Sales\\Filtered", "customers.name"));
             Func<string, string, string, JObject> filter = (field, op, value) => new JObject { ["FilterText"] = field, ["Operator"] = op, ["Values"] = new JArray(value) };
-            view["AllFilters"] = new JArray(filter("orders.amount", "gt", "5"));
+            const string size = "=IF([orders.amount] > 15, \"big\", \"small\")";
+            ((JArray)view["Columns"]).Add(new JObject { ["ColumnText"] = size, ["Width"] = 80, ["AggType"] = 0 });
+            view["AllFilters"] = new JArray(filter("orders.amount", "gt", "5"), filter(size, "et", "big"));
             view["AnyFilters"] = new JArray(filter("customers.name", "et", "Alder"), filter("customers.name", "et", "Cedar"));
             string id = (string)Value(site.Call("Controls.ExpressViewDesignCtrl.StartExecuteCallback", AdminSite.Obj("Client.ClientExpressView", view), null, null, null, null))["ExecutionId"];
             string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
             for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, id, true))["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
             var rows = JObject.Parse((string)Value(site.Call("Controls.ExpressViewDesignCtrl.GetChunks", id, 0, 100)))["rows"];
-            Assert.Equal(new[] { "Alder,20", "Alder,10.5", "Cedar,40" },
+            Assert.Equal(new[] { "Alder,20,big", "Cedar,40,big" },
                 rows.Where(r => (string)r["section"] == "Detail").Select(r => string.Join(",", r["values"].Select(v => (string)v))));
         }
     }

@@ -85,6 +85,26 @@ public class ReportDialogsTests
         }
     }
 
+    /// <summary>A filter and a sort on formulas (the dialogs' formula buttons): the arithmetic one runs in SQL and its dropdown lists the
+    /// formula's values, the one with a function orders the rows after the query; as psql: where id*10 > 15 order by length(name) desc, name desc.</summary>
+    [Fact]
+    public void FormulaFilterAndSortAreSavedAndRun()
+    {
+        using (var site = new AdminSite())
+        {
+            string reportData = SavedReport(site, "Sales\\Formulas");
+            string row = FilterRow("=[customers.id] * 10", "15").Replace("EqualTo", "GreaterThan");
+            var answer = JArray.Parse((string)V(site, site.Call("Controls.ReportFiltersDialog.OkCallback", AdminSite.Obj("Client.ClientReportFilters", new { FilterGridInfo = "<table>" + row + "</table>" }), reportData, null)));
+            var sorts = new { Sorts = new[] { new { SortText = "=LEN([customers.name])", SortAscending = false }, new { SortText = "customers.name", SortAscending = false } } };
+            reportData = (string)JToken.Parse((string)V(site, site.Call("Controls.ReportSortsDialog.OkCallback", AdminSite.Obj("Client.ClientReportSorts", sorts), (string)answer[0])));
+            Assert.Equal("Customer\nDamson\nCedar\nBirch", Csv(Save(site, "Sales\\Formulas", reportData)));
+            var values = V(site, site.Call("Controls.ReportFiltersStandardTabCtrl.GetDropdownValuesFromGrid", "=[customers.id] * 10|^|gt|^||^||^|true|^|false|^|0|^|0", "4", 0, "",
+                AdminSite.Obj("Client.ClientReportCategories", new { Categories = new[] { new { Name = "customers", Category = "customers" } } }), null, true,
+                AdminSite.Obj("Reports.wrReportFilterSearchMode", 0), AdminSite.Obj("Reports.DropDownValueSearchDirection", 0)))["Values"];
+            Assert.Equal(new[] { "10", "20", "30", "40" }, values.Select(v => (string)v["Value"]));
+        }
+    }
+
     /// <summary>The categories dialog adds the orders, the joins dialog joins them to the customers, the html and custom options dialogs set theirs; saved, reopened, run.</summary>
     [Fact]
     public void CategoriesJoinsAndOptionsAreSavedReopenedAndRun()

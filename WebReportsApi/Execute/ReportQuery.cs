@@ -4,6 +4,7 @@ using System.Data.Common;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
 using WebReports.Api.Reports;
@@ -26,11 +27,16 @@ namespace WebReports.Api.Execute
         private string paramPrefix = "@";
         private EntityCollection entities;
 
-        /// <summary>Fields a report reads, Entity.Column, in order of first use.</summary>
+        /// <summary>Fields a report reads, Entity.Column, in order of first use (a formula's data cell, as a formula filter's dropdown reads it: the formula).</summary>
         public static List<string> GetReportFields(Report report)
         {
             var fields = new List<string>();
-            Action<string> add = f => { f = (f ?? "").Trim().TrimStart('[', '{').TrimEnd(']', '}'); if (f != "" && !fields.Contains(f)) fields.Add(f); };
+            Action<string> add = f =>
+            {
+                f = (f ?? "").Trim();
+                if (!f.StartsWith("=")) f = f.TrimStart('[', '{').TrimEnd(']', '}');
+                if (f != "" && !fields.Contains(f)) fields.Add(f);
+            };
             foreach (var cell in report.Rows.SelectMany(r => r.Cells))
             {
                 if (cell.Type == CellType.Data) add(cell.Text);
@@ -38,8 +44,10 @@ namespace WebReports.Api.Execute
                 foreach (var conditional in cell.ConditionalFormats) new CellFormula(conditional[0]).Fields.ForEach(add);
                 if (cell.LinkedReportData.HasData) cell.LinkedReportData.FieldPairs.ForEach(p => add(p[0]));
             }
-            (report.ExecFilters ?? report.Filters).ForEach(f => add(f.FilterText));
-            report.RunSorts.ForEach(s => add(s.SortText));
+            // a filter's or sort's formula (=...) reads its fields
+            Action<string> addText = t => { if (t != null && t.StartsWith("=")) new CellFormula(t).Fields.ForEach(add); else add(t); };
+            (report.ExecFilters ?? report.Filters).ForEach(f => addText(f.FilterText));
+            report.RunSorts.ForEach(s => addText(s.SortText));
             report.GroupFilters.ForEach(g => add(g.Name));
             return fields;
         }
@@ -55,7 +63,7 @@ namespace WebReports.Api.Execute
             q.Fields.AddRange(GetReportFields(report));
             if (q.Fields.Count == 0) throw new Exception("The report uses no data fields.");
             var entities = new List<Entity>();
-            foreach (var f in q.Fields)
+            foreach (var f in q.Fields.SelectMany(f => f.StartsWith("=") ? new CellFormula(f).Fields : new List<string> { f }))
             {
                 var entity = setup.Entities.GetEntity(Split(f)[0], true);
                 if (!entities.Contains(entity)) entities.Add(entity);
@@ -108,7 +116,9 @@ namespace WebReports.Api.Execute
             if (withNext && previous != null) where.Append(')', previous.GroupStartCnt);
             string filterSql = isRun ? q.FireSqlEvent(pageInfo, report, Programmability.ServerEventType.OnFilterSqlStatmentConstructed, where.ToString()) : where.ToString();
             if (filterSql.Length > 0) sql.Append(" WHERE ").Append(filterSql);
-            if (report.RunSorts.Count > 0)
+            if (report.RunSorts.Any(s => s.IsFormula && !new Filter(pageInfo, s.SortText).CanTranslateFormulaToSql()))
+                q.rowSorts = report.RunSorts;
+            else if (report.RunSorts.Count > 0)
                 sql.Append(" ORDER BY ").Append(string.Join(", ", report.RunSorts.Select(s => q.Column(s.SortText) + (s.AscendingFlag ? " ASC" : " DESC"))));
             q.Sql = isRun ? q.FireSqlEvent(pageInfo, report, Programmability.ServerEventType.OnExecuteSqlStatementConstructed, sql.ToString()) : sql.ToString();
             return q;
@@ -139,6 +149,9 @@ namespace WebReports.Api.Execute
 
         private string Column(string field)
         {
+            // a formula the source computes (Filter.CanTranslateFormulaToSql): its fields as the source's columns
+            if (field.StartsWith("="))
+                return "(" + Regex.Replace(field.Substring(1), @"[\[{]([^\[\]{}]+)[\]}]", m => Column(m.Groups[1].Value)) + ")";
             var p = Split(field.Trim().TrimStart('[', '{').TrimEnd(']', '}'));
             return open + entities.GetMnemonicFromId(p[0]) + close + "." + open + p[1] + close;
         }
@@ -176,6 +189,11 @@ namespace WebReports.Api.Execute
 
         private string Condition(Filter f, ParameterCollection parameters)
         {
+            if (f.IsFormula && !f.CanTranslateFormulaToSql())
+            {
+                rowFilters.Add(RowFilter(f, parameters));
+                return "1 = 1";
+            }
             var col = Column(f.FilterText);
             var vals = f.Values.Where(v => v != null && v != "").ToList();
             Func<string, string> like = pattern => AddValueRaw(pattern.Replace("{0}", EscapeLike(Resolve(vals[0], parameters))));
@@ -269,16 +287,16 @@ namespace WebReports.Api.Execute
                 using (var reader = cmd.ExecuteReader())
                 {
                     if (onReader != null) onReader(reader);
-                    for (int n = 0; reader.Read() && (limit == 0 || rows.Count <= limit); n++)
+                    for (int n = 0; reader.Read() && (rowSorts != null || limit == 0 || rows.Count <= limit); )
                     {
-                        if (n < skip) continue;
                         var row = new object[reader.FieldCount];
                         reader.GetValues(row);
+                        if (!rowFilters.All(keep => keep(row)) || rowSorts == null && n++ < skip) continue;
                         rows.Add(row);
                     }
                 }
             }
-            return rows;
+            return rowSorts == null ? rows : Sorted(rows).Skip(skip).Take(limit == 0 ? rows.Count : limit + 1).ToList();
         }
     }
 }

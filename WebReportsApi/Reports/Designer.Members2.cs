@@ -144,8 +144,8 @@ namespace WebReports.Api.Reports
         /// <summary>The values as the filter grid shows them (comma separated).</summary>
         public string FilterGridValue(DataValue.ValueType type) { return string.Join(",", Values); }
 
-        /// <summary>A formula filter made of fields, numbers and arithmetic runs in SQL.</summary>
-        public bool CanTranslateFormulaToSql() { return IsFormula && !Formula.HasSyntaxError && Regex.IsMatch(FilterText.Substring(1), @"^[\w\s\.\[\]\{\}\+\-\*/\(\)]*$"); }
+        /// <summary>A formula filter made of fields, numbers and arithmetic runs in SQL (a function, the formula's or the admin's, does not).</summary>
+        public bool CanTranslateFormulaToSql() { return IsFormula && !Formula.HasSyntaxError && Regex.IsMatch(FilterText.Substring(1), @"^([\s\d\.\+\-\*/\(\)]|\[[^\[\]]+\]|\{[^{}]+\})*$"); }
 
         /// <summary>Compiles the formula of the filter's text (none for a field filter).</summary>
         public void CreateFormula()
