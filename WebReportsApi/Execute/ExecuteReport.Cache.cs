@@ -22,7 +22,7 @@ namespace WebReports.Api.Execute
         /// <summary>The rows of the report's valid cache for this statement, or null.</summary>
         private List<object[]> ReadCache(ReportQuery query)
         {
-            if (!report.UseCacheExecution || report.ExecutionCacheFile != null || !pageInfo.SetupData.IsUseCacheReportingActive)
+            if (!report.UseCacheExecution || report.ExecutionCacheFile != null || !pageInfo.SetupData.IsUseCacheReportingActive || query.FiltersRows)
                 return null;
             var parameters = pageInfo.SetupData.Parameters;
             var job = new ReportScheduler(pageInfo, false).GetInfoForCacheJob(report.Id, parameters.GetValue("companyId"), parameters.GetValue("userId"));

@@ -15,6 +15,8 @@ namespace WebReports.Api.Execute
         private readonly List<Func<object[], bool>> rowFilters = new List<Func<object[], bool>>();
         /// <summary>The run's sorts, when one of them is such a formula: the rows are sorted here, not by the statement.</summary>
         private List<Sort> rowSorts;
+        /// <summary>Whether some rows the statement gives are left out here (its text alone does not tell the run's rows).</summary>
+        public bool FiltersRows { get { return rowFilters.Count > 0; } }
 
         private FormulaScope Scope(object[] row)
         {
