@@ -164,6 +164,8 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         var saved = site.Value("Controls.ChainedDesignCtrl.SaveCallback", Wrap("ClientChainedReport", chained), true);
         Assert.True((bool)saved["didSaveOccur"]);
         Assert.True(File.Exists(Path.Combine(site.Host.Root, "Reports/Sales/Both.wr")));
+        // a chained report, in the save's and the report tree's report info (the client opens it by its type)
+        Assert.Equal("chained chained", saved["reportInfo"]["Type"] + " " + site.Value("Controls.ReportsCtrl.GetReportInfo", "Sales\\Both", "")["Type"]);
 
         // reopened in the designer, and by the viewer with its two reports
         var reopened = site.Value("Client.BaseDesignCtrl.LoadCallback", "Sales\\Both", false, "", false)["Data"]["report"];
