@@ -109,6 +109,24 @@ public class ExpressViewTests
         }
     }
 
+    /// <summary>A view's top-N of a column's values for each of its groups: each customer's biggest order, as psql ranks them (distinct on the customer).</summary>
+    [Fact]
+    public void ViewTopNOfValuesKeepsTheTopRowsOfEachGroup()
+    {
+        using (var site = new AdminSite())
+        {
+            var view = JObject.FromObject(View("Sales\\Top", "orders.id"));
+            view["UseTopN"] = true;
+            view["TopNFilter"] = JObject.FromObject(new { Direction = "Top", N = 1, AggType = "Values", FilterField = "orders.amount", ForEachGroups = new[] { "orders.customer_id" } });
+            string id = (string)Value(site.Call("Controls.ExpressViewDesignCtrl.StartExecuteCallback", AdminSite.Obj("Client.ClientExpressView", view), null, null, null, null))["ExecutionId"];
+            string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+            for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, id, true))["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
+            var rows = JObject.Parse((string)Value(site.Call("Controls.ExpressViewDesignCtrl.GetChunks", id, 0, 100)))["rows"];
+            Assert.Equal(new[] { "2,20", "3,5.25", "4,40", "6,99.99" },
+                rows.Where(r => (string)r["section"] == "Detail").Select(r => string.Join(",", r["values"].Select(v => (string)v))));
+        }
+    }
+
     [Fact]
     public void AdvancedCopyOpensInTheDesignerAndRuns()
     {
