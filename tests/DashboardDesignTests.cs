@@ -205,6 +205,26 @@ public class DashboardDesignTests : IClassFixture<DashSite>
     }
 
     [Fact]
+    public void ChainedReportRunsItsExpressViewChildConverted()
+    {
+        // a view of the amounts by region (the chained designer's tree offers views), after the customers report: as psql sums them
+        site.Value("Controls.ExpressViewDesignCtrl.SaveCallback", Wrap("ClientExpressView", new JObject { ["Id"] = "", ["Name"] = "Sales\\ByRegion", ["Description"] = "",
+            ["ExportType"] = "html", ["IncludeDetailRows"] = false, ["GroupByFields"] = new JArray(new JObject { ["BreakText"] = "Customers.region", ["IsSortedAscending"] = true }),
+            ["Columns"] = new JArray(new JObject { ["ColumnText"] = "Customers.region" }, new JObject { ["ColumnText"] = "Orders.amount", ["AggType"] = 1 }),
+            ["Sorts"] = new JArray(), ["AllFilters"] = new JArray(), ["AnyFilters"] = new JArray(), ["TopNFilter"] = new JObject { ["Direction"] = "Top" },
+            ["Formatting"] = new JObject(), ["DataFormatting"] = new JObject(), ["ExportSettings"] = new JObject() }));
+        var items = new JArray(new[] { "Sales\\Customers", "Sales\\ByRegion" }.Select(n => new JObject { ["ReportName"] = n, ["FilterValues"] = new JObject { ["Values"] = new JArray() } }));
+        var chained = new JObject { ["Id"] = "", ["Name"] = new JObject { ["Name"] = "Sales\\WithView" }, ["Description"] = new JObject { ["Description"] = "" },
+            ["FilterPrompts"] = new JObject { ["Values"] = new JArray() }, ["ParameterPrompts"] = new JObject { ["Values"] = new JArray() }, ["ReportItems"] = items,
+            ["Options"] = new JObject { ["ExportType"] = "csv", ["AllowExportCsv"] = true, ["ReportNoDataRenderAction"] = "show" } };
+        string id = (string)site.Value("Callbacks.Execute.StartExecuteChained", Wrap("ClientChainedReport", chained), "csv", "", null)["ExecutionId"];
+        string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+        for (int i = 0; i < 60 && (bool)site.Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
+        string csv = File.ReadAllText(Directory.GetFiles(Path.Combine(site.Host.Root, "Temp"), id + ".*").Single());
+        Assert.EndsWith("East|,99.99|North|,72.50|South|,5.25|,177.74", string.Join("|", csv.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries)));
+    }
+
+    [Fact]
     public void LinkedCellOpensADashboardWhoseTilesRunWithTheLinksFilter()
     {
         // a customers report whose name cell links to a dashboard of the orders, on the customer's id

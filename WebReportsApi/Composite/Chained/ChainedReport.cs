@@ -39,7 +39,7 @@ namespace WebReports.Api.Composite.Chained
         public List<FilterPrompt> FilterPrompts { get; set; } = new List<FilterPrompt>();
         public List<ParameterPrompt> ParameterPrompts { get; set; } = new List<ParameterPrompt>();
 
-        /// <summary>The child report: its embedded copy when there is one, else the stored report, with the item's values applied.</summary>
+        /// <summary>The child report (an ExpressView converted): its embedded copy when there is one, else the stored report, with the item's values applied.</summary>
         public Report LoadReport(PageInfo pageInfo)
         {
             var stored = string.IsNullOrEmpty(EmbeddedReport)
@@ -47,6 +47,13 @@ namespace WebReports.Api.Composite.Chained
                 : ReportObject.FromXml(pageInfo, EmbeddedReport);
             if (stored == null)
                 throw new WrUserMessage("ReportNotFoundMsg", Report);
+            // an ExpressView child (the designer's report tree offers them) runs as its converted report, as the chained viewer converts it
+            var view = stored as ExpressView.ExpressView;
+            if (view != null)
+            {
+                var options = new ExpressView.ExpressViewConverterOptions { IncludePageHeader = true, IncludeTotalsText = true, IncludeColumnHeaderText = true, PadSectionsWithBlankRows = true };
+                stored = ExpressView.ExpressViewConverter.ConvertToAdvancedReport(pageInfo, view, options, true);
+            }
             var report = stored as Report;
             if (report == null)
                 throw new WrUserMessage("ChainedReportNotAdvancedMsg");
