@@ -164,6 +164,8 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         var saved = site.Value("Controls.ChainedDesignCtrl.SaveCallback", Wrap("ClientChainedReport", chained), true);
         Assert.True((bool)saved["didSaveOccur"]);
         Assert.True(File.Exists(Path.Combine(site.Host.Root, "Reports/Sales/Both.wr")));
+        // a chained report, in the save's and the report tree's report info (the client opens it by its type)
+        Assert.Equal("chained chained", saved["reportInfo"]["Type"] + " " + site.Value("Controls.ReportsCtrl.GetReportInfo", "Sales\\Both", "")["Type"]);
 
         // reopened in the designer, and by the viewer with its two reports
         var reopened = site.Value("Client.BaseDesignCtrl.LoadCallback", "Sales\\Both", false, "", false)["Data"]["report"];
@@ -200,6 +202,26 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         var book = NPOI.SS.UserModel.WorkbookFactory.Create(new MemoryStream(run("excel")));
         Assert.Equal(new[] { "Customers: Birch South", "Orders: 1 10.5 2 20 3 5.25 4 40 5 2 6 99.99" }, Enumerable.Range(0, book.NumberOfSheets).Select(i => book.GetSheetAt(i))
             .Select(sheet => sheet.SheetName + ": " + string.Join(" ", sheet.Cast<NPOI.SS.UserModel.IRow>().SelectMany(r => r.Cells).Select(c => c.ToString()))));
+    }
+
+    [Fact]
+    public void ChainedReportRunsItsExpressViewChildConverted()
+    {
+        // a view of the amounts by region (the chained designer's tree offers views), after the customers report: as psql sums them
+        site.Value("Controls.ExpressViewDesignCtrl.SaveCallback", Wrap("ClientExpressView", new JObject { ["Id"] = "", ["Name"] = "Sales\\ByRegion", ["Description"] = "",
+            ["ExportType"] = "html", ["IncludeDetailRows"] = false, ["GroupByFields"] = new JArray(new JObject { ["BreakText"] = "Customers.region", ["IsSortedAscending"] = true }),
+            ["Columns"] = new JArray(new JObject { ["ColumnText"] = "Customers.region" }, new JObject { ["ColumnText"] = "Orders.amount", ["AggType"] = 1 }),
+            ["Sorts"] = new JArray(), ["AllFilters"] = new JArray(), ["AnyFilters"] = new JArray(), ["TopNFilter"] = new JObject { ["Direction"] = "Top" },
+            ["Formatting"] = new JObject(), ["DataFormatting"] = new JObject(), ["ExportSettings"] = new JObject() }));
+        var items = new JArray(new[] { "Sales\\Customers", "Sales\\ByRegion" }.Select(n => new JObject { ["ReportName"] = n, ["FilterValues"] = new JObject { ["Values"] = new JArray() } }));
+        var chained = new JObject { ["Id"] = "", ["Name"] = new JObject { ["Name"] = "Sales\\WithView" }, ["Description"] = new JObject { ["Description"] = "" },
+            ["FilterPrompts"] = new JObject { ["Values"] = new JArray() }, ["ParameterPrompts"] = new JObject { ["Values"] = new JArray() }, ["ReportItems"] = items,
+            ["Options"] = new JObject { ["ExportType"] = "csv", ["AllowExportCsv"] = true, ["ReportNoDataRenderAction"] = "show" } };
+        string id = (string)site.Value("Callbacks.Execute.StartExecuteChained", Wrap("ClientChainedReport", chained), "csv", "", null)["ExecutionId"];
+        string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+        for (int i = 0; i < 60 && (bool)site.Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
+        string csv = File.ReadAllText(Directory.GetFiles(Path.Combine(site.Host.Root, "Temp"), id + ".*").Single());
+        Assert.EndsWith("East|,99.99|North|,72.50|South|,5.25|,177.74", string.Join("|", csv.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries)));
     }
 
     [Fact]
