@@ -66,7 +66,7 @@ namespace WebReports.Api.Reports
             if (ObjectType == "function" || ObjectType == "sql" || Execute.ReportQuery.IsReadWhole(dataSource, this))
                 return Execute.ReportQuery.ReadTable(Setup, dataSource, this, Setup.Parameters, true).Columns.Cast<System.Data.DataColumn>()
                     .Select(c => new EntityColumn { ActualName = c.ColumnName, Name = c.ColumnName, DataTypeEnum = DataTypeOf(c.DataType), Entity = this }).ToList();
-            string from = ObjectType == "sql" ? "(" + SqlStmt + ") t" : string.IsNullOrEmpty(Schema) || DbName.Contains(".") ? DbName : Schema + "." + DbName;
+            string from = string.IsNullOrEmpty(Schema) || DbName.Contains(".") ? DbName : Schema + "." + DbName;
             using (DbConnection conn = Execute.ReportQuery.Open(dataSource))
             using (DbCommand cmd = conn.CreateCommand())
             {
