@@ -196,7 +196,8 @@ namespace WebReports.Api.Reports
             DataTable resultTable;
             if (pageInfo.IsAccessDataSourcesRemotely)
             {
-                resultTable = new Scheduler.ReportScheduler(pageInfo).GetFilterDropdownData(filterToDrop.FilterText, editValue, filterToDrop.DataType, filters, direction);
+                resultTable = new Scheduler.ReportScheduler(pageInfo)
+                    .GetFilterDropdownData(filterToDrop.FilterText, editValue, filterToDrop.DataType, filters, direction);
             }
             else
             {
@@ -206,15 +207,8 @@ namespace WebReports.Api.Reports
                 resultTable = dataObject.GetDropdownData(filterToDrop.FilterText, editValue, filterToDrop.DataType, direction, searchMode);
             }
 
-            var values = new List<EditCtrlValue>();
-            foreach (DataRow row in resultTable.Rows)
-            {
-                string value = row[0].ToString();
-                if (!values.Any(v => v.Value == value))
-                {
-                    values.Add(new EditCtrlValue { Value = value, Title = value });
-                }
-            }
+            // the table's values are distinct already
+            var values = resultTable.Rows.Cast<DataRow>().Select(r => new EditCtrlValue { Value = r[0].ToString(), Title = r[0].ToString() }).ToList();
             return new EditCtrlDropDownReturnValue(values, values.Count >= 100);
         }
     }
