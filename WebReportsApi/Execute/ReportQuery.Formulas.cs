@@ -27,7 +27,8 @@ namespace WebReports.Api.Execute
         private Func<object[], bool> RowFilter(Filter f, ParameterCollection parameters)
         {
             var inv = CultureInfo.InvariantCulture;
-            var vals = f.Values.Where(v => v != null && v != "").Select(v => setup == null ? Resolve(v, parameters) : setup.GetFilterFunctionValue(Resolve(v, parameters))).ToList();
+            var vals = f.Values.Where(v => v != null && v != "")
+                .Select(v => setup == null ? Resolve(v, parameters) : setup.GetFilterFunctionValue(Resolve(v, parameters))).ToList();
             var formula = f.Formula;
             return row =>
             {
@@ -64,8 +65,10 @@ namespace WebReports.Api.Execute
         /// <summary>The rows in the order of the run's sorts (a field's value or a formula's), ties kept in their order.</summary>
         private IEnumerable<object[]> Sorted(List<object[]> rows)
         {
-            var keys = rowSorts.Select(s => new { formula = new CellFormula(s.IsFormula ? s.SortText : "[" + s.SortText + "]"), sign = s.AscendingFlag ? 1 : -1 }).ToList();
-            Comparison<object[]> compare = (a, b) => keys.Select(k => k.sign * CellFormula.Compare(k.formula.Evaluate(Scope(a)), k.formula.Evaluate(Scope(b)))).FirstOrDefault(c => c != 0);
+            var keys = rowSorts.Select(s => new { formula = new CellFormula(s.IsFormula ? s.SortText : "[" + s.SortText + "]"), sign = s.AscendingFlag ? 1 : -1 })
+                .ToList();
+            Comparison<object[]> compare = (a, b) => keys.Select(k => k.sign * CellFormula.Compare(k.formula.Evaluate(Scope(a)), k.formula.Evaluate(Scope(b))))
+                .FirstOrDefault(c => c != 0);
             return rows.OrderBy(r => r, Comparer<object[]>.Create(compare));
         }
     }
