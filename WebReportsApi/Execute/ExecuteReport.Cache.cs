@@ -7,7 +7,7 @@ using WebReports.Api.Scheduler;
 namespace WebReports.Api.Execute
 {
     /// <summary>
-    /// The execution cache: a cache job's run keeps its statement and rows (Report.ExecutionCacheFile: temp/ beside the
+    /// The execution cache: a cache job's run keeps its statement and rows (Report.ExecutionCacheFile: temp/ in the
     /// scheduler's output folder, under the job's id); a run of a report that uses cache execution, while its cache job
     /// is valid, takes those rows in place of the data source's when it would run the same statement.
     /// </summary>
