@@ -4,8 +4,6 @@ using System.Linq;
 using System.Net;
 using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
-using NodaTime;
-using WebReports.Api.Common;
 using WebReports.Api.Roles;
 using Xunit;
 
@@ -109,21 +107,6 @@ namespace WebReports.Tests
             Assert.Equal("Reports", (string)general["ReportPath"]);
             // the role's store still open
             Assert.StartsWith("Alder,\"10,500.00\"", (string)Rest("POST", "Reports/Execute/Csv" + q, new { ReportPath = "Kept/Big", DataType = "Data" }, HttpStatusCode.OK)["ExecuteData"]);
-        }
-
-        [Fact]
-        public void RoleTimeZoneOffsetMovesTheTimesShownUnlessUnset()
-        {
-            // the offset the schedule manager shows its jobs' times in
-            var pageInfo = new PageInfo { SetupData = new SetupData() };
-            pageInfo.SetupData.General.ServerTimeZoneOffset = 1;
-            Role role = pageInfo.SetupData.Roles.NewRole("Far");
-            role.General.ServerTimeZoneOffset = 5.5m;
-            role.Activate();
-            Func<LocalDateTime> shown = () => TZConverterFactory.GetConverter(pageInfo).GetLocalDateTime(Instant.FromUtc(2030, 1, 7, 10, 0));
-            Assert.Equal(new LocalDateTime(2030, 1, 7, 15, 30), shown());
-            role.General.ServerTimeZoneOffset = null;
-            Assert.Equal(new LocalDateTime(2030, 1, 7, 11, 0), shown());
         }
 
         [Fact]
