@@ -56,6 +56,7 @@ namespace WebReports.Tests
                 File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", ws.Substring(ws.IndexOf("<DataSources>")))
                     .Replace("</WebReportsConfig>", "<Parameters><Parameter Id=\"Region\"><PromptText>Region?</PromptText><Value>North</Value></Parameter></Parameters></WebReportsConfig>"));
                 File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<UseExecutionCache>true</UseExecutionCache><IsEnableScheduling>true</IsEnableScheduling><IsShowScheduleReportsManager>true</IsShowScheduleReportsManager>" +
+                    "<IsShowScheduleReports>true</IsShowScheduleReports>" +
                     "<ScheduleManagerViewLevel>ControlPanel</ScheduleManagerViewLevel><SynchronousRemotingHost>" + host + "</SynchronousRemotingHost><ScheduleRemotingHost>" + host + "</ScheduleRemotingHost></General>"));
             });
             sessionNum = Regex.Match(Send("Admin.aspx", null), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
@@ -174,15 +175,36 @@ namespace WebReports.Tests
             Assert.Equal(new[] { "Birch" }, MailedLines());
         }
 
-        [Fact]
-        public void EmailNowOfAnExpressViewMailsItsRows()
+        /// <summary>An ExpressView of the North customers, saved as the designer saves it.</summary>
+        private void SaveNorthView()
         {
             var view = new { Id = "", Name = "Sales\\North", Description = "", ExportType = "html", IncludeDetailRows = true, AllowOutputCsv = true, GroupByFields = new object[0],
                 Columns = new[] { new { ColumnText = "Customers.name", Width = 80, AggType = 0 } }, Sorts = new[] { new { SortText = "Customers.name", IsAscending = true } },
                 AllFilters = new[] { new { FilterText = "Customers.region", Operator = "EqualTo", Values = new[] { "North" } } }, AnyFilters = new object[0],
                 TopNFilter = new { Direction = "Top", N = 0 }, Formatting = new { }, DataFormatting = new { }, ExportSettings = new { } };
             Call("ExpressViewDesignCtrl.SaveCallback", Obj("Client.ClientExpressView", view));
+        }
+
+        [Fact]
+        public void EmailNowOfAnExpressViewMailsItsRows()
+        {
+            SaveNorthView();
             Assert.NotEqual(true, (bool?)Call("Callbacks.Execute.ScheduleImmediate", "Sales/North", "csv", "", null, "boss@example.com", null)["isError"]);
+            Assert.Equal(new[] { "name", "Alder", "Cedar" }, MailedLines());
+        }
+
+        /// <summary>The schedule wizard on an ExpressView (no parameters step): scheduled now, the view's rows are mailed.</summary>
+        [Fact]
+        public void WizardOnAnExpressViewMailsItsRows()
+        {
+            SaveNorthView();
+            var wizard = Call("ScheduleReportCtrl.LoadCallback", "Sales\\North", false)["value"];
+            Assert.DoesNotContain("ScheduleParametersCtrl", (string)wizard["Html"]);
+            var package = new { expressViewData = wizard["Data"]["expressViewData"], reportType = (int)wizard["Data"]["reportType"], reportName = "Sales\\North",
+                scheduleName = "North now", exportType = "csv", cacheVisibility = "0", recurrencePattern = "once", isImmediate = true, scheduleTime = "2030-01-07T08:30:00",
+                onceDate = "2030-01-07T00:00:00", rangeStartDate = "2030-01-07T00:00:00", isRangeNoEnd = true, isEmailOutput = true, isIncludeReportAttachment = true,
+                emailTo = "boss@example.com", emailCc = "", emailBcc = "", emailReplyTo = "", emailSubject = "North", emailBody = "" };
+            Assert.NotEqual(true, (bool?)Call("ScheduleReportCtrl.FinishCallback", Obj("Controls.ScheduleReportFinishPackage", package), null)["isError"]);
             Assert.Equal(new[] { "name", "Alder", "Cedar" }, MailedLines());
         }
 

@@ -43,12 +43,12 @@ namespace WebReports.UI.Controls
                 });
 
                 // The report entry added above is discarded on this path and the next one.
-                // Composite reports get their own list, and Json reports get an empty one.
+                // Composite reports get their own list, and Json reports and ExpressViews an empty one.
                 if (pageInfo.ReportObjectFactory.Active.ReportType == wrReportType.Composite)
                 {
                     return ChainedDesignCtrl.GetChainedReportParameters(pageInfo);
                 }
-                if (pageInfo.ReportObjectFactory.Active.ReportType == wrReportType.Json)
+                if (pageInfo.ReportObjectFactory.Active.ReportType == wrReportType.Json || pageInfo.ReportObjectFactory.Active.ReportType == wrReportType.ExpressView)
                 {
                     return new ClientParameterValueList();
                 }

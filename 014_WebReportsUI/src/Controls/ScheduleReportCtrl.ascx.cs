@@ -55,6 +55,7 @@ namespace WebReports.UI.Controls
 					break;
 				}
 				case wrReportType.Olap:
+				case wrReportType.ExpressView:
 				{
 					ScheduleReportTabCtrl.TabItems.DeleteTabItemByKey("parameters");
 					break;
