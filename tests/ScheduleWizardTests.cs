@@ -155,6 +155,32 @@ public sealed class ScheduleWizardTests : IDisposable
         Assert.Equal(new[] { "Birch", "Damson" }, output.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries));
     }
 
+    /// <summary>
+    /// A dashboard scheduled through the wizard: its filter tile (South) filters the customers tile, and the value the wizard's filter step
+    /// gives the other tile's prompted filter (East, not its North) filters that one.
+    /// </summary>
+    [Fact]
+    public void DashboardScheduledNowTakesItsFilterTileAndTheWizardsFilterValue()
+    {
+        File.WriteAllText(Path.Combine(site.Host.Root, "Reports/Sales/Region.wr"), "<Report Name=\"Sales/Region\" ReportType=\"Advanced\"><Filters><Filter FilterText=\"customers.region\" " +
+            "Operator=\"EqualTo\" Prompt=\"true\"><Value>North</Value></Filter></Filters><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"customers.name\" /></Row></Rows>" +
+            "<Design><Entity Name=\"customers\" /></Design></Report>");
+        Func<int, string, object> tile = (id, report) => new { Id = id, ReportName = report, Bounds = new { Width = 400, Height = 300 } };
+        var south = new { Id = 3, FieldName = "customers.region", Values = new[] { "South" }, ReportTiles = new[] { 1 }, DataFormat = new { } };
+        Value("Controls.DashboardDesignCtrl.SaveCallback", AdminSite.Obj("Client.ClientDashboardReport", new { Name = "Sales\\Board", Description = "", PromptAtExecution = "default",
+            ParameterModels = new object[0], CanvasFormat = new { CanvasWidth = 1200 },
+            Layout = new { AdvancedReportItems = new[] { tile(1, "Sales\\Customers"), tile(2, "Sales\\Region") }, FilterItems = new[] { south } } }));
+        var wizard = Value("Controls.ScheduleReportCtrl.LoadCallback", "Sales\\Board", false)["Data"];
+        var filters = (JObject)wizard["CompositeFilters"];
+        filters["Values"].Single()["Values"] = new JArray("East");
+        var now = new { reportType = (int)wizard["reportType"], reportName = (string)wizard["reportName"], isImmediate = true, isEmailOutput = false, compositeFilters = filters };
+        Assert.NotEqual(true, (bool?)Finish((string)wizard["reportData"], "Board now", "once", now)["isError"]);
+        for (int i = 0; i < 100 && !Jobs().Any(j => j.Contains("Status=\"Completed\"")); i++)
+            System.Threading.Thread.Sleep(200);
+        string output = File.ReadAllText(Directory.GetFiles(Path.Combine(scheduler.Dir, "output"), "*.csv").Single());
+        Assert.Equal(new[] { "Birch", "Damson" }, output.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries));
+    }
+
     [Fact]
     public void FilterDropdownIsReadThroughTheSchedulerHost()
     {

@@ -30,9 +30,9 @@ namespace WebReports.Api.Composite
         /// </summary>
         public static void ApplyValues(PageInfo pageInfo, Report report, List<FilterValue> filterValues, List<ParameterValue> parameterValues)
         {
+            // assigned or not: the schedule wizard's and REST's values are the unassigned ones (ScheduleReportSupport.UpdateChainedReportFilters)
             foreach (var value in filterValues ?? new List<FilterValue>())
             {
-                if (!value.IsAssignedValue) continue;
                 Filter filter = value.ReportFilterIndex >= 0 && value.ReportFilterIndex < report.Filters.Count
                     ? report.Filters[value.ReportFilterIndex]
                     : report.Filters.FirstOrDefault(f => string.Equals(f.FilterText, value.DisplayName, System.StringComparison.OrdinalIgnoreCase));
@@ -48,7 +48,7 @@ namespace WebReports.Api.Composite
             }
             foreach (var value in parameterValues ?? new List<ParameterValue>())
             {
-                if (!value.IsAssignedValue || string.IsNullOrEmpty(value.Name)) continue;
+                if (string.IsNullOrEmpty(value.Name)) continue;
                 var parameter = pageInfo.SetupData.Parameters.GetParameter(value.Name, true);
                 if (parameter != null) parameter.Value = value.Value;
             }

@@ -55,7 +55,19 @@ namespace WebReports.Api.Composite.Dashboard
         {
             var chained = new ChainedReport(pageInfo) { Name = Name, Id = Id, ExportType = ExportType, Description = Description };
             foreach (var item in Layout.AdvancedReportItems)
-                chained.ReportItems.Add(new ReportItem(pageInfo) { Report = item.Report, UdfData = item.UdfData, FilterValues = item.FilterValues, ParameterValues = item.ParameterValues });
+            {
+                // the filter tiles' values on this tile filter its report, as in the viewer's tile run (ExecuteReportAsDashboard.Execute)
+                var filterValues = item.FilterValues.Concat(Layout.FilterItems.Where(f => f.ReportTiles.Contains(item.Id) && f.Values.Count > 0)
+                    .Select(f => new FilterValue(pageInfo)
+                    {
+                        DisplayName = f.FieldName,
+                        Operator = (wrFilterOperator)f.Operator,
+                        AddFilterWhenMissing = true,
+                        Values = f.Values.Select(v => new FilterValueItem { Value = v }).ToList()
+                    })).ToList();
+                chained.ReportItems.Add(new ReportItem(pageInfo)
+                    { Report = item.Report, UdfData = item.UdfData, FilterValues = filterValues, ParameterValues = item.ParameterValues });
+            }
             return chained;
         }
 
