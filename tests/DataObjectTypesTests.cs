@@ -128,7 +128,7 @@ public class DataObjectTypesTests : IClassFixture<DataObjectTypesSite>
         AddObject("CustomerOrders", "orders_of_customer", "procedure", my, "Customer");
         AddObject("MyCustomers", "customers", "table", my);
         AddJoin("CustomerOrders", "MyCustomers", "CustomerOrders.customer_id|^|MyCustomers.id");
-        Assert.Equal("Alder 20 Alder 10.5", Run("Procedure", new[] { "MyCustomers.name", "CustomerOrders.amount" }, "CustomerOrders.amount", "5", "CustomerOrders.amount"));
+        Assert.Equal("Alder 20.00 Alder 10.50", Run("Procedure", new[] { "MyCustomers.name", "CustomerOrders.amount" }, "CustomerOrders.amount", "5", "CustomerOrders.amount"));
     }
 
     [Fact]
@@ -165,7 +165,7 @@ public class DataObjectTypesTests : IClassFixture<DataObjectTypesSite>
         Assert.Contains(">FindRows<", names);
         AddObject("ServiceProducts", "GetTable", "websvc", ws, "ShopTable");
         string[] cells = { "ServiceProducts.name", "ServiceProducts.price" };
-        Assert.Equal("Kettle 45 Spade 31.2 Saw 24", Run("WebService", cells, "ServiceProducts.price", "20", "ServiceProducts.price"));
+        Assert.Equal("Kettle 45.00 Spade 31.20 Saw 24.00", Run("WebService", cells, "ServiceProducts.price", "20", "ServiceProducts.price"));
     }
 
     [Fact]

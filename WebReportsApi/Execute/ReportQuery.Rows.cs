@@ -115,7 +115,10 @@ namespace WebReports.Api.Execute
             using (var cmd = conn.CreateCommand())
             {
                 cmd.Transaction = transaction;
-                string definitions = string.Join(", ", columns.Select(c => quote(c.ColumnName) + " " + SqliteType(c.DataType)));
+                // a decimal column's type names its largest scale, so its values read back with their trailing zeros (ReportQuery.Run)
+                Func<System.Data.DataColumn, string> scale = c => c.DataType != typeof(decimal) ? "" : "(38," + table.Rows.Cast<DataRow>()
+                    .Select(r => r[c] is decimal ? (decimal.GetBits((decimal)r[c])[3] >> 16) & 0xFF : 0).DefaultIfEmpty(0).Max() + ")";
+                string definitions = string.Join(", ", columns.Select(c => quote(c.ColumnName) + " " + SqliteType(c.DataType) + scale(c)));
                 cmd.CommandText = "CREATE TABLE " + quote(name) + " (" + definitions + ")";
                 cmd.ExecuteNonQuery();
                 cmd.CommandText = "INSERT INTO " + quote(name) + " VALUES (" + string.Join(", ", columns.Select(c => "@c" + c.Ordinal)) + ")";

@@ -294,6 +294,13 @@ namespace WebReports.Api.Execute
                     {
                         var row = new object[reader.FieldCount];
                         reader.GetValues(row);
+                        for (int i = 0; loaded != null && i < row.Length; i++)
+                        {
+                            // an in-memory decimal column (Fill: NUMERIC(38,scale)) takes its scale back
+                            var typeName = row[i] is decimal ? reader.GetDataTypeName(i) : "";
+                            if (typeName.StartsWith("NUMERIC(38,"))
+                                row[i] = (decimal)row[i] + new decimal(0, 0, 0, false, byte.Parse(typeName.Substring(11).TrimEnd(')')));
+                        }
                         if (!rowFilters.All(keep => keep(row)) || rowSorts == null && n++ < skip) continue;
                         rows.Add(row);
                     }
