@@ -54,7 +54,8 @@ namespace WebReports.Tests
             {
                 string reportData = (string)ui.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Customers", "html", false, true, "")["Data"]["ReportData"];
                 string id = ui.Run(reportData, "html");
-                Assert.Equal(1, (int)ui.Value("Callbacks.Execute.GetStatus", ui.TempPath, id, true)["pageCnt"]);
+                var status = ui.Value("Callbacks.Execute.GetStatus", ui.TempPath, id, true);
+                Assert.Equal("1 4", status["pageCnt"] + " " + status["rowCnt"]); // the host run's pages and rows (psql: 4 customers)
                 string html = (string)ui.Value("Controls.HtmlViewer.GetPage", id, 1)["Html"];
                 Assert.Equal("Alder North Birch South Cedar North Damson East", ViewerSite.Cells(html));
                 Assert.Single(Directory.GetFiles(Path.Combine(scheduler.Dir, "output"), "*.htm")); // the job's output is the whole file alone

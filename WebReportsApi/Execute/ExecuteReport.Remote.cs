@@ -28,7 +28,13 @@ namespace WebReports.Api.Execute
             var jobId = scheduler.SynchronousJobId.ToString();
             foreach (var fn in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(scheduler.SynchronousOutputFile), "temp"), jobId + "*"))
                 File.Copy(fn, Path.Combine(dir, Path.GetFileName(fn).Replace(jobId, Id.ToString())), true);
-            lock (sync) status.pageCnt = HtmlExporter.GetPageCount(this);
+            // the host's html run left its meta file (page and row counts) beside the output
+            var meta = new HtmlExporter.MetaData(File.Exists(HtmlExporter.GetMetaFn(this)) ? File.ReadAllText(HtmlExporter.GetMetaFn(this)) : null);
+            lock (sync)
+            {
+                status.pageCnt = meta.PageCount;
+                status.rowCnt = meta.RowCount;
+            }
             report.ExecuteReturnValue = wrExecuteReturnValue.Success;
             SetPhase(ExecutionPhase.Complete);
             return true;
