@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using WebReports.Tests;
 using Xunit;
@@ -85,6 +86,7 @@ public sealed class ScheduleWizardTests : IDisposable
         string grid = (string)Value("Controls.ScheduleReportManagerCtrl.LoadCallback")["Html"];
         foreach (string pattern in new[] { "once", "daily", "weekly" })
             Assert.Contains("Customers " + pattern, grid);
+        Assert.Equal(3, Regex.Matches(grid, "data-jobid=").Count); // once each, the host being both the schedule and the synchronous one
 
         // a recurrence the wizard doesn't know is refused, and nothing is scheduled
         Assert.True((bool)Finish(reportData, "Fortnightly", "fortnightly")["isError"]);

@@ -86,7 +86,8 @@ namespace WebReports.Api.Scheduler
         protected ReportSchedulerInterfaceBase(PageInfo pageInfo, string hostList)
         {
             this.pageInfo = pageInfo;
-            foreach (var h in (hostList ?? "").Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Where(h => h.Trim().Length > 0))
+            // a host named twice (the monitoring service's synchronous and schedule hosts) is listed once
+            foreach (var h in (hostList ?? "").Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select(h => h.Trim()).Where(h => h.Length > 0).Distinct())
                 hosts.Add(new SchedulerHost(h));
         }
 
@@ -98,6 +99,7 @@ namespace WebReports.Api.Scheduler
     {
         public ReportSchedulerServiceInterface(PageInfo pageInfo, string hostList) : base(pageInfo, hostList) { }
 
-        internal void Add(ReportSchedulerInterfaceBase other) { hosts.AddRange(other.GetAllHosts()); }
+        /// <summary>Adds the other list's hosts not listed here (the schedule manager's synchronous hosts may be its schedule hosts).</summary>
+        internal void Add(ReportSchedulerInterfaceBase other) { hosts.AddRange(other.GetAllHosts().Where(h => !hosts.Any(x => x.Host == h.Host))); }
     }
 }
