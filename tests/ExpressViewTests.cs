@@ -159,6 +159,31 @@ public class ExpressViewTests
     }
 
     [Fact]
+    public void NewViewGetsAnIdItsSavesKeepAndItsAdvancedCopyGetsItsOwn()
+    {
+        using (var site = new AdminSite(root => File.WriteAllText(Path.Combine(root, "Config/WebReports.xml"), File.ReadAllText(Path.Combine(root, "Config/WebReports.xml"))
+            .Replace("</General>", "<IsShowAdvancedReports>true</IsShowAdvancedReports></General>"))))
+        {
+            // a new view (no id) named in the report info dialog, then saved by the designer, still without an id: one id, stored and reopened
+            var view = JObject.FromObject(View("", "orders.id"));
+            Assert.True((bool)Value(site.Call("Controls.ExpressViewReportInfoCtrl.UpdateReportInfo", AdminSite.Obj("Client.ClientExpressView", view), "Sales\\New", ""))["IsValidName"]);
+            view["Name"] = "Sales\\New";
+            string id = (string)Value(site.Call("Controls.ExpressViewDesignCtrl.SaveCallback", AdminSite.Obj("Client.ClientExpressView", view)))["reportInfo"]["Id"];
+            Assert.True(Guid.TryParse(id, out _));
+            var reopened = (JObject)Value(site.Call("Client.BaseDesignCtrl.LoadCallback", "Sales\\New", false, null, false))["Data"]["report"];
+            Assert.Equal(id, (string)reopened["Id"]);
+            // a dashboard's viewer names its tile by that id
+            var dash = new { Name = "Sales\\Dash", Description = "", PromptAtExecution = "default", ParameterModels = new object[0], CanvasFormat = new { },
+                Layout = new { ExpressViewItems = new[] { new { Id = 8, ReportName = "Sales\\New" } } } };
+            Assert.Equal(id, (string)Value(site.Call("Controls.DashboardExecuteCtrl.LoadCallback", AdminSite.Obj("Client.ClientDashboardReport", dash), "html", ""))["Data"]["ReportIds"].Single());
+            // its copy as an advanced report is a report of its own
+            Assert.True((bool)Value(site.Call("Controls.ExpressViewDesignCtrl.SaveCopyAsAdvancedReport", "Sales\\New copy", AdminSite.Obj("Client.ClientExpressView", reopened), null))["IsValidName"]);
+            string copyId = (string)Value(site.Call("Controls.ReportsCtrl.GetReportInfo", "Sales\\New copy", ""))["Id"];
+            Assert.True(Guid.TryParse(copyId, out _) && copyId != id, copyId);
+        }
+    }
+
+    [Fact]
     public void FormulaEditorListsFunctionsAndValidatesAFormula()
     {
         using (var site = new AdminSite())

@@ -1,8 +1,10 @@
 using System;
+using System.Xml.Linq;
 using Newtonsoft.Json;
 using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.ExpressView;
+using WebReports.Api.ReportMgmt;
 using WebReports.Api.Reports;
 using WebReports.Api.Scheduler;
 using WebReports.UI.Client;
@@ -25,6 +27,15 @@ namespace WebReports.UI.Callbacks
             var expressView = new WebReports.Api.ExpressView.ExpressView(pageInfo);
 
             clientExpressView.Save(pageInfo, expressView);
+
+            // Schedules, cache jobs and dashboards name a report by its id: a view posted without one (a new view, also
+            // when the report info dialog stored it first) keeps the id of its stored copy, else it gets its own.
+            if (string.IsNullOrWhiteSpace(expressView.Id))
+            {
+                string storedXml = expressView.IsNew ? null : ReportMgmtBase.GetObject(pageInfo).GetReportXml(expressView.Name);
+                string storedId = storedXml == null ? null : (string)XElement.Parse(storedXml).Attribute("Id");
+                expressView.Id = string.IsNullOrWhiteSpace(storedId) ? Guid.NewGuid().ToString() : storedId;
+            }
 
             // Set after Save so the thread's log entries carry the id of the view just filled from
             // the client.

@@ -731,6 +731,8 @@ namespace WebReports.UI.Controls
                 });
 
                 report.Name = newFullName;
+                // a report of its own, not the view it was built from (as the simple designer's advanced copy)
+                report.Id = Guid.NewGuid().ToString();
                 pageInfo.ReportObjectFactory.SaveToRepository(report);
             }
             catch (WrUserMessage e)
