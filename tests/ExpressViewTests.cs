@@ -70,6 +70,9 @@ public class ExpressViewTests
             Assert.False((bool)Value(site.Call("Controls.ExpressViewReportInfoCtrl.UpdateReportInfo", AdminSite.Obj("Client.ClientExpressView", stored), "Sales\\Orders*", "by customer"))["IsValidName"]);
             Assert.True((bool)Value(site.Call("Controls.ExpressViewReportInfoCtrl.UpdateReportInfo", AdminSite.Obj("Client.ClientExpressView", stored), "Sales\\Customer orders", "by customer"))["IsValidName"]);
             Assert.Equal(new[] { true, false }, new[] { "Customer orders", "Orders by customer" }.Select(n => File.Exists(Path.Combine(site.Host.Root, "Reports/Sales", n + ".wr"))));
+            // a name a stored report has is refused with the text the dialog shows, as its other checks answer
+            var taken = Value(site.Call("Controls.ExpressViewReportInfoCtrl.UpdateReportInfo", AdminSite.Obj("Client.ClientExpressView", stored), "Sales\\Customer orders", ""));
+            Assert.Equal("False Exists: Sales\\Customer orders", taken["IsValidName"] + " " + taken["Message"]);
 
             // a view over two data objects that no join links is refused, not run
             var unjoined = AdminSite.Obj("Client.ClientExpressView", View("Sales\\Unjoined", "customers.name"));

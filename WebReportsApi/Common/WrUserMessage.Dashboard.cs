@@ -6,5 +6,14 @@ namespace WebReports.Api.Common
         public WrUserMessage(string key, params string[] args) : base(key) { Args = args; }
 
         public string[] Args { get; private set; }
+
+        /// <summary>The text the user reads: a message by key in the session's language with its Args, a message made as text as it is.</summary>
+        public string UserText
+        {
+            get
+            {
+                return Text(Message, Args);
+            }
+        }
     }
 }

@@ -108,7 +108,7 @@ namespace WebReports.UI.Controls {
       } catch (WrUserMessage ex) {
         // Any user-facing validation error becomes an invalid-name result with its message instead
         // of an exception to the client.
-        return new DashboardFileNameValidationResponse() { IsValidName = false, Message = ex.Message };
+        return new DashboardFileNameValidationResponse() { IsValidName = false, Message = ex.UserText };
       }
 
       return new DashboardFileNameValidationResponse() { IsValidName = true };

@@ -737,7 +737,7 @@ namespace WebReports.UI.Controls
             }
             catch (WrUserMessage e)
             {
-                return new ExpressViewFileNameValidationResponse { IsValidName = false, Message = e.Message};
+                return new ExpressViewFileNameValidationResponse { IsValidName = false, Message = e.UserText };
             }
 
             string udfData = string.Empty;

@@ -136,7 +136,7 @@ namespace WebReports.UI.Controls
             {
                 // Only user-facing messages are caught; any other exception propagates to the
                 // caller.
-                return new ExpressViewFileNameValidationResponse() { IsValidName = false, Message = e.Message };
+                return new ExpressViewFileNameValidationResponse() { IsValidName = false, Message = e.UserText };
             }
 
             return new ExpressViewFileNameValidationResponse() { IsValidName = true };
