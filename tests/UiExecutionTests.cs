@@ -234,6 +234,9 @@ public class ViewerSite : ExecSite
         File.WriteAllText(Path.Combine(root, "Reports/Sales/CustOrders.wr"), "<Report Name=\"Sales/CustOrders\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\">" +
             "<Cell Type=\"Data\" Text=\"Orders.id\" /><Cell Type=\"Data\" Text=\"Orders.amount\" /></Row></Rows></Report>");
         File.WriteAllText(Path.Combine(root, "Reports/Sales/Region.wr"), "<Report Name=\"Sales/Region\" ReportType=\"Advanced\"><Filters><Filter FilterText=\"Customers.region\" Operator=\"EqualTo\" /></Filters>" + detail);
+        File.WriteAllText(Path.Combine(root, "Reports/Sales/NorthBut.wr"), "<Report Name=\"Sales/NorthBut\" ReportType=\"Advanced\"><Filters><Filter FilterText=\"Customers.region\" " +
+            "Operator=\"EqualTo\"><Value>North</Value></Filter><Filter FilterText=\"Customers.name\" Operator=\"NotEqualTo\" Prompt=\"true\"><Value>Zed</Value></Filter></Filters>" +
+            detail.Replace("</Report>", "<Design><Entity Name=\"Customers\" /></Design></Report>"));
     }, home) { }
 
     /// <summary>An AJAX call that must not fail; its value.</summary>
@@ -321,6 +324,18 @@ public class UiViewerTests : IClassFixture<ViewerSite>
         // reopened in the viewer (the client's filters are no prompting ones)
         string saved = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\NorthOrEast", "html", false, true, "")["Data"]["ReportData"];
         Assert.Equal("Alder North Cedar North Damson East", Cells((string)Value("Controls.HtmlViewer.GetPage", Run(saved, "html"), 1)["Html"]));
+    }
+
+    [Fact]
+    public void TileRunTakesThePromptsValueBesideTheReportsOwnFilter()
+    {
+        // region North (the report's own filter) and a prompted name other than ...: the client's filter row names the prompt's place (1)
+        var tile = new JObject { ["Id"] = 1, ["ReportName"] = "Sales\\NorthBut", ["Bounds"] = new JObject { ["Width"] = 400, ["Height"] = 300 } };
+        var adjustments = new JObject { ["filterStr"] = "Customers.name|^|net|^|Alder|^||^|true|^|false|^|0|^|0|^|1" };
+        var run = Value("Callbacks.Execute.StartExecuteDashboardReport", AdminSite.Obj("Client.ClientDashboardAdvancedReportItem", tile), null, null, null,
+            AdminSite.Obj("Client.ClientReportAdjustments", adjustments), false, null);
+        // psql: select name, region from customers where region = 'North' and name <> 'Alder'
+        Assert.Equal("Cedar North", Cells((string)Value("Controls.HtmlViewer.GetPage", Wait((string)run["ExecutionId"]), 1)["Html"]));
     }
 
     [Fact]

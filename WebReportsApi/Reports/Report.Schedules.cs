@@ -62,7 +62,8 @@ namespace WebReports.Api.Reports
         /// <summary>
         /// Sets the filters from a schedule's filter grid string: rows joined by "|*{*}*|", each row's fields by "|^|"
         /// (field, operator code such as "gte", values joined by "|~|", display text, and-flag, group-with-next, group
-        /// start and end counts); setPromptFiltersFlag: the filters prompt.
+        /// start and end counts, and the place of the run's prompted filter the row replaces, ExecuteIdx: -1 or none for a row
+        /// added with the one before it); setPromptFiltersFlag: the filters prompt.
         /// </summary>
         public void SetFilters(string filterGridInfo, bool clear = true, bool setPromptFiltersFlag = true)
         {
@@ -76,7 +77,8 @@ namespace WebReports.Api.Reports
                 {
                     Operator = op >= 0 ? (wrFilterOperator)op : Filter.FilterOperatorEnum(f[1]),
                     Values = f[2].Split(new[] { "|~|" }, StringSplitOptions.None).ToList(),
-                    AndFlag = f[4] != "false", GroupStartCnt = int.Parse(f[6]), GroupEndCnt = int.Parse(f[7]), Prompt = setPromptFiltersFlag
+                    AndFlag = f[4] != "false", GroupStartCnt = int.Parse(f[6]), GroupEndCnt = int.Parse(f[7]), Prompt = setPromptFiltersFlag,
+                    ExecuteIdx = f.Length > 8 && f[8] != "" ? int.Parse(f[8]) : -1
                 });
             }
         }
