@@ -335,7 +335,12 @@ public class UiViewerTests : IClassFixture<ViewerSite>
         var run = Value("Callbacks.Execute.StartExecuteDashboardReport", AdminSite.Obj("Client.ClientDashboardAdvancedReportItem", tile), null, null, null,
             AdminSite.Obj("Client.ClientReportAdjustments", adjustments), false, null);
         // psql: select name, region from customers where region = 'North' and name <> 'Alder'
-        Assert.Equal("Cedar North", Cells((string)Value("Controls.HtmlViewer.GetPage", Wait((string)run["ExecutionId"]), 1)["Html"]));
+        string first = Wait((string)run["ExecutionId"]);
+        Assert.Equal("Cedar North", Cells((string)Value("Controls.HtmlViewer.GetPage", first, 1)["Html"]));
+        // the viewer's re-run of that run with the same filter row
+        string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\NorthBut", "html", false, true, "")["Data"]["ReportData"];
+        var again = Value("Callbacks.Execute.StartReExecute", reportData, AdminSite.Obj("Client.ClientReportAdjustments", adjustments), null, first, "html", null, "");
+        Assert.Equal("Cedar North", Cells((string)Value("Controls.HtmlViewer.GetPage", Wait((string)again["ExecutionId"]), 1)["Html"]));
     }
 
     [Fact]

@@ -32,7 +32,6 @@ namespace WebReports.Api.Execute
         {
             this.pageInfo = pageInfo;
             this.report = report;
-            report.ExecFilters = null;
             Id = id;
             ExportType = exportType == wrExportType.Default || exportType == wrExportType.None ? report.ExecExportType : exportType;
         }
