@@ -11,7 +11,7 @@ namespace WebReports.Api.Execute
         /// <summary>
         /// With General.IsExecuteRemotely and a synchronous host named, the run is made on that scheduler host and
         /// waited for; its output becomes this run's DownloadFn, and the files of the host's run (html pages, meta file: the
-        /// temp folder beside the host's output folder, under the job's id) lie beside it under this run's id, as the viewer
+        /// temp folder in the host's output folder, under the job's id) lie beside it under this run's id, as the viewer
         /// reads them. False when the run is made here.
         /// </summary>
         private bool ExecuteRemotely()
@@ -29,7 +29,7 @@ namespace WebReports.Api.Execute
             foreach (var fn in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(scheduler.SynchronousOutputFile), "temp"), jobId + "*"))
                 File.Copy(fn, Path.Combine(dir, Path.GetFileName(fn).Replace(jobId, Id.ToString())), true);
             // the host's html run left its meta file (page and row counts) beside the output
-            var meta = new HtmlExporter.MetaData(File.Exists(HtmlExporter.GetMetaFn(this)) ? File.ReadAllText(HtmlExporter.GetMetaFn(this)) : null);
+            var meta = new HtmlExporter.MetaData(HtmlExporter.GetMetaContent(pageInfo, this));
             lock (sync)
             {
                 status.pageCnt = meta.PageCount;
