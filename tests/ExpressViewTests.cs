@@ -27,6 +27,20 @@ public class ExpressViewTests
         return response["value"];
     }
 
+    /// <summary>The detail rows of the view's run, as the designer's GetChunks gives them (a row's values joined by commas).</summary>
+    static string[] DetailRows(AdminSite site, JObject view)
+    {
+        var client = AdminSite.Obj("Client.ClientExpressView", view);
+        string id = (string)Value(site.Call("Controls.ExpressViewDesignCtrl.StartExecuteCallback", client, null, null, null, null))["ExecutionId"];
+        string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+        for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, id, true))["isExecuting"]; i++)
+        {
+            System.Threading.Thread.Sleep(300);
+        }
+        var rows = JObject.Parse((string)Value(site.Call("Controls.ExpressViewDesignCtrl.GetChunks", id, 0, 100)))["rows"];
+        return rows.Where(r => (string)r["section"] == "Detail").Select(r => string.Join(",", r["values"].Select(v => (string)v))).ToArray();
+    }
+
     [Fact]
     public void ExpressViewIsBuiltSavedReopenedAndRun()
     {
@@ -105,12 +119,7 @@ public class ExpressViewTests
             ((JArray)view["Columns"]).Add(new JObject { ["ColumnText"] = size, ["Width"] = 80, ["AggType"] = 0 });
             view["AllFilters"] = new JArray(filter("orders.amount", "gt", "5"), filter(size, "et", "big"));
             view["AnyFilters"] = new JArray(filter("customers.name", "et", "Alder"), filter("customers.name", "et", "Cedar"));
-            string id = (string)Value(site.Call("Controls.ExpressViewDesignCtrl.StartExecuteCallback", AdminSite.Obj("Client.ClientExpressView", view), null, null, null, null))["ExecutionId"];
-            string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
-            for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, id, true))["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
-            var rows = JObject.Parse((string)Value(site.Call("Controls.ExpressViewDesignCtrl.GetChunks", id, 0, 100)))["rows"];
-            Assert.Equal(new[] { "Alder,20,big", "Cedar,40,big" },
-                rows.Where(r => (string)r["section"] == "Detail").Select(r => string.Join(",", r["values"].Select(v => (string)v))));
+            Assert.Equal(new[] { "Alder,20,big", "Cedar,40,big" }, DetailRows(site, view));
         }
     }
 
@@ -122,13 +131,9 @@ public class ExpressViewTests
         {
             var view = JObject.FromObject(View("Sales\\Top", "orders.id"));
             view["UseTopN"] = true;
-            view["TopNFilter"] = JObject.FromObject(new { Direction = "Top", N = 1, AggType = "Values", FilterField = "orders.amount", ForEachGroups = new[] { "orders.customer_id" } });
-            string id = (string)Value(site.Call("Controls.ExpressViewDesignCtrl.StartExecuteCallback", AdminSite.Obj("Client.ClientExpressView", view), null, null, null, null))["ExecutionId"];
-            string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
-            for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, id, true))["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
-            var rows = JObject.Parse((string)Value(site.Call("Controls.ExpressViewDesignCtrl.GetChunks", id, 0, 100)))["rows"];
-            Assert.Equal(new[] { "2,20", "3,5.25", "4,40", "6,99.99" },
-                rows.Where(r => (string)r["section"] == "Detail").Select(r => string.Join(",", r["values"].Select(v => (string)v))));
+            view["TopNFilter"] = JObject.FromObject(new { Direction = "Top", N = 1, AggType = "Values", FilterField = "orders.amount",
+                ForEachGroups = new[] { "orders.customer_id" } });
+            Assert.Equal(new[] { "2,20", "3,5.25", "4,40", "6,99.99" }, DetailRows(site, view));
         }
     }
 

@@ -52,7 +52,10 @@ namespace WebReports.Api.ExpressView
     /// <summary>Turns an ExpressView into an advanced report to run it.</summary>
     public static partial class ExpressViewConverter
     {
-        /// <summary>The report carries the ExpressView's export type, its filters (the "all" ones and-ed, the "any" ones or-ed), its top-N of values and data objects.</summary>
+        /// <summary>
+        /// The report carries the ExpressView's export type, its filters (the "all" ones and-ed, the "any" ones or-ed), its top-N of
+        /// values and data objects.
+        /// </summary>
         public static Report ConvertToAdvancedReport(PageInfo pageInfo, ExpressView expressView, ExpressViewConverterOptions options, bool forExecution)
         {
             var report = new Report(pageInfo) { Name = expressView.Name, Id = expressView.Id, ExportType = expressView.ExportType, Description = expressView.Description,
@@ -62,7 +65,8 @@ namespace WebReports.Api.ExpressView
             // the view's top-N of a column's values ("Values") is the report's top-N on that column's detail cell: the top or bottom N rows
             // in each of its "for each" groups (the designer does not show what an aggregate's top-N ranks: that one is left out)
             var topN = expressView.TopNFilter;
-            var ranked = report.Rows.Single(r => r.SectionType == "Detail").Cells.FirstOrDefault(c => string.Equals(c.Text, topN.FilterField, System.StringComparison.OrdinalIgnoreCase));
+            var ranked = report.Rows.Single(r => r.SectionType == "Detail").Cells
+                .FirstOrDefault(c => string.Equals(c.Text, topN.FilterField, System.StringComparison.OrdinalIgnoreCase));
             if (expressView.UseTopN && ranked != null && (string.IsNullOrEmpty(topN.AggType) || topN.AggType == "Values"))
             {
                 report.TopNItems.Add(new TopNItem

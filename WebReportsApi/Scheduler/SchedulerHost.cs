@@ -87,7 +87,8 @@ namespace WebReports.Api.Scheduler
         {
             this.pageInfo = pageInfo;
             // a host named twice (the monitoring service's synchronous and schedule hosts) is listed once
-            foreach (var h in (hostList ?? "").Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select(h => h.Trim()).Where(h => h.Length > 0).Distinct())
+            var names = (hostList ?? "").Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select(h => h.Trim());
+            foreach (var h in names.Where(h => h.Length > 0).Distinct())
                 hosts.Add(new SchedulerHost(h));
         }
 

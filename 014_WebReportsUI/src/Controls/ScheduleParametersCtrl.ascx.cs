@@ -48,7 +48,8 @@ namespace WebReports.UI.Controls
                 {
                     return ChainedDesignCtrl.GetChainedReportParameters(pageInfo);
                 }
-                if (pageInfo.ReportObjectFactory.Active.ReportType == wrReportType.Json || pageInfo.ReportObjectFactory.Active.ReportType == wrReportType.ExpressView)
+                if (pageInfo.ReportObjectFactory.Active.ReportType == wrReportType.Json
+                    || pageInfo.ReportObjectFactory.Active.ReportType == wrReportType.ExpressView)
                 {
                     return new ClientParameterValueList();
                 }

@@ -39,7 +39,10 @@ namespace WebReports.Api.Composite.Chained
         public List<FilterPrompt> FilterPrompts { get; set; } = new List<FilterPrompt>();
         public List<ParameterPrompt> ParameterPrompts { get; set; } = new List<ParameterPrompt>();
 
-        /// <summary>The child report (an ExpressView converted): its embedded copy when there is one, else the stored report, with the item's values applied.</summary>
+        /// <summary>
+        /// The child report (an ExpressView converted): its embedded copy when there is one, else the stored report, with the item's
+        /// values applied.
+        /// </summary>
         public Report LoadReport(PageInfo pageInfo)
         {
             var stored = string.IsNullOrEmpty(EmbeddedReport)
@@ -51,7 +54,13 @@ namespace WebReports.Api.Composite.Chained
             var view = stored as ExpressView.ExpressView;
             if (view != null)
             {
-                var options = new ExpressView.ExpressViewConverterOptions { IncludePageHeader = true, IncludeTotalsText = true, IncludeColumnHeaderText = true, PadSectionsWithBlankRows = true };
+                var options = new ExpressView.ExpressViewConverterOptions
+                {
+                    IncludePageHeader = true,
+                    IncludeTotalsText = true,
+                    IncludeColumnHeaderText = true,
+                    PadSectionsWithBlankRows = true
+                };
                 stored = ExpressView.ExpressViewConverter.ConvertToAdvancedReport(pageInfo, view, options, true);
             }
             var report = stored as Report;
