@@ -164,9 +164,10 @@ namespace WebReports.Tests
         {
             string q = "?sid=" + site.NewSession();
             Assert.True((bool)Rest("POST", "Roles" + q, new { Id = "sales" }, HttpStatusCode.Created)["IsActive"]);
-            Rest("PATCH", "Roles/sales/Settings" + q, new { DateFormat = "dd.MM.yyyy", ShowGrid = true }, HttpStatusCode.NoContent);
+            Rest("PATCH", "Roles/sales/Settings" + q, new { DateFormat = "dd.MM.yyyy", ShowGrid = true, ServerTimeZoneOffset = -5 }, HttpStatusCode.NoContent);
             var settings = Rest("GET", "Roles/sales/Settings" + q, null, HttpStatusCode.OK);
             Assert.Equal("dd.MM.yyyy", (string)settings["DateFormat"]);
+            Assert.Equal(-5m, (decimal)settings["ServerTimeZoneOffset"]); // a JSON integer, as -5.5 would be
             Assert.True((bool)settings["ShowGrid"]);
             Assert.Null((bool?)settings["ShowExpressReports"]);
             Rest("PUT", "Roles/sales/Entities" + q, new { IncludeAll = false, Entities = new[] { new { Id = "orders" } } }, HttpStatusCode.NoContent);

@@ -588,6 +588,7 @@ namespace WebReports.Rest.Services
 		}
 	}
 	///<summary>Represents a Role. <see href="../../docs/resource_roles.htm#_Role">More Information</see></summary>
+	[ModelBinder(typeof(RoleSettingsResourceBinder))]
 	public class RoleSettingsResource : IClientResource
 	{
 		/// <summary>The ID of the role.</summary>
@@ -660,5 +661,24 @@ namespace WebReports.Rest.Services
 		/// Specifies the decimal separator character used in Web and Excel.
 		/// </summary>
 		public string DecimalSymbol { get; set; }
+	}
+
+	/// <summary>
+	/// Binds a role's settings: MVC's binder has no conversion of a JSON integer (ServerTimeZoneOffset -5) to the decimal, and
+	/// leaves the setting out.
+	/// </summary>
+	public class RoleSettingsResourceBinder : DefaultModelBinder
+	{
+		protected override void BindProperty(ControllerContext controllerContext, ModelBindingContext bindingContext,
+			System.ComponentModel.PropertyDescriptor propertyDescriptor)
+		{
+			ValueProviderResult value = bindingContext.ValueProvider.GetValue(CreateSubPropertyName(bindingContext.ModelName, propertyDescriptor.Name));
+			if (propertyDescriptor.Name == "ServerTimeZoneOffset" && value != null && (value.RawValue is int || value.RawValue is long))
+			{
+				((RoleSettingsResource)bindingContext.Model).ServerTimeZoneOffset = Convert.ToDecimal(value.RawValue);
+				return;
+			}
+			base.BindProperty(controllerContext, bindingContext, propertyDescriptor);
+		}
 	}
 }
