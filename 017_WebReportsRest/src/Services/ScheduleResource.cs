@@ -358,6 +358,8 @@ namespace WebReports.Rest.Services {
             }
 
             report.ExportType = (wrExportType)clientResource.ExportType;
+            // a dashboard's chained report and an ExpressView's converted report, scheduled in its place, were made before this
+            this.pageInfo.ReportObjectFactory.Active.ExportType = report.ExportType;
         }
         
 

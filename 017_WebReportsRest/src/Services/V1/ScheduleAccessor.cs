@@ -282,6 +282,8 @@ namespace WebReports.Rest.Services.V1
             }
 
             // Start of big schedule if-else chain - basically tries to determine what type of report is being scheduled, verify that report is allowed to be exported to the client's specified export type, and assigns other assorted info where needed. After this section, the method continues on to parameters.
+            // the session's report of an earlier schedule (a chained one, an ExpressView) is not the Report the checks below read
+            apiBase.PageInfo.ReportObjectFactory.Active = null;
             string reportXml = ReportMgmtBase.GetObject(pageInfo).GetReportXml(clientResource.ReportName, out wrReportType? reportType);
             if (reportXml == null)
             {
@@ -907,6 +909,8 @@ namespace WebReports.Rest.Services.V1
             else if (package.reportType == wrReportType.ExpressView)
             {
                 pageInfo.ReportObjectFactory.LoadFromXml(package.reportData, wrReportType.ExpressView, package.reportName, true, false);
+                // scheduled as its converted report, as the schedule wizard and SchedulesV2 schedule an ExpressView
+                ExpressViewConverter.ConvertForScheduler(pageInfo, (ExpressView)pageInfo.ReportObjectFactory.Active);
             }
             else
             {
