@@ -106,16 +106,8 @@ namespace WebReports.Api
         public ServerEventCollection ServerEvents { get { return SetupData.ServerEvents; } }
         public UdfFunctionCollection CustomFunctions { get { return SetupData.Functions; } }
 
-        /// <summary>The report and folder store of the session's report path (the active role's, else the general one).</summary>
-        public ReportMgmtBase ReportManagement
-        {
-            get
-            {
-                Role role = Roles.ActiveRole;
-                string path = role != null && !string.IsNullOrEmpty(role.General.ReportPath) ? role.General.ReportPath : null;
-                return ReportMgmtBase.GetObject(PageInfo, path);
-            }
-        }
+        /// <summary>The report and folder store of the session's report path (General.ReportPath: the active role's where it sets one).</summary>
+        public ReportMgmtBase ReportManagement { get { return ReportMgmtBase.GetObject(PageInfo); } }
 
         /// <summary>Saves the session by its id and returns the id.</summary>
         public string SaveData(bool isTemp = false)

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using WebReports.Api.Common;
-using WebReports.Api.Roles;
 
 namespace WebReports.Api.Execute
 {
@@ -30,13 +29,13 @@ namespace WebReports.Api.Execute
             {
                 return formats;
             }
+            // the active role's formats and symbols where it sets them (General's settings read them in place of the general ones)
             General general = setup.General;
-            RoleGeneral role = setup.Roles != null && setup.Roles.IsActiveRole ? setup.Roles.ActiveRole.General : new RoleGeneral();
-            formats.DateFormat = Pick(role.DateFormat, general.DateFormat) ?? formats.DateFormat;
-            formats.TimeFormat = Pick(role.TimeFormat, general.TimeFormat);
-            formats.DateTimeFormat = Pick(role.DateTimeFormat, general.DateTimeFormat);
-            formats.DecimalSymbol = Pick(role.DecimalSymbol, general.DecimalSymbol);
-            formats.SeparatorSymbol = Pick(role.SeparatorSymbol, general.SeparatorSymbol);
+            formats.DateFormat = Pick(general.DateFormat) ?? formats.DateFormat;
+            formats.TimeFormat = Pick(general.TimeFormat);
+            formats.DateTimeFormat = Pick(general.DateTimeFormat);
+            formats.DecimalSymbol = Pick(general.DecimalSymbol);
+            formats.SeparatorSymbol = Pick(general.SeparatorSymbol);
             General.AsStored(() =>
             {
                 formats.GeneralSeparatorSymbol = general.SeparatorSymbol;
@@ -47,9 +46,9 @@ namespace WebReports.Api.Execute
             return formats;
         }
 
-        static string Pick(string own, string general)
+        static string Pick(string value)
         {
-            return !string.IsNullOrEmpty(own) ? own : !string.IsNullOrEmpty(general) ? general : null;
+            return string.IsNullOrEmpty(value) ? null : value;
         }
 
         /// <summary>
