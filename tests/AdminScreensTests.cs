@@ -255,15 +255,20 @@ public class AdminScreensTests : IClassFixture<AdminSite>
     [Fact]
     public void ReportTreeLoadEventAddsItsNodeToTheHomeTree()
     {
-        object code = new { Language = 0, ReferenceStr = Path.Combine(site.Host.Root, "bin", "WebReports.dll"), NamespaceStr = "WebReports.UI.Controls",
-            ProgramCode = "((TreeNodeCollection)args[0]).Add(new TreeNode(\"Shared with me\")); return null;" };
-        object nodes = new { Name = "SharedNodes", FuncName = "", DataSourceId = -1, CodeParcel = code, Id = 0,
+        // an assembly method naming the session it is given: each home page's own new one
+        string bin = Path.Combine(site.Host.Root, "bin");
+        int source = AddAssemblySource("Shared", "using WebReports.UI.Controls; public class Shared {"
+            + " public static object Nodes(WebReports.Api.Common.SessionInfo s, TreeNodeCollection n)"
+            + " { n.Add(new TreeNode(\"Shared with \" + s.PageInfo.SessionNum)); return null; } }",
+            Path.Combine(bin, "WebReports.dll"), Path.Combine(bin, "WebReportsApi.dll"));
+        object nodes = new { Name = "SharedNodes", FuncName = "Shared.Nodes", DataSourceId = source, CodeParcel = (object)null, Id = 0,
             EventType = (int)WebReports.Api.Programmability.ServerEventType.ReportsCtrlLoadData };
         JArray saved = JArray.Parse((string)site.Call("Controls.AdminServerEventMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminServerEventParcelList",
             new { parcels = new[] { nodes } }))["value"]);
-        string home = site.Host.Send("GET", "LanvalinHome.aspx", null, out HttpStatusCode _, null); // a new session's home page
+        string[] homes = Enumerable.Range(0, 6).Select(i => site.Host.Send("GET", "LanvalinHome.aspx", null, out HttpStatusCode _, null)).ToArray();
         site.Call("Controls.AdminServerEventMasterCtrl.DeleteCallback", (int)saved[0]["Id"]);
-        Assert.Contains("<span>Shared with me</span>", home);
+        foreach (string home in homes)
+            Assert.Contains("<span>Shared with " + Regex.Match(home, "data-sessionnum=\"([^\"]+)\"").Groups[1].Value + "</span>", home);
     }
 
     [Fact]

@@ -27,6 +27,7 @@ namespace WebReports.Api.Common
         {
             HttpContext.Current.Session[pageInfo.SessionNum] = pageInfo;
             HttpContext.Current.Session[pageInfo.SessionNum + SessionDataSuffix] = sessionData ?? new SessionData();
+            PageInfo.Active = pageInfo;   // the running request's, as GetPageInfo makes it
         }
 
         public static SessionData GetSessionData(string sessionNum)
