@@ -300,6 +300,35 @@ public class UiViewerTests : IClassFixture<ViewerSite>
     }
 
     [Fact]
+    public void SteppedHtmlRunShowsTheStepsRowsAndEachLoadMoreTheNext()
+    {
+        // the admin's DB Row Limit Step Size 2, as a new session reads it
+        string fn = Path.Combine(site.Host.Root, "Config/WebReports.xml");
+        string config = File.ReadAllText(fn);
+        File.WriteAllText(fn, config.Replace("<General>", "<General><DbRowLimitStepSize>2</DbRowLimitStepSize>"));
+        site.NewSession();
+        File.WriteAllText(fn, config);
+        try
+        {
+            string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\CustOrders", "html", false, true, "")["Data"]["ReportData"];
+            string run = Run(reportData, "html");
+            string[] ranges = { "1 10.50 2 20.00", "3 5.25 4 40.00", "5 2.00 6 99.99" };
+            Assert.Equal(ranges[0], Cells((string)Value("Controls.HtmlViewer.GetPage", run, 1)["Html"]));
+            for (int n = 1; n < ranges.Length; n++)
+            {
+                // "load more": the run's next range, the page after those loaded
+                var more = AdminSite.Obj("Client.ClientReportAdjustments", new { DbRowLimitCounter = n, ForceDbReExecute = true, TotalLoadedPages = n });
+                Wait((string)Value("Callbacks.Execute.StartReExecute", reportData, more, null, run, "html", null, "")["ExecutionId"]);
+                Assert.Equal(ranges[n], Cells((string)Value("Controls.HtmlViewer.GetPage", run, n + 1)["Html"]));
+            }
+        }
+        finally
+        {
+            site.NewSession();
+        }
+    }
+
+    [Fact]
     public void RunTakesTheClientsFilterAndGroupFilterStrings()
     {
         string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Customers", "html", false, true, "")["Data"]["ReportData"];

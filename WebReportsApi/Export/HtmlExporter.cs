@@ -25,14 +25,16 @@ namespace WebReports.Api.Export
             var body = output.Rows.Where(r => r.Section != "Page Header" && r.Section != "Page Footer").ToList();
             var pages = Pages(body, Math.Max(1, report.RowsPerPage)); int count = pages.Count;
             var all = new StringBuilder();
+            // a "load more" run's pages follow those the viewer has loaded of the run
+            int loaded = report.ResumeDataPull ? report.CurrentLoadedPages : 0;
             for (int p = 1; p <= count; p++)
             {
-                var html = Table(head.Concat(pages[p - 1]).Concat(foot), output.ColumnCount, p);
-                File.WriteAllText(GetPageFn(fileName, p), html);
+                var html = Table(head.Concat(pages[p - 1]).Concat(foot), output.ColumnCount, loaded + p);
+                File.WriteAllText(GetPageFn(fileName, loaded + p), html);
                 all.Append(html);
             }
             File.WriteAllText(fileName, "<html><head><meta charset=\"utf-8\"><title>" + WebUtility.HtmlEncode(report.BaseName) + "</title></head><body>" + all + "</body></html>");
-            File.WriteAllText(Path.ChangeExtension(fileName, ".meta"), JsonConvert.SerializeObject(new { pageCount = count, rowCount = output.DataRowCount, name = report.Name, isResumable = report.MetOrExceededDbRowLimit }));
+            File.WriteAllText(Path.ChangeExtension(fileName, ".meta"), JsonConvert.SerializeObject(new { pageCount = loaded + count, rowCount = output.DataRowCount, name = report.Name, isResumable = report.MetOrExceededDbRowLimit }));
         }
 
         private static string Table(IEnumerable<OutputRow> rows, int columns, int page)

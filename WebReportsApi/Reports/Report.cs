@@ -77,7 +77,18 @@ namespace WebReports.Api.Reports
         public bool ShowStatus { get; set; }
         /// <summary>Set by a run limited to RangeStart..RangeEnd when the data had more rows.</summary>
         public bool MetOrExceededDbRowLimit { get; set; }
-        public bool IsResumable { get; set; }
+        /// <summary>
+        /// An html run of it can be read in row ranges and continued ("load more"): it has no group filters, top N items, group
+        /// sections or report footer, which need all the rows.
+        /// </summary>
+        public bool IsResumable
+        {
+            get
+            {
+                return GroupFilters.Count == 0 && !TopNItems.Any(t => t.UseTopNItem)
+                    && !Rows.Any(r => !r.SuppressFlag && (r.IsGroup || r.SectionType == "Report Footer"));
+            }
+        }
         public int RowRangeLimit { get; set; }
         public int DbRowLimitCounter { get; set; }
         public bool SimulatePdf { get; set; }
