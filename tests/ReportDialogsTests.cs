@@ -105,6 +105,19 @@ public class ReportDialogsTests
         }
     }
 
+    /// <summary>A formula filter the statement can't hold, or-ed with a field's: the rows of psql's where region = 'North' or upper(name) = 'BIRCH'.</summary>
+    [Fact]
+    public void FormulaFilterOredWithAnotherGivesItsRows()
+    {
+        using (var site = new AdminSite())
+        {
+            string rows = FilterRow("customers.region", "North") + FilterRow("=UPPER([customers.name])", "BIRCH").Replace("\"and\"", "\"or\"");
+            var answer = JArray.Parse((string)V(site, site.Call("Controls.ReportFiltersDialog.OkCallback", AdminSite.Obj("Client.ClientReportFilters", new { FilterGridInfo = "<table>" + rows + "</table>" }),
+                SavedReport(site, "Sales\\Ored"), null)));
+            Assert.Equal("Customer\nNorth\nAlder\nCedar\nSouth\nBirch", Csv(Save(site, "Sales\\Ored", (string)answer[0])));
+        }
+    }
+
     /// <summary>The categories dialog adds the orders, the joins dialog joins them to the customers, the html and custom options dialogs set theirs; saved, reopened, run.</summary>
     [Fact]
     public void CategoriesJoinsAndOptionsAreSavedReopenedAndRun()

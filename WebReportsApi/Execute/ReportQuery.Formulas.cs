@@ -11,7 +11,7 @@ namespace WebReports.Api.Execute
     // arithmetic go into the statement): the formula is evaluated on each row the statement gives, as a cell's is.
     public partial class ReportQuery
     {
-        /// <summary>The formula filters checked on each row (and-ed with the statement's filters).</summary>
+        /// <summary>The formula filters checked on each row (and-ed with the statement's filters; or-ed: one test of the whole filter expression).</summary>
         private readonly List<Func<object[], bool>> rowFilters = new List<Func<object[], bool>>();
         /// <summary>The run's sorts, when one of them is such a formula: the rows are sorted here, not by the statement.</summary>
         private List<Sort> rowSorts;
@@ -23,21 +23,22 @@ namespace WebReports.Api.Execute
             return new FormulaScope { Row = row, FieldIndex = f => Fields.FindIndex(x => Eq(x, f)) };
         }
 
-        /// <summary>Whether a row's value of the filter's formula meets the filter's operator and values.</summary>
+        /// <summary>Whether a row's value of the filter's formula (or field) meets the filter's operator and values; no value (SQL's null) meets none.</summary>
         private Func<object[], bool> RowFilter(Filter f, ParameterCollection parameters)
         {
             var inv = CultureInfo.InvariantCulture;
             var vals = f.Values.Where(v => v != null && v != "")
                 .Select(v => setup == null ? Resolve(v, parameters) : setup.GetFilterFunctionValue(Resolve(v, parameters))).ToList();
-            var formula = f.Formula;
+            var formula = f.Formula ?? new CellFormula("[" + f.FilterText.Trim().TrimStart('[', '{').TrimEnd(']', '}') + "]");
             return row =>
             {
                 object value = formula.Evaluate(Scope(row));
+                if (value == null || value is DBNull) return false;
                 string text = Convert.ToString(value, inv) ?? "";
                 Func<int, int> compare = i =>
                 {
                     decimal d;
-                    object v = value is DateTime ? DateTime.Parse(vals[i], inv) : decimal.TryParse(vals[i], NumberStyles.Float, inv, out d) ? d : (object)vals[i];
+                    object v = value is DateTime ? DateTime.Parse(vals[i], inv) : !(value is string) && decimal.TryParse(vals[i], NumberStyles.Float, inv, out d) ? d : (object)vals[i];
                     return CellFormula.Compare(value, v);
                 };
                 switch (f.Operator)
@@ -60,6 +61,43 @@ namespace WebReports.Api.Execute
                     default: return compare(0) == 0;
                 }
             };
+        }
+
+        /// <summary>The rows are tested by the whole filter expression: shape has x for each filter's test, in order, | for or, brackets.</summary>
+        private void FilterRowsBy(string shape, List<Func<object[], bool>> tests)
+        {
+            rowFilters.Clear();
+            rowFilters.Add(row =>
+            {
+                int i = 0;
+                int n = 0;
+                return Meets(shape, tests, row, ref i, ref n);
+            });
+        }
+
+        /// <summary>Whether a row meets the expression from shape[i] to the bracket closing it (and binds before or, as in SQL).</summary>
+        private static bool Meets(string shape, List<Func<object[], bool>> tests, object[] row, ref int i, ref int n)
+        {
+            bool any = false;
+            bool all = true;
+            for (; i < shape.Length && shape[i] != ')'; i++)
+            {
+                if (shape[i] == '|')
+                {
+                    any |= all;
+                    all = true;
+                }
+                else if (shape[i] == 'x')
+                {
+                    all &= tests[n++](row);
+                }
+                else
+                {
+                    i++;
+                    all &= Meets(shape, tests, row, ref i, ref n);
+                }
+            }
+            return any || all;
         }
 
         /// <summary>The rows in the order of the run's sorts (a field's value or a formula's), ties kept in their order.</summary>

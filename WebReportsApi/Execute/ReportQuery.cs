@@ -104,16 +104,25 @@ namespace WebReports.Api.Execute
             }
 
             var where = new StringBuilder();
+            // the same and/or and brackets, x for each filter (and where nothing stands between): the rows' test (ReportQuery.Formulas.cs)
+            var shape = new StringBuilder();
             Filter previous = null;
             // Filters grouped only by GroupWithNext (no closing counts) close their parenthesis after the next filter.
             var withNext = (report.ExecFilters ?? report.Filters).All(f => f.GroupEndCnt == 0);
             foreach (var filter in report.ExecFilters ?? report.Filters)
             {
-                if (where.Length > 0) where.Append(filter.AndFlag && previous.AndOrWithNext == wrFilterAndOrWithNext.And ? " AND " : " OR ");
-                where.Append('(', filter.GroupStartCnt).Append(q.Condition(filter, parameters)).Append(')', filter.GroupEndCnt + (withNext && previous != null ? previous.GroupStartCnt : 0));
+                bool or = previous != null && !(filter.AndFlag && previous.AndOrWithNext == wrFilterAndOrWithNext.And);
+                int close = filter.GroupEndCnt + (withNext && previous != null ? previous.GroupStartCnt : 0);
+                if (where.Length > 0) where.Append(or ? " OR " : " AND ");
+                where.Append('(', filter.GroupStartCnt).Append(q.Condition(filter, parameters)).Append(')', close);
+                shape.Append(or ? "|" : "").Append('(', filter.GroupStartCnt).Append('x').Append(')', close);
                 previous = filter;
             }
             if (withNext && previous != null) where.Append(')', previous.GroupStartCnt);
+            if (withNext && previous != null) shape.Append(')', previous.GroupStartCnt);
+            // a formula filter the statement can't hold (1 = 1 there: it keeps every row the filters may) or-ed with others: each row is tested by the whole expression
+            if (q.rowFilters.Count > 0 && shape.ToString().Contains("|"))
+                q.FilterRowsBy(shape.ToString(), (report.ExecFilters ?? report.Filters).Select(f => q.RowFilter(f, parameters)).ToList());
             string filterSql = isRun ? q.FireSqlEvent(pageInfo, report, Programmability.ServerEventType.OnFilterSqlStatmentConstructed, where.ToString()) : where.ToString();
             if (filterSql.Length > 0) sql.Append(" WHERE ").Append(filterSql);
             if (report.RunSorts.Any(s => s.IsFormula && !new Filter(pageInfo, s.SortText).CanTranslateFormulaToSql()))
