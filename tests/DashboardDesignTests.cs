@@ -77,7 +77,7 @@ public class DashboardDesignTests : IClassFixture<DashSite>
             ["CanvasFormat"] = new JObject { ["CanvasWidth"] = 1200 },
             ["Layout"] = new JObject { ["AdvancedReportItems"] = new JArray(Tile(1, "Sales\\Customers"), Tile(2, "Sales\\Orders")), ["VisualizationItems"] = new JArray(Chart),
                 ["ExpressViewItems"] = new JArray(new JObject { ["Id"] = 8, ["ReportName"] = "Sales\\Amounts" }),
-                ["FilterItems"] = new JArray(new JObject { ["Id"] = 4, ["FieldName"] = "Customers.region", ["Values"] = new JArray("North"), ["ReportTiles"] = new JArray(1, 3), ["DataFormat"] = new JObject() }),
+                ["FilterItems"] = new JArray(new JObject { ["Id"] = 4, ["FieldName"] = "Customers.region", ["Values"] = new JArray("South", "East"), ["ReportTiles"] = new JArray(1, 3, 8), ["DataFormat"] = new JObject() }),
                 ["UrlItems"] = new JArray(new JObject { ["Id"] = 6, ["Url"] = "https://example.org/status", ["Bounds"] = new JObject { ["Width"] = 400, ["Height"] = 300 } }) } };
         // the designer opens on a new dashboard with the canvas, tile and pane controls of its code-behind
         Assert.Contains("id=\"wr1_DashboardCanvasWidthEdit_NumericEditContainer\"", (string)site.Value("Controls.DashboardDesignCtrl.NewReportCallback")["Html"]);
@@ -94,7 +94,7 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         Assert.False((bool)site.Value("Controls.DashboardFilterOptionsCtrl.IsValid", reports("Sales\\Orders"), regionViz));
         // an ExpressView tile's view
         site.Value("Controls.ExpressViewDesignCtrl.SaveCallback", Wrap("ClientExpressView", new JObject { ["Id"] = "amounts", ["Name"] = "Sales\\Amounts", ["Description"] = "", ["ExportType"] = "html",
-            ["Columns"] = new JArray(new JObject { ["ColumnText"] = "Orders.amount" }), ["GroupByFields"] = new JArray(), ["Sorts"] = new JArray(), ["AllFilters"] = new JArray(), ["AnyFilters"] = new JArray(),
+            ["IncludeDetailRows"] = true, ["Columns"] = new JArray(new JObject { ["ColumnText"] = "Orders.amount" }), ["GroupByFields"] = new JArray(), ["Sorts"] = new JArray(), ["AllFilters"] = new JArray(), ["AnyFilters"] = new JArray(),
             ["TopNFilter"] = new JObject { ["Direction"] = "Top" }, ["Formatting"] = new JObject(), ["DataFormatting"] = new JObject(), ["ExportSettings"] = new JObject() }));
         var saved = site.Value("Controls.DashboardDesignCtrl.SaveCallback", Wrap("ClientDashboardReport", dash));
         Assert.Contains("Overview", saved.ToString());
@@ -135,7 +135,16 @@ public class DashboardDesignTests : IClassFixture<DashSite>
             Assert.Equal(new[] { "Customers", "Orders", "amounts" }, viewer["Data"]["ReportIds"].Select(i => (string)i)); // the report tiles', then the ExpressView tile's
             Assert.Equal("Customers.region", (string)viewer["Data"]["Report"]["Layout"]["FilterItems"].Single()["FieldName"]);
         }
-        Assert.Equal(2, site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Overview", "csv", false, true, "")["Data"]["ReportIds"].Count()); // as its chained report
+        var ids = site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Overview", "csv", false, true, "")["Data"]["ReportIds"].Select(i => (string)i);
+        Assert.Equal(new[] { "Customers", "Orders", "amounts" }, ids); // as its chained report, the ExpressView tile's last
+        // whose run (the viewer's, as the scheduler's) takes both values of the filter tile on the customers and ExpressView tiles
+        var chained = (JObject)site.Value("Client.BaseExecuteCtrl.DashboardAsChainedLoadCallback", "Sales\\Overview", "csv", false, true, null, "")["Data"]["Report"];
+        string id = (string)site.Value("Callbacks.Execute.StartExecuteChained", Wrap("ClientChainedReport", chained), "csv", "", null)["ExecutionId"];
+        string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+        for (int i = 0; i < 60 && (bool)site.Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
+        string csv = File.ReadAllText(Directory.GetFiles(Path.Combine(site.Host.Root, "Temp"), id + ".*").Single());
+        Assert.Equal("Birch,South|Damson,East|1,10.50|2,20.00|3,5.25|4,40.00|5,2.00|6,99.99|amount|5.25|99.99",
+            string.Join("|", csv.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries)));
         // the viewer runs the tiles, the filter tile's value (North) applied to the customers tile and the chart
         var north = new JObject { ["Filters"] = new JArray(new JObject { ["Id"] = "4", ["Text"] = "Customers.region", ["Type"] = "multichoice", ["SortDirection"] = "ascending", ["Format"] = new JObject(), ["Operator"] = "et", ["Values"] = new JArray("North") }) };
         Assert.Equal("Alder North Cedar North", run("StartExecuteDashboardReport", new object[] { Wrap("ClientDashboardAdvancedReportItem", Tile(1, "Sales\\Customers")), null, null, Wrap("ClientDashboardExternalFilters", north), null, false, null }));

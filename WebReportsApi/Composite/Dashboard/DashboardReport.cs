@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using Newtonsoft.Json;
 using WebReports.Api.Common;
 using WebReports.Api.Composite.Chained;
+using WebReports.Api.ReportMgmt;
 using WebReports.Api.Reports;
 
 namespace WebReports.Api.Composite.Dashboard
@@ -48,25 +49,36 @@ namespace WebReports.Api.Composite.Dashboard
         public DashboardLayout Layout { get; set; } = new DashboardLayout();
         public List<DashboardParameterModel> ParameterModels { get; set; } = new List<DashboardParameterModel>();
 
-        /// <summary>The dashboard's report tiles as a chained report (what the scheduler runs for it).</summary>
+        /// <summary>The dashboard's report and ExpressView tiles as a chained report (what the scheduler and the non-html viewer run for it).</summary>
         public ChainedReport ChainedReport { get { return ToChainedReport(pageInfo); } }
 
         internal ChainedReport ToChainedReport(PageInfo pageInfo)
         {
             var chained = new ChainedReport(pageInfo) { Name = Name, Id = Id, ExportType = ExportType, Description = Description };
+            // the filter tiles' values on a tile filter its report, as in the viewer's tile run (ExecuteReportAsDashboard.Execute):
+            // several values with EqualTo are one of them (ExecuteReport.ApplyDynamicFilters)
+            Func<int, List<FilterValue>> tileFilters = id => Layout.FilterItems.Where(f => f.ReportTiles.Contains(id) && f.Values.Count > 0)
+                .Select(f => new FilterValue(pageInfo)
+                {
+                    DisplayName = f.FieldName,
+                    Operator = f.Values.Count > 1 && f.Operator == (int)wrFilterOperator.EqualTo ? wrFilterOperator.OneOf : (wrFilterOperator)f.Operator,
+                    AddFilterWhenMissing = true,
+                    Values = f.Values.Select(v => new FilterValueItem { Value = v }).ToList()
+                }).ToList();
             foreach (var item in Layout.AdvancedReportItems)
             {
-                // the filter tiles' values on this tile filter its report, as in the viewer's tile run (ExecuteReportAsDashboard.Execute)
-                var filterValues = item.FilterValues.Concat(Layout.FilterItems.Where(f => f.ReportTiles.Contains(item.Id) && f.Values.Count > 0)
-                    .Select(f => new FilterValue(pageInfo)
-                    {
-                        DisplayName = f.FieldName,
-                        Operator = (wrFilterOperator)f.Operator,
-                        AddFilterWhenMissing = true,
-                        Values = f.Values.Select(v => new FilterValueItem { Value = v }).ToList()
-                    })).ToList();
+                var filterValues = item.FilterValues.Concat(tileFilters(item.Id)).ToList();
                 chained.ReportItems.Add(new ReportItem(pageInfo)
                     { Report = item.Report, UdfData = item.UdfData, FilterValues = filterValues, ParameterValues = item.ParameterValues });
+            }
+            // then its ExpressView tiles: the tile's own view, else the stored one, embedded with no report name, as the chained viewer
+            // (ChainedExecuteCtrl) takes a dashboard's; the run converts it (ReportItem.LoadReport)
+            foreach (var item in Layout.ExpressViewItems.Where(i => i.ExpressView != null || !string.IsNullOrEmpty(i.ReportName)))
+            {
+                var view = item.ExpressView == null ? ReportMgmtBase.GetObject(pageInfo).GetReportXml(item.ReportName) : item.ExpressView.GetOuterXml();
+                chained.ReportItems.Add(new ReportItem(pageInfo)
+                    { Report = null, ReportType = wrReportType.ExpressView.ToString(), EmbeddedReport = view, UdfData = item.UdfData,
+                      FilterValues = tileFilters(item.Id) });
             }
             return chained;
         }
