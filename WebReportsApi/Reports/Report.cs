@@ -79,14 +79,15 @@ namespace WebReports.Api.Reports
         public bool MetOrExceededDbRowLimit { get; set; }
         /// <summary>
         /// An html run of it can be read in row ranges and continued ("load more"): it has no group filters, top N items, group
-        /// sections or report footer, which need all the rows.
+        /// sections, report footer, crosstab or total outside the detail (a report header's), which need all the rows.
         /// </summary>
         public bool IsResumable
         {
             get
             {
                 return GroupFilters.Count == 0 && !TopNItems.Any(t => t.UseTopNItem)
-                    && !Rows.Any(r => !r.SuppressFlag && (r.IsGroup || r.SectionType == "Report Footer"));
+                    && !Rows.Any(r => !r.SuppressFlag && (r.IsGroup || r.SectionType == "Report Footer"
+                        || r.Cells.Any(c => c.CrossTabFlag || c.SumFlag && r.SectionType != "Detail")));
             }
         }
         public int RowRangeLimit { get; set; }
