@@ -23,22 +23,25 @@ namespace WebReports.Api.Execute
             return new FormulaScope { Row = row, FieldIndex = f => Fields.FindIndex(x => Eq(x, f)) };
         }
 
-        /// <summary>Whether a row's value of the filter's formula (or field) meets the filter's operator and values; no value (SQL's null) meets none.</summary>
+        /// <summary>Whether a row's value of the filter's formula (or field) meets the filter's operator and values; one the statement holds meets none where
+        /// a field of it has no value (SQL's null).</summary>
         private Func<object[], bool> RowFilter(Filter f, ParameterCollection parameters)
         {
             var inv = CultureInfo.InvariantCulture;
             var vals = f.Values.Where(v => v != null && v != "")
                 .Select(v => setup == null ? Resolve(v, parameters) : setup.GetFilterFunctionValue(Resolve(v, parameters))).ToList();
             var formula = f.Formula ?? new CellFormula("[" + f.FilterText.Trim().TrimStart('[', '{').TrimEnd(']', '}') + "]");
+            bool held = !f.IsFormula || f.CanTranslateFormulaToSql();
             return row =>
             {
+                if (held && formula.Fields.Select(Scope(row).FieldIndex).Any(i => i >= 0 && row[i] is DBNull)) return false;
                 object value = formula.Evaluate(Scope(row));
-                if (value == null || value is DBNull) return false;
                 string text = Convert.ToString(value, inv) ?? "";
                 Func<int, int> compare = i =>
                 {
                     decimal d;
-                    object v = value is DateTime ? DateTime.Parse(vals[i], inv) : !(value is string) && decimal.TryParse(vals[i], NumberStyles.Float, inv, out d) ? d : (object)vals[i];
+                    object v = value is DateTime ? DateTime.Parse(vals[i], inv) : value is bool ? vals[i] == "1" || Eq(vals[i], "true")
+                        : !(value is string) && decimal.TryParse(vals[i], NumberStyles.Float, inv, out d) ? d : (object)vals[i];
                     return CellFormula.Compare(value, v);
                 };
                 switch (f.Operator)
