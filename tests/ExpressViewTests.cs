@@ -140,6 +140,19 @@ public class ExpressViewTests
         }
     }
 
+    /// <summary>A view's top-N of a sum: the customers with the two biggest sums of their orders, as psql ranks them (order by sum(amount) desc limit 2).</summary>
+    [Fact]
+    public void ViewTopNOfASumKeepsTheGroupsWithTheBiggestSums()
+    {
+        using (var site = new AdminSite())
+        {
+            var view = JObject.FromObject(View("Sales\\Top sums", "orders.id"));
+            view["UseTopN"] = true;
+            view["TopNFilter"] = JObject.FromObject(new { Direction = "Top", N = 2, AggType = "Sum", FilterField = "orders.amount", ForEachGroups = new string[0] });
+            Assert.Equal(new[] { "4,40", "5,2", "6,99.99" }, DetailRows(site, view));
+        }
+    }
+
     [Fact]
     public void AdvancedCopyOpensInTheDesignerAndRuns()
     {
