@@ -73,11 +73,15 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         Assert.Contains("region", fields["DataFields"].Select(f => (string)f["FieldName"]));
         Assert.NotEmpty(fields["Joins"]);
 
+        // the ExpressView tiles' view: stored (tile 8), and a tile's own (9)
+        var view = new JObject { ["Id"] = "amounts", ["Name"] = "Sales\\Amounts", ["Description"] = "", ["ExportType"] = "html",
+            ["IncludeDetailRows"] = true, ["Columns"] = new JArray(new JObject { ["ColumnText"] = "Orders.amount" }), ["GroupByFields"] = new JArray(), ["Sorts"] = new JArray(), ["AllFilters"] = new JArray(), ["AnyFilters"] = new JArray(),
+            ["TopNFilter"] = new JObject { ["Direction"] = "Top" }, ["Formatting"] = new JObject(), ["DataFormatting"] = new JObject(), ["ExportSettings"] = new JObject() };
         var dash = new JObject { ["Name"] = "Sales\\Overview", ["Description"] = "two reports, a chart, a filter", ["PromptAtExecution"] = "default", ["ParameterModels"] = new JArray(),
             ["CanvasFormat"] = new JObject { ["CanvasWidth"] = 1200 },
             ["Layout"] = new JObject { ["AdvancedReportItems"] = new JArray(Tile(1, "Sales\\Customers"), Tile(2, "Sales\\Orders")), ["VisualizationItems"] = new JArray(Chart),
-                ["ExpressViewItems"] = new JArray(new JObject { ["Id"] = 8, ["ReportName"] = "Sales\\Amounts" }),
-                ["FilterItems"] = new JArray(new JObject { ["Id"] = 4, ["FieldName"] = "Customers.region", ["Values"] = new JArray("South", "East"), ["ReportTiles"] = new JArray(1, 3, 8), ["DataFormat"] = new JObject() }),
+                ["ExpressViewItems"] = new JArray(new JObject { ["Id"] = 8, ["ReportName"] = "Sales\\Amounts" }, new JObject { ["Id"] = 9, ["ExpressView"] = view }),
+                ["FilterItems"] = new JArray(new JObject { ["Id"] = 4, ["FieldName"] = "Customers.region", ["Values"] = new JArray("South", "East"), ["ReportTiles"] = new JArray(1, 3, 8, 9), ["DataFormat"] = new JObject() }),
                 ["UrlItems"] = new JArray(new JObject { ["Id"] = 6, ["Url"] = "https://example.org/status", ["Bounds"] = new JObject { ["Width"] = 400, ["Height"] = 300 } }) } };
         // the designer opens on a new dashboard with the canvas, tile and pane controls of its code-behind
         Assert.Contains("id=\"wr1_DashboardCanvasWidthEdit_NumericEditContainer\"", (string)site.Value("Controls.DashboardDesignCtrl.NewReportCallback")["Html"]);
@@ -92,10 +96,8 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         foreach (var part in new[] { "<option value=\"Customers.region\"", "<option value=\"rangeslider\">", "<option value=\"descending\">", "data-langid=\"DashboardFilterOptionsReportsIsControlledText\"" })
             Assert.Contains(part, (string)filterOptions["Html"]);
         Assert.False((bool)site.Value("Controls.DashboardFilterOptionsCtrl.IsValid", reports("Sales\\Orders"), regionViz));
-        // an ExpressView tile's view
-        site.Value("Controls.ExpressViewDesignCtrl.SaveCallback", Wrap("ClientExpressView", new JObject { ["Id"] = "amounts", ["Name"] = "Sales\\Amounts", ["Description"] = "", ["ExportType"] = "html",
-            ["IncludeDetailRows"] = true, ["Columns"] = new JArray(new JObject { ["ColumnText"] = "Orders.amount" }), ["GroupByFields"] = new JArray(), ["Sorts"] = new JArray(), ["AllFilters"] = new JArray(), ["AnyFilters"] = new JArray(),
-            ["TopNFilter"] = new JObject { ["Direction"] = "Top" }, ["Formatting"] = new JObject(), ["DataFormatting"] = new JObject(), ["ExportSettings"] = new JObject() }));
+        // the ExpressView tile's stored view
+        site.Value("Controls.ExpressViewDesignCtrl.SaveCallback", Wrap("ClientExpressView", view));
         var saved = site.Value("Controls.DashboardDesignCtrl.SaveCallback", Wrap("ClientDashboardReport", dash));
         Assert.Contains("Overview", saved.ToString());
         Assert.Equal("two reports, a chart, a filter", (string)saved["reportInfo"]["Description"]); // the report info's description is the dashboard's
@@ -136,14 +138,14 @@ public class DashboardDesignTests : IClassFixture<DashSite>
             Assert.Equal("Customers.region", (string)viewer["Data"]["Report"]["Layout"]["FilterItems"].Single()["FieldName"]);
         }
         var ids = site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Overview", "csv", false, true, "")["Data"]["ReportIds"].Select(i => (string)i);
-        Assert.Equal(new[] { "Customers", "Orders", "amounts" }, ids); // as its chained report, the ExpressView tile's last
+        Assert.Equal(new[] { "Customers", "Orders", "amounts", "amounts" }, ids); // as its chained report, the ExpressView tiles' last
         // whose run (the viewer's, as the scheduler's) takes both values of the filter tile on the customers and ExpressView tiles
         var chained = (JObject)site.Value("Client.BaseExecuteCtrl.DashboardAsChainedLoadCallback", "Sales\\Overview", "csv", false, true, null, "")["Data"]["Report"];
         string id = (string)site.Value("Callbacks.Execute.StartExecuteChained", Wrap("ClientChainedReport", chained), "csv", "", null)["ExecutionId"];
         string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
         for (int i = 0; i < 60 && (bool)site.Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
         string csv = File.ReadAllText(Directory.GetFiles(Path.Combine(site.Host.Root, "Temp"), id + ".*").Single());
-        Assert.Equal("Birch,South|Damson,East|1,10.50|2,20.00|3,5.25|4,40.00|5,2.00|6,99.99|amount|5.25|99.99",
+        Assert.Equal("Birch,South|Damson,East|1,10.50|2,20.00|3,5.25|4,40.00|5,2.00|6,99.99|amount|5.25|99.99|amount|5.25|99.99",
             string.Join("|", csv.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries)));
         // the viewer runs the tiles, the filter tile's value (North) applied to the customers tile and the chart
         var north = new JObject { ["Filters"] = new JArray(new JObject { ["Id"] = "4", ["Text"] = "Customers.region", ["Type"] = "multichoice", ["SortDirection"] = "ascending", ["Format"] = new JObject(), ["Operator"] = "et", ["Values"] = new JArray("North") }) };
@@ -217,11 +219,11 @@ public class DashboardDesignTests : IClassFixture<DashSite>
     public void ChainedReportRunsItsExpressViewChildConverted()
     {
         // a view of the amounts by region (the chained designer's tree offers views), after the customers report: as psql sums them
-        site.Value("Controls.ExpressViewDesignCtrl.SaveCallback", Wrap("ClientExpressView", new JObject { ["Id"] = "", ["Name"] = "Sales\\ByRegion", ["Description"] = "",
+        string viewId = (string)site.Value("Controls.ExpressViewDesignCtrl.SaveCallback", Wrap("ClientExpressView", new JObject { ["Id"] = "", ["Name"] = "Sales\\ByRegion", ["Description"] = "",
             ["ExportType"] = "html", ["IncludeDetailRows"] = false, ["GroupByFields"] = new JArray(new JObject { ["BreakText"] = "Customers.region", ["IsSortedAscending"] = true }),
             ["Columns"] = new JArray(new JObject { ["ColumnText"] = "Customers.region" }, new JObject { ["ColumnText"] = "Orders.amount", ["AggType"] = 1 }),
             ["Sorts"] = new JArray(), ["AllFilters"] = new JArray(), ["AnyFilters"] = new JArray(), ["TopNFilter"] = new JObject { ["Direction"] = "Top" },
-            ["Formatting"] = new JObject(), ["DataFormatting"] = new JObject(), ["ExportSettings"] = new JObject() }));
+            ["Formatting"] = new JObject(), ["DataFormatting"] = new JObject(), ["ExportSettings"] = new JObject() }))["reportInfo"]["Id"];
         var items = new JArray(new[] { "Sales\\Customers", "Sales\\ByRegion" }.Select(n => new JObject { ["ReportName"] = n, ["FilterValues"] = new JObject { ["Values"] = new JArray() } }));
         var chained = new JObject { ["Id"] = "", ["Name"] = new JObject { ["Name"] = "Sales\\WithView" }, ["Description"] = new JObject { ["Description"] = "" },
             ["FilterPrompts"] = new JObject { ["Values"] = new JArray() }, ["ParameterPrompts"] = new JObject { ["Values"] = new JArray() }, ["ReportItems"] = items,
@@ -231,6 +233,9 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         for (int i = 0; i < 60 && (bool)site.Value("Callbacks.Execute.GetStatus", tempPath, id, true)["isExecuting"]; i++) System.Threading.Thread.Sleep(300);
         string csv = File.ReadAllText(Directory.GetFiles(Path.Combine(site.Host.Root, "Temp"), id + ".*").Single());
         Assert.EndsWith("East|,99.99|North|,72.50|South|,5.25|,177.74", string.Join("|", csv.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries)));
+        // saved, the chained viewer's list of its parts gives the view its id (a null: a part that cannot run)
+        site.Value("Controls.ChainedDesignCtrl.SaveCallback", Wrap("ClientChainedReport", chained), true);
+        Assert.Equal(viewId, (string)site.Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\WithView", "csv", false, true, "")["Data"]["ReportIds"][1]);
     }
 
     [Fact]

@@ -70,7 +70,10 @@ namespace WebReports.UI.Controls
                 if (reportItem.Report != null)
                 {
                     //Look up report definition
-                    report = pageInfo.ReportObjectFactory.LoadFromRepository(reportItem.Report, reportItem.UdfData, true) as Report;
+                    var stored = pageInfo.ReportObjectFactory.LoadFromRepository(reportItem.Report, reportItem.UdfData, true);
+                    // a stored ExpressView (the designer's tree offers them) is its converted report, as GetReportSorts takes it
+                    report = stored is ExpressView
+                        ? ExpressViewConverter.ConvertToAdvancedReport(pageInfo, (ExpressView)stored, new ExpressViewConverterOptions(), true) : stored as Report;
                 }
                 else
                 {

@@ -187,7 +187,13 @@ namespace WebReports.Api.Composite.Dashboard
         public bool IsLocked { get; set; }
         public int ReloadInterval { get; set; }
         public DashboardExpressViewTileState TileState { get; set; }
-        public ExpressView.ExpressView ExpressView { get; set; }
+        [Newtonsoft.Json.JsonIgnore] public ExpressView.ExpressView ExpressView { get; set; }
+        /// <summary>The tile's own view in the dashboard's JSON: its stored XML, as a chained report embeds a report.</summary>
+        public string ExpressViewXml
+        {
+            get { return ExpressView == null ? null : ExpressView.GetOuterXml(); }
+            set { ExpressView = value == null ? null : (ExpressView.ExpressView)ReportObject.FromXml(null, value); }
+        }
     }
 
     public partial class DashboardImageItem : DashboardItem
