@@ -320,6 +320,9 @@ public class UiViewerTests : IClassFixture<ViewerSite>
                 var more = AdminSite.Obj("Client.ClientReportAdjustments", new { DbRowLimitCounter = n, ForceDbReExecute = true, TotalLoadedPages = n });
                 Wait((string)Value("Callbacks.Execute.StartReExecute", reportData, more, null, run, "html", null, "")["ExecutionId"]);
                 Assert.Equal(ranges[n], Cells((string)Value("Controls.HtmlViewer.GetPage", run, n + 1)["Html"]));
+                // the run's rows: those of every range loaded, as its pages
+                Assert.Contains("\"pageCount\":" + (n + 1) + ",\"rowCount\":" + 2 * (n + 1), (string)Value("Controls.HtmlViewer.GetMeta", run));
+                Assert.Equal(2 * (n + 1), (int)Value("Callbacks.Execute.GetStatus", site.TempPath, run, true)["rowCnt"]);
             }
         }
         finally

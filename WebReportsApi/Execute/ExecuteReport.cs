@@ -153,6 +153,7 @@ namespace WebReports.Api.Execute
                 default:
                     HtmlExporter.Write(report, Output, DownloadFn);
                     lock (sync) status.pageCnt = HtmlExporter.GetPageCount(this);
+                    lock (sync) status.rowCnt = new HtmlExporter.MetaData(HtmlExporter.GetMetaContent(pageInfo, this)).RowCount;
                     break;
             }
         }

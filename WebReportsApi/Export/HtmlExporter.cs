@@ -34,7 +34,10 @@ namespace WebReports.Api.Export
                 all.Append(html);
             }
             File.WriteAllText(fileName, "<html><head><meta charset=\"utf-8\"><title>" + WebUtility.HtmlEncode(report.BaseName) + "</title></head><body>" + all + "</body></html>");
-            File.WriteAllText(Path.ChangeExtension(fileName, ".meta"), JsonConvert.SerializeObject(new { pageCount = loaded + count, rowCount = output.DataRowCount, name = report.Name, isResumable = report.MetOrExceededDbRowLimit }));
+            var metaFn = Path.ChangeExtension(fileName, ".meta");
+            // its rows count on from those of the ranges loaded before (the meta file they left)
+            int rows = output.DataRowCount + (loaded > 0 && File.Exists(metaFn) ? new MetaData(File.ReadAllText(metaFn)).RowCount : 0);
+            File.WriteAllText(metaFn, JsonConvert.SerializeObject(new { pageCount = loaded + count, rowCount = rows, name = report.Name, isResumable = report.MetOrExceededDbRowLimit }));
         }
 
         private static string Table(IEnumerable<OutputRow> rows, int columns, int page)
