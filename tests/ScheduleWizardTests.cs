@@ -195,5 +195,9 @@ public sealed class ScheduleWizardTests : IDisposable
         // the host ran the dropdown report: its job is done and its output is there
         Assert.Single(Directory.GetFiles(Path.Combine(scheduler.Dir, "output"), "*.json"));
         Assert.Contains("Completed", File.ReadAllText(Directory.GetFiles(Path.Combine(scheduler.Dir, "jobs"), "*.xml").Single()));
+        // the edit's mode menu: those containing "ed"
+        values = Value("Controls.ReportFiltersStandardTabCtrl.GetDropdownValuesFromReport", filters, "0|^|0", 1, "ed", reportData, null, true,
+            AdminSite.Obj("Reports.wrReportFilterSearchMode", 2), AdminSite.Obj("Reports.DropDownValueSearchDirection", 0));
+        Assert.Equal(new[] { "Cedar" }, values["Values"].Select(v => (string)v["Value"]));
     }
 }

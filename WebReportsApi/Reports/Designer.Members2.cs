@@ -179,7 +179,7 @@ namespace WebReports.Api.Reports
 
         /// <summary>
         /// The values a filter's dropdown offers: the distinct values of the field of the filter at dropdownIdx in the dialog's
-        /// filter string (as DelimitedString writes it), under the filters before it, from editValue on in the direction asked,
+        /// filter string (as DelimitedString writes it), under the filters before it, from editValue on as direction and searchMode ask,
         /// read from its data object (through the scheduler host when data sources are reached remotely); the lookup
         /// ReportFiltersGroupTabCtrl builds from the same arguments. sqlGenerationOnly: the data object throws its statements.
         /// </summary>
@@ -197,7 +197,7 @@ namespace WebReports.Api.Reports
             if (pageInfo.IsAccessDataSourcesRemotely)
             {
                 resultTable = new Scheduler.ReportScheduler(pageInfo)
-                    .GetFilterDropdownData(filterToDrop.FilterText, editValue, filterToDrop.DataType, filters, direction);
+                    .GetFilterDropdownData(filterToDrop.FilterText, editValue, filterToDrop.DataType, filters, direction, searchMode);
             }
             else
             {

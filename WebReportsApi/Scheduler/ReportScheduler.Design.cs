@@ -15,9 +15,10 @@ namespace WebReports.Api.Scheduler
         /// The dropdown values of the field (as DataObjectBase.GetDropdownData gives them) from the dropdown report run
         /// on the scheduler host, which reaches the data source: a one-column table of distinct values.
         /// </summary>
-        public DataTable GetFilterDropdownData(string field, string value, int dataType, ReportFilterCollection filters, DropDownValueSearchDirection direction)
+        public DataTable GetFilterDropdownData(string field, string value, int dataType, ReportFilterCollection filters, DropDownValueSearchDirection direction,
+            wrReportFilterSearchMode searchMode = wrReportFilterSearchMode.MinValue)
         {
-            var report = DataObjectBase.GetDropdownReport(pageInfo, field, value, dataType, filters, direction);
+            var report = DataObjectBase.GetDropdownReport(pageInfo, field, value, dataType, filters, direction, searchMode);
             report.Name = field;
             var output = JObject.Parse(Encoding.UTF8.GetString(ExecuteSynchronous(report, wrExportType.Json, () => false)));
             var table = new DataTable();
