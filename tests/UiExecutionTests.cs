@@ -442,6 +442,21 @@ public class UiViewerTests : IClassFixture<ViewerSite>
         Assert.Equal("ReportErrorsExecuteMsg", (string)site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Region", "html", false, true, "")["messageText"]);
     }
 
+    /// <summary>A prompted filter without a value is asked for: the report opens, runs with the value given and refuses an emptied one.</summary>
+    [Fact]
+    public void ViewerAsksForAPromptedFilterWithoutValue()
+    {
+        string region = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Region.wr"));
+        File.WriteAllText(Path.Combine(site.Host.Root, "Reports/Sales/Ask.wr"), region.Replace("Operator=\"EqualTo\"", "Operator=\"EqualTo\" Prompt=\"true\"")
+            .Replace("</Rows>", "</Rows><Design><Entity Name=\"Customers\" /></Design>"));
+        string reportData = (string)Value("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Ask", "html", false, true, "")["Data"]["ReportData"];
+        string row = "Customers.region|^|et|^|{0}|^||^|true|^|false|^|0|^|0|^|0";
+        string csv = site.Send("ExecuteExport.aspx?eid=" + Run(reportData, "csv", string.Format(row, "North")) + "&l=en-us&bt=Chrome", null, null, out _);
+        Assert.Equal("Alder,North\nCedar,North", csv.Replace("\r\n", "\n").Trim());
+        string id = Run(reportData, "csv", string.Format(row, ""));
+        Assert.Equal("Filter on Customers.region has no value.", (string)Value("Callbacks.Execute.GetStatus", site.TempPath, id, true)["msg"]);
+    }
+
     [Fact]
     public void CoreCallbacksAnswerAndKeepUserPreferences()
     {

@@ -103,6 +103,7 @@ namespace WebReports.Api.Execute
                 report.ReportExecuteInit();
                 ApplyDynamicFilters();
                 FireReportExecuteStart();
+                report.ExecFilters = report.ExecFilters ?? report.Filters; // a run's filters, prompted ones too, have their values
                 if (report.ValidationErrors.Count > 0)
                 {
                     report.ExecuteReturnValue = wrExecuteReturnValue.ValidationError;

@@ -103,11 +103,14 @@ namespace WebReports.Api.Reports
             ExecuteReturnValue = wrExecuteReturnValue.Success;
         }
 
-        /// <summary>Checks the filters (enough values), the fields (written Entity.Column) and the cell formulas.</summary>
+        /// <summary>
+        /// Checks the filters (enough values; a prompted one of the report's own, before a run's filters, takes them when the
+        /// user is asked), the fields (written Entity.Column) and the cell formulas.
+        /// </summary>
         private List<ReportValidationError> CheckErrors()
         {
             validationErrors = new List<ReportValidationError>();
-            foreach (var f in (ExecFilters ?? Filters).Where(f => !f.HasEnoughValues))
+            foreach (var f in (ExecFilters ?? Filters).Where(f => !f.HasEnoughValues && (ExecFilters != null || !f.Prompt)))
                 validationErrors.Add(new ReportValidationError(ReportErrorType.FilterMissingValue, "Filter on " + f.FilterText + " has no value."));
             foreach (var field in ReportQuery.GetReportFields(this).Where(f => f.IndexOf('.') <= 0))
                 validationErrors.Add(new ReportValidationError(ReportErrorType.InvalidCellField, "Field '" + field + "' is not written as DataObject.Column."));
