@@ -27,8 +27,8 @@ public class ExpressViewTests
         return response["value"];
     }
 
-    /// <summary>The detail rows of the view's run, as the designer's GetChunks gives them (a row's values joined by commas).</summary>
-    static string[] DetailRows(AdminSite site, JObject view)
+    /// <summary>The detail rows (or the section's) of the view's run, as the designer's GetChunks gives them (a row's values joined by commas).</summary>
+    static string[] DetailRows(AdminSite site, JObject view, string section = "Detail")
     {
         var client = AdminSite.Obj("Client.ClientExpressView", view);
         string id = (string)Value(site.Call("Controls.ExpressViewDesignCtrl.StartExecuteCallback", client, null, null, null, null))["ExecutionId"];
@@ -38,7 +38,7 @@ public class ExpressViewTests
             System.Threading.Thread.Sleep(300);
         }
         var rows = JObject.Parse((string)Value(site.Call("Controls.ExpressViewDesignCtrl.GetChunks", id, 0, 100)))["rows"];
-        return rows.Where(r => (string)r["section"] == "Detail").Select(r => string.Join(",", r["values"].Select(v => (string)v))).ToArray();
+        return rows.Where(r => (string)r["section"] == section).Select(r => string.Join(",", r["values"].Select(v => (string)v))).ToArray();
     }
 
     [Fact]
@@ -150,6 +150,44 @@ public class ExpressViewTests
             view["UseTopN"] = true;
             view["TopNFilter"] = JObject.FromObject(new { Direction = "Top", N = 2, AggType = "Sum", FilterField = "orders.amount", ForEachGroups = new string[0] });
             Assert.Equal(new[] { "4,40", "5,2", "6,99.99" }, DetailRows(site, view));
+        }
+    }
+
+    /// <summary>A distinct count total: the customers of each customer's orders, and of all (psql: count(distinct customer_id), 4 of 6 orders).</summary>
+    [Fact]
+    public void DistinctCountTotalsCountEachValueOnce()
+    {
+        using (var site = new AdminSite())
+        {
+            var view = JObject.FromObject(View("Sales\\Customers counted", "orders.customer_id"));
+            view["Columns"][0]["AggType"] = 6;
+            Assert.Equal(new[] { "1,30.5", "1,5.25", "1,42", "1,99.99", "4,177.74" }, DetailRows(site, view, "Group Footer").Concat(DetailRows(site, view, "Report Footer")));
+        }
+    }
+
+    /// <summary>A csv export of the stored view from the viewer: flat rows (the customer in its own column, no group rows) as psql's
+    /// order by customer_id, amount desc gives them, and the grouped layout with "Flatten groups in Excel and CSV" off.</summary>
+    [Fact]
+    public void CsvExportOfAGroupedViewIsFlatWhenTheViewSaysSo()
+    {
+        using (var site = new AdminSite())
+        {
+            Func<bool, string[]> csv = flatten =>
+            {
+                var view = JObject.FromObject(View("Sales\\Flat", "orders.id"));
+                view["ExportSettings"] = new JObject { ["FlattenGroupsInExcelAndCsv"] = flatten };
+                Assert.True((bool)Value(site.Call("Controls.ExpressViewDesignCtrl.SaveCallback", AdminSite.Obj("Client.ClientExpressView", view)))["didSaveOccur"]);
+                string data = (string)Value(site.Call("Client.BaseExecuteCtrl.LoadCallback", "Sales\\Flat", "csv", false, true, ""))["Data"]["ReportData"];
+                string id = (string)Value(site.Call("Callbacks.Execute.StartExecute", data, "", "", null, "csv", true, null, null, null, null))["ExecutionId"];
+                string tempPath = WebReports.Api.Common.SymmetricCryptography.EncryptData("", false);
+                for (int i = 0; i < 60 && (bool)Value(site.Call("Callbacks.Execute.GetStatus", tempPath, id, true))["isExecuting"]; i++)
+                {
+                    System.Threading.Thread.Sleep(300);
+                }
+                return System.Text.Encoding.UTF8.GetString(site.Fetch("ExecuteExport.aspx?eid=" + id + "&l=en-us&bt=Chrome")).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            };
+            Assert.Equal(new[] { "customer_id,id,amount", "1,2,20.00", "1,1,10.50", "2,3,5.25", "3,4,40.00", "3,5,2.00", "4,6,99.99", ",6,177.74" }, csv(true));
+            Assert.Equal(new[] { "id,amount", "1", "2,20.00", "1,10.50", "2,30.50" }, csv(false).Take(5));
         }
     }
 

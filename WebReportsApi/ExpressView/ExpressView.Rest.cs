@@ -28,7 +28,7 @@ namespace WebReports.Api.ExpressView
     /// <summary>How an ExpressView's Excel and Csv exports treat its groups.</summary>
     public partial class ExpressViewExportSettings
     {
-        public bool FlattenGroupsInExcelAndCsv { get; set; }
+        public bool FlattenGroupsInExcelAndCsv { get; set; } = true;
         public bool UseGroupColors { get; set; }
         public bool StyleCellsInExcel { get; set; } = true;
     }
@@ -61,7 +61,7 @@ namespace WebReports.Api.ExpressView
             var report = new Report(pageInfo) { Name = expressView.Name, Id = expressView.Id, ExportType = expressView.ExportType, Description = expressView.Description,
                 AllowOutputHtml = expressView.AllowOutputHtml, AllowOutputPdf = expressView.AllowOutputPdf, AllowOutputRtf = expressView.AllowOutputRtf,
                 AllowOutputExcel = expressView.AllowOutputExcel, AllowOutputCsv = expressView.AllowOutputCsv };
-            AddLayout(pageInfo, expressView, report);
+            AddLayout(pageInfo, expressView, report, options != null && options.FlattenGroups);
             // the view's top-N of a column's values ("Values") is the report's top-N on that column's detail cell: the top or bottom N rows
             // in each of its "for each" groups; a top-N of an aggregate (Sum...) keeps the view's innermost groups (in each "for each" group)
             // with the top or bottom N aggregates of the field, the formula cell of a group footer not shown

@@ -133,31 +133,36 @@ namespace WebReports.Api.ExpressView
         /// <summary>
         /// The report's layout: groups sort first (outermost first) with a header row each, then the sorts;
         /// a header row of column titles, the detail row of the columns (suppressed without detail rows), and
-        /// group and report footers with the aggregated columns; a design column each.
+        /// group and report footers with the aggregated columns; a design column each. Flattened (an Excel or Csv export of a view
+        /// with detail rows), the group fields are the detail's first columns and the groups' own rows are not shown.
         /// </summary>
-        static void AddLayout(PageInfo pageInfo, ExpressView expressView, Report report)
+        static void AddLayout(PageInfo pageInfo, ExpressView expressView, Report report, bool flatten)
         {
+            flatten = flatten && expressView.IncludeDetailRows;
+            var flat = flatten ? expressView.GroupByFields : new List<ExpressViewGroupByField>();
             if (expressView.Columns.Count == 0)
                 throw new WrUserMessage("ExpressViewNoColumnsMsg");
             foreach (var g in expressView.GroupByFields)
             {
                 report.Sorts.Add(new Sort(pageInfo, g.BreakText, g.IsSortedAscending));
-                report.Rows.Add(new Row { SectionType = "Group Header", GroupBreakName = g.BreakText, Cells = { Field(g.BreakText) } });
+                report.Rows.Add(new Row { SectionType = "Group Header", GroupBreakName = g.BreakText, SuppressFlag = flatten, Cells = { Field(g.BreakText) } });
             }
             foreach (var s in expressView.Sorts.Where(s => !expressView.GroupByFields.Any(g => g.BreakText == s.SortText)))
                 report.Sorts.Add(new Sort(pageInfo, s.SortText, s.IsAscending));
             report.Rows.Insert(0, new Row
             {
                 SectionType = "Page Header",
-                Cells = expressView.Columns.Select((c, i) => new Cell { Type = CellType.Text, Text = i < expressView.ColumnHeaderLabels.Count && !string.IsNullOrEmpty(expressView.ColumnHeaderLabels[i]) ? expressView.ColumnHeaderLabels[i] : c.FormulaTitle ?? Title(pageInfo, c.ColumnText) }).ToList()
+                Cells = flat.Select(g => new Cell { Type = CellType.Text, Text = g.FormulaTitle ?? Title(pageInfo, g.BreakText) })
+                    .Concat(expressView.Columns.Select((c, i) => new Cell { Type = CellType.Text, Text = i < expressView.ColumnHeaderLabels.Count && !string.IsNullOrEmpty(expressView.ColumnHeaderLabels[i]) ? expressView.ColumnHeaderLabels[i] : c.FormulaTitle ?? Title(pageInfo, c.ColumnText) })).ToList()
             });
-            report.Rows.Add(new Row { SectionType = "Detail", SuppressFlag = !expressView.IncludeDetailRows, Cells = expressView.Columns.Select(c => Field(c.ColumnText)).ToList() });
+            report.Rows.Add(new Row { SectionType = "Detail", SuppressFlag = !expressView.IncludeDetailRows,
+                Cells = flat.Select(g => Field(g.BreakText)).Concat(expressView.Columns.Select(c => Field(c.ColumnText))).ToList() });
             // a design column per view column (its width), as the designers' reports have (the advanced designer draws the cells in them)
             report.Columns.AddRange(expressView.Columns.Select(c => new Column(pageInfo) { Width = c.Width }));
             if (expressView.Columns.All(c => c.AggType == CellAggFunction.AggMethod.None)) return;
             foreach (var g in Enumerable.Reverse(expressView.GroupByFields))
-                report.Rows.Add(new Row { SectionType = "Group Footer", GroupBreakName = g.BreakText, Cells = Totals(expressView) });
-            report.Rows.Add(new Row { SectionType = "Report Footer", Cells = Totals(expressView) });
+                report.Rows.Add(new Row { SectionType = "Group Footer", GroupBreakName = g.BreakText, SuppressFlag = flatten, Cells = Totals(expressView) });
+            report.Rows.Add(new Row { SectionType = "Report Footer", Cells = flat.Select(g => new Cell { Type = CellType.Text, Text = "" }).Concat(Totals(expressView)).ToList() });
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace WebReports.Api.Reports
     /// <summary>Aggregate a total cell shows over its group's rows.</summary>
     public partial class CellAggFunction
     {
-        /// <summary>The engine formula function of a method (Sum, Count, Avg, Min, Max); null where the formulas have none.</summary>
+        /// <summary>The engine formula function of a method (Sum, Count, DistinctCount, Avg, Min, Max); null where the formulas have none.</summary>
         public static string FunctionName(AggMethod method)
         {
             switch (method)
@@ -50,7 +50,8 @@ namespace WebReports.Api.Reports
                 case AggMethod.Average: return "Avg";
                 case AggMethod.Minimum: return "Min";
                 case AggMethod.Maximum: return "Max";
-                case AggMethod.Count: case AggMethod.DistinctCount: return "Count";
+                case AggMethod.Count: return "Count";
+                case AggMethod.DistinctCount: return "DistinctCount";
             }
             return null;
         }

@@ -16,7 +16,7 @@ namespace WebReports.Api.Reports
     /// <summary>
     /// A cell formula, evaluated by the engine itself: numbers, "text", fields as [Entity.Column] or
     /// {Entity.Column}, + - * / (arithmetic), &amp; (join text), = &lt;&gt; &lt; &gt; &lt;= &gt;= (compare), and the functions
-    /// SUM COUNT AVG MIN MAX (over the group's rows), IF ROUND ABS UPPER LOWER LEN CONCAT, CELLVALUE (a conditional format's cell).
+    /// SUM COUNT DISTINCTCOUNT AVG MIN MAX (over the group's rows), IF ROUND ABS UPPER LOWER LEN CONCAT, CELLVALUE (a conditional format's cell).
     /// </summary>
     public partial class CellFormula
     {
@@ -172,6 +172,7 @@ namespace WebReports.Api.Reports
             {
                 case "SUM": return s => over(s).Sum(v => Num(v));
                 case "COUNT": return s => (decimal)over(s).Count();
+                case "DISTINCTCOUNT": return s => (decimal)over(s).Distinct().Count();
                 case "AVG": return s => { var v = over(s).ToList(); return v.Count == 0 ? (object)null : v.Average(x => Num(x)); };
                 case "MIN": return s => over(s).OrderBy(v => v, Comparer<object>.Create(Compare)).FirstOrDefault();
                 case "MAX": return s => over(s).OrderByDescending(v => v, Comparer<object>.Create(Compare)).FirstOrDefault();

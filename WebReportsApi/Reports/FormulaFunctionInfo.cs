@@ -52,8 +52,8 @@ namespace WebReports.Api.Reports
         /// <summary>The functions CellFormula evaluates, by category (name, category, argument count; -1: any number).</summary>
         static readonly string[][] BuiltIns =
         {
-            new[] { "AVG", "Aggregate", "1" }, new[] { "COUNT", "Aggregate", "1" }, new[] { "MAX", "Aggregate", "1" },
-            new[] { "MIN", "Aggregate", "1" }, new[] { "SUM", "Aggregate", "1" },
+            new[] { "AVG", "Aggregate", "1" }, new[] { "COUNT", "Aggregate", "1" }, new[] { "DISTINCTCOUNT", "Aggregate", "1" },
+            new[] { "MAX", "Aggregate", "1" }, new[] { "MIN", "Aggregate", "1" }, new[] { "SUM", "Aggregate", "1" },
             new[] { "IF", "Logical", "3" },
             new[] { "ABS", "Math", "1" }, new[] { "ROUND", "Math", "2" },
             new[] { "CONCAT", "Text", "-1" }, new[] { "LEN", "Text", "1" }, new[] { "LOWER", "Text", "1" }, new[] { "UPPER", "Text", "1" },
