@@ -76,10 +76,16 @@ namespace WebReports.Api.ExpressView
 
     public static partial class ExpressViewConverter
     {
-        /// <summary>Makes the advanced report the scheduler runs for the ExpressView the session's active report.</summary>
+        /// <summary>
+        /// Makes the advanced report the scheduler runs for the ExpressView the session's active report; to an Excel or csv export type
+        /// (the view's, which the callers set first) with its groups flattened as the view says.
+        /// </summary>
         public static void ConvertForScheduler(Common.PageInfo pageInfo, ExpressView expressView)
         {
-            var report = ConvertToAdvancedReport(pageInfo, expressView, new ExpressViewConverterOptions { UseGroupColors = expressView.ExportSettings.UseGroupColors }, true);
+            var flatten = expressView.ExportSettings.FlattenGroupsInExcelAndCsv
+                && (expressView.ExportType == Common.wrExportType.Excel || expressView.ExportType == Common.wrExportType.Csv);
+            var options = new ExpressViewConverterOptions { UseGroupColors = expressView.ExportSettings.UseGroupColors, FlattenGroups = flatten };
+            var report = ConvertToAdvancedReport(pageInfo, expressView, options, true);
             report.Name = expressView.Name;
             pageInfo.ReportObjectFactory.Active = report;
         }

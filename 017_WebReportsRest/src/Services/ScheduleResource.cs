@@ -333,6 +333,7 @@ namespace WebReports.Rest.Services {
                 this.pageInfo.ReportObjectFactory.Active = dashboardReport.ChainedReport;
             }
             else if (report is ExpressView expressView) {
+                expressView.ExportType = clientResource.ExportType ?? expressView.ExportType;
                 ExpressViewConverter.ConvertForScheduler(this.pageInfo, expressView);
             }
 

@@ -41,9 +41,9 @@ namespace WebReports.Api.Composite.Chained
 
         /// <summary>
         /// The child report (an ExpressView converted): its embedded copy when there is one, else the stored report, with the item's
-        /// values applied.
+        /// values applied; an ExpressView to an Excel or csv export type with its groups flattened as the view says.
         /// </summary>
-        public Report LoadReport(PageInfo pageInfo)
+        public Report LoadReport(PageInfo pageInfo, wrExportType exportType)
         {
             var stored = string.IsNullOrEmpty(EmbeddedReport)
                 ? pageInfo.ReportObjectFactory.LoadFromRepository(Report, UdfData)
@@ -54,12 +54,14 @@ namespace WebReports.Api.Composite.Chained
             var view = stored as ExpressView.ExpressView;
             if (view != null)
             {
+                var flatten = view.ExportSettings.FlattenGroupsInExcelAndCsv && (exportType == wrExportType.Excel || exportType == wrExportType.Csv);
                 var options = new ExpressView.ExpressViewConverterOptions
                 {
                     IncludePageHeader = true,
                     IncludeTotalsText = true,
                     IncludeColumnHeaderText = true,
-                    PadSectionsWithBlankRows = true
+                    FlattenGroups = flatten,
+                    PadSectionsWithBlankRows = !flatten
                 };
                 stored = ExpressView.ExpressViewConverter.ConvertToAdvancedReport(pageInfo, view, options, true);
             }
@@ -202,7 +204,7 @@ namespace WebReports.Api.Composite.Chained
                 foreach (var item in report.ReportItems)
                 {
                     if (cancelled) throw new OperationCanceledException();
-                    var child = item.LoadReport(pageInfo);
+                    var child = item.LoadReport(pageInfo, exportType);
                     Set(ExecutionPhase.Query, child.Name);
                     current = new ExecuteReport(pageInfo, child, exportType, false);
                     current.Execute();

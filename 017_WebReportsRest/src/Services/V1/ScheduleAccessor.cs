@@ -909,7 +909,9 @@ namespace WebReports.Rest.Services.V1
             else if (package.reportType == wrReportType.ExpressView)
             {
                 pageInfo.ReportObjectFactory.LoadFromXml(package.reportData, wrReportType.ExpressView, package.reportName, true, false);
-                // scheduled as its converted report, as the schedule wizard and SchedulesV2 schedule an ExpressView
+                // scheduled as its converted report to the export type asked for, as the schedule wizard and SchedulesV2 schedule an ExpressView
+                Enum.TryParse(package.exportType, true, out wrExportType exportType);
+                pageInfo.ReportObjectFactory.Active.ExportType = exportType;
                 ExpressViewConverter.ConvertForScheduler(pageInfo, (ExpressView)pageInfo.ReportObjectFactory.Active);
             }
             else
