@@ -160,13 +160,13 @@ namespace WebReports.Tests
         {
             // The active role's date format, symbols and report store apply to the job's run; V2 runs a dashboard (its filter tile: amount > 30)
             // and an ExpressView to the export type asked for; V1 schedules an ExpressView (converted) after a chained report
-            // (the view, then the orders) in the same session.
+            // (the orders, then the view) in the same session.
             string q = "?sid=" + Session();
             string store = Path.Combine(site.Host.Root, "RoleStore");
             Directory.CreateDirectory(Path.Combine(store, "Team"));
             File.WriteAllText(Path.Combine(store, "Team", "Orders.wr"), "<Report Name=\"Team/Orders\" ReportType=\"Advanced\" ExportType=\"Csv\"><Rows><Row SectionType=\"Detail\">" +
                 "<Cell Text=\"Orders.order_date\" Type=\"Data\" /><Cell Text=\"Orders.amount\" Type=\"Data\" /></Row></Rows><Design><Entity Name=\"Orders\" /></Design></Report>");
-            File.WriteAllText(Path.Combine(store, "Team", "Both.wr"), "<Report Name=\"Team/Both\" ReportType=\"Chained\"><Chained>{\"ReportItems\":[{\"Report\":\"Team/View\"},{\"Report\":\"Team/Orders\"}]}</Chained></Report>");
+            File.WriteAllText(Path.Combine(store, "Team", "Both.wr"), "<Report Name=\"Team/Both\" ReportType=\"Chained\"><Chained>{\"ReportItems\":[{\"Report\":\"Team/Orders\"},{\"Report\":\"Team/View\"}]}</Chained></Report>");
             File.WriteAllText(Path.Combine(store, "Team", "Board.wr"), "<Report Name=\"Team/Board\" ReportType=\"Dashboard\"><Dashboard>{\"Layout\":{\"AdvancedReportItems\":" +
                 "[{\"Id\":1,\"Report\":\"Team/Orders\"}],\"FilterItems\":[{\"Id\":4,\"FieldName\":\"Orders.amount\",\"Operator\":2,\"Values\":[\"30\"],\"ReportTiles\":[1]}]}}</Dashboard></Report>");
             File.WriteAllText(Path.Combine(store, "Team", "View.wr"), "<Report Name=\"Team/View\" ReportType=\"ExpressView\"><ExpressView>{\"Columns\":[{\"ColumnText\":\"Orders.order_date\"}," +
@@ -185,8 +185,8 @@ namespace WebReports.Tests
             var outputs = Directory.GetFiles(Path.Combine(scheduler.Dir, "output"), "*.csv").OrderBy(File.GetLastWriteTimeUtc).Select(File.ReadAllText).ToList();
             Assert.Equal(4, outputs.Count(o => o.Contains("03.03.2024,\"40,00\"\r\n"))); // seed: amount 40.00 on 2024-03-03
             Assert.Equal("03.03.2024,\"40,00\"\r\n01.04.2024,\"99,99\"\r\n", outputs[0]);
-            // the view grouped by customer, in each csv flat as psql's order by customer_id gives it (the chained report's first part)
-            Assert.All(outputs.Skip(1), o => Assert.StartsWith("customer_id,order_date,amount\r\n1,05.01.2024,\"10,50\"\r\n1,01.02.2024,\"20,00\"\r\n2,", o));
+            // the view grouped by customer, in each csv flat as psql's order by customer_id gives it (the chained report's last part)
+            Assert.All(outputs.Skip(1), o => Assert.Contains("customer_id,order_date,amount\r\n1,05.01.2024,\"10,50\"\r\n1,01.02.2024,\"20,00\"\r\n2,", o));
         }
 
         private const string Ns = "http://www.reportservice.example/";

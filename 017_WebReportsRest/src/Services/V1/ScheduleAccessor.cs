@@ -344,6 +344,8 @@ namespace WebReports.Rest.Services.V1
                         }
                     }
                 }
+                // the parts checked above are not the Report the checks below read (an ExpressView part is none)
+                apiBase.PageInfo.ReportObjectFactory.Active = null;
 
                 if (!chained.IsExecuteAllowed)
                 {
