@@ -344,8 +344,11 @@ namespace WebReports.Rest.Services.V1
                         }
                     }
                 }
-                // the parts checked above are not the Report the checks below read (an ExpressView part is none)
-                apiBase.PageInfo.ReportObjectFactory.Active = null;
+                // the last part checked above is the Report the checks below read; an ExpressView part is none
+                if (!(apiBase.PageInfo.ReportObjectFactory.Active is Report))
+                {
+                    apiBase.PageInfo.ReportObjectFactory.Active = null;
+                }
 
                 if (!chained.IsExecuteAllowed)
                 {
