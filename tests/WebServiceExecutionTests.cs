@@ -57,6 +57,10 @@ namespace WebReports.Tests
             var noValue = site.Rest("POST", "Reports/Execute/Csv" + q, new { ReportPath = "Sales/ByRegion", Filters = new[] { new { FilterText = "Customers.name", Operator = 0, Values = new[] { "" } } } }, HttpStatusCode.OK);
             Assert.True((bool)noValue["IsError"]);
             Assert.Equal("FilterMissingValue", (string)noValue["ErrorList"][0]);
+            // so is one of the report's own prompted filters left without a value
+            string byRegion = Path.Combine(site.Host.Root, "Reports", "Sales", "ByRegion.wr");
+            File.WriteAllText(byRegion.Replace("ByRegion", "Ask"), File.ReadAllText(byRegion).Replace("\"><Value>3</Value>", "\" Prompt=\"true\">"));
+            Assert.Equal("FilterMissingValue", (string)site.Rest("POST", "Reports/Execute/Csv" + q, new { ReportPath = "Sales/Ask" }, HttpStatusCode.OK)["ErrorList"][0]);
         }
 
         /// <summary>Calls a web method with (name, value) pairs; the result text, or the fault string when expectFault.</summary>

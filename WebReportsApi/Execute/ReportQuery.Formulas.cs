@@ -11,7 +11,9 @@ namespace WebReports.Api.Execute
     // arithmetic go into the statement): the formula is evaluated on each row the statement gives, as a cell's is.
     public partial class ReportQuery
     {
-        /// <summary>The formula filters checked on each row (and-ed with the statement's filters; or-ed: one test of the whole filter expression).</summary>
+        /// <summary>
+        /// The formula filters checked on each row (and-ed with the statement's filters; or-ed: one test of the whole filter expression).
+        /// </summary>
         private readonly List<Func<object[], bool>> rowFilters = new List<Func<object[], bool>>();
         /// <summary>The run's sorts, when one of them is such a formula: the rows are sorted here, not by the statement.</summary>
         private List<Sort> rowSorts;
@@ -23,8 +25,10 @@ namespace WebReports.Api.Execute
             return new FormulaScope { Row = row, FieldIndex = f => Fields.FindIndex(x => Eq(x, f)) };
         }
 
-        /// <summary>Whether a row's value of the filter's formula (or field) meets the filter's operator and values; one the statement holds meets none where
-        /// a field of it has no value (SQL's null).</summary>
+        /// <summary>
+        /// Whether a row's value of the filter's formula (or field) meets the filter's operator and values; one the statement holds
+        /// meets none where a field of it has no value (SQL's null).
+        /// </summary>
         private Func<object[], bool> RowFilter(Filter f, ParameterCollection parameters)
         {
             var inv = CultureInfo.InvariantCulture;

@@ -120,7 +120,8 @@ namespace WebReports.Api.Execute
             }
             if (withNext && previous != null) where.Append(')', previous.GroupStartCnt);
             if (withNext && previous != null) shape.Append(')', previous.GroupStartCnt);
-            // a formula filter the statement can't hold (1 = 1 there: it keeps every row the filters may) or-ed with others: each row is tested by the whole expression
+            // a formula filter the statement can't hold (1 = 1 there: it keeps every row the filters may) or-ed with others:
+            // each row is tested by the whole expression
             if (q.rowFilters.Count > 0 && shape.ToString().Contains("|"))
                 q.FilterRowsBy(shape.ToString(), (report.ExecFilters ?? report.Filters).Select(f => q.RowFilter(f, parameters)).ToList());
             string filterSql = isRun ? q.FireSqlEvent(pageInfo, report, Programmability.ServerEventType.OnFilterSqlStatmentConstructed, where.ToString()) : where.ToString();

@@ -37,7 +37,8 @@ namespace WebReports.Api.Export
             var metaFn = Path.ChangeExtension(fileName, ".meta");
             // its rows count on from those of the ranges loaded before (the meta file they left)
             int rows = output.DataRowCount + (loaded > 0 && File.Exists(metaFn) ? new MetaData(File.ReadAllText(metaFn)).RowCount : 0);
-            File.WriteAllText(metaFn, JsonConvert.SerializeObject(new { pageCount = loaded + count, rowCount = rows, name = report.Name, isResumable = report.MetOrExceededDbRowLimit }));
+            File.WriteAllText(metaFn, JsonConvert.SerializeObject(new { pageCount = loaded + count, rowCount = rows, name = report.Name,
+                isResumable = report.MetOrExceededDbRowLimit }));
         }
 
         private static string Table(IEnumerable<OutputRow> rows, int columns, int page)

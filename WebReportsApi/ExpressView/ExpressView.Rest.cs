@@ -64,7 +64,7 @@ namespace WebReports.Api.ExpressView
             AddLayout(pageInfo, expressView, report, options != null && options.FlattenGroups);
             // the view's top-N of a column's values ("Values") is the report's top-N on that column's detail cell: the top or bottom N rows
             // in each of its "for each" groups; a top-N of an aggregate (Sum...) keeps the view's innermost groups (in each "for each" group)
-            // with the top or bottom N aggregates of the field, the formula cell of a group footer not shown
+            // with the top or bottom N aggregates of the field, the formula cell of a group footer not shown (without groups: not applied)
             var topN = expressView.TopNFilter;
             var ranked = report.Rows.Single(r => r.SectionType == "Detail").Cells
                 .FirstOrDefault(c => string.Equals(c.Text, topN.FilterField, System.StringComparison.OrdinalIgnoreCase));
@@ -73,9 +73,11 @@ namespace WebReports.Api.ExpressView
                 var method = (CellAggFunction.AggMethod)System.Enum.Parse(typeof(CellAggFunction.AggMethod), topN.AggType, true);
                 ranked = new Cell { Type = CellType.Formula, Text = CellAggFunction.FunctionName(method) + "([" + topN.FilterField + "])" };
                 report.Rows.Insert(report.Rows.FindIndex(r => r.SectionType == "Detail") + 1,
-                    new Row { SectionType = "Group Footer", GroupBreakName = expressView.GroupByFields.Last().BreakText, SuppressFlag = true, Cells = { ranked } });
+                    new Row { SectionType = "Group Footer", GroupBreakName = expressView.GroupByFields.Last().BreakText, SuppressFlag = true,
+                        Cells = { ranked } });
             }
-            if (expressView.UseTopN && ranked != null)
+            if (expressView.UseTopN && ranked != null
+                && (expressView.GroupByFields.Count > 0 || string.IsNullOrEmpty(topN.AggType) || topN.AggType == "Values"))
             {
                 report.TopNItems.Add(new TopNItem
                 {

@@ -145,7 +145,8 @@ namespace WebReports.Api.ExpressView
             foreach (var g in expressView.GroupByFields)
             {
                 report.Sorts.Add(new Sort(pageInfo, g.BreakText, g.IsSortedAscending));
-                report.Rows.Add(new Row { SectionType = "Group Header", GroupBreakName = g.BreakText, SuppressFlag = flatten, Cells = { Field(g.BreakText) } });
+                report.Rows.Add(new Row { SectionType = "Group Header", GroupBreakName = g.BreakText, SuppressFlag = flatten,
+                    Cells = { Field(g.BreakText) } });
             }
             foreach (var s in expressView.Sorts.Where(s => !expressView.GroupByFields.Any(g => g.BreakText == s.SortText)))
                 report.Sorts.Add(new Sort(pageInfo, s.SortText, s.IsAscending));
@@ -153,7 +154,9 @@ namespace WebReports.Api.ExpressView
             {
                 SectionType = "Page Header",
                 Cells = flat.Select(g => new Cell { Type = CellType.Text, Text = g.FormulaTitle ?? Title(pageInfo, g.BreakText) })
-                    .Concat(expressView.Columns.Select((c, i) => new Cell { Type = CellType.Text, Text = i < expressView.ColumnHeaderLabels.Count && !string.IsNullOrEmpty(expressView.ColumnHeaderLabels[i]) ? expressView.ColumnHeaderLabels[i] : c.FormulaTitle ?? Title(pageInfo, c.ColumnText) })).ToList()
+                    .Concat(expressView.Columns.Select((c, i) => new Cell { Type = CellType.Text,
+                        Text = i < expressView.ColumnHeaderLabels.Count && !string.IsNullOrEmpty(expressView.ColumnHeaderLabels[i])
+                            ? expressView.ColumnHeaderLabels[i] : c.FormulaTitle ?? Title(pageInfo, c.ColumnText) })).ToList()
             });
             report.Rows.Add(new Row { SectionType = "Detail", SuppressFlag = !expressView.IncludeDetailRows,
                 Cells = flat.Select(g => Field(g.BreakText)).Concat(expressView.Columns.Select(c => Field(c.ColumnText))).ToList() });
@@ -161,8 +164,10 @@ namespace WebReports.Api.ExpressView
             report.Columns.AddRange(expressView.Columns.Select(c => new Column(pageInfo) { Width = c.Width }));
             if (expressView.Columns.All(c => c.AggType == CellAggFunction.AggMethod.None)) return;
             foreach (var g in Enumerable.Reverse(expressView.GroupByFields))
-                report.Rows.Add(new Row { SectionType = "Group Footer", GroupBreakName = g.BreakText, SuppressFlag = flatten, Cells = Totals(expressView) });
-            report.Rows.Add(new Row { SectionType = "Report Footer", Cells = flat.Select(g => new Cell { Type = CellType.Text, Text = "" }).Concat(Totals(expressView)).ToList() });
+                report.Rows.Add(new Row { SectionType = "Group Footer", GroupBreakName = g.BreakText, SuppressFlag = flatten,
+                    Cells = Totals(expressView) });
+            report.Rows.Add(new Row { SectionType = "Report Footer",
+                Cells = flat.Select(g => new Cell { Type = CellType.Text, Text = "" }).Concat(Totals(expressView)).ToList() });
         }
 
         /// <summary>

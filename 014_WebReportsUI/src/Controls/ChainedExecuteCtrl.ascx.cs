@@ -73,7 +73,8 @@ namespace WebReports.UI.Controls
                     var stored = pageInfo.ReportObjectFactory.LoadFromRepository(reportItem.Report, reportItem.UdfData, true);
                     // a stored ExpressView (the designer's tree offers them) is its converted report, as GetReportSorts takes it
                     report = stored is ExpressView
-                        ? ExpressViewConverter.ConvertToAdvancedReport(pageInfo, (ExpressView)stored, new ExpressViewConverterOptions(), true) : stored as Report;
+                        ? ExpressViewConverter.ConvertToAdvancedReport(pageInfo, (ExpressView)stored, new ExpressViewConverterOptions(), true)
+                        : stored as Report;
                 }
                 else
                 {

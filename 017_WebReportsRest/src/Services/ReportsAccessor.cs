@@ -231,6 +231,8 @@ namespace WebReports.Rest.Services
                 }
             }
 
+            // the run's filters, prompted ones too, must have their values (as ExecuteReport.Execute checks them)
+            report.ExecFilters = report.ExecFilters ?? report.Filters;
             if(report.ValidationErrors.Count == 0)
             {
                 string strData = null;
