@@ -157,6 +157,20 @@ public sealed class ScheduleWizardTests : IDisposable
         Assert.Equal(new[] { "Birch", "Damson" }, output.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries));
     }
 
+    /// <summary>A report whose prompted filter the filter step leaves empty, scheduled now: the job ends in Error, its log telling why.</summary>
+    [Fact]
+    public void JobOfAReportThatFailsLogsTheRunsReason()
+    {
+        File.WriteAllText(Path.Combine(site.Host.Root, "Reports/Sales/Region.wr"), "<Report Name=\"Sales/Region\" ReportType=\"Advanced\"><Filters><Filter FilterText=\"customers.region\" " +
+            "Operator=\"EqualTo\" Prompt=\"true\" /></Filters><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"customers.name\" /></Row></Rows><Design><Entity Name=\"customers\" /></Design></Report>");
+        string reportData = (string)Value("Controls.ScheduleReportCtrl.LoadCallback", "Sales\\Region", false)["Data"]["reportData"];
+        var empty = new { isImmediate = true, isEmailOutput = false, filters = new { FilterGridInfo = "customers.region|^|et|^||^|customers.region|^|true|^|false|^|0|^|0" } };
+        Assert.NotEqual(true, (bool?)Finish(reportData, "Region now", "once", empty)["isError"]);
+        for (int i = 0; i < 100 && !Jobs().Any(j => j.Contains("Status=\"Error\"")); i++)
+            System.Threading.Thread.Sleep(200);
+        Assert.Contains("LastError=\"The report 'Sales\\Region' did not run: Filter on customers.region has no value.\"", Jobs().Single());
+    }
+
     /// <summary>
     /// A dashboard scheduled through the wizard: its filter tile (South) filters the customers tile, and the value the wizard's filter step
     /// gives the other tile's prompted filter (East, not its North) filters that one.

@@ -143,9 +143,12 @@ namespace WebReports.Api.Scheduler
             if (report == null) throw new System.InvalidOperationException("The job holds no report to run.");
             if (ScheduleInfo.IsExecutionCache)
                 report.ExecutionCacheFile = Execute.ExecuteReport.GetCacheFile(pageInfo.SetupData.TempPath, JobInfo.JobId);
-            var data = report.GetExecuteData(JobInfo.JobId); // under the job's id: a synchronous caller takes the run's html pages and meta file
-            if (data == null) throw new System.InvalidOperationException("The report '" + report.Name + "' did not run.");
-            extension = Path.GetExtension(report.ExecuteDataFile).Substring(1); // as the run wrote it: a merged docx/xlsm template keeps its own
+            // under the job's id: a synchronous caller takes the run's html pages and meta file
+            var run = new Execute.ExecuteReport(pageInfo, JobInfo.JobId, report, report.ExecExportType, true, false);
+            run.Execute();
+            var data = run.GetOutputBytes();
+            if (data == null) throw new System.InvalidOperationException("The report '" + report.Name + "' did not run: " + run.GetStatus().msg);
+            extension = Path.GetExtension(run.DownloadFn).Substring(1); // as the run wrote it: a merged docx/xlsm template keeps its own
             return data;
         }
     }
