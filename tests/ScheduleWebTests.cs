@@ -160,11 +160,12 @@ namespace WebReports.Tests
         {
             // The active role's date format, symbols and report store apply to the job's run; V2 runs a dashboard (its filter tile: amount > 30)
             // and an ExpressView to the export type asked for; V1 schedules an ExpressView (converted) after a chained report
-            // (the orders, then the view) in the same session.
+            // (the orders, then the view) in the same session, its filter (amount > 15) giving the orders' prompted filter its value.
             string q = "?sid=" + Session();
             string store = Path.Combine(site.Host.Root, "RoleStore");
             Directory.CreateDirectory(Path.Combine(store, "Team"));
-            File.WriteAllText(Path.Combine(store, "Team", "Orders.wr"), "<Report Name=\"Team/Orders\" ReportType=\"Advanced\" ExportType=\"Csv\"><Rows><Row SectionType=\"Detail\">" +
+            File.WriteAllText(Path.Combine(store, "Team", "Orders.wr"), "<Report Name=\"Team/Orders\" ReportType=\"Advanced\" ExportType=\"Csv\">" +
+                "<Filters><Filter FilterText=\"Orders.amount\" Operator=\"GreaterThan\" Prompt=\"true\"><Value>0</Value></Filter></Filters><Rows><Row SectionType=\"Detail\">" +
                 "<Cell Text=\"Orders.order_date\" Type=\"Data\" /><Cell Text=\"Orders.amount\" Type=\"Data\" /></Row></Rows><Design><Entity Name=\"Orders\" /></Design></Report>");
             File.WriteAllText(Path.Combine(store, "Team", "Both.wr"), "<Report Name=\"Team/Both\" ReportType=\"Chained\"><Chained>{\"ReportItems\":[{\"Report\":\"Team/Orders\"},{\"Report\":\"Team/View\"}]}</Chained></Report>");
             File.WriteAllText(Path.Combine(store, "Team", "Board.wr"), "<Report Name=\"Team/Board\" ReportType=\"Dashboard\"><Dashboard>{\"Layout\":{\"AdvancedReportItems\":" +
@@ -178,13 +179,16 @@ namespace WebReports.Tests
             for (int i = 0; i < names.Length; i++)
             {
                 string path = i < 2 ? "SchedulesV2" : "Schedules";
-                var body = new { ScheduleName = names[i], ReportName = names[i], ExportType = i < 2 ? "Csv" : "csv", Recurrence = new { IsImmediate = true } };
+                var body = JObject.FromObject(new { ScheduleName = names[i], ReportName = names[i], ExportType = i < 2 ? "Csv" : "csv", Recurrence = new { IsImmediate = true } });
+                if (i == 2)
+                    body["Filters"] = JArray.FromObject(new[] { new { FilterText = "Orders.amount", Operator = "GreaterThan", AndFlag = true, Values = new[] { 15 } } });
                 string id = (string)site.Rest("POST", path + q, body, HttpStatusCode.Created)[i < 2 ? "JobId" : "Id"];
                 Assert.Equal("Completed", (string)WaitFor(() => site.Rest("GET", path + "/" + id + q, null, HttpStatusCode.OK), ran)["Status"]);
             }
             var outputs = Directory.GetFiles(Path.Combine(scheduler.Dir, "output"), "*.csv").OrderBy(File.GetLastWriteTimeUtc).Select(File.ReadAllText).ToList();
             Assert.Equal(4, outputs.Count(o => o.Contains("03.03.2024,\"40,00\"\r\n"))); // seed: amount 40.00 on 2024-03-03
             Assert.Equal("03.03.2024,\"40,00\"\r\n01.04.2024,\"99,99\"\r\n", outputs[0]);
+            Assert.StartsWith("01.02.2024,\"20,00\"\r\n03.03.2024,\"40,00\"\r\n01.04.2024,\"99,99\"\r\n", outputs[2]); // psql: where amount > 15
             // the view grouped by customer, in each csv flat as psql's order by customer_id gives it (the chained report's last part)
             Assert.All(outputs.Skip(1), o => Assert.Contains("customer_id,order_date,amount\r\n1,05.01.2024,\"10,50\"\r\n1,01.02.2024,\"20,00\"\r\n2,", o));
         }

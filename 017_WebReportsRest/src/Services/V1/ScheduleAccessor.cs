@@ -9,6 +9,7 @@ namespace WebReports.Rest.Services.V1
     using WebReports.Api.Scheduler;
     using WebReports.Api.ReportMgmt;
     using WebReports.Api.ExpressView;
+    using WebReports.Api.Composite;
     using WebReports.Api.Composite.Dashboard;
     using WebReports.Api.Composite.Chained;
     using WebReports.Api.Execute;
@@ -324,11 +325,13 @@ namespace WebReports.Rest.Services.V1
                 package.reportType = wrReportType.Chained;
                 package.reportData = chained.GetOuterXml();
 
+                ReportObject lastReport = null;
                 for (int i = 0; i < chained.ReportItems.Count; i++)
                 {
                     if (string.IsNullOrEmpty(chained.ReportItems[i].EmbeddedReport))
                     {
                         ReportObject report = apiBase.PageInfo.ReportObjectFactory.LoadFromRepository(chained.ReportItems[i].Report, chained.ReportItems[i].UdfData);
+                        lastReport = report is Report ? report : lastReport;
                         
                         if ((clientResource.ExportType.ToString().ToLower() == "excel" && !report.AllowOutputExcel) ||
                             (clientResource.ExportType.ToString().ToLower() == "pdf" && !report.AllowOutputPdf) ||
@@ -344,11 +347,8 @@ namespace WebReports.Rest.Services.V1
                         }
                     }
                 }
-                // the last part checked above is the Report the checks below read; an ExpressView part is none
-                if (!(apiBase.PageInfo.ReportObjectFactory.Active is Report))
-                {
-                    apiBase.PageInfo.ReportObjectFactory.Active = null;
-                }
+                // the last Report part checked above is the one the checks below (the filters' fields too) read; an ExpressView part is none
+                apiBase.PageInfo.ReportObjectFactory.Active = lastReport;
 
                 if (!chained.IsExecuteAllowed)
                 {
@@ -779,6 +779,7 @@ namespace WebReports.Rest.Services.V1
             filterJson.Name = filter.FilterText;
             filterGridInfo = filterGridInfo + filter.FilterText + "|^|";
             filterJson.Operator = FilterStringToSimpleFilter(filter.Operator.ToString());
+            filterJson.Values = filter.Values.Select(v => v?.ToString()).ToList();
             filterGridInfo = filterGridInfo + FilterStringToSimpleFilter(filter.Operator.ToString()) + "|^|";
             if (filter.Values.Length > 1)
             {
@@ -1098,9 +1099,21 @@ namespace WebReports.Rest.Services.V1
                 pageInfo.Report.CreateExecParameters();
                 pageInfo.Report.ExecParameters.SetFromCollection(package.parameters.Save(pageInfo), false);
             }
-            if (package.filters != null)
+            if (package.filters != null && package.reportType != wrReportType.Chained)
             {
                 pageInfo.Report.Filters.SetFilters(package.filters.FilterGridInfo, true, false);
+            }
+            else if (package.filters != null)
+            {
+                // a chained report's filters are values of its reports' filters on those fields, as the schedule wizard and SchedulesV2 give them
+                foreach (ReportItem item in ((ChainedReport)pageInfo.ReportObjectFactory.Active).ReportItems)
+                {
+                    foreach (ClientFilterValue filter in package.compositeFilters.Values)
+                    {
+                        item.FilterValues.Add(new FilterValue(pageInfo) { DisplayName = filter.Name, Operator = StringToFilterOperator(filter.Operator), IsAssignedValue = false,
+                            Values = filter.Values.Select(v => new FilterValueItem { Value = v }).ToList() });
+                    }
+                }
             }
 
             // Set email info.
