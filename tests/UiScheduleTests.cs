@@ -122,7 +122,12 @@ namespace WebReports.Tests
         {
             string mail = Path.Combine(dir, "mail");
             for (int i = 0; i < 100 && (!Directory.Exists(mail) || Directory.GetFiles(mail).Length == 0); i++) Thread.Sleep(200);
-            var attachment = Regex.Match(File.ReadAllText(Directory.GetFiles(mail).Single()), "content-disposition: attachment[^\r\n]*\r?\n\r?\n([A-Za-z0-9+/=\r\n]+)", RegexOptions.IgnoreCase);
+            return AttachedLines(File.ReadAllText(Directory.GetFiles(mail).Single()));
+        }
+
+        private static string[] AttachedLines(string mail)
+        {
+            var attachment = Regex.Match(mail, "content-disposition: attachment[^\r\n]*\r?\n\r?\n([A-Za-z0-9+/=\r\n]+)", RegexOptions.IgnoreCase);
             return Encoding.UTF8.GetString(Convert.FromBase64String(attachment.Groups[1].Value)).Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
         }
 
@@ -206,6 +211,36 @@ namespace WebReports.Tests
                 emailTo = "boss@example.com", emailCc = "", emailBcc = "", emailReplyTo = "", emailSubject = "North", emailBody = "" };
             Assert.NotEqual(true, (bool?)Call("ScheduleReportCtrl.FinishCallback", Obj("Controls.ScheduleReportFinishPackage", package), null)["isError"]);
             Assert.Equal(new[] { "name", "Alder", "Cedar" }, MailedLines());
+        }
+
+        /// <summary>A batch report (its e-mail column from a SQL data object) scheduled now: each North address gets its own row, the summary address the list.</summary>
+        [Fact]
+        public void WizardBatchMailsEachAddressItsRowsAndASummary()
+        {
+            string fn = Path.Combine(site.Root, "Config/WebReports.xml");
+            File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<IsEmailScheduledReports>true</IsEmailScheduledReports><IsEnableBatchReports>true</IsEnableBatchReports></General>").Replace("</Entities>",
+                "<Entity Id=\"mail\" Name=\"Mail\"><SqlStmt>SELECT name, region, lower(name) || '@example.com' AS email FROM customers</SqlStmt><DataSourceId>1</DataSourceId></Entity></Entities>"));
+            File.WriteAllText(Path.Combine(site.Root, "Reports/Sales/Mail.wr"),
+                "<Report Name=\"Sales/Mail\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Mail.name\" /></Row></Rows></Report>");
+            sessionNum = Regex.Match(Send("Admin.aspx", null), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+            var wizard = Call("ScheduleReportCtrl.LoadCallback", "Sales\\Mail", false)["value"];
+            Assert.Contains("Run as Batch Report", (string)wizard["Html"]);
+            var package = new { reportData = wizard["Data"]["reportData"], reportType = 0, scheduleName = "Mail batch", exportType = "csv", cacheVisibility = "0",
+                recurrencePattern = "once",
+                isImmediate = true, scheduleTime = "2030-01-07T08:30:00", onceDate = "2030-01-07T00:00:00", rangeStartDate = "2030-01-07T00:00:00", isRangeNoEnd = true,
+                filters = new { FilterGridInfo = "Mail.region|^|et|^|North|^|North|^|true|^|false|^|0|^|0" }, isEmailOutput = true, isIncludeReportAttachment = true,
+                emailTo = "", emailCc = "", emailBcc = "", emailReplyTo = "", emailSubject = "Yours", emailBody = "",
+                isBatchReport = true, batchEntity = "Mail", batchField = "email", batchEmailTo = "lead@example.com", batchEmailCc = "" };
+            Assert.NotEqual(true, (bool?)Call("ScheduleReportCtrl.FinishCallback", Obj("Controls.ScheduleReportFinishPackage", package), null)["isError"]);
+            string mail = Path.Combine(dir, "mail");
+            for (int i = 0; i < 100 && (!Directory.Exists(mail) || Directory.GetFiles(mail).Length < 3); i++) Thread.Sleep(200);
+            var mails = Directory.GetFiles(mail).OrderBy(f => f).Select(File.ReadAllText).ToArray();
+            Assert.Contains("RCPT TO:<alder@example.com>", mails[0]);
+            Assert.Equal(new[] { "Alder" }, AttachedLines(mails[0]));
+            Assert.Contains("RCPT TO:<cedar@example.com>", mails[1]);
+            Assert.Equal(new[] { "Cedar" }, AttachedLines(mails[1]));
+            Assert.Contains("RCPT TO:<lead@example.com>", mails[2]);
+            Assert.Contains("cedar@example.com: sent, 1 rows", mails[2]);
         }
 
         [Fact]

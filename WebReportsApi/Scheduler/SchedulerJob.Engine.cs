@@ -121,11 +121,21 @@ namespace WebReports.Api.Scheduler
             report.ExecParameters.SetFromCollection(values, true);
         }
 
+        /// <summary>A batch job's recipients: the distinct values of its batch field (BatchEntity.BatchField) under the report's filters.</summary>
+        internal List<string> GetBatchAddresses()
+        {
+            var report = (Report)ReportObject.FromXml(pageInfo, ReportXml);
+            var field = ScheduleInfo.BatchEntity + "." + ScheduleInfo.BatchField;
+            var list = Data.DataObjectBase.GetDropdownReport(pageInfo, field, null, 0, report.Filters, DropDownValueSearchDirection.Ascending);
+            var rows = Execute.ReportQuery.Build(pageInfo, list, null).Run(null);
+            return rows.Select(r => System.Convert.ToString(r[0])).Where(a => a != "").Distinct().ToList();
+        }
+
         /// <summary>
-        /// Runs the job's report to its export type (a chained report: its children in turn, joined); gives the file bytes and the
-        /// extension of the file the run wrote.
+        /// Runs the job's report to its export type (a chained report: its children in turn, joined); gives the file bytes, the
+        /// extension of the file the run wrote and its row count. With batchValue, the report's rows are those whose batch field holds it.
         /// </summary>
-        internal byte[] RunReport(out string extension)
+        internal byte[] RunReport(out string extension, out int rows, string batchValue = null)
         {
             var reportObject = ReportObject.FromXml(pageInfo, ReportXml);
             var chained = reportObject as Composite.Chained.ChainedReport;
@@ -137,10 +147,16 @@ namespace WebReports.Api.Scheduler
                 if (output == null)
                     throw new System.InvalidOperationException("The report '" + chained.Name + "' did not run: " + execution.GetStatus().msg);
                 extension = Path.GetExtension(execution.DownloadFn).Substring(1);
+                rows = execution.GetStatus().rowCnt;
                 return output;
             }
             var report = reportObject as Report;
             if (report == null) throw new System.InvalidOperationException("The job holds no report to run.");
+            if (batchValue != null)
+            {
+                var field = ScheduleInfo.BatchEntity + "." + ScheduleInfo.BatchField;
+                report.Filters.Add(new Filter(pageInfo, field) { Operator = wrFilterOperator.EqualTo, Value = batchValue });
+            }
             if (ScheduleInfo.IsExecutionCache)
                 report.ExecutionCacheFile = Execute.ExecuteReport.GetCacheFile(pageInfo.SetupData.TempPath, JobInfo.JobId);
             // under the job's id: a synchronous caller takes the run's html pages and meta file
@@ -149,6 +165,7 @@ namespace WebReports.Api.Scheduler
             var data = run.GetOutputBytes();
             if (data == null) throw new System.InvalidOperationException("The report '" + report.Name + "' did not run: " + run.GetStatus().msg);
             extension = Path.GetExtension(run.DownloadFn).Substring(1); // as the run wrote it: a merged docx/xlsm template keeps its own
+            rows = run.GetStatus().rowCnt;
             return data;
         }
     }

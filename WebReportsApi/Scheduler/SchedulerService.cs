@@ -248,15 +248,39 @@ namespace WebReports.Api.Scheduler
             {
                 var run = new SchedulerJob(SchedulerJob.CreateRunPageInfo(job.ConfigXml, Path.Combine(OutputPath, "temp")));
                 run.LoadXml(job.GetXml(), false, false);
-                byte[] data = run.RunReport(out string ext);
-                info.PercentComplete = 50;
-                string name = string.Join("_", (schedule.ReportBaseName ?? info.Name ?? "report").Split(Path.GetInvalidFileNameChars()));
-                string fn = Path.Combine(OutputPath, name + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_" + info.JobId.ToString("N").Substring(0, 8) + "." + ext);
-                File.WriteAllBytes(fn, data);
-                info.OutputFile = fn;
-                info.LastError = null;
-                if (schedule.IsResultsOptionEmail && schedule.EmailToList.Count + schedule.EmailCcList.Count + schedule.EmailBccList.Count > 0)
-                    SendMail(schedule, fn);
+                // a batch job runs the report for each address of its batch field, with that address's rows mailed to it
+                var summary = new System.Text.StringBuilder();
+                foreach (string address in schedule.IsBatchReport ? run.GetBatchAddresses() : new List<string> { null })
+                {
+                    try
+                    {
+                        byte[] data = run.RunReport(out string ext, out int rows, address);
+                        info.PercentComplete = 50;
+                        string name = (schedule.ReportBaseName ?? info.Name ?? "report") + (address == null ? "" : "_" + address);
+                        name = string.Join("_", name.Split(Path.GetInvalidFileNameChars()));
+                        string fn = Path.Combine(OutputPath, name + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_" + info.JobId.ToString("N").Substring(0, 8) + "." + ext);
+                        File.WriteAllBytes(fn, data);
+                        info.OutputFile = fn;
+                        info.LastError = null;
+                        if (address != null)
+                            SendMail(Readdressed(schedule, new List<string> { address }, new List<string>()), fn);
+                        else if (schedule.IsResultsOptionEmail && schedule.EmailToList.Count + schedule.EmailCcList.Count + schedule.EmailBccList.Count > 0)
+                            SendMail(schedule, fn);
+                        summary.AppendLine(address + ": sent, " + rows + " rows");
+                    }
+                    catch (Exception e) when (address != null)
+                    {
+                        summary.AppendLine(address + ": failed, " + e.Message);
+                    }
+                }
+                if (schedule.IsBatchReport && schedule.BatchEmailToList.Count + schedule.BatchEmailCcList.Count > 0)
+                {
+                    var mail = Readdressed(schedule, schedule.BatchEmailToList, schedule.BatchEmailCcList);
+                    mail.EmailSubject = "Batch summary: " + (schedule.EmailSubject ?? schedule.ScheduleName);
+                    mail.EmailBody = summary.ToString();
+                    mail.SendReportInEmail = false;
+                    SendMail(mail, null);
+                }
             }
             catch (Exception e)
             {
@@ -292,6 +316,16 @@ namespace WebReports.Api.Scheduler
                 if (schedule.IncludeReportAttachment && schedule.SendReportInEmail) msg.Attachments.Add(new Attachment(outputFile));
                 smtp.Send(msg);
             }
+        }
+
+        /// <summary>The schedule's mail to other addresses (a batch's recipient, its summary's addresses).</summary>
+        private static ReportScheduleInfo Readdressed(ReportScheduleInfo schedule, List<string> to, List<string> cc)
+        {
+            var mail = ReportScheduleInfo.FromXml(schedule.ToXml());
+            mail.EmailToList = to;
+            mail.EmailCcList = cc;
+            mail.EmailBccList = new List<string>();
+            return mail;
         }
 
         private static DataSet NewAuditSet()
