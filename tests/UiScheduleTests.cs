@@ -213,7 +213,7 @@ namespace WebReports.Tests
             Assert.Equal(new[] { "name", "Alder", "Cedar" }, MailedLines());
         }
 
-        /// <summary>A batch report (its e-mail column from a SQL data object) scheduled now: each North address gets its own row, the summary address the list.</summary>
+        /// <summary>A batch report (its e-mail column from a SQL data object) scheduled now: each North or East address gets its own row, the summary address the list.</summary>
         [Fact]
         public void WizardBatchMailsEachAddressItsRowsAndASummary()
         {
@@ -228,19 +228,21 @@ namespace WebReports.Tests
             var package = new { reportData = wizard["Data"]["reportData"], reportType = 0, scheduleName = "Mail batch", exportType = "csv", cacheVisibility = "0",
                 recurrencePattern = "once",
                 isImmediate = true, scheduleTime = "2030-01-07T08:30:00", onceDate = "2030-01-07T00:00:00", rangeStartDate = "2030-01-07T00:00:00", isRangeNoEnd = true,
-                filters = new { FilterGridInfo = "Mail.region|^|et|^|North|^|North|^|true|^|false|^|0|^|0" }, isEmailOutput = true, isIncludeReportAttachment = true,
+                filters = new { FilterGridInfo = "Mail.region|^|et|^|North|^|North|^|true|^|false|^|0|^|0|*{*}*|Mail.region|^|et|^|East|^|East|^|false|^|false|^|0|^|0" }, isEmailOutput = true, isIncludeReportAttachment = true,
                 emailTo = "", emailCc = "", emailBcc = "", emailReplyTo = "", emailSubject = "Yours", emailBody = "",
                 isBatchReport = true, batchEntity = "Mail", batchField = "email", batchEmailTo = "lead@example.com", batchEmailCc = "" };
             Assert.NotEqual(true, (bool?)Call("ScheduleReportCtrl.FinishCallback", Obj("Controls.ScheduleReportFinishPackage", package), null)["isError"]);
             string mail = Path.Combine(dir, "mail");
-            for (int i = 0; i < 100 && (!Directory.Exists(mail) || Directory.GetFiles(mail).Length < 3); i++) Thread.Sleep(200);
+            for (int i = 0; i < 100 && (!Directory.Exists(mail) || Directory.GetFiles(mail).Length < 4); i++) Thread.Sleep(200);
             var mails = Directory.GetFiles(mail).OrderBy(f => f).Select(File.ReadAllText).ToArray();
             Assert.Contains("RCPT TO:<alder@example.com>", mails[0]);
             Assert.Equal(new[] { "Alder" }, AttachedLines(mails[0]));
             Assert.Contains("RCPT TO:<cedar@example.com>", mails[1]);
             Assert.Equal(new[] { "Cedar" }, AttachedLines(mails[1]));
-            Assert.Contains("RCPT TO:<lead@example.com>", mails[2]);
-            Assert.Contains("cedar@example.com: sent, 1 rows", mails[2]);
+            Assert.Contains("RCPT TO:<damson@example.com>", mails[2]);
+            Assert.Equal(new[] { "Damson" }, AttachedLines(mails[2]));
+            Assert.Contains("RCPT TO:<lead@example.com>", mails[3]);
+            Assert.Contains("damson@example.com: sent, 1 rows", mails[3]);
         }
 
         [Fact]

@@ -154,8 +154,25 @@ namespace WebReports.Api.Scheduler
             if (report == null) throw new System.InvalidOperationException("The job holds no report to run.");
             if (batchValue != null)
             {
+                var filters = report.Filters;
+                if (filters.Count > 0)
+                {
+                    // the report's filters in brackets of their own (counted: those grouped only with the next closed where ReportQuery
+                    // closes them), and-ed with the address's, so an or among them keeps to the address's rows
+                    if (filters.All(f => f.GroupEndCnt == 0))
+                    {
+                        for (int i = filters.Count - 1; i > 0; i--)
+                        {
+                            filters[i].GroupEndCnt = filters[i - 1].GroupStartCnt;
+                        }
+                        filters[filters.Count - 1].GroupEndCnt += filters[filters.Count - 1].GroupStartCnt;
+                    }
+                    filters[0].GroupStartCnt++;
+                    filters[filters.Count - 1].GroupEndCnt++;
+                    filters[filters.Count - 1].AndOrWithNext = wrFilterAndOrWithNext.And;
+                }
                 var field = ScheduleInfo.BatchEntity + "." + ScheduleInfo.BatchField;
-                report.Filters.Add(new Filter(pageInfo, field) { Operator = wrFilterOperator.EqualTo, Value = batchValue });
+                filters.Add(new Filter(pageInfo, field) { Operator = wrFilterOperator.EqualTo, Value = batchValue });
             }
             if (ScheduleInfo.IsExecutionCache)
                 report.ExecutionCacheFile = Execute.ExecuteReport.GetCacheFile(pageInfo.SetupData.TempPath, JobInfo.JobId);
