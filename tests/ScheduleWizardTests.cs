@@ -171,6 +171,19 @@ public sealed class ScheduleWizardTests : IDisposable
         Assert.Contains("LastError=\"The report 'Sales\\Region' did not run: Filter on customers.region has no value.\"", Jobs().Single());
     }
 
+    /// <summary>A report filtered on a SQL data object's column by the alias the admin gave it (as the designers' fields name it) opens in the wizard.</summary>
+    [Fact]
+    public void WizardShowsAFilterOnAColumnAlias()
+    {
+        object area = new { ColumnName = "region", Alias = "Area", DataType = "string", IsVisibleStr = "", IsFilterableStr = "", IsSortableStr = "", Source = "Physical" };
+        object sql = new { Name = "clients", Alias = "Clients", Type = "sql", SourceId = 1, SQLText = "SELECT name, region FROM customers", IdString = "clients",
+            SchemaAccessString = "Default", SchemaName = "", FilterDataSourceId = -1, OrigAlias = "", OrigId = "", ColumnMetaDataParcels = new { parcels = new[] { area } } };
+        Value("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList", new { parcels = new[] { sql } }));
+        File.WriteAllText(Path.Combine(site.Host.Root, "Reports/Sales/Area.wr"), "<Report Name=\"Sales/Area\" ReportType=\"Advanced\"><Filters><Filter FilterText=\"Clients.Area\" " +
+            "Operator=\"EqualTo\" Prompt=\"true\"><Value>North</Value></Filter></Filters><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Clients.name\" /></Row></Rows><Design><Entity Name=\"Clients\" /></Design></Report>");
+        Assert.Contains("data-name=\"Clients.Area\"", (string)Value("Controls.ScheduleReportCtrl.LoadCallback", "Sales\\Area", false)["Html"]);
+    }
+
     /// <summary>
     /// A dashboard scheduled through the wizard: its filter tile (South) filters the customers tile, and the value the wizard's filter step
     /// gives the other tile's prompted filter (East, not its North) filters that one.

@@ -18,6 +18,9 @@ namespace WebReports.Api.Reports
         /// <summary>The column of this name (or alias), null when the data object has none.</summary>
         public EntityColumn GetColumn(string name)
         {
+            // an alias (the designers' field lists name a column by it) is its column, as ReportQuery reads it
+            var alias = ColumnMetadatas.Find(m => string.Equals(m.MnemonicName, name, StringComparison.OrdinalIgnoreCase));
+            name = alias == null ? name : alias.ColumnName;
             return Columns.FirstOrDefault(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase))
                 ?? Columns.FirstOrDefault(c => string.Equals(c.ActualName, name, StringComparison.OrdinalIgnoreCase));
         }
