@@ -213,13 +213,13 @@ namespace WebReports.Tests
             Assert.Equal(new[] { "name", "Alder", "Cedar" }, MailedLines());
         }
 
-        /// <summary>A batch report (its e-mail column from a SQL data object) scheduled now: each North or East address gets its own row, the summary address the list.</summary>
+        /// <summary>A batch report (its e-mail column from a SQL data object) scheduled now: each North or East address gets its own row, the summary address the list (a failed one too, also in LastError).</summary>
         [Fact]
         public void WizardBatchMailsEachAddressItsRowsAndASummary()
         {
             string fn = Path.Combine(site.Root, "Config/WebReports.xml");
             File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<IsEmailScheduledReports>true</IsEmailScheduledReports><IsEnableBatchReports>true</IsEnableBatchReports></General>").Replace("</Entities>",
-                "<Entity Id=\"mail\" Name=\"Mail\"><SqlStmt>SELECT name, region, lower(name) || '@example.com' AS email FROM customers</SqlStmt><DataSourceId>1</DataSourceId></Entity></Entities>"));
+                "<Entity Id=\"mail\" Name=\"Mail\"><SqlStmt>SELECT name, region, CASE name WHEN 'Damson' THEN 'damson' ELSE lower(name) || '@example.com' END AS email FROM customers</SqlStmt><DataSourceId>1</DataSourceId></Entity></Entities>"));
             File.WriteAllText(Path.Combine(site.Root, "Reports/Sales/Mail.wr"),
                 "<Report Name=\"Sales/Mail\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Mail.name\" /></Row></Rows></Report>");
             sessionNum = Regex.Match(Send("Admin.aspx", null), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
@@ -233,16 +233,17 @@ namespace WebReports.Tests
                 isBatchReport = true, batchEntity = "Mail", batchField = "email", batchEmailTo = "lead@example.com", batchEmailCc = "" };
             Assert.NotEqual(true, (bool?)Call("ScheduleReportCtrl.FinishCallback", Obj("Controls.ScheduleReportFinishPackage", package), null)["isError"]);
             string mail = Path.Combine(dir, "mail");
-            for (int i = 0; i < 100 && (!Directory.Exists(mail) || Directory.GetFiles(mail).Length < 4); i++) Thread.Sleep(200);
+            Func<string> job = () => File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "jobs")).Single());
+            for (int i = 0; i < 100 && !job().Contains("Status=\"Completed\""); i++) Thread.Sleep(200);
             var mails = Directory.GetFiles(mail).OrderBy(f => f).Select(File.ReadAllText).ToArray();
             Assert.Contains("RCPT TO:<alder@example.com>", mails[0]);
             Assert.Equal(new[] { "Alder" }, AttachedLines(mails[0]));
             Assert.Contains("RCPT TO:<cedar@example.com>", mails[1]);
             Assert.Equal(new[] { "Cedar" }, AttachedLines(mails[1]));
-            Assert.Contains("RCPT TO:<damson@example.com>", mails[2]);
-            Assert.Equal(new[] { "Damson" }, AttachedLines(mails[2]));
-            Assert.Contains("RCPT TO:<lead@example.com>", mails[3]);
-            Assert.Contains("damson@example.com: sent, 1 rows", mails[3]);
+            Assert.Contains("RCPT TO:<lead@example.com>", mails[2]);
+            Assert.Contains("cedar@example.com: sent, 1 rows", mails[2]);
+            Assert.Contains("damson: failed", mails[2]); // an address that can't be mailed: in the summary and the job's LastError
+            Assert.Contains("LastError=\"damson: ", job());
         }
 
         [Fact]

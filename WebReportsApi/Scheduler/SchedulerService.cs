@@ -249,7 +249,9 @@ namespace WebReports.Api.Scheduler
                 var run = new SchedulerJob(SchedulerJob.CreateRunPageInfo(job.ConfigXml, Path.Combine(OutputPath, "temp")));
                 run.LoadXml(job.GetXml(), false, false);
                 // a batch job runs the report for each address of its batch field, with that address's rows mailed to it
+                // (an address that failed: in the summary and the job's LastError)
                 var summary = new System.Text.StringBuilder();
+                info.LastError = null;
                 foreach (string address in schedule.IsBatchReport ? run.GetBatchAddresses() : new List<string> { null })
                 {
                     try
@@ -261,7 +263,6 @@ namespace WebReports.Api.Scheduler
                         string fn = Path.Combine(OutputPath, name + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_" + info.JobId.ToString("N").Substring(0, 8) + "." + ext);
                         File.WriteAllBytes(fn, data);
                         info.OutputFile = fn;
-                        info.LastError = null;
                         if (address != null)
                             SendMail(Readdressed(schedule, new List<string> { address }, new List<string>()), fn);
                         else if (schedule.IsResultsOptionEmail && schedule.EmailToList.Count + schedule.EmailCcList.Count + schedule.EmailBccList.Count > 0)
@@ -271,6 +272,7 @@ namespace WebReports.Api.Scheduler
                     catch (Exception e) when (address != null)
                     {
                         summary.AppendLine(address + ": failed, " + e.Message);
+                        info.LastError = address + ": " + e.Message;
                     }
                 }
                 if (schedule.IsBatchReport && schedule.BatchEmailToList.Count + schedule.BatchEmailCcList.Count > 0)
