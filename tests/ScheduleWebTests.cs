@@ -62,7 +62,10 @@ namespace WebReports.Tests
             Assert.Equal("Completed", (string)WaitFor(() => site.Rest("GET", "SchedulesV2/" + nowId + q, null, HttpStatusCode.OK), j => (string)j["Status"] == "Completed")["Status"]);
             Assert.Contains("Alder", Output());
 
-            var weekly = site.Rest("POST", "SchedulesV2" + q, new { ScheduleName = "Weekly", ReportName = "Sales/Customers", ExportType = "Csv", Recurrence = Weekly("0100000") }, HttpStatusCode.Created);
+            // a batch job whose Cc addresses are left out (500 before)
+            var batch = new { ToAddresses = new[] { "lead@example.com" }, BatchEmailEntity = "customers", BatchEmailField = "name" };
+            var weekly = site.Rest("POST", "SchedulesV2" + q, new { ScheduleName = "Weekly", ReportName = "Sales/Customers", ExportType = "Csv", Recurrence = Weekly("0100000"), Batch = batch },
+                HttpStatusCode.Created);
             string id = (string)weekly["JobId"];
             Assert.Equal("Scheduled", (string)weekly["Status"]);
             Assert.Equal("Csv", (string)weekly["ExportType"]);
@@ -70,6 +73,7 @@ namespace WebReports.Tests
             var got = site.Rest("GET", "SchedulesV2/" + id + q, null, HttpStatusCode.OK);
             Assert.Equal("Every 2 days", (string)got["ScheduleName"]);
             Assert.Equal(2, (int)got["Recurrence"]["RecurrencePattern"]["Daily"]["DailyNumberOfDaysInterval"]);
+            Assert.Equal("lead@example.com", (string)got["Batch"]["ToAddresses"].Single());
             Assert.Equal(new[] { "Daily", "Once" }, site.Rest("GET", "SchedulesV2" + q, null, HttpStatusCode.OK).Select(j => (string)j["Type"]).OrderBy(t => t));
 
             Assert.Contains("Invalid recurrence", site.Rest("POST", "SchedulesV2" + q, new { ScheduleName = "Never", ReportName = "Sales/Customers", ExportType = "Csv", Recurrence = Weekly("0000000") }, HttpStatusCode.InternalServerError).ToString());
@@ -110,7 +114,8 @@ namespace WebReports.Tests
 
             var weekly = site.Rest("POST", "Schedules" + q, new
             {
-                ScheduleName = "V1 weekly", ReportName = "Sales/Customers", ExportType = "csv",
+                ScheduleName = "V1 weekly", ReportName = "Sched/Names", ExportType = "csv",
+                Filters = new[] { new { FilterText = "Customers.region", Operator = "OneOf", AndFlag = true, Values = new[] { "North", "East" } } },
                 Recurrence = new { IsImmediate = false, RecurrenceType = "weekly", RecurrenceRange = "NoEndDate", ScheduleTime = "06:30", RepeatEvery = false, RangeStartDate = "2030-01-07",
                     RecurrencePattern = new { Weekly = new { WeeklyNumberOfWeeksBetween = 1, WeeklyDaysOfWeek = new[] { false, true, false, false, false, false, false } } } }
             }, HttpStatusCode.Created);
@@ -118,7 +123,11 @@ namespace WebReports.Tests
             Assert.Equal("report", (string)weekly["JobType"]);
             Assert.Equal("Weekly", (string)weekly["Recurrence"]["RecurrenceType"]);
             site.Rest("PATCH", "Schedules/" + id + q, new { ScheduleName = "V1 Mondays" }, HttpStatusCode.NoContent);
-            Assert.Equal("V1 Mondays", (string)site.Rest("GET", "Schedules/" + id + q, null, HttpStatusCode.OK)["ScheduleName"]);
+            var mondays = site.Rest("GET", "Schedules/" + id + q, null, HttpStatusCode.OK);
+            Assert.Equal("V1 Mondays", (string)mondays["ScheduleName"]);
+            // the name-only PATCH kept the filter's operator (as the engine prints it, InList) and both its values
+            Assert.Equal(WebReports.Api.wrFilterOperator.OneOf, Enum.Parse(typeof(WebReports.Api.wrFilterOperator), (string)mondays["Filters"][0]["Operator"]));
+            Assert.Equal(new[] { "North", "East" }, mondays["Filters"][0]["Values"].Select(v => (string)v));
             Assert.Equal(2, site.Rest("GET", "Schedules" + q, null, HttpStatusCode.OK).Count());
             Assert.Equal(id, (string)site.Rest("POST", "Schedules/Flush" + q, new { }, HttpStatusCode.OK).Single()["Id"]);
 

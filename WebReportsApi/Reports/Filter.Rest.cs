@@ -31,7 +31,8 @@ namespace WebReports.Api.Reports
         /// <summary>The field, as the web service names it.</summary>
         public string DbName { get { return FilterText; } set { FilterText = value; } }
 
-        public string ValueStr { get { return Value; } set { Value = value; } }
+        /// <summary>The values joined by "|~|" ("" for none).</summary>
+        public string ValueStr { get { return string.Join("|~|", Values); } set { Value = value; } }
 
         /// <summary>How the filter joins the next one.</summary>
         public wrFilterAndOrWithNext AndOrWithNext { get; set; }

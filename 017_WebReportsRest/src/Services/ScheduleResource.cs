@@ -596,10 +596,10 @@ namespace WebReports.Rest.Services {
             }
 
             if(client.Batch != null) {
-                // A non-null Batch switches on batch mode. Both address lists are added as given.
+                // A non-null Batch switches on batch mode. Both address lists are added as given (one left out: none).
                 si.IsBatchReport = true;
-                si.BatchEmailToList.AddRange(client.Batch.ToAddresses);
-                si.BatchEmailCcList.AddRange(client.Batch.CcAddresses);
+                si.BatchEmailToList.AddRange(client.Batch.ToAddresses ?? new string[0]);
+                si.BatchEmailCcList.AddRange(client.Batch.CcAddresses ?? new string[0]);
                 si.BatchCategory = client.Batch.BatchEmailEntityCategory;
                 si.BatchEntity = client.Batch.BatchEmailEntity;
                 si.BatchField = client.Batch.BatchEmailField;

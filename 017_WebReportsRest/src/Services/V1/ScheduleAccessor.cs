@@ -1338,6 +1338,7 @@ namespace WebReports.Rest.Services.V1
             }
         }
 
+        // The operator's short code; the engine's operators print by their other names too (InList for OneOf), as GET gives them back.
         public static string FilterStringToSimpleFilter(string operatorText)
         {
             switch (operatorText)
@@ -1347,6 +1348,7 @@ namespace WebReports.Rest.Services.V1
                 case "et":
                     return "et";
                 case "NotEqualTo":
+                case "NotEqual":
                 case "<>":
                 case "!=":
                 case "net":
@@ -1360,10 +1362,13 @@ namespace WebReports.Rest.Services.V1
                 case "gt":
                     return "gt";
                 case "LessThanOrEqualTo":
+                case "LessThanEqual":
+                case "valueLessThanEqual":
                 case "<=":
                 case "lte":
                     return "lte";
                 case "GreaterThanOrEqualTo":
+                case "GreaterThanEqual":
                 case ">=":
                 case "gte":
                     return "gte";
@@ -1380,6 +1385,7 @@ namespace WebReports.Rest.Services.V1
                 case "new":
                     return "new";
                 case "Contains":
+                case "contains":
                 case "ct":
                     return "ct";
                 case "NotContains":
@@ -1392,9 +1398,11 @@ namespace WebReports.Rest.Services.V1
                 case "nbt":
                     return "nbt";
                 case "OneOf":
+                case "InList":
                 case "oo":
                     return "oo";
                 case "NotOneOf":
+                case "NotInList":
                 case "noo":
                     return "noo";
                 default:
