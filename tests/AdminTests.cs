@@ -228,6 +228,20 @@ public class AdminTests : IClassFixture<AdminSite>
     }
 
     [Fact]
+    public void MetadataSchemaAccessOffersTheMetadataColumns()
+    {
+        // a data object under schema access Metadata has the columns of its metadata (two of the table's three, their types) in the designers' data fields
+        object name = new { ColumnName = "name", DataType = "string", IsVisibleStr = "", IsFilterableStr = "", IsSortableStr = "", Source = "Physical" };
+        object id = new { ColumnName = "id", DataType = "int", IsVisibleStr = "", IsFilterableStr = "", IsSortableStr = "", Source = "Physical" };
+        object meta = new { Name = "customers", Alias = "MetaClients", Type = "table", SourceId = 1, IdString = "meta_clients", SchemaAccessString = "Metadata", SchemaName = "",
+            FilterDataSourceId = -1, OrigAlias = "", OrigId = "", ColumnMetaDataParcels = new { parcels = new[] { name, id } } };
+        site.Call("Controls.AdminDataObjectMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminObjectParcelList", new { parcels = new[] { meta } }));
+        JToken nodes = site.Call("Controls.NestedDataFieldsCtrl.GetDataFieldNodesCallback", "MetaClients", null, null)["value"];
+        site.Call("Controls.AdminDataObjectMasterCtrl.DeleteCallback", "MetaClients", false);
+        Assert.Equal("name string id number", string.Join(" ", nodes.Select(n => n["Html"] + " " + n["Attributes"].Single(a => (string)a["Key"] == "data-datatype")["Value"])));
+    }
+
+    [Fact]
     public void RolesSaveAndDelete()
     {
         object role = new { ClientName = "Buyers", MainParcel = new { Name = "Buyers", AllFolders = true, AllObjects = false }, ObjectStr = "orders|~|customers",

@@ -119,7 +119,7 @@ namespace WebReports.Api.Data
                 entity.DataSourceId = dataSource.Id;
             entity.Columns = null;
             var columns = new EntityColumnCollection();
-            columns.AddRange(entity.Columns);
+            columns.AddRange(entity.ReadColumns(true));
             columns.ForEach(c => c.Entity = entity);
             return columns;
         }

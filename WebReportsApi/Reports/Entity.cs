@@ -48,16 +48,22 @@ namespace WebReports.Api.Reports
         /// <summary>The setup the data object belongs to (set when read through SetupData.Entities).</summary>
         [XmlIgnore] public SetupData Setup { get; set; }
 
-        /// <summary>The columns the data object has in its data source, read once from an empty select of it.</summary>
+        /// <summary>
+        /// The columns of the data object, read once: under schema access Metadata (its own or the general one) the column metadata's
+        /// (names, types), else (or without metadata) those its data source has, from an empty select of it.
+        /// </summary>
         [XmlIgnore] public List<EntityColumn> Columns
         {
-            get { return columns ?? (columns = ReadColumns()); }
+            get { return columns ?? (columns = ReadColumns(false)); }
             set { columns = value; }
         }
         List<EntityColumn> columns;
 
-        List<EntityColumn> ReadColumns()
+        /// <param name="fromSource">Read the data source whatever the schema access type (the admin's column lists).</param>
+        internal List<EntityColumn> ReadColumns(bool fromSource)
         {
+            if (!fromSource && GetEffectiveSchemaAccessType(false) == wrSchemaAccessType.Metadata && ColumnMetadatas.Count > 0)
+                return ColumnMetadatas.Select(m => new EntityColumn { ActualName = m.ColumnName, Name = m.ColumnName, DataTypeEnum = DataTypeOf(m.ColumnType), Entity = this }).ToList();
             var list = new List<EntityColumn>();
             var dataSource = Setup == null ? null : Setup.DataSources.GetItem(DataSourceId);
             if (dataSource == null)
@@ -90,6 +96,14 @@ namespace WebReports.Api.Reports
                 case TypeCode.DateTime: return DataType.DateTime;
             }
             return t == typeof(Guid) ? DataType.Uuid : t == typeof(TimeSpan) ? DataType.Time : t == typeof(byte[]) ? DataType.Image : DataType.String;
+        }
+
+        /// <summary>A column metadata's type (the admin's int, guid, bit, ... or a DataType name); String when empty or unknown.</summary>
+        static DataType DataTypeOf(string columnType)
+        {
+            DataType type;
+            string name = columnType == "int" ? "Int64" : columnType == "guid" ? "Uuid" : columnType == "bit" ? "GlobalBinary" : columnType;
+            return Enum.TryParse(name, true, out type) ? type : DataType.String;
         }
 
         public EntityColumn GetColumnByActualName(string actualName)
