@@ -63,7 +63,8 @@ namespace WebReports.Api.Reports
         internal List<EntityColumn> ReadColumns(bool fromSource)
         {
             if (!fromSource && GetEffectiveSchemaAccessType(false) == wrSchemaAccessType.Metadata && ColumnMetadatas.Count > 0)
-                return ColumnMetadatas.Select(m => new EntityColumn { ActualName = m.ColumnName, Name = m.ColumnName, DataTypeEnum = DataTypeOf(m.ColumnType), Entity = this }).ToList();
+                return ColumnMetadatas.Select(m => new EntityColumn
+                    { ActualName = m.ColumnName, Name = m.ColumnName, DataTypeEnum = DataTypeOf(m.ColumnType), Entity = this }).ToList();
             var list = new List<EntityColumn>();
             var dataSource = Setup == null ? null : Setup.DataSources.GetItem(DataSourceId);
             if (dataSource == null)
