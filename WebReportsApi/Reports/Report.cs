@@ -139,10 +139,9 @@ namespace WebReports.Api.Reports
         public string ExecuteDataFile { get; private set; }
 
         /// <summary>Runs the report to its own export type and returns the file bytes, or null when it fails (see ExecuteReturnValue).</summary>
-        /// <param name="runId">The run's id (its files' name under the temp folder); none: a new one.</param>
-        public byte[] GetExecuteData(Guid? runId = null)
+        public byte[] GetExecuteData()
         {
-            var execution = new ExecuteReport(pageInfo, runId ?? Guid.NewGuid(), this, ExecExportType, true, false);
+            var execution = new ExecuteReport(pageInfo, this, ExecExportType, true);
             execution.Execute();
             ExecuteDataFile = execution.DownloadFn;
             return execution.GetOutputBytes();

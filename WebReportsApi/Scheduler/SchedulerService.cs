@@ -260,7 +260,8 @@ namespace WebReports.Api.Scheduler
                         info.PercentComplete = 50;
                         string name = (schedule.ReportBaseName ?? info.Name ?? "report") + (address == null ? "" : "_" + address);
                         name = string.Join("_", name.Split(Path.GetInvalidFileNameChars()));
-                        string fn = Path.Combine(OutputPath, name + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_" + info.JobId.ToString("N").Substring(0, 8) + "." + ext);
+                        string fn = Path.Combine(OutputPath,
+                            name + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_" + info.JobId.ToString("N").Substring(0, 8) + "." + ext);
                         File.WriteAllBytes(fn, data);
                         info.OutputFile = fn;
                         if (address != null)

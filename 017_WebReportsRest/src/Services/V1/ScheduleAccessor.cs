@@ -1110,8 +1110,8 @@ namespace WebReports.Rest.Services.V1
                 {
                     foreach (ClientFilterValue filter in package.compositeFilters.Values)
                     {
-                        item.FilterValues.Add(new FilterValue(pageInfo) { DisplayName = filter.Name, Operator = StringToFilterOperator(filter.Operator), IsAssignedValue = false,
-                            Values = filter.Values.Select(v => new FilterValueItem { Value = v }).ToList() });
+                        item.FilterValues.Add(new FilterValue(pageInfo) { DisplayName = filter.Name, Operator = StringToFilterOperator(filter.Operator),
+                            IsAssignedValue = false, Values = filter.Values.Select(v => new FilterValueItem { Value = v }).ToList() });
                     }
                 }
             }
