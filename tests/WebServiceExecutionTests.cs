@@ -99,6 +99,9 @@ namespace WebReports.Tests
             report("Report_RemoveSort", new object[] { "sortName", "orders.amount" });
             report("Report_SetSorts", new object[] { "sortNames", new[] { "Customers.name", "Orders.amount" }, "sortDirections", new[] { "0" } });
             Assert.Equal("Alder,20.00\r\nCedar,40.00\r\nDamson,99.99\r\n", csv());
+            // A filter's values joined by |~| are its values (not one value).
+            report("Report_AddFilter", new object[] { "filterName", "Customers.name", "filterOperator", 9, "filterValue", "Alder|~|Damson", "andOrWithNext", 0, "groupWithNext", false, "promptForValue", false });
+            Assert.Equal("Cedar,40.00\r\n", csv());
             Assert.Equal("true", report("Report_TestExecute", new object[0]));
             // A between filter with one value stops the run; the data call then gives nothing.
             report("Report_AddFilter", new object[] { "filterName", "Orders.amount", "filterOperator", 6, "filterValue", "1", "andOrWithNext", 0, "groupWithNext", false, "promptForValue", false });

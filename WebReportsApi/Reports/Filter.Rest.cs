@@ -31,8 +31,12 @@ namespace WebReports.Api.Reports
         /// <summary>The field, as the web service names it.</summary>
         public string DbName { get { return FilterText; } set { FilterText = value; } }
 
-        /// <summary>The values joined by "|~|" ("" for none).</summary>
-        public string ValueStr { get { return string.Join("|~|", Values); } set { Value = value; } }
+        /// <summary>The values joined by "|~|" ("" for none); set, the text split there (SOAP Report_AddFilter's value).</summary>
+        public string ValueStr
+        {
+            get { return string.Join("|~|", Values); }
+            set { Values = new List<string>((value ?? "").Split(new[] { "|~|" }, StringSplitOptions.None)); }
+        }
 
         /// <summary>How the filter joins the next one.</summary>
         public wrFilterAndOrWithNext AndOrWithNext { get; set; }
