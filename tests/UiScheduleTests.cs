@@ -217,25 +217,7 @@ namespace WebReports.Tests
         [Fact]
         public void WizardBatchMailsEachAddressItsRowsAndASummary()
         {
-            string fn = Path.Combine(site.Root, "Config/WebReports.xml");
-            File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<IsEmailScheduledReports>true</IsEmailScheduledReports><IsEnableBatchReports>true</IsEnableBatchReports></General>").Replace("</Entities>",
-                "<Entity Id=\"mail\" Name=\"Mail\"><SqlStmt>SELECT name, region, CASE name WHEN 'Damson' THEN 'damson' ELSE lower(name) || '@example.com' END AS email FROM customers</SqlStmt><DataSourceId>1</DataSourceId></Entity></Entities>"));
-            File.WriteAllText(Path.Combine(site.Root, "Reports/Sales/Mail.wr"),
-                "<Report Name=\"Sales/Mail\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Mail.name\" /></Row></Rows></Report>");
-            sessionNum = Regex.Match(Send("Admin.aspx", null), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
-            var wizard = Call("ScheduleReportCtrl.LoadCallback", "Sales\\Mail", false)["value"];
-            Assert.Contains("Run as Batch Report", (string)wizard["Html"]);
-            var package = new { reportData = wizard["Data"]["reportData"], reportType = 0, scheduleName = "Mail batch", exportType = "csv", cacheVisibility = "0",
-                recurrencePattern = "once",
-                isImmediate = true, scheduleTime = "2030-01-07T08:30:00", onceDate = "2030-01-07T00:00:00", rangeStartDate = "2030-01-07T00:00:00", isRangeNoEnd = true,
-                filters = new { FilterGridInfo = "Mail.region|^|et|^|North|^|North|^|true|^|false|^|0|^|0|*{*}*|Mail.region|^|et|^|East|^|East|^|false|^|false|^|0|^|0" }, isEmailOutput = true, isIncludeReportAttachment = true,
-                emailTo = "", emailCc = "", emailBcc = "", emailReplyTo = "", emailSubject = "Yours", emailBody = "",
-                isBatchReport = true, batchEntity = "Mail", batchField = "email", batchEmailTo = "lead@example.com", batchEmailCc = "" };
-            Assert.NotEqual(true, (bool?)Call("ScheduleReportCtrl.FinishCallback", Obj("Controls.ScheduleReportFinishPackage", package), null)["isError"]);
-            string mail = Path.Combine(dir, "mail");
-            Func<string> job = () => File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "jobs")).Single());
-            for (int i = 0; i < 100 && !job().Contains("Status=\"Completed\""); i++) Thread.Sleep(200);
-            var mails = Directory.GetFiles(mail).OrderBy(f => f).Select(File.ReadAllText).ToArray();
+            var mails = ScheduleMailBatch("Sales\\Mail", 0);
             Assert.Contains("RCPT TO:<alder@example.com>", mails[0]);
             Assert.Equal(new[] { "Alder" }, AttachedLines(mails[0]));
             Assert.Contains("RCPT TO:<cedar@example.com>", mails[1]);
@@ -243,7 +225,46 @@ namespace WebReports.Tests
             Assert.Contains("RCPT TO:<lead@example.com>", mails[2]);
             Assert.Contains("cedar@example.com: sent, 1 rows", mails[2]);
             Assert.Contains("damson: failed", mails[2]); // an address that can't be mailed: in the summary and the job's LastError
-            Assert.Contains("LastError=\"damson: ", job());
+            Assert.Contains("LastError=\"damson: ", File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "jobs")).Single()));
+        }
+
+        /// <summary>A chained report as a batch: the addresses of its Mail part under the part's own filter (North), each mailed its rows of that part; the Orders part, which has no e-mail column, is left out.</summary>
+        [Fact]
+        public void WizardBatchOfAChainedReportMailsEachAddressItsPartsRows()
+        {
+            File.WriteAllText(Path.Combine(site.Root, "Reports/Sales/MailBoth.wr"), "<Report Name=\"Sales/MailBoth\" ReportType=\"Chained\"><Chained>{\"ReportItems\":["
+                + "{\"Report\":\"Sales/Mail\",\"FilterValues\":[{\"DisplayName\":\"Mail.region\",\"Operator\":\"EqualTo\",\"AddFilterWhenMissing\":true,\"Values\":[{\"Value\":\"North\"}]}]},"
+                + "{\"Report\":\"Sales/Orders\"}],\"Main\":{\"ReportNoDataAction\":0}}</Chained></Report>");
+            var mails = ScheduleMailBatch("Sales\\MailBoth", 3);
+            Assert.Equal(new[] { "Alder" }, AttachedLines(mails[0]));
+            Assert.Equal(new[] { "Cedar" }, AttachedLines(mails[1]));
+            Assert.DoesNotContain("damson", mails[2]);
+        }
+
+        /// <summary>
+        /// Batch reports on, a SQL data object Mail with each customer's address (Damson's not one) and a report Sales/Mail on it; the report
+        /// (North or East customers when not chained) scheduled now as a batch on Mail.email, with a summary to lead@; the mails once it ran.
+        /// </summary>
+        private string[] ScheduleMailBatch(string reportName, int reportType)
+        {
+            string fn = Path.Combine(site.Root, "Config/WebReports.xml");
+            File.WriteAllText(fn, File.ReadAllText(fn).Replace("</General>", "<IsEmailScheduledReports>true</IsEmailScheduledReports><IsEnableBatchReports>true</IsEnableBatchReports></General>").Replace("</Entities>",
+                "<Entity Id=\"mail\" Name=\"Mail\"><SqlStmt>SELECT name, region, CASE name WHEN 'Damson' THEN 'damson' ELSE lower(name) || '@example.com' END AS email FROM customers</SqlStmt><DataSourceId>1</DataSourceId><ObjectType>sql</ObjectType></Entity></Entities>"));
+            File.WriteAllText(Path.Combine(site.Root, "Reports/Sales/Mail.wr"),
+                "<Report Name=\"Sales/Mail\" ReportType=\"Advanced\"><Rows><Row SectionType=\"Detail\"><Cell Type=\"Data\" Text=\"Mail.name\" /></Row></Rows></Report>");
+            sessionNum = Regex.Match(Send("Admin.aspx", null), "data-sessionnum=\"([^\"]+)\"").Groups[1].Value;
+            var wizard = Call("ScheduleReportCtrl.LoadCallback", reportName, false)["value"];
+            Assert.Contains("Run as Batch Report", (string)wizard["Html"]);
+            var package = new { reportData = wizard["Data"]["reportData"], reportType, scheduleName = "Mail batch", exportType = "csv", cacheVisibility = "0",
+                recurrencePattern = "once",
+                isImmediate = true, scheduleTime = "2030-01-07T08:30:00", onceDate = "2030-01-07T00:00:00", rangeStartDate = "2030-01-07T00:00:00", isRangeNoEnd = true,
+                filters = new { FilterGridInfo = "Mail.region|^|et|^|North|^|North|^|true|^|false|^|0|^|0|*{*}*|Mail.region|^|et|^|East|^|East|^|false|^|false|^|0|^|0" }, isEmailOutput = true, isIncludeReportAttachment = true,
+                emailTo = "", emailCc = "", emailBcc = "", emailReplyTo = "", emailSubject = "Yours", emailBody = "",
+                isBatchReport = true, batchEntity = "Mail", batchField = "email", batchEmailTo = "lead@example.com", batchEmailCc = "" };
+            Assert.NotEqual(true, (bool?)Call("ScheduleReportCtrl.FinishCallback", Obj("Controls.ScheduleReportFinishPackage", package), null)["isError"]);
+            Func<string> job = () => File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "jobs")).Single());
+            for (int i = 0; i < 100 && !job().Contains("Status=\"Completed\""); i++) Thread.Sleep(200);
+            return Directory.GetFiles(Path.Combine(dir, "mail")).OrderBy(f => f).Select(File.ReadAllText).ToArray();
         }
 
         [Fact]

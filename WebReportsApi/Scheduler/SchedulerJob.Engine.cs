@@ -121,19 +121,59 @@ namespace WebReports.Api.Scheduler
             report.ExecParameters.SetFromCollection(values, true);
         }
 
-        /// <summary>A batch job's recipients: the distinct values of its batch field (BatchEntity.BatchField) under the report's filters.</summary>
+        /// <summary>
+        /// A batch job's recipients: the distinct values of its batch field (BatchEntity.BatchField) under the report's filters; a chained
+        /// report's: those of its parts whose data holds the batch field, each under its own filters.
+        /// </summary>
         internal List<string> GetBatchAddresses()
         {
-            var report = (Report)ReportObject.FromXml(pageInfo, ReportXml);
+            var reportObject = ReportObject.FromXml(pageInfo, ReportXml);
+            var chained = reportObject as Composite.Chained.ChainedReport;
             var field = ScheduleInfo.BatchEntity + "." + ScheduleInfo.BatchField;
-            var list = Data.DataObjectBase.GetDropdownReport(pageInfo, field, null, 0, report.Filters, DropDownValueSearchDirection.Ascending);
-            var rows = Execute.ReportQuery.Build(pageInfo, list, null).Run(null);
+            var parts = chained == null ? new List<Report> { (Report)reportObject }
+                : chained.ReportItems.Select(i => i.LoadReport(pageInfo, chained.ExecExportType)).Where(HoldsBatchField).ToList();
+            if (parts.Count == 0)
+                throw new System.InvalidOperationException("No report of '" + chained.Name + "' reads the batch field " + field + ".");
+            var rows = parts.SelectMany(report => Execute.ReportQuery.Build(pageInfo,
+                Data.DataObjectBase.GetDropdownReport(pageInfo, field, null, 0, report.Filters, DropDownValueSearchDirection.Ascending), null).Run(null));
             return rows.Select(r => System.Convert.ToString(r[0])).Where(a => a != "").Distinct().ToList();
+        }
+
+        /// <summary>True when the report's data (its fields, filters and sorts) reads the batch field's data object.</summary>
+        private bool HoldsBatchField(Report report)
+        {
+            return Execute.ReportQuery.GetReportFields(report)
+                .Any(f => f.StartsWith(ScheduleInfo.BatchEntity + ".", System.StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The report's filters in brackets of their own, and-ed with the batch field's filter on the address.</summary>
+        private void AddBatchFilter(Report report, string batchValue)
+        {
+            var filters = report.Filters;
+            if (filters.Count > 0)
+            {
+                // counted brackets: those grouped only with the next closed where ReportQuery closes them, so an or among them keeps to
+                // the address's rows
+                if (filters.All(f => f.GroupEndCnt == 0))
+                {
+                    for (int i = filters.Count - 1; i > 0; i--)
+                    {
+                        filters[i].GroupEndCnt = filters[i - 1].GroupStartCnt;
+                    }
+                    filters[filters.Count - 1].GroupEndCnt += filters[filters.Count - 1].GroupStartCnt;
+                }
+                filters[0].GroupStartCnt++;
+                filters[filters.Count - 1].GroupEndCnt++;
+                filters[filters.Count - 1].AndOrWithNext = wrFilterAndOrWithNext.And;
+            }
+            var field = ScheduleInfo.BatchEntity + "." + ScheduleInfo.BatchField;
+            filters.Add(new Filter(pageInfo, field) { Operator = wrFilterOperator.EqualTo, Value = batchValue });
         }
 
         /// <summary>
         /// Runs the job's report to its export type (a chained report: its children in turn, joined); gives the file bytes, the
-        /// extension of the file the run wrote and its row count. With batchValue, the report's rows are those whose batch field holds it.
+        /// extension of the file the run wrote and its row count. With batchValue, the report's rows are those whose batch field holds it
+        /// (a chained report's: its parts that read the batch field, so filtered).
         /// </summary>
         internal byte[] RunReport(out string extension, out int rows, string batchValue = null)
         {
@@ -141,6 +181,20 @@ namespace WebReports.Api.Scheduler
             var chained = reportObject as Composite.Chained.ChainedReport;
             if (chained != null)
             {
+                // a batch run: each part whose data holds the batch field runs embedded with the address's filter; the others
+                // (whose rows are not the address's) are left out of its mail
+                foreach (var item in batchValue == null ? new List<Composite.Chained.ReportItem>() : chained.ReportItems.ToList())
+                {
+                    var part = item.LoadReport(pageInfo, chained.ExecExportType);
+                    if (!HoldsBatchField(part))
+                    {
+                        chained.ReportItems.Remove(item);
+                        continue;
+                    }
+                    AddBatchFilter(part, batchValue);
+                    item.EmbeddedReport = part.GetOuterXml();
+                    item.FilterValues.Clear();
+                }
                 var execution = new Composite.Chained.ExecuteChained(pageInfo, chained, wrExportType.Default, null, null);
                 execution.Execute();
                 var output = execution.GetOutputBytes();
@@ -152,28 +206,7 @@ namespace WebReports.Api.Scheduler
             }
             var report = reportObject as Report;
             if (report == null) throw new System.InvalidOperationException("The job holds no report to run.");
-            if (batchValue != null)
-            {
-                var filters = report.Filters;
-                if (filters.Count > 0)
-                {
-                    // the report's filters in brackets of their own (counted: those grouped only with the next closed where ReportQuery
-                    // closes them), and-ed with the address's, so an or among them keeps to the address's rows
-                    if (filters.All(f => f.GroupEndCnt == 0))
-                    {
-                        for (int i = filters.Count - 1; i > 0; i--)
-                        {
-                            filters[i].GroupEndCnt = filters[i - 1].GroupStartCnt;
-                        }
-                        filters[filters.Count - 1].GroupEndCnt += filters[filters.Count - 1].GroupStartCnt;
-                    }
-                    filters[0].GroupStartCnt++;
-                    filters[filters.Count - 1].GroupEndCnt++;
-                    filters[filters.Count - 1].AndOrWithNext = wrFilterAndOrWithNext.And;
-                }
-                var field = ScheduleInfo.BatchEntity + "." + ScheduleInfo.BatchField;
-                filters.Add(new Filter(pageInfo, field) { Operator = wrFilterOperator.EqualTo, Value = batchValue });
-            }
+            if (batchValue != null) AddBatchFilter(report, batchValue);
             if (ScheduleInfo.IsExecutionCache)
                 report.ExecutionCacheFile = Execute.ExecuteReport.GetCacheFile(pageInfo.SetupData.TempPath, JobInfo.JobId);
             // under the job's id: a synchronous caller takes the run's html pages and meta file
