@@ -133,7 +133,7 @@ namespace WebReports.Api.Scheduler
             var parts = chained == null ? new List<Report> { (Report)reportObject }
                 : chained.ReportItems.Select(i => i.LoadReport(pageInfo, chained.ExecExportType)).Where(HoldsBatchField).ToList();
             if (parts.Count == 0)
-                throw new System.InvalidOperationException("No report of '" + chained.Name + "' reads the batch field " + field + ".");
+                throw new System.InvalidOperationException("No report of the chained report reads the batch field " + field + ".");
             var rows = parts.SelectMany(report => Execute.ReportQuery.Build(pageInfo,
                 Data.DataObjectBase.GetDropdownReport(pageInfo, field, null, 0, report.Filters, DropDownValueSearchDirection.Ascending), null).Run(null));
             return rows.Select(r => System.Convert.ToString(r[0])).Where(a => a != "").Distinct().ToList();
