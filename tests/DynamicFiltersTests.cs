@@ -43,6 +43,10 @@ public class DynamicFiltersTests
             Assert.Equal("customers.region", (string)run["HtmlOptions"]["DockFilters"]["Filters"][0]["Text"]);
             Assert.False((bool)run["HtmlOptions"]["CanSort"]);
             Assert.Equal("Customer\nSouth\nBirch", Csv(xml));
+            // the report's own or-ed filters narrowed as a whole by the dock's value: (Alder or Birch) and South
+            string ored = System.Text.RegularExpressions.Regex.Replace(xml, "<Filters ?/>|<Filters>.*?</Filters>", "<Filters><Filter FilterText=\"customers.name\" Operator=\"EqualTo\"><Value>Alder</Value></Filter>"
+                + "<Filter FilterText=\"customers.name\" Operator=\"EqualTo\" AndFlag=\"false\"><Value>Birch</Value></Filter></Filters>");
+            Assert.Equal("Customer\nSouth\nBirch", Csv(ored));
         }
     }
 

@@ -41,7 +41,7 @@ namespace WebReports.Api.Composite
                     if (!value.AddFilterWhenMissing) continue;
                     var column = value.DisplayName.StartsWith("=") ? null : pageInfo.SetupData.Entities.GetColumn(value.DisplayName, false);
                     filter = new Filter(pageInfo, value.DisplayName) { DataType = column == null ? 0 : (int)FilterDataType(column.DataTypeEnum) };
-                    report.Filters.Add(filter);
+                    report.Filters.AddAnded(filter);
                 }
                 filter.Operator = value.Operator;
                 filter.Values = value.Values.Select(v => v.Value ?? "").ToList();

@@ -75,7 +75,35 @@ namespace WebReports.Api.Reports
         }
     }
 
-    public partial class ReportFilterCollection : List<Filter> { }
+    public partial class ReportFilterCollection : List<Filter>
+    {
+        /// <summary>
+        /// Adds the filter and-ed with all the filters before it: where an or joins them, they go in brackets of their own (counted:
+        /// those grouped only with the next closed where ReportQuery closes them), so the filter narrows the whole of them.
+        /// </summary>
+        public void AddAnded(Filter filter)
+        {
+            if (this.Skip(1).Any(f => !f.AndFlag) || this.Any(f => f.AndOrWithNext == wrFilterAndOrWithNext.Or))
+            {
+                if (this.All(f => f.GroupEndCnt == 0))
+                {
+                    for (int i = Count - 1; i > 0; i--)
+                    {
+                        this[i].GroupEndCnt = this[i - 1].GroupStartCnt;
+                    }
+                    this[Count - 1].GroupEndCnt += this[Count - 1].GroupStartCnt;
+                }
+                this[0].GroupStartCnt++;
+                this[Count - 1].GroupEndCnt++;
+            }
+            if (Count > 0)
+            {
+                this[Count - 1].AndOrWithNext = wrFilterAndOrWithNext.And;
+            }
+            filter.AndFlag = true;
+            Add(filter);
+        }
+    }
 
     /// <summary>A sort on a field ("Entity.Column"). Groups break on sorted fields, in sort order.</summary>
     public partial class Sort

@@ -146,28 +146,11 @@ namespace WebReports.Api.Scheduler
                 .Any(f => f.StartsWith(ScheduleInfo.BatchEntity + ".", System.StringComparison.OrdinalIgnoreCase));
         }
 
-        /// <summary>The report's filters in brackets of their own, and-ed with the batch field's filter on the address.</summary>
+        /// <summary>The report's filters and-ed as a whole with the batch field's filter on the address.</summary>
         private void AddBatchFilter(Report report, string batchValue)
         {
-            var filters = report.Filters;
-            if (filters.Count > 0)
-            {
-                // counted brackets: those grouped only with the next closed where ReportQuery closes them, so an or among them keeps to
-                // the address's rows
-                if (filters.All(f => f.GroupEndCnt == 0))
-                {
-                    for (int i = filters.Count - 1; i > 0; i--)
-                    {
-                        filters[i].GroupEndCnt = filters[i - 1].GroupStartCnt;
-                    }
-                    filters[filters.Count - 1].GroupEndCnt += filters[filters.Count - 1].GroupStartCnt;
-                }
-                filters[0].GroupStartCnt++;
-                filters[filters.Count - 1].GroupEndCnt++;
-                filters[filters.Count - 1].AndOrWithNext = wrFilterAndOrWithNext.And;
-            }
             var field = ScheduleInfo.BatchEntity + "." + ScheduleInfo.BatchField;
-            filters.Add(new Filter(pageInfo, field) { Operator = wrFilterOperator.EqualTo, Value = batchValue });
+            report.Filters.AddAnded(new Filter(pageInfo, field) { Operator = wrFilterOperator.EqualTo, Value = batchValue });
         }
 
         /// <summary>
