@@ -261,6 +261,13 @@ public class DashboardDesignTests : IClassFixture<DashSite>
         var tile = site.Value("Callbacks.Execute.StartExecuteDashboardReport", Wrap("ClientDashboardAdvancedReportItem", Tile(1, "Sales\\Orders")), null, null,
             Wrap("ClientDashboardExternalFilters", external), null, false, null);
         Assert.Equal("4 40.00 5 2.00", site.Cells((string)tile["ExecutionId"]));
+        // a tile report with or-ed filters of its own: (id 1 or id 4) and the link's Cedar, as psql gives it
+        string orders = File.ReadAllText(Path.Combine(site.Host.Root, "Reports/Sales/Orders.wr"));
+        File.WriteAllText(Path.Combine(site.Host.Root, "Reports/Sales/OrdersOr.wr"), orders.Replace("Sales/Orders", "Sales/OrdersOr").Replace("<Design>", "<Filters>"
+            + "<Filter FilterText=\"Orders.id\" Operator=\"EqualTo\"><Value>1</Value></Filter><Filter FilterText=\"Orders.id\" Operator=\"EqualTo\" AndFlag=\"false\"><Value>4</Value></Filter></Filters><Design>"));
+        tile = site.Value("Callbacks.Execute.StartExecuteDashboardReport", Wrap("ClientDashboardAdvancedReportItem", Tile(1, "Sales\\OrdersOr")), null, null,
+            Wrap("ClientDashboardExternalFilters", external), null, false, null);
+        Assert.Equal("4 40.00", site.Cells((string)tile["ExecutionId"]));
         // the chart tile too: its report has the data objects the link's filter names
         var chart = site.Value("Callbacks.Execute.StartExecuteDashboardVisualization", Wrap("ClientDashboardVisualizationItem", Chart), 300, 400,
             Wrap("ClientDashboardExternalFilters", external), null, false);

@@ -50,6 +50,8 @@ namespace WebReports.Api.Reports
             }
         }
 
+        internal Filter Copy() { return (Filter)MemberwiseClone(); }
+
         internal XElement ToXml()
         {
             return new XElement("Filter", new XAttribute("FilterText", FilterText ?? ""), new XAttribute("Operator", Operator),
@@ -85,6 +87,11 @@ namespace WebReports.Api.Reports
         {
             if (this.Skip(1).Any(f => !f.AndFlag) || this.Any(f => f.AndOrWithNext == wrFilterAndOrWithNext.Or))
             {
+                // copies get the brackets: the report's own filters (which a run's filters share) keep theirs
+                for (int i = 0; i < Count; i++)
+                {
+                    this[i] = this[i].Copy();
+                }
                 if (this.All(f => f.GroupEndCnt == 0))
                 {
                     for (int i = Count - 1; i > 0; i--)

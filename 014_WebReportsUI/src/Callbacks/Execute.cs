@@ -245,7 +245,7 @@ namespace WebReports.UI.Callbacks
                                     filt.AddValue(value);
                                 }
 
-                                report.ExecFilters.Add(filt);
+                                report.ExecFilters.AddAnded(filt);
                             }
 
                             filter.ConvertFilterFunctionValues(pageInfo);
@@ -408,7 +408,7 @@ namespace WebReports.UI.Callbacks
                                     filt.AddValue(value);
                                 }
 
-                                report.ExecFilters.Add(filt);
+                                report.ExecFilters.AddAnded(filt);
                             }
 
                             filter.ConvertFilterFunctionValues(pageInfo);
