@@ -29,12 +29,7 @@ namespace WebReports.Api.Execute
             foreach (var fn in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(scheduler.SynchronousOutputFile), "temp"), jobId + "*"))
                 File.Copy(fn, Path.Combine(dir, Path.GetFileName(fn).Replace(jobId, Id.ToString())), true);
             // the host's html run left its meta file (page and row counts) beside the output
-            var meta = new HtmlExporter.MetaData(HtmlExporter.GetMetaContent(pageInfo, this));
-            lock (sync)
-            {
-                status.pageCnt = meta.PageCount;
-                status.rowCnt = meta.RowCount;
-            }
+            CountFromMeta();
             report.ExecuteReturnValue = wrExecuteReturnValue.Success;
             SetPhase(ExecutionPhase.Complete);
             return true;

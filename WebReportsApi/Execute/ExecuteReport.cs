@@ -153,8 +153,7 @@ namespace WebReports.Api.Execute
                 case wrExportType.External: break;
                 default:
                     HtmlExporter.Write(report, Output, DownloadFn);
-                    lock (sync) status.pageCnt = HtmlExporter.GetPageCount(this);
-                    lock (sync) status.rowCnt = new HtmlExporter.MetaData(HtmlExporter.GetMetaContent(pageInfo, this)).RowCount;
+                    CountFromMeta();
                     break;
             }
         }
@@ -165,6 +164,17 @@ namespace WebReports.Api.Execute
             Execute();
             var s = GetStatus();
             if (s.phase != ExecutionPhase.Complete) throw new Exception(s.msg);
+        }
+
+        /// <summary>The run's page and row counts from the meta file its html pages left (all the ranges a "load more" run has).</summary>
+        private void CountFromMeta()
+        {
+            var meta = new HtmlExporter.MetaData(HtmlExporter.GetMetaContent(pageInfo, this));
+            lock (sync)
+            {
+                status.pageCnt = meta.PageCount;
+                status.rowCnt = meta.RowCount;
+            }
         }
 
         /// <summary>The output bytes of the finished run, null when it did not finish.</summary>
