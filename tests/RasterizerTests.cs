@@ -47,4 +47,36 @@ public class RasterizerTests
             Assert.Same(r.Exceptions[0], e.InnerException);
         }
     }
+
+    [Fact]
+    public void AWidgetThatFailsLeavesItsPageInThePool()
+    {
+        using (var r = new PuppeteerRasterizer(BaseHtml, Chrome, 1, 60))
+        {
+            // loadWidget cannot read a null parcel.
+            Assert.Throws<AggregateException>(() => r.GetImage("null", 10, 10));
+            using (Bitmap b = r.GetImage("{\"w\":10,\"h\":10,\"color\":\"red\"}", 10, 10))
+            {
+                Assert.Equal(10, b.Width);
+            }
+        }
+    }
+
+    [Fact]
+    public void LoweringMaxBrowsersLetsRunningWidgetsFinish()
+    {
+        string slow = BaseHtml.Replace("function loadWidget(p) {", "async function loadWidget(p) { await new Promise(f => setTimeout(f, 3000));");
+        string red = "{\"w\":10,\"h\":10,\"color\":\"red\"}";
+        using (var r = new PuppeteerRasterizer(slow, Chrome, 2, 60))
+        {
+            r.GetImage(red, 10, 10).Dispose();
+            // Both pages are busy when the maximum drops.
+            var t1 = System.Threading.Tasks.Task.Run(() => r.GetImage(red, 10, 10));
+            var t2 = System.Threading.Tasks.Task.Run(() => r.GetImage(red, 10, 10));
+            Thread.Sleep(1000);
+            r.MaxBrowsers = 1;
+            Assert.Equal(10, t1.Result.Width);
+            Assert.Equal(10, t2.Result.Width);
+        }
+    }
 }

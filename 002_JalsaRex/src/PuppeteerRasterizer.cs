@@ -109,27 +109,32 @@ namespace JalsaRex
                     return;
                 }
 
-                // Shrinking closes the oldest browsers first, but never more than are loaded. With
-                // 3 loaded, going from 6 to 2 removes 3 and leaves maxBrowsers at 3, not 2.
-                lock(__browserListLockObj)
+                // Shrinking closes idle browsers now and busy ones when their page comes back, but
+                // never more than are loaded. With 3 loaded, going from 6 to 2 leaves maxBrowsers at 3, not 2.
+                // The pool lock is taken first, in the order a waiter resumed inside returnPage takes both.
+                lock (__lockObj)
                 {
-                    change = maxBrowsers - value;
+                    lock (__browserListLockObj)
+                    {
+                        change = maxBrowsers - value;
 
-                    if (loadedBrowsers.Count >= change)
-                    {
-                        maxBrowsers = value;
-                    }
-                    else
-                    {
-                        change = loadedBrowsers.Count;
-                        maxBrowsers -= change;
-                    }
+                        if (loadedBrowsers.Count >= change)
+                        {
+                            maxBrowsers = value;
+                        }
+                        else
+                        {
+                            change = loadedBrowsers.Count;
+                            maxBrowsers -= change;
+                        }
 
-                    for (int i = 0; i < change; i++)
-                    {
-                        // Not awaited, so closing goes on in the background.
-                        loadedBrowsers[0].CloseAsync();
-                        loadedBrowsers.RemoveAt(0);
+                        while (loadedBrowsers.Count > maxBrowsers && availablePages.Count > 0)
+                        {
+                            IBrowser idle = availablePages.Pop().Page.Browser;
+                            loadedBrowsers.Remove(idle);
+                            // Not awaited, so closing goes on in the background.
+                            idle.CloseAsync();
+                        }
                     }
                 }
                 
@@ -270,6 +275,16 @@ namespace JalsaRex
 
         private void returnPage(PageWithConsole pageWithConsole)
         {
+            lock (__browserListLockObj)
+            {
+                // A page whose browser is over the current maximum is closed instead of pooled.
+                if (loadedBrowsers.Count > maxBrowsers && loadedBrowsers.Remove(pageWithConsole.Page.Browser))
+                {
+                    pageWithConsole.Page.Browser.CloseAsync();
+                    return;
+                }
+            }
+
             lock (__lockObj)
             {
                 // Clears console and error text from the previous job, so HasError only covers the
@@ -310,22 +325,31 @@ namespace JalsaRex
             PageWithConsole pageWithConsole = await this.getPage();
             IPage page = pageWithConsole.Page;
 
-            await page.SetViewportAsync(new ViewPortOptions
+            Stream screenShotStream;
+            try
             {
-                Width = width,
-                Height = height,
-                DeviceScaleFactor = zoomFactor
-            });
+                await page.SetViewportAsync(new ViewPortOptions
+                {
+                    Width = width,
+                    Height = height,
+                    DeviceScaleFactor = zoomFactor
+                });
 
-            // Calls loadWidget, which the base HTML must define. The parcel is passed as a JSON
-            // string and parsed inside the page.
-            await page.EvaluateFunctionAsync("async (parcel) => { await loadWidget(JSON.parse(parcel)); }", widgetParcel);
+                // Calls loadWidget, which the base HTML must define. The parcel is passed as a JSON
+                // string and parsed inside the page.
+                await page.EvaluateFunctionAsync("async (parcel) => { await loadWidget(JSON.parse(parcel)); }", widgetParcel);
 
-            Stream screenShotStream = await page.ScreenshotStreamAsync(new ScreenshotOptions
+                screenShotStream = await page.ScreenshotStreamAsync(new ScreenshotOptions
+                {
+                    OmitBackground = true,
+                    
+                });
+            }
+            catch
             {
-                OmitBackground = true,
-                
-            });
+                this.returnPage(pageWithConsole);
+                throw;
+            }
 
             // Errors are checked only after the screenshot, so script errors raised while the
             // widget draws still fail the call. The page is returned to the pool before throwing.
@@ -351,7 +375,10 @@ namespace JalsaRex
                 // only on success.
                 throw rasterizeTask.Exception;                
             }
-            rasterizeTask.Result.Save(filename);
+            using (Bitmap image = rasterizeTask.Result)
+            {
+                image.Save(filename);
+            }
         }
 
         public Bitmap GetImage(string widgetParcel, int width, int height, double zoomFactor = 1)
