@@ -150,6 +150,9 @@ namespace WebReports.Tests
                     Assert.True(store.ExistTheme("css", "Blue"));
                     Assert.Equal("<theme>blue</theme>", store.GetThemeXml("css", "Blue"));
                     Assert.Equal(new[] { "Blue" }, store.GetThemeList("css"));
+                    // a theme saved again is read with its new content, not the cached one
+                    store.SaveTheme("css", "Blue", "<theme>navy</theme>");
+                    Assert.Equal("<theme>navy</theme>", store.GetThemeXml("css", "Blue"));
                 }
                 finally
                 {

@@ -20,8 +20,8 @@ namespace Tordarix.ReportFolderManagement
     public class FolderMgmtAssembly
     {
         /// <summary>
-        /// Shared across all users and requests; filled once from GetAllTheme and never refreshed,
-        /// so themes saved later are only found through the per-theme API fallbacks.
+        /// Shared across all users and requests; filled from GetAllTheme and emptied after each
+        /// successful SaveTheme, so the next lookup fills it again.
         /// </summary>
         private static List<ReportTheme> themeList = new List<ReportTheme>();
         private static string errorMsg = "Some error has occured during API execution";
@@ -346,12 +346,29 @@ namespace Tordarix.ReportFolderManagement
         }
 
         /// <summary>
-        /// Duplicating is a plain save under the new name; OldName still comes from the currently
-        /// open report.
+        /// Duplicating is a plain save under the new name; OldName is left empty so the API
+        /// creates a new report instead of renaming the open one.
         /// </summary>
         public static string DuplicateReport(SessionInfo sessionInfo, string reportName, string reportXml)
         {
-            return SaveReport(sessionInfo, reportName, reportXml);
+            var postData = new ReportInDto();
+            postData.Name = reportName;
+            postData.Content = reportXml;
+            postData.OldName = "";
+            AjaxResponse<object> retobj = ExecuteMethod(sessionInfo, postData, "ReportManagement/SaveReport");
+
+            if (retobj.Success && retobj.Result != null)
+            {
+                return retobj.Result as string;
+            }
+            else if (retobj.Success && retobj.Result == null)
+            {
+                return null;
+            }
+            else
+            {
+                return retobj.Error.Message;
+            }
         }
 
         public static string DeleteReport(SessionInfo sessionInfo, string reportName)
@@ -592,14 +609,13 @@ namespace Tordarix.ReportFolderManagement
                 }
             }
 
-            // Content from the cache is returned as it was at fill time, even if the theme was
-            // saved again since.
+            // Content from the cache is returned as it was at the last fill.
             return result.ThemeContent;
         }
 
         /// <summary>
-        /// The cache is not updated after a save, so a new theme is served by the API fallbacks and
-        /// a changed cached one keeps its old content.
+        /// A successful save empties the cache, so the next theme lookup fills it again from the
+        /// API.
         /// </summary>
         public static string SaveTheme(SessionInfo sessionInfo, string themeType, string themeName, string themeXml)
         {
@@ -611,6 +627,7 @@ namespace Tordarix.ReportFolderManagement
 
             if (objRetobj.Success)
             {
+                themeList = new List<ReportTheme>();
                 return null;
             }
             else
