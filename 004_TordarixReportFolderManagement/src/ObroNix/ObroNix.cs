@@ -16,7 +16,10 @@ namespace ObroNix
             try
             {
                 var pdfSig = new PdfSignature("ea1cb4e3894ecb51c46f");
-                pdfSig.LoadPdfDocument(pdfData);
+                if (string.IsNullOrEmpty(pdfPassword))
+                    pdfSig.LoadPdfDocument(pdfData);
+                else
+                    pdfSig.LoadPdfDocument(pdfData, pdfPassword);
                 // A null position falls back to TopRight; any unrecognised code does the same
                 // inside GetSignaturePosition.
                 var signaturePosition = position != null ? GetSignaturePosition(position): SignaturePosition.TopRight;
