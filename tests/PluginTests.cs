@@ -11,6 +11,7 @@ using Newtonsoft.Json.Linq;
 using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
+using WebReports.Api.Execute;
 using WebReports.Api.Programmability;
 using WebReports.Api.ReportMgmt;
 using WebReports.Api.Reports;
@@ -240,6 +241,38 @@ namespace WebReports.Tests
             report.Filters.Add(new Filter(pageInfo, "Orders.amount") { Operator = wrFilterOperator.GreaterThan, Value = "" });
             Assert.Equal(new[] { "1,10.50", "4,40.00" }, report.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
             Assert.Equal(new[] { "@DocumentId@" }, report.Filters[0].Values);
+        }
+
+        [Fact]
+        public void VersionTableRunGetsRequestIdBesideADateFromColumn()
+        {
+            var maria = new DataSource { DbType = "mysql", DataConnStr = (string)ExecutionTests.Sources[1][1] };
+            using (var conn = ReportQuery.Open(maria))
+            using (var cmd = conn.CreateCommand())
+            {
+                cmd.CommandText = "CREATE TABLE IF NOT EXISTS EX_MDREPORTFILTERCONFIG (COLUMNNAME VARCHAR(60), DATATYPE VARCHAR(20), "
+                    + "SHORTCODE VARCHAR(60), PARAMNAME VARCHAR(30), DISPLAY_ORDER INT); "
+                    + "CREATE TABLE IF NOT EXISTS TV_ORDERS (REQUESTID VARCHAR(10), date_from INT); "
+                    + "INSERT INTO TV_ORDERS SELECT * FROM (SELECT 'R1', 1 UNION ALL SELECT 'R2', 2) v WHERE NOT EXISTS (SELECT 1 FROM TV_ORDERS); "
+                    + "CREATE FUNCTION IF NOT EXISTS wr_version(f DATE, t DATE, u BIGINT) RETURNS VARCHAR(10) RETURN 'R1'";
+                cmd.ExecuteNonQuery();
+            }
+            var pageInfo = new PageInfo { SetupData = new SetupData() };
+            SetupData setup = pageInfo.SetupData;
+            const string oracle = "DATA SOURCE=127.0.0.1/wrtest;USER ID=wrtest;PASSWORD=wrtest";
+            setup.DataSources.Add(new DataSource { Id = 2, Name = "Versions", DbType = "oracle", DataConnStr = oracle });
+            setup.DataSources.Add(new DataSource { Id = 3, Name = "Plugin", DbType = "assembly", DataConnStr = "Tordarix.ReportFolderManagement.dll" });
+            var entity = new Entity { Name = "TV_ORDERS", DbName = "TV_ORDERS", DataSourceId = 2 };
+            setup.Entities.Add(entity);
+            setup.ServerEvents.Add(new ServerEvent { GlobalEventType = ServerEventType.OnExecuteSqlStatementConstructed, DataSourceId = 3,
+                FunctionName = "Tordarix.ReportFolderManagement.ServerEvents.OnExecuteSqlStatementConstructed" });
+            setup.Parameters.Add(new Parameter("yearList") { Value = "[{\"DtFrom\":\"2024-04-01\",\"DtTo\":\"2025-03-31\"}]" });
+            setup.Parameters.Add(new Parameter("CurrentWorkDate") { Value = "2024-06-01" });
+            var report = new Report(pageInfo) { Name = "Versions", ExportType = wrExportType.Csv };
+            report.Entities.Add(entity);
+            report.Rows.Add(new Row { SectionType = "Detail", Cells = { new Cell { Text = "TV_ORDERS.date_from", Type = CellType.Data } } });
+            // the rows of the request wr_version gives: REQUESTID goes before the statement's FROM, not into "date_from"
+            Assert.Equal(new[] { "1" }, report.GetExecuteCsv().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
         }
     }
 }

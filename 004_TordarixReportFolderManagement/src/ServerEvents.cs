@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.Data;
@@ -332,11 +333,19 @@ namespace Tordarix.ReportFolderManagement
                     // table name, so the column is qualified even when several entities are
                     // joined.
                     string requestIdSql = curUserId + ".\"" + dbName + "\".REQUESTID";
-                    // Splices the REQUESTID column in before the first "FROM" found
-                    // case-insensitively. If the select list itself contains that text (a column
-                    // alias or subquery), the column lands in the wrong place; if no FROM exists,
+                    // Splices the REQUESTID column in before the first FROM keyword outside
+                    // quotes, found case-insensitively. If the select list itself contains a
+                    // subquery, the column lands in the wrong place; if no FROM exists,
                     // index is -1 and Substring throws.
-                    int index = exectuionSql.ToUpper().IndexOf("FROM");
+                    int index = -1;
+                    foreach (Match m in Regex.Matches(exectuionSql, "\"[^\"]*\"|'[^']*'|\\bFROM\\b", RegexOptions.IgnoreCase))
+                    {
+                        if (m.Value.ToUpper() == "FROM")
+                        {
+                            index = m.Index;
+                            break;
+                        }
+                    }
                     string executionSql = exectuionSql.Substring(0, index);
                     executionSql = executionSql + " , " + requestIdSql + " as REQUESTID ";
                     exectuionSql = executionSql + exectuionSql.Substring(index);
