@@ -475,9 +475,8 @@ namespace Infragistics.WebUI.CalcEngine
 				{
 					if (this.udfEnumerator != null) 
 					{
-						// The user-defined table is a Hashtable, so its items are DictionaryEntry
-						// pairs and the descriptor is the Value.
-						return (UltraCalcFunctionDescriptor)((DictionaryEntry)this.udfEnumerator.Current).Value;
+						// The user-defined factory enumerates its descriptors.
+						return (UltraCalcFunctionDescriptor)this.udfEnumerator.Current;
 					}
 					throw;
 				}

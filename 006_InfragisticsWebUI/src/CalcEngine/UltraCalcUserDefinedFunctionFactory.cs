@@ -176,7 +176,7 @@ namespace Infragistics.WebUI.CalcEngine
 		/// </summary>
 		public IEnumerator GetEnumerator() 
 		{
-			return this.userDefinedFunctionTable.GetEnumerator();
+			return this.userDefinedFunctionTable.Values.GetEnumerator();
 		}
 	}
 
