@@ -818,19 +818,19 @@ namespace Infragistics.WebUI.UltraWebCalcManager
 			{
 				int skipCount = 0;
 				// Alias is read through the property; the comparisons below use the field.
-				state = new object[]{ this.Alias, this.formula, this.errorValue, this.propertyName } ;
+				state = new object[]{ this.Alias ?? string.Empty, this.formula ?? string.Empty, this.errorValue, this.propertyName ?? string.Empty } ;
 
 				//
 				// Null initial values
 				//
 
-				if ( this.alias == this.initialAlias || null == this.alias || 0 == this.alias.Length )
+				if ( this.alias == this.initialAlias || ( ( null == this.alias || 0 == this.alias.Length ) && ( null == this.initialAlias || 0 == this.initialAlias.Length ) ) )
 				{
 					state[0] = null;
 					skipCount++;
 				}
 
-				if ( this.formula == this.initialFormula || null == this.formula || 0 == this.formula.Length )
+				if ( this.formula == this.initialFormula || ( ( null == this.formula || 0 == this.formula.Length ) && ( null == this.initialFormula || 0 == this.initialFormula.Length ) ) )
 				{
 					state[1] = null;
 					skipCount++;
@@ -842,7 +842,7 @@ namespace Infragistics.WebUI.UltraWebCalcManager
 					skipCount++;
 				}
 
-				if ( this.propertyName == this.initialPropertyName || null == this.propertyName || 0 == this.propertyName.Length )
+				if ( this.propertyName == this.initialPropertyName || ( ( null == this.propertyName || 0 == this.propertyName.Length ) && ( null == this.initialPropertyName || 0 == this.initialPropertyName.Length ) ) )
 				{
 					state[3] = null;
 					skipCount++;
