@@ -273,9 +273,10 @@ namespace Infragistics.WebUI.UltraWebCalcManager
 				{
 					string uniqueId = removals[i];
 
-					// Removing inside foreach changes the collection being enumerated.
-					foreach (CalcSettings calcSettings in this)
+					// Iterates backwards so a removal does not disturb the items still to be visited.
+					for ( int j = this.InnerList.Count - 1; j >= 0; --j )
 					{
+						CalcSettings calcSettings = (CalcSettings)this.InnerList[j];
 						if ( calcSettings.control != null && uniqueId == calcSettings.control.UniqueID )
 						{
 							this.Remove( calcSettings );
@@ -350,12 +351,12 @@ namespace Infragistics.WebUI.UltraWebCalcManager
 		/// <summary>
 		/// Saves the removed items and the state of each CalcSettings instance to view state.
 		/// </summary>
-		/// <returns>The saved state, or null if the collection is empty.</returns>
+		/// <returns>The saved state, or null if the collection is empty and nothing was removed.</returns>
 		protected internal virtual object OnSaveViewState()
 		{
 			Pair p = null;
 
-			if ( this.Count > 0 )
+			if ( this.Count > 0 || this.removalMap != null )
 			{
 				p = new Pair();
 				p.First = this.GetRemovalMapping();
@@ -374,7 +375,7 @@ namespace Infragistics.WebUI.UltraWebCalcManager
 					Pair pair = new Pair(calcSettings.control != null ? calcSettings.control.UniqueID : calcSettings.Key, state);
 					arr[i++] = pair;
 				}
-				// Count is above zero in this branch, so this is always the array.
+				// An empty collection saves no per-item state.
 				p.Second = arr.Length == 0 ? null : arr;
 			}
 			return p;
