@@ -176,7 +176,7 @@ namespace Infragistics.WebUI.UltraWebCalcManager
 				{
 					Functor f = new Functor(this.CreateCalcReferenceProxy);
 
-					if ( this.deferredOps.Contains( f ) )
+					if ( this.deferredOps != null && this.deferredOps.Contains( f ) )
 						this.deferredOps = this.RemoveFromQueue( this.deferredOps, f );
 				}
 							
@@ -215,7 +215,8 @@ namespace Infragistics.WebUI.UltraWebCalcManager
 			{
 				// This forces proxy creation. With no calc manager the proxy is still null at this
 				// point.
-				return this.CalcReferenceProxy.Value;
+				UltraCalcNamedReferenceProxy proxy = this.CalcReferenceProxy;
+				return proxy != null ? proxy.Value : null;
 			}
 		}
 
@@ -299,7 +300,7 @@ namespace Infragistics.WebUI.UltraWebCalcManager
 
 				// The old key's registration is dropped first. The proxy is rebuilt under the new
 				// key below.
-				if ( this.calcReferenceProxy != null )
+				if ( this.calcReferenceProxy != null && this.parentCollection != null )
 					this.parentCollection.CalcManager.RemoveReference( this.calcReferenceProxy );
 
 				base.Key = value;
