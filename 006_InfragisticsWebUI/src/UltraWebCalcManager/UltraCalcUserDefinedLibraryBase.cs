@@ -60,11 +60,11 @@ namespace Infragistics.WebUI.UltraWebCalcManager
 
 					// Register with the new manager
 					//
-					if (calcManager != null)
+					if (this.ConcreteCalcManager != null)
 					{
 						// Registers the whole assembly of the concrete subclass, not just this
-						// type. This line would throw NullReferenceException for a
-						// non-UltraWebCalcManager value.
+						// type. Only an UltraWebCalcManager value is registered; others are
+						// only stored.
 						this.ConcreteCalcManager.RegisterUserDefinedFunctionLibrary(this.GetType().Assembly);
 						this.ConcreteCalcManager.Disposed += new EventHandler(this.OnCalcManagerDisposed);
 					}
