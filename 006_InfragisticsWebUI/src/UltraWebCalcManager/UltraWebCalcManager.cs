@@ -1243,10 +1243,10 @@ namespace Infragistics.WebUI.UltraWebCalcManager
 
 		internal IUltraCalcReference FindParticipantReference(string rootName)
 		{
-			// Participant keys are stored lower-cased in AddParticipant, so this exact-key lookup
-			// only finds names passed in lower case.
-			if (this.calcParticipants != null && this.calcParticipants.ContainsKey(rootName))
-				return((IUltraCalcParticipant)this.calcParticipants[rootName]).RootReference;
+			// Participant keys are stored lower-cased in AddParticipant, so the lookup name is
+			// lower-cased as well.
+			if (this.calcParticipants != null && this.calcParticipants.ContainsKey(rootName.ToLower()))
+				return((IUltraCalcParticipant)this.calcParticipants[rootName.ToLower()]).RootReference;
 			return null;
 		}
 
@@ -2077,9 +2077,9 @@ namespace Infragistics.WebUI.UltraWebCalcManager
 			// Check to see if it's being added to the project twice
 			if (this.CalcParticipants.ContainsKey(participantName))
 			{
-				// This compares the participant's root reference with the stored participant
-				// object. Re-adding an existing key therefore throws outside design mode.
-				if (reference != this.CalcParticipants[participantName])
+				// This compares the participant with the stored participant object. Adding a
+				// different participant under an existing key throws outside design mode.
+				if (participant != this.CalcParticipants[participantName])
 				{
 					// Ignore the duplicate when in design mode.
 					//
