@@ -53,7 +53,7 @@ namespace ASP {
             // instance if a later step throws.
             this.CustomOptionCtrl = @__ctrl;
             @__ctrl.InitializeAsUserControl(this.Page);
-            @__ctrl.Id = "CustomOptionCtrl";
+            @__ctrl.ID = "CustomOptionCtrl";
             return @__ctrl;
         }
         
