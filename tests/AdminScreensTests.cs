@@ -126,6 +126,7 @@ public class AdminScreensTests : IClassFixture<AdminSite>
         string job = Html("Controls.AdminEtlCtrl.LoadCallback", (object)null);
         Assert.Contains("title=\"ETL needs a licence with the ETL feature.\"", job);
         Assert.Contains("data-type=\"postgres\">Seed", job);
+        Assert.Matches("value=\"weekday\" id=\"\\w+_DailyEveryWeekdayRB\"", job); // the daily radios post apart
         Assert.False((bool)site.Call("Controls.AdminEtlCtrl.IsDataObjectNameValid", 1, "orders")["value"]); // the target exists
         Assert.True((bool)site.Call("Controls.AdminEtlCtrl.IsDataObjectNameValid", 1, "etl_orders")["value"]);
         object etl = new { OrigEtlName = "", EtlName = "LoadOrders", ReportName = "Transforms\\Orders", DataSourceId = 1, ObjectName = "etl_orders", IsEnabled = true, ClearExistingData = true };

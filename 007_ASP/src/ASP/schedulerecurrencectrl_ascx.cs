@@ -813,7 +813,7 @@ namespace ASP {
             @__ctrl.ID = "DailyEveryWeekdayRB";
             @__ctrl.Attributes.Add("type", "radio");
             @__ctrl.Name = "DailyRBGroup";
-            @__ctrl.Value = "specific";
+            @__ctrl.Value = "weekday";
             return @__ctrl;
         }
         
