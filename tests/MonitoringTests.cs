@@ -101,6 +101,22 @@ namespace WebReports.Tests
         }
 
         [Fact]
+        public void Service_WithNoWebApp_LogsTheRunsErrorAndKeepsRunning()
+        {
+            using (var host = new MonitoringHost())
+            {
+                string dir = StartService(host, "1", "");
+                try
+                {
+                    string log = Path.Combine(dir, "Monitoring.log");
+                    Assert.True(WaitFor(() => File.Exists(log) && File.ReadAllText(log).Contains("Monitoring Service Error on: Invalid URI"), 100));
+                    Assert.False(Process.GetProcessById(int.Parse(File.ReadAllText(Path.Combine(dir, "lock")).Trim())).HasExited);
+                }
+                finally { StopService(dir); }
+            }
+        }
+
+        [Fact]
         public void Resources_ServeCssScriptsAndImages_AndTheirErrorBodies()
         {
             using (var host = new MonitoringHost())

@@ -100,15 +100,22 @@ namespace Monitoring
         {
             // Retrieve Monitoring info from Scheduler and Web App hosts.
             bool statsOnly = (bool)e;
-            MonitoringUtilities.GetSchedulerDetails( statsOnly );
-            if (!statsOnly)
+            try
             {
-                // webAppUri is a comma-separated list. Entries are trimmed, and each must end with
-                // "/" as GetWebAppDetails expects.
-                foreach (string uri in ConfigurationManager.AppSettings["webAppUri"].Split(',').Select(s => s.Trim()).ToArray())
+                MonitoringUtilities.GetSchedulerDetails( statsOnly );
+                if (!statsOnly)
                 {
-                    MonitoringUtilities.GetWebAppDetails(uri);
+                    // webAppUri is a comma-separated list. Entries are trimmed, and each must end with
+                    // "/" as GetWebAppDetails expects.
+                    foreach (string uri in ConfigurationManager.AppSettings["webAppUri"].Split(',').Select(s => s.Trim()).ToArray())
+                    {
+                        MonitoringUtilities.GetWebAppDetails(uri);
+                    }
                 }
+            }
+            catch (Exception ex)
+            {
+                log.ErrorFormat("Monitoring Service Error on: {0}{1} ", ex.Message, ex.StackTrace);
             }
 
             // Once complete, schedule the next run after calculating the next due time (how long to wait before running to the next scheduled timeslot).
