@@ -64,20 +64,27 @@ namespace SqlFunctions {
 				}
 				// A pending signal is consumed here, so each signal lets at most one Wait return
 				// early.
-				if (notifier.Signalled) {
-					notifier.Signalled = false;
-					return;
+				lock (notifier) {
+					if (notifier.Signalled) {
+						notifier.Signalled = false;
+						return;
+					}
 				}
 			}
 
             // Monitor.Wait needs the caller to own the monitor of notifier. It releases that
             // monitor while waiting and returns on timeout without throwing.
             lock (notifier) {
+				if (notifier.Signalled) {
+					notifier.Signalled = false;
+					return;
+				}
 				try {
 					Monitor.Wait(notifier, millis);
 				} catch (Exception) {
 					throw new ReplicaBusyException("Replicate is busy.");
 				}
+				notifier.Signalled = false;
             }
         }
 
@@ -90,8 +97,8 @@ namespace SqlFunctions {
 					LockEntry notifier = connections.GetItem(token);
 					// The flag is set before pulsing, so a waiter that has not yet reached
 					// Monitor.Wait consumes the flag instead of blocking.
-					notifier.Signalled = true;
 					lock (notifier) {
+						notifier.Signalled = true;
 						Monitor.Pulse(notifier);
 					}
 				}
@@ -104,6 +111,7 @@ namespace SqlFunctions {
 
 		internal sealed class LockEntry {
 			public Object Gate = new Object();
+			// Starts signalled: AcquireLock in ReplicateCommand uses the first Wait on a token to take the lock.
 			public bool Signalled = true;
 		}
     }
