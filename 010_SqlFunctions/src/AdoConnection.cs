@@ -622,7 +622,7 @@ namespace SqlFunctions {
             while (result.Next()) {
 
               String parameterRowNameUpper =
-                ((String)result.GetValue(iParameterNameIdx, 16)).ToUpperInvariant();
+                ((String)result.GetValue(iParameterNameIdx, 16) ?? "").ToUpperInvariant();
               String specificNameUpper =
                 ((String)result.GetValue(iSpecificNameIdx, 16)).ToUpperInvariant();
               String parameterRowMode =
@@ -1095,7 +1095,7 @@ namespace SqlFunctions {
         foreignCatalog = qualifier[0];
         foreignSchema = qualifier[1];
         foreignTable = qualifier[2];
-      } else if (qualifier.Length == 4) {
+      } else if (qualifier.Length >= 4) {
         foreignCatalog = qualifier[0];
         foreignSchema = qualifier[1];
         foreignTable = qualifier[2];
