@@ -293,7 +293,7 @@ namespace SqlFunctions
 					{
 						// The carried bytes plus the rest of the chunk are returned as one copied
 						// array.
-						pending.C(buffer, offset + needed, length - needed);
+						pending.C(buffer, offset + needed, offset + length);
 						readBuffer = pending.K();
 						readOffset = 0;
 						readLength = readBuffer.Length;
