@@ -276,7 +276,7 @@ namespace SqlFunctions
 			string tableName = meta.GetInfo().GetTableName();
 			if(StringUtil.IsNullOrEmpty(tableName))
 			{
-				tableName = Table.GetName();
+				tableName = (Table != null) ? Table.GetName() : null;
 			}
 			// Internal column names replace the original name only when the option is on and the
 			// table name does not start with "sys_".
@@ -295,7 +295,7 @@ namespace SqlFunctions
 				meta.OriginalName = alias;
 			}
 
-			if (connection.GetBoolOption(DbOptions.SourceResolvesAliases, false) && !SqlSchemaHelper.IsSystemTableName(Table.GetName()))
+			if (connection.GetBoolOption(DbOptions.SourceResolvesAliases, false) && (Table == null || !SqlSchemaHelper.IsSystemTableName(Table.GetName())))
 			{
 				if (column.HasAlias())
 				{
