@@ -221,13 +221,13 @@ namespace SqlFunctions
                 global::EvdeFen.Sql.IResultSet result = null;
                 if (query != null)
                 {
-                    query.SetFetchSize(1);
-                    query.SetParser(parser);
-                    query.ResolveTable();
                     try
                     {
                         try
                         {
+                            query.SetFetchSize(1);
+                            query.SetParser(parser);
+                            query.ResolveTable();
                             result = query.ExecuteQuery2(parameters);
                             this.affectedRows[index] = result.GetRowsAffected();
                         }
