@@ -115,8 +115,10 @@ internal class BatchOperationWrapper : EvdeFen.Sql.IBatchOperationMgr
     }
     catch (Exception ex)
     {
-      // Rollback runs on any failure, including when auto-commit was never disabled here.
-      this.connection.RollbackTransaction();
+      // Rollback runs only when this call turned auto-commit off.
+      if (autoCommitDisabled) {
+        this.connection.RollbackTransaction();
+      }
       throw new LogException("Batch", ExceptionFormatter.T(ex), ex);
     }
     finally
