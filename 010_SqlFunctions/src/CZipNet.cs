@@ -1310,7 +1310,7 @@ namespace SqlFunctions
 					// its subdirectories when includeSubdirectories is set and the pattern has a
 					// wildcard.
 					if (PathEquals(GetDirectoryPart(pattern), GetDirectoryPart(path))
-						|| (includeSubdirectories && PathStartsWith(GetDirectoryPart(path), GetDirectoryPart(pattern)) && HasWildcard(pattern)))
+						|| (includeSubdirectories && PathStartsWith(WithTrailingSlash(GetDirectoryPart(path)), WithTrailingSlash(GetDirectoryPart(pattern))) && HasWildcard(pattern)))
 					{
 						string fileName = GetFileNamePart(path);
 						if (fileName.Length > 0 && PathMatchesWildcard(fileName, patternName))
@@ -1344,6 +1344,12 @@ namespace SqlFunctions
 				second = second.ToUpper();
 			}
 			return first.Equals(second);
+		}
+
+		private string WithTrailingSlash(string path)
+		{
+			string normalized = path.Replace('\\', '/');
+			return normalized.EndsWith("/") ? normalized : normalized + "/";
 		}
 
 		protected internal bool PathStartsWith(string path, string prefix)
