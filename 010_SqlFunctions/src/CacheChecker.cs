@@ -55,17 +55,19 @@ namespace SqlFunctions {
 			// Both queries select the match columns in the same order, followed by the timestamp,
 			// so the keys built for each side line up.
 			TypedHashtable<string, CacheRecord> cacheRecords = LoadRecords(connection.GetQueryBuilder(false), cacheQuery, timestampColumn, statement.GetStartDate(), statement.GetEndDate());
+			storeGmt = false;
 			TypedHashtable<string, CacheRecord> sourceRecords = LoadRecords(access, sourceQuery, timestampColumn, statement.GetStartDate(), statement.GetEndDate());
+			storeGmt = options.StoreGMTDateTime;
 			// Compare fills the missing, outdated and deleted lists that the repair steps below
 			// read.
 			int inconsistencies = Compare(cacheRecords, sourceRecords, sourceColumns, timestampColumn);
 
 			if (statement.IsWithRepair() && !statement.IsSkipModified()) {
-				RefreshRecords(statement.GetTable(), source, cacheColumns, missingRecords);
-				RefreshRecords(statement.GetTable(), source, cacheColumns, outdatedRecords);
+				RefreshRecords(statement.GetTable(), source, sourceColumns, missingRecords);
+				RefreshRecords(statement.GetTable(), source, sourceColumns, outdatedRecords);
 			}
 			if (statement.IsWithRepair() && !statement.IsSkipDeleted()) {
-				RemoveDeletedRecords(statement.GetTable(), source, cacheColumns, deletedRecords);
+				RemoveDeletedRecords(statement.GetTable(), source, sourceColumns, cacheColumns, deletedRecords);
 			}
 			if (missingRecords.CountItems() == 0 && outdatedRecords.CountItems() == 0 && deletedRecords.CountItems() == 0) {
 				errorSink.SetIntProperty("No inconsistencies found. Database is in-sync.", 1);
@@ -75,8 +77,8 @@ namespace SqlFunctions {
 		}
 
 		/// <summary>
-		/// Returns the rows keyed by their match-column values joined as strings, so values "12"
-		/// and "A" give the key "12A".
+		/// Returns the rows keyed by their match-column values, each prefixed with its length, so
+		/// values "12" and "A" give the key "2:121:A".
 		/// </summary>
 		private TypedHashtable<string, CacheRecord> LoadRecords(IDataAccess access, SqlStatement statement, string timestampColumn, SqlExpression startDate, SqlExpression endDate) {
 			bool hasTimestamp = !StringUtil.Xh(timestampColumn);
@@ -135,7 +137,7 @@ namespace SqlFunctions {
 							record.Timestamp = (FlexibleDateTime)rs.GetValue(i, 6);
 						} else {
 							record.Values[i] = (string)rs.GetValue(i, 16);
-							key += record.Values[i];
+							key += (record.Values[i] == null ? -1 : record.Values[i].Length) + ":" + record.Values[i];
 						}
 					}
 					records.Put(key, record);
@@ -321,10 +323,10 @@ namespace SqlFunctions {
 			return affected;
 		}
 
-		private int RemoveDeletedRecords(SqlTable cacheTable, SqlTable sourceTable, SqlCollection<SqlColumn> columns, RecordList<CacheRecord> records) {
+		private int RemoveDeletedRecords(SqlTable cacheTable, SqlTable sourceTable, SqlCollection<SqlColumn> sourceColumns, SqlCollection<SqlColumn> columns, RecordList<CacheRecord> records) {
 			int affected = 0;
 			QueryParameterCollection parameters = new QueryParameterCollection();
-			string cacheSql = BuildCacheStatement(cacheTable, sourceTable, columns);
+			string cacheSql = BuildCacheStatement(cacheTable, sourceTable, sourceColumns);
 			string deleteSql = BuildDeleteStatement(cacheTable, columns);
 			for (int i = 0; i < columns.Size(); i++) {
 				parameters.Add(new QueryParameter("p" + i, (object)null));
