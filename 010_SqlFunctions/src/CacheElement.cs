@@ -462,18 +462,21 @@ namespace SqlFunctions
         private void WriteCacheAsFeed(RequestContext context, IFileSystem fileSystem)
         {
             StreamWrapper input = null;
-            // Each chunk is converted to text separately, so the chunk size of 204800 bytes
-            // decides where chunks split.
+            // The file is read in chunks of 204800 bytes and converted to text as a whole.
             ContentWriter writer = new ContentWriter(context);
             try
             {
                 byte[] bytes = new byte[204800];
                 input = (StreamWrapper)fileSystem.OpenStream(cacheFilePath, "r", false);
                 int read;
+                MemoryStream content = new MemoryStream();
                 while ((read = input.ReadBuffer(bytes)) != -1)
                 {
-                    writer.a(ByteConverter.K(bytes, 0, read));
+                    content.Write(bytes, 0, read);
                 }
+
+                byte[] all = content.ToArray();
+                writer.a(ByteConverter.K(all, 0, all.Length));
 
                 servedFromCache = true;
             }
