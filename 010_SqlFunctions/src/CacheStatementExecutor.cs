@@ -636,6 +636,7 @@ namespace SqlFunctions
 			if (!StringUtil.Xh(entryId))
 			{
 				EntryCache.Unregister(entryId);
+				Options.Prefix = null;
 			}
 		}
 
