@@ -258,10 +258,10 @@ namespace SqlFunctions {
                             }
                         }
                     } else {
-                        string columnName = current.GetAlias();
+                        string columnName = current.GetColumnName();
                         string alias = current.GetAlias();
                         bool flag = false;
-                        // Each named column is matched by alias to a type-6 parameter. An
+                        // Each named column is matched by name to a type-6 parameter. An
                         // unmatched name throws an error instead of producing a null column.
                         for (int i = 0; i < procedureParameters.Count(); i++) {
                             EvdeFen.Sql.SpParameterInfo parameter = ((NamedItemCollection<EvdeFen.Sql.SpParameterInfo>) procedureParameters).GetAt(i);
