@@ -97,15 +97,20 @@ namespace SqlFunctions {
     /// after a fetch, which returns early, so the recursion never goes deeper than one level.
     /// </summary>
     private TableInfo[] GetTablesInternal(string catalog, string schema, string table, string[] tableTypes, bool afterCaching) {
+      // A lookup of every table goes to the source: the store may hold only tables asked for one by one.
+      if (table == null && !afterCaching) {
+        return this.next.GetTables(catalog, schema, table, tableTypes);
+      }
       IDataAccess cache = this.connection.GetQueryBuilder(false);
       TableInfo[] tables = null;
       TableInfoReader reader = new TableInfoReader();
       QueryParameterCollection parameters = new QueryParameterCollection();
       SqlTextBuilder filter = new SqlTextBuilder();
-      // The table argument never enters this filter, so stored rows for every table in the catalog
-      // and schema can match.
+      // The table argument enters this filter, so only stored rows of the requested table match
+      // when one is given.
       this.AppendEqualsFilter(filter, parameters, "catalogname", catalog);
       this.AppendEqualsFilter(filter, parameters, "schemaname", schema);
+      this.AppendEqualsFilter(filter, parameters, "tablename", table);
       // The table types filter is applied here, against the store, and not when fetching from the
       // source below.
       this.AppendInFilter(filter, parameters, "tabletype", tableTypes);
@@ -119,9 +124,9 @@ namespace SqlFunctions {
         }
       }
       if (afterCaching) {
-        // On the re-read an empty result becomes an empty array rather than null, so the caller
-        // never triggers a second fetch.
-        return (tables == null) ? new TableInfo[0] : tables;
+        // On the re-read an empty stored result becomes an empty array. Null is returned only when
+        // the store could not be read, and the caller then keeps the fetched rows.
+        return (tables == null && results != null) ? new TableInfo[0] : tables;
       }
       // ReadTableInfos returns null for both zero rows and a read error, so an empty stored result
       // also leads to a fetch from the source.
@@ -136,7 +141,10 @@ namespace SqlFunctions {
         if (tables.Length > 0) {
           // The result is read back from the store instead of returning the fetched array, so the
           // tableTypes filter and the stored column form apply.
-          tables = this.GetTablesInternal(catalog, schema, table, tableTypes, true);
+          TableInfo[] stored = this.GetTablesInternal(catalog, schema, table, tableTypes, true);
+          if (stored != null) {
+            tables = stored;
+          }
         }
       }
       return tables;
@@ -183,6 +191,10 @@ namespace SqlFunctions {
       return new IndexInfo[0];
     }
     public SpInfo[] GetProcedures(string catalog, string schema, string procedure) {
+      // A lookup of every procedure goes to the source: the store may hold only procedures asked for one by one.
+      if (procedure == null) {
+        return this.next.GetProcedures(catalog, schema, procedure);
+      }
       IDataAccess cache = this.connection.GetQueryBuilder(false);
       SpInfo[] procedures = null;
       SpInfoReader reader = new SpInfoReader();
@@ -190,6 +202,7 @@ namespace SqlFunctions {
       SqlTextBuilder filter = new SqlTextBuilder();
       this.AppendEqualsFilter(filter, parameters, "catalogname", catalog);
       this.AppendEqualsFilter(filter, parameters, "schemaname", schema);
+      this.AppendEqualsFilter(filter, parameters, "procedurename", procedure);
       IResultSet results = this.QueryMetaTable(cache, "sys_sps", filter.ToString(), parameters);
       if (results != null) {
         try {
@@ -211,8 +224,9 @@ namespace SqlFunctions {
       SpParameterInfoReader reader = new SpParameterInfoReader();
       QueryParameterCollection parameters = new QueryParameterCollection();
       SqlTextBuilder filter = new SqlTextBuilder();
-      // Only the procedure name filters the stored parameters. Catalog and schema are used only
-      // when fetching from the source.
+      // Catalog, schema and procedure name filter the stored parameters.
+      this.AppendEqualsFilter(filter, parameters, "catalogname", catalog);
+      this.AppendEqualsFilter(filter, parameters, "schemaname", schema);
       this.AppendEqualsFilter(filter, parameters, "procedurename", procedure);
       IResultSet results = this.QueryMetaTable(cache, "sys_spparams", filter.ToString(), parameters);
       if (results != null) {
@@ -476,7 +490,7 @@ namespace SqlFunctions {
     /// <summary>
     /// Stores every column from the source but returns only those matching catalog, schema and
     /// table. A null or blank filter value matches everything. On a failure the table is dropped,
-    /// and the matches collected up to that point are still returned.
+    /// and the matches are still collected from every fetched column.
     /// </summary>
     private ColumnInfo[] CacheAllColumns(IDataAccess cache, ColumnInfoReader reader, ColumnInfo[] columns, string catalog, string schema, string table) {
       string tableName = "sys_tablecolumns";
@@ -595,6 +609,14 @@ namespace SqlFunctions {
                 "Cache "
               }, "META", "Cache ");
             }
+          }
+        }
+        matches = new ColumnInfoCollection();
+        foreach (ColumnInfo column in columns) {
+          if ((StringUtil.Xh(catalog) || StringUtil.sx(catalog, column.GetCatalogName()))
+              && (StringUtil.Xh(schema) || StringUtil.sx(schema, column.GetSchemaName()))
+              && (StringUtil.Xh(table) || StringUtil.sx(table, column.GetTableName()))) {
+            matches.b(column);
           }
         }
       }
