@@ -761,24 +761,26 @@ namespace SqlFunctions {
         public PreparedResult PrepareQuery(IDataStatement dataStatement) {
             PreparedResult var_0;
 
-            // The next layer's result is discarded and null is always returned; the same holds for
-            // ExecuteQuery.
+            // The next layer's result is passed through, or null when there is no next layer; the
+            // same holds for ExecuteQuery.
+            var_0 = null;
+
             if (_next != null) {
-                _next.PrepareQuery(dataStatement);
+                var_0 = _next.PrepareQuery(dataStatement);
             }
 
-            var_0 = null;
             return var_0;
         }
 
         public IResultSet ExecuteQuery(IDataStatement dataStatement, QueryParameterCollection parms, int maxRows) {
             IResultSet var_0;
 
+            var_0 = null;
+
             if (_next != null) {
-                _next.ExecuteQuery(dataStatement, parms, maxRows);
+                var_0 = _next.ExecuteQuery(dataStatement, parms, maxRows);
             }
 
-            var_0 = null;
             return var_0;
         }
 
@@ -973,11 +975,9 @@ namespace SqlFunctions {
                     if (!connection.IsLicenseProperty(var_2) || (var_1 && var_3)) {
                         Object var_4 = connection.ResolveConnectionProperty(var_2);
 
-                        // Only values that are not strings are added, as their hash codes.
-                        // String-valued properties therefore do not split the key as written.
-                        if (!(var_4 is string)) {
-                            var_0 = "" + var_0 + ";" + var_2 + "=" + var_4.GetHashCode();
-                        }
+                        // Values are added as their hash codes, so string-valued properties split
+                        // the key as well as other values.
+                        var_0 = "" + var_0 + ";" + var_2 + "=" + var_4.GetHashCode();
                     }
                 }
             }
@@ -1035,6 +1035,10 @@ namespace SqlFunctions {
             int var_1 = (currentCatalog.Length - 1);
 
             while (var_0 >= 0) {
+                if (var_1 < 0) {
+                    return true;
+                }
+
                 char var_2 = (currentCatalog[var_1]);
 
                 if (var_2 == 0) {
