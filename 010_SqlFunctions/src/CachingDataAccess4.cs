@@ -305,6 +305,7 @@ namespace SqlFunctions
 				if (var_CreateStmt.GetCreateIfNotExists() == false) {
 					throw ErrorFactory.o("ExecuteException", ("The table [{0}] already exists."), new object[] { var_SqlTable.GetName() });
 				}
+				return;
 			}
 
 			RecordList<ColumnInfo> var_TableColumnInfo = new RecordList<ColumnInfo>();
