@@ -803,6 +803,7 @@ namespace SqlFunctions
 			// Run-time flags and counters are reset here so the same keyword instance can run
 			// again, for example inside an enclosing loop.
 			PreambleDone = false;
+			Cached = false;
 			Started = false;
 			RecordIndex = 0;
 			OutputScopeOpen = false;
