@@ -116,10 +116,9 @@ namespace SqlFunctions
 					if (flag)
 					{
 						object obj2 = ifFormula.GetCondition().Evaluate(context, resultSet);
-						// A null operand never equals a WHEN value, because the comparer returns
-						// false whenever the second value is null and, for strings, compares null
-						// as an empty string.
-						if (context.GetComparer().Compare(obj, obj2, ComparisonType.EQUAL))
+						// A null operand never equals a WHEN value, so it is not passed to the
+						// comparer, which for strings compares null as an empty string.
+						if (obj != null && context.GetComparer().Compare(obj, obj2, ComparisonType.EQUAL))
 						{
 							object result = ifFormula.GetResultFormula().Evaluate(context, resultSet);
 							return result;
