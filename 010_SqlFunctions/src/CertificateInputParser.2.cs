@@ -146,8 +146,7 @@ namespace SqlFunctions
                         }
                         else if ("X448".Equals(value))
                         {
-                            // X448 gets the same curve id as X25519 here.
-                            key.EdParams.curveId = 5;
+                            key.EdParams.SetAlgorithmByOid(EcKeyPair.X448Oid);
                         }
                         else
                         {
@@ -561,8 +560,8 @@ namespace SqlFunctions
             try
             {
                 byte[] salt = new byte[0];
-                // Fixed sizes of 32 and 16 bytes are used for the derived key and IV. The same
-                // buffers go to the decryptor whatever AES variant is named.
+                // Sizes of 32 and 16 bytes are used for the derived key and IV by default. The key
+                // buffer is resized below when the cipher name asks for a shorter AES key.
                 byte[] cipherKey = new byte[32];
                 byte[] iv = new byte[16];
                 int rounds = 0;
@@ -574,6 +573,14 @@ namespace SqlFunctions
                 }
 
                 string cipherName = reader.ReadString().ToLower();
+                if (cipherName.StartsWith("aes128"))
+                {
+                    cipherKey = new byte[16];
+                }
+                else if (cipherName.StartsWith("aes192"))
+                {
+                    cipherKey = new byte[24];
+                }
                 string kdfName = reader.ReadString();
                 if (StringHelper.EqualsIgnoreCase(kdfName, "none"))
                 {
