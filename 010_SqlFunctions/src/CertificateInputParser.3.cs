@@ -353,6 +353,14 @@ namespace SqlFunctions
                             {
                                 ab.RsaParams.Q = StringHelper.h(af.b());
                             }
+                            else if (af.y("DP"))
+                            {
+                                ab.RsaParams.DP = StringHelper.h(af.b());
+                            }
+                            else if (af.y("DQ"))
+                            {
+                                ab.RsaParams.DQ = StringHelper.h(af.b());
+                            }
                             else if (af.y("InverseQ"))
                             {
                                 ab.RsaParams.InverseQ = StringHelper.h(af.b());
