@@ -206,7 +206,10 @@ internal sealed partial class CertificateInputParser
             node.EndTagged();
             if (hasPublic)
             {
-                node.WritePrimitive(key.edwardsPublicKey, 129);
+                ByteBuffer5 publicBits = new ByteBuffer5();
+                publicBits.AppendByte(0);
+                publicBits.AppendBytes(key.edwardsPublicKey);
+                node.WritePrimitive(publicBits.ToArray(), 129);
             }
         }
         else
@@ -515,10 +518,24 @@ internal sealed partial class CertificateInputParser
                 }
                 string oid = entry.GetOid(0);
                 Asn1Node valueNode = entry.GetNode(1);
+                Asn1Node criticalNode = null;
+                try
+                {
+                    Asn1Node lastNode = entry.GetNode(2);
+                    criticalNode = valueNode;
+                    valueNode = lastNode;
+                }
+                catch (System.Exception)
+                {
+                }
                 ExtensionEntry extension = new ExtensionEntry();
                 extension.IdentifierItem.DottedValue = oid;
                 extension.ValueItem.Content = valueNode.EncodedBytes;
-                extension.CriticalityItem.IsPresent = false;
+                extension.CriticalityItem.IsPresent = criticalNode != null;
+                if (criticalNode != null)
+                {
+                    extension.CriticalityItem.Content = criticalNode.EncodedBytes;
+                }
                 extensions.AddChild(extension);
                 index++;
             }
