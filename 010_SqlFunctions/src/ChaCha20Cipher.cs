@@ -32,6 +32,7 @@ namespace SqlFunctions {
 
         public void Initialize(byte[] key, byte[] nonce, long initialCounter) {
             LoadState(state, key, nonce, initialCounter);
+            position = 0;
         }
 
         /// <summary>
