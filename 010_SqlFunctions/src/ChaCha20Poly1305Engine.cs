@@ -162,6 +162,7 @@ namespace SqlFunctions {
         private byte[] Core(byte[] data, bool encryption) {
             // Initialize the cipher if not yet initialized
             if (!(this.state == 2)) {
+                dataLength = 0;
                 InitCipher(this.key, this.nonce, this.counter);
                 Transform(this.additionalData);
             }
