@@ -88,7 +88,7 @@ namespace SqlFunctions {
 			// at its start.
 			if (state == STATE_COLUMN_DATA && StringUtil2.J(block, this.columnName)) {
 				if (activeColumns != null)
-					activeColumns.Add(new ColumnBinding(this.columnName, text.ToString(), columnType));
+					activeColumns.Add(new ColumnBinding(this.columnName, (text != null) ? text.ToString() : "", columnType));
 			} else if (StringUtil2.J(block, "after")) {
 				// Clearing pending after an after block makes the next before or after start a new
 				// change.
