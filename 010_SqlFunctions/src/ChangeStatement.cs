@@ -53,6 +53,7 @@ namespace SqlFunctions {
 			SqlTable table;
 			SqlCollection<EvdeFen.Sql.SqlColumn> colBuilder = new SqlCollection<EvdeFen.Sql.SqlColumn>();
 			int num;
+			int first = parameters.CountItems();
 			using (ItemEnumerator<ColumnBinding> afterItems = this.afterBindings.CreateEnumerator()) {
 				while (afterItems.MoveNext()) {
 					ColumnBinding ub = afterItems.Current;
@@ -83,6 +84,18 @@ namespace SqlFunctions {
 					num = parameters.CountItems();
 					colBuilder.Add(new SqlGeneralColumn(Unquote(ub.ColumnName), new SqlValueExpression("@_" + num)));
 					parameters.Add(new ColumnBinding("_" + num, Unquote(ub.ColumnValue), ub.ColumnType));
+				}
+			}
+
+			// When no column differs, every after column is set so the SET list is not empty.
+			if (parameters.CountItems() == first) {
+				using (ItemEnumerator<ColumnBinding> allItems = this.afterBindings.CreateEnumerator()) {
+					while (allItems.MoveNext()) {
+						ColumnBinding ub = allItems.Current;
+						num = parameters.CountItems();
+						colBuilder.Add(new SqlGeneralColumn(Unquote(ub.ColumnName), new SqlValueExpression("@_" + num)));
+						parameters.Add(new ColumnBinding("_" + num, Unquote(ub.ColumnValue), ub.ColumnType));
+					}
 				}
 			}
 
