@@ -226,6 +226,9 @@ namespace SqlFunctions {
                                         // With SourceResolvesAliases set, the key is matched under
                                         // the column's alias in result rows.
                                         alias.a (aa.GetAlias (), i);
+                                        if (!StringUtil.Xh (aa.GetAlias ())) {
+                                            cname = aa.GetAlias ();
+                                        }
                                     }
                                     hasColumn = true;
                                     break;
@@ -257,7 +260,11 @@ namespace SqlFunctions {
             // Only the first and last duplicateCheckCount/2 rows are checked; rows in the middle
             // are never compared.
             for (int i = 0; i < col.CountItems () && i < duplicateCheckCount /2; i++) {
+                    int before = col.CountItems ();
                     CheckDuplicate (col, i, pageKeys);
+                    if (col.CountItems () < before) {
+                        i--;
+                    }
             }
             int j = duplicateCheckCount / 2;
 
@@ -269,7 +276,11 @@ namespace SqlFunctions {
             }
 
             for (int i = j; i < col.CountItems(); i++ ) {
+                int before = col.CountItems ();
                 CheckDuplicate (col, i, pageKeys);
+                if (col.CountItems () < before) {
+                    i--;
+                }
             }
             // Only the keys from this page are kept, so duplicates are detected against the
             // previous page only.
@@ -304,8 +315,8 @@ namespace SqlFunctions {
             string ds = key_value.ComputeHashString ();
 
             if (seenKeys.ContainsKey (ds)) {
-                // Removing a row shifts the indexes of the rows after it while the caller's loop
-                // keeps counting.
+                // Removing a row shifts the indexes of the rows after it; the caller's loop steps
+                // back when that happens.
                 col.Remove (oc);
             }
             // The key is recorded even for a removed row, so it is still checked against the next
