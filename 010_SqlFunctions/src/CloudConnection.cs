@@ -278,7 +278,8 @@ namespace SqlFunctions {
 
 			CloudConnection.CachedContent desiredEntry = CloudConnection.CachedContent.FromBytes(StringUtil.Ka(data, "utf-8"));
 
-			bool isChanged = IsContentChanged(entries, cacheKey, desiredEntry, currentEntry);
+			entries.Put(cacheKey, currentEntry);
+			bool isChanged = IsContentChanged(entries, cacheKey, currentEntry, desiredEntry);
 
 			if (isChanged) {
 				// Uploads only when the content differs from the cached entry, by MD5 of the UTF-8
