@@ -30,16 +30,16 @@ namespace SqlFunctions
         public bool ShouldFailover(System.Exception error, IDataAccess dataAccess)
         {
             bool result;
-            if (!isCluster)
+            if (!isCluster || servers == null)
                 result = false;
             else
             {
                 System.Exception exception = error;
                 while (exception != null && !(exception is ContextException))
                 {
-                    // The message is read from the outer error, not the inner exception being
-                    // examined.
-                    if (exception is ClientException && error.Message.ToLower().Contains("actively refused"))
+                    // The message is read from the exception being examined at each level of the
+                    // chain.
+                    if (exception is ClientException && exception.Message.ToLower().Contains("actively refused"))
                         break;
                     exception = exception.InnerException;
                 }
@@ -99,13 +99,13 @@ namespace SqlFunctions
 
 		public String GetConnectionProperty(String name) {
 			string result;
-			// Server and Port must list the same number of entries, because both are read at the
-			// same index.
-			if (isCluster && StringUtil.sx(name, "Server"))
+			// A Server or Port list is read at the current index; a single value given with a list
+			// of the other stays with the inner session.
+			if (isCluster && servers != null && StringUtil.sx(name, "Server"))
 			{
 				result = servers.GetAt(currentIndex);
 			}
-			else if (isCluster && StringUtil.sx(name, "Port")) {
+			else if (isCluster && ports != null && StringUtil.sx(name, "Port")) {
 				result = ports.GetAt(currentIndex);
 			} else {
 				result = inner.GetConnectionProperty(name);
@@ -179,10 +179,9 @@ namespace SqlFunctions
 			{
 				// Cluster
 				string[] arr = StringUtil.oV(value, true, ",");
-				// The length of the raw value is checked, not the number of parts, so a single
-				// one-character value is passed to the inner session while a single longer value
-				// still turns on cluster mode.
-				if (value.Length > 1)
+				// The number of parts is checked, so a single value is passed to the inner session
+				// and only a list turns on cluster mode.
+				if (arr.Length > 1)
 				{
 					servers = new RecordList<string>();
 					for (int i = 0; i < arr.Length; i++)
@@ -203,7 +202,7 @@ namespace SqlFunctions
 			{
 				// Cluster
 				string[] arr = StringUtil.oV(value, true, ",");
-				if (value.Length > 1)
+				if (arr.Length > 1)
 				{
 					ports = new RecordList<string>();
 					for (int i = 0; i < arr.Length; i++)
@@ -407,7 +406,7 @@ namespace SqlFunctions
 				
 				StringBuilder sb = new StringBuilder();
 				string host = servers.GetAt(currentIndex);
-				string port = ports.GetAt(currentIndex);
+				string port = GetConnectionProperty("Port");
 				sb.Append("Switch to Server [").Append(host).Append(":").Append(port).Append("], caused by [").Append(StringUtil.qD(error)).Append("]");
 				ILogger logger = inner.GetLogger();
 				if (logger != null)
