@@ -298,7 +298,13 @@ namespace SqlFunctions {
 			{
 				stream = StringUtil.K(context, fileName);
 			}
-			return IniFile.ParseStream(stream);
+			try {
+				return IniFile.ParseStream(stream);
+			} finally {
+				if (stream != null) {
+					stream.Close();
+				}
+			}
 		}
 
 		/// <summary>
