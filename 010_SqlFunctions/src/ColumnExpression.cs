@@ -476,7 +476,7 @@ namespace SqlFunctions
 					return this.CompareTo(node) == 0;
 				}
 				// Plain columns need the same name and the same table alias, ignoring case.
-				bool sameColumn = TextUtil.EqualsIgnoreCase(this.GetName2(), node.GetName2()) && TextUtil.EqualsIgnoreCase(this.GetTable2().GetAlias(), node.GetTable2().GetAlias());
+				bool sameColumn = TextUtil.EqualsIgnoreCase(this.GetName2(), node.GetName2()) && TextUtil.EqualsIgnoreCase(this.GetTable2() == null ? null : this.GetTable2().GetAlias(), node.GetTable2() == null ? null : node.GetTable2().GetAlias());
 				if (!sameColumn)
 				{
 					return false;
