@@ -27,15 +27,15 @@ namespace SqlFunctions
         public void AddColumn(ColumnMetaReader reader, EvdeFen.Sql.SqlTable table, EvdeFen.Sql.SqlColumn column, EvdeFen.Sql.ColumnInfo info)
         {
             // Source names are the fallback; a table alias replaces the table name whenever a
-            // table is given, and a column alias replaces the column name except for wildcard
+            // table with an alias is given, and a column alias replaces the column name except for wildcard
             // columns, which keep the expanded source name.
             string tableName = info.GetTableName();
             string columnName = info.GetColumnName();
-            if (table != null)
+            if (table != null && table.GetAlias() != null)
             {
                 tableName = table.GetAlias();
             }
-            if (!(column is EvdeFen.Sql.SqlWildcardColumn))
+            if (!(column is EvdeFen.Sql.SqlWildcardColumn) && column.GetAlias() != null)
             {
                 columnName = column.GetAlias();
             }
