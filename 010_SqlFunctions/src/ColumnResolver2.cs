@@ -86,6 +86,7 @@ namespace SqlFunctions {
 				string t = n.GetName2(), w = n.GetTable2().GetName();
 				if (t.Equals("*"))
 				{
+					int aa = n.Oc();
 					foreach (ColumnMap.ColumnEntry z in g.Values)
 					{
 
@@ -94,7 +95,6 @@ namespace SqlFunctions {
 						// Each expanded column takes the wildcard's position and the next ones, so
 						// the expansion keeps its place in the select list; a non-ambiguous parent
 						// entry adds only its first non-Om node.
-						int aa = n.Oc();
 						// The wildcard node is removed before the expanded columns are added, so
 						// the map never holds both the star and its expansion.
 						f.RemoveColumn(n);
@@ -1133,6 +1133,7 @@ namespace SqlFunctions {
 					Replace22(m, k);
 				}
 				k.AddNode(f, PositionFor(g, j), j);
+				groups = null;
 			}
 			public void RemoveColumn(ISqlQueryNode f)
 			{
