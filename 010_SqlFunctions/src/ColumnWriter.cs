@@ -233,6 +233,13 @@ namespace SqlFunctions {
 				}
 				// With reuse on, an existing name shares its column even if it came from a
 				// different xpath.
+				bool mapLocked=false;
+				if ((this.sharedColumnMap==true))
+				{
+					System.Threading.Monitor.Enter(this.columnMap,ref mapLocked);
+				}
+				try
+				{
 				if ((this.reuseColumns == true & this.columnMap.ContainsKey(name)))
 				{
 					index=(int)this.columnMap.W(name);
@@ -268,6 +275,14 @@ namespace SqlFunctions {
 					}
 					this.PutColumnIndex(xpath,index);
 					this.PutColumn(name,index);
+				}
+				}
+				finally
+				{
+					if (mapLocked)
+					{
+						System.Threading.Monitor.Exit(this.columnMap);
+					}
 				}
 				// Hard cap on column count, meant to catch a wrong group path that turns every
 				// element into a column.
@@ -631,6 +646,8 @@ namespace SqlFunctions {
 			}
 			this.rows.Clear();
 			this.groupColumns.Clear();
+			this.emptyIndexes.Clear();
+			this.groupPending=false;
 			if ((this.currentGroupColumns!=null))
 			{
 				this.currentGroupColumns.Clear();
