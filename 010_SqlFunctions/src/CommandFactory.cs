@@ -70,8 +70,9 @@ namespace SqlFunctions
                 command = new StoredProcedureStatement();
                 // Text in braces, such as "{call p}", has the braces removed and the inside
                 // parsed. Any other text is kept whole as an SP statement.
-                if (commandText != null && commandText.Length > 2 && commandText.Trim().StartsWith("{") && commandText.EndsWith("}")) {
-                    String inner = StringUtil2.Substring(commandText, 1, commandText.Length - 1).Trim();
+                if (commandText != null && commandText.Trim().Length > 2 && commandText.Trim().StartsWith("{") && commandText.Trim().EndsWith("}")) {
+                    String trimmedText = commandText.Trim();
+                    String inner = StringUtil2.Substring(trimmedText, 1, trimmedText.Length - 1).Trim();
                     parser = SqlParser.Parse(inner, dialect);
                 }
                 else {
