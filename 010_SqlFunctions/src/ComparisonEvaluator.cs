@@ -200,7 +200,7 @@ namespace SqlFunctions
 							else {
 								leftDate = converter.GetValueAsMIRORELDateTime(left, null);
 								rightDate = converter.GetValueAsMIRORELDateTime(right, null);
-								flag = !(rightDate == null);
+								flag = !(leftDate == null || rightDate == null);
 								if (!flag)
 								{
 									result = false;
@@ -282,7 +282,7 @@ namespace SqlFunctions
 						{
 							leftDate = converter.GetValueAsMIRORELDateTime(left, null);
 							rightDate = converter.GetValueAsMIRORELDateTime(right, null);
-							flag = !(rightDate == null);
+							flag = !(leftDate == null || rightDate == null);
 							if (!flag)
 							{
 								result = false;
@@ -361,7 +361,7 @@ namespace SqlFunctions
 						{
 							leftDate = converter.GetValueAsMIRORELDateTime(left, null);
 							rightDate = converter.GetValueAsMIRORELDateTime(right, null);
-							flag = !(rightDate == null);
+							flag = !(leftDate == null || rightDate == null);
 							if (!flag)
 							{
 								result = false;
