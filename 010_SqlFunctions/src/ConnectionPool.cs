@@ -138,9 +138,9 @@ namespace SqlFunctions
             }
 			else if (!this.settings.IsEnabled)
 			{
-				// With pooling disabled the connection is closed but stays counted in
-				// connectionCount and listed in connections.
-				c.CloseConnection();
+				// With pooling disabled the connection is destroyed, which closes it and
+				// removes it from connectionCount and connections.
+				this.DestroyConnection(c);
 			}
 			// if the connection has been closed, destroy this connection
 			else if (c.GetState() == PooledConnection.StateClosed)
@@ -207,9 +207,13 @@ namespace SqlFunctions
                     }
                     catch (Exception) { }
                 }
+                // Take the semaphore count of each queued connection so the semaphore does not
+                // signal while the queue is empty.
+                for (int i = 0; i < freeConnections.Count; i++)
+                {
+                    availableSignal.WaitOne(0);
+                }
                 freeConnections.Clear();
-                // The free count is zeroed without taking the matching semaphore counts, so the
-                // semaphore can still signal while the queue is empty.
                 Interlocked.Exchange(ref freeCount, 0);
             }
         }
@@ -413,9 +417,17 @@ namespace SqlFunctions
             conn.SetPool(this);
             conn.SetConfiguredName(configuredName);
             conn.SetConnectionProperties(this.properties);
-            // Opened before the old connection is destroyed, so if the open fails the old
-            // connection stays listed and counted.
-            conn.OpenConnection();
+            // Opened before the old connection is destroyed; if the open fails the old
+            // connection is destroyed and the error is passed on.
+            try
+            {
+                conn.OpenConnection();
+            }
+            catch (Exception)
+            {
+                DestroyConnection(oldConn);
+                throw;
+            }
 
             lock (connections)
             {
@@ -423,6 +435,7 @@ namespace SqlFunctions
                 DestroyConnection(oldConn);
                 // Insert the new connection into the pool to manage it.
                 connections.Add(conn);
+                Interlocked.Increment(ref this.connectionCount);
             }
 
             return conn;
