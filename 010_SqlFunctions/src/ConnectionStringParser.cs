@@ -269,6 +269,10 @@ namespace SqlFunctions
                 {
                     parserState = STATE_NEED_CLEAN_VALUE_QUOTE;
                 }
+                else if (char.IsWhiteSpace(currentChar))
+                {
+                    // Whitespace before the value is skipped; the state stays STATE_VALUE_BEGIN.
+                }
                 else
                 {
                     // A separator or NUL right after '=' gives an empty value; the loop breaks
