@@ -55,6 +55,14 @@ namespace SqlFunctions
 			{
 				array = ex.Types;
 			}
+			catch (System.Exception)
+			{
+				lock (this.syncRoot)
+				{
+					this.assemblies.Remove(assembly.FullName.ToLowerInvariant());
+				}
+				throw;
+			}
 			System.Type[] array2 = array;
 			for (int i = 0; i < array2.Length; i++)
 			{
