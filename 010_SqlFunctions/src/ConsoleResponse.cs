@@ -90,7 +90,7 @@ internal sealed class ConsoleResponse : IRowSink, IRowWriter
 								String columnName = v[index];
 								AttributeInfo va = TextUtil2.GetAttributeInfo( columnName);
 								columns.Add( columnName);
-								header += Pad( va.Name);
+								header += Pad( va != null ? va.Name : columnName);
 								row += Pad( JoinValues( A_0.FindValues( columnName, true)));
 								columnCount++;
 							}
