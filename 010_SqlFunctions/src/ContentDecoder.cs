@@ -98,7 +98,7 @@ namespace SqlFunctions
                     return false;
                 }
                 int flags = header[position++];
-                if ((flags & 208) != 0)
+                if ((flags & 224) != 0)
                 {
                     throw new CryptoException(102, "The GZIP header is invalid.");
                 }
