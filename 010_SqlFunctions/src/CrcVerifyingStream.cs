@@ -36,8 +36,8 @@ namespace SqlFunctions
           throw new CryptoException(127, message);
         }
         flag = this.leaveOpen;
-        // The base stream gets this call only when leaveOpen is set.
-        if (flag)
+        // The base stream gets this call only when leaveOpen is not set.
+        if (!flag)
         {
           this.baseStream.ji();
         }
