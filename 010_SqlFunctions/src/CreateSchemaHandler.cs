@@ -53,21 +53,26 @@ namespace SqlFunctions {
       }
       catch (Exception) { }
 
+      TableInfo table;
+      ColumnInfo[] columns;
+      try {
       // Get the table metadata for the table.
       // Pass parameters to force retrieval of exact case
-      TableInfo table = DataConnectionHelper.ListTableInfo(conn, tableCatalog, tableSchema, tableName, true, false);
+      table = DataConnectionHelper.ListTableInfo(conn, tableCatalog, tableSchema, tableName, true, false);
 
       // Rename the table after the base name of the output file.
       table = this.ApplyTableName(table, opState.GetItemText("FileName"));
       
       // Get the column metadata for the table.
-      ColumnInfo[] columns = DataConnectionHelper.ListColumnsOrThrow(conn, null, tableSchema, tableName);
-
+      columns = DataConnectionHelper.ListColumnsOrThrow(conn, tableCatalog, tableSchema, tableName);
+      }
+      finally {
       // Done getting column names; reset ignore generate schema
       try {
         conn.SetConnectionProperty("_ignore_generateschemafiles", "false");
       }
       catch (Exception) { }
+      }
 
       // Create a properties object containing all the rsdattr: input to the CreateSchema operation.
       IValueNode props = opState.CreateItem();
