@@ -753,7 +753,7 @@ namespace SqlFunctions {
                 string ret;
                 if (i >= 0)
                 {
-                    string left = StringUtil2.Substring(text, 0, i);
+                    string left = StringUtil2.Substring(text, 0, i).Replace(s, value);
                     string middle = ReplaceWildcard(StringUtil2.SubstringFrom(text, i + 2), s, value);
                     ret = left + s + middle;
                 }
