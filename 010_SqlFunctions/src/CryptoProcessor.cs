@@ -292,7 +292,8 @@ internal class CryptoProcessor : CryptoSettingsBase
 
 	public string GetAuthTagText()
 	{
-		bool skip = this.authTagText.y() > 0 || !(this.authTag.y() > 0);
+		this.authTagText.q();
+		bool skip = !(this.authTag.y() > 0);
 		if (!skip)
 		{
 			HashUtilities.AppendEncodedBytes(this.authTag.n(), this.authTag.y(), this.authTagText);
