@@ -22,8 +22,8 @@ namespace SqlFunctions
 		private byte[] scratch = new byte[4];
 		public override int Next() {
 			this.NextBytes(this.scratch);
-			// The value may be negative because all four bytes are reinterpreted as a signed int.
-			int result = System.BitConverter.ToInt32(this.scratch, 0);
+			// The four bytes are read as an unsigned int and reduced so the value lies in [0, Int32.MaxValue).
+			int result = (int)(System.BitConverter.ToUInt32(this.scratch, 0) % (uint)int.MaxValue);
 			return result;
 		}
 		public override int Next(int maxValue) {
