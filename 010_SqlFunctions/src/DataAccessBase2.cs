@@ -2653,8 +2653,8 @@ namespace SqlFunctions {
                 if (myBatchTable == null) {
                     returnValue = new int[0];
                 } else {
-                    // The result holds one entry per queued row. Each entry is 1 when the row has
-                    // no error after Update and 0 when it does.
+                    // The result holds one entry per queued row. Each entry is 1 when the row was
+                    // sent with no error during Update and 0 otherwise.
                     returnValue = new int[myBatchTable.Rows.Count];
                     try {
                         // Update runs every added row through InsertCommand. Errors are caught
@@ -2667,11 +2667,11 @@ namespace SqlFunctions {
                         }
                         exception = ex;
                     }
-                    // Every row is counted, even after a failure. For example, with 5 rows where
-                    // row 2 failed, the result is {1,1,0,1,1} and 4 rows are reported as affected.
+                    // Every row is checked, even after a failure. Rows that Update never sent
+                    // keep the Added state and count as 0, like rows with errors.
                     for (int i = 0; i < myBatchTable.Rows.Count; i++) {
                         DataRow row = myBatchTable.Rows[i];
-                        if (row.HasErrors) {
+                        if (row.HasErrors || row.RowState == DataRowState.Added) {
                             returnValue[i] = 0;
                         } else {
                             returnValue[i] = 1;
