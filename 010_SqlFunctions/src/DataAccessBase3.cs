@@ -323,8 +323,8 @@ namespace SqlFunctions {
         DataValueConverter parser = Connection.GetResultTypeMap();
         SqlTable table = null;
         // Without a parsed call or exec clause, the table is taken from the tokens of the original
-        // SQL. If tokenizing throws, the whole original text becomes the table name. Otherwise the
-        // three tokens are used as catalog, schema and name.
+        // SQL. If tokenizing throws or yields fewer than three tokens, the whole original text
+        // becomes the table name. Otherwise the three tokens are used as catalog, schema and name.
         if (sqlparser.GetCallable() != null || sqlparser.GetExec() != null) {
           table = sqlparser.GetStatement().GetTable();
         } else {
@@ -336,8 +336,10 @@ namespace SqlFunctions {
           catch (Exception) {
             table = new SqlTable(sqlparser.GetOriginal()); 
           }
-          if (table == null) {
+          if (table == null && qTokens.Length >= 3) {
             table = new SqlTable(qTokens[0], qTokens[1], qTokens[2]); 
+          } else if (table == null) {
+            table = new SqlTable(sqlparser.GetOriginal());
           }
         }
         SpParameterInfo[] parameterInfo = new SpParameterInfo[0];
