@@ -74,15 +74,14 @@ namespace SqlFunctions
       return result;
     }
     /// <summary>
-    /// Any open transaction is rolled back before the throw, and the throw happens whether or not a
-    /// next layer exists, so this call never returns a value.
+    /// Returns the next layer's isolation level, and throws when there is no next layer.
     /// </summary>
     public int GetIsolationLevel()
     {
       bool flag = this.e == null;
       if (!flag)
       {
-        this.e.RollbackTransaction();
+        return this.e.GetIsolationLevel();
       }
       throw new LogException("", ErrorFactory.W("Feature is not supported.", new object[0]));
     }
@@ -306,10 +305,11 @@ namespace SqlFunctions
         if (flag)
         {
           // Sets "oauthexpiresin" to "1" so the next authentication treats the token as nearly
-          // expired and gets a new one. If the retry fails the same way, it recurses again, and
-          // only the mode check stops it.
+          // expired and gets a new one. The retry is made once; a second failure reaches the
+          // caller.
           this.connection.q("oauthexpiresin", (object)"1");
-          this.TestConnection();
+          this.Authenticate(AccessMode.Test);
+          this.e.TestConnection();
         }
         else
         {
