@@ -337,10 +337,9 @@ namespace SqlFunctions
 					{
 						scale = this.DefaultDecimalScale;
 					}
-					// This tests the default's precision, not an overriding precision just taken
-					// from the settings; that value is capped later at the general MaxPrecision
-					// check.
-					check = (this.MaxPrecision != -1 && defaultType.Precision > this.MaxPrecision);
+					// This tests the default's precision only when no precision was taken from the
+					// settings; that value is capped later at the general MaxPrecision check.
+					check = (precision == -1 && this.MaxPrecision != -1 && defaultType.Precision > this.MaxPrecision);
 					if (check)
 					{
 						precision = this.MaxPrecision;
@@ -790,7 +789,7 @@ namespace SqlFunctions
 					{
 						scale = this.DefaultDecimalScale;
 					}
-					check = (this.MaxPrecision != -1 && defaultType.Precision > this.MaxPrecision);
+					check = (precision == -1 && this.MaxPrecision != -1 && defaultType.Precision > this.MaxPrecision);
 					if (check)
 					{
 						precision = this.MaxPrecision;
