@@ -64,7 +64,7 @@ internal class Db2Dialect2 : DialectSupport
 
   public override string GetBinaryTypeName()
   {
-    return "CLOB";
+    return "BLOB";
   }
 
   public override string GetSizedTypeName(bool flag, int size)
@@ -74,7 +74,7 @@ internal class Db2Dialect2 : DialectSupport
 
   public override string GetTimeTypeName()
   {
-    return "DATETIME";
+    return "TIME";
   }
 
   public override string GetProviderName()
