@@ -140,7 +140,7 @@ namespace SqlFunctions
 				str3
 			}), DataAccessBase2.debugLogLevel);
 			QueryParameterCollection queryParameterCollection = new QueryParameterCollection();
-			SqlTextBuilder sqlBuilder = new SqlTextBuilder("SELECT TABSCHEMA AS ").Append("TABLE_SCHEMA");
+			SqlTextBuilder sqlBuilder = new SqlTextBuilder("SELECT TABSCHEMA AS ").Append("TABSCHEMA");
 			sqlBuilder.Append(", TABNAME, COLNAME, TYPENAME, KEYSEQ, LENGTH, COLNO, SCALE, NULLS, IDENTITY FROM SYSCAT.COLUMNS WHERE ");
 			// With no schema, columns from every schema with this table name are returned, so
 			// same-named tables in other schemas mix into the result.
