@@ -828,7 +828,7 @@ namespace SqlFunctions
 			
 		   // Under full metadata the status is stored with a null catalog, which matches the
 		   // global lookup in GetSchemas.
-		   if(DataConnectionHelper.HasFullMetadata(Connection, "Schema"))
+		   if(DataConnectionHelper.HasFullMetadata(Connection, "Schemas"))
 		   {
 			   catalog = null;
 		   }else
@@ -1781,10 +1781,10 @@ namespace SqlFunctions
 			  // table.
 			  keyBuilder = keyBuilders.GetItem(ProviderId);
 		  }
-		 return keyBuilder.ResolveMetadata(catalog,
+		 return keyBuilder.ResolveMetadata(type,
+			catalog,
 			schema,
-			name,
-			type);
+			name);
 	  }
 
 	  /// <summary>
@@ -2136,7 +2136,7 @@ namespace SqlFunctions
 			a1 = statusTable.CreateStatusDelete(
 					catalog, schema, 
 					  table 
-					, "TABLE", new string[] {"INDEX"}
+					, "TABLE", new string[] {"INDEXES"}
 				);
 			try
 			{
@@ -2151,7 +2151,7 @@ namespace SqlFunctions
 		   {
 				a1 = statusTable.CreateStatusInsert(
 					catalog, schema, table 
-					  , "TABLE", "INDEX"
+					  , "TABLE", "INDEXES"
 					, "E"
 					);
 			   	try
@@ -2320,7 +2320,7 @@ namespace SqlFunctions
 	  }
 	  
 	  /// <summary>
-	  /// Looks up the global status row with null catalog, schema and name. Only the four kinds
+	  /// Looks up the global status row with null catalog, schema and name. Only the kinds
 	  /// shown are handled; any other itp throws.
 	  /// </summary>
 	  private string GetGlobalStatus(String itp, String table, String type)
@@ -2341,6 +2341,14 @@ namespace SqlFunctions
 		  if(itp.Equals("Columns"))
 		  {
 		  	a1 = statusTable.CreateStatusSelect(null, null, null, "TABLE", "COLUMNS");
+		  }else
+		  if(itp.Equals("Procedures"))
+		  {
+		  	a1 = statusTable.CreateStatusSelect(null, null, null, "SCHEMA", "PROCEDURE");
+		  }else
+		  if(itp.Equals("Indexes"))
+		  {
+		  	a1 = statusTable.CreateStatusSelect(null, null, null, "TABLE", "INDEXES");
 		  }else
 		  {
 		  	throw new Exception("Unsupported.");
