@@ -528,7 +528,9 @@ namespace SqlFunctions {
             /// then always resets to state 0 and closes with DialogResult.Abort.
             /// </summary>
             private void CancelOperation() {
-                System.Threading.Monitor.Enter(this.syncRoot);
+                while (!System.Threading.Monitor.TryEnter(this.syncRoot, 50)) {
+                    Application.DoEvents();
+                }
                 try {
                     this.state        = 2;
                     if (this.worker != null) {
