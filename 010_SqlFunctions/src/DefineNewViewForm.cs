@@ -299,7 +299,14 @@ namespace SqlFunctions
             /// </summary>
             private void Abort()
             {
-                lock (syncRoot)
+                // The worker may hold the lock while it waits on the UI thread, so the UI thread
+                // does not block here; it retries once pending UI updates have run.
+                if (!Monitor.TryEnter(syncRoot))
+                {
+                    BeginInvoke(new MethodInvoker(Abort));
+                    return;
+                }
+                try
                 {
                     try
                     {
@@ -313,6 +320,10 @@ namespace SqlFunctions
                     catch
                     {
                     }
+                }
+                finally
+                {
+                    Monitor.Exit(syncRoot);
                 }
                 // Runs outside the lock and closes the dialog with Abort, which the caller treats
                 // as not succeeded.
