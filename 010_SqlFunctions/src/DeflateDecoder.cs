@@ -18,8 +18,10 @@ namespace SqlFunctions
 
         public void Feed(byte[] data, int offset, int count)
         {
+            long position = this.input.Position;
+            this.input.Seek(0L, SeekOrigin.End);
             this.input.Write(data, offset, count);
-            this.input.Seek((long)(-count), SeekOrigin.Current);
+            this.input.Seek(position, SeekOrigin.Begin);
             this.lastCount = count;
         }
 
