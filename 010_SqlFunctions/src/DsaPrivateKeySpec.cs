@@ -193,7 +193,7 @@ namespace SqlFunctions
 
             public override int GetHashCode()
             {
-                int hash = base.GetHashCode();
+                int hash = publicValue != null ? publicValue.GetHashCode() : 0;
                 return hash;
             }
 
@@ -271,7 +271,7 @@ namespace SqlFunctions
 
             public override int GetHashCode()
             {
-                int hash = base.GetHashCode();
+                int hash = privateValue != null ? privateValue.GetHashCode() : 0;
                 return hash;
             }
 
