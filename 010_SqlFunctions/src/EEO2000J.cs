@@ -168,10 +168,9 @@ namespace SqlFunctions
             {
                 SqlCollection<SqlTable> tables = ((SqlSelectStatement)queryStatement).GetTables();
 
-                // Note the test is on CommaJoinSupported being true, so a comma list of two or
-                // more tables is reported as unsupported exactly when the connection advertises
-                // comma joins.
-                if (tables != null && tables.Size() > 1 && CommaJoinSupported)
+                // A comma list of two or more tables is reported as unsupported exactly when the
+                // connection does not advertise comma joins.
+                if (tables != null && tables.Size() > 1 && !CommaJoinSupported)
                 {
                     result.UpdateResultInfo(ResultInfo.None);
                     RecordUnsupported(tables, OperationRank.Join);
@@ -494,7 +493,7 @@ namespace SqlFunctions
 
                 foreach (SqlExpression param in formula.GetParameters())
                 {
-                    if (expr is SqlFormulaColumn && !IsCriteriaSupported(param))
+                    if (expr is SqlFormulaColumn && (!IsCriteriaSupported(param) || !IsExpressionSupported(param)))
                         return false;
                 }
 
@@ -682,11 +681,13 @@ namespace SqlFunctions
             this.Query = query;
 
             // Each evaluation starts optimistic at Complete and is only lowered by the checks;
-            // UnsupportedElements is reset here, but UnsupportedOperations and OptimizedEquivalent
-            // are not, so they carry entries across calls on the same instance.
+            // UnsupportedElements, UnsupportedOperations and OptimizedEquivalent are reset here so
+            // no entries carry across calls on the same instance.
             result = new QueryEvaluationResult(ResultInfo.Complete);
 
             this.UnsupportedElements = null;
+            this.UnsupportedOperations = new TypedHashtable<OperationRank, RecordList<Object>>();
+            this.OptimizedEquivalent = null;
 
             if (query.GetCommandType() == SQLCommand.Select)
             {
