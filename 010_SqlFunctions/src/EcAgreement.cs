@@ -14,7 +14,7 @@ namespace SqlFunctions {
 		public override byte[] GetLocalValue()
 		{
 			byte[] result;
-			if (!this.activePoint.IsWeierstrass())
+			if (this.activePoint.IsWeierstrass())
 			{
 				result = this.activePoint.EncodePoint(false);
 			}
