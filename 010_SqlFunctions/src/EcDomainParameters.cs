@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace SqlFunctions
 {
@@ -197,9 +198,9 @@ namespace SqlFunctions
 					else
 					{
 						other = (EcCurve)obj;
-						// object.Equals on byte arrays compares references, so two curves with
-						// separately built seeds compare unequal even when the bytes match.
-						equal = field.Equals(other.field) && coefficientA.Equals(other.coefficientA) && coefficientB.Equals(other.coefficientB) && object.Equals(seed, other.seed);
+						// The seeds are compared by their contents, so two curves with
+						// separately built seeds compare equal when the bytes match.
+						equal = field.Equals(other.field) && coefficientA.Equals(other.coefficientA) && coefficientB.Equals(other.coefficientB) && (seed == null ? other.seed == null : other.seed != null && seed.SequenceEqual(other.seed));
 					}	
 				}	
 			}	
