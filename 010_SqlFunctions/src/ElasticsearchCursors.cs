@@ -185,12 +185,15 @@ namespace SqlFunctions {
       int cur_assign = _total;
       int assign_id = cur_assign % _slots.Length;
       PageJob s1 = _slots[assign_id];
-      // This spins until the allocation thread has started a fetch in the target slot. The state
-      // is read outside the lock, and the lock is held only for each 20 ms wait.
-      while (s1.state != 1)
+      // This spins until the allocation thread has started a fetch in the target slot, or the
+      // cursor has stopped. The state is read outside the lock, and the lock is held only for each
+      // 20 ms wait.
+      while (s1.state != 1 && !_stop)
         lock (s1) {
           QueueUtil.Wait(s1, 20);
         }
+      if (s1.state != 1)
+        return false;
 
       currentPage = null;
 
@@ -360,9 +363,11 @@ namespace SqlFunctions {
           int assign = Interlocked.Increment(ref _offset);
           PageJob s = _slots[assign % _slots.Length];
 
-          // The permit is taken before waiting on the slot. This blocks here while MaxThreads
-          // fetches have not yet been read by FetchPage.
-          _semap.WaitOne();
+          // The permit is taken before waiting on the slot. This waits here while MaxThreads
+          // fetches have not yet been read by FetchPage, until the cursor stops.
+          while (!_semap.WaitOne(200))
+            if (_stop)
+              return;
 
           // A slot still marked running has not been read yet, so it is not reused until FetchPage
           // moves it to closing.
