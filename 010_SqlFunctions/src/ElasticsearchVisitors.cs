@@ -50,8 +50,8 @@ namespace SqlFunctions
 				}
 				SqlTable table = a.GetTable();
 				// Key metadata exists only for a base table. A subquery, join or function source
-				// keeps its DISTINCT and GROUP BY.
-				if (!table.IsSourceTable())
+				// keeps its DISTINCT and GROUP BY, as does a table joined to any other table.
+				if (!table.IsSourceTable() || table.HasJoin() || sqlSelectStatement.GetTables().Size() > 1)
 				{
 					return;
 				}
@@ -511,7 +511,7 @@ namespace SqlFunctions
         private static bool HasRightJoin(SqlTable a)
 		{
 			bool result = false;
-			if (a != null && a.HasJoin())
+			if (a != null)
 			{
 				if (a.IsNestedJoinTable())
 				{
