@@ -65,8 +65,8 @@ public override String[] GetColumnNames() {
 }
 
 public override int GetFieldCount() {
-    // Returns the number of rows, not columns.
-    return this.rowCount;
+    // Returns the number of columns.
+    return columnNames == null ? 0 : columnNames.Length;
 }
 
 public override Boolean IsNullAt(int index) {
@@ -77,9 +77,9 @@ public override Boolean IsNullAt(int index) {
     if ((Object) NullValues.o == (Object) value) {
     return true;
     } else if (value == null) {
-    return false;
-    } else {
     return true;
+    } else {
+    return false;
     }
     }
     // Before the first Read there is no current row and every index reports null.
@@ -203,11 +203,10 @@ public override int GetFieldCount() {
 public override Boolean IsNullAt(int index) {
     if (resultSet != null) {
     try {
-    // Reports true whenever the value can be fetched, and false only on wg.
-    resultSet.GetValue(index);
-    return true;
+    // Reports true for a null value, and on wg.
+    return resultSet.GetValue(index) == null;
     } catch (wg) {
-    return false;
+    return true;
     } catch (Exception ex) {
     throw new LogException("", StringUtil.qD(ex), ex);
     }
