@@ -98,8 +98,8 @@ namespace SqlFunctions
         {
             int value;
 
-            // Returns -1 while the bit writer still holds bytes, even when input remains.
-            if (!this.IsInputConsumed())
+            // Returns -1 once every input byte has been read, whatever the bit writer still holds.
+            if (this.inputPos < inputEnd)
             {
                 value = (int)(inputData[this.inputPos++] & 0xFF);
             }
