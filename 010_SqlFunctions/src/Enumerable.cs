@@ -492,7 +492,7 @@ namespace SqlFunctions {
         if (xx == null) return null;
         var z = xx.FilterBy(a);
         if (z == null) return null;
-        if (ret == null) ret = new CriterionGroup(ToArray(), xx); else ret.Add(xx);
+        if (ret == null) ret = new CriterionGroup(ToArray(), z); else ret.Add(z);
       }
       return ret;
     }
