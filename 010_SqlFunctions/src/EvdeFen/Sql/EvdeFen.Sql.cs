@@ -519,12 +519,15 @@ namespace EvdeFen.Sql {
             return valueAsString;
         }
         /// <summary>
-        /// The copy shares the same value object, has no stream length or date format, and is built
-        /// with the 4-argument constructor. Copying a stream parameter therefore loses its byte
-        /// budget, which falls back to 0.
+        /// The copy shares the same value object, keeps the stream length and date format, and is
+        /// built with the 4-argument constructor. Copying a stream parameter therefore keeps its
+        /// remaining byte budget.
         /// </summary>
         public object Clone() {
-            object cloned=new QueryParameter(_name, _dataType, _direction, _value);
+            QueryParameter copy=new QueryParameter(_name, _dataType, _direction, _value);
+            copy._length=_length;
+            copy._sourceDatetimeFormat=_sourceDatetimeFormat;
+            object cloned=copy;
             return cloned;
         }
         static int ReadValue(StreamWrapper stream, byte[] buff, int offset, int length) {
