@@ -23,18 +23,17 @@ namespace EvdeFen.Sql
 
         public SqlLoadFolderStatement(SqlTokenizer tokenizer, Dialect dialectProcessor) : base(dialectProcessor)
         {
-           // Skips the leading keyword. INTO and WITH are each tested on a freshly read token. If
-           // INTO is absent, the token read in its place is dropped and the one after it is tested
-           // for WITH.
+           // Skips the leading keyword. INTO is tested on a freshly read token. If INTO is absent,
+           // that same token is tested for WITH; otherwise the token after the table is tested.
            tokenizer.NextToken();
            SqlToken token = null;
            token = tokenizer.NextToken();
            if (token.Equals("INTO")) {
                table = SqlTokenizerHelper.ParseTable(tokenizer, dialectProcessor);
                destinationTable = table.GetName();
+               token = tokenizer.NextToken();
            }
 
-           token = tokenizer.NextToken();
            if (token.Equals("WITH"))
            {
                // Skips the token after WITH before the name = value pairs are read.
@@ -164,6 +163,10 @@ namespace EvdeFen.Sql
         {
             SqlLoadFolderStatement iCopy = new SqlLoadFolderStatement(null);
             iCopy.Copy(this);
+            iCopy.cacheOptions = this.cacheOptions;
+            iCopy.projectionColumn = this.projectionColumn;
+            iCopy.columnDefinitions = this.columnDefinitions;
+            iCopy.destinationTable = this.destinationTable;
             return iCopy;
         }
     }
