@@ -152,6 +152,10 @@ namespace EvdeFen.Sql
             {
                 result = (dl / dr);
             }
+            else if (SqlOperationType.BitwiseAND == type)
+            {
+                result = (double)((long)dl & (long)dr);
+            }
 
             // The result is always DOUBLE, even for two integers, so 2 + 3 gives 5.0.
             return (new SqlValue(SqlValueType.DOUBLE, (object)result, null));
