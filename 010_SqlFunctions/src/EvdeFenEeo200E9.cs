@@ -659,7 +659,7 @@ namespace SqlFunctions
           right = ResolveColumn((SqlColumn)right, fields);
         }
 
-        ret = new SqlCriteria(left, singleCriteria.GetOperator(), singleCriteria.GetCustomOp(), right);
+        ret = new SqlCriteria(left, singleCriteria.GetOperator(), singleCriteria.GetCustomOp(), right, singleCriteria.GetEscape());
       }
 
       return ret;
@@ -1021,7 +1021,7 @@ namespace SqlFunctions
         {
           var child = (SqlFormulaColumn)formulaColumn.GetParameters().Get(0);
 
-          if(StringUtil.EqualsText("NEGATE", child.GetColumnName()) == true)
+          if(StringUtil.EqualsText("NEGATE", child.GetColumnName()) == true && StringUtil.EqualsText("COUNT", formulaColumn.GetColumnName()) == false)
           {
             // Only the first NEGATE argument is used; a NEGATE with no parameters is not guarded
             // here.
