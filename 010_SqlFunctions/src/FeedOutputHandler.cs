@@ -101,7 +101,7 @@ namespace SqlFunctions
 			{
 				if (sink != null)
 				{
-					sink.Handle(context, item);
+					sink.Handle(context, copy == null ? item : copy);
 				}
 			}
 		}
