@@ -764,7 +764,7 @@ namespace SqlFunctions
         {
             int hash;
 
-            hash = base.GetHashCode();
+            hash = (this.source == null) ? 0 : this.source.GetHashCode();
 
             return hash;
         }
@@ -773,9 +773,10 @@ namespace SqlFunctions
         {
             bool result;
 
-            // Two detectors are equal when their source strings match. Casting an object of
-            // another type throws InvalidCastException.
-            bool test = ((FieldTypeDetector)obj).GetSource().Equals(this.source);
+            // Two detectors are equal when their source strings match. Null or an object of
+            // another type is never equal.
+            FieldTypeDetector other = obj as FieldTypeDetector;
+            bool test = (other != null) && String.Equals(other.GetSource(), this.source);
             if (test)
             {
                 result = true;
