@@ -145,10 +145,10 @@ namespace SqlFunctions {
                 columnSize = 1;
             }
 
-            // The query returns COLUMN_NULLABLE and no IS_NULLABLE column, so the nullable
-            // argument depends on what G returns for a missing name. Primary key membership is an
+            // The nullable argument is read from COLUMN_NULLABLE, where 1 marks a NOT NULL
+            // column. Primary key membership is an
             // exact name match, so both lists must use the same name form.
-            return new EvdeFen.Sql.ColumnInfo(reader.G("ORDINAL_POSITION"), tableCatalog, tableSchema, tableName, columnName, typeCode, 0, columnSize, reader.C("NUMERIC_PRECISION", 0), reader.C("NUMERIC_SCALE", 0), false, true, false, reader.G("IS_NULLABLE") != 1, reader.G("IS_READONLY") == 1, primaryKeys.Contains(columnName), isIdentity, StringUtil.nh(reader.W("DESCRIPTION")), (string)null, properties);
+            return new EvdeFen.Sql.ColumnInfo(reader.G("ORDINAL_POSITION"), tableCatalog, tableSchema, tableName, columnName, typeCode, 0, columnSize, reader.C("NUMERIC_PRECISION", 0), reader.C("NUMERIC_SCALE", 0), false, true, false, reader.G("COLUMN_NULLABLE") != 1, reader.G("IS_READONLY") == 1, primaryKeys.Contains(columnName), isIdentity, StringUtil.nh(reader.W("DESCRIPTION")), (string)null, properties);
         }
 
         protected internal override string GetProviderName() {
