@@ -1652,12 +1652,12 @@ namespace SqlFunctions {
   else if (ab && (z.Length == 0 || z[0] == 13)) {
     try {
       // Index 9 is the first digit of the status code in "HTTP/1.x NNN". Here 50 is '2' (success)
-      // and 52 is '4' (failure). A status line shorter than 10 bytes throws inside the try and is
+      // and any other digit is a failure. A status line shorter than 10 bytes throws inside the try and is
       // reported as the same firewall error.
       if (firewallReply[9] == 50) {
         this.OnRemoteConnected();
       }
-      else if (firewallReply[9] == 52) {
+      else {
         throw new CryptoException(118, "Firewall error. " + StringHelper.Cw(firewallReply, httpErrorEncoding) + ".");
       }
     }
