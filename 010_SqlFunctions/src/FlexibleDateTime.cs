@@ -437,10 +437,9 @@ namespace SqlFunctions
                     try
                     {
                         string fmt = formats[id];
-                        // This tests the whole format string, not fmt. A list such as "UNIX;ODATA"
-                        // never matches, so each of its parts falls through to ParseExact and
-                        // fails.
-                        if (format.Equals("UNIX") || format.Equals("UNIXMILIS") || format.Equals("TICKS") || format.Equals("FILETICKS"))
+                        // Each entry of the list is tested on its own, so a list such as
+                        // "UNIX;ODATA" reaches the numeric styles.
+                        if (fmt.Equals("UNIX") || fmt.Equals("UNIXMILIS") || fmt.Equals("TICKS") || fmt.Equals("FILETICKS"))
                         {
                             bool isNumber = StringUtil.IsNumeric(value, true);
                             if (!isNumber && value.Length > 1 && (value[0] == '-' || value[0] == '+'))
@@ -523,9 +522,9 @@ namespace SqlFunctions
                 }
             }
 
-            // Any single failure sets exception, and nothing clears it. So even after a later
-            // format succeeds, the code falls back to the general parse of the original text.
-            if (parsed == null || exception != null)
+            // Only when no format succeeds does the code fall back to the general parse of the
+            // original text.
+            if (parsed == null)
             {
                 // fall back to the general parse
                 FlexibleDateTime rv = FlexibleDateTime.ParseWithCulture(originalValue, assumeLocal, c);
@@ -942,9 +941,9 @@ namespace SqlFunctions
                 }
             }
 
-            // This has the same fallback rule as ParseDelimitedFormats. A non-numeric value for a
-            // numeric style sets exception, so the value is parsed again by auto-detect.
-            if (parsed == null || exception != null)
+            // As in ParseDelimitedFormats, only when no format succeeds does the code fall back to
+            // auto-detect.
+            if (parsed == null)
             {
                 FlexibleDateTime dv = this.ParseAutoDetect(originalValue, assumeLocal, c);
                 return dv;
@@ -1242,9 +1241,9 @@ namespace SqlFunctions
                 TimeSpan offset = zone.GetUtcOffset(time);
                 TimeSpan currOffset = TimeZoneInfo.Local.GetUtcOffset(time);
 
-                // Kind Utc is checked on time.DateTime, not on dateValue. After the conversion
-                // above, the source offset is zero only if the value was still UTC.
-                if (time.DateTime.Kind == System.DateTimeKind.Utc)
+                // A zero offset on time means the value is still UTC after the conversion
+                // above, so the source offset is zero.
+                if (time.Offset == TimeSpan.Zero)
                 {
                     currOffset = TimeZoneInfo.Utc.GetUtcOffset(time);
                 }
@@ -1985,9 +1984,11 @@ namespace SqlFunctions
                 value = new FlexibleDateTime(epoch, false, assumeLocal);
                 if (tzPos > 0)
                 {
-                    // The offset text is read as hhmm and divided by 100, leaving whole hours. For
-                    // "+0130" this gives 1. The minutes are lost.
-                    value.AddHours(StringUtil.ParseInt(StringUtil2.Substring(content, negative ? tzPos + 1 : tzPos)) / 100);
+                    // The offset text is read as hhmm and split into hours and minutes. For
+                    // "+0130" this gives 1 hour and 30 minutes.
+                    int tzValue = StringUtil.ParseInt(StringUtil2.Substring(content, negative ? tzPos + 1 : tzPos));
+                    value.AddHours(tzValue / 100);
+                    value.AddMinutes(tzValue % 100);
                 }
             }
             catch (System.Exception)
@@ -2310,8 +2311,8 @@ namespace SqlFunctions
             ZoneIdsToWindows.Put("Asia/Dushanbe", "West Asia Standard Time");
             ZoneIdsToWindows.Put("Asia/Gaza", "West Bank Standard Time");
             ZoneIdsToWindows.Put("Asia/Harbin", "China Standard Time");
-            ZoneIdsToWindows.Put("Asia/Hebron", "SE Asia Standard Time");
-            ZoneIdsToWindows.Put("Asia/Ho_Chi_Minh", "West Bank Standard Time");
+            ZoneIdsToWindows.Put("Asia/Hebron", "West Bank Standard Time");
+            ZoneIdsToWindows.Put("Asia/Ho_Chi_Minh", "SE Asia Standard Time");
             ZoneIdsToWindows.Put("Asia/Hong_Kong", "China Standard Time");
             ZoneIdsToWindows.Put("Asia/Hovd", "W. Mongolia Standard Time");
             ZoneIdsToWindows.Put("Asia/Irkutsk", "North Asia East Standard Time");
@@ -2986,9 +2987,8 @@ namespace SqlFunctions
                     w = w.Replace("EEEE", "dddd"); // make days full day names
                     w = w.Replace("EEE", "ddd"); // make days abbreviated day names
 
-                    // Every 'a' becomes 't', and the one-letter 't' gives only the first letter of
-                    // the AM/PM marker.
-                    w = w.Replace("a", "t"); // converts the am/pm marker
+                    // Every 'a' becomes 'tt', which gives the full AM/PM marker.
+                    w = w.Replace("a", "tt"); // converts the am/pm marker
                     w = w.Replace("G", "g"); // converts the era marker
 
                     result.Append(w);
