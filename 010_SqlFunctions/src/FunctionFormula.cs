@@ -114,6 +114,9 @@ namespace SqlFunctions {
         public override bool ResultIsConstant() {
             if (this.function == null) {
                 bool constant = true;
+                if (arguments == null) {
+                    return constant;
+                }
                 ItemEnumerator<IFormula> enumerator = arguments.CreateEnumerator();
                 try {
                     while (enumerator.MoveNext()) {
