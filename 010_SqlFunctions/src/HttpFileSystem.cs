@@ -98,7 +98,7 @@ namespace SqlFunctions
 				if ((disposing && this.inner != null))
 				{
                     this.inner.Dispose();
-					this.request.GetResponse();
+					this.request.GetResponse().Close();
 					this.inner = null;
 				}
 			}
