@@ -843,6 +843,8 @@ namespace SqlFunctions
                     verb = "POST";
                     SetRequestBody(BuildUploadBody());
                 }
+                pendingError = null;
+                keyNotFoundError = null;
                 requestLogged = false;
                 responseChecked = false;
                 object data = requestData;
@@ -876,6 +878,8 @@ namespace SqlFunctions
             // request starts.
             cookies = new ColumnCollection();
             responseHeaders = new ColumnCollection();
+            pendingError = null;
+            keyNotFoundError = null;
             requestLogged = false;
             responseChecked = false;
             EnsureSession();
