@@ -16,7 +16,7 @@ namespace SqlFunctions {
 			if (!hasParameter) {
 				throw new LogException(StringUtil.qu(this), "You must set one parameter.");
 			}
-			result ="<a href=\"" + columns[0] + "\">" + valueString + "</a>";
+			result ="<a href=\"" + System.Net.WebUtility.HtmlEncode(columns[0]) + "\">" + System.Net.WebUtility.HtmlEncode(valueString) + "</a>";
 			return result;
 		}
 	}
