@@ -12,7 +12,7 @@ namespace SqlFunctions
         internal IdPayload(PacketBuffer buffer)
         {
             Id = buffer.ReadInt16();
-            int length = buffer.ReadInt16();
+            int length = buffer.ReadInt16() & 0xFFFF;
             Payload = buffer.ReadBytes(length);
         }
 
