@@ -21,21 +21,21 @@ namespace SqlFunctions
 
 		protected internal bool HasArraySuffix;
 
-		private XmlElementStack elementStack;
+		private XmlElementStack elementStack = new XmlElementStack();
 
 
-		private TypedHashtable<string, GrowList<string>> pendingFragments;
+		private TypedHashtable<string, GrowList<string>> pendingFragments = new TypedHashtable<string, GrowList<string>>();
 
 		private ColumnCollection pendingKeys;
 
 		private bool trackingKeys;
 
-		private TypedHashtable<string, string> aggregateRoots;
+		private TypedHashtable<string, string> aggregateRoots = new TypedHashtable<string, string>();
 		private XmlStackEntry currentEntry;
 
-		private GrowList<string> attributeNames;
+		private GrowList<string> attributeNames = new GrowList<string>();
 
-		private GrowList<string> attributeValues;
+		private GrowList<string> attributeValues = new GrowList<string>();
 		/// <summary>
 		/// Pending key tracking survives re-initialization only while aggregate mode is on;
 		/// otherwise it is dropped here.
@@ -527,9 +527,16 @@ namespace SqlFunctions
 						Writer.AH(indexed);
 						if (currentEntry != null)
 						{
-							GrowList<string> fragments = new GrowList<string>();
-							fragments.Add(currentEntry.ToString());
-							pendingFragments.Put(currentEntry.GetName(), fragments);
+							if (pendingFragments.ContainsKey(currentEntry.GetName()))
+							{
+								pendingFragments.GetItem(currentEntry.GetName()).Add(currentEntry.ToString());
+							}
+							else
+							{
+								GrowList<string> fragments = new GrowList<string>();
+								fragments.Add(currentEntry.ToString());
+								pendingFragments.Put(currentEntry.GetName(), fragments);
+							}
 							currentEntry.ResetTree();
 						}
 						pendingKeys = null;
