@@ -102,8 +102,8 @@ namespace SqlFunctions
                 VerifyFooter();
             }
 
-            // The base stream is closed only when leaveOpen is true.
-            if (leaveOpen)
+            // The base stream is closed only when leaveOpen is false.
+            if (!leaveOpen)
             {
                 baseStream.Close();
             }
