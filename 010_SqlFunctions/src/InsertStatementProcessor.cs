@@ -196,7 +196,8 @@ namespace SqlFunctions
 				DataQueryBase command = new CommandFactory().CreateParsedCommand(context, new SqlParser(querySt));
 				IResultSet rows = command.ExecuteQuery2(parameters);
 				// Each selected row becomes one cached row. The select's columns are taken by
-				// position and written under their names.
+				// position and written under the INSERT's column names where they are given.
+				SqlCollection<SqlColumn> targets = insert.GetColumns();
 				while (rows.Next())
 				{
 					int valueIndex = 0;
@@ -208,7 +209,7 @@ namespace SqlFunctions
 					int i = 0;
 					while (i < columns.Size())
 					{
-						SqlColumn column = columns.Get(i);
+						SqlColumn column = i < targets.Size() ? targets.Get(i) : columns.Get(i);
 						int columnIndex = map.IndexOf(column.GetColumnName());
 						string value = (string) rows.GetValue(valueIndex++, 16);
 						columnValues.SetAt(columnIndex, value);
