@@ -648,6 +648,9 @@ namespace SqlFunctions {
 				}
 
 				if(ex != null) {
+					if(ex is System.Reflection.TargetInvocationException && ex.InnerException != null) {
+						ex = ex.InnerException;
+					}
 					// Rethrowing with "throw ex" resets the stack trace of the caught exception to
 					// this point.
 					throw ex;
