@@ -52,7 +52,7 @@ internal class PassthroughQuery : CommandBase, ITextSource, IRowHandler
           // not a page index.
           rowCount = StringUtil.sv(tokenParts[2], 0);
         }
-        cond = (tokenParts.Length > 2);
+        cond = (tokenParts.Length > 3);
         if (cond) {
           cond = isSqlMode;
           if (cond) {
