@@ -27,9 +27,14 @@ namespace SqlFunctions {
             RecordList<EvdeFen.Sql.SqlConditionNode> conditions = null;
             EvdeFen.Sql.SqlConditionNode extracted = null;
             EvdeFen.Sql.SqlTable remaining = null;
+            EvdeFen.Sql.SqlJoin blocking = null;
+            EvdeFen.Sql.SqlConditionNode blockingCondition = null;
             while (table != null && table.GetJoin() != null) {
                 EvdeFen.Sql.SqlJoin join = table.GetJoin();
-                EvdeFen.Sql.SqlTable nested = table.GetNestedJoin();
+                // Both sides' nested joins are checked: the left one for the first table, the right
+                // one for each joined table.
+                EvdeFen.Sql.SqlTable leftNested = table.GetNestedJoin();
+                EvdeFen.Sql.SqlTable nested = join.GetTable().GetNestedJoin();
                 // From here table is the right side of this join, so the next pass follows the
                 // chain.
                 table = join.GetTable();
@@ -49,6 +54,10 @@ namespace SqlFunctions {
                                 break;
                             }
                             if (nested != null && (item == (object) nested || item == (object) nested.GetJoin())) {
+                                pushable = false;
+                                break;
+                            }
+                            if (leftNested != null && (item == (object) leftNested || item == (object) leftNested.GetJoin())) {
                                 pushable = false;
                                 break;
                             }
@@ -79,6 +88,8 @@ namespace SqlFunctions {
                     // The blocking join's table, with its own later joins, is what gets joined to
                     // the derived table from outside.
                     remaining = table;
+                    blocking = join;
+                    blockingCondition = condition;
                     break;
                 }
                 if (joins == null) {
@@ -104,9 +115,8 @@ namespace SqlFunctions {
                 chained = new EvdeFen.Sql.SqlJoin(EvdeFen.Sql.JoinType.INNER, joinedTable, condition);
             }
             EvdeFen.Sql.SqlTable root = WithJoin(select.GetTable(), chained);
-            // This outer join has no condition; any predicate it needs must come from the WHERE
-            // clause.
-            EvdeFen.Sql.SqlJoin remainingJoin = remaining == null ? null : new EvdeFen.Sql.SqlJoin(EvdeFen.Sql.JoinType.INNER, remaining, null);
+            // This outer join keeps the blocking join's type and its remaining condition.
+            EvdeFen.Sql.SqlJoin remainingJoin = remaining == null ? null : new EvdeFen.Sql.SqlJoin(blocking.GetJoinType(), remaining, blockingCondition);
             string alias = QueryStage.MakeUnique("mj1234567890");
             EvdeFen.Sql.SqlTable wrapper = new EvdeFen.Sql.SqlTable(null, null, alias, alias, remainingJoin, root, null, null);
             select.SetTable(wrapper);
