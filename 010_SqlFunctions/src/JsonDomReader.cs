@@ -509,8 +509,9 @@ namespace SqlFunctions
 				// not grow with the input. The character at tokenStart - 1 is kept so an
 				// unfinished token survives into the next chunk. All offsets restart from this
 				// point, so earlier node offsets no longer index this buffer.
-				buffer.Remove(0, tokenStart - 1);
-				tokenStart = 1;
+				int removed = Math.Max(tokenStart - 1, 0);
+				buffer.Remove(0, removed);
+				tokenStart -= removed;
 				position = buffer.Length;
 				buffer.Append(text);
 			}
@@ -541,14 +542,15 @@ namespace SqlFunctions
 			}
 			else
 			{
-				buffer.Remove(0, tokenStart - 1);
+				int removed = Math.Max(tokenStart - 1, 0);
+				buffer.Remove(0, removed);
 				if (buffer.Capacity < buffer.Length + count)
 				{
 					// The extra 256 leaves room for following chunks, so each small append does
 					// not force another growth.
 					buffer.EnsureCapacity(buffer.Length + count + 256);
 				}
-				tokenStart = 1;
+				tokenStart -= removed;
 				position = buffer.Length;
 				buffer.Append(chars, offset, count);
 			}
@@ -634,6 +636,7 @@ namespace SqlFunctions
 				}
 				FlushToken(1);
 				OnElementStart();
+				scalarRoot = false;
 				switch (ch)
 				{
 				case '{':
@@ -677,6 +680,10 @@ namespace SqlFunctions
 							CurrentNode.dgr = position - 1;
 						}
 						SetValueTypeAndFlush(0, 3);
+						if (position > buffer.Length)
+						{
+							position--;
+						}
 						state = 13;
 					}
 					else
@@ -703,6 +710,10 @@ namespace SqlFunctions
 								CurrentNode.dgr = position - 1;
 							}
 							SetValueTypeAndFlush(0, literal.Equals("null") ? 5 : 4);
+							if (position > buffer.Length)
+							{
+								position--;
+							}
 							state = 13;
 						}
 						else
@@ -1529,7 +1540,7 @@ namespace SqlFunctions
 
 		private void SetValueTypeAndFlush(int kind, int valueType)
 		{
-			if (!buildDom && kind == 0)
+			if (!buildDom && kind == 0 && containers != null)
 			{
 				containers.o(valueType);
 				if (captureValues)
