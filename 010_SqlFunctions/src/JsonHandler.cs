@@ -114,7 +114,13 @@ namespace SqlFunctions
 							}
 							break;
 						case 2:
-							if(current == '[')
+							if(hasNext && current == '[' && next == '\'')
+							{
+								state = 5;
+								builder.Ym('/');
+								index++;
+							}
+							else if(current == '[')
 							{
 								state = 6; // Previous character state.
 								// Steps back so state 6 reads the "[" again and starts an index.
@@ -191,7 +197,7 @@ namespace SqlFunctions
 				}
 				
 				path = builder.ToString();
-				if(!path.ToLower().StartsWith("/json"))
+				if(!path.ToLower().Equals("/json") && !path.ToLower().StartsWith("/json/"))
 					path = "/json" + path;
 				// A trailing slash is removed, so "/json/a/" becomes "/json/a".
 				if(path.EndsWith("/"))
