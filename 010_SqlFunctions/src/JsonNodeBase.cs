@@ -143,7 +143,7 @@ namespace SqlFunctions
 			{
 				// Non-empty strings are written through StringUtil.Ks; empty strings become a pair
 				// of quotes.
-				if(valueType == StringValueKind && !StringUtil.Xh(text))
+				if(valueType == StringValueKind && !"".Equals(text))
 					StringUtil.Ks(text, builder);
 				else if((valueType == StringValueKind || this.kind == DefaultNodeKind) && "".Equals(text))
 					builder.Ym("\"\"");
