@@ -439,7 +439,7 @@ namespace SqlFunctions {
 					entered = true;
 				}
 				OutputState.AddPrefixedColumn(path + "[nameElement]", (string)NameElements.W(path), token);
-				if(this.NameMap.ContainsKey(path)) {
+				if(HasNameMap && this.NameMap.ContainsKey(path)) {
 					OutputState.AddPrefixedColumn(path, (string)this.NameMap.W(path), CurrentValue);
 				}
 				if(entered) {
