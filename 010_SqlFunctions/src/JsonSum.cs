@@ -39,9 +39,9 @@ namespace SqlFunctions
 
             if (jsonNode != null)
             {
-                // With a single argument, jsonArgs has length 1, so this index needs the path
-                // argument to be present.
-                var dataPath = jsonArgs[1];
+                // With a single argument, jsonArgs has length 1, so an empty path is used, as in
+                // ExpandPaths.
+                var dataPath = jsonArgs.Length > 1 ? jsonArgs[1] : string.Empty;
                 dataPath = JsonCountFunction.NormalizePath(dataPath);
                 try
                 {
