@@ -344,6 +344,20 @@ namespace SqlFunctions {
 					{
 						return;
 					}
+					if (indicies[0]>=0)
+					{
+						for (int k=0;k<indicies.Length;k++)
+						{
+							if (indicies[k]<tempNode.GetChildren().I())
+							{
+								tempNode=tempNode.GetChild(indicies[k]);
+							}
+							else
+							{
+								return;
+							}
+						}
+					}
 				}
 				else
 				{
