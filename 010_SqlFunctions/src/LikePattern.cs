@@ -65,15 +65,15 @@ namespace SqlFunctions {
 
                 if (startsWithPercent && endsWithPercent) {
                     // Trims one character from each end, so "%abc%" gives "abc". The bound uses
-                    // the token count, which can be larger than the rebuilt text once escapes are
-                    // dropped.
-                    return new LikePattern(4, StringUtil2.U(search, 1, len - 1), search, searchIn);
+                    // the length of the rebuilt text rather than the token count, which can differ
+                    // once escapes are dropped.
+                    return new LikePattern(4, StringUtil2.U(search, 1, search.Length - 1), search, searchIn);
                 } else {
                     if (startsWithPercent) {
-                        return new LikePattern(3, StringUtil2.U(search, 1, len), search, searchIn);
+                        return new LikePattern(3, StringUtil2.U(search, 1, search.Length), search, searchIn);
                     } else {
                         if (endsWithPercent) {
-                            return new LikePattern(2, StringUtil2.U(search, 0, len - 1), search, searchIn);
+                            return new LikePattern(2, StringUtil2.U(search, 0, search.Length - 1), search, searchIn);
                         }
                         return new LikePattern(1, search, search, searchIn);
                     }
