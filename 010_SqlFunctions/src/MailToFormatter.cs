@@ -18,9 +18,9 @@ namespace SqlFunctions {
 				throw new LogException(StringUtil.qu(this), "You must set at least one parameter.");
 			}
 			if (columns.Length > 1) {
-				targetUrl = "<a href=\"mailto:" + columns[0].ToString() + "?subject=" + columns[1].ToString() + "\">" + valueString + ("</a>");
+				targetUrl = "<a href=\"mailto:" + System.Net.WebUtility.HtmlEncode(columns[0].ToString()) + "?subject=" + System.Uri.EscapeDataString(columns[1].ToString()) + "\">" + System.Net.WebUtility.HtmlEncode(valueString) + ("</a>");
 			} else {
-				targetUrl ="<a href=\"mailto:" + columns[0] + "\">" + valueString + "</a>";
+				targetUrl ="<a href=\"mailto:" + System.Net.WebUtility.HtmlEncode(columns[0]) + "\">" + System.Net.WebUtility.HtmlEncode(valueString) + "</a>";
 			}
 			return targetUrl;
 		}
