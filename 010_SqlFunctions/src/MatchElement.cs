@@ -91,7 +91,7 @@ namespace SqlFunctions
 					{
 						ElementNode e = (ElementNode) s.Next();
 						IDocumentVisitor ae = (IDocumentVisitor) e.Data;
-						if (ae != null) 
+						if (ae != null && ae != block) 
 						{
 							ae.Visit(context);
 						}
@@ -201,7 +201,7 @@ namespace SqlFunctions
 			{
 				ElementNode e = (ElementNode) s.Next();
 				IDocumentVisitor ae = (IDocumentVisitor) e.Data;
-				if (ae != null) 
+				if (ae != null && ae != block) 
 				{
 					ae.Compile(c);
 				}
