@@ -9,6 +9,8 @@ namespace SqlFunctions
     /// </summary>
     internal sealed class MergeBackupStrategy : TableBackupStrategy
     {
+        private SqlTable backupTable;
+
         public MergeBackupStrategy(DataAccessBase2 main, ILogger logger) : base(main, logger)
         {
         }
@@ -23,6 +25,7 @@ namespace SqlFunctions
                     // CreateTempTable may return a different table object, which replaces the
                     // computed backup name for the copy.
                     table2 = this.dataAccess.CreateTempTable(table, table2, true);
+                    this.backupTable = table2;
                 }
                 catch (Exception exception2)
                 {
@@ -66,7 +69,7 @@ namespace SqlFunctions
                     }
                     throw;
                 }
-                SqlTable table2 = GetBackupTable(table);
+                SqlTable table2 = this.backupTable ?? GetBackupTable(table);
                 try
                 {
                     TableSql.CopyRows(this.dataAccess, table2, table);
