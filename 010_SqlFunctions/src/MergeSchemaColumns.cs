@@ -62,8 +62,8 @@ namespace SqlFunctions {
 			this.columns[IsReadOnlyIndex] = CreateTextColumn(IsReadOnlyIndex, "IsReadOnly");
 			this.columns[IsKeyIndex] = CreateTextColumn(IsKeyIndex, "IsKey");
 			this.columns[NumericPrecisionIndex] = CreateDateTimeColumn(NumericPrecisionIndex, "NumericPrecision");
-			this.columns[IsHiddenIndex] = CreateTextColumn(IsKeyIndex, "IsHidden");
-			this.columns[IsArrayIndex] = CreateTextColumn(IsKeyIndex, "IsArray");
+			this.columns[IsHiddenIndex] = CreateTextColumn(IsHiddenIndex, "IsHidden");
+			this.columns[IsArrayIndex] = CreateTextColumn(IsArrayIndex, "IsArray");
 			this.columns[IsPseudoColumnIndex] = CreatePseudoColumn(IsPseudoColumnIndex, "IsPseudoColumn", true);
 			BindColumns();
 		}
@@ -438,6 +438,9 @@ namespace SqlFunctions {
 				var fkInfo = foreignKeys[i];
 				if (info_catalog.ColumnName != null) {
 					if (StringUtil.Of(info_catalog.ColumnName, fkInfo.GetFkCatalogName()) == false) continue;
+				}
+				if (info_table.ColumnName != null) {
+					if (StringUtil.Of(info_table.ColumnName, (type == 2) ? fkInfo.GetPkTableName() : fkInfo.GetFkTableName()) == false) continue;
 				}
 				// A schema name filter is skipped for keys whose schema is null, so those keys are
 				// never dropped by it.
