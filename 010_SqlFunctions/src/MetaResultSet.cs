@@ -66,7 +66,7 @@ namespace SqlFunctions
 		public override bool Previous()
 		{
 			bool moved;
-			bool notFirst = !(currentRow == 0);
+			bool notFirst = currentRow > 0;
 			if (!notFirst)
 			{
 				moved = false;
@@ -110,9 +110,13 @@ namespace SqlFunctions
 		/// </summary>
 		public override bool Absolute(int position)
 		{
-			// Never moves the cursor; it only reports whether position lies before the current
-			// row. Example: at row 5, positions 0 to 4 give true and 5 gives false.
-			bool result = position >= 0 && position < currentRow;
+			// Moves the cursor to position when that row exists, or before the first row for -1;
+			// otherwise the cursor stays where it is and false is returned.
+			bool result = rows != null && position >= -1 && position < rows.I();
+			if (result)
+			{
+				currentRow = position;
+			}
 			return result;
 		}
 		
