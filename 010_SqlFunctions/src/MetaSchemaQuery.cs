@@ -23,6 +23,7 @@ namespace SqlFunctions
 		private static SqlColumnDefinition[] foreignKeysDefinition;
 		private IStringTransform queryTransform = null;
 		private string rewrittenQuery = null;
+		private HashSet<string> insertedForeignKeyConstraints = new HashSet<string>();
 		static MetaSchemaQuery()
 		{
 			MetaSchemaQuery.tablesTable = "asys_tables";
@@ -168,10 +169,10 @@ namespace SqlFunctions
 			IResultSet result;
 			try
 			{
-				this.EnsureCache(session);
 				bool flag = session != null;
 				if (flag)
 				{
+					this.EnsureCache(session);
 					base.statement = session.CreateStatement(new SQLQuery(new SqlParser(this.rewrittenQuery, null, StatementType.SELECT), 1, null));
 					IResultSet resultSet = session.ExecuteQuery(base.statement, base.parameters, 0);
 					result = resultSet;
@@ -506,8 +507,8 @@ namespace SqlFunctions
 		}
 		/// <summary>
 		/// One row each is added to the foreign-keys, constraints and constraint-columns tables for
-		/// a single key column. Multi-column keys therefore repeat the constraint row under the
-		/// same name.
+		/// a single key column. Multi-column keys add the constraint row only for their first
+		/// column.
 		/// </summary>
 		private void InsertForeignKey(ISqlDataSession session, string foreignKeyName, string catalogName, string schemaName, string tableName, string columnName, string referencedCatalogName, string referencedSchemaName, string referencedTableName, string referencedColumnName, int ordinal)
 		{
@@ -533,16 +534,20 @@ namespace SqlFunctions
 			this.Execute(session, commandText, queryParameterCollection);
 			commandText = MetaSchemaQuery.BuildInsert(this.GetTable(MetaSchemaQuery.constraintsTable), MetaSchemaQuery.CreateInsertColumns(MetaSchemaQuery.constraintsDefinition));
 			queryParameterCollection = new QueryParameterCollection();
-			queryParameterCollection.Add(new QueryParameter("p0", 16, foreignKeyName));
-			queryParameterCollection.Add(new QueryParameter("p1", 16, MetaSchemaQuery.JoinBracketed(new string[]
+			string constraintTable = MetaSchemaQuery.JoinBracketed(new string[]
 			{
 				catalogName,
 				schemaName,
 				tableName
-			})));
-			queryParameterCollection.Add(new QueryParameter("p2", 16, foreignKeyName));
-			queryParameterCollection.Add(new QueryParameter("p3", 16, "FOREIGN KEY"));
-			this.Execute(session, commandText, queryParameterCollection);
+			});
+			if (this.insertedForeignKeyConstraints.Add(foreignKeyName + "\u0000" + constraintTable))
+			{
+				queryParameterCollection.Add(new QueryParameter("p0", 16, foreignKeyName));
+				queryParameterCollection.Add(new QueryParameter("p1", 16, constraintTable));
+				queryParameterCollection.Add(new QueryParameter("p2", 16, foreignKeyName));
+				queryParameterCollection.Add(new QueryParameter("p3", 16, "FOREIGN KEY"));
+				this.Execute(session, commandText, queryParameterCollection);
+			}
 			queryParameterCollection.Clear();
 			commandText = MetaSchemaQuery.BuildInsert(this.GetTable(MetaSchemaQuery.constraintColumnsTable), MetaSchemaQuery.CreateInsertColumns(MetaSchemaQuery.constraintColumnsDefinition));
 			queryParameterCollection.Add(new QueryParameter("p0", 16, foreignKeyName));
@@ -576,6 +581,7 @@ namespace SqlFunctions
 				int referencedColumnIndex = -1;
 				// The result set is closed in the finally block, even when an insert fails
 				// partway.
+				this.insertedForeignKeyConstraints.Clear();
 				resultSet = this.RunQuery("SELECT * FROM sys_keycolumns WHERE IsForeignKey=true", new QueryParameterCollection());
 				ColumnInfo[] metadata = resultSet.GetMetadata();
 				bool hasMetadata = metadata != null;
