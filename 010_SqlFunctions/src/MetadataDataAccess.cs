@@ -335,7 +335,7 @@ namespace SqlFunctions {
 
 							procedureName = (MetadataResolver.MetadataFlag == location.Source) ? procedureName.Replace(" ", "") :
 								this.GetFileTitle(fileName);
-							if (IsHidden(info)) {
+							if (info != null && IsHidden(info)) {
 								continue;
 							}
 							rows = resolver.ReadObjectRows(location);
