@@ -1496,8 +1496,10 @@ namespace SqlFunctions {
 						throw new CryptoException(204, "Invalid XML: extra characters in comment declaration.");
 					}
 					rawEnd = position;
-					tokenEnd = position - 3;
-					EndComment();
+					if (buffer[position - 2] == '-') {
+						tokenEnd = position - 3;
+						EndComment();
+					}
 					this.textStart = position;
 					state = 8;
 					break;
@@ -1751,6 +1753,7 @@ namespace SqlFunctions {
 					case '>':
 						rawEnd = position;
 						tokenEnd = position - 1;
+						this.textStart = position;
 						EndAttribute();
 						if (buffer[position - 2] == '/') {
 							EmptyElement();
@@ -1822,6 +1825,11 @@ namespace SqlFunctions {
 						bool selfClosing;
 						isClose = ch == '>';
 						if (ch == '&') {
+							if (!valueHasEntities) {
+								valueHasEntities = true;
+								valueBuilder.SetLength(0);
+							}
+							tokenEnd = position - 1;
 							state = 15;
 							entityStart = position;
 							break;
