@@ -403,7 +403,7 @@ namespace SqlFunctions
 				TypeEntry item = null;
 				string tableType = ((TableInfo)info).GetTableType();
 				// A table with no type is filed under "TABLE". An upper-cased type with no
-				// matching bucket leaves item null, so SetItem is then called on null.
+				// matching bucket gets a new bucket of its own.
 				if (tableType == null)
 				{
 					tableType = "TABLE";
@@ -415,6 +415,11 @@ namespace SqlFunctions
 				if (this.typeEntries.ContainsKey(tableType))
 				{
 					item = this.typeEntries.GetItem(tableType);
+				}
+				else
+				{
+					item = new TypeEntry(tableType);
+					this.typeEntries.Put(tableType, item);
 				}
 				item.SetItem(name, info);
 			}
@@ -491,7 +496,7 @@ namespace SqlFunctions
 			RecordList<object> items = new RecordList<object>();
 			RecordList<string> typeNames = new RecordList<string>();
 			// Requested types missing from this schema are skipped below, not treated as a miss.
-			if (tableTypes != null)
+			if (tableTypes != null && (tableTypes.Length == 0 || tableTypes[0] != null))
 			{
 				int length = tableTypes.Length;
 				for (int i = 0; i < length; i++)
