@@ -10,7 +10,7 @@ namespace SqlFunctions {
 		public static readonly int MetadataFlag = 0x02; // Table.
 		public static readonly int ResolverFlag = 0x04; // Custom script.
 		public static readonly int DefaultSourceFlag = 0x01;
-		private AppSettings _mirorel = null;
+		private volatile AppSettings _mirorel = null;
 		private SchemaRegistry _defSchema = null;
 		private IDataSession _conn;
 		private DataConnection _engine;
@@ -40,9 +40,10 @@ namespace SqlFunctions {
 					// The first caller takes the script from J() on the new settings; every later
 					// caller gets one from q().
 					if (null == _mirorel) { // Double-checked locking.
-						this._mirorel = NewMirorelScript(this._engine);
-						script = this._mirorel.J();
-						this._mirorel.cis = null; // No temporary environment.
+						AppSettings mirorel = NewMirorelScript(this._engine);
+						script = mirorel.J();
+						mirorel.cis = null; // No temporary environment.
+						this._mirorel = mirorel;
 					} // if.
 				} // lock.
 			} // if.
