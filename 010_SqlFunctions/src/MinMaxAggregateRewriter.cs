@@ -40,6 +40,11 @@ namespace SqlFunctions
                     {
                         candidateColumns.Add(expression as SqlFormulaColumn);
                     }
+                    else
+                    {
+                        ret = false;
+                        return ret;
+                    }
                     ret = true;
                     return ret;
                 }
