@@ -76,6 +76,7 @@ namespace SqlFunctions
 			pendingRecords.Clear();
 			nodeItems  = null;
 			multiValuesApplied = false;
+			multiValuesStart = 0;
 			hasArrayPaths = arrayPaths.F() > 0;
 			hasWildcardPaths = wildcardPaths.F() > 0;
 			hasColumnMap = columnMap != null && columnMap.e() > 0;
@@ -333,7 +334,7 @@ namespace SqlFunctions
 			}
 			// Values captured outside any record go into every record. The flag keeps them from
 			// being applied twice until a batch clears it.
-			for (int i = 0; i < records.T(); i++)
+			for (int i = multiValuesStart; i < records.T(); i++)
 			{
 				pendingIndexes.Clear();
 				for (IValueSource keys = multiValues.GetKeyList(); keys.YO(); )
@@ -474,6 +475,7 @@ namespace SqlFunctions
 			{
 				records.Clear();
 				multiValuesApplied = false;
+				multiValuesStart = keepLast ? 1 : 0;
 				if (keepLast)
 				{
 					records.Add(last);
@@ -1518,6 +1520,7 @@ namespace SqlFunctions
 		private bool hasJoinedColumns = false;
 		private bool hasAttributeFilters = false;
 		private bool multiValuesApplied = false;
+		private int multiValuesStart = 0;
 		internal MetadataAdapter streamParser;
 		private ColumnCollection columnIndexes = new ColumnCollection();
 		protected internal IScriptContext nodeFactory;
