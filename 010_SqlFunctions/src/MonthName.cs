@@ -29,6 +29,10 @@ namespace SqlFunctions
             } else
             {
                 oy = ScalarFunctionBase.Converter.GetValueAsMIRORELDateTime(args[0], null);
+                if (oy == null)
+                {
+                    return null;
+                }
             }
 
             // GetMonth is one-based, so 1 maps to "January".
