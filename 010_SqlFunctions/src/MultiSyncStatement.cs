@@ -86,6 +86,23 @@ namespace SqlFunctions
                     }
                     else
                     {
+                        // Every change is parsed and converted first, so a block is added to the
+                        // batch only when all of its changes succeed.
+                        for (int ti = 0; ti < syncGram.GetChangeCount(); ti++)
+                        {
+                            SqlParser.Parse(syncGram.GetChange(ti).ToSql());
+                            ItemEnumerator<ColumnBinding> check = syncGram.GetChange(ti).parameters.CreateEnumerator();
+                            try
+                            {
+                                while (check.MoveNext())
+                                    timeUtil.ConvertString(check.Current.ColumnValue, SqlSchemaHelper.GetDataTypeCode(check.Current.ColumnType), 0);
+                            }
+                            finally
+                            {
+                                if (check != null)
+                                    ((IDisposable)check).Dispose();
+                            }
+                        }
 
                         for (int ti = 0; ti < syncGram.GetChangeCount(); ti++)
                         {
