@@ -16,10 +16,10 @@ namespace SqlFunctions
         {
             ValidateArgumentCount(args);
 
-            // A null input returns the NUL character instead of SQL null.
+            // A null input returns SQL null.
             if (IsNullValue(args[0]))
             {
-                return '\0'.ToString();
+                return null;
             }
 
             int i = ScalarFunctionBase.Converter.GetValueAsInt(args[0], -1);
