@@ -17,7 +17,7 @@ namespace SqlFunctions {
 			if (!(columns.Length >= 1)) {
 				throw new LogException(StringUtil.qu(this), "You must set one parameter.");
 			}
-			result = "<a name=\"" + columns[0] + "\">" + valueString + ("</a>");
+			result = "<a name=\"" + System.Net.WebUtility.HtmlEncode(columns[0]) + "\">" + System.Net.WebUtility.HtmlEncode(valueString) + ("</a>");
 			return result;
 		}
 	}
