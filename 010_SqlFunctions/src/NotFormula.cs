@@ -13,10 +13,10 @@ namespace SqlFunctions
 		public override object Evaluate(FormulaEvaluationContext context, IResultSet resultSet)
 		{
 			object obj = this.operand.Evaluate(context, resultSet);
-			// NOT of null gives false, not null, so a null operand never makes a row pass.
+			// NOT of null gives null, so a null operand never makes a row pass.
 			if (obj == null)
 			{
-				return false;
+				return null;
 			}
 			return !context.GetConverter().GetValueAsBoolean(obj, false);
 		}
