@@ -652,6 +652,22 @@ namespace SqlFunctions
                                             {
                                                 result = 3;
                                             }
+                                            else if (StringUtil.sx("smallint", typeName))
+                                            {
+                                                result = 10;
+                                            }
+                                            else if (StringUtil.sx("float", typeName))
+                                            {
+                                                result = 15;
+                                            }
+                                            else if (StringUtil.sx("image", typeName) || StringUtil.sx("varbinary", typeName))
+                                            {
+                                                result = 1;
+                                            }
+                                            else if (StringUtil.sx("datetime", typeName))
+                                            {
+                                                result = 5;
+                                            }
                                             else
                                             {
                                                 result = 16;
