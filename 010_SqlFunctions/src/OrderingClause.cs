@@ -100,7 +100,7 @@ namespace SqlFunctions
 
 		public override void WriteSql(IJoinPlan plan)
 		{
-			if (IsOrdered()) {
+			if (IsOrdered() && orderSpecs != null) {
 				// Each weight array holds one slot per spec, in spec order: direction is -1 for
 				// descending and 1 otherwise, nulls first is 1 and nulls last is -1.
 				int[] order = new int[orderSpecs.Size()];
