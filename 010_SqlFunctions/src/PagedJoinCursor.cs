@@ -723,7 +723,7 @@ namespace SqlFunctions
 
         private void EmitRow(IMapper row, int index, bool buffered)
         {
-            row.OR(index + 1);
+            row.OR(index);
             GetResultRows().Add(row);
             ConsumeRow(false, buffered);
         }
