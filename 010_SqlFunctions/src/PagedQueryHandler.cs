@@ -32,8 +32,9 @@ namespace SqlFunctions {
 		/// </summary>
 		public override void ExecuteWithRetry() {
 			// The slot is taken before anything else can fail; FetchWithRetry releases it, so a
-			// handler whose fetch never runs keeps its semaphore count.
+			// handler that prepares successfully but whose fetch never runs keeps its semaphore count.
 			slotId = AcquireSlot((IDataConnection)session, queryId);
+			try {
 			ObjectLocation ssd = null;
 			ColumnCollection props = null;
 			if(source is string) {
@@ -66,6 +67,12 @@ namespace SqlFunctions {
 				{
 					iterator.SetStateListener((IIndexSink)writer);
 				}
+			}
+			}
+			catch
+			{
+				ReleaseSlot((IDataConnection)session, queryId, slotId);
+				throw;
 			}
 		}
 		
