@@ -6,7 +6,7 @@ namespace SqlFunctions
 	{
 		/// <summary>
 		/// Holds the saved state of pages in fetch order. Pages beyond the cache size are counted
-		/// as released but stay in the list.
+		/// as released and their state is dropped; their slots stay in the list.
 		/// </summary>
 		internal sealed class PageCache
 		{
@@ -59,9 +59,19 @@ namespace SqlFunctions
 
 				// Raises releasedCount to pages minus cache size, e.g. 7 pages with size 5 gives
 				// 2; the count never goes down until Reset.
+				int released = releasedCount;
 				for (var c = releasedCount; c < GetPageCount() - cacheSize; c++)
 				{
 					releasedCount++;
+				}
+				if (releasedCount > released)
+				{
+					RecordList<object> kept = new RecordList<object>();
+					for (int i = 0; i < pages.CountItems(); i++)
+					{
+						kept.Add(i < releasedCount ? null : pages.GetAt(i));
+					}
+					pages = kept;
 				}
 
 			}
