@@ -67,9 +67,13 @@ namespace SqlFunctions
 
     public override int GetRow()
     {
-      // Assumes the inner result set is itself this type; any other type throws on the cast.
-      int row = ((PagedResultSetBase) _innerRS).GetRow();
-      return row;
+      // Takes the current row number from the inner result set, whatever its type; one
+      // without row tracking gives -1, as ResultSetBase does.
+      if (_innerRS is ResultSetBase)
+      {
+        return ((ResultSetBase) _innerRS).GetRow();
+      }
+      return -1;
     }
 
     public virtual bool SetIndexWithinPage(int i)
