@@ -215,7 +215,7 @@ namespace SqlFunctions
 
 			/// <summary>
 			/// Builds both keys from rows of default values so each key position has a known type
-			/// and scale. Those are then used to convert each side to the other's type, so parent
+			/// and scale. Those are then used to convert both sides to the row key's types, so parent
 			/// keys and row keys hash alike.
 			/// </summary>
 			private void InitConversions(ColumnInfo[] rowColumns, ColumnInfo[] parentColumns)
@@ -312,9 +312,9 @@ namespace SqlFunctions
 						bool convert = this.boundaryTypes != null;
 						if (convert)
 						{
-							// Row key values are converted to the parent side's types, mirroring
+							// Row key values are converted to the row key's types, matching
 							// BuildBoundaryKey.
-							value = ValueOperations.ConvertValue(value, this.boundaryTypes[position], this.boundaryScales[position]);
+							value = ValueOperations.ConvertValue(value, this.keyTypes[position], this.keyScales[position]);
 							position++;
 						}
 						key.AddValue(value);
@@ -345,10 +345,11 @@ namespace SqlFunctions
 
 			public void SetCurrentGroup(IMapper row)
 			{
-				// With no cached rows, currentGroup is left unchanged.
+				// With no cached rows, currentGroup is set to null.
 				bool hasGroups = !(this.GetGroupCount() == 0);
 				if (!hasGroups)
 				{
+					this.currentGroup = null;
 					return;
 				}
 				ISqlColumnList key = this.BuildBoundaryKey(row);
