@@ -24,8 +24,8 @@ namespace SqlFunctions
             parameters = queryParameters;
 
             this.parameterNames = new RecordList<string>();
-            // The collection may be null, which leaves the list empty. The Add at the end of
-            // Visit(SqlColumn) still uses parameters, though.
+            // The collection may be null, which leaves the list empty. In that case
+            // Visit(SqlColumn) leaves literal values inline.
             if (parameters != null) {
                 for(int i = 0; i < queryParameters.Size(); i++) {
                     this.parameterNames.Add(queryParameters.Get(i).GetName());
@@ -58,7 +58,7 @@ namespace SqlFunctions
             ColumnInfoCollection columns = null;
             
             if (_clause == CLAUSE_TYPE.COLUMNS) {
-                if (column is SqlGeneralColumn && !column.IsValueParameter()) {
+                if (parameters != null && column is SqlGeneralColumn && !column.IsValueParameter()) {
                     SqlValue value = column.EvaluateValue();
                     SqlValueType valueType = value.GetValueType();
                     // NULL literals stay inline because they carry no type to bind.
