@@ -240,11 +240,12 @@ namespace SqlFunctions
 				entries.Clear();
 			}
 			entries = null;
+			this.entryIndex = -1;
 			parent = null;
 			if (children != null)
 			{
 				childNames.Clear();
-				childNames = null;
+				childNames = new TypedHashtable<string, int>();
 				System.Collections.IEnumerator enumerator;
 				for (enumerator = children.GetEnumerator(); enumerator.MoveNext(); )
 				{
