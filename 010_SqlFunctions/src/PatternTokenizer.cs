@@ -31,7 +31,7 @@ namespace SqlFunctions {
 
                 char next = this.pattern[this.position];
 
-                if (next == '\\') {
+                if (next == '\\' && !escape) {
                     newEscape = true;
                 } else {
                     if (next == '%') {
@@ -41,7 +41,7 @@ namespace SqlFunctions {
 
                 this.tokens.Add(new PatternChar(next, wild, escape));
 
-                // A backslash that is itself escaped still sets escape for the following
+                // A backslash that is itself escaped does not set escape for the following
                 // character.
                 escape = newEscape;
                 this.position++;
