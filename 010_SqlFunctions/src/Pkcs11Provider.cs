@@ -128,6 +128,7 @@ namespace SqlFunctions
 
 		public void Reset()
 		{
+			SetMonitoring(false);
 			initialize = null;
 			getSlotList = null;
 			getSlotInfo = null;
