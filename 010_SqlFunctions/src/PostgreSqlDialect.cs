@@ -69,12 +69,8 @@ internal class PostgreSqlDialect : EvdeFen.Sql.Dialect
         EvdeFen.Sql.SqlColumnDefinition column = columns.Get(0);
         builder.Append(" ").Append(options.QuoteIdentifierWithDot(BracketQuoter.Quote(column.ColumnName, options)));
 
-        // Only the size factor is written; a scale on the column is dropped, e.g. numeric(10).
-        builder.Append(" SET DATA TYPE ").Append(column.DataType);
-        if (!StringUtil.IsNullOrEmpty(column.ColumnSize))
-        {
-          builder.Append("(").Append(column.ColumnSize).Append(")");
-        }
+        // The size and scale factors are written with the type, e.g. numeric(10,2).
+        builder.Append(" SET DATA TYPE ").Append(EvdeFen.Sql.DialectUtilities.AppendDataType(column.DataType, column.ColumnSize, column.Scale));
         return builder.ToString();
       }
 
@@ -236,10 +232,7 @@ internal class PostgreSqlDialect : EvdeFen.Sql.Dialect
       string table = null;
       string columnName = null;
 
-      // This consumes the token after RENAME, expected to be COLUMN or the first name part. If it
-      // is a name part, the name is taken from the parts that follow.
-      tokenizer.NextToken();
-
+      // The optional COLUMN keyword after RENAME is skipped before the name parts are read.
       token = tokenizer.LookaheadToken2();
       if (token.Equals("COLUMN")) {
         tokenizer.NextToken();
