@@ -402,9 +402,9 @@ namespace SqlFunctions {
 								SqlValue val = pr.Get(0).Evaluate();
 								// A parameterised literal must have exactly one numeric parameter
 								// greater than zero; anything else throws. The offset is stored on
-								// the shared handler instance, so it persists between calls until
-								// overwritten.
+								// a new instance of the handler, so each call keeps its own value.
 								if ((pr.Size() == 1) && (val.GetDataType() == NumericDataType) && (val.GetValueAsInt(0) > 0)) {
+									handler = (DateLiteral)Activator.CreateInstance(handler.GetType(), handler.options);
 									handler.SetOffset(val.GetValueAsInt(1));
 								} else {
 									throw new Exception(String.Format(ExceptionFactory.b("Invalid parameter in literal '{0}'"), column.GetColumnName()));
