@@ -80,13 +80,7 @@ namespace SqlFunctions
         {
             if (sink != null)
             {
-                try
-                {
-                    sink.Write(buffer, offset, count);
-                }
-                catch (System.Exception)
-                {
-                }
+                sink.Write(buffer, offset, count);
             }
 
             this.totalBytes += count;
