@@ -36,11 +36,11 @@ namespace SqlFunctions
 				string attrName = attribute.J();
 				string attrValue = attribute.q();
 
-				if (StringUtil2.J(attrName, "printtofeed") && attrValue.ToLower().Equals("true"))
-					PrintToFeed = true;
-				else if (StringUtil2.J(attrName, "literal") && attrValue.ToLower().Equals("true"))
+				if (StringUtil2.J(attrName, "printtofeed"))
+					PrintToFeed = attrValue.ToLower().Equals("true");
+				else if (StringUtil2.J(attrName, "literal"))
 				{
-					this.IsLiteral = true;
+					this.IsLiteral = attrValue.ToLower().Equals("true");
 				}
 				else
 					throw new ScriptException(this.GetName(), "Unknown attribute \"" + attrName + "\".", element);
