@@ -29,13 +29,14 @@ namespace SqlFunctions {
 			string uri = StringUtil.Ov(this.source, true);
 
 			ReadWriteLock cacheFile;
-			// The check and insert are not locked, so two threads can create separate locks for
-			// one new source.
-			if (caches.ContainsKey(uri)) {
-				cacheFile = caches.GetItem(uri);
-			} else {
-				cacheFile = new ReadWriteLock(0, uri);
-				caches.Put(uri, cacheFile);
+			// The check and insert are locked together, so one new source gets a single lock.
+			lock (caches) {
+				if (caches.ContainsKey(uri)) {
+					cacheFile = caches.GetItem(uri);
+				} else {
+					cacheFile = new ReadWriteLock(0, uri);
+					caches.Put(uri, cacheFile);
+				}
 			}
 
 			return cacheFile;
