@@ -28,14 +28,14 @@ namespace SqlFunctions
         {
         }
         /// <summary>
-        /// A new selection drops the required filter and forgets the attribute, so Show Required
-        /// has no effect until one is set again.
+        /// A new selection drops the required filter and applies it again to match the toolbar
+        /// buttons.
         /// </summary>
         protected override void OnSelectedObjectsChanged(EventArgs e)
         {
             base.OnSelectedObjectsChanged(e);
             RemoveBrowsableAttribute(requiredAttribute);
-            requiredAttribute = null;
+            ApplyFilter();
         }
         public FilteredPropertyGrid(Attribute attribute) : this(attribute, null)
         {
@@ -85,6 +85,7 @@ namespace SqlFunctions
                     this.showPasswordMenuItem.Size = new System.Drawing.Size(152, 22);
                     this.showPasswordMenuItem.Text = GetResourceString(resources, "showPaswordToolStripMenuItem.Text", "Show Password");
                     this.showPasswordMenuItem.Click += this.ShowPasswordMenuItem_Click;
+                    this.ContextMenuStrip = passwordMenu;
                     this.ApplyFilter();
                 }
             }
