@@ -65,8 +65,8 @@ namespace SqlFunctions
 		/// </summary>
 		public ProviderParameter()
 		{
-			// Size2 is not set here, so it starts at 0 and ComputeSize reports 0 until SetSize is
-			// called; only -1 makes the size follow the value.
+			// Size2 starts at -1, so the size follows the value until SetSize is called.
+			Size2 = -1;
 			IsTypeExplicit = false;
 		}
 
@@ -270,14 +270,9 @@ namespace SqlFunctions
 		/// </summary>
 		public override void ResetDbType()
 		{
-			StoredValue = null;
 			// Object is the same type SetValue infers for a null value.
 			ParamDbType = DbType.Object;
-			ParameterName = null;
-			SourceColumn = null;
-			IsNullable = true;
-			SourceVersion = DataRowVersion.Current;
-			Direction = ParameterDirection.Input;
+			IsTypeExplicit = false;
 		}
 
 		/// <summary>
