@@ -55,6 +55,8 @@ namespace SqlFunctions
                 }
                 if (criteria.GetRight() is SqlGeneralColumn) {
                     MarkPseudoColumn((SqlGeneralColumn)criteria.GetRight());
+                } else if (criteria.GetRight() is SqlFormulaColumn) {
+                    MarkPseudoFunction((SqlFormulaColumn)criteria.GetRight());
                 } else if (criteria.GetRight() is SqlSubQueryExpression) {
                     Modify(((SqlSubQueryExpression)criteria.GetRight()).GetQuery());
                 } else if (criteria.GetRight() is SqlExpressionList) {
