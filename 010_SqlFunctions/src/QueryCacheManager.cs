@@ -133,7 +133,7 @@ public String GetCacheFilePath() {
     if (!StringUtil.Xh(directory)) {
     return StringUtil.h(directory, CacheFileName);
     } else if (!StringUtil.Xh(fallback)) {
-    StringUtil.h(fallback, CacheFileName);
+    return StringUtil.h(fallback, CacheFileName);
     }
 
     String fileName = "cache.db";
