@@ -284,9 +284,8 @@ namespace SqlFunctions {
 				return 0;
 			}
 			int f = 0;
-			// Walks only this list's length, so the other list must hold at least as many items or
-			// GetAt goes out of range.
-			while (f < this.CountItems()) {
+			// Walks only the positions that both lists share.
+			while (f < this.CountItems() && f < c.Count) {
 				ColumnDescriptor i = GetAt(f);
 				ColumnDescriptor g = c.GetAt(f);
 				int j = i.CompareWith(g);
