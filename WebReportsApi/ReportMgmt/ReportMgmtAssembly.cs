@@ -102,6 +102,8 @@ namespace WebReports.Api.ReportMgmt
         /// <summary>Null when the store lacks the report (the plug-in answers its error text in place of the XML).</summary>
         public override string GetReportXml(string reportName) { return ExistReport(reportName) ? (string)Call("GetReportXml", reportName) : null; }
         public override void SaveReportXml(string reportName, string xml) { Check("SaveReport", reportName, xml); }
+        /// <summary>A copy is no save of the session's open report: DuplicateReport sends no OldName, SaveReport sends the open one's.</summary>
+        public override void SaveReportCopyXml(string reportName, string xml) { Check("DuplicateReport", reportName, xml); }
         public override void DeleteReport(string reportName) { Check("DeleteReport", reportName); }
 
         /// <summary>The plug-in has no such call: a report is there when the plug-in's report list holds it (by its folder path, whatever the active role).</summary>

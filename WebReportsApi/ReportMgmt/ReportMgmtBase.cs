@@ -122,6 +122,12 @@ namespace WebReports.Api.ReportMgmt
             File.WriteAllText(fn, xml);
         }
 
+        /// <summary>Stores a copy of another report under reportName.</summary>
+        public virtual void SaveReportCopyXml(string reportName, string xml)
+        {
+            SaveReportXml(reportName, xml);
+        }
+
         public virtual void DeleteReport(string reportName)
         {
             File.Delete(GetReportFile(reportName));

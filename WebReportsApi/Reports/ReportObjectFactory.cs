@@ -72,7 +72,7 @@ namespace WebReports.Api.Reports
             // the copy is a report of its own: schedules and cache jobs name a report by its id
             var copy = XElement.Parse(xml);
             copy.SetAttributeValue("Id", Guid.NewGuid().ToString());
-            store.SaveReportXml(destName, copy.ToString(SaveOptions.DisableFormatting));
+            store.SaveReportCopyXml(destName, copy.ToString(SaveOptions.DisableFormatting));
         }
 
         /// <summary>Builds a report from the client's copy of it and makes it the session's active one (the one the designers change).</summary>
