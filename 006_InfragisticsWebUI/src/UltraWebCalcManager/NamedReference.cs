@@ -515,7 +515,7 @@ namespace Infragistics.WebUI.UltraWebCalcManager
 				savedState = new object[]{
 											 this.Key,
 											 this.category,
-											 this.formula
+											 this.formula ?? string.Empty
 										 };
 
 				// compare current to initial values so there isn't
@@ -540,8 +540,8 @@ namespace Infragistics.WebUI.UltraWebCalcManager
 					differenceCount ++;
 				}
 
-				// same as Key.
-				if ( this.formula == this.initialFormula || string.IsNullOrEmpty( this.formula ) )
+				// unlike Key, a formula cleared since the snapshot is saved as empty.
+				if ( this.formula == this.initialFormula || ( string.IsNullOrEmpty( this.formula ) && string.IsNullOrEmpty( this.initialFormula ) ) )
 				{
 					savedState[ 2 ] = null;
 					differenceCount++;
