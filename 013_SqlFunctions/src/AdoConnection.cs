@@ -360,9 +360,8 @@ public abstract class AdoConnection : DbConnection, ILineWriter, ITransformListe
     int modeOrdinal=columnInfo.GetOrdinalByName("PARAMETER_MODE");
     Hashtable seen=new Hashtable();
     while(results.Next()){
-      // These casts assume both name columns hold non-null strings. A null name would throw here
-      // before the duplicate check runs.
-      string parameterName=((string)(results.GetValue(nameOrdinal,16))).ToUpperInvariant();
+      // A null parameter name, as on a function's return-value row, counts as an empty name.
+      string parameterName=((string)(results.GetValue(nameOrdinal,16)) ?? "").ToUpperInvariant();
       string procedureName=((string)(results.GetValue(procedureOrdinal,16))).ToUpperInvariant();
       // The key is procedure and parameter name, both upper-cased, so rows that differ only in
       // case count as one parameter. Each key keeps only the first row seen.
@@ -732,7 +731,7 @@ public abstract class AdoConnection : DbConnection, ILineWriter, ITransformListe
       catalog=restrictions[0];
       schema=restrictions[1];
       table=restrictions[2];
-    } else if(restrictions.Length==4){
+    } else if(restrictions.Length>=4){
       catalog=restrictions[0];
       schema=restrictions[1];
       table=restrictions[2];
