@@ -132,14 +132,14 @@ namespace SqlFunctions
 			if (repairModified) {
 				// Missing and outdated rows both go through the cache statement, which reloads the
 				// row from the source by key.
-				this.RepairRecords(statement.GetTable(), sourceTable, cacheColumns, missingInCache);
-				this.RepairRecords(statement.GetTable(), sourceTable, cacheColumns, outdatedInCache);
+				this.RepairRecords(statement.GetTable(), sourceTable, sourceColumns, missingInCache);
+				this.RepairRecords(statement.GetTable(), sourceTable, sourceColumns, outdatedInCache);
 			}
 
 			bool repairDeleted = statement.IsWithRepair() && !statement.IsSkipDeleted();
 
 			if (repairDeleted) {
-				this.DeleteRecords(statement.GetTable(), sourceTable, cacheColumns, missingInSource);
+				this.DeleteRecords(statement.GetTable(), sourceTable, sourceColumns, cacheColumns, missingInSource);
 			}
 
 			// Checked after repair, but repair never empties the lists, so this reports what was
@@ -236,7 +236,7 @@ namespace SqlFunctions
 						} else {
 							record.columnValues[index] = (string)resultSet.GetValue(index, 16);
 
-							key += record.columnValues[index];
+							key += (record.columnValues[index] == null ? -1 : record.columnValues[index].Length) + ":" + record.columnValues[index];
 						}
 					}
 
@@ -487,10 +487,10 @@ namespace SqlFunctions
 		/// that affected zero rows, meaning the source no longer has it. The returned count is
 		/// never incremented and is always zero.
 		/// </summary>
-		private int DeleteRecords (SqlTable cacheTable, SqlTable sourceTable, SqlCollection<SqlColumn> keyColumns, ItemList<CachedRecord> records)
+		private int DeleteRecords (SqlTable cacheTable, SqlTable sourceTable, SqlCollection<SqlColumn> sourceColumns, SqlCollection<SqlColumn> keyColumns, ItemList<CachedRecord> records)
 		{
 			QueryParameterCollection queryParameterCollection = new QueryParameterCollection();
-			string stateGroup = BuildCacheStatement(cacheTable, sourceTable, keyColumns);
+			string stateGroup = BuildCacheStatement(cacheTable, sourceTable, sourceColumns);
 			string stateRow = BuildDeleteStatement(cacheTable, keyColumns);
 			int i;
 			for (i = 0; i < keyColumns.Size(); i++)
