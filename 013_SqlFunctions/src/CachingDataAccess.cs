@@ -134,6 +134,11 @@ namespace SqlFunctions
         /// <returns>An array of TableInfos which represents table information.</returns>
         public TableInfo[] GetTables(string catalog, string schema, string tableNamePattern)
         {
+            // A lookup of every table goes to the source: the cache may hold only tables asked for one by one.
+            if (tableNamePattern == null)
+            {
+                return next.GetTables(catalog, schema, tableNamePattern);
+            }
             // Each lookup opens its own cache access; the cached row set is tried first and the
             // live source is only asked when nothing usable came back.
             IDataAccess ds = connection.CreateCacheAccess(false);
@@ -143,10 +148,11 @@ namespace SqlFunctions
             QueryParameterCollection parameters = new QueryParameterCollection();
             TextBuilder sbSQL = new TextBuilder();
             
-            // Only catalog and schema filter the cache; the table name pattern is not applied
-            // here, so a cache hit returns every cached table for that catalog and schema.
+            // Catalog, schema and table name filter the cache, so a cache hit returns only the
+            // requested table when one is given.
             AppendCondition(sbSQL, parameters, "catalogname", catalog);
             AppendCondition(sbSQL, parameters, "schemaname", schema);
+            AppendCondition(sbSQL, parameters, "tablename", tableNamePattern);
             
             // A null result means the cache table is missing or could not be queried, which falls
             // through to the live source below.
@@ -287,6 +293,11 @@ namespace SqlFunctions
         /// <returns>An array of SpInfos which represents procedure information.</returns>
         public SpInfo[] GetProcedures(string catalog, string schema, string ProcSchemaPattern)
         {
+            // A lookup of every procedure goes to the source: the cache may hold only procedures asked for one by one.
+            if (ProcSchemaPattern == null)
+            {
+                return next.GetProcedures(catalog, schema, ProcSchemaPattern);
+            }
             IDataAccess ds = connection.CreateCacheAccess(false);
             
             SpInfo[] procedures = null;
@@ -295,8 +306,8 @@ namespace SqlFunctions
             TextBuilder sbSQL = new TextBuilder();
             
             AppendCondition(sbSQL, parameters, "catalogname", catalog);
-            // The procedure name pattern is not part of the cache filter.
             AppendCondition(sbSQL, parameters, "schemaname", schema);
+            AppendCondition(sbSQL, parameters, "procedurename", ProcSchemaPattern);
             
             IResultSet rs = SelectCachedTable(ds, "sys_sps", sbSQL.ToString(), parameters);
             if (rs != null)
@@ -335,8 +346,9 @@ namespace SqlFunctions
             QueryParameterCollection parameters = new QueryParameterCollection();
             TextBuilder sbSQL = new TextBuilder();
             
-            // Parameters are filtered on procedure name only; catalog and schema are passed to the
-            // live source but not used to select cached rows.
+            // Catalog, schema and procedure name filter the cached parameters.
+            AppendCondition(sbSQL, parameters, "catalogname", catalog);
+            AppendCondition(sbSQL, parameters, "schemaname", schema);
             AppendCondition(sbSQL, parameters, "procedurename", procedure);
             
             IResultSet rs = SelectCachedTable(ds, "sys_spparams", sbSQL.ToString(), parameters);
