@@ -183,9 +183,9 @@ namespace SqlFunctions
                             }
                             FlexibleDateTime leftDate = ComparisonEvaluator.converter.ToDateValue(left, null);
                             FlexibleDateTime rightDate = ComparisonEvaluator.converter.ToDateValue(right, null);
-                            // A right operand that converts to null gives false before Ticks is
+                            // An operand that converts to null gives false before Ticks is
                             // reached.
-                            if (rightDate == null)
+                            if (leftDate == null || rightDate == null)
                             {
                                 result = false;
                                 return result;
@@ -258,7 +258,7 @@ namespace SqlFunctions
                         {
                             FlexibleDateTime leftDate = ComparisonEvaluator.converter.ToDateValue(left, null);
                             FlexibleDateTime rightDate = ComparisonEvaluator.converter.ToDateValue(right, null);
-                            if (rightDate == null)
+                            if (leftDate == null || rightDate == null)
                             {
                                 result = false;
                                 return result;
@@ -324,7 +324,7 @@ namespace SqlFunctions
                         {
                             FlexibleDateTime leftDate = ComparisonEvaluator.converter.ToDateValue(left, null);
                             FlexibleDateTime rightDate = ComparisonEvaluator.converter.ToDateValue(right, null);
-                            if (rightDate == null)
+                            if (leftDate == null || rightDate == null)
                             {
                                 result = false;
                                 return result;
