@@ -2928,7 +2928,8 @@ namespace SqlFunctions
 					for (int i = 0; i < batchTable.Rows.Count; i++)
 					{
 						DataRow row = batchTable.Rows[i];
-						if (row.HasErrors)
+						// Rows that Update never sent keep the Added state and count as 0.
+						if (row.HasErrors || row.RowState == DataRowState.Added)
 						{
 							results[i] = 0;
 						}
