@@ -198,7 +198,7 @@ namespace SqlFunctions
             QueryParameterCollection queryParameters = new QueryParameterCollection();
 
             StringBuilder statement = new StringBuilder("SELECT TABSCHEMA AS ");
-            statement.Append("TABLE_SCHEMA");
+            statement.Append("TABSCHEMA");
 
             statement.Append(", TABNAME, COLNAME, TYPENAME, KEYSEQ, LENGTH, COLNO, SCALE, NULLS, IDENTITY FROM SYSCAT.COLUMNS WHERE ");
             // With no schema the filter is on table name only, so same-named tables in several
