@@ -2454,7 +2454,7 @@ namespace SqlFunctions
 
 				int flags = header[position++];
 				// The reserved flag bits must be zero.
-				if ((flags & 208) != 0) {
+				if ((flags & 224) != 0) {
 					throw new TlsException(102, "The GZIP header is invalid.");
 				}
 
