@@ -8,8 +8,8 @@ namespace MongoDbProvider
         public override int Next()
         {
             this.NextBytes(this.scratch);
-            // Any 32-bit pattern is possible, so the value can be negative.
-            int num = BitConverter.ToInt32(this.scratch, 0);
+            // The four bytes are read as an unsigned int and reduced so the value lies in [0, Int32.MaxValue).
+            int num = (int)(BitConverter.ToUInt32(this.scratch, 0) % (uint)int.MaxValue);
             return num;
         }
 
