@@ -31,14 +31,19 @@ namespace MongoDbProvider {
       catch (Exception) {
       }
 
-      EvdeFen.Sql.TableInfo table = DataTypeMapper.v(input, tableName, true);
-      table = ApplyTableFileName(table, input.AP("FileName"));
-      EvdeFen.Sql.ColumnInfo[] columns = DataTypeMapper.x(connection, tableName);
-
+      EvdeFen.Sql.TableInfo table;
+      EvdeFen.Sql.ColumnInfo[] columns;
       try {
-        connection.SetConnectionProperty("_ignore_generateschemafiles", "false");
+        table = DataTypeMapper.v(input, tableName, true);
+        table = ApplyTableFileName(table, input.AP("FileName"));
+        columns = DataTypeMapper.x(connection, tableName);
       }
-      catch (Exception) {
+      finally {
+        try {
+          connection.SetConnectionProperty("_ignore_generateschemafiles", "false");
+        }
+        catch (Exception) {
+        }
       }
 
       ResultRow attributes = input.AK();
