@@ -276,7 +276,7 @@ internal class SqlCriteriaFilter : ComputedColumnBase, ITreeNode, IValueHolder {
             int i = text.IndexOf("\\" + target);
             string r;
             if (i >= 0) {
-                string up = StringSlicer.g(text, 0, i);
+                string up = StringSlicer.g(text, 0, i).Replace(target, s);
                 string down = ReplaceWildcard(StringSlicer.c(text, i + 2), target, s);
                 r = up + target + down;
             } else {
