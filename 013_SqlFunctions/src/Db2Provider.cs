@@ -63,7 +63,7 @@ namespace SqlFunctions
 		/// <inheritdoc/>
 		public override string GetDefaultSchemaName()
 		{
-			return "CLOB";
+			return "BLOB";
 		}
 
 		/// <inheritdoc/>
@@ -75,7 +75,7 @@ namespace SqlFunctions
 		/// <inheritdoc/>
 		public override string GetNativeTypeName()
 		{
-			return "DATETIME";
+			return "TIME";
 		}
 
 		/// <inheritdoc/>
