@@ -76,9 +76,10 @@ namespace SqlFunctions
                 be = new StoredProcedureStatement();
                 // The {call ...} form is unwrapped from its braces and parsed. Any other text is
                 // treated as a bare procedure name.
-                if (Statement != null && Statement.Length > 2 && (Statement.Trim().StartsWith("{") && Statement.EndsWith("}")))
+                if (Statement != null && Statement.Trim().Length > 2 && (Statement.Trim().StartsWith("{") && Statement.Trim().EndsWith("}")))
                 {
-                    string inner = StringSlicer.Slice(Statement, 1, Statement.Length - 1).Trim();
+                    string trimmed = Statement.Trim();
+                    string inner = StringSlicer.Slice(trimmed, 1, trimmed.Length - 1).Trim();
                     sqlp = SqlParser.Parse(inner, dialect);
                 }
                 else
