@@ -31,13 +31,17 @@ namespace SqlFunctions {
         connection.SetConnectionProperty("_ignore_generateschemafiles", "true");
       } catch (Exception) {
       }
-      EvdeFen.Sql.TableInfo tableInfo = DataHelper.GetTableInfoFromContext(editor, tableName, true);
-      EvdeFen.Sql.ColumnInfo[] columns = DataHelper.ListColumns(connection, tableName);
-      // The flag is set back to "false" after the column listing. If ListColumns throws, this line
-      // is never reached.
+      EvdeFen.Sql.TableInfo tableInfo;
+      EvdeFen.Sql.ColumnInfo[] columns;
       try {
-        connection.SetConnectionProperty("_ignore_generateschemafiles", "false");
-      } catch (Exception) {
+        tableInfo = DataHelper.GetTableInfoFromContext(editor, tableName, true);
+        columns = DataHelper.ListColumns(connection, tableName);
+      } finally {
+        // The flag is set back to "false" after the column listing, also when a lookup throws.
+        try {
+          connection.SetConnectionProperty("_ignore_generateschemafiles", "false");
+        } catch (Exception) {
+        }
       }
       ResultRow attributes = editor.CreateReadOnlyItem();
       // Each "rsdattr:" entry is copied without its prefix, so "rsdattr:x" becomes attribute "x"
