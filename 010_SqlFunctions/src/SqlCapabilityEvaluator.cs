@@ -155,7 +155,7 @@ namespace SqlFunctions
             if (s is SqlSelectStatement)
             {
                 SqlCollection<SqlTable> tables2 = ((SqlSelectStatement)s).GetTables();
-                if (tables2 != null && tables2.Size() > 1 && this.commaJoinsEnabled)
+                if (tables2 != null && tables2.Size() > 1 && !this.commaJoinsEnabled)
                 {
                     this.ResultType.UpdateResultInfo(ResultInfo.Partial);
                 }
@@ -458,7 +458,7 @@ namespace SqlFunctions
                     while (enumerator.MoveNext())
                     {
                         SqlExpression current = enumerator.Current;
-                        if (c is SqlFormulaColumn && !this.IsConditionSupported(current))
+                        if (c is SqlFormulaColumn && (!this.IsConditionSupported(current) || !this.IsExpressionSupported(current)))
                         {
                             result = false;
                             return result;
