@@ -270,7 +270,9 @@ namespace EvdeFen.Sql
         /// </summary>
         public object Clone()
         {
-            object obj = new QueryParameter(_name, _dataType, _direction, _value);
+            QueryParameter copy = new QueryParameter(_name, _dataType, _direction, _value);
+            copy._preferredDateFormats = _preferredDateFormats;
+            object obj = copy;
             return obj;
         }
         
