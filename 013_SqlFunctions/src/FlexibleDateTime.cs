@@ -344,8 +344,8 @@ public class FlexibleDateTime
 
 	/// <summary>
 	/// formats is a ';'-separated list, tried left to right. Besides ParseExact patterns it accepts
-	/// the tokens UNIX, UNIXMILIS, TICKS, FILETICKS and ODATA. If nothing in the list succeeds
-	/// cleanly, the whole text goes to ParseCulture.
+	/// the tokens UNIX, UNIXMILIS, TICKS, FILETICKS and ODATA. If nothing in the list succeeds,
+	/// the whole text goes to ParseCulture.
 	/// </summary>
 	public static SqlFunctions.FlexibleDateTime ParseExactCore(String text, String formats, bool assumeUniversal, bool strictMode, bool allowFallback, System.Globalization.CultureInfo culture, bool keepUtc)
 	{
@@ -451,16 +451,15 @@ public class FlexibleDateTime
 				}
 				catch (System.Exception)
 				{
-					// The failure is recorded and the loop goes on to the next format. This error
-					// stays set even if a later format matches.
+					// The failure is recorded and the loop goes on to the next format.
 					error = new SqlFunctions.LocalizedError("Error parsing Date value [" + text + "].");
 				}
 				index++;
 			}
 		}
-		// A result is returned here only if no earlier format failed. Otherwise, and when nothing
-		// matched, the text is reparsed by ParseCulture, which ignores the format list.
-		if (result != null && error == null)
+		// A result is returned here when any format matched. When nothing matched, the text is
+		// reparsed by ParseCulture, which ignores the format list.
+		if (result != null)
 		{
 			return result;
 		}
@@ -768,9 +767,8 @@ public class FlexibleDateTime
 				index++;
 			}
 		}
-		// An error from an earlier numeric format still forces the fallback, even after a later
-		// pattern matched.
-		if (result != null && error == null)
+		// A result is returned when any format matched, even after an earlier format failed.
+		if (result != null)
 		{
 			return result;
 		}
@@ -1023,7 +1021,7 @@ public class FlexibleDateTime
 				targetOffset = zone.GetUtcOffset(moment);
 				System.TimeSpan sourceOffset = System.TimeZoneInfo.Local.GetUtcOffset(moment);
 				// A UTC value uses a zero source offset instead of the machine's local one.
-				if (moment.DateTime.Kind == System.DateTimeKind.Utc)
+				if (moment.Offset == System.TimeSpan.Zero)
 				{
 					sourceOffset = System.TimeZoneInfo.Utc.GetUtcOffset(moment);
 				}
@@ -1508,9 +1506,11 @@ public class FlexibleDateTime
 			SqlFunctions.FlexibleDateTime result = new FlexibleDateTime(ticks, false, true);
 			if (offsetIndex > -1)
 			{
-				// The hhmm suffix divided by 100 adds whole hours only. For example, "+0530" adds
-				// 5 hours, and the 30 minutes are dropped by integer division.
-				result.AddHours(SqlFunctions.Utilities.ParseInt(SqlFunctions.StringSlicer.c(content, offsetIndex)) / 100);
+				// The hhmm suffix is split into hours and minutes. For example, "+0530" adds 5
+				// hours and 30 minutes.
+				int offset = SqlFunctions.Utilities.ParseInt(SqlFunctions.StringSlicer.c(content, offsetIndex));
+				result.AddHours(offset / 100);
+				result.AddMinutes(offset % 100);
 			}
 			return result;
 		}
@@ -1836,8 +1836,8 @@ public class FlexibleDateTime
 			ianaToWindows.SetItem("Asia/Dushanbe", "West Asia Standard Time");
 			ianaToWindows.SetItem("Asia/Gaza", "West Bank Standard Time");
 			ianaToWindows.SetItem("Asia/Harbin", "China Standard Time");
-			ianaToWindows.SetItem("Asia/Hebron", "SE Asia Standard Time");
-			ianaToWindows.SetItem("Asia/Ho_Chi_Minh", "West Bank Standard Time");
+			ianaToWindows.SetItem("Asia/Hebron", "West Bank Standard Time");
+			ianaToWindows.SetItem("Asia/Ho_Chi_Minh", "SE Asia Standard Time");
 			ianaToWindows.SetItem("Asia/Hong_Kong", "China Standard Time");
 			ianaToWindows.SetItem("Asia/Hovd", "W. Mongolia Standard Time");
 			ianaToWindows.SetItem("Asia/Irkutsk", "North Asia East Standard Time");
