@@ -123,7 +123,7 @@ namespace SqlFunctions
                     // The body must be closed before GetResponse; otherwise the request is never
                     // completed. Errors from the server are thrown out of Dispose.
                     stream.Dispose();
-                    request.GetResponse();
+                    request.GetResponse().Close();
                     stream = null;
                 }
             }
