@@ -778,8 +778,8 @@ result = date.FormatInvariant(outputFormat, true);
         throw new DetailedException(Utilities.GetTypeName(this), "You must set one parameter.");
       }
 
-      // The URL and the text are inserted as given, with no escaping.
-      result = "<a href=\"" + args[0] + "\">" + value + "</a>";
+      // The URL and the text are HTML-encoded.
+      result = "<a href=\"" + System.Net.WebUtility.HtmlEncode(args[0]) + "\">" + System.Net.WebUtility.HtmlEncode(value) + "</a>";
       return result;
     }   // Evaluate(string value, string[] args)
   }
