@@ -138,7 +138,8 @@ namespace SqlFunctions
 
         /// <summary>
         /// Moves the reader to the next slot and blocks until the worker has started a request
-        /// there. It returns false only when nothing is queued and nothing is in flight.
+        /// there. It returns false when nothing is queued and nothing is in flight, or when the
+        /// worker has stopped.
         /// </summary>
         public override bool IsActive()
         {
@@ -156,14 +157,18 @@ namespace SqlFunctions
             current = this.readIndex;
             int index = current % this.slots.Length;
             PageSlot slot = this.slots[index];
-            // This loop has no timeout. If the worker stops with a token still queued, it keeps
-            // waiting.
-            while (slot.State != 1)
+            // This loop has no timeout, but it ends when the worker stops, so a token still queued
+            // then does not keep it waiting.
+            while (slot.State != 1 && !this.stopped)
             {
                 lock (slot)
                 {
                     ThreadUtil.D(slot, 20);
                 }
+            }
+            if (slot.State != 1)
+            {
+                return false;
             }
             this.pages = null;
             return true;
@@ -379,9 +384,15 @@ namespace SqlFunctions
                     // to slot 1, matching the reader.
                     int index = Interlocked.Increment(ref this.startIndex);
                     PageSlot slot = this.slots[index % this.slots.Length];
-                    // Blocks while MaxThreads requests are already unread. The count comes back
-                    // when FetchPage consumes a slot.
-                    this.slotSemaphore.WaitOne();
+                    // Waits while MaxThreads requests are already unread, until the provider stops.
+                    // The count comes back when FetchPage consumes a slot.
+                    while (!this.slotSemaphore.WaitOne(200))
+                    {
+                        if (this.stopped)
+                        {
+                            return;
+                        }
+                    }
                     // Waits until the reader has consumed the page previously started in this
                     // slot.
                     while (slot.State == 1)
