@@ -201,12 +201,14 @@ namespace MongoDbProvider
 
             PageWorker job = workers[slot];
 
-            // The consumer waits until the feeder has started a read on the next slot, so
-            // FetchNextPage then reads that worker's result rather than starting a fresh
-            // token-less read.
-            while (job.state != SYNC_STATUS_READING)
+            // The consumer waits until the feeder has started a read on the next slot, or the
+            // provider has closed, so FetchNextPage then reads that worker's result rather than
+            // starting a fresh token-less read.
+            while (job.state != SYNC_STATUS_READING && !closed)
                 lock (job)
                     svm.a(job, 20);
+            if (job.state != SYNC_STATUS_READING)
+                return false;
 
             bfj = null;
 
@@ -432,9 +434,11 @@ namespace MongoDbProvider
                     var r = Interlocked.Increment(ref sentPageQueryCount);
                     PageWorker worker = workers[r % workers.Length];
 
-                    // The permit is taken before waiting on the worker, so the feeder blocks until
-                    // the consumer has released a slot.
-                    threadLimit.WaitOne();
+                    // The permit is taken before waiting on the worker, so the feeder waits until
+                    // the consumer has released a slot, or the provider has closed.
+                    while (!threadLimit.WaitOne(200))
+                        if (closed)
+                            return;
 
                     while (worker.state == SYNC_STATUS_READING)
                         lock (worker)
