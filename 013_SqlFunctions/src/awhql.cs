@@ -162,7 +162,7 @@ namespace SqlFunctions {
       }
       if (query is SqlSelectStatement) {
         SqlCollection<SqlTable> tables = ((SqlSelectStatement) (query)).GetTables();
-        if (tables != null && tables.Size() > 1 && allowCommaJoins) {
+        if (tables != null && tables.Size() > 1 && !allowCommaJoins) {
           evaluationResult.UpdateResultInfo(ResultInfo.None);
           RecordUnsupported(tables, OperationRank.Join);
         }
@@ -438,7 +438,7 @@ namespace SqlFunctions {
         try {
           while (paramIter.MoveNext()) {
             SqlExpression param = (SqlExpression) paramIter.Current;
-            if ((expr is SqlFormulaColumn) && (!IsConditionSupported(param))) {
+            if ((expr is SqlFormulaColumn) && (!IsConditionSupported(param) || !IsExpressionSupported(param))) {
               return false;
             }
           }
@@ -552,6 +552,7 @@ namespace SqlFunctions {
       // Per-call state is reset before evaluation, and EvaluateStatement writes into these fields.
       this.evaluationResult = new QueryEvaluationResult(ResultInfo.Complete);
       this.unsupportedElements = null;
+      this.unsupportedOperations = new TypedHashtable<OperationRank, ItemList<System.Object>>();
       if (cmd.GetCommandType() == SQLCommandType.QUERY) {
         SqlParser parser = cmd.GetQuery();
         // A query without a parsed statement cannot run at the source. Non-QUERY commands, and
