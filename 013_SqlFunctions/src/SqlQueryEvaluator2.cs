@@ -135,9 +135,9 @@ internal class SqlQueryEvaluator2 : IQueryEvaluation
     if (statement is SqlSelectStatement)
     {
       SqlCollection<SqlTable> tables = ((SqlSelectStatement)statement).GetTables();
-      // A multi-table FROM is marked Partial when SupportsCommaJoin is true, which is the opposite
-      // of the join check above.
-      if (tables != null && tables.Size() > 1 && SupportsCommaJoin)
+      // A multi-table FROM is marked Partial when SupportsCommaJoin is false, as in the join check
+      // above.
+      if (tables != null && tables.Size() > 1 && !SupportsCommaJoin)
       {
         result.UpdateResultInfo(ResultInfo.Partial);
       }
@@ -450,9 +450,9 @@ internal class SqlQueryEvaluator2 : IQueryEvaluation
 
       foreach (SqlExpression parameter in formula.GetParameters())
       {
-        // Each parameter goes through IsConditionSupported, so a nested condition or subquery is
-        // judged by the condition rules.
-        if (expression is SqlFormulaColumn && !IsConditionSupported(parameter))
+        // Each parameter goes through IsConditionSupported and IsExpressionSupported, so a nested
+        // condition, function or subquery is judged by its own rules.
+        if (expression is SqlFormulaColumn && (!IsConditionSupported(parameter) || !IsExpressionSupported(parameter)))
         {
           return false;
         }
