@@ -2770,8 +2770,8 @@ namespace SqlFunctions
 					try
 					{
 						// Index 9 is the first status digit in "HTTP/1.x NNN". Example: "HTTP/1.0
-						// 200" has '2' there, so the tunnel is accepted. A '4' is an error. A
-						// status line shorter than 10 bytes throws, and the catch reports it as a
+						// 200" has '2' there, so the tunnel is accepted. Any other digit is an error.
+						// A status line shorter than 10 bytes throws, and the catch reports it as a
 						// firewall error.
 						af = !(this.proxyStatusLine[9] == 50);
 						if (!af)
@@ -2780,11 +2780,7 @@ namespace SqlFunctions
 						}
 						else
 						{
-							af = !(this.proxyStatusLine[9] == 52);
-							if (!af)
-							{
-								throw new ExceptionFormatter(118, "Firewall error. " + Utf8Encoder.FY(this.proxyStatusLine, this.httpErrorEncoding) + ".");
-							}
+							throw new ExceptionFormatter(118, "Firewall error. " + Utf8Encoder.FY(this.proxyStatusLine, this.httpErrorEncoding) + ".");
 						}
 					}
 					catch (System.Exception)

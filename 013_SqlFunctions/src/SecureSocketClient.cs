@@ -2662,10 +2662,7 @@ namespace SqlFunctions {    internal class SecureSocketClient:InteractiveSession
           if (!ae) {
             OnConnectionComplete();
           } else {
-            ae = !(proxyStatusLine[9] == 52);
-            if (!ae) {
-              throw new TlsException(118, "Firewall error. " + StringUtil.Mv(proxyStatusLine, errorEncoding) + ".");
-            }
+            throw new TlsException(118, "Firewall error. " + StringUtil.Mv(proxyStatusLine, errorEncoding) + ".");
           }
         } catch (System.Exception) {
           throw new TlsException(118, "Firewall error. " + StringUtil.Mv(proxyStatusLine, errorEncoding) + ".");
