@@ -73,7 +73,7 @@ namespace SqlFunctions {
 				}
 				sourceFormatStream.Visit(mb);
 			} else if (subFormatter != null) {
-				subFormatter.HandleChange(rsc, di);
+				subFormatter.HandleChange(rsc, dupbag == null ? di : dupbag);
 			}
 		}
 		
