@@ -1135,7 +1135,7 @@ namespace SqlFunctions
 
       public override int GetHashCode()
       {
-        int hash = base.GetHashCode();
+        int hash = this.publicValue != null ? this.publicValue.GetHashCode() : 0;
         return hash;
       }
 
@@ -1213,7 +1213,7 @@ namespace SqlFunctions
 
       public override int GetHashCode()
       {
-        int hash = base.GetHashCode();
+        int hash = this.keyValue != null ? this.keyValue.GetHashCode() : 0;
         return hash;
       }
 
