@@ -803,12 +803,14 @@ result = date.FormatInvariant(outputFormat, true);
         throw new DetailedException(Utilities.GetTypeName(this), "You must set at least one parameter.");
       }
 
-      // A second argument is appended as the subject exactly as given, with no encoding.
+      // The address and text are HTML-encoded and a second argument is appended URL-encoded as
+      // the subject.
       if ((args.Length) > (1)) {
-        result = "<a href=\"mailto:" + args[0] + "?subject=" + args[1] + "\">" + value + "</a>";
+        result = "<a href=\"mailto:" + System.Net.WebUtility.HtmlEncode(args[0]) + "?subject=" + Uri.EscapeDataString(args[1]) + "\">"
+          + System.Net.WebUtility.HtmlEncode(value) + "</a>";
           }
       else {
-        result = "<a href=\"mailto:" + args[0] + "\">" + value + "</a>";
+        result = "<a href=\"mailto:" + System.Net.WebUtility.HtmlEncode(args[0]) + "\">" + System.Net.WebUtility.HtmlEncode(value) + "</a>";
       }
 
       return result;
