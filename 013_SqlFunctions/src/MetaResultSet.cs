@@ -32,7 +32,7 @@ namespace SqlFunctions
         public bool Previous()
         {
             bool result;
-            if (this.rowIndex == 0)
+            if (this.rowIndex <= 0)
             {
                 result = false;
             }
@@ -62,7 +62,13 @@ namespace SqlFunctions
 
         public bool Absolute(int row)
         {
-            bool result = (row >= 0 && row < this.rowIndex);
+            // Moves to row when that row exists, or before the first row for -1; otherwise the
+            // index stays and false is returned.
+            bool result = (row >= -1 && row < this.rows.CountItems());
+            if (result)
+            {
+                this.rowIndex = row;
+            }
             return result;
         }
 
