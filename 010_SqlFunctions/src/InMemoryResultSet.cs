@@ -23,7 +23,7 @@ namespace SqlFunctions
 
         public bool Previous()
         {
-            if (position == 0)
+            if (position <= 0)
             {
                 return false;
             }
@@ -43,7 +43,14 @@ namespace SqlFunctions
 
         public bool Absolute(int row)
         {
-            return row >= 0 && row < position;
+            // Moves to row when that row exists, or before the first row for -1; otherwise the
+            // position stays and false is returned.
+            if (row >= -1 && row < rows.CountItems())
+            {
+                position = row;
+                return true;
+            }
+            return false;
         }
 
         public void Close()
