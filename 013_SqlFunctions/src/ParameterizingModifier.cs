@@ -61,7 +61,7 @@ namespace SqlFunctions
             {
                 // Only the column list is parameterized, for example the value list of an insert.
                 // Null literals stay inline.
-                if ((c is SqlGeneralColumn) && (!c.IsValueParameter()))
+                if (parameters != null && (c is SqlGeneralColumn) && (!c.IsValueParameter()))
                 {
                     SqlValue value = c.EvaluateValue();
                     SqlValueType valueType = value.GetValueType();
