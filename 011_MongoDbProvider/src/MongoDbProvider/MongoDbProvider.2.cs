@@ -637,9 +637,9 @@ namespace MongoDbProvider {
         public override object Evaluate(FormulaEvaluationContext context, IResultSet row) {
             object value = this.operand.Evaluate(context, row);
             object result;
-            // A null operand gives false rather than true, so NOT null never comes out true.
+            // A null operand gives null, so NOT null never comes out true.
             if (value == null) {
-                result = false;
+                result = null;
             }
             else {
                 result = !context.GetConverter().GetValueAsBoolean(value, false);
