@@ -136,13 +136,8 @@ namespace SqlFunctions {
 					builder.Append(" ALTER COLUMN");
 					column = columns.Get(0);
 					builder.Append(" ").Append(RebuildOption.QuoteIdentifierWithDot(NameResolver.Resolve(column.ColumnName, RebuildOption)));
-					builder.Append(" SET DATA TYPE ").Append(column.DataType);
-
-					// A size of 50 on varchar yields " SET DATA TYPE varchar(50)". An empty size
-					// emits the bare type.
-					if(!Utilities.IsNullOrEmpty(column.ColumnSize)) {
-						builder.Append("(").Append(column.ColumnSize).Append(")");
-					}
+					// The size and scale factors are written with the type, e.g. numeric(10,2).
+					builder.Append(" SET DATA TYPE ").Append(DialectUtilities.AppendDataType(column.DataType, column.ColumnSize, column.Scale));
 					result = builder.ToString();
 				} else if(option == SqlAlterOptions.DROP_COLUMN) {
 					if(columns.Size() != 1) {
@@ -300,8 +295,7 @@ namespace SqlFunctions {
 					columnName = null;
 					newColumnName = null;
 
-					tokenizer.NextToken();
-
+					// The optional COLUMN keyword after RENAME is skipped before the name parts are read.
 					token = tokenizer.LookaheadToken2();
 
 					if(token.Equals("COLUMN")) {
