@@ -100,8 +100,7 @@ namespace SqlFunctions {
                         flag = Utilities.EqualsIgnoreCase(formula.GetColumnName(), literal.LiteralName());
                         if (flag)
                         {
-                            // With no parameters the literal is returned as is, keeping whatever
-                            // offset an earlier call left on this shared instance.
+                            // With no parameters the shared literal is returned as is.
                             SqlCollection<SqlExpression> parameters = formula.GetParameters();
                             flag = parameters.Size() > 0;
                             if (flag)
@@ -112,9 +111,9 @@ namespace SqlFunctions {
                                 flag = (parameters.Size() == 1 && sqlValue.GetDataType() == 11 && sqlValue.GetValueAsInt(0) > 0);
                                 if (flag)
                                 {
-                                    // The offset is stored on the shared handler instance, so
-                                    // concurrent lookups of the same literal overwrite each
-                                    // other's value.
+                                    // The offset is stored on a new instance of the handler, so
+                                    // each lookup keeps its own value.
+                                    literal = (DateLiteral)Activator.CreateInstance(literal.GetType(), literal.dataConnection);
                                     literal.SetOffset(sqlValue.GetValueAsInt(1));
                                 }
                                 else
