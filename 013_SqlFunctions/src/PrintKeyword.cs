@@ -27,14 +27,12 @@ namespace SqlFunctions {
 				TagAttribute attrItem = (TagAttribute)ie.GetObject();
 				string attrName = attrItem.J();
 				string attrValue = attrItem.y();
-				if (StringSlicer.t(attrName, "printtofeed") &&
-				    attrValue.ToLower().Equals("true")) {
-					printToFeed = true;
+				if (StringSlicer.t(attrName, "printtofeed")) {
+					printToFeed = attrValue.ToLower().Equals("true");
 					continue;
 				}
-				if (StringSlicer.t(attrName, "literal") &&
-				    attrValue.ToLower().Equals("true")) {
-					literal = true;
+				if (StringSlicer.t(attrName, "literal")) {
+					literal = attrValue.ToLower().Equals("true");
 					continue;
 				}
 				throw new ParseFailure(GetKeywordName(), "Unknown attribute \"" + attrName + "\".", parent);
