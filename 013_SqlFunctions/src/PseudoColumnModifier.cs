@@ -41,8 +41,7 @@ namespace SqlFunctions
             if (c is SqlCriteria)
             {
                 criteria = (SqlCriteria)c;
-                // Only the left side is checked for formula columns. A function call on the right
-                // side is never tagged.
+                // Formula columns are checked on both sides.
                 if (criteria.GetLeft() is SqlGeneralColumn)
                 {
                     MarkGeneralColumn((SqlGeneralColumn)criteria.GetLeft());
@@ -58,6 +57,10 @@ namespace SqlFunctions
                 if (criteria.GetRight() is SqlGeneralColumn)
                 {
                     MarkGeneralColumn((SqlGeneralColumn)criteria.GetRight());
+                }
+                else if (criteria.GetRight() is SqlFormulaColumn)
+                {
+                    MarkFormulaColumn((SqlFormulaColumn)criteria.GetRight());
                 }
                 else
                 {
