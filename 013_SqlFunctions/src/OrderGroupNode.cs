@@ -101,7 +101,7 @@ namespace SqlFunctions
 
 		public override void Resolve(IQueryExecutor executor)
 		{
-			Boolean notOrdered = !this.IsOrdered();
+			Boolean notOrdered = !this.IsOrdered() || this.orderSpecs == null;
 
 			if (!notOrdered)
 			{
