@@ -12,10 +12,10 @@ namespace SqlFunctions
   {
    ValidateArgs(args);
 
-   // Null gives a one-character NUL string, not null.
+   // Null gives SQL null.
    if (IsNullValue(args[0]))
    {
-    return "\0";
+    return null;
    }
 
    int num = ValueConverter.ToInt(args[0], -1);
