@@ -763,8 +763,8 @@ result = date.FormatInvariant(outputFormat, true);
         throw new DetailedException(Utilities.GetTypeName(this), "You must set one parameter.");
       }
 
-      // The name and the text are inserted as given, with no escaping.
-      result = "<a name=\"" + args[0] + "\">" + value + "</a>";
+      // The name and the text are HTML-encoded.
+      result = "<a name=\"" + System.Net.WebUtility.HtmlEncode(args[0]) + "\">" + System.Net.WebUtility.HtmlEncode(value) + "</a>";
       return result;
     }   // Evaluate(string value, string[] args)
   }
