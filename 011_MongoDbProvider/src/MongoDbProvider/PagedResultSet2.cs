@@ -71,11 +71,22 @@ namespace MongoDbProvider
 				bool flag = this.cacheSize <= 0;
 				if (!flag)
 				{
+					int released = this.startIndex;
 					int num = this.startIndex;
 					while (this.GetPageCount() - this.cacheSize > num)
 					{
 						this.startIndex = num + 1;
 						num++;
+					}
+					// Pages before startIndex are dropped; their slots stay so page indexes keep their meaning.
+					if (this.startIndex > released)
+					{
+						ItemList<object> kept = new ItemList<object>();
+						for (int i = 0; i < this.pages.Size(); i++)
+						{
+							kept.Add(i < this.startIndex ? null : this.pages.Get(i));
+						}
+						this.pages = kept;
 					}
 				}
 			}
