@@ -113,9 +113,7 @@ namespace SqlFunctions {
                 retval = Utilities.CombinePath(path, this.DefaultCacheFile);
             } else {
                 if (!Utilities.IsNullOrEmpty(loc)) {
-                    // This result is discarded, so the resolved location never affects the
-                    // returned path.
-                    Utilities.CombinePath(loc, this.DefaultCacheFile);
+                    return Utilities.CombinePath(loc, this.DefaultCacheFile);
                 }
                 string name = "cache.db";
                 bool created = false;
