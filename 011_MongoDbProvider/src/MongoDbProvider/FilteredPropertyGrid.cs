@@ -24,11 +24,11 @@ namespace MongoDbProvider
         {
             base.OnSelectedObjectsChanged(e);
 
-            // A new selection strips the filter attribute and then forgets it, so "Show Required"
-            // filters nothing until the attribute is supplied again.
+            // A new selection strips the filter attribute and then applies it again to match the
+            // toolbar buttons.
             this.RemoveBrowsableAttribute(m_browsableAttribute);
 
-            m_browsableAttribute = null;
+            this.ToggleView();
         }
 
         /// <summary>
@@ -106,6 +106,7 @@ namespace MongoDbProvider
                     m_showPasswordMenuItem.Size = new System.Drawing.Size(152, 22);
                     m_showPasswordMenuItem.Text = GetString(resourceManager, "showPaswordToolStripMenuItem.Text", "Show Password");
                     m_showPasswordMenuItem.Click += new System.EventHandler(m_showPasswordMenuItem_Click);
+                    this.ContextMenuStrip = m_contextMenu;
 
                     // Applies the initial mode with Show All checked, so the attribute is not
                     // applied yet.
