@@ -23,13 +23,13 @@ namespace SqlFunctions {
 		}
 
 		/// <summary>
-		/// A new selection drops the required filter for good: the attribute is removed from
-		/// BrowsableAttributes and forgotten, so later Show Required clicks no longer filter.
+		/// A new selection drops the required filter and applies it again to match the toolbar
+		/// buttons.
 		/// </summary>
 		protected override void OnSelectedObjectsChanged(System.EventArgs e) {
 			base.OnSelectedObjectsChanged(e);
 			RemoveBrowsableAttribute(requiredAttribute);
-			requiredAttribute = null;
+			UpdateRequiredFilter();
 		}
 
 		public PasswordAwareGrid(System.Attribute requiredAttribute)
@@ -89,6 +89,7 @@ namespace SqlFunctions {
 					showPasswordMenuItem.Size = new System.Drawing.Size(152, 22);
 					showPasswordMenuItem.Text = GetResourceString(resources, "showPaswordToolStripMenuItem.Text", "Show Password");
 					showPasswordMenuItem.Click += OnShowPasswordClick;
+					ContextMenuStrip = passwordContextMenu;
 					// Runs before passwordFilter and refresher exist; UpdateRequiredFilter only
 					// calls Refresh, which does not touch them.
 					UpdateRequiredFilter();
