@@ -133,6 +133,8 @@ namespace SqlFunctions {
 
         private bool valuesMerged;
 
+        private int mergeStart;
+
         private PropertyMap columnNames;
 
         protected internal ISchemaEditor NodeFactory;
@@ -215,7 +217,7 @@ namespace SqlFunctions {
             if (valuesMerged) {
                 return;
             }
-            for (int row = 0; row < resultRows.GetCount(); row++) {
+            for (int row = mergeStart; row < resultRows.GetCount(); row++) {
                 IObjectHolder keys = ValueLists.GetKeyList();
                 while (keys.IsDirty()) {
                     string key = (string) keys.GetObject();
@@ -315,6 +317,7 @@ namespace SqlFunctions {
             if (batchSize > 0) {
                 resultRows.Clear();
                 valuesMerged = false;
+                mergeStart = keepLast ? 1 : 0;
                 if (keepLast) {
                     resultRows.Add(lastRow);
                 }
