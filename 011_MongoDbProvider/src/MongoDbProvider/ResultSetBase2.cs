@@ -84,11 +84,14 @@ namespace MongoDbProvider
 
 			public override int GetRow()
 			{
-				// This assumes the inner result set is itself a ResultSetBase2; any other type
-				// makes the cast throw.
-				int result = ((ResultSetBase2)(object)this._innerRS).GetRow();
+				// Takes the current row number from the inner result set, whatever its type; one
+				// without row tracking gives -1.
+				if (this._innerRS is ResultSetBase)
+				{
+					return ((ResultSetBase)this._innerRS).GetRow();
+				}
 
-				return result;
+				return -1;
 			}
 
 			public virtual bool SetIndexWithinPage(int index)
