@@ -6,9 +6,9 @@ internal sealed class CryptoRandom : Random
   private System.Security.Cryptography.RandomNumberGenerator Generator = CryptoUtil.TryCreateRandomNumberGenerator("RNG");
   private byte[] Buffer = new byte[4];
   /// <summary>
-  /// Interprets 4 random bytes as a signed int, so negative values are possible.
+  /// Interprets 4 random bytes as an unsigned int reduced to [0, Int32.MaxValue), so no value is negative.
   /// </summary>
-  public override int Next() { NextBytes(Buffer); int result = BitConverter.ToInt32(Buffer, 0); return result; }
+  public override int Next() { NextBytes(Buffer); int result = (int)(BitConverter.ToUInt32(Buffer, 0) % (uint)int.MaxValue); return result; }
   public override int Next(int maxValue) { int result; if (!(maxValue >= 0))  { throw new ArgumentOutOfRangeException("maxValue");  } result = Next(0, maxValue); return result; }
   /// <summary>
   /// Scales a value in [0,1) onto the range and rounds after subtracting 0.5. The clamp keeps
