@@ -323,12 +323,17 @@ namespace Tordarix.ReportFolderManagement
 
         public static string SaveReport(SessionInfo sessionInfo, string reportName, string reportXml)
         {
+            // The name the report was opened under lets the API tell a rename-on-save from a new
+            // report; empty when no report is loaded.
+            return SaveReportAs(sessionInfo, reportName, reportXml, sessionInfo.Report != null ? sessionInfo.Report.BaseName : "");
+        }
+
+        private static string SaveReportAs(SessionInfo sessionInfo, string reportName, string reportXml, string oldName)
+        {
             var postData = new ReportInDto();
             postData.Name = reportName;
             postData.Content = reportXml;
-            // The name the report was opened under lets the API tell a rename-on-save from a new
-            // report; empty when no report is loaded.
-            postData.OldName = sessionInfo.Report != null ? sessionInfo.Report.BaseName : "";
+            postData.OldName = oldName;
             AjaxResponse<object> retobj = ExecuteMethod(sessionInfo, postData, "ReportManagement/SaveReport");
 
             if (retobj.Success && retobj.Result != null)
@@ -351,24 +356,7 @@ namespace Tordarix.ReportFolderManagement
         /// </summary>
         public static string DuplicateReport(SessionInfo sessionInfo, string reportName, string reportXml)
         {
-            var postData = new ReportInDto();
-            postData.Name = reportName;
-            postData.Content = reportXml;
-            postData.OldName = "";
-            AjaxResponse<object> retobj = ExecuteMethod(sessionInfo, postData, "ReportManagement/SaveReport");
-
-            if (retobj.Success && retobj.Result != null)
-            {
-                return retobj.Result as string;
-            }
-            else if (retobj.Success && retobj.Result == null)
-            {
-                return null;
-            }
-            else
-            {
-                return retobj.Error.Message;
-            }
+            return SaveReportAs(sessionInfo, reportName, reportXml, "");
         }
 
         public static string DeleteReport(SessionInfo sessionInfo, string reportName)

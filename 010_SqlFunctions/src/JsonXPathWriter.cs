@@ -344,20 +344,6 @@ namespace SqlFunctions {
 					{
 						return;
 					}
-					if (indicies[0]>=0)
-					{
-						for (int k=0;k<indicies.Length;k++)
-						{
-							if (indicies[k]<tempNode.GetChildren().I())
-							{
-								tempNode=tempNode.GetChild(indicies[k]);
-							}
-							else
-							{
-								return;
-							}
-						}
-					}
 				}
 				else
 				{
@@ -378,18 +364,18 @@ namespace SqlFunctions {
 						return;
 					}
 					tempNode=tempNode.GetChild(foundMatchIndex);
-					if (indicies[0]>=0)
+				}
+				if (indicies[0]>=0)
+				{
+					for (int k=0;k<indicies.Length;k++)
 					{
-						for (int k=0;k<indicies.Length;k++)
+						if (indicies[k]<tempNode.GetChildren().I())
 						{
-							if (indicies[k]<tempNode.GetChildren().I())
-							{
-								tempNode=tempNode.GetChild(indicies[k]);
-							}
-							else
-							{
-								return;
-							}
+							tempNode=tempNode.GetChild(indicies[k]);
+						}
+						else
+						{
+							return;
 						}
 					}
 				}
