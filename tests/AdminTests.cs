@@ -166,8 +166,8 @@ public class AdminTests : IClassFixture<AdminSite>
         object colors = new { Id = "Colors", Type = "List", ItemString = "Red,Blue", OrigId = "" };
         site.Call("Controls.AdminCustomOptionMasterCtrl.OkCallback", AdminSite.Obj("Controls.AdminCustomOptionParcelList", new { parcels = new[] { flag, colors } }));
         Assert.Contains("<ListItemStr>Red,Blue</ListItemStr>", site.Config);
-        Assert.Contains("Colors", (string)site.Call("Controls.AdminCustomOptionMasterCtrl.LoadCallback", "Colors")["value"]["Html"]);
         string editor = (string)site.Call("Controls.AdminCustomOptionMasterCtrl.LoadCallback", "Colors")["value"]["Html"];
+        Assert.Contains("Colors", editor);
         Assert.Contains("_CustomOptionCtrl_CustomOptionTypeDD\"", editor); // the editor's ids under its markup ID
         site.Call("Controls.AdminCustomOptionMasterCtrl.DeleteCallback", "ShowLogo");
         Assert.DoesNotContain("ShowLogo", site.Config);
