@@ -103,10 +103,9 @@ namespace SqlFunctions
             switch (algorithm)
             {
             case 1:
-                // Unlike the other cases, this appends the filled array instead of replacing the
-                // content.
+                // Like the other cases, this replaces the content with the filled array.
                 CipherFactory.q(rng, data, 0, data.Length);
-                output.AppendLength(data, data.Length);
+                output.SetContent(data);
                 break;
             case 0:
                 arcFour.W(ref data);
