@@ -281,6 +281,7 @@ namespace SqlFunctions
 						catch (LogException inner)
 						{
 							keyword.pendingError = inner;
+							handled = true;
 						}
 						if (!handled) {
 							keyword.pendingError = ex;
