@@ -36,6 +36,12 @@ namespace SqlFunctions {
         private ColumnInfoCollection statusColumns = null;
 
         /// <summary>
+        /// The statement behind the results last returned by a query helper. The caller closes it
+        /// with CloseOpenStatement once those results are closed.
+        /// </summary>
+        private IDataStatement openStatement;
+
+        /// <summary>
         /// Names the column used to look rows up, either "_id" or "ReplicateId". Open replaces this
         /// default with options.StatusIdentifier.
         /// </summary>
@@ -220,6 +226,7 @@ namespace SqlFunctions {
                             } catch (Exception) {
                             }
                         }
+                        this.CloseOpenStatement();
                         this.CloseConnection(dataAccess);
                     }
                 }
@@ -558,6 +565,18 @@ namespace SqlFunctions {
                 if (results != null) {
                     results.Close();
                 }
+                this.CloseOpenStatement();
+            }
+        }
+
+        private void CloseOpenStatement() {
+            IDataStatement dataStatement = this.openStatement;
+            this.openStatement = null;
+            if (dataStatement != null) {
+                try {
+                    dataStatement.Close();
+                } catch (Exception) {
+                }
             }
         }
 
@@ -586,7 +605,8 @@ namespace SqlFunctions {
             SqlBuilder builder = SqlBuilder.CreateBuilder();
             builder.SetStatement(select);
             SQLQuery query = new SQLQuery(SqlParser.Parse(builder.Build()), 1);
-            IResultSet results = dataAccess.ExecuteQuery(dataAccess.CreateStatement(query), parameters, 0);
+            this.openStatement = dataAccess.CreateStatement(query);
+            IResultSet results = dataAccess.ExecuteQuery(this.openStatement, parameters, 0);
             return results;
         }
 
@@ -614,7 +634,8 @@ namespace SqlFunctions {
             SqlBuilder builder = SqlBuilder.CreateBuilder();
             builder.SetStatement(select);
             SQLQuery query = new SQLQuery(SqlParser.Parse(builder.Build()), 1);
-            IResultSet results = dataAccess.ExecuteQuery(dataAccess.CreateStatement(query), parameters, 0);
+            this.openStatement = dataAccess.CreateStatement(query);
+            IResultSet results = dataAccess.ExecuteQuery(this.openStatement, parameters, 0);
             return results;
         }
 
