@@ -215,8 +215,8 @@ namespace SqlFunctions {
 
         /// <summary>
         /// Produces a comma-separated option list in the form ParseOptionList reads. Boolean flags
-        /// are written by name only when true, since a bare name parses as "true". The two options
-        /// that default to true are written with "=False" only when off.
+        /// are written by name only when true, since a bare name parses as "true". The three
+        /// options written here that default to true get "=False" when off.
         /// </summary>
         public override string ToString() {
             SqlTextBuilder builder = new SqlTextBuilder();
@@ -237,6 +237,8 @@ namespace SqlFunctions {
 
             if (ContinueOnError) {
                 builder.Ym("ContinueOnError").Ym(",");
+            } else {
+                builder.Ym("ContinueOnError").Ym("=False").Ym(",");
             }
 
             if (ReplaceInvalidDatesWithNull) {
