@@ -204,6 +204,7 @@ namespace SqlFunctions
 		    // Rows reset per run. Collected rows refresh the cache only after the engine finishes
 		    // without an exception.
 		    rows = new ValueList();
+		    this.handled = false;
 			try
 			{
 		        Engine.Run(child);
