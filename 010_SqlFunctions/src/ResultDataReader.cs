@@ -287,7 +287,7 @@ return this.GetTypedValue<System.Byte>(i, 2);
         /// <param name="i"> the ordinal at which to get the value</param>
         /// <returns> return the char value. </returns>
         public override char GetChar(int i) {
-return this.GetTypedValue<System.Char>(i, 2);
+return this.GetTypedValue<System.String>(i, 16)[0];
         }
         /// <summary>
         /// Gets the DateTime value at specified ordinal.
