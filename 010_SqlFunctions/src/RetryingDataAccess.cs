@@ -481,8 +481,8 @@ namespace SqlFunctions
 		}
 
 		/// <summary>
-		/// A commit that fails and is retried runs on a new connection. That connection may not
-		/// hold the transaction begun on the old one.
+		/// A commit that fails is not retried: the wrapped object reconnects and the exception is
+		/// rethrown, since a new connection does not hold the transaction begun on the old one.
 		/// </summary>
 		public void CommitTransaction()
 		{
@@ -499,8 +499,7 @@ namespace SqlFunctions
 					{
 						this.inner.Disconnect();
 						this.inner.Connect();
-						this.inner.CommitTransaction();
-						return;
+						throw;
 					}
 					throw;
 				}
