@@ -19,6 +19,7 @@ maxRetries = 1;
 }
 public void Execute ( IHolder holder ) {
 bool succeeded = false;
+attempt = 0;
 ParallelPageProvider.PageRequest request = (ParallelPageProvider.PageRequest)holder.GetResult ();
 while ( attempt < maxRetries ) {
 FilterCondition2 error = null;
@@ -42,6 +43,8 @@ access.G ( AccessMode.Refresh );
 // This rerun is not caught here, so any failure from it leaves Execute directly.
 Run ( request );
 oauthRetries++;
+succeeded = true;
+break;
 } else {
 error = FindRetryableError ( ex );
 bool notRetryable = error == null;
