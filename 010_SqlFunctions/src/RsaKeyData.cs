@@ -1611,8 +1611,8 @@ namespace SqlFunctions
             int rval;
 
 
-            // Anything not matched here, including SHA384, falls through to 64 bytes. The SHA512
-            // check matches only SHA512 subclasses.
+            // Anything not matched here falls through to 64 bytes. The 128-byte check matches
+            // SHA512 and SHA384 subclasses.
             if (a is System.Security.Cryptography.MD5)
             {
                 rval = 64;
@@ -1625,7 +1625,7 @@ namespace SqlFunctions
             {
                 rval = 64;
             }
-            else if (a is System.Security.Cryptography.SHA512)
+            else if (a is System.Security.Cryptography.SHA512 || a is System.Security.Cryptography.SHA384)
             {
                 rval = 128;
             }
