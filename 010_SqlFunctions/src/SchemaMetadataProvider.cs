@@ -446,6 +446,9 @@ namespace SqlFunctions {
       int keyPos = this.lastTableKey.Length - 1;
 
       while (pos >= 0) {
+        if (keyPos < 0) {
+          return true;
+        }
         char ch = this.lastTableKey[keyPos];
         if (ch == '\0') {
           keyPos--;
@@ -468,6 +471,9 @@ namespace SqlFunctions {
       } else {
         pos = schema.Length - 1;
         while (pos >= 0) {
+          if (keyPos < 0) {
+            return true;
+          }
           char ch = this.lastTableKey[keyPos];
           if (ch == '\0') {
             keyPos--;
@@ -490,6 +496,9 @@ namespace SqlFunctions {
         } else {
           pos = catalog.Length - 1;
           while (pos >= 0) {
+            if (keyPos < 0) {
+              return true;
+            }
             char ch = this.lastTableKey[keyPos];
             if (ch == '\0') {
               keyPos--;
