@@ -280,7 +280,7 @@ namespace SqlFunctions
 							string lastCatalog = null;
 							string lastSchema = null;
 							string lastTable = null;
-							EvdeFen.Sql.ColumnInfo[] allColumns = columns;
+							EvdeFen.Sql.ColumnInfo[] allColumns = columns ?? new EvdeFen.Sql.ColumnInfo[0];
 							// Columns are taken in the order they arrive, and a schema file is
 							// requested once per run of rows that share catalog, schema and table.
 							// For example, rows A.x, A.y, B.z give two calls, for A and for B. If
