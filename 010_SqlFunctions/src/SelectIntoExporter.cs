@@ -95,7 +95,7 @@ internal sealed class SelectIntoExporter : SelectQueryRewriter
 	{
 		EvdeFen.Sql.IResultSet r = base.ReadResult();
 
-		EvdeFen.Sql.IDataAccess daccess;
+		EvdeFen.Sql.IDataAccess daccess = null;
 		EvdeFen.Sql.IResultSet destResultSet;
 
 		// Without an export target the source rows are returned unchanged.
@@ -116,7 +116,7 @@ internal sealed class SelectIntoExporter : SelectQueryRewriter
 				// true by default, can be appended.
 				while((iter = conn_itr.ParseNext()) != null)
 				{
-					b.Append(iter.Kind, iter.Label);
+					b.Append(iter.Name, iter.Label);
 				}
 
 				//NOTE: Data Export Provider specific code
@@ -168,6 +168,7 @@ internal sealed class SelectIntoExporter : SelectQueryRewriter
 
 				// DISCONNECT
 				daccess.Disconnect();
+				daccess = null;
 
 				// DISPLAY ONE ROW
 				destResultSet = new ResultSetChain(this.context, null).WithLimit(@out).GetResultSet();
@@ -175,8 +176,13 @@ internal sealed class SelectIntoExporter : SelectQueryRewriter
 			finally
 			{
 				// The source result set is closed even if connecting, creating or inserting fails;
-				// the destination access is disconnected only on success.
+				// the destination access is disconnected here if it was not already.
 				r.Close();
+
+				if(daccess != null)
+				{
+					daccess.Disconnect();
+				}
 			}
 
 			return destResultSet;
