@@ -42,9 +42,9 @@ namespace SqlFunctions {
             }
             if (expr is EvdeFen.Sql.SqlFormulaColumn) {
                 EvdeFen.Sql.IFunction function = ResolveFunction((EvdeFen.Sql.SqlFormulaColumn) expr, translator);
-                // ResolveFunction may return null here, which would throw; CollectSelectColumn
-                // checks for null but this path does not.
-                if (!function.IsServerSideFunction()) {
+                // ResolveFunction may return null here; an unknown function is treated as not
+                // pushable, as in CollectSelectColumn.
+                if (function == null || !function.IsServerSideFunction()) {
                     pushable = false;
                 }
             }
