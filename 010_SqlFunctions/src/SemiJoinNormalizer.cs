@@ -372,6 +372,10 @@ namespace SqlFunctions
                     {
                         pCriteriaRef[0] = l_rightRef[0];
                     }
+                    else if (l_leftRef[0] != l_left || l_rightRef[0] != l_right)
+                    {
+                        pCriteriaRef[0] = new SqlCondition(l_leftRef[0], l_logicCondition.GetLogicOp(), l_rightRef[0]);
+                    }
                 }
             }
             else if (l_condition is SqlConditionNot && JoinType.LEFT_SEMI == pJoinType)
