@@ -134,6 +134,7 @@ namespace SqlFunctions
         private int cacheLimit = -1;
         private TypedHashtable<string, CacheEntry2> tables = new TypedHashtable<string, CacheEntry2>();
         private CacheExpiryTimer expiryTimer = null;
+        private QueryCacheManager lastManager = null;
         /// <summary>
         /// The constructor is private; instances are expected to come from the static instances
         /// table.
@@ -304,15 +305,16 @@ namespace SqlFunctions
             // interleave.
             lock (syncRoot)
             {
-                DataQueryBase query = (DataQueryBase)state;
-                QueryCacheManager manager = query.GetContext().GetSchemaProvider();
+                DataQueryBase query = state as DataQueryBase;
+                QueryCacheManager manager = query != null ? query.GetContext().GetSchemaProvider() : this.lastManager;
+                this.lastManager = manager;
                 if (action == 1)
                 {
                     // Dropping uses GetConnection(false) while loading and querying use
                     // GetConnection(true).
                     EvdeFen.Sql.IDataAccess cacheAccess = manager.GetConnection(false).W();
-                    // On this path state is cast both to DataQueryBase and to string, so the two
-                    // casts require different kinds of object.
+                    // On this path state is the table name; the manager comes from the last query
+                    // when state is not a query.
                     this.DropTable(cacheAccess, (string)state);
                     return null;
                 }
@@ -444,7 +446,7 @@ namespace SqlFunctions
             foreach (string tableName in tableNames)
             {
                 CacheEntry2 entry = this.cache.GetTableEntry(tableName);
-                if (entry.IsStale())
+                if (entry != null && entry.IsStale())
                 {
                     this.cache.FlushTableSafely(tableName);
                 }
