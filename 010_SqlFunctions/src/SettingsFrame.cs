@@ -28,7 +28,7 @@ namespace SqlFunctions
 
 		public int GetFlags()
 		{
-			int result = this.maxConcurrentStreams;
+			int result = base.GetFlags();
 			return result;
 		}
 
