@@ -619,7 +619,7 @@ private ParsedMessage VerifySigner(CmsDecoder decoded,int signerIndex,IChunkSink
 			}
 		}
 		object key = null;
-		if (CertificateInputParser.Or(certificateStructure.X.q.DottedValue).Contains("ECDSA")) {
+		if (certificateStructure.f.X.S.q.DottedValue.Equals("1.2.840.10045.2.1")) {
 			EcKeyPair ecKey = new EcKeyPair();
 			ecKey.SetAlgorithmByOid(((ObjectIdentifier)certificateStructure.f.X.S.G).DottedValue);
 			ecKey.ImportPoint(publicKey.b);
