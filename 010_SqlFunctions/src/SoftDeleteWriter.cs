@@ -85,6 +85,10 @@ namespace SqlFunctions
                     }
                 }
             }
+            if (criteria == null)
+            {
+                throw new System.ArgumentException("At least one column must be mapped to build the condition.", "indexes");
+            }
             // The tag is compared case-insensitively. Any other tag, or none, issues a real
             // DELETE.
             if (StringUtil.EqualsIgnoreCase(bProp.Tag, "SoftDelete"))
@@ -101,8 +105,7 @@ namespace SqlFunctions
                 statement.SetCriteria(criteria);
                 return this.Session.BuildSqlText(statement);
             }
-            // If every index is -1, the criteria stay null and the statement is built without a
-            // condition.
+            // Every index being -1 is rejected above, so the statement always has a condition.
             SqlDeleteStatement statement2 = new SqlDeleteStatement(null);
             statement2.SetTable(table);
             statement2.SetCriteria(criteria);
