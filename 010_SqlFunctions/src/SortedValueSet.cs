@@ -32,6 +32,10 @@ namespace SqlFunctions
 			bool found = this.ContainsValue(value);
 			if (!found)
 			{
+				if (this.dataType == 16 && !value.IsNull())
+				{
+					value = new ValueWrapper(StatementContext.GetParser(false).qX(value.GetRawValue()));
+				}
 				this.Replace22(value, SortedValueSet.Present);
 			}
 		}
