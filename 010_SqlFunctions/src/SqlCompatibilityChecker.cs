@@ -10,10 +10,10 @@ namespace SqlFunctions {
     internal sealed class SqlCompatibilityChecker : IQueryEvaluationResult {
 
         /// <summary>
-        /// Starts at Partial, not Complete, so a query with nothing unsupported still reports
-        /// Partial; UpdateResultInfo can never raise it to Complete from here.
+        /// Starts at Complete, so a query with nothing unsupported reports Complete;
+        /// UpdateResultInfo only narrows it from here.
         /// </summary>
-        private ResultInfo resultInfo = ResultInfo.Partial;
+        private ResultInfo resultInfo = ResultInfo.Complete;
 
         /// <summary>
         /// The unsupported operations, grouped by operation rank.
@@ -153,6 +153,8 @@ namespace SqlFunctions {
                     UpdateResultInfo(ResultInfo.Partial);
                     AddUnsupported(statement.GetOffsetExpr(), OperationRank.Offset);
                 }
+            } else {
+                UpdateResultInfo(ResultInfo.Partial);
             }
         }
 
