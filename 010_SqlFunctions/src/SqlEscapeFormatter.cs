@@ -14,6 +14,7 @@ namespace SqlFunctions {
 		}
 
 		public override string Evaluate(string str, string[] columns) {
+			hashType = 0;
 			if (columns != null && columns.Length > 0) {
 				if (columns[0].ToLower().Equals("sqlite")) {
 					hashType = 1;
