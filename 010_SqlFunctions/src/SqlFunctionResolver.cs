@@ -26,6 +26,10 @@ internal sealed class SqlFunctionResolver : EvdeFen.Sql.IFunctionResolver
     {
       // A child resolver shares the parent's tables by reference, so later registrations through
       // either are seen by both.
+      if (parent.registeredFunctions == null)
+        parent.registeredFunctions = new TypedHashtable<string, EvdeFen.Sql.IFunction>();
+      if (parent.localFunctions == null)
+        parent.localFunctions = new TypedHashtable<string, EvdeFen.Sql.IFunction>();
       registeredFunctions = parent.registeredFunctions;
       localFunctions = parent.localFunctions;
     }
@@ -189,7 +193,7 @@ internal sealed class SqlFunctionResolver : EvdeFen.Sql.IFunctionResolver
   
   public EvdeFen.Sql.IFunction ResolveFunction(EvdeFen.Sql.SqlFormulaColumn column)
   {
-    EvdeFen.Sql.IFunction function = ResolveFormulaFunction(this, session.GetQueryEvaluation(), new EvdeFen.Sql.SqlTable("DummyTableName"), statement.GetColumns(), column, resolutionMode);
+    EvdeFen.Sql.IFunction function = ResolveFormulaFunction(this, session.GetQueryEvaluation(), new EvdeFen.Sql.SqlTable("DummyTableName"), statement != null ? statement.GetColumns() : null, column, resolutionMode);
     return function;
   }
   
@@ -389,7 +393,7 @@ internal sealed class SqlFunctionResolver : EvdeFen.Sql.IFunctionResolver
             if (unsupported.GetAt(position) is EvdeFen.Sql.SqlJoin)
             {
               EvdeFen.Sql.SqlJoin join = (EvdeFen.Sql.SqlJoin)unsupported.GetAt(position);
-              if (StringUtil.sx(table.GetAlias(), join.GetTable().GetAlias()))
+              if (table != null && StringUtil.sx(table.GetAlias(), join.GetTable().GetAlias()))
               {
                 return true;
               }
