@@ -415,13 +415,13 @@ namespace SqlFunctions
 		}
 		
 		/// <summary>
-		/// A statement saved by PrepareQuery takes precedence over the query passed in. The
+		/// A statement saved by PrepareQuery is used only when it is the statement executed. The
 		/// prepared statement is only recorded when no next layer exists.
 		/// </summary>
 		public EvdeFen.Sql.IResultSet ExecuteQuery(IDataStatement s, QueryParameterCollection parameters, int maxcolsize) {
 			EvdeFen.Sql.SQLQuery sq = s.GetQuery();
 			EvdeFen.Sql.SqlParser q = null;
-			if(this.preparedStatement == null) {
+			if(this.preparedStatement != s) {
 				q = sq.GetQuery();
 			} else {
 				q = this.preparedStatement.GetQuery().GetQuery();
@@ -432,12 +432,13 @@ namespace SqlFunctions
 			} else if(q.GetInsert() != null) {
 				// Insert writes a row only for a prepared statement, since the values come from
 				// the bound parameters; an unprepared insert writes nothing.
-				if(preparedStatement != null) {
+				if(preparedStatement == s) {
 					InsertRow(parameters);
 				}
 			} else if(q.GetSelect() != null) {
 				return this.ReadAll();
 			} else if(q.GetDrop() != null) {
+				CloseWriter();
 				DeleteFile(fileName);
 			}
 			
@@ -490,11 +491,11 @@ namespace SqlFunctions
 		
 		/// <summary>
 		/// When the file already exists nothing is written and an error is raised only for the
-		/// if-not-exists form. Otherwise a header line of the column names is appended.
+		/// plain form. Otherwise a header line of the column names is appended.
 		/// </summary>
 		private void CreateTable(EvdeFen.Sql.SqlCreateTableStatement q) {
 			if(StringUtil.b(fileName)) {
-				if(q.GetCreateIfNotExists()) {
+				if(!q.GetCreateIfNotExists()) {
 					throw new LogException("csv", "Table already exists");
 				}
 			} else {
@@ -537,6 +538,7 @@ namespace SqlFunctions
 		/// back into CsvRowBuffer for each field and row end.
 		/// </summary>
 		private EvdeFen.Sql.IResultSet ReadAll() {
+			CloseWriter();
 			TextReader sr = System.IO.File.OpenText(this.fileName);
 			EvdeFen.Sql.MetaInfo[] meta;
 			GrowList<ValueList> rows;
@@ -557,8 +559,8 @@ namespace SqlFunctions
 					p.WriteBuffer(buf, 0, ch);
 				}
 				
-				rows = cp.GetRows();
 				p.Complete();
+				rows = cp.GetRows();
 			} finally {
 				try {
 					if(sr != null) sr.Close();
@@ -590,7 +592,7 @@ namespace SqlFunctions
 		}
 		
 		/// <summary>
-		/// The writer is opened lazily on first write and stays open until Disconnect; text is
+		/// The writer is opened lazily on first write and stays open until Disconnect, a select or a drop; text is
 		/// flushed only when flush is true.
 		/// </summary>
 		private void Write(string text, bool flush) {
@@ -924,7 +926,7 @@ namespace SqlFunctions
 			/// previous one.
 			/// </summary>
 			protected override EvdeFen.Sql.SqlTable Visit(EvdeFen.Sql.SqlTable cz) {
-				if(!cz.IsNestedJoinTable() || !cz.IsNestedQueryTable()) {
+				if(!cz.IsNestedJoinTable() && !cz.IsNestedQueryTable()) {
 					EvdeFen.Sql.SqlTable table = cz;
 					using (ItemEnumerator<UserViewProvider> enumerator = providers.CreateEnumerator()) {
 						while(enumerator.MoveNext()) {
