@@ -391,9 +391,9 @@ namespace SqlFunctions
 					SQLCollection.Add(current);
 				}
 			}
-			// The original list is returned when it was empty or when a constant was dropped, so
+			// The original list is returned when it was empty or when no constant was dropped, so
 			// the default column is added only in the remaining case.
-			if (flag || a.Size() == 0)
+			if (!flag || a.Size() == 0)
 			{
 				return a;
 			}
