@@ -168,7 +168,7 @@ namespace SqlFunctions {
 		private TypedHashtable<int, object> seenRows;
 		private ColumnInfo[] topColumns;
 		private ColumnInfo[] bottomColumns;
-		private bool hasBottomRows;
+		private bool hasBottomRows = true;
 		private TypedHashtable<String, RecordList<ColumnInfo>> columnMap = new TypedHashtable<String, RecordList<ColumnInfo>>();
 		internal UnionResultSet(IDataAccess access, ExecutionContext context, SqlSelectUnionStatement union, JoinType joinType, InterruptFlag interrupt) : base(access, context, union.GetLeft().GetTable(), joinType, interrupt) {
 			UnionType unionType = union.GetUnionType();
@@ -331,7 +331,7 @@ namespace SqlFunctions {
 			if (topColumns [index].GetDataType() == bottomColumns [index].GetDataType()) {
 				converted = value;
 			} else { 
-				converted = StatementContext.GetParser(true).ConvertValue (StatementContext.GetParser(true).ToValue (value), bottomColumns [index].GetDataType(), bottomColumns [index].GetScale());
+				converted = StatementContext.GetParser(true).ConvertValue (StatementContext.GetParser(true).ToValue (value), topColumns [index].GetDataType(), topColumns [index].GetScale());
 			}
 			return converted;
 		}
