@@ -310,7 +310,7 @@ namespace SqlFunctions
 		
 		public void WriteDataDescriptor()
 		{
-			bool canRewrite = output.CanWriteTo("descriptor");
+			bool canRewrite = !currentEntry.M() && output.CanWriteTo("descriptor");
 			long compressedSize = currentEntry.I();
 			entryBytes = currentEntry.G();
 			// Takes the streaming branch when the header's time check is used or the sizes field
@@ -450,6 +450,7 @@ namespace SqlFunctions
 			}
 			catch (System.Exception)
 			{
+				throw;
 			}
 		}
 		
@@ -1028,7 +1029,7 @@ namespace SqlFunctions
         {
             // Marks are only recorded for a seekable stream with no extra byte sink, where a seek
             // back can be done.
-            bool check = stream == null || this.byteSink != null;
+            bool check = stream == null || this.byteSink != null || !stream.J.CanSeek;
             if (!check)
             {
                 this.Write(null, 0, 0);
