@@ -39,9 +39,9 @@ namespace SqlFunctions {
 				if (table != null && table.IsFunctionValueTable()) {
 					name = table.GetName();
 					executor = null;
-					// The table named ExecSp is matched case-sensitively. Any other function-value
-					// table uses the unvalidated executor.
-					if (StringUtil.sx(name, "ExecSp")) {
+					// The table named ExecSp is matched without regard to letter case. Any other
+					// function-value table uses the unvalidated executor.
+					if (string.Equals(name, "ExecSp", System.StringComparison.OrdinalIgnoreCase)) {
 						executor = new ExecSpTableFunction(_connObj);
 					} else {
 						executor = new ExecSpUnvalidatedFunction(_connObj);
