@@ -186,10 +186,10 @@ namespace SqlFunctions {
 			} else {
 				if (columnName != null && columnName.Equals("TableName")) {
 					internalName = table.GetExtraInfo("InternalTableName");
-					// When a table has an internal name that does not match the pattern, the table
-					// is accepted without checking its display name.
+					// When a table has an internal name that matches the pattern, the table is
+					// accepted; otherwise its display name is checked.
 					if (internalName != null && internalName.Length > 0) {
-						if (!base.MatchesFilter(table, metaType, pattern, "InternalTableName")) {
+						if (base.MatchesFilter(table, metaType, pattern, "InternalTableName")) {
 							return true;
 						}
 					}
