@@ -434,8 +434,8 @@ internal class ConnectionPool2 : EvdeFen.Sql.IConnectionPool {
         ConnectionPool pool;
         bool isNull=key==null;
         if(!isNull) {
-            TypedHashtable<string, ConnectionPool> current;
-            System.Threading.Monitor.Enter(current=pools);
+            object current;
+            System.Threading.Monitor.Enter(current=syncRoot);
             try {
                 bool missing=!pools.ContainsKey(key);
                 if(!missing) {
