@@ -192,7 +192,7 @@ namespace SqlFunctions {
                     string[] array = lineAttrs;
                     for(int i3 = 0; i3 < array.Length; ++i3)
                     {
-                        string strLAttr = array[i3];
+                        string strLAttr = array[i3].Trim();
                         if(strLAttr.ToLower().StartsWith("nextdata="))
                         {
                             actSfLineCounter = StringUtil.XM(StringUtil2.d(strLAttr, 9)) - 1;
@@ -764,7 +764,7 @@ private void ValidateJson(LineTextSession submitted, LineTextSession expected, b
 			for (int j = 0; j < submitted.GetCount(); j++)
 			{
 				((TextSession)submitted).SetKey(k + "/[" + (j + 1) + "]");
-				if (ByteConverter.G(submitted.GetText(), expected.GetText()))
+				if (ByteConverter.G(submitted.GetText(), expected.GetText()) && (!expected.GetText().Equals("") || StringUtil.sx(submitted.GetRaw(), expected.GetRaw())))
 				{
 					if (!StringUtil.sx(submitted.GetRaw(), expected.GetRaw()))
 					{
