@@ -983,7 +983,7 @@ namespace SqlFunctions {
             if ((ProviderSetup.OptionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleCatalogs, false) && !StringUtil.Xh(catalog))) {
                 fullName.Ym("_").Ym(catalog);
             }
-            if ((ProviderSetup.OptionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleCatalogs, false) && !StringUtil.Xh(schema))) {
+            if ((ProviderSetup.OptionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleSchemas, false) && !StringUtil.Xh(schema))) {
                 fullName.Ym("_").Ym(schema);
             }
             fullName.Ym("_").Ym(table);
@@ -998,7 +998,7 @@ namespace SqlFunctions {
             if ((ProviderSetup.OptionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleCatalogs, false) && !StringUtil.Xh(catalog))) {
                 shortName.Ym("_").Ym(TruncateName(catalog, 27));
             }
-            if ((ProviderSetup.OptionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleCatalogs, false) && !StringUtil.Xh(schema))) {
+            if ((ProviderSetup.OptionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleSchemas, false) && !StringUtil.Xh(schema))) {
                 shortName.Ym("_").Ym(TruncateName(schema, 27));
             }
             shortName.Ym("_").Ym(TruncateName(table, 27));
