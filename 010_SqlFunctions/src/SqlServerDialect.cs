@@ -121,10 +121,12 @@ namespace SqlFunctions
                 c.ColumnName = EvdeFen.Sql.DialectUtilities.ParseIdentifierName(t, this);
                 EvdeFen.Sql.DataTypeDefinition dt = EvdeFen.Sql.DialectUtilities.ParseDataType(tok, null);
                 c.DataType = dt.GetDataType();
-                // Only the first type factor is kept as the column size. A scale such as the 2 in
-                // DECIMAL(10, 2) is not carried into the definition.
+                // The first type factor is kept as the column size and the second, such as the 2 in
+                // DECIMAL(10, 2), as the scale.
                 if (dt.GetFactors().Length >= 1)
                     c.ColumnSize = dt.GetFactors()[0];
+                if (dt.GetFactors().Length >= 2)
+                    c.Scale = dt.GetFactors()[1];
                 cols.Add(c);
                 return new EvdeFen.Sql.AlterColumnAction(cols);
             }
