@@ -52,7 +52,10 @@ internal class SqliteDialect : EvdeFen.Sql.Dialect
       tokenizer.NextToken();
 
       EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumnDefinition> columns = new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumnDefinition>();
-      // An optional COLUMN keyword is not skipped here, so it would be read as the column name.
+      // An optional COLUMN keyword is skipped here before the column definition is read.
+      if (tokenizer.LookaheadToken2().Equals("COLUMN")) {
+        tokenizer.NextToken();
+      }
       columns.Add(ParseColumnDefinition(tokenizer));
 
       EvdeFen.Sql.AlterAction action = new EvdeFen.Sql.AddColumnAction(columns, false, false);
