@@ -90,7 +90,7 @@ namespace SqlFunctions
                 {
                     SqlSubQueryExpression l_subquery = (SqlSubQueryExpression)l_column.GetExpr();
                     SqlQueryStatement l_subQuery = l_subquery.GetQuery();
-                    NormalizeClauses((SqlSelectStatement)l_subQuery, pModifier, pMetada);
+                    NormalizeSubQueryClauses(l_subQuery, pModifier, pMetada);
                     l_selectColumns.Add(l_column);
                 }
                 else
@@ -105,7 +105,7 @@ namespace SqlFunctions
 
             SqlTable l_table = pSelect.GetTable();
             // Navigate the join column - expression tree.
-            for (SqlJoin l_join = l_table.GetJoin(); null != l_join; l_join = l_join.GetTable().GetJoin())
+            for (SqlJoin l_join = null != l_table ? l_table.GetJoin() : null; null != l_join; l_join = l_join.GetTable().GetJoin())
             {
                 SqlConditionNode l_condition = l_join.GetCondition();
                 // Replaced table chain.
@@ -145,7 +145,7 @@ namespace SqlFunctions
                     l_join = join;
                 }
 
-                SqlConditionNode l_subCondition = (SqlConditionNode)NormalizationHelpers.NormalizeExpression(l_condition, null, pModifier);
+                SqlConditionNode l_subCondition = (SqlConditionNode)NormalizationHelpers.NormalizeExpression(l_condition, null, pModifier.WithClause(CLAUSE_TYPE.NONE));
                 if (l_condition != l_subCondition)
                 {
                     l_table = NormalizationHelpers.ReplaceJoin(l_table, l_join, new SqlJoin(l_join.GetJoinType(), l_join.GetTable(), l_subCondition, l_join.IsEach(), l_join.HasOuter()));
@@ -158,15 +158,14 @@ namespace SqlFunctions
             // Apply modifier on criterias
             if (null != pSelect.GetCriteria())
             {
-                pSelect.SetCriteria((SqlConditionNode)NormalizationHelpers.NormalizeExpression(pSelect.GetCriteria(), null, pModifier));
+                pSelect.SetCriteria((SqlConditionNode)NormalizationHelpers.NormalizeExpression(pSelect.GetCriteria(), null, pModifier.WithClause(CLAUSE_TYPE.NONE)));
             }
 
             // Apply modifier on Having clause.
             if (null != pSelect.GetHavingClause())
             {
                 // WithClause changes the shared rebinder's state, so each clause below sets its
-                // own type before it is used. Criteria are rebound with whatever clause type was
-                // set last, which is NONE on the first pass.
+                // own type before it is used. Criteria and join conditions set NONE explicitly.
                 pSelect.SetHavingClause((SqlConditionNode)NormalizationHelpers.NormalizeExpression(pSelect.GetHavingClause(), null, pModifier.WithClause(CLAUSE_TYPE.HAVING)));
             }
 
@@ -195,6 +194,26 @@ namespace SqlFunctions
                 }
             }
             pSelect.SetOrderBy(l_orderBy);
+        }
+
+        /// <summary>
+        /// Normalizes the clauses of a subquery, handling each side of a union.
+        /// </summary>
+        /// <param name="pQuery">The subquery statement</param>
+        /// <param name="pModifier">the clause rebinder</param>
+        /// <param name="pMetada">The data metadata</param>
+        private void NormalizeSubQueryClauses(SqlStatement pQuery, ClauseRebinder pModifier, IDataMetadata pMetada)
+        {
+            if (pQuery is SqlSelectUnionStatement)
+            {
+                SqlSelectUnionStatement l_union = (SqlSelectUnionStatement)pQuery;
+                NormalizeSubQueryClauses(l_union.GetLeft(), pModifier, pMetada);
+                NormalizeSubQueryClauses(l_union.GetRight(), pModifier, pMetada);
+            }
+            else if (pQuery is SqlSelectStatement)
+            {
+                NormalizeClauses((SqlSelectStatement)pQuery, pModifier, pMetada);
+            }
         }
     }
 }
