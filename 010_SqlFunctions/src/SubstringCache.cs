@@ -71,9 +71,8 @@ internal class SubstringCache
   private int HashForward(SqlTextBuilder source, int offset, int length) {
     int i = this.seed + length;
     i += source.d(offset) ^ (i << 7);
-    // The loop bound is length, not offset + length, so with a nonzero offset fewer characters are
-    // hashed.
-    for (int j = offset + 1; j < length; j++)
+    // The loop bound is offset + length, so every character of the run is hashed.
+    for (int j = offset + 1; j < offset + length; j++)
       i += source.d(j) ^ (i << 7);
     i -= i >> 17;
     i -= i >> 11;
