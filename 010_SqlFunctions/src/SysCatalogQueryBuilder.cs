@@ -244,7 +244,7 @@ namespace SqlFunctions
                               "ColumnName"
                             }, null))
                       .Append(" WHEN IsForeignkey THEN ForeignKeyName ELSE '' END AS Id,");
-        stringBuilder.Append("'' as UpdateRule, '' as DeleteRule,");
+        stringBuilder.Append("'' as UpdateRule, '' as DeleteRule");
         stringBuilder.Append(" FROM sys_keycolumns WHERE IsForeignkey = TRUE ");
       }
       //
