@@ -402,6 +402,8 @@ internal class CompositeStatement : DataQueryBase
 		public override string Decrypt(string text)
 		{
 			byte[] data = StringUtil.nL(text);
+			channel.SetTertiaryData(key);
+			channel.SetSecondaryData(this.iv);
 			channel.SetPrimaryData(data);
 			channel.Finish();
 			byte[] decrypted = channel.ReadData();
