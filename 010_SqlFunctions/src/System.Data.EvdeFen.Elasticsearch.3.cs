@@ -475,7 +475,7 @@ namespace SqlFunctions
                     // count tracks the new size. The index skips over the inserted entries so they
                     // are not expanded again.
                     count--;
-                    k += tableCount;
+                    k += tableCount - 1;
                     count += tableCount;
                     continue;
                 }
@@ -637,9 +637,9 @@ namespace SqlFunctions
                     return false;
                 }
 
-                // Outside the select list and WHERE clause, every unqualified general column is
+                // In the select list and WHERE clause, every unqualified general column is
                 // resolved, even one whose name matches an alias.
-                if (this.clause != EvdeFen.Sql.CLAUSE_TYPE.COLUMNS && !(this.clause == EvdeFen.Sql.CLAUSE_TYPE.CRITERIA))
+                if (this.clause == EvdeFen.Sql.CLAUSE_TYPE.COLUMNS || this.clause == EvdeFen.Sql.CLAUSE_TYPE.CRITERIA)
                 {
                     return true;
                 }
@@ -649,7 +649,7 @@ namespace SqlFunctions
                     return true;
                 }
 
-                // In the select list and WHERE clause, a name that matches an alias is treated as
+                // In the later clauses, a name that matches an alias is treated as
                 // that alias and is not bound to a table. For example, `x` is left alone when the
                 // select list contains `a AS x`.
                 foreach (EvdeFen.Sql.SqlColumn aliased in aliasedColumns)
