@@ -760,14 +760,14 @@ namespace SqlFunctions
             FieldElement.l(primeBytes, 0, primeBytes.Length, prime);
             FieldElement.l(aBytes, 0, aBytes.Length, curveA);
             FieldElement.l(bBytes, 0, bBytes.Length, curveB);
-            // With useCofactor set, the scalar is multiplied by the base scalar curve.o - 2 more
-            // times. Example: curve.o = 4 runs the loop twice. A cofactor of 1 skips this
+            // With useCofactor set, the base scalar is added to the scalar curve.o - 1 more
+            // times. Example: curve.o = 4 runs the loop three times. A cofactor of 1 skips this
             // entirely.
             if (useCofactor && curve.o > 1)
             {
                 FieldElement baseScalar = new FieldElement();
                 FieldElement.S(ref baseScalar, scalar);
-                for (int index = 2; index < curve.o; index++)
+                for (int index = 1; index < curve.o; index++)
                 {
                     FieldElement.U(scalar, baseScalar, scalar);
                 }
