@@ -964,7 +964,12 @@ namespace SqlFunctions
                             }
                         }
                     }
-                    if (issuer != null && !CertificateInputParser.VerifySignature(crl.Signature, crl.SignedData, crl.AlgorithmOid, issuer))
+                    // A list whose issuer is not found cannot be verified, so it is not used.
+                    if (issuer == null)
+                    {
+                        continue;
+                    }
+                    if (!CertificateInputParser.VerifySignature(crl.Signature, crl.SignedData, crl.AlgorithmOid, issuer))
                     {
                         throw new CryptoException(280, "Server CRL cert signature mismatched.");
                     }
