@@ -486,6 +486,8 @@ namespace SqlFunctions {
             case 7:
                 element = new OctetString();
                 break;
+            default:
+                throw new CryptoException(446, "Error decoding.");
             }
             this.F = tagNumber | 128;
             // The child reads the actual tag byte found at offset, so primitive and constructed
@@ -617,7 +619,7 @@ namespace SqlFunctions {
             CoefficientItem.WritePlainInteger(body);
             // Other prime infos are written only when marked present, after the coefficient.
             if (OtherPrimesItem.x()) {
-                OtherPrimesItem.S(160);
+                OtherPrimesItem.S(48);
                 OtherPrimesItem.WriteChildren(body);
             }
             body.h(base.F);
