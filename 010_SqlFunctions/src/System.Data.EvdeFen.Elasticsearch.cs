@@ -463,7 +463,7 @@ namespace SqlFunctions
 					RecordList<BatchResult> targetResults = target.GetResults();
 					int resultCount = targetResults.CountItems();
 					// If no result table exists, every pending result for this target is set to 0
-					// and the method returns.
+					// and the next target is run.
 					ColumnMap resultTable = cache.GetOrCreateTable(BulkRowsManager.ResultInfoTable, false);
 					flag = resultTable == null;
 					if (flag)
@@ -475,7 +475,8 @@ namespace SqlFunctions
 							pending.SetAffectedRows(0);
 							pendingIndex ++;
 						}
-						return;
+						index ++;
+						continue;
 					}
 					RecordList<IValueNode> parts = resultTable.GetParts();
 					flag = !captureResults;
