@@ -864,7 +864,7 @@ namespace SqlFunctions
 					// there are any. Otherwise it uses the first column not flagged
 					// IsPseudoColumn, or failing that the first column. If the table has no
 					// metadata, the wildcard stays.
-					if (noSelection && tableColumns.CountItems() == 0 && !this.HasBinding(table))
+					if (noSelection && tableColumns.CountItems() == 0 && session != null && !this.HasBinding(table))
 					{
 						tableInfo = session.GetColumns( current.GetCatalog(), current.GetSchema(),  current.GetName());
 						if (tableInfo.Length > 0)
