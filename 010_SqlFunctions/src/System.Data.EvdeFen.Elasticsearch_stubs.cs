@@ -296,7 +296,7 @@ namespace SqlFunctions {
             } else {
                EvdeFen.Sql.SqlValue value = column.GetValueExpr() == null ? null : column.GetValueExpr().Evaluate();
                // A literal SQL NULL is passed on as a null value.
-               object data = value.GetValueType() == EvdeFen.Sql.SqlValueType.NULL ? null : value.GetOriginalValue();
+               object data = value == null || value.GetValueType() == EvdeFen.Sql.SqlValueType.NULL ? null : value.GetOriginalValue();
                if (name != null && name.StartsWith("@")) {
                   name = StringUtil2.SubstringFrom(name, 1);
                }
