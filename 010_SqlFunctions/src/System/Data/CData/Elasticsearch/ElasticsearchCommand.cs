@@ -16,8 +16,8 @@ namespace System.Data.CData.Elasticsearch {
     private NonQueryEventHandler _nonQueryEvent;
     private ReaderQueryEventHandler _readerQueryEvent;
     /// <summary>
-    /// Parsed statements keyed by command text, compared case-insensitively under the current
-    /// culture, so texts differing only in letter case share one parser.
+    /// Parsed statements keyed by command text, compared ordinally, so only identical texts
+    /// share one parser.
     /// </summary>
     private Dictionary<String, SqlParser> _sqlParsers;
     [ParenthesizePropertyName(true)]
@@ -67,7 +67,7 @@ namespace System.Data.CData.Elasticsearch {
     public ElasticsearchCommand(String commandText, ElasticsearchConnection connection, ElasticsearchTransaction transaction) {
       // Must be created before the property setters run, since GetSqlParser relies on it being
       // non-null.
-      _sqlParsers = new Dictionary<String, SqlParser>(StringComparer.CurrentCultureIgnoreCase);
+      _sqlParsers = new Dictionary<String, SqlParser>(StringComparer.Ordinal);
       this.Connection = connection;
       this.CommandText = commandText;
       this.Transaction = transaction;
