@@ -2990,7 +2990,9 @@ namespace System.Data.CData.Elasticsearch {
       if (key.StartsWith("_persist_")) {
         // Because the key is stored before any value is known, a later ConnectionString read emits
         // it only if its name is also in the fixed list.
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        if (!UndocumentedProperties.ContainsKey(key)) {
+          UndocumentedProperties.Add(key, Convert.ToString(value));
+        }
         return true;
       }
 
