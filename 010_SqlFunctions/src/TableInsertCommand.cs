@@ -440,7 +440,7 @@ internal class TableInsertCommand : DataQueryBase
             // (see ResolveTable).
             if(ReuseBatchParameters)
             {
-                rowParameters.Clear();
+                rowParameters=null;
             }
         }
         rows.Clear();
