@@ -41,13 +41,11 @@ namespace SqlFunctions
                 // clause.
                 int[] reference = new int[1];
                 SQLQuery query = CrossApplyRewriter.RewriteCrossApplyQuery(statement.GetQuery(), reference);
-                // Bindings are built from the original parser before the statement's query is
-                // replaced below.
                 ColumnBinding[] array = BindColumns(parser, query);
-                // This changes the caller's statement in place, so it keeps the rewritten query
-                // afterwards.
-                statement.GetQuery().SetQuery(query.GetQuery());
-                IResultSet resultSet = base.ExecuteQuery(statement, parameters, timeout);
+                // The rewritten query runs on a wrapper of the caller's statement, so the caller's
+                // statement keeps its query, and result sets that read the query later, such as
+                // page providers, keep the rewritten one.
+                IResultSet resultSet = base.ExecuteQuery(new QueryStatementWrapper(statement, query), parameters, timeout);
                 try
                 {
                     ISqlColumnBuilder[] array2 = BuildColumnBuilders(parser, reference[0], resultSet);
