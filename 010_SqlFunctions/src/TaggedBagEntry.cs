@@ -80,6 +80,12 @@ namespace SqlFunctions
 						if (flag)
 						{
 							d = this.attributes.AccumulateChunk(a, d);
+							flag = !this.attributes.complete;
+							if (flag)
+							{
+								result = d;
+								return result;
+							}
 						}
 						// Bytes left before the end are kept as raw, provided the whole element
 						// lies inside the buffer.
