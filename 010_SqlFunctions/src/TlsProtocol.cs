@@ -763,7 +763,7 @@ namespace SqlFunctions
 		// 
 		private void FlushOutput()
 		{
-			if (shellHandler != null)
+			if (recordFilter != null)
 			{
 				recordFilter.Qf();
 			}
@@ -2861,6 +2861,10 @@ namespace SqlFunctions
 			}
 			else
 			{
+				if (lowVersion == 771 && !IsTls12Enabled())
+				{
+					throw new CryptoException(276, "Error during handshake: The client and server cannot communicate, because they do not possess a common algorithm.");
+				}
 				if (IsTls13Enabled())
 				{
 					byte[] droMask = null;
@@ -3204,29 +3208,30 @@ namespace SqlFunctions
 			handshakeContext.dng = buf.ReadBytes(len);
 			msgLength -= len;
 			PacketBuffer extensions = new PacketBuffer();
+			buf.ReadInt16();
+			msgLength -= 2;
 			while (msgLength > 0)
 			{
+				int extType = buf.ReadInt16();
 				int extLen = buf.ReadInt16();
 				extensions.SetBuffer(buf.ReadBytes(extLen));
-				msgLength = msgLength - 2 - extLen;
+				msgLength = msgLength - 4 - extLen;
 				if (msgLength < 0)
 				{
 					Fail(40, "Failed to parse the extensions of CertificateRequest.");
 					return;
 				}
-				int extType = extensions.ReadInt16();
 				if (extType != 13)
 				{
 					LogInfo("Unknown extention \"" + extType + "\" in the CertificateRequest, ignore it.");
 					continue;
 				}
-				if (extensions.ReadInt16() != extensions.GetRemaining())
+				HeaderList sigScheme = new HeaderList();
+				if (ParseList(extensions, 2, 2, sigScheme) != extLen)
 				{
 					Fail(40, "Invalid signature schemes: bad length.");
 					return;
 				}
-				HeaderList sigScheme = new HeaderList();
-				ParseList(extensions, 2, 2, sigScheme);
 				HeaderList curSignatureScheme = GetSignatureSchemes(localCertificate, signatureAlgorithms13);
 				if (curSignatureScheme.F() == 0)
 				{
