@@ -14,7 +14,7 @@ namespace SqlFunctions {
 		public override string Evaluate(string valueString, string[] columns) {
 			string ret;
 			try {
-				string outputFormat = null;
+				string outputFormat = "false,true";
 				if (columns != null) {
 					if (columns.Length > 0) {
 						outputFormat = columns[0];
