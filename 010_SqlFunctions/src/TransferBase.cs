@@ -760,6 +760,7 @@ namespace SqlFunctions
 			catch (CryptoException)
 			{
 				target.b(CryptoSettingsBase.L);
+				return;
 			}
 
 			target.b(engine.o());
