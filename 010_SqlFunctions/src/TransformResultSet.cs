@@ -58,6 +58,7 @@ namespace SqlFunctions
 				pendingRows = null;
 				pendingIndex = -1;
 			}
+		readNext:
 			if (!source.Next())
 			{
 				return false;
@@ -72,17 +73,18 @@ namespace SqlFunctions
 			{
 				eventArgs.Row.Values = ReadSourceValues();
 			}
+			eventArgs.TransformedRows = null;
 			transform.TransformRows(eventArgs);
 			if (eventArgs.TransformedRows == null)
 			{
 				currentRow = eventArgs.Row;
 				return true;
 			}
-			// An empty array drops the source row; the recursion reads on until a row survives or
+			// An empty array drops the source row; reading goes on until a row survives or
 			// the source ends.
 			if (eventArgs.TransformedRows.Length == 0)
 			{
-				return Next();
+				goto readNext;
 			}
 			pendingRows = eventArgs.TransformedRows;
 			pendingIndex = 0;
