@@ -8,6 +8,7 @@ namespace SqlFunctions {
         private RecordList<TreeNode> children;
 
         internal TreeNode() {
+            this.children = new RecordList<TreeNode>();
         }
 
         public virtual int GetChildCount() {
