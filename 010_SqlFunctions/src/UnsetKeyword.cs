@@ -140,10 +140,12 @@ namespace SqlFunctions{
 
             // remove the namespace
             if (keyWord.nsArg!=null){
-                // Removing a namespace dereferences path before the null check below, so it needs
-                // a resolved item.
+                // Removing a namespace needs a resolved item, so it is skipped when path is
+                // null.
                 NamespaceDecl def=new NamespaceDecl(keyWord.nsArg.a(script));
-                path.RemoveProperty(def.a,def.y);
+                if (path!=null){
+                    path.RemoveProperty(def.a,def.y);
+                }
             }
 
             // unset the item
