@@ -272,9 +272,13 @@ namespace SqlFunctions{
 						if (e is SqlExpressionList) {
 							SqlExpressionList p = (SqlExpressionList)e;
 							foreach (SqlExpression j in p.GetExprList()) {
-								// This cast assumes every item in the IN list is a value
-								// expression; anything else throws an InvalidCastException.
-								SqlValueExpression h = (SqlValueExpression)j;
+								// Any item in the IN list that is not a value expression means
+								// the shortcut does not apply.
+								SqlValueExpression h = j as SqlValueExpression;
+								if (h == null) {
+									n.Clear();
+									break;
+								}
 								IValueNode l = OptionsFactory.Create();
 								l.SetValue(b.GetColumnName(), h.GetParameterValueAsString());
 								n.Add(l);
