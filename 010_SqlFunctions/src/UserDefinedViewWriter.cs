@@ -78,6 +78,8 @@ namespace SqlFunctions
 						args[0] = StringUtil.qD(error);
 						log.Log(level, category, message, args);
 					}
+					profileLock = GetProfile();
+					profileLock.ReleaseWrite();
 					throw error;
 				}
 				buffer.C(0);
