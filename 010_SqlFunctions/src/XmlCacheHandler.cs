@@ -13,6 +13,7 @@ namespace SqlFunctions
 		protected internal SqlTextBuilder pathBuilder = new SqlTextBuilder();
 		protected internal SqlTextBuilder contentBuffer = new SqlTextBuilder();
 		protected internal bool isCapturing = false;
+		private string captureStartPath = null;
 		protected internal SqlTextBuilder errorBuffer = new SqlTextBuilder();
 		private GrowList<string> excludedPaths = new GrowList<string>();
 		private TypedHashtable<string, GrowList<string>> cachedValues = new TypedHashtable<string, GrowList<string>>();
@@ -51,6 +52,10 @@ namespace SqlFunctions
 				string excluded = (string)(enumerator.Current);
 				if (StringUtil2.J(excluded, path))
 				{
+					if (!isCapturing)
+					{
+						captureStartPath = path;
+					}
 					isCapturing = true;
 					break;
 				}
@@ -60,7 +65,7 @@ namespace SqlFunctions
 		public virtual void CloseElement(string namespaceUri, string name, string qualifiedName, bool empty)
 		{
 			name = this.StripPrefix(name);
-			if (isCapturing)
+			if (isCapturing && pathBuilder.ToString() == captureStartPath)
 			{
 				try
 				{
