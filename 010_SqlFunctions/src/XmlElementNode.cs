@@ -163,8 +163,29 @@ namespace SqlFunctions
 		{
 			if (!StringUtil.Xh(name))
 			{
-				attributeNames.Add((object)name);
-				attributeValues.Add((object)value);
+				int existing = -1;
+				for (int index = 0; index < attributeNames.T() && existing == -1; index++)
+				{
+					if (name.Equals((string)(attributeNames.S(index))))
+					{
+						existing = index;
+					}
+				}
+				if (existing == -1)
+				{
+					attributeNames.Add((object)name);
+					attributeValues.Add((object)value);
+				}
+				else
+				{
+					// A name already present has its value replaced, so no attribute is written twice.
+					ValueList values = new ValueList();
+					for (int index = 0; index < attributeValues.T(); index++)
+					{
+						values.Add(index == existing ? (object)value : attributeValues.S(index));
+					}
+					attributeValues = values;
+				}
 			}
 		}
 
