@@ -57,6 +57,7 @@ namespace SqlFunctions
 				node.Reset();
 				node = next;
 			}
+			current = null;
 			flagged = true;
 		}
 
