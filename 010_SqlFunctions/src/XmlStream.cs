@@ -95,6 +95,7 @@ namespace SqlFunctions
             if (flag)
             {
                 this.Elements.Add("/");
+                this.HasRootOnly = true;
             }
             else
             {
