@@ -75,8 +75,8 @@ namespace SqlFunctions
                     flag = StringUtil.Xh(parts[i]);
                     if (!flag)
                     {
-                        // Any prefix up to the first colon is cut from each segment. When there is
-                        // no colon, IndexOf gives -1 and the segment is taken from index 0.
+                        // Any prefix up to the first colon of the name is cut from each segment. When
+                        // there is no colon, IndexOf gives -1 and the segment is taken from index 0.
                         int colon = parts[i].IndexOf(':');
                         string part = parts[i];
                         // A bracket filter is kept only on the last segment. On earlier segments
@@ -85,6 +85,7 @@ namespace SqlFunctions
                         if (flag)
                         {
                             int bracket = part.IndexOf('[');
+                            colon = part.IndexOf(':', 0, bracket);
                             path = path + "/" + StringUtil2.U(part, colon + 1, bracket);
                             // Whitespace and "&quot;" are removed from the filter, so [@id =
                             // &quot;x&quot;] becomes [@id=x].
