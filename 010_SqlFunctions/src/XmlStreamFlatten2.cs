@@ -57,7 +57,7 @@ namespace SqlFunctions
 						// True when "[0]" is the last three characters of the part before "@". For
 						// "/a/b[0]", key "/a/b" maps back to "/a/b[0]". A "[0]" further in only
 						// leaves the last index in the map.
-						flag = item.IndexOf("[0]") >= item.Length - 3;
+						flag = item.LastIndexOf("[0]") >= item.Length - 3;
 						if (flag)
 						{
 							this.HasStrippedIndex = true;
