@@ -22,7 +22,7 @@ namespace SqlFunctions
             string title = "";
             string editorName = "";
             string imagePath = ".";
-            if (values.Length > 0)
+            if ((values.Length > 0) && !StringUtil.Xh(values[0]))
             {
                 id = IdentifierText(values[0]);
             }
@@ -53,7 +53,7 @@ namespace SqlFunctions
             }
             if (values.Length > 7)
             {
-                imagePath = values[7];
+                imagePath = CssUrlText(values[7]);
             }
             headers = headers + ResourceLinks.T("/build/menu/assets/skins/sam/menu.css,/build/button/assets/skins/sam/button.css,/build/fonts/fonts-min.css,/build/container/assets/skins/sam/container.css,/build/editor/assets/skins/sam/editor.css", "css");
             headers = headers + ResourceLinks.T("/build/yahoo-dom-event/yahoo-dom-event.js,/build/element/element-min.js,/build/container/container-min.js,/build/menu/menu-min.js,/build/button/button-min.js,/build/editor/editor-min.js", "javascript");
@@ -320,6 +320,27 @@ namespace SqlFunctions
                 if (char.IsLetterOrDigit(c) || (c == '_') || (c == '$'))
                 {
                     sb.Append(c);
+                }
+            }
+            return sb.ToString();
+        }
+
+        private static string CssUrlText(string value)
+        {
+            if (value == null)
+            {
+                return "";
+            }
+            System.Text.StringBuilder sb = new System.Text.StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                if (char.IsLetterOrDigit(c) || ("/._-:~?=&%#+,;@".IndexOf(c) >= 0))
+                {
+                    sb.Append(c);
+                }
+                else
+                {
+                    sb.Append('\\').Append(((int)c).ToString("x")).Append(' ');
                 }
             }
             return sb.ToString();
