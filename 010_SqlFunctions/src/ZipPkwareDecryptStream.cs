@@ -116,7 +116,7 @@ Archive.a(Position);
 int read=Archive.J(buffer,offset,count);
 if(read>0)
 {
-Position+=count;
+Position+=read;
 }
 return read;
 }
