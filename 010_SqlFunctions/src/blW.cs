@@ -534,9 +534,9 @@ internal sealed class WrapperResultSet : PagedResultSetBase, ICounter {
 			}
 			string text = (pCol is EvdeFen.Sql.SqlGeneralColumn) ? pCol.GetColumnName () : pCol.GetAlias ();
 			string text2 = pCol.GetAlias ();
-			// When both names are null, the resolver's names are used. This dereferences
-			// columnInfo before the null check below.
-			if (text == null && text2 == null)
+			// When both names are null, the resolver's names are used if the resolver found
+			// the column.
+			if (text == null && text2 == null && columnInfo != null)
 			{
 				text = columnInfo.GetColumnName ();
 				text2 = columnInfo.GetColumnAlias ();
@@ -697,8 +697,9 @@ internal sealed class MultipleResultSetWrapper : PagedResultSetBase, EvdeFen.Sql
 				while (true)
 				{
 					// This loop keeps fetching pages until one yields a data row, skipping empty
-					// pages, and stops when the iterator has no more pages.
-					flag = !this.iterator.TryFillBuffer ();
+					// pages, and stops when the iterator has no more pages or the current page
+					// still holds rows of the next result set.
+					flag = (this.rows != null && this.position < this.rows.CountItems ()) || !this.iterator.TryFillBuffer ();
 					if (!flag)
 					{
 						RecordList<IValueNode> bqg = this.iterator.ReadPage ();
@@ -729,7 +730,7 @@ internal sealed class MultipleResultSetWrapper : PagedResultSetBase, EvdeFen.Sql
 						break;
 					}
 				}
-				// The inner set is closed here only when the iterator ran out of pages. After the
+				// The inner set is closed here when the loop stopped without a new page. After the
 				// schema-row exit it is already null, because ResetRows cleared it.
 				if (this._innerRS != null)
 				{
@@ -956,6 +957,8 @@ namespace SqlFunctions {
 						// retries.
 						this.RunInner ();
 						this.reauthCount++;
+						flag = true;
+						break;
 					} else {
 						retryException = this.FindRetryException (exc);
 						flag2 = (retryException == null);
