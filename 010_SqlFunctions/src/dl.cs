@@ -182,7 +182,7 @@ namespace SqlFunctions
                 operators.Push(100000);
                 Tokenizer tokenizer = new Tokenizer(expression, flags);
                 // Starting at the sentinel value makes a leading "-" resolve to unary minus,
-                // because 100000 is not below 10.
+                // because 100000 is not the closing parenthesis code 2.
                 int operatorCode = 100000;
                 int previousType = -1;
                 try
@@ -265,6 +265,7 @@ namespace SqlFunctions
                                             // at the sentinel and removes it.
                                             while ((stackedOperator = PopOperator(operators)) > 10)
                                             {
+                                                lastOperator = stackedOperator;
                                                 ApplyOperator(operands, stackedOperator, flags);
                                             }
                                         }
@@ -416,10 +417,10 @@ namespace SqlFunctions
             }
             else if (op.Equals("-") || op.Equals("−"))
             {
-                // Binary (42) after an operand, or when the previous operator code is below 10,
-                // that is after a parenthesis. Otherwise unary (11). For example "-3" gives 11 and
+                // Binary (42) after an operand, or when the previous operator code is 2, that is
+                // after a closing parenthesis. Otherwise unary (11). For example "-3" gives 11 and
                 // "2-3" gives 42.
-                code = previousType == 2 || previousOperator < 10 ? 42 : 11;
+                code = previousType == 2 || previousOperator == 2 ? 42 : 11;
             }
             else if (op.Equals("!"))
             {
