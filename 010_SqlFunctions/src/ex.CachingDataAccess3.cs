@@ -105,7 +105,7 @@ catch (MetadataException)
 {
 // Registers the catalog node under its parent kind so the cache can store it. The live fetch below
 // then fills it.
-cache.LoadMetaData(null, null, null, "CATALOG", "SCHEMA");
+cache.LoadMetaData(null, null, null, "ROOT", "CATALOG");
 }
 bz = catalogs != null;
 if(bz)
@@ -247,7 +247,7 @@ for ( i = 0; (types != null && i < types.Length); i++ )
 {
 found = GetTablesOfType(catalog, schema, table, types[i]);
 int k;
-for ( k = 0; k < found.Length; k++ )
+for ( k = 0; (found != null && k < found.Length); k++ )
 {
 tables.Add(found[k]);
 }
@@ -256,7 +256,7 @@ for ( i = 0; (viewTypes != null && i < viewTypes.Length); i++ )
 {
 found = GetTablesOfType(catalog, schema, table, viewTypes[i]);
 int k;
-for ( k = 0; k < found.Length; k++ )
+for ( k = 0; (found != null && k < found.Length); k++ )
 {
 tables.Add(found[k]);
 }
@@ -541,7 +541,7 @@ procedures = cache.GetProcedures(catalog, schema, procedure);
 }
 catch (MetadataException)
 {
-cache.LoadMetaData(catalog, schema, procedure, "PROCEDURE", "PARAMETERS");
+cache.LoadMetaData(catalog, schema, procedure, "SCHEMA", "PROCEDURE");
 }
 bz = procedures != null;
 if(bz)
