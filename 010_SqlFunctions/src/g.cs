@@ -863,13 +863,18 @@ namespace SqlFunctions
          // This is the fractional part of the absolute value, somewhere in [0, 1).
          double fractionPart = argument % 1;
 
-         fractionPart = RoundFraction(decimals, fractionPart);
          // The fraction digits are limited by both the remaining width and the requested decimals.
          int precise = Math.Min(length, decimals);
+         fractionPart = RoundFraction(precise, fractionPart);
+         if (fractionPart >= 1)
+         {
+            fractionPart -= 1;
+            converted = LongToString(integerPart + 1) + ".";
+         }
 
          // Adding 1 before scaling keeps leading zeros of the fraction, and Substring(1) drops
          // that 1 again. Example: 0.05 with 2 places gives 1.05 * 100 = 105, which becomes "05".
-         return sign + converted + LongToString(ToLong((fractionPart + 1) * Math.Pow(10, precise))).Substring(1);
+         return sign + converted + LongToString(ToLong(Math.Round((fractionPart + 1) * Math.Pow(10, precise)))).Substring(1);
       }
 
       private static long ToLong(double convertNumber)
@@ -1254,9 +1259,9 @@ namespace SqlFunctions
          String charToTrim = " ";
          int mode = BothMode;
 
-         // The first argument is always the mode keyword. The input string is the second or third
-         // argument.
-         String trimModeStr = ScalarFunctionBase.Converter.GetValueAsString(args[0], null);
+         // With two or three arguments the first is the mode keyword and the input string is the
+         // second or third argument. A single argument is the input string, trimmed on both sides.
+         String trimModeStr = args.Length == 1 ? "BOTH" : ScalarFunctionBase.Converter.GetValueAsString(args[0], null);
 
          if (StringUtil.sx("LEADING", trimModeStr))
             mode = LeadingMode;
@@ -1267,7 +1272,9 @@ namespace SqlFunctions
          else
             throw ErrorMessages.CreateError("Function", ErrorMessages.FormatMessage("The first parameter of function TRIM is invalid. The possible values are 'LEADING', 'TRAILING' or 'BOTH'."));
 
-         if (args.Length == 2)
+         if (args.Length == 1)
+            inputString = ScalarFunctionBase.Converter.GetValueAsString(args[0], null);
+         else if (args.Length == 2)
             inputString = ScalarFunctionBase.Converter.GetValueAsString(args[1], null);
          else if (args.Length == 3)
          {
