@@ -17,10 +17,10 @@ namespace nsoftware.Sys.Internal.Public {
 		public string pszAlgid;
 		
 		// If this is a legacy key—one created before CNG was introduced—this parameter is the value of the legacy key spec.
-		public UInt64 dwLegacyKeySpec;
+		public UInt32 dwLegacyKeySpec;
 		
 		// Indicates if the key is user or machine. 
-		public UInt64 dwFlags;
+		public UInt32 dwFlags;
 	}
 	
 }
