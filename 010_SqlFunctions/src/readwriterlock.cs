@@ -263,7 +263,15 @@ namespace SqlFunctions
                 WaitOrThrow(writerMutex, timeout);
                 // The writer keeps the writer mutex until ExitWrite, which keeps new readers out,
                 // and waits for the readers already inside.
-                WaitOrThrow(readersDone, timeout);
+                try
+                {
+                    WaitOrThrow(readersDone, timeout);
+                }
+                catch
+                {
+                    writerMutex.ReleaseMutex();
+                    throw;
+                }
             }
         }
 
