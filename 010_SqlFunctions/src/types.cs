@@ -166,7 +166,7 @@ namespace SqlFunctions
 
             foreach (EvdeFen.Sql.SqlColumn c in this.table.GetQuery().GetColumns())
             {
-                if (StringUtil.sx(column.GetAlias(), c.GetAlias()))
+                if (StringUtil.sx(column.GetColumnName(), c.GetAlias()))
                 {
                     // A formula column is expanded through the column rule so that its parts are
                     // re-pointed at the subquery; the rule is created on first use and reused
