@@ -10,7 +10,7 @@ namespace MongoDbProvider
 		private bool trackingKeys = false;
 		private bool targetPending = false;
 		private ParameterMap pendingKeys = null;
-		private ContainerStack containers;
+		private ContainerStack containers = new ContainerStack();
 		private string lastText = null;
 		internal bool emitPending = false;
 		/// <summary>
@@ -109,10 +109,10 @@ namespace MongoDbProvider
 							check = !this.keyMap.ContainsKey(path);
 							if (!check)
 							{
-								// A mapped path is not pushed again while an open container
-								// already starts with it, so nested mapped keys are not captured
-								// twice.
-								check = !this.containers.IsEmpty() && this.containers.CurrentPath().StartsWith(path);
+								// A mapped path is not pushed again while it already starts with
+								// the path of an open container, so nested mapped keys are not
+								// captured twice.
+								check = !this.containers.IsEmpty() && path.StartsWith(this.containers.CurrentPath());
 								if (!check)
 								{
 									this.containers.Push(path);
