@@ -100,6 +100,8 @@ namespace MongoDbProvider
                     case 7:
                         inner = new Asn1OctetString();
                         break;
+                    default:
+                        throw new ExceptionFormatter(446, "Error decoding.");
                 }
                 // The stored tag is rebuilt as context-specific (128) with the decoded kind
                 // number. It does not keep the constructed bit of the input byte.
