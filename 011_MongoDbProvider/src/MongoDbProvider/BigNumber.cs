@@ -131,7 +131,7 @@ namespace MongoDbProvider
 							used--;
 						}
 
-						if ((used == 1) && (words[0] != 0))
+						if ((used == 1) && (words[0] != 0) && (words[0] <= 0x80000000u))
 						{
 							sign = -1 * (int)words[0];
 							this.bits = null;
