@@ -301,6 +301,7 @@ namespace MongoDbProvider
         private void ReadMoreReply(PageState elem)
         {
             ReplyHeader qos = ReplyHeader.ReadHeader(elem.reply, elem.sessionId);
+            this.ReadReply(elem.reply, qos);
             if (connection.GetSettings().Verbosity >= 3)
             {
                 connection.LogQueryResponse(qos.GetOwner().g(), qos.GetOwner().w(), qos.GetOffset(), qos.GetSequence());
