@@ -484,12 +484,22 @@ namespace MongoDbProvider {
                     this.State = 5;
                     return true;
                 case 26:
-                    ready = this.HasBytes(12);
+                    ready = this.HasBytes(4);
                     if(!ready){
                         return false;
                     }
-                    // The 12 bytes are skipped and the value is reported as null.
-                    this.ReadBytes(12);
+                    savedPosition = this.Position;
+                    savedOffset = this.PendingOffset;
+                    length = this.ReadInt32();
+                    BsonReader.CheckLength(length, 1);
+                    ready = (length != -1) && this.HasBytes((length + 12));
+                    if(!ready){
+                        this.Position = savedPosition;
+                        this.PendingOffset = savedOffset;
+                        return false;
+                    }
+                    // The string body and the 12-byte id are skipped and the value is reported as null.
+                    this.ReadBytes((length + 12));
                     this.OnStringValue(null);
                     this.OnFieldName(this.current.Name);
                     this.State = 5;
