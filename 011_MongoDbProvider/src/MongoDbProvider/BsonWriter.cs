@@ -159,6 +159,8 @@ namespace MongoDbProvider {
                             bool hasValue = value != null;
                             if(hasValue){
                                 this.WriteString(value.ToString());
+                            }else {
+                                this.WriteString(string.Empty);
                             }
                         }
                         break;
