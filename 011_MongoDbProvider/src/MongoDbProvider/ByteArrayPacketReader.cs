@@ -20,7 +20,7 @@ namespace MongoDbProvider
 
 		public ByteArrayPacketReader(byte[] bytes)
 		{
-			mark = -1;
+			mark = -2;
 			position = -1;
 
 			if (bytes != null)
@@ -45,12 +45,12 @@ namespace MongoDbProvider
 		{
 			// Returning to the mark works once: the mark is cleared afterwards, and with no mark
 			// set the position is left unchanged.
-			if (mark > -1)
+			if (mark > -2)
 			{
 				position = mark;
 			}
 
-			mark = -1;
+			mark = -2;
 		}
 
 		public override void Seek(int newPosition)
