@@ -309,9 +309,10 @@ namespace MongoDbProvider
 					if (array.Length > 0)
 					{
 						cacheByKey.AddTables(catalog, schema, array);
-						// Tables is one of the kinds listed in QueryFullMetadata, so the fetched
-						// list is treated as covering every catalog and schema.
-						if (StringUtil.IndexOf((string[]) this.Connection.GetDbOption(DbOptions.QueryFullMetadata), "Tables") > -1)
+						// Tables is one of the kinds listed in QueryFullMetadata and no filter was
+						// given, so the fetched list is treated as covering every catalog and schema.
+						if (StringUtil.IndexOf((string[]) this.Connection.GetDbOption(DbOptions.QueryFullMetadata), "Tables") > -1
+							&& catalog == null && schema == null && tableName == null)
 						{
 							cacheByKey.SetScopeState(MetadataKind.Catalogs, null, null, null, CacheAction.Complete);
 							cacheByKey.SetScopeState(MetadataKind.Schemas, null, null, null, CacheAction.Complete);
@@ -573,7 +574,7 @@ namespace MongoDbProvider
 		{
 			if (this.dataAccess != null)
 			{
-				this.dataAccess.PrepareQuery(stmt);
+				return this.dataAccess.PrepareQuery(stmt);
 			}
 			return null;
 		}
@@ -582,7 +583,7 @@ namespace MongoDbProvider
 		{
 			if (this.dataAccess != null)
 			{
-				this.dataAccess.ExecuteQuery(stmt, parameters, fetchSize);
+				return this.dataAccess.ExecuteQuery(stmt, parameters, fetchSize);
 			}
 			return null;
 		}
@@ -866,6 +867,10 @@ namespace MongoDbProvider
 			char c;
 			while (num >= 0)
 			{
+				if (num2 < 0)
+				{
+					return true;
+				}
 				c = this.lastColumnKey[num2];
 				if (c == '\0')
 				{
@@ -884,6 +889,10 @@ namespace MongoDbProvider
 				num = schema.Length - 1;
 				while (num >= 0)
 				{
+					if (num2 < 0)
+					{
+						return true;
+					}
 					c = this.lastColumnKey[num2];
 					if (c == '\0')
 					{
@@ -902,6 +911,10 @@ namespace MongoDbProvider
 					num = catalog.Length - 1;
 					while (num >= 0)
 					{
+						if (num2 < 0)
+						{
+							return true;
+						}
 						c = this.lastColumnKey[num2];
 						if (c == '\0')
 						{
