@@ -263,9 +263,9 @@ namespace MongoDbProvider {
 					pcert = mcert;
 				}
 			}
-			// The cast assumes the public key is CSP-backed. A key of any other kind throws
+			// The cast assumes the key is CSP-backed. A key of any other kind throws
 			// instead of returning "".
-			return (pcert != null) ? ((System.Security.Cryptography.ICspAsymmetricAlgorithm)pcert.PublicKey.Key).CspKeyContainerInfo.KeyContainerName : "";
+			return (pcert != null) ? ((System.Security.Cryptography.ICspAsymmetricAlgorithm)(pcert.HasPrivateKey ? pcert.PrivateKey : pcert.PublicKey.Key)).CspKeyContainerInfo.KeyContainerName : "";
 		}
 	
 		/// <summary>
