@@ -261,10 +261,11 @@ namespace MongoDbProvider
                     else
                     {
                         // no RecipientID matches, lets loop thru recipientInfos
-                        certIndex = FindCertificate(((RecipientInfo)envelopedData.d.g(i)).N, recipientKeyId, certificates, issuerName);
+                        int foundIndex = FindCertificate(((RecipientInfo)envelopedData.d.g(i)).N, recipientKeyId, certificates, issuerName);
 
-                        if (certIndex >= 0)
+                        if (foundIndex >= 0)
                         {
+                            certIndex = foundIndex;
                             certMatched = true;
                             matchedIndex = i;
                             issuer = ((CertificateWrapper)certificates.H(certIndex)).Ug();
@@ -280,9 +281,10 @@ namespace MongoDbProvider
                     if (!certMatched && !serialMatched && !keyIdMatched)
                     {
                         // last chance.  try all of the recipient info entries until we find one that matches
-                        certIndex = FindCertificate(((RecipientInfo)envelopedData.d.g(i)).N, recipientKeyId, certificates, issuerName);
-                        if (certIndex >= 0)
+                        int lastIndex = FindCertificate(((RecipientInfo)envelopedData.d.g(i)).N, recipientKeyId, certificates, issuerName);
+                        if (lastIndex >= 0)
                         {
+                            certIndex = lastIndex;
                             certMatched = true;
                             matchedIndex = i;
                             issuer = ((CertificateWrapper)certificates.H(certIndex)).Ug();
