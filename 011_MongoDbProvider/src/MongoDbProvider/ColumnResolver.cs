@@ -197,7 +197,7 @@ namespace MongoDbProvider
 					}
 				}
 
-				string tableAlias = table.GetAlias();
+				string tableAlias = !StringUtil.IsEmpty(table.GetAlias()) ? table.GetAlias() : table.GetName();
 				SqlQueryStatement select = new SqlSelectStatement(selectColumns, null, null, null, null, false, new SqlTable(tableAlias), null, false, null, null, false, null);
 
 				return select;
