@@ -370,10 +370,11 @@ namespace MongoDbProvider
 						var ColumnName = sCol.GetColumnName();
 						var upVal = "";
 						try {
-							// Row values are read by column name, not alias; a failed read sets
-							// that field to an empty string.
+							// Row values are read by column name, not alias; a failed read is
+							// passed on to the caller.
 							upVal = Rows[i].GetString(ColumnName);
 						} catch (Exception ex) {
+							throw;
 						}
 						var SetExpr = new EvdeFen.Sql.SqlValueExpression(new EvdeFen.Sql.SqlValue(SqlValueType.STRING, upVal));
 						if (StringUtil.EqualsIgnoreCase("_id", sCol.GetColumnName())) {
@@ -478,6 +479,7 @@ namespace MongoDbProvider
 					}
 					catch (Exception ex)
 					{
+						throw;
 					}
 					// The "P_id" column is matched to the document key "_id". Its type comes from
 					// the table metadata when that lookup works, otherwise it defaults to 16.
@@ -588,10 +590,10 @@ namespace MongoDbProvider
 			EvdeFen.Sql.SqlValueExpression ve2 = Statement.GetParameterList().Get(1);
 			ElementNode document = null;
 			try {
-				// If the text does not parse, document stays null and that null is passed to the
-				// serializer.
+				// If the text does not parse, the parse error is passed on to the caller.
 				document = ElementNode.Parse(ve2.Evaluate().GetValueAsString(""));
 			} catch (Exception ex) {
+				throw;
 			}
 			BsonDocumentWriter jsonBuilder = new BsonDocumentWriter(bsonBuilder);
 			jsonBuilder.Serialize(document);
