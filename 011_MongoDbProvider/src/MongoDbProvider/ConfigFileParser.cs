@@ -368,6 +368,8 @@ namespace MongoDbProvider
 				}
 			}
 
+			this.state = 0;
+
 			if (obj_0.m())
 			{
 				try
@@ -385,6 +387,7 @@ namespace MongoDbProvider
 		private void IncludeDirectory(string a)
 		{
 			FileSession obj_0 = new FileSession(a);
+			this.state = 0;
 
 			if (obj_0.m() && obj_0.x())
 			{
