@@ -13,9 +13,9 @@ namespace MongoDbProvider {
             long low = 0L;
             long exponent = 0L;
             int[] bits = decimal.GetBits(value);
-            low = ((long)(bits[0]));
+            low = ((long)((uint)(bits[0])));
             low |= ((long)(bits[1])) << 32;
-            high = ((long)(bits[2]));
+            high = ((long)((uint)(bits[2])));
             // The decimal scale is held in bits 16 to 23 of the flags word. A scale of 2 gives an
             // exponent of -2 and a biased exponent of 6174.
             exponent = -(bits[3] >> 16 & 255);
