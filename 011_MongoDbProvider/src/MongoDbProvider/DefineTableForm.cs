@@ -637,8 +637,6 @@ namespace MongoDbProvider
 	    private void SetRunning () {
 		 this.errorMessage = null;
 		 this.state = 1;
-
-		 this.UpdateState ();
 	    }
 
 	    private void SetSucceeded () {
@@ -666,8 +664,9 @@ namespace MongoDbProvider
 	    }
 
 	    /// <summary>
-	    /// This runs on the worker thread. Each state change is made under syncRoot, and
-	    /// UpdateState marshals the changes to the UI thread with Invoke.
+	    /// This runs on the worker thread. The running state is set and the result is read under
+	    /// syncRoot; UpdateState marshals the changes to the UI thread with Invoke only after the
+	    /// lock is released, so a cancel waiting on the lock cannot block it.
 	    /// </summary>
 	    private void DoWork (Object argument) {
 		 bool lockTaken = false;
@@ -681,6 +680,8 @@ namespace MongoDbProvider
 		    }
 		 }
 
+		 this.UpdateState ();
+
 		 TableDefinitionJob currentJob = argument as TableDefinitionJob;
 		 
 		 // workHandler is never assigned in this class, so the job is not run here and the result
@@ -690,21 +691,26 @@ namespace MongoDbProvider
 		 }
 
 		 bool resultLockTaken = false;
+		 bool succeeded = false;
 		 try {
 		    Monitor.Enter (this.syncRoot, ref resultLockTaken);
 
 		    // currentJob is null if the argument is not a TableDefinitionJob, and this call would
 		    // then throw on the worker thread.
-		    if (currentJob.IsSucceeded ()) {
-			 this.SetSucceeded ();
-		    } else {
+		    succeeded = currentJob.IsSucceeded ();
+		    if (!succeeded) {
 			 this.errorMessage = currentJob.GetMessage ();
-			 this.SetFailed ();
 		    }
 		 } finally {
 		    if (resultLockTaken) {
 			 Monitor.Exit (this.syncRoot);
 		    }
+		 }
+
+		 if (succeeded) {
+		    this.SetSucceeded ();
+		 } else {
+		    this.SetFailed ();
 		 }
 	    }
 
