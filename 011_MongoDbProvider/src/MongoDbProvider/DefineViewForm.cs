@@ -45,7 +45,7 @@ namespace MongoDbProvider
                 base.OnLoad(e);
 
                 // The worker starts only after base.OnLoad has run, so the window handle exists by
-                // the time the worker's UpdateUI calls Invoke.
+                // the time the worker's UpdateUI calls BeginInvoke.
                 this.Execute();
             }
 
@@ -100,8 +100,8 @@ namespace MongoDbProvider
                     }
                 }
 
-                // Runs after the lock is released. CancelFinish calls Invoke and Close, and doing
-                // that while holding the lock could block against the worker.
+                // Runs after the lock is released. CancelFinish calls BeginInvoke and Close, which
+                // need not run while holding the lock.
                 this.CancelFinish();
             }
                 
@@ -312,40 +312,40 @@ namespace MongoDbProvider
             private void UpdateUI()
             {
                 // Copies the state once so a single switch drives both the label and the button.
-                // Every branch marshals through Invoke because the worker thread calls this
-                // method.
+                // Every branch marshals through BeginInvoke because the worker thread calls this
+                // method, possibly while holding the lock, and must not wait on the UI thread.
                 int state = m_state;
                 switch (state)
                 {
                     case STATE_INITIAL:
                         SetMessageDelegate df1 = new SetMessageDelegate(this.SetLabelText);
-                        this.Invoke(df1, s_initialText);
+                        this.BeginInvoke(df1, s_initialText);
                         SetButtonDelegate df2 = new SetButtonDelegate(this.SetCancelFinish);
-                        this.Invoke(df2, true, "&Finish");
+                        this.BeginInvoke(df2, true, "&Finish");
                         break;
                     case STATE_WAITING:
                         SetMessageDelegate df3 = new SetMessageDelegate(this.SetLabelText);
-                        this.Invoke(df3, s_waitingText);
+                        this.BeginInvoke(df3, s_waitingText);
                         SetButtonDelegate df4 = new SetButtonDelegate(this.SetCancelFinish);
-                        this.Invoke(df4, true, "&Cancel");
+                        this.BeginInvoke(df4, true, "&Cancel");
                         break;
                     case STATE_ABORTING:
                         SetMessageDelegate df5 = new SetMessageDelegate(this.SetLabelText);
-                        this.Invoke(df5, s_abortText);
+                        this.BeginInvoke(df5, s_abortText);
                         SetButtonDelegate df6 = new SetButtonDelegate(this.SetCancelFinish);
-                        this.Invoke(df6, false, "&Finish");
+                        this.BeginInvoke(df6, false, "&Finish");
                         break;
                     case STATE_FINISHED:
                         SetMessageDelegate df7 = new SetMessageDelegate(this.SetLabelText);
-                        this.Invoke(df7, s_finishedText);
+                        this.BeginInvoke(df7, s_finishedText);
                         SetButtonDelegate df8 = new SetButtonDelegate(this.SetCancelFinish);
-                        this.Invoke(df8, true, "&Finish");
+                        this.BeginInvoke(df8, true, "&Finish");
                         break;
                     case STATE_FAILED:
                         ShowErrorDelegate df9 = new ShowErrorDelegate(this.SetErrorText);
-                        this.Invoke(df9, m_exceptionText);
+                        this.BeginInvoke(df9, m_exceptionText);
                         SetButtonDelegate df10 = new SetButtonDelegate(this.SetCancelFinish);
-                        this.Invoke(df10, true, "&Close");
+                        this.BeginInvoke(df10, true, "&Close");
                         break;
                     default:
                         break;
