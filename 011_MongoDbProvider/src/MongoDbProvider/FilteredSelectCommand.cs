@@ -143,7 +143,7 @@ namespace MongoDbProvider
                     case 11:
                     case 12:
                     case 15:
-                        text.lz(row.lC(columnName));
+                        text.lz(row.lC(columnName) ?? "NULL");
                         break;
                     default:
                         text.lz("'").lz(EscapeLiteral(row.lC(columnName))).lz("'");
