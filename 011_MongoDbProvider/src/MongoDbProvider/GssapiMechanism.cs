@@ -242,7 +242,7 @@ namespace MongoDbProvider
 								success = true;
 								break;
 							}
-							if (success) break;
+							if (success || sk >= SpnRealmKDCHost.Size()) break;
 						} else {
 							this.SetKdc(UKDCHost);
 							this.Log("KDC for Realm " + this.config.Realm() + ": " + UKDCHost, 2);
