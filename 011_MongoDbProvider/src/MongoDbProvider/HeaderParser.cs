@@ -125,11 +125,12 @@ namespace MongoDbProvider
                 string val = ByteUtilities.Substring(h, k).Trim();
 
                 // A line whose name is empty after trimming, such as ": x", is added to the
-                // previous header; this assumes the collection already holds one.
+                // previous header, or skipped when the collection holds none.
                 if (name.Length == 0)
                 {
                     // does not start with a header name, append to previous
-                    ((Header)headers.Last()).Append(val);
+                    if (headers.Count() > 0)
+                        ((Header)headers.Last()).Append(val);
                 }
                 else
                 {
