@@ -1611,7 +1611,10 @@ namespace MongoDbProvider
 
 			StringTokenizer tokenizer = new StringTokenizer(ab, ac, false);
 			tokenizer.SetSkipLeading(!ag);
-			ad.RemoveFirst();
+			while (ad.GetCount() > 0)
+			{
+				ad.RemoveFirst();
+			}
 			TextBuffer3 buffer = new TextBuffer3();
 			while (tokenizer.HasMoreTokens())
 			{
@@ -1627,7 +1630,7 @@ namespace MongoDbProvider
 
 				if (al || ad.IndexOfValue(buffer.n()) < 0)
 				{
-					ad.RemoveValue(buffer.n());
+					ad.InsertAt(ad.GetCount(), buffer.n());
 				}
 			}
 		}
