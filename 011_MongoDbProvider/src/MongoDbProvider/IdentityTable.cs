@@ -188,6 +188,13 @@ namespace MongoDbProvider
                         catch (Exception)
                         {
                         }
+                        try
+                        {
+                            ostmt.Close();
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                 }
             }
