@@ -307,12 +307,14 @@ namespace MongoDbProvider {
 							break;
 						}
 
-						// Only literal values are staged; any non-literal expression is skipped,
-						// which shifts later values left relative to columnIndexes.
+						// Literal values are staged directly; any non-literal expression is
+						// evaluated, so every value keeps its position relative to columnIndexes.
 						if (sqlExpressionArray[ival1] is SqlValueExpression) {
 							string text = valueProvider.IT(
 								((SqlValueExpression) sqlExpressionArray[ival1]).Evaluate().GetOriginalValue());
 							rowValues.Add(text);
+						} else {
+							rowValues.Add(valueProvider.IT(sqlExpressionArray[ival1].Evaluate().GetOriginalValue()));
 						}
 
 						ival1++;
