@@ -98,7 +98,7 @@ namespace MongoDbProvider
 		{
 			if (index >= 0 && index < this.items.g())
 			{
-				this.items.g(index);
+				this.items.L(index);
 			}
 			int result = 0;
 			return result;
