@@ -500,7 +500,7 @@ namespace MongoDbProvider {
                         } else if (StringUtil.R(entryName, ".dsa", true)) {
                             this.rsaFileName = entry.a();
                         } else if (StringUtil.R(entryName, ".mf", true)) {
-                            mfFileName = this.archive.GetManifestText();
+                            mfFileName = entry.a();
                         }
                     }
                 }
