@@ -72,6 +72,14 @@ namespace MongoDbProvider
 			{
 				XG(EvdeFen.Sql.ResultInfo.Partial);
 				Xj(cond);
+				if (this.offsetExpr != null)
+				{
+					Xj(this.offsetExpr);
+				}
+				if (limitExpr != null)
+				{
+					Xj(limitExpr);
+				}
 				return false;
 			}
 		}
