@@ -26,8 +26,8 @@ namespace MongoDbProvider
                 }
                 else
                 {
-                    // Unlike the other functions, null arguments default to "" here.
-                    values[i] = SqlFunctionBase.r.GetValueAsString(arg, "");
+                    // Null arguments stay null here so they are not counted.
+                    values[i] = SqlFunctionBase.r.GetValueAsString(arg, null);
                 }
             }
             
