@@ -33,6 +33,7 @@ namespace MongoDbProvider
         public override object Evaluate(FunctionEvaluationContext context, object[] passedArgs)
         {
             u(passedArgs);
+            parser = null;
             string[] values = new string[passedArgs.Length];
             for (int i = 0; i < passedArgs.Length; i++)
             {
@@ -160,15 +161,19 @@ namespace MongoDbProvider
                                     string nodeB = bracketContent.ToString();
                                     // A bracket that closed right after a quote held a quoted key,
                                     // so it becomes a plain name segment. Numeric, "last()", "@"
-                                    // and "*" contents are also appended without brackets;
-                                    // anything else keeps its brackets.
+                                    // and "*" contents keep their brackets; anything else is
+                                    // appended without brackets.
                                     if (previous == '\'')
                                     {
+                                        if (normalized.x(normalized.n() - 1) != '/')
+                                        {
+                                            normalized.lz("/");
+                                        }
                                         normalized.lz(nodeB);
                                     }
                                     else
                                     {
-                                        if (!StringUtil.Pt(nodeB) && !nodeB.StartsWith("last()") && !nodeB.StartsWith(   "@") && !nodeB.Equals("*"))
+                                        if (StringUtil.Pt(nodeB) || nodeB.StartsWith("last()") || nodeB.StartsWith(   "@") || nodeB.Equals("*"))
                                         {
                                             normalized.lz("[").lz(bracketContent).lz("]");
                                         }
@@ -405,7 +410,7 @@ namespace MongoDbProvider
                 }
             }
 
-            if (indexV >= Util.a().B())
+            if (indexV < 0 || indexV >= Util.a().B())
             {
                 throw new ResolverException("JSON_EXTRACT", "Invalid index value specified.");
             }
