@@ -31,7 +31,7 @@ namespace MongoDbProvider
 
             if (Json != null)
             {
-                string path = values[1];
+                string path = values.Length > 1 ? values[1] : "$";
                 path = JsonCountFunction.NormalizePath(path);
                 return GetMax(Json, path);
             }
