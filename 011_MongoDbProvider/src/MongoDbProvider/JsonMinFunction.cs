@@ -30,7 +30,7 @@ namespace MongoDbProvider
             
             if (Json != null)
             {
-                string path = num[1];
+                string path = num.Length > 1 ? num[1] : "$";
                 path = JsonCountFunction.NormalizePath(path);
                 return GetMin(Json, path);
             }
