@@ -95,34 +95,31 @@ namespace MongoDbProvider
 
         case 502:
           bool[] isConstructor = new bool[1] { false };
-          object value = ParseNested(d, isConstructor);
+          object value = (quote == '\0') ? ParseNested(d, isConstructor) : null;
           if (isConstructor[0])
           {
             this.nested = value;
             break;
           }
 
-          if (d == '(')
-          {
-            parenDepth++;
-          }
-          else if (d == ')')
-          {
-            parenDepth--;
-          }
+          TrackQuoteAndParens(d);
 
           // Commas inside a call such as NumberLong(1,2) stay in the item because parenDepth is
           // above zero.
-          if (d == ',' && parenDepth == 0)
+          if (d == ',' && parenDepth == 0 && quote == '\0')
           {
             state = 501;
             this.AddArrayItem(this.nested == null ? this.TakeBuffer() : this.nested);
             this.nested = null;
           }
-          else if (d == ']' && parenDepth == 0)
+          else if (d == ']' && parenDepth == 0 && quote == '\0')
           {
             state = 102;
-            this.AddArrayItem(this.nested == null ? this.TakeBuffer() : this.nested);
+            string rest = this.TakeBuffer();
+            if (this.nested != null || rest.Trim().Length > 0)
+            {
+              this.AddArrayItem(this.nested == null ? rest : this.nested);
+            }
             this.nested = null;
           }
           else
@@ -218,25 +215,7 @@ namespace MongoDbProvider
             }
             else
             {
-              if (IsQuote(d))
-              {
-                if (quote == '\0')
-                {
-                  quote = d;
-                }
-                else if (quote == d)
-                {
-                  quote = '\0';
-                }
-              }
-              else if (d == '(')
-              {
-                parenDepth++;
-              }
-              else if (d == ')')
-              {
-                parenDepth--;
-              }
+              TrackQuoteAndParens(d);
 
               // A comma or closing brace ends the value only at paren depth zero and outside
               // quotes.
@@ -364,7 +343,7 @@ namespace MongoDbProvider
       g = new ElementNode();
       g.Name = d;
 
-      // Text is trimmed here, but the null, boolean and numeric checks below use the untrimmed
+      // Text is trimmed here, but the numeric checks below use the untrimmed
       // value.
       string i = ((string)e).Trim();
       if (JsonParser.ValueHelpers.IsQuoted(i))
@@ -427,17 +406,17 @@ namespace MongoDbProvider
         return g;
       }
 
-      if (e.Equals(JsonParser.NullKeyword))
+      if (i.Equals(JsonParser.NullKeyword))
       {
         g.Type = 10;
         g.Value = JsonParser.NullKeyword;
         return g;
       }
-      else if (e.Equals(JsonParser.TrueKeyword) || e.Equals(JsonParser.FalseKeyword))
+      else if (i.Equals(JsonParser.TrueKeyword) || i.Equals(JsonParser.FalseKeyword))
       {
 
         g.Type = 8;
-        g.Value = (string)e;
+        g.Value = i;
         return g;
       }
 
@@ -492,10 +471,10 @@ namespace MongoDbProvider
 
       if (!theParse)
       {
-        if (((string)e).Length >= 2 && ((string)e).StartsWith("/") && ((string)e).EndsWith("/"))
+        if (i.Length >= 2 && i.StartsWith("/") && i.EndsWith("/"))
         {
           g.Type = 11;
-          g.Value = ((string)e).Substring(1, ((string)e).Length - 2);
+          g.Value = i.Substring(1, i.Length - 2);
         }
         else
         {
@@ -559,6 +538,34 @@ namespace MongoDbProvider
     private static bool IsDoubleQuote(char d)
     {
       return d == '"';
+    }
+
+    /// <summary>
+    /// Follows quotes (a backslash escapes the next character inside them) and, outside quotes,
+    /// the depth of round brackets.
+    /// </summary>
+    private void TrackQuoteAndParens(char d)
+    {
+      if (IsQuote(d) && !escaped)
+      {
+        if (quote == '\0')
+        {
+          quote = d;
+        }
+        else if (quote == d)
+        {
+          quote = '\0';
+        }
+      }
+      else if (d == '(' && quote == '\0')
+      {
+        parenDepth++;
+      }
+      else if (d == ')' && quote == '\0')
+      {
+        parenDepth--;
+      }
+      escaped = quote != '\0' && d == '\\' && !escaped;
     }
 
     private static bool IsQuote(char d)
