@@ -73,9 +73,9 @@ namespace MongoDbProvider
 				{
 					// Init.
 					Initialize();
-					// The first call reports a row even if the text was empty or not an array, and
-					// hj then returns null values.
-					result = true;
+					// The first call reports no row without a document or for an empty array; an object
+					// root is read as one row.
+					result = reader != null && index < count;
 				}
 				else
 				{
