@@ -87,7 +87,7 @@ namespace MongoDbProvider {
 						} else if ("X25519".Equals(value)) {
 							key.EdParams.CurveId = 5;
 						} else if ("X448".Equals(value)) {
-							key.EdParams.CurveId = 5;
+							key.EdParams.SetCurveOid(AsnEncoder.X448Oid);
 						} else {
 							throw new CryptoException(271, "Unsupported 'crv' value.");
 						}
@@ -392,10 +392,12 @@ namespace MongoDbProvider {
 					reader.Reset();
 					reader.Load(decrypted, 0, decrypted.Length);
 				}
-				// The two leading check integers are read and discarded. They are not compared, so
-				// a wrong password shows up only as a later parse failure or as garbage values.
-				reader.ReadInt();
-				reader.ReadInt();
+				// The two leading check integers must match. A mismatch means the password was
+				// incorrect.
+				int checkInt = reader.ReadInt();
+				if (checkInt != reader.ReadInt()) {
+					throw new CryptoException(280, "Error decoding key: Password was incorrect.");
+				}
 				string privateKeyType = reader.ReadString();
 				if (ByteUtilities.EqualsIgnoreCase(privateKeyType, "ssh-rsa")) {
 					key.KeyType = 1;
