@@ -9,11 +9,11 @@ namespace MongoDbProvider {
   internal sealed class LeastFormula : FunctionFormula {
 
     /// <summary>
-    /// The function name passed to the base is "GREATEST", so evaluation dispatches under that
-    /// name.
+    /// The function name passed to the base is "LEAST"; it names the function in the
+    /// not-supported error, while the function itself is resolved from the column.
     /// </summary>
     public LeastFormula(EvdeFen.Sql.SqlFormulaColumn column, ItemList<IFormula> children)
-      : base(column, "GREATEST", children) {
+      : base(column, "LEAST", children) {
     }
 
     public override object Evaluate(FormulaEvaluationContext context, IResultSet result) {
