@@ -413,15 +413,16 @@ namespace MongoDbProvider {
 						}
 
 						int orderVal_0;
-						// Rows sharing an index name are numbered in arrival order: the first gets
-						// 0, the next 1, and so on, which becomes the column's position within
-						// that index.
-						if (pkDupMap_0.ContainsKey(rowIndex_0)) {
-							orderVal_0 = pkDupMap_0.Get(rowIndex_0) + 1;
+						// Rows sharing a table and index name are numbered in arrival order: the
+						// first gets 0, the next 1, and so on, which becomes the column's position
+						// within that index.
+						String dupKey_0 = rowCatalog_0 + "\u0001" + rowSchema_0 + "\u0001" + tableName + "\u0001" + rowIndex_0;
+						if (pkDupMap_0.ContainsKey(dupKey_0)) {
+							orderVal_0 = pkDupMap_0.Get(dupKey_0) + 1;
 						} else {
 							orderVal_0 = 0;
 						}
-						pkDupMap_0.Replace(rowIndex_0, orderVal_0);
+						pkDupMap_0.Replace(dupKey_0, orderVal_0);
 
 						Hashtable metaInfo_0 = (Hashtable)(new ParameterMap());
 						output.Add(new IndexInfo(normalizeName(rowCatalog_0), normalizeSchema(rowSchema_0), tableName, rowIndex_0, rowColumn_0, rowIsUnique_0, rowIsKey_0, rowIndexType_0, "A", orderVal_0, metaInfo_0));
