@@ -86,15 +86,14 @@ namespace MongoDbProvider
                 
 				}
 			}
-			// Schema-only requests return the column layout with no rows and never call GetRows.
-			if (PagingRules.IsSchemaOnly(behavior))
+			// Schema-only requests, and queries with no table, return the column layout with no rows and never call GetRows.
+			if (table == null || PagingRules.IsSchemaOnly(behavior))
 			{
 				ListResultSet empty = new ListResultSet(_proxy, query, new ItemList<ResultRow>());
 				empty.Initialize(dict);
 				return empty;
 			}
-			// Reached only when no exception was thrown earlier, but table may still be null here
-			// and would throw.
+			// Reached only when no exception was thrown earlier and a table is present.
 			SysTableBase create = GetOrCreateMetadata(table.GetCatalog(), table.GetSchema(), table.GetName());
 			ItemList<ResultRow> results = create.GetRows(this, query, queryParameterCollection);
 			ListResultSet aret = new ListResultSet(_proxy, query, results);
