@@ -108,7 +108,7 @@ namespace MongoDbProvider {
 					break;
 				}
 				rh = Connection.NextRequestId();
-				data = MessageBuilder.BuildGetMoreCommand ( rh, Options.Database, TableName, cursor_id, Options.SlaveOk, Options.PageSize );
+				data = MessageBuilder.BuildGetMoreCommand ( rh, CollectionName, TableName, cursor_id, Options.SlaveOk, Options.PageSize );
 				input = StreamBuffer.Create ( 1 );
 				Transport.RegisterReader(rh, input);
 				Connection.Send(data);
