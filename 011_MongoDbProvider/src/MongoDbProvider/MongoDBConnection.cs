@@ -43,6 +43,7 @@ namespace MongoDbProvider
         public ProviderParameter()
         {
             TypeExplicit = false;
+            ValueSize = -1;
         }
 
         internal DbType GetDbType()
