@@ -73,7 +73,12 @@ namespace MongoDbProvider {
 				// The statement's query is replaced in place with the rewritten query before
 				// execution.
 				stmt.GetQuery().SetQuery(virtualQuery.GetQuery());
-				IResultSet rowsWrapper = base.ExecuteQuery(stmt, qParams, resultSetType);
+				IResultSet rowsWrapper;
+				try {
+					rowsWrapper = base.ExecuteQuery(stmt, qParams, resultSetType);
+				} finally {
+					stmt.GetQuery().SetQuery(mp);
+				}
 				try {
 					RowBuffer[] crossTableValueFunctions = CreateTableFunctions(mp, crossApplyIndex[0], rowsWrapper);
 					ColumnBinding[] outputColumns = CreateOutputColumns(metadataHelpers, crossTableValueFunctions, rowsWrapper);
