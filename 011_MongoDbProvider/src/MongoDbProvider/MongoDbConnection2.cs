@@ -2726,7 +2726,7 @@ namespace MongoDbProvider
           for (int index = 0; index < extraColumns.R(); ++index)
           {
             EvdeFen.Sql.ColumnInfo column = extraColumns.x(index);
-            if (StringUtil.IsEmpty(column.GetTableName()) || !StringUtil.IsEmpty(table) && StringUtil.eq(table, column.GetColumnName()))
+            if (StringUtil.IsEmpty(column.GetTableName()) || !StringUtil.IsEmpty(table) && StringUtil.eq(table, column.GetTableName()))
               columns.q(EvdeFen.Sql.ColumnInfo.CreateFrom(column, ordinal++, lastColumn.GetCatalogName(), lastColumn.GetSchemaName(), lastColumn.GetTableName(), lastColumn.GetTableAlias(), column.GetColumnName(), column.GetColumnAlias(), column.GetDataType(), column.GetBinaryDataType(), column.GetColumnSize(), column.GetPrecision(), column.GetScale(), column.GetIsDbGenerated(), column.GetIsOwnedByDB(), column.GetIsHidden(), column.GetIsNullable(), column.GetIsReadonly(), column.GetIsKey(), column.GetIsAutoIncrement(), column.GetDescription(), column.GetReference()));
           }
         }
