@@ -340,7 +340,7 @@ namespace MongoDbProvider {
         // The aggregate constructors receive whether a table is present.
         return new CountFunction(!noTable);
       }
-      if (NameEquality.Matches(name, "BIG_COUNT")) {
+      if (NameEquality.Matches(name, "COUNT_BIG")) {
         return new BigCountFunction(!noTable);
       }
       if (NameEquality.Matches(name, "SUM")) {
