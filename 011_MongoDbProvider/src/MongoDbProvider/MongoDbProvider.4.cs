@@ -445,6 +445,7 @@ namespace MongoDbProvider
 				}
 				else
 				if( (right is IValueListSource) &&
+					(right is ISubqueryTable) &&
 					(left is ValueListSource)   )
 				{
 					SqlExpression[] columns =
