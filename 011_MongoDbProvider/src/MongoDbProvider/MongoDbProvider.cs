@@ -860,6 +860,7 @@ namespace MongoDbProvider {
                 if (indexes[i] == current.Children().Count()) {
                     if (lastIndex) {
                         if (isLast) {
+                            node = null;
                             // A null value is stored only if its type is explicitly Null.
                             if (value != null || valueType == NodeKind<JsonNode>.Null) {
                                 node = new JsonNode(NodeKind<JsonNode>.Value, "", value, valueType);
