@@ -154,8 +154,8 @@ namespace MongoDbProvider {
             EvdeFen.Sql.SqlStatement statement = (EvdeFen.Sql.SqlStatement)value;
             EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> columns = statement.GetColumns();
             EvdeFen.Sql.SqlTable table = statement.GetTable();
-            // Metadata is looked up by the table alias, not the table name.
-            TableMetadata metadata = DataTypeMapper.GetTableMetadata(connection, DatabaseName, schema, table.GetAlias());
+            // Metadata is looked up by the table name, not the table alias.
+            TableMetadata metadata = DataTypeMapper.GetTableMetadata(connection, DatabaseName, schema, table.GetName());
             EvdeFen.Sql.ColumnInfo[] result = new EvdeFen.Sql.ColumnInfo[columns.Size()];
             DataTypeMapper2 mapper;
             if (connection is MongoDbConnection2) {
