@@ -89,10 +89,10 @@ namespace MongoDbProvider
 				}
 				else
 				{
-					// When the current result runs out, following queries are tried until one
-					// yields a data row; a batch opening with a schema row ends this result so
-					// NextResult can pick it up.
-					while (true)
+					// When the current result runs out and its batch is used up, following queries
+					// are tried until one yields a data row; a batch opening with a schema row ends
+					// this result so NextResult can pick it up.
+					while (this.batch == null || this.batchPosition >= this.batch.MW())
 					{
 						d = this.rowSource.AdvanceQuery();
 						if (!d)
