@@ -81,10 +81,13 @@ namespace MongoDbProvider {
                     for (
                     ; keys.lj(); 
                     ) {
-                        // Blanks every persisted key on the connection before saving, so the
-                        // serialized file only carries entries that are still non-empty.
+                        // Copies each non-empty live value onto its persisted key before saving,
+                        // so the serialized file carries the current settings.
                         string key = ((string)(keys.lQ()));
-                        this.Connection.SetConnectionPropertyValue(key, "");
+                        string value = this.GetSetting(this.oauthSettings.Get(key));
+                        if ((StringUtil.IsEmpty(value) == false)) {
+                            this.Connection.SetConnectionPropertyValue(key, value);
+                        }
                     }
                     this.SaveSettings(store);
                 }
