@@ -149,7 +149,7 @@ namespace MongoDbProvider
 		public float ReadSingleBE()
 		{
 			byte[] bytes = Fetch(4);
-			float value = GetSingleBE(bytes, 0);
+			float value = GetSingleBE(new byte[] { bytes[0], bytes[1], bytes[2], bytes[3] }, 0);
 
 			return value;
 		}
@@ -157,7 +157,7 @@ namespace MongoDbProvider
 		public double ReadDoubleBE()
 		{
 			byte[] bytes = Fetch(8);
-			double value = GetDoubleBE(bytes, 0);
+			double value = GetDoubleBE(new byte[] { bytes[0], bytes[1], bytes[2], bytes[3], bytes[4], bytes[5], bytes[6], bytes[7] }, 0);
 
 			return value;
 		}
