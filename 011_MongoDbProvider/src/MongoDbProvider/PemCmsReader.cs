@@ -80,7 +80,7 @@ namespace MongoDbProvider
           }
           else
           {
-            buffer.B(chunk, start + needed, count - needed);
+            buffer.B(chunk, start + needed, start + count);
 
             data = buffer.x();
             offset = 0;
