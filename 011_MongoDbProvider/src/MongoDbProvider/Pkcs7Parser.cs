@@ -33,7 +33,8 @@ namespace MongoDbProvider
         /// <summary>
         /// Orders the list from issuer to subject by matching issuer names against subject names.
         /// The first loop starts from the first certificate in the bundle and climbs to the top
-        /// issuer. The second loop starts again from that top and descends to the lowest subject.
+        /// issuer. The second loop starts from the first certificate, now the last entry, and
+        /// descends to the lowest subject.
         /// Lists of zero or one certificate are left as they are.
         /// </summary>
         private void SortChain(CertificateList chain)
@@ -68,9 +69,9 @@ namespace MongoDbProvider
                     break;
                 }
             }
-            // The downward walk restarts from the head, not from the seed. Subjects hanging below
-            // the seed can then be reached too.
-            current = (Certificate)ordered.H(0);
+            // The downward walk continues from the seed, the last entry, so subjects hanging below
+            // the seed can be reached too.
+            current = (Certificate)ordered.H(ordered.g() - 1);
             while (true)
             {
                 subject = FindLinked(current, chain, false);
@@ -929,8 +930,12 @@ namespace MongoDbProvider
             info.l = new AsnEncoder();
             info.l.Y(curveName);
             info.l.d = AsnEncoder.a(this.PrivateValue.O(), info.l.H());
-            info.l.dhw = AsnEncoder.a(PublicX.O(), info.l.H());
-            info.l.l = AsnEncoder.a(this.PublicY.O(), info.l.H());
+            bool check = PublicX == null || this.PublicY == null;
+            if (!check)
+            {
+                info.l.dhw = AsnEncoder.a(PublicX.O(), info.l.H());
+                info.l.l = AsnEncoder.a(this.PublicY.O(), info.l.H());
+            }
             byte[] encoded = info.H();
             byte[] result = encoded;
             return result;
