@@ -33,9 +33,10 @@ internal class QueryExecutor
 		if (this.factory == null) {
 			lock(synchronizeRoot) {
 				if (this.factory == null) {
-					this.factory = ManagedFactory(this.connection);
-					taskEngine = this.factory.x();
-					this.factory.S = null;
+					EngineHandle newFactory = ManagedFactory(this.connection);
+					taskEngine = newFactory.x();
+					newFactory.S = null;
+					this.factory = newFactory;
 				}
 			}
 		}
