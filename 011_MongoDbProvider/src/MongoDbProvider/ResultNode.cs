@@ -43,6 +43,6 @@ namespace MongoDbProvider {
       this.children = original.children;
     }
 
-    private ItemList<ResultNode> children;
+    private ItemList<ResultNode> children = new ItemList<ResultNode>();
   }
 }
