@@ -602,6 +602,7 @@ namespace MongoDbProvider
 			this.rows = (ItemList<ResultRow>)source;
 			this.bindings = null;
 			this.BuildBindings();
+			base.RestoreState(null);
 			this.Absolute(-1);
 		}
 
@@ -929,6 +930,7 @@ namespace MongoDbProvider
 		internal override void ReplaceSource(object source)
 		{
 			this.accessor = (IRowAccessor)source;
+			base.RestoreState(null);
 			this.Absolute(-1);
 		}
 	}
