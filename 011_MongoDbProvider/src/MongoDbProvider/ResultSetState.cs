@@ -70,7 +70,7 @@ namespace MongoDbProvider {
             if (StringUtil.IsEmpty(name) || current == null || !(current.MW() > 0)) {
                 return new ItemList<ResultRow>();
             }
-            if (name != null && !name.Equals("") && !NameEquality.c(name, name)) {
+            if (name != null && !name.Equals("") && !NameEquality.c(name, GetTableName())) {
                 return new ItemList<ResultRow>();
             }
             int verbosity = connection.GetVerbosity();
