@@ -31,7 +31,7 @@ namespace MongoDbProvider
 				this.eyn.p(0);
 				this.eyn.IJ(0);
 				((HttpTransferBase)this.eyn).SetLocalFile("");
-				this.eyn.D(false);
+				this.eyn.D(true);
 				this.eyn.S("us-east-1");
 				this.eyn.di("");
 				this.eyn.rP(60);
