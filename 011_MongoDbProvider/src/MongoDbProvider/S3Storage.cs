@@ -187,11 +187,11 @@ namespace MongoDbProvider {
 
 			String firewallUser = connection.GetConnectionProperty("FirewallUser");
 			if (firewallUser != null && firewallUser.Length > 0) 
-				settings.SetProxyPassword(firewallUser);
+				settings.SetProxyUser(firewallUser);
 
 			String firewallPassword = connection.GetConnectionProperty("FirewallPassword");
 			if (firewallPassword != null && firewallPassword.Length > 0) 
-				settings.SetProxyUser(firewallPassword);
+				settings.SetProxyPassword(firewallPassword);
 
 			String firewallPort = connection.GetConnectionProperty("FirewallPort");
 			if (firewallPort != null && firewallPort.Length > 0) {
@@ -254,9 +254,9 @@ namespace MongoDbProvider {
 			String firewallTimeout = connection.GetConnectionProperty("Timeout");
 			if (firewallTimeout != null && firewallTimeout.Length > 0) {
 				try {
-					// The property is read in seconds and multiplied by 1000, so "30" passes
-					// 30000.
-					settings.SetTimeoutSeconds(StringUtil.eD(firewallTimeout, 0) * 1000);
+					// The property is read in seconds and passed as is, so "30" passes
+					// 30.
+					settings.SetTimeoutSeconds(StringUtil.eD(firewallTimeout, 0));
 				} catch (ResolverException ex) {
 					if (logger != null) {
 						logger.LogException(0, "S3", ex);
@@ -439,8 +439,10 @@ namespace MongoDbProvider {
 
 				if (retry < 2) {
 					// retry below 2 here means the loop ended by timeout; only a log entry is
-					// written, and logger is not null-checked.
-					logger.Log(1, "S3", StringUtil.th("It has timed out to acquire lock {0} for S3 storage.", new string[] { rh.lockPath }));
+					// written, when a logger is set.
+					if (logger != null) {
+						logger.Log(1, "S3", StringUtil.th("It has timed out to acquire lock {0} for S3 storage.", new string[] { rh.lockPath }));
+					}
 				}
 				else {
 					settings.SetBucket(rh.lockPath);
