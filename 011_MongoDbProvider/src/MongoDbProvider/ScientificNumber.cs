@@ -105,10 +105,10 @@ namespace MongoDbProvider {
                     fractionPart = "0";
                     if ((scale <= digitText.Length)) {
                         if ((digitText.Length == scale)) {
-                            integerPart = digitText;
+                            integerPart = (digitText + this.Zeros((pointPosition - scale)));
                         }
                         else {
-                            integerPart = digitText.Substring(0, scale);
+                            integerPart = (digitText.Substring(0, scale) + this.Zeros((pointPosition - scale)));
                         }
                     }
                     else if ((scale >= pointPosition)) {
@@ -120,7 +120,7 @@ namespace MongoDbProvider {
                         }
                     }
                     else {
-                        integerPart = (digitText + (this.Zeros((scale - digitText.Length)) + ""));
+                        integerPart = (digitText + (this.Zeros((pointPosition - digitText.Length)) + ""));
                     }
                 }
                 else {
@@ -132,7 +132,7 @@ namespace MongoDbProvider {
                         else {
                             length = scale;
                         }
-                        integerPart = digitText.Substring(0, length);
+                        integerPart = (digitText.Substring(0, length) + this.Zeros((pointPosition - length)));
                         fractionPart = "0";
                     }
                     else if ((scale >= digitText.Length)) {
