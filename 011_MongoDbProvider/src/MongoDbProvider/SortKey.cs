@@ -48,11 +48,15 @@ namespace MongoDbProvider {
         }
 
         /// <summary>
-        /// MemberwiseClone copies the buffer references, so a clone shares its buffers with the
-        /// source and edits to one show in the other.
+        /// The clone gets its own buffers holding the source's text, so edits to one do not show
+        /// in the other.
         /// </summary>
         public object Clone() {
-            object result = MemberwiseClone();
+            SortKey result = (SortKey)MemberwiseClone();
+            result.left = new TextBuffer3();
+            result.left.D(left.n());
+            result.right = new TextBuffer3();
+            result.right.D(this.right.n());
             return result;
         }
 
