@@ -172,6 +172,7 @@ namespace MongoDbProvider {
 
             if ( null != statement ) {
                 EvdeFen.Sql.SqlStatement copy = null;
+                int removed = 0;
                 EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> columns = statement.GetColumns();
 
                 for ( int index = 0; index < columns.Size(); index++ ) {
@@ -205,7 +206,7 @@ namespace MongoDbProvider {
                         }
                     }
 
-                    var adjusted = this.AdjustValue( value, updateMode );
+                    var adjusted = this.AdjustValue( value, statement is EvdeFen.Sql.SqlInsertStatement ? insertMode : updateMode );
                     // Reference inequality is the change test here, because AdjustValue returns
                     // the very same object when it leaves a value alone.
                     if ( adjusted != value ) {
@@ -220,6 +221,7 @@ namespace MongoDbProvider {
                         if ( adjusted == RemoveMarker ) {
                             copy.GetParameterList().Remove( ( EvdeFen.Sql.SqlValueExpression ) column.GetValueExpr() );
                             copy.GetColumns().Remove( column );
+                            removed++;
                         } else if ( column.IsValueParameter() ) {
                             // This writes into the caller's parameter object, not into the clone.
                             parameter.SetValue( adjusted );
@@ -235,7 +237,7 @@ namespace MongoDbProvider {
 
                             // The literal column is replaced in the cloned list only. The original
                             // statement keeps its column.
-                            copy.GetColumns().Set( index, new EvdeFen.Sql.SqlGeneralColumn( column.GetColumnName(), column.GetAlias(), new EvdeFen.Sql.SqlValueExpression( sqlValue ) ) );
+                            copy.GetColumns().Set( index - removed, new EvdeFen.Sql.SqlGeneralColumn( column.GetColumnName(), column.GetAlias(), new EvdeFen.Sql.SqlValueExpression( sqlValue ) ) );
                         }
                     }
                 }
