@@ -246,7 +246,7 @@ namespace MongoDbProvider
 
 			// For range comparisons against the literal string "[]", the column is treated as type
 			// 4, an array.
-			if (criteria.GetOperator() == ComparisonType.BIGGER || criteria.GetOperator() == ComparisonType.BIGGER_EQUAL || criteria.GetOperator() == ComparisonType.SMALLER || criteria.GetOperator() == ComparisonType.SMALLER_EQUAL)
+			if ((criteria.GetOperator() == ComparisonType.BIGGER || criteria.GetOperator() == ComparisonType.BIGGER_EQUAL || criteria.GetOperator() == ComparisonType.SMALLER || criteria.GetOperator() == ComparisonType.SMALLER_EQUAL) && right.IsEvaluatable())
 			{
 				val = right.Evaluate();
 
