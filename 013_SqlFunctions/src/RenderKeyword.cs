@@ -213,6 +213,7 @@ namespace SqlFunctions {
 						flag = mirorelRender.HandleError(rse, parentrsc);
 					} catch (DetailedException rseEx) {
 						mirorelRender.savedException = rseEx;
+						flag = true;
 					}
 					
 					if (!flag) {
