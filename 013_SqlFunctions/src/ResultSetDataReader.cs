@@ -571,9 +571,8 @@ namespace SqlFunctions {
         /// <param name="i">specified i.</param>
         /// <returns>Char.</returns>
         public override char GetChar(int i) {
-            // The char getter reads with the byte type code, so the unboxing cast to char depends
-            // on what the result set returns for that code.
-            char value1 = this.GetFieldValue<char>(i, TypeByte);
+            // The char getter reads the string value and returns its first character.
+            char value1 = this.GetFieldValue<string>(i, TypeString)[0];
             return value1;
         }
 
