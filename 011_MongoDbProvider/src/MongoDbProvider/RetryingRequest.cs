@@ -72,6 +72,7 @@ namespace MongoDbProvider {
         /// <param name="holder"> </param>
         public void Execute(IValueHolder holder) {
             bool succeeded = false;
+            attemptCount = 0;
             ParallelPageProvider.OperationRequest request = (ParallelPageProvider.OperationRequest) holder.GetUserState();
             // With the default limit of 1 from the constructor, only one attempt runs unless
             // Initialize raised the limit.
@@ -97,9 +98,10 @@ namespace MongoDbProvider {
                         // This repeat runs outside the retry catch, so any exception it throws
                         // leaves Execute directly without waits or logging.
                         ExecuteSource(request);
-                        // Continue skips the wait and does not count as an attempt.
+                        // A successful repeat ends the execution, like a first-try success.
                         reauthenticationCount++;
-                        continue;
+                        succeeded = true;
+                        break;
                     } else {
                         error = FindFilterEntry(resolverError);
                         if (error == null) {
