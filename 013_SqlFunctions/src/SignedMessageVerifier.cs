@@ -521,7 +521,7 @@ namespace SqlFunctions
 				else
 				{
 					object publicKeyParameters = null;
-					bool flag43 = KeyFormats.SignatureAlgorithmName(signerCertificate.SignatureAlgorithm.Algorithm.Id).Contains("ECDSA");
+					bool flag43 = signerCertificate.TbsCertificate.SubjectPublicKeyInfo.Algorithm.Algorithm.Id.Equals("1.2.840.10045.2.1");
 					if (flag43)
 					{
 						AsymmetricKey key = new AsymmetricKey();
