@@ -28,6 +28,7 @@ public override string Evaluate(string value, string[] args) {
       // Quoting is on unless the second argument is "false", compared case-insensitively. Any
       // other value keeps it on.
       var quoted = true;
+      dbType = 0;
       if (args != null)
         if (args.Length > 0) {
           if ((args[0].ToLower().Equals("sqlite"))) {
