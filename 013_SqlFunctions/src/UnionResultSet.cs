@@ -224,16 +224,16 @@ namespace SqlFunctions
         {
             object converted;
 
-            // Values of a different type are converted using the bottom column's type and scale
-            // before being tagged with the top column's type.
+            // Values of a different type are converted to the top column's type and scale, the
+            // type they are tagged with.
             if (topColumns[i].GetDataType() == bottomColumns[i].GetDataType())
             {
                 converted = value;
             }
             else
             {
-                converted = QueryExecutionContext.GetConverter(true).K(QueryExecutionContext.GetConverter(true).AB(value), bottomColumns[i].GetDataType(),
-                    bottomColumns[i].GetScale());
+                converted = QueryExecutionContext.GetConverter(true).K(QueryExecutionContext.GetConverter(true).AB(value), topColumns[i].GetDataType(),
+                    topColumns[i].GetScale());
             }
             return converted;
         }
