@@ -296,7 +296,7 @@ namespace SqlFunctions
       /// </summary>
       public void WriteDataDescriptor()
  {
- bool hasMarker = Sink.TryRewindToMarker( "descriptor" );
+ bool hasMarker = !currentEntry.f() && Sink.TryRewindToMarker( "descriptor" );
  long compressedSize = currentEntry.e();
  entryBytes = currentEntry.W();
  if( currentEntry.f() || !hasMarker )
