@@ -107,7 +107,7 @@ namespace SqlFunctions
       /// </summary>
       public void RecordMarker( string name )
  {
- if( stream == null || observer != null )
+ if( stream == null || observer != null || !stream.BaseStream.CanSeek )
  {
  return;
  }
