@@ -148,7 +148,7 @@ namespace SqlFunctions {
 
 
 		public void ClearAll() {
-			// These lock on the map object, while Acquire locks on syncRoot and swaps the map, so
+			// This locks on the map object, while Acquire locks on syncRoot and swaps the map, so
 			// the two locks do not exclude each other.
 			lock(pools) {
 				IObjectHolder keyset = pools.GetKeyList();
@@ -162,7 +162,7 @@ namespace SqlFunctions {
 		public void ClearPool(string driverClassName) {
 			if(driverClassName == null)
 				return;
-			lock(pools) {
+			lock(syncRoot) {
 				if(pools.ContainsKey(driverClassName)) {
 					ConnectionPool pool = pools.GetItem(driverClassName);
 					// Shuts down before removal, so a concurrent Acquire retries instead of taking
