@@ -1041,9 +1041,9 @@ namespace SqlFunctions
 						{
 							foreach (string l_sOption in l_arrOptions)
 							{
-								if (l_sOption.ToLower().StartsWith("nextdata="))
+								if (l_sOption.Trim().ToLower().StartsWith("nextdata="))
 								{
-									l_iLine = Utilities.ParseInt(StringSlicer.c(l_sOption, 9)) - 1;
+									l_iLine = Utilities.ParseInt(StringSlicer.c(l_sOption.Trim(), 9)) - 1;
 									l_iNextDataCount++;
 									break;
 								}
