@@ -2384,8 +2384,8 @@ namespace SqlFunctions
 				p_oRawExpectedJSON.s(sub_base_path + "/[" + (i + 1) + "]");
 
 				// With ignore order on, a child whose name differs, or a pair of unnamed children
-				// whose values differ, starts a search of the expected siblings. A sibling with
-				// the same name but a different value throws straight away. If no sibling matches,
+				// whose values differ, starts a search of the expected siblings. A named sibling
+				// with the same name but a different value throws straight away. If no sibling matches,
 				// the expected cursor is left back on the parent path.
 				if (p_bIgnoreOrder && !(Utf8Encoder.FW(p_oRawExpectedJSON.N(), p_oRawSubmittedJSON.N()) && (!p_oRawExpectedJSON.N().Equals("") || !p_oRawSubmittedJSON.N().Equals("") || Utilities.EqualsIgnoreCase(p_oRawExpectedJSON.K(), p_oRawSubmittedJSON.K()))))
 				{
@@ -2394,7 +2394,7 @@ namespace SqlFunctions
 					for (int j = 0; j < p_oRawExpectedJSON.ue(); j++)
 					{
 						p_oRawExpectedJSON.s(sub_base_path + "/[" + (j + 1) + "]");
-						if (Utf8Encoder.FW(p_oRawExpectedJSON.N(), p_oRawSubmittedJSON.N()))
+						if (Utf8Encoder.FW(p_oRawExpectedJSON.N(), p_oRawSubmittedJSON.N()) && (!p_oRawExpectedJSON.N().Equals("") || Utilities.EqualsIgnoreCase(p_oRawExpectedJSON.K(), p_oRawSubmittedJSON.K())))
 						{
 							if (Utilities.EqualsIgnoreCase(p_oRawExpectedJSON.K(), p_oRawSubmittedJSON.K()))
 							{
