@@ -1871,15 +1871,15 @@ namespace RedshiftProvider {
         }
 
         /// <summary>
-        /// Builds a name such as PK_Customers_Id. The first two parts are added only when
-        /// SupportsMultipleCatalogs is on and they are non-empty.
+        /// Builds a name such as PK_Customers_Id. The catalog and schema parts are added only when
+        /// the matching multiple-catalog or multiple-schema option is on and they are non-empty.
         /// </summary>
         private static string BuildPrimaryKeyName(string b, string c, string k, string r) {
             SqlTextBuilder sb = new SqlTextBuilder();
             sb.IT("PK");
             if (ConfigSource.U.GetConfigAsBoolean(DbOptions.SupportsMultipleCatalogs, false) && !StringHelper.Ro(b))
                 sb.IT("_").IT(b);
-            if (ConfigSource.U.GetConfigAsBoolean(DbOptions.SupportsMultipleCatalogs, false) && !StringHelper.Ro(c))
+            if (ConfigSource.U.GetConfigAsBoolean(DbOptions.SupportsMultipleSchemas, false) && !StringHelper.Ro(c))
                 sb.IT("_").IT(c);
             sb.IT("_").IT(k);
             sb.IT("_").IT(r);
