@@ -136,10 +136,13 @@ namespace SqlFunctions
 
 				definition.DataType = dataType.GetDataType();
 
-				// Only the first type factor is kept as the size; a scale is dropped when parsing
-				// ALTER.
+				// The first type factor is kept as the size and the second, when present, as the
+				// scale.
 				if (dataType.GetFactors().Length >= 1) {
 					definition.ColumnSize = dataType.GetFactors()[0];
+				}
+				if (dataType.GetFactors().Length >= 2) {
+					definition.Scale = dataType.GetFactors()[1];
 				}
 				
 				definitions.Add(definition);
