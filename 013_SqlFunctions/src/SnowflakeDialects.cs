@@ -60,7 +60,10 @@ namespace SqlFunctions {
 				tokenizer.NextToken();
 
 				columns = new SqlCollection<SqlColumnDefinition>();
-				// Exactly one column definition is read per ADD.
+				// Exactly one column definition is read per ADD, after an optional COLUMN keyword.
+				if(tokenizer.LookaheadToken2().Equals("COLUMN")) {
+					tokenizer.NextToken();
+				}
 				columns.Add(ParseColumnDefinition(tokenizer));
 				result = new AddColumnAction(columns, false, false);
 			} else if(token.Equals("ALTER")) {
