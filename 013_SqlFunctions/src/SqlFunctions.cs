@@ -641,7 +641,7 @@ namespace SqlFunctions {
             int d = seed + c;
             d += a.CharAt(b) ^ d << 7;
             int g = b + 1;
-            while(g < c) {
+            while(g < b + c) {
                 d += a.CharAt(g) ^ d << 7;
                 g++;
             }
