@@ -17,7 +17,7 @@ internal class ByteKeyCache {
             return "";
         }
         int start = offset;
-        int end = length;
+        int end = offset + length;
         int hash = this.seed + length;
         hash += (int)bytes[start] ^ hash << 7;
         int i;
