@@ -280,11 +280,11 @@ namespace MongoDbProvider
             this.Exponent1.Encode(writer);
             this.Exponent2.Encode(writer);
             this.Coefficient.Encode(writer);
-            // Extra primes are written only when a() reports them, and they take tag 160 just
-            // before encoding.
+            // Extra primes are written only when a() reports them, and they take tag 48 (SEQUENCE)
+            // just before encoding.
             if (this.OtherPrimes.a())
             {
-                this.OtherPrimes.S(160);
+                this.OtherPrimes.S(48);
                 this.OtherPrimes.Encode(writer);
             }
             writer.R(base.G);
