@@ -38,10 +38,10 @@ namespace SqlFunctions
 			this.Exponent1.Encode(content);
 			this.Exponent2.Encode(content);
 			this.Coefficient.Encode(content);
-			// Other primes are written only when present, and are retagged 160 before encoding.
+			// Other primes are written only when present, and are tagged 48 (SEQUENCE) before encoding.
 			if (this.OtherPrimes.y())
 			{
-				this.OtherPrimes.U(160);
+				this.OtherPrimes.U(48);
 				this.OtherPrimes.Encode(content);
 			}
 			content.y((int)this.o);
