@@ -80,6 +80,8 @@ namespace SqlFunctions
 				case 7:
 					item = new hUS();
 					break;
+				default:
+					throw new TlsException(446, "Error decoding.");
 			}
 			;
 			// Rebuilds the tag as context-specific (bit 128) plus the low bits read, e.g. form 7
