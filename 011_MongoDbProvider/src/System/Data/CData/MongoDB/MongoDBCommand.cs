@@ -80,9 +80,9 @@ namespace System.Data.CData.MongoDB {
     private bool _pendingAsyncRequest = false;
     private global::EvdeFen.Sql.QueryParameterCollection _parameterCache = new global::EvdeFen.Sql.QueryParameterCollection();
     public MongoDBCommand(string commandText, MongoDBConnection connection, MongoDBTransaction transaction) {
-      // Parsers are cached per command text, ignoring case. Texts that differ only in letter case
-      // therefore share one parsed result.
-      _sqlParsers = new Dictionary<string, SqlParser> (StringComparer.CurrentCultureIgnoreCase);
+      // Parsers are cached per command text, compared ordinally, so only identical texts share
+      // one parsed result.
+      _sqlParsers = new Dictionary<string, SqlParser> (StringComparer.Ordinal);
       Connection = connection;
       CommandText = commandText;
       Transaction = transaction;
