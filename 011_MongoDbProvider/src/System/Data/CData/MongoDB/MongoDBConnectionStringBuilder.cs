@@ -2223,10 +2223,11 @@ namespace System.Data.CData.MongoDB {
 			}
 			
 			// At this point value is always null, so a "_persist_" key is stored with an empty
-			// string. Add throws if the same key is looked up twice, because the first lookup
-			// already stored it.
+			// string the first time it is looked up.
 			if (key.StartsWith("_persist_")) {
-				UndocumentedProperties.Add(key, Convert.ToString(value));
+				if (!UndocumentedProperties.ContainsKey(key)) {
+					UndocumentedProperties.Add(key, Convert.ToString(value));
+				}
 				return true;
 			}
 			// Unknown keys return false, which makes the indexer throw.
