@@ -1432,9 +1432,10 @@ namespace System.Data.CData.Redshift {
         return true;
       } else if (key.StartsWith("_persist_")) {
         // The value parameter was set to null at the start of this method, so the entry is stored
-        // as a null string under the key. Add throws ArgumentException if the key is already
-        // present.
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        // as a null string under the key, the first time it is looked up.
+        if (!UndocumentedProperties.ContainsKey(key)) {
+          UndocumentedProperties.Add(key, Convert.ToString(value));
+        }
         // Returns success so that the indexer getter does not throw for this prefix.
         return true;
       } else return false;
