@@ -2151,7 +2151,10 @@ namespace System.Data.CData.Snowflake
 
       if (key.StartsWith("_persist_"))
       {
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        if (!UndocumentedProperties.ContainsKey(key))
+        {
+          UndocumentedProperties.Add(key, Convert.ToString(value));
+        }
         return true;
       }
 
