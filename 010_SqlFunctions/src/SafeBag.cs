@@ -79,6 +79,12 @@ namespace SqlFunctions
 					if (flag)
 					{
 						f = this.attributes.AccumulateChunk(d, f);
+						flag = !this.attributes.complete;
+						if (flag)
+						{
+							result = f;
+							return result;
+						}
 					}
 				}
 				f = this.FinishDecode(d, f);
