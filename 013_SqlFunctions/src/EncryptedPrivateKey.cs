@@ -86,6 +86,12 @@ namespace SqlFunctions {
 							if (flag)
 							{
 								b = this.attributes.FR(a, b);
+								flag = !this.attributes.drk;
+								if (flag)
+								{
+									result = b;
+									return result;
+								}
 							}
 							b = this.K(a, b);
 							result = b;
