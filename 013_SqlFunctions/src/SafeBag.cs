@@ -78,6 +78,12 @@ namespace SqlFunctions {
 				if (flag)
 				{
 					b = this.attributes.FR(a, b);
+					flag = !this.attributes.drk;
+					if (flag)
+					{
+						result = b;
+						return result;
+					}
 				}
 			}
 			b = base.K(a, b);
