@@ -180,8 +180,8 @@ class ToBoolFormatter : AttributeFormatterBase, IAttributeFormatter {
       string[] parts;
       string result;
       try {
-        format = null;
-        // The "false,true" default applies only when args is present but empty.
+        format = "false,true";
+        // The "false,true" default applies when args is missing or empty.
         if ((args != null)) {
           if ((args.Length) > (0)) {
             format = args[0];
