@@ -968,8 +968,8 @@ namespace MongoDbProvider
 				}
 			}
 
-			// Fetch the next record from the underlying resultset
-			if (results.Next())
+			// Fetch the next record from the underlying resultset; dropped records are skipped
+			while (results.Next())
 			{
 				// Store the fetched record in the row event
 				if (rowEvent.Row == null)
@@ -986,6 +986,7 @@ namespace MongoDbProvider
 
 				// Invoke any transforming code that would need that record
 				// to transform or extend it in whatever ways it does.
+				rowEvent.TransformedRows = null;
 				messenger.TransformRows(rowEvent);
 
 				// Check to see if the transform code resulted in no rows or
@@ -1001,7 +1002,7 @@ namespace MongoDbProvider
 				else if (rowEvent.TransformedRows.Length == 0)
 				{
 					// No rows
-					return Next();
+					continue;
 				}
 
 				// We have several potentially modified rows to return
