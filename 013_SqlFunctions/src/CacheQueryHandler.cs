@@ -665,13 +665,14 @@ namespace SqlFunctions
                 this.pendingRows = null;
                 this.rowIndex = -1;
             }
-            if (this.source.Next()) {
+            while (this.source.Next()) {
                 if (this.eventArgs.Row == null) {
                     this.eventArgs.Row = new EvdeFen.Sql.TransformRow(this.ReadValues());
                 }
                 else {
                     this.eventArgs.Row.Values = this.ReadValues();
                 }
+                this.eventArgs.TransformedRows = null;
                 this.listener.OnTransformed(this.eventArgs);
                 if (this.eventArgs.TransformedRows == null) {
                     this.currentRow = this.eventArgs.Row;
@@ -679,7 +680,7 @@ namespace SqlFunctions
                 }
                 else {
                     if (this.eventArgs.TransformedRows.Length == 0) {
-                        return this.Next();
+                        continue;
                     }
                     this.pendingRows = this.eventArgs.TransformedRows;
                     this.rowIndex = 0;
