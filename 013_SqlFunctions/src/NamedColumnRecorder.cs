@@ -737,6 +737,7 @@ namespace SqlFunctions {
         
         internal TreeNode ()
         {
+            this.children = new ItemList<TreeNode>();
         }
         
         public virtual int GetChildCount()
