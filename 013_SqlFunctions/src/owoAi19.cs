@@ -349,9 +349,14 @@ namespace SqlFunctions
                             valueList = (SqlExpressionList)right;
                             foreach (SqlExpression v in valueList.GetExprList())
                             {
-                                // Each IN item is cast to a value expression, so an IN list
-                                // holding anything else throws here.
-                                valueExpr = (SqlValueExpression)v;
+                                // Any IN item that is not a value expression means the
+                                // shortcut does not apply.
+                                valueExpr = v as SqlValueExpression;
+                                if (valueExpr == null)
+                                {
+                                    rows.Clear();
+                                    break;
+                                }
 
                                 row = RecordFactory.CreateEmpty();
                                 row.Tn(leftColumn.GetColumnName(), valueExpr.GetParameterValueAsString());
