@@ -48,6 +48,7 @@ internal class ConverterBase {
 				string segment = segments[i];
 				if (i == segments.Length - 1 && segments[i].IndexOf('[') > 0) {
 					int bracket = segments[i].IndexOf('[');
+					colon = segment.IndexOf(':', 0, bracket);
 					path = path + "/" + StringUtil3.x(segment, colon + 1, bracket);
 					string filter = StringUtil3.N(segment, bracket);
 					filter = StringHelper.N(filter, "\\s+|&quot;", "");
