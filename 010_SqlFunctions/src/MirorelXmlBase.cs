@@ -192,6 +192,7 @@ namespace SqlFunctions
 					if (i == parts.Length - 1 && parts[i].IndexOf('[') > 0)
 					{
 						int bracket = parts[i].IndexOf('[');
+						colon = part.IndexOf(':', 0, bracket);
 						path = path + "/" + StringUtil2.U(part, colon + 1, bracket);
 						string filter = StringUtil.og(StringUtil2.d(part, bracket), "\\s+|&quot;", "");
 						path += filter;
