@@ -227,6 +227,7 @@ namespace SqlFunctions
 					if (check)
 					{
 						bracket = segments[i].IndexOf('[');
+						colon = segment.IndexOf(':', 0, bracket);
 
 						path = path + "/" + StringSlicer.g(segment, colon + 1, bracket);
 
