@@ -85,12 +85,17 @@ namespace SqlFunctions
                     length--;
                     result += ".";
                     double fraction = value % 1;
-                    fraction = RoundFraction(decimals, fraction);
                     int digits = Math.Min(length, decimals);
+                    fraction = RoundFraction(digits, fraction);
+                    if (fraction >= 1)
+                    {
+                        fraction -= 1;
+                        result = ToText(integerPart + 1) + ".";
+                    }
                     // Adding 1 before scaling keeps leading zeros of the fraction, which
                     // Substring(1) then drops with the 1; 0.05 with 2 digits gives 105, hence
                     // "05".
-                    return sign + result + ToText(ToLong((fraction + 1) * Math.Pow(10, digits))).Substring(1);
+                    return sign + result + ToText(ToLong(Math.Round((fraction + 1) * Math.Pow(10, digits)))).Substring(1);
                 }
             }
         }
