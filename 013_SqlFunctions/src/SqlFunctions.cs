@@ -282,7 +282,13 @@ namespace SqlFunctions {
                 // then waits for the readers already inside to drain. A Mutex belongs to the
                 // thread that acquired it, so ExitWrite must run on the same thread.
                 WaitOrThrow(writerMutex, a);
-                WaitOrThrow(noReadersEvent, a);
+                try {
+                    WaitOrThrow(noReadersEvent, a);
+                }
+                catch {
+                    writerMutex.ReleaseMutex();
+                    throw;
+                }
             }
         }
 
