@@ -479,7 +479,7 @@ namespace SqlFunctions {
 				return new ColumnBuilder().WithExpression(c).WithTable(new SqlTable(table.GetAlias())).Build();
 			}
 			foreach (SqlColumn sc in table.GetQuery().GetColumns()) {
-				if (Utilities.EqualsIgnoreCase(col.GetAlias(), sc.GetAlias())) {
+				if (Utilities.EqualsIgnoreCase(col.GetColumnName(), sc.GetAlias())) {
 					return new ColumnBuilder().WithExpression(sc).WithTable(new SqlTable(table.GetAlias())).Build();
 				}
 			}
