@@ -570,6 +570,9 @@ namespace SqlFunctions {
         string element = Output.ToString();
         foreach (string element_iterator in _matches) {
             if (StringSlicer.t(element_iterator, element)) {
+              if (!IsBuffering) {
+                _captureStart = element;
+              }
               IsBuffering = true;
               break;
             }
@@ -578,7 +581,7 @@ namespace SqlFunctions {
 
     public virtual void EndElement(string uri, string localName, string qName, bool recursing) {
       localName = StripPrefix(localName);
-      if (IsBuffering == true) {
+      if (IsBuffering == true && Output.ToString() == _captureStart) {
         try {
           string ename = Output.ToString();
           // Values are keyed by the full path. A repeated element adds one entry per occurrence,
@@ -650,6 +653,7 @@ namespace SqlFunctions {
       protected internal TextBuilder Output = new TextBuilder();
       protected internal TextBuilder Content = new TextBuilder();
       protected internal bool IsBuffering = false;
+      private string _captureStart = null;
       protected internal TextBuilder ErrorBuffer = new TextBuilder();
 
       private TypedList<string> _matches = new TypedList<string>();
