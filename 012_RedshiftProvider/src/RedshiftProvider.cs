@@ -238,6 +238,7 @@ internal class XmlStreamWriter : ConverterBase, IXmlHandler {
 
 		if (paths.j() == 0) {
 			this.Paths.Add("/");
+			this.HasRootPath = true;
 		} else {
 			ListEnumerator<string> enumerator = paths.K();
 			try {
