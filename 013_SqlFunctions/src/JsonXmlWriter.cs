@@ -97,6 +97,7 @@ namespace SqlFunctions
             if (paths.CountItems() == 0)
             {
                 this.plainPaths.Add("/");
+                this.hasRootPath = true;
             }
             else
             {
