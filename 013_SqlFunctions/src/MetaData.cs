@@ -155,8 +155,15 @@ namespace SqlFunctions {
      */
     public void AddAttribute(string name, string value) {
       if (Utilities.IsNullOrEmpty(name) == false) {
-        this._attributeNames.Add(name);
-        _attributeValues.Add(value);
+        // A name already present has its value replaced, so no attribute is written twice.
+        int existing = this._attributeNames.IndexOf(name);
+        if (existing >= 0) {
+          _attributeValues[existing] = value;
+        }
+        else {
+          this._attributeNames.Add(name);
+          _attributeValues.Add(value);
+        }
       }
     }
 
