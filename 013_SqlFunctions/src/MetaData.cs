@@ -860,6 +860,7 @@ namespace SqlFunctions {
         _onode.Reset();
         _onode = _onode.GetParent();
       }
+      _currNode = null;
       _wereTherechildren = true;
     }
 
