@@ -116,6 +116,7 @@ namespace MongoDbProvider
             IRowBatch bsonCompDoc = new ResultRowBuffer();
             ResponseParser dataRestoreClient = moreReaderFactory.CreateReader(bsonCompDoc);
             ReplyHeader qos = ReplyHeader.ReadHeader(queryDoc, msgId);
+            this.ReadReply(queryDoc, qos);
 
             this.FeedParser(queryDoc, dataRestoreClient, qos);
 
