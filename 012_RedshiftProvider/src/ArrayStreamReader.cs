@@ -9,10 +9,10 @@ namespace RedshiftProvider
 
 		public override void ResetToMark()
 		{
-			if (mark > -1) {
+			if (mark > -2) {
 				position = mark;
 			}
-			mark = -1;
+			mark = -2;
 		}
 
 		public override void SetPosition(int newPosition)
