@@ -373,13 +373,14 @@ namespace SqlFunctions {
 
                         try {
                             // Tables found for one catalog or schema say something about the
-                            // parent lists. If table metadata is queried in full, those lists are
-                            // marked complete. If not, each is marked partial when the source
-                            // supports more than one of them.
+                            // parent lists. If table metadata is queried in full and no filter was
+                            // given, those lists are marked complete. If not, each is marked
+                            // partial when the source supports more than one of them.
                             if (var_1.Length > 0) {
                                 var_2.StoreTables(catalog, schema, var_1);
 
-                                if (StringUtil.sh((string[])connection.GetDbOption(DbOptions.QueryFullMetadata), "Tables") > -1) {
+                                if (StringUtil.sh((string[])connection.GetDbOption(DbOptions.QueryFullMetadata), "Tables") > -1
+                                    && catalog == null && schema == null && tableName == null) {
                                     var_2.ApplyStatus(MetadataObjectKind.Catalogs, null, null, null, LoadState.Complete);
                                     var_2.ApplyStatus(MetadataObjectKind.Schemas, null, null, null, LoadState.Complete);
                                 }
