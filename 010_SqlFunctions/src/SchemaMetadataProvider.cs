@@ -140,9 +140,10 @@ namespace SqlFunctions {
       if (tables.Length > 0) {
         cache.StoreTables(catalog, schema, tables);
 
-        // When full metadata is queried for "Tables", one table result covers every catalog and
-        // schema, so both are marked Complete.
-        if (StringUtil.sh((string[]) connection.GetDbOption(DbOptions.QueryFullMetadata), "Tables") > -1) {
+        // When full metadata is queried for "Tables", one unfiltered table result covers every
+        // catalog and schema, so both are marked Complete.
+        if (StringUtil.sh((string[]) connection.GetDbOption(DbOptions.QueryFullMetadata), "Tables") > -1
+            && catalog == null && schema == null && table == null) {
           cache.ApplyStatus(MetadataObjectKind.Catalog, null, null, null, LoadState.Complete);
           cache.ApplyStatus(MetadataObjectKind.Schema, null, null, null, LoadState.Complete);
         } else {
