@@ -190,22 +190,23 @@ namespace SqlFunctions {
         }
 
         /// <summary>
-        /// The next layer's result is discarded and null is always returned.
+        /// The next layer's result is returned, or null when there is no next layer.
         /// </summary>
         public IResultSet PrepareQuery(SQLQuery query) {
             if (nextAccess != null) {
-                nextAccess.PrepareQuery(query);
+                return nextAccess.PrepareQuery(query);
             }
             IResultSet ret = null;
             return ret;
         }
 
         /// <summary>
-        /// The next layer runs the query, but its result set is dropped and null is returned.
+        /// The next layer runs the query and its result set is returned, or null when there is no
+        /// next layer.
         /// </summary>
         public IResultSet ExecuteQuery(SQLQuery query, QueryParameterCollection parameters, int maxRows) {
             if (nextAccess != null) {
-                nextAccess.ExecuteQuery(query, parameters, maxRows);
+                return nextAccess.ExecuteQuery(query, parameters, maxRows);
             }
             IResultSet ret = null;
             return ret;
