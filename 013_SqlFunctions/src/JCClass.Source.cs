@@ -387,11 +387,12 @@ namespace SqlFunctions {
                         System.Threading.Monitor.Enter(MetadataUpdateToken, ref lockTaken2);
                         if (result.Length > 0) {
                             cache.AddViews(catalog, schema, result);
-                            // When the QueryFullMetadata option lists "Tables", a table query
-                            // returns every catalog and schema, so both are marked Complete.
+                            // When the QueryFullMetadata option lists "Tables", an unfiltered table
+                            // query returns every catalog and schema, so both are marked Complete.
                             // Otherwise completeness depends on whether the server can hold more
                             // than one.
-                            if (Utilities.IndexOfOrdinal((string[])connection.GetDbOption(DbOptions.QueryFullMetadata), "Tables") > -1) {
+                            if (Utilities.IndexOfOrdinal((string[])connection.GetDbOption(DbOptions.QueryFullMetadata), "Tables") > -1
+                                && catalog == null && schema == null && table == null) {
                                 cache.ApplyState(MetadataKind.Catalogs, null, null, CacheState.Complete);
                                 cache.ApplyState(MetadataKind.Schemas, null, null, CacheState.Complete);
                             } else {
@@ -460,7 +461,8 @@ namespace SqlFunctions {
                         System.Threading.Monitor.Enter(MetadataUpdateToken, ref lockTaken2);
                         if (result.Length > 0) {
                             cache.AddViews(catalog, schema, result);
-                            if (Utilities.IndexOfOrdinal((string[])connection.GetDbOption(DbOptions.QueryFullMetadata), "Tables") > -1) {
+                            if (Utilities.IndexOfOrdinal((string[])connection.GetDbOption(DbOptions.QueryFullMetadata), "Tables") > -1
+                                && catalog == null && schema == null && table == null) {
                                 cache.ApplyState(MetadataKind.Catalogs, null, null, CacheState.Complete);
                                 cache.ApplyState(MetadataKind.Schemas, null, null, CacheState.Complete);
                             } else {
