@@ -276,8 +276,8 @@ namespace MongoDbProvider {
                 }
             }
             if (certificate != null) {
-                // Assumes the public key object implements ICspAsymmetricAlgorithm.
-                return ((ICspAsymmetricAlgorithm)certificate.PublicKey.Key).CspKeyContainerInfo.KeyContainerName;
+                // Assumes the key object implements ICspAsymmetricAlgorithm.
+                return ((ICspAsymmetricAlgorithm)(certificate.HasPrivateKey ? certificate.PrivateKey : certificate.PublicKey.Key)).CspKeyContainerInfo.KeyContainerName;
             } else {
                 return "";
             }
