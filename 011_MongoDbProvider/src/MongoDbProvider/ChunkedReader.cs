@@ -273,6 +273,7 @@ namespace MongoDbProvider
         private void LoadEntry(CacheEntry kv1)
         {
             ReplyHeader rh = ReplyHeader.ReadHeader(kv1.Reader, kv1.StartRow);
+            this.ReadReply(kv1.Reader, rh);
             
             if (connection.GetSettings().Verbosity >= DebugVerbosity){
               connection.LogQueryResponse(rh.GetOwner().ResponseTo(), rh.GetOwner().OpCode(), rh.GetOffset(), rh.GetSequence());
