@@ -257,10 +257,11 @@ namespace SqlFunctions
                     }
                     else
                     {
-                        matchedCertIdx = CertsContains(((RecipientInfo)envData.v.GetChild(i)).X, riSubjId, m_certs, issuerOut);
-                        //matchedCertIdx means the recipientInfo was matched with one of the supplied certificates
-                        if (matchedCertIdx >= 0)
+                        int foundCertIdx = CertsContains(((RecipientInfo)envData.v.GetChild(i)).X, riSubjId, m_certs, issuerOut);
+                        //foundCertIdx means the recipientInfo was matched with one of the supplied certificates
+                        if (foundCertIdx >= 0)
                         {
+                            matchedCertIdx = foundCertIdx;
                             subjectKey = subjectKeyMatched = true;
                             matchedIdx = i;
                             issuer = ((ChainCertEntry)m_certs.K(matchedCertIdx)).Oy();
@@ -276,10 +277,11 @@ namespace SqlFunctions
                     //last check on subjKeyId
                     if (!subjectKeyMatched && !issuerAndSerial && !subjectKey)
                     {
-                        matchedCertIdx = CertsContains(((RecipientInfo)envData.v.GetChild(i)).X, riSubjId, m_certs, issuerOut);
-                        //matchedCertIdx means the recipientInfo was matched with one of the supplied certificates
-                        if (matchedCertIdx >= 0)
+                        int lastCertIdx = CertsContains(((RecipientInfo)envData.v.GetChild(i)).X, riSubjId, m_certs, issuerOut);
+                        //lastCertIdx means the recipientInfo was matched with one of the supplied certificates
+                        if (lastCertIdx >= 0)
                         {
+                            matchedCertIdx = lastCertIdx;
                             subjectKey = subjectKeyMatched = true;
                             matchedIdx = i;
                             issuer = ((ChainCertEntry)m_certs.K(matchedCertIdx)).Oy();
