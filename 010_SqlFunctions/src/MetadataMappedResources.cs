@@ -1158,7 +1158,7 @@ namespace SqlFunctions
 						sqlCollection.Add(sqlGeneralColumn);
 					}
 				}
-				SqlQueryStatement sqlSelectStatement = new SqlSelectStatement(sqlCollection, null, null, null, null, false, new SqlTable(table.GetAlias()), null, false, null, null, false, null);
+				SqlQueryStatement sqlSelectStatement = new SqlSelectStatement(sqlCollection, null, null, null, null, false, new SqlTable(!StringUtil.Xh(table.GetAlias()) ? table.GetAlias() : table.GetName()), null, false, null, null, false, null);
 				SqlQueryStatement sqlQueryStatement = sqlSelectStatement;
 				return sqlQueryStatement;
 			}
