@@ -191,7 +191,7 @@ namespace SqlFunctions
 
 					if (isNumeric)
 					{
-						sql.Append(row.GetValue(columnName));
+						sql.Append(row.GetValue(columnName) ?? "NULL");
 					}
 					else
 					{
