@@ -127,7 +127,7 @@ namespace SqlFunctions {
                             }
                     }
                     if (!addSingleQuote) {
-                        sb.uS(row.uT(colName));
+                        sb.uS(row.uT(colName) ?? "NULL");
                     } else {
                         var value = row.uT(colName);
                         string text = value as string;
