@@ -507,6 +507,10 @@ internal class TableInsertCommand : DataQueryBase
                         string text=converter.FormatValue(((EvdeFen.Sql.SqlValueExpression)values[col]).Evaluate().GetOriginalValue());
                         rowValues.Add(text);
                     }
+                    else
+                    {
+                        rowValues.Add(converter.FormatValue(values[col].Evaluate().GetOriginalValue()));
+                    }
                 }
                 IValueNode node=OptionsFactory.Create();
                 node.SetFlag(true);
