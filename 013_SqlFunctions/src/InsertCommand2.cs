@@ -223,11 +223,13 @@ for(var loc10 = 0; loc10 < loc9.Size(); loc10++) {
 var loc11 = loc9.Get(loc10);
 var loc12 = new ObjectList();
 for(var loc13 = 0; loc13 < loc11.Length; loc13++) {
-// Only literal value expressions are copied. Other expressions are skipped, which shifts later
-// values to earlier positions.
+// Literal value expressions are copied directly. Other expressions are evaluated, so every
+// value keeps its position.
 if(loc11[loc13] is SqlValueExpression) {
 var loc14 = loc5.FormatValue(((SqlValueExpression) loc11[loc13]).Evaluate().GetOriginalValue());
 loc12.Add(loc14);
+} else {
+loc12.Add(loc5.FormatValue(loc11[loc13].Evaluate().GetOriginalValue()));
 }
 }
 var loc15 = RecordFactory.CreateEmpty();
