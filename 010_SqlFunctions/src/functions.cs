@@ -552,7 +552,7 @@ namespace SqlFunctions
         if (i == 0 && obj is LineTextSession) 
           json = (LineTextSession)obj;
         else
-          argStrings[i] = Converter.GetValueAsString(obj,"");
+          argStrings[i] = Converter.GetValueAsString(obj,null);
       }
       // With a supplied session, the result is the number of places where the path exists. It is 0
       // or 1 unless the path contains the [x] wildcard.
