@@ -4,8 +4,8 @@ using System.Collections;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// Arguments convert with an empty-string default here, unlike the other JSON aggregates that
-	/// use null.
+	/// Arguments convert with a null default, like the other JSON aggregates, so null arguments
+	/// are not counted.
 	/// </summary>
 	internal class JsonCountFunction : ArgumentCheckedFunctionBase
 	{
@@ -20,7 +20,7 @@ namespace SqlFunctions
 			for (int i = 0; i < a.Length; i++)
 			{
 				object obj = a[i];
-				array[i] = ArgumentCheckedFunctionBase.ValueConverter.ll(obj, "");
+				array[i] = ArgumentCheckedFunctionBase.ValueConverter.ll(obj, null);
 			}
 			// With fewer than two arguments the result is null, so a lone JSON document is never
 			// counted.
