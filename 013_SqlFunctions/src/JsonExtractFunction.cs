@@ -131,6 +131,10 @@ namespace SqlFunctions
 												bool flag17 = c == '\'';
 												if (flag17)
 												{
+													if (pathBuilder.B(pathBuilder.B() - 1) != '/')
+													{
+														pathBuilder.uS("/");
+													}
 													pathBuilder.uS(text3);
 												}
 												else
@@ -419,7 +423,7 @@ namespace SqlFunctions
 						throw new DetailedException("JSON_EXTRACT", "Invalid index value specified.");
 					}
 				}
-				bool flag8 = num >= node.GetChildren().m();
+				bool flag8 = num < 0 || num >= node.GetChildren().m();
 				if (flag8)
 				{
 					throw new DetailedException("JSON_EXTRACT", "Invalid index value specified.");
