@@ -81,6 +81,7 @@ namespace SqlFunctions
 
     public override object Evaluate(FunctionEvaluationContext context, object[] args) {
       ValidateArgumentCount(args);
+      json = null;
 
       string[] argStrings = new string[args.Length];
       for (int i = 0; i < args.Length; i++) {
@@ -187,6 +188,7 @@ namespace SqlFunctions
                 // because the quotes themselves are skipped. It is appended as a plain step, so
                 // $['a'] becomes /a.
                 if (curr == '\'') {
+                  if (sb[sb.Length - 1] != '/') sb.Append('/');
                   sb.Append(ret);
                 } else if (StringUtil.qM(ret) || ret.StartsWith("last()") || ret.StartsWith("@") || ret.Equals("*")) {
                   sb.Append('[').Append(temp).Append(']');
@@ -336,9 +338,9 @@ namespace SqlFunctions
             arrIndex = StringUtil.XM(arrayIndex);
           } catch (Exception) { throw new LogException("JSON_EXTRACT", "Invalid index value specified."); }
         }
-        // An index at or beyond the child count is rejected with a LogException, which Evaluate
-        // turns into null.
-        if (arrIndex >= current.GetChildren().I()) {
+        // A negative index, or one at or beyond the child count, is rejected with a LogException,
+        // which Evaluate turns into null.
+        if (arrIndex < 0 || arrIndex >= current.GetChildren().I()) {
           throw new LogException("JSON_EXTRACT", "Invalid index value specified.");
         }
         return current.GetChild(arrIndex);
