@@ -33,7 +33,7 @@ namespace MongoDbProvider
             
             if (parser != null)
             {
-                string path = values[1];
+                string path = values.Length > 1 ? values[1] : "$";
                 path = NormalizePath(path);
                 return CountPaths(parser, path);
             }
