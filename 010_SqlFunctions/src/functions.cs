@@ -559,7 +559,7 @@ namespace SqlFunctions
       // With a supplied session, the result is the number of places where the path exists. It is 0
       // or 1 unless the path contains the [x] wildcard.
       if (json != null) {
-        string path = argStrings[1];
+        string path = argStrings.Length > 1 ? argStrings[1] : "$";
         path = NormalizePath(path);
 
         try {
@@ -649,7 +649,7 @@ namespace SqlFunctions
           argStrings[i] = Converter.GetValueAsString(obj,null);
       }
       if (json != null) {
-        string path = argStrings[1];
+        string path = argStrings.Length > 1 ? argStrings[1] : "$";
         path = JsonCountFunction.NormalizePath(path);
 
         try {
@@ -748,7 +748,7 @@ namespace SqlFunctions
           argStrings[i] = Converter.GetValueAsString(obj,null);
       }
       if (json != null) {
-        string path = argStrings[1];
+        string path = argStrings.Length > 1 ? argStrings[1] : "$";
         path = JsonCountFunction.NormalizePath(path);
         try {
           return AggregateHelper(json, path);
