@@ -39,9 +39,9 @@ namespace SqlFunctions
 
             if (jsonNode != null)
             {
-                // With a single argument, jsonArgs has length 1, so an empty path is used, as in
-                // ExpandPaths.
-                var dataPath = jsonArgs.Length > 1 ? jsonArgs[1] : string.Empty;
+                // With a single argument, jsonArgs has length 1, so the whole document ("$") is
+                // used, as the empty path does in ExpandPaths.
+                var dataPath = jsonArgs.Length > 1 ? jsonArgs[1] : "$";
                 dataPath = JsonCountFunction.NormalizePath(dataPath);
                 try
                 {
