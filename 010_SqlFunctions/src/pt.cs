@@ -103,7 +103,11 @@ namespace SqlFunctions {
           while (keys.YO())
           {
             string key = (string) keys.Yi();
-            connection.SetConnectionValue(key, "");
+            string value = GetConnectionProperty(Settings.GetItem(key));
+            if (!StringUtil.Xh(value))
+            {
+              connection.SetConnectionValue(key, value);
+            }
           }
           WriteToken(store);
         }
