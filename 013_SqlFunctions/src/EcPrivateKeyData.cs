@@ -33,8 +33,11 @@ namespace SqlFunctions
 			writer.U = new AsymmetricKey();
 			writer.U.q = curveNum;
 			writer.U.N = privateBytes;
-			writer.U.h = AsymmetricKey.x(this.PointX.O(), EcCurveHelper.s(curveNum));
-			writer.U.W = AsymmetricKey.x(this.PointY.O(), EcCurveHelper.s(curveNum));
+			if (this.PointX != null && this.PointY != null)
+			{
+				writer.U.h = AsymmetricKey.x(this.PointX.O(), EcCurveHelper.s(curveNum));
+				writer.U.W = AsymmetricKey.x(this.PointY.O(), EcCurveHelper.s(curveNum));
+			}
 			byte[] result = writer.L();
 			return result;
 		}
