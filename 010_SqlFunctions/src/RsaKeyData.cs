@@ -867,11 +867,13 @@ namespace SqlFunctions
 
             priv.KeyParameters = new EcKeyPair();
             priv.KeyParameters.SetAlgorithmByOid(curveOid);
-            // PointX and PointY are read without a null check; a key built without a public point
-            // fails here.
+            // PointX and PointY are encoded only when the key holds a public point.
             priv.KeyParameters.privateScalar = EcKeyPair.PadOrTrim(PrivateScalar.T(), priv.KeyParameters.KeyLengthBytes());
-            priv.KeyParameters.publicX = EcKeyPair.PadOrTrim(PointX.T(), priv.KeyParameters.KeyLengthBytes());
-            priv.KeyParameters.publicY = EcKeyPair.PadOrTrim(PointY.T(), priv.KeyParameters.KeyLengthBytes());
+            if (PointX != null && PointY != null)
+            {
+                priv.KeyParameters.publicX = EcKeyPair.PadOrTrim(PointX.T(), priv.KeyParameters.KeyLengthBytes());
+                priv.KeyParameters.publicY = EcKeyPair.PadOrTrim(PointY.T(), priv.KeyParameters.KeyLengthBytes());
+            }
 
             byte[] encodedValue = priv.r();
 
