@@ -35,6 +35,7 @@ namespace SqlFunctions
 			this.data = (RecordList<IValueNode>)data;
 			this.wrappedColumns = null;
 			this.SetColumnsWrapper();
+			base.RestoreState(null);
 			this.Absolute(-1);
 		}
 		public void SetResolveTables(bool resolveTables)
