@@ -48,6 +48,7 @@ namespace SqlFunctions
 		internal override void Rebind(object data)
 		{
 			this.rs = (IRowSet)data;
+			base.RestoreState(null);
 			this.Absolute(-1);
 		}
 	}
