@@ -100,15 +100,15 @@ namespace SqlFunctions
 				} else if (location >= digits.Length) {
 					dec = "0";
 					if (i <= digits.Length) {
-						whole = digits.Length == i?digits:digits.Substring(0,i);
+						whole = (digits.Length == i?digits:digits.Substring(0,i))+PadZeros(location-i);
 					} else if (i >= location) {
 						whole = location == digits.Length?digits:digits+PadZeros(location-digits.Length);
 					} else {
-						whole = digits+PadZeros(i-digits.Length);
+						whole = digits+PadZeros(location-digits.Length);
 					}
 				} else {
 					if (i <= location) {
-						whole = digits.Substring(0,location == i?location:i);
+						whole = digits.Substring(0,location == i?location:i)+PadZeros(location-i);
 						dec = "0";
 					} else if (i >= digits.Length) {
 						whole = digits.Substring(0,location);
