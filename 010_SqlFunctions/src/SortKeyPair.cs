@@ -55,12 +55,17 @@ namespace SqlFunctions
     }
 
     /// <summary>
-    /// MemberwiseClone is shallow, so the clone shares both buffers with the original and writing
-    /// through either changes both.
+    /// The clone gets its own buffers holding the source's text, so writing through one does not
+    /// change the other.
     /// </summary>
     public object Clone()
     {
-      return MemberwiseClone();
+      SortKeyPair result = (SortKeyPair)MemberwiseClone();
+      result.first = new ByteBuffer4();
+      result.first.SetString(this.first.GetString());
+      result.second = new ByteBuffer4();
+      result.second.SetString(this.second.GetString());
+      return result;
     }
 
     internal void AppendSecond(string paramString)
