@@ -66,6 +66,7 @@ namespace SqlFunctions
             if (statement != null)
             {
                 global::EvdeFen.Sql.SqlStatement copy = null;
+                int removed = 0;
                 global::EvdeFen.Sql.SqlCollection<global::EvdeFen.Sql.SqlColumn> columns = statement.GetColumns();
                 for (int index = 0; index < columns.Size(); ++index)
                 {
@@ -92,9 +93,8 @@ namespace SqlFunctions
                         else
                             value = evaluated.GetOriginalValue();
                     }
-                    // The update mode is passed for inserts as well, so insertValueMode only
-                    // decides whether an insert is rewritten; the bits come from updateValueMode.
-                    object adjusted = this.ApplyValueMode(value, this.updateValueMode);
+                    // Inserts take their bits from insertValueMode and updates from updateValueMode.
+                    object adjusted = this.ApplyValueMode(value, statement is global::EvdeFen.Sql.SqlInsertStatement ? this.insertValueMode : this.updateValueMode);
                     // An unchanged reference means no rewrite is needed. The statement is cloned
                     // lazily, only on the first column that changes.
                     if (adjusted == value)
@@ -107,6 +107,7 @@ namespace SqlFunctions
                         // parameter list and the column list stay in step.
                         copy.GetParameterList().Remove((global::EvdeFen.Sql.SqlValueExpression)column.GetValueExpr());
                         copy.GetColumns().Remove(column);
+                        removed++;
                     }
                     else
                     {
@@ -128,7 +129,7 @@ namespace SqlFunctions
                                 else
                                     continue;
                             }
-                            copy.GetColumns().Set(index, new global::EvdeFen.Sql.SqlGeneralColumn(column.GetColumnName(), column.GetAlias(), new global::EvdeFen.Sql.SqlValueExpression(replacement)));
+                            copy.GetColumns().Set(index - removed, new global::EvdeFen.Sql.SqlGeneralColumn(column.GetColumnName(), column.GetAlias(), new global::EvdeFen.Sql.SqlValueExpression(replacement)));
                         }
                     }
                 }
