@@ -66,11 +66,11 @@ namespace SqlFunctions {
 			}
 			string firewallUser = dataConnection.GetConnectionProperty("FirewallUser");
 			if (firewallUser != null && firewallUser.Length > 0) {
-				rpcClient.SetProxyPassword(firewallUser);
+				rpcClient.SetProxyUser(firewallUser);
 			}
 			string firewallPassword = dataConnection.GetConnectionProperty("FirewallPassword");
 			if (firewallPassword != null && firewallPassword.Length > 0) {
-				rpcClient.SetProxyUser(firewallPassword);
+				rpcClient.SetProxyPassword(firewallPassword);
 			}
 			string firewallPort = dataConnection.GetConnectionProperty("FirewallPort");
 			if (firewallPort != null && firewallPort.Length > 0) {
