@@ -46,7 +46,7 @@ namespace SqlFunctions
     }
 
     /// <summary>
-    /// The first call loads and always reports a row, even when the value is empty; later calls
+    /// The first call loads and reports no row without a document or for an empty array; later calls
     /// advance and report whether an item remains.
     /// </summary>
     public bool IsPrimaryKey()
@@ -54,7 +54,7 @@ namespace SqlFunctions
       if (!loaded)
       {
         Load();
-        return true;
+        return document != null && index < itemCount;
       }
       MoveNext();
       return index < itemCount;
