@@ -50,12 +50,11 @@
             public bool MoveNext() {
                 bool result;
 
-                // The first MoveNext reports true even when nothing was parsed. GetValue then
-                // returns null for every column, so a null or non-array source still yields one
-                // row.
+                // The first MoveNext reports no row without a document or for an empty array; an object
+                // root is read as one row.
                 if (!loaded) {
                     Load();
-                    result = true;
+                    result = reader != null && index < count;
                 } else {
                     Advance();
                     result = index < count;
