@@ -670,9 +670,12 @@ namespace SqlFunctions
                     reader.SetSegment(decrypted, 0, decrypted.Length);
                 }
 
-                // Two check integers come first. They are read and not compared.
-                reader.ReadUInt32();
-                reader.ReadUInt32();
+                // Two check integers come first. A mismatch means the password was incorrect.
+                int checkInt = reader.ReadUInt32();
+                if (checkInt != reader.ReadUInt32())
+                {
+                    throw new CryptoException(280, "Error decoding key: Password was incorrect.");
+                }
                 string keyTypeName = reader.ReadString();
                 if (StringHelper.EqualsIgnoreCase(keyTypeName, "ssh-rsa"))
                 {
