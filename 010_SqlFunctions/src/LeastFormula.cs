@@ -8,7 +8,7 @@ namespace SqlFunctions {
     internal sealed class LeastFormula : FunctionFormula {
         private ResultDataType resultDataType;
 
-        public LeastFormula(EvdeFen.Sql.SqlFormulaColumn aliasFor, RecordList<IFormula> bytecode) : base(aliasFor, "GREATEST", bytecode) {
+        public LeastFormula(EvdeFen.Sql.SqlFormulaColumn aliasFor, RecordList<IFormula> bytecode) : base(aliasFor, "LEAST", bytecode) {
         }
 
         public override object Evaluate(FormulaEvaluationContext c, IResultSet row) {
