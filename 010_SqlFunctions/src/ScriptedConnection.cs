@@ -422,18 +422,19 @@ namespace SqlFunctions
             indexName = columnName + "_Index";
           }
 
-          // The ordinal counts a column's position inside its index name. Rows idx1/colA,
-          // idx1/colB, idx2/colC give ordinals 0, 1 and 0.
-          if (ordinals.ContainsKey(indexName))
+          // The ordinal counts a column's position inside its table's index. Rows idx1/colA,
+          // idx1/colB, idx2/colC of one table give ordinals 0, 1 and 0.
+          string ordinalKey = catalogName + "\u0001" + schemaName + "\u0001" + table + "\u0001" + indexName;
+          if (ordinals.ContainsKey(ordinalKey))
           {
-            ordinal = ordinals.GetItem(indexName) + 1;
+            ordinal = ordinals.GetItem(ordinalKey) + 1;
           }
           else
           {
             ordinal = 0;
           }
 
-          ordinals.Put(indexName, ordinal);
+          ordinals.Put(ordinalKey, ordinal);
           indexes.Add(new EvdeFen.Sql.IndexInfo(GetCatalogOrDefault(catalogName), this.GetSchemaOrDefault(schemaName), table, indexName, columnName, isUnique, isKey, indexType, "A", ordinal, null));
         }
       }
