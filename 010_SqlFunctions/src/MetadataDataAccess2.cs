@@ -92,9 +92,9 @@ namespace SqlFunctions
 					columnsByTable.Put(sqlstatement.GetTableName().ToLower(), new ColumnInfoCollection(columns));
 				}
 			}
-			// With flag two set only the column shape is returned, with no rows, so no connection
-			// call is made.
-			bool flag4 = ConnectionModeFlags.HasFlagTwo(Y);
+			// With flag two set, or with no table, only the column shape is returned, with no rows,
+			// so no connection call is made.
+			bool flag4 = table == null || ConnectionModeFlags.HasFlagTwo(Y);
 			IResultSet result;
 			if (flag4)
 			{
@@ -104,7 +104,7 @@ namespace SqlFunctions
 			}
 			else
 			{
-				// This branch assumes table is not null; a SELECT without a table fails here.
+				// Reached only with a table.
 				SystemTable sysobj = MetadataDataAccess2.FindSystemTable(table.GetCatalog(), table.GetSchema(), table.GetName());
 				RecordList<IValueNode> data = sysobj.BuildRows(this, sqlstatement, par);
 				MemoryResultSet rrs2 = new MemoryResultSet(this.connection, sqlstatement, data);
