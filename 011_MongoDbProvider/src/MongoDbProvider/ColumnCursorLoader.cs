@@ -61,7 +61,7 @@ namespace MongoDbProvider
 				for (; StringUtil.ee(Convert.ToString(obj_8.Value), 0L) != 0L; )
 				{
 					int_32 = Connection.NextRequestId();
-					byte[] byte_1 = MessageBuilder.BuildGetMoreCommand(int_32, Options.f, TableName, StringUtil.ee(Convert.ToString(obj_8.Value), 0L), Options.dff, Options.a);
+					byte[] byte_1 = MessageBuilder.BuildGetMoreCommand(int_32, this.CollectionName, TableName, StringUtil.ee(Convert.ToString(obj_8.Value), 0L), Options.dff, Options.a);
 					obj_2 = StreamBuffer.Create(1);
 					Transport.L(int_32, obj_2);
 					Connection.Send(byte_1);
