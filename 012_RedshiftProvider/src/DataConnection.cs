@@ -2993,8 +2993,8 @@ namespace RedshiftProvider
                     {
                         var storeColumn = storeColumnSource.o(i);
                         // A store column with no table name applies to every table. Otherwise the
-                        // requested table is compared against the store column's column name.
-                        if (StringHelper.Ro(storeColumn.GetTableName()) || (!StringHelper.Ro(table) && StringHelper.uf(table, storeColumn.GetColumnName())))
+                        // requested table is compared against the store column's table name.
+                        if (StringHelper.Ro(storeColumn.GetTableName()) || (!StringHelper.Ro(table) && StringHelper.uf(table, storeColumn.GetTableName())))
                         {
                             results.e(ColumnInfo.CreateFrom(storeColumn, ordinal++, lastColumn.GetCatalogName(), lastColumn.GetSchemaName(), lastColumn.GetTableName(), lastColumn.GetTableAlias(), storeColumn.GetColumnName(), storeColumn.GetColumnAlias(), storeColumn.GetDataType(), storeColumn.GetBinaryDataType(), storeColumn.GetColumnSize(), storeColumn.GetPrecision(), storeColumn.GetScale(), storeColumn.GetIsDbGenerated(), storeColumn.GetIsOwnedByDB(), storeColumn.GetIsHidden(), storeColumn.GetIsNullable(), storeColumn.GetIsReadonly(), storeColumn.GetIsKey(), storeColumn.GetIsAutoIncrement(), storeColumn.GetDescription(), storeColumn.GetReference()));
                         }
