@@ -2109,7 +2109,7 @@ namespace SqlFunctions {
           int ordinal = last.GetOrdinal();
           for (int i = 0; i < extension.GetCount(); i++) {
             ColumnInfo column = extension.GetColumn(i);
-            if (Utilities.IsNullOrEmpty(column.GetTableName()) || (!Utilities.IsNullOrEmpty(table) && Utilities.EqualsIgnoreCase(table, column.GetColumnName()))) {
+            if (Utilities.IsNullOrEmpty(column.GetTableName()) || (!Utilities.IsNullOrEmpty(table) && Utilities.EqualsIgnoreCase(table, column.GetTableName()))) {
               columns.Append(ColumnInfo.CreateFrom(column, ordinal++, last.GetCatalogName(), last.GetSchemaName(), last.GetTableName(), last.GetTableAlias(), column.GetColumnName(), column.GetColumnAlias(), column.GetDataType(), column.GetBinaryDataType(), column.GetColumnSize(), column.GetPrecision(), column.GetScale(), column.GetIsDbGenerated(), column.GetIsOwnedByDB(), column.GetIsHidden(), column.GetIsNullable(), column.GetIsReadonly(), column.GetIsKey(), column.GetIsAutoIncrement(), column.GetDescription(), column.GetReference()));
             }
           }
