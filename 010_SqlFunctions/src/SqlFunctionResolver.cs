@@ -452,7 +452,7 @@ internal sealed class SqlFunctionResolver : EvdeFen.Sql.IFunctionResolver
     {
       return new mp(!noTable);
     }
-    if (StringUtil2.J(name, "BIG_COUNT"))
+    if (StringUtil2.J(name, "COUNT_BIG"))
     {
       return new mz(!noTable);
     }
