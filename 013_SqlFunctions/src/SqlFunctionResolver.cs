@@ -486,7 +486,7 @@ namespace SqlFunctions  {
 			} else if (funcName.Equals("COUNT")) {
 				// The flag is true when a default table is present.
 				return new CountFunction2(!notable);
-			} else if (funcName.Equals("BIG_COUNT")) {
+			} else if (funcName.Equals("COUNT_BIG")) {
 				return new CountBigFunction2(!notable);
 			} else if (funcName.Equals("SUM")) {
 				return new SumFunction2(!notable);
