@@ -527,6 +527,7 @@ namespace SqlFunctions {
 					{
 						if (isLeaf)
 						{
+							tempNode=null;
 							// No node is appended for a null value unless it is explicitly of the
 							// null kind.
 							if (!(value==null && valueKind!=JsonNodeBase<JsonNode>.NullValueKind))
