@@ -961,6 +961,7 @@ namespace SqlFunctions {
 					{
 						if (isLast)
 						{
+							child = null;
 							// A null value is skipped unless it is explicitly of the null kind.
 							if (!(value == null && valueKind != JsonNodeBase<JsonNode>.ValueNullKind))
 							{
