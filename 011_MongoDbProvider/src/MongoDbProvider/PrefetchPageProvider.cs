@@ -129,6 +129,7 @@ namespace MongoDbProvider
                         e.state = SYNC_STATUS_EMPTY;
                         d = x;
                         rs = new ItemList<ResultRow>();
+                        e.result = rs;
                     }
                     else
                     {
