@@ -60,10 +60,9 @@ namespace RedshiftProvider
             if (!e)
             {
                 Initialize();
-                // The first call always reports a row, even when the value is empty or not an
-                // array. This gives one row with null values and keeps the base row in an
-                // outer-join manner.
-                d = true;
+                // The first call reports no row without a document or for an empty array; an object
+                // root is read as one row.
+                d = navigator != null && index < count;
             }
             else
             {
@@ -163,7 +162,7 @@ namespace RedshiftProvider
             string d;
 
             // A negative column index means there is no source column, and the source then yields
-            // one empty row.
+            // no rows.
             bool e = columnIndex >= 0;
             if (!e)
             {
