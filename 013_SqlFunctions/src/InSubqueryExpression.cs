@@ -141,6 +141,10 @@ namespace SqlFunctions
 			
 			if ( !exists )
 			{
+				if ( normalizeStrings && !item.IsEmpty() )
+				{
+					item = new LiteralValue( (object) QueryExecutionContext.GetConverter( false ).FormatValue( item.GetItem() ) );
+				}
 				Put( item, Placeholder );
 			}
 		}
