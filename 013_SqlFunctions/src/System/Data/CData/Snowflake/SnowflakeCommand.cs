@@ -412,9 +412,9 @@ namespace System.Data.CData.Snowflake {
     }
 
     internal override SqlParser GetSqlParser(string commandText) {
-      // Parsers are cached by lower-cased text, so statements that differ only in letter case
-      // share one parsed SqlParser, which is built from the first text seen.
-      string sqlText = commandText.ToLower();
+      // Parsers are cached by the exact text, so only identical statements share one parsed
+      // SqlParser.
+      string sqlText = commandText;
       if (_sqlParsers.ContainsKey(sqlText)) {
           return _sqlParsers.GetItem(sqlText);
       } else {
