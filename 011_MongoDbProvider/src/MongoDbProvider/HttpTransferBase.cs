@@ -624,6 +624,7 @@ namespace MongoDbProvider
 			catch (CryptoException)
 			{
 				ac.a(DisposableBase.y);
+				return;
 			}
 
 			ac.a(encoder.L());
