@@ -412,7 +412,7 @@ namespace SqlFunctions
                 bool multipleSchemas = connection.uR(DbOptions.SupportsMultipleSchemas);
                 bool multipleCatalogs = connection.uR(DbOptions.SupportsMultipleCatalogs);
 
-                // This map keeps a running column counter for each index name. Rows of the same
+                // This map keeps a running column counter for each table's index. Rows of the same
                 // index get increasing positions in the order they arrive; for example, two rows
                 // of "PK" store 1 and then 2.
                 TypedHashtable<string, int> positions = new TypedHashtable<string, int>();
@@ -454,15 +454,16 @@ namespace SqlFunctions
                         {
                             indexName = columnName + "_Index";
                         }
-                        if (positions.Contains(indexName))
+                        string positionKey = catalogName + "\u0001" + schemaName + "\u0001" + tableName + "\u0001" + indexName;
+                        if (positions.Contains(positionKey))
                         {
-                            position = positions.GetItem(indexName) + 1;
+                            position = positions.GetItem(positionKey) + 1;
                         }
                         else
                         {
                             position = 1;
                         }
-                        positions.SetItem(indexName, position);
+                        positions.SetItem(positionKey, position);
                         PropertyMap properties = new PropertyMap();
                         // The pre-increment means the value passed is one more than the stored
                         // counter; the first row of an index passes 2. The counter stored in the
