@@ -67,6 +67,8 @@ namespace MongoDbProvider
 						// call is not itself retried, and the attempt count does not grow.
 						this.ExecuteInner();
 						this.reauthCount++;
+						b = true;
+						break;
 					}
 				}
 				
