@@ -66,6 +66,8 @@ namespace SqlFunctions
 						oauth.EnsureAuthorized(AccessMode.DISCONNECT);
 						this.ReconnectConnection();
 						refreshCount++;
+						successful = true;
+						break;
 					}
 					else
 					{
