@@ -57,6 +57,7 @@ namespace SqlFunctions {
                         // Apply without retry.
                         this.Run(job);
                         authRetries++;
+                        succeeded = true;
                     }
                     else {
                         throw new DetailedException("CoreException", transient.D(), ((System.Exception) (transient)));
