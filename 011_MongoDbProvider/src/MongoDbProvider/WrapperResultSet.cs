@@ -617,7 +617,7 @@ namespace MongoDbProvider
 			}
 			string j2 = d is EvdeFen.Sql.SqlGeneralColumn ? d.GetColumnName() : d.GetAlias();
 			string m = d.GetAlias();
-			j = (j2 == null && m == null);
+			j = (j2 == null && m == null && h != null);
 			if (j)
 			{
 				j2 = h.GetColumnName();
