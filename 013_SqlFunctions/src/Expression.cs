@@ -135,6 +135,7 @@ namespace SqlFunctions
 								// bottom marker. The marker is then gone and a later pop fails.
 								while ((topOperator = PopOperator(operatorStack)) > 10) 
 								{
+									rootOperator = topOperator;
 									ReduceOne(operandStack, topOperator, option);
 								}
 							}
@@ -228,9 +229,9 @@ namespace SqlFunctions
 			}
 			else if (operation.Equals("-")) 
 			{
-				// "-" after an operand, at the start, or after "(" is binary minus; after any
-				// other operator it is unary negation.
-				if (tokenType == TOKEN_OPERAND ||  lastOperator < 10) 
+				// "-" after an operand or after ")" is binary minus; at the start, after "(" or
+				// after any other operator it is unary negation.
+				if (tokenType == TOKEN_OPERAND ||  lastOperator == C_CPAREN_OPERATOR) 
 				{
 					return C_MINUS;
 				}
