@@ -466,6 +466,7 @@ namespace MongoDbProvider {
 					if (this.Logger != null) {
 						this.Logger.Log(1, "UserDefinedViewWriter", "Closing the user defined view failed. Error: {0}", StringUtil.Pd(ex));
 					}
+					GetOrCreateEntry().S();
 					// A failed write is logged and rethrown, and the buffer keeps its content.
 					throw ex;
 				}
