@@ -291,10 +291,11 @@ namespace MongoDbProvider
 					string delVal = "";
 					try
 					{
-						// A failed read leaves the criterion built from an empty string value.
+						// A failed read is passed on to the caller.
 						delVal = Rows[i].GetString("_id");
 					}
 					catch (Exception ex) {
+						throw;
 					}
 					bsonBuilder.WriteStartElement(i.ToString(), 3);
 					bsonBuilder.WriteStartElement("q", 3);
