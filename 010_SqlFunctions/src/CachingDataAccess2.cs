@@ -1065,6 +1065,10 @@ namespace SqlFunctions {
             var_0 = (schema.Length - 1);
 
             while (var_0 >= 0) {
+                if (var_1 < 0) {
+                    return true;
+                }
+
                 char var_2 = (currentCatalog[var_1]);
 
                 if (var_2 == 0) {
@@ -1088,6 +1092,10 @@ namespace SqlFunctions {
             var_0 = (catalog.Length - 1);
 
             while (var_0 >= 0) {
+                if (var_1 < 0) {
+                    return true;
+                }
+
                 char var_2 = (currentCatalog[var_1]);
 
                 if (var_2 == 0) {
