@@ -942,7 +942,7 @@ namespace SqlFunctions {
             if ((ProviderSetup.OptionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleCatalogs, false) && !StringUtil.Xh(refCatalog))) {
                 fullName.Ym("_").Ym(refCatalog);
             }
-            if ((ProviderSetup.OptionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleCatalogs, false) && !StringUtil.Xh(refSchema))) {
+            if ((ProviderSetup.OptionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleSchemas, false) && !StringUtil.Xh(refSchema))) {
                 fullName.Ym("_").Ym(refSchema);
             }
             fullName.Ym("_").Ym(refTable);
@@ -966,7 +966,7 @@ namespace SqlFunctions {
             if ((ProviderSetup.OptionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleCatalogs, false) && !StringUtil.Xh(refCatalog))) {
                 shortName.Ym("_").Ym(TruncateName(refCatalog, 12));
             }
-            if ((ProviderSetup.OptionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleCatalogs, false) && !StringUtil.Xh(refSchema))) {
+            if ((ProviderSetup.OptionBuilder.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleSchemas, false) && !StringUtil.Xh(refSchema))) {
                 shortName.Ym("_").Ym(TruncateName(refSchema, 12));
             }
             shortName.Ym("_").Ym(TruncateName(refTable, 12));
