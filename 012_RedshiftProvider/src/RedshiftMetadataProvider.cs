@@ -1847,8 +1847,7 @@ namespace RedshiftProvider {
         /// <summary>
         /// Builds a name such as FK_Orders_CustId_REF_Customers_Id. Catalog and schema parts are
         /// inserted only when the matching multiple-catalog or multiple-schema option is on and the
-        /// part is non-empty. On the referenced side, both parts depend on
-        /// SupportsMultipleCatalogs.
+        /// part is non-empty, on both sides.
         /// </summary>
         private static string BuildForeignKeyName(ColumnInfo b, string c, string k, string r, string t) {
             SqlTextBuilder sb = new SqlTextBuilder();
@@ -1862,7 +1861,7 @@ namespace RedshiftProvider {
             sb.IT("_REF");
             if (ConfigSource.U.GetConfigAsBoolean(DbOptions.SupportsMultipleCatalogs, false) && !StringHelper.Ro(c))
                 sb.IT("_").IT(c);
-            if (ConfigSource.U.GetConfigAsBoolean(DbOptions.SupportsMultipleCatalogs, false) && !StringHelper.Ro(k))
+            if (ConfigSource.U.GetConfigAsBoolean(DbOptions.SupportsMultipleSchemas, false) && !StringHelper.Ro(k))
                 sb.IT("_").IT(k);
             sb.IT("_").IT(r);
             sb.IT("_").IT(t);
