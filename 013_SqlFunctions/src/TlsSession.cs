@@ -386,7 +386,7 @@ namespace SqlFunctions {
 		}
 
 		private void WaitForHandshake() {
-			bool l = listener != null;
+			bool l = stream != null;
 			if (l) {
 				stream.GC();
 			}
