@@ -250,16 +250,7 @@ namespace SqlFunctions
 					// list for its path. Popping continues until an unflagged entry is on top.
 					while (elementStack.IsTopFlagged())
 					{
-						if (pendingFragments.ContainsKey(elementStack.GetTopName()))
-						{
-							pendingFragments.GetItem(elementStack.GetTopName()).Add(elementStack.GetTopText());
-						}
-						else
-						{
-							GrowList<string> fragments = new GrowList<string>();
-							fragments.Add(elementStack.GetTopText());
-							pendingFragments.Put(elementStack.GetTopName(), fragments);
-						}
+						AddFragment(elementStack.GetTopName(), elementStack.GetTopText());
 						elementStack.Pop();
 					}
 				}
@@ -320,6 +311,23 @@ namespace SqlFunctions
 				}
 			}
 			base.WriteValue(value);
+		}
+
+		/// <summary>
+		/// Adds a fragment to the list of its path, starting the list for a path not seen yet.
+		/// </summary>
+		private void AddFragment(string name, string text)
+		{
+			if (pendingFragments.ContainsKey(name))
+			{
+				pendingFragments.GetItem(name).Add(text);
+			}
+			else
+			{
+				GrowList<string> fragments = new GrowList<string>();
+				fragments.Add(text);
+				pendingFragments.Put(name, fragments);
+			}
 		}
 
 		/// <summary>
@@ -527,16 +535,7 @@ namespace SqlFunctions
 						Writer.AH(indexed);
 						if (currentEntry != null)
 						{
-							if (pendingFragments.ContainsKey(currentEntry.GetName()))
-							{
-								pendingFragments.GetItem(currentEntry.GetName()).Add(currentEntry.ToString());
-							}
-							else
-							{
-								GrowList<string> fragments = new GrowList<string>();
-								fragments.Add(currentEntry.ToString());
-								pendingFragments.Put(currentEntry.GetName(), fragments);
-							}
+							AddFragment(currentEntry.GetName(), currentEntry.ToString());
 							currentEntry.ResetTree();
 						}
 						pendingKeys = null;
