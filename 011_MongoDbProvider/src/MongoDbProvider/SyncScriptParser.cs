@@ -95,7 +95,7 @@ namespace MongoDbProvider
 				columns = null;
 				state = 0;
 			}
-			// Dropped after every end tag so each column starts with fresh text.
+			// Dropped after every end tag; each column's start tag gives it a fresh buffer.
 			this.buffer = null;
 		}
 
@@ -229,6 +229,7 @@ namespace MongoDbProvider
 			else if (state == 3)
 			{
 				columnName = stringG;
+				this.buffer = new TextBuffer();
 			}
 			else
 			{
