@@ -663,7 +663,7 @@ namespace MongoDbProvider {
 				else {
 					DateTimeValue valueA = converter.GetValueAsMIRORELDateTime(a, null);
 					DateTimeValue valueB = converter.GetValueAsMIRORELDateTime(b, null);
-					if (null == valueB) {
+					if (null == valueA || null == valueB) {
 						retVal = false;
 					}
 					else {
@@ -722,7 +722,7 @@ namespace MongoDbProvider {
 				// DateTime
 				DateTimeValue valueA = converter.GetValueAsMIRORELDateTime(a, null);
 				DateTimeValue valueB = converter.GetValueAsMIRORELDateTime(b, null);
-				if (null == valueB) {
+				if (null == valueA || null == valueB) {
 					retVal = false;
 				}
 				else {
@@ -778,7 +778,7 @@ namespace MongoDbProvider {
 				// DateTime
 				DateTimeValue valueA = converter.GetValueAsMIRORELDateTime(a, null);
 				DateTimeValue valueB = converter.GetValueAsMIRORELDateTime(b, null);
-				if (null == valueB) {
+				if (null == valueA || null == valueB) {
 					retVal = false;
 				}
 				else {
@@ -1109,7 +1109,8 @@ namespace MongoDbProvider {
 		}
 
 		public override bool Absolute(int row) {
-			bool retVal = row >= 0 && row < this.position;
+			bool retVal = row >= -1 && row < this.RowCount();
+			if (retVal) this.position = row;
 			return retVal;
 		}
 
@@ -1142,7 +1143,7 @@ namespace MongoDbProvider {
 				retVal = 0;
 			}
 			else {
-				retVal = this.rows.O(this.position).v();
+				retVal = this.N.Length;
 			}
 			return retVal;
 		}
