@@ -531,6 +531,11 @@ namespace MongoDbProvider
 
 		public bool MoveToFirstSlice()
 		{
+			// Once a slice was left, cleared slices reload, so every slice and the seen keys start over.
+			if (this.current != this.head)
+			{
+				this.Close();
+			}
 			this.current = this.head;
 			bool result;
 			if (this.current != null && this.current.Open(this.seenKeys))
