@@ -34,6 +34,8 @@ namespace MongoDbProvider {
         
         private CacheEvictor _refresher = null;
         
+        private Ts locationStore = null;
+        
         private TableCache() {
             this._refresher = new CacheEvictor(this);
         }
@@ -54,12 +56,14 @@ namespace MongoDbProvider {
         /// Returns a snapshot so callers can remove entries while walking the names.
         /// </summary>
         public string[] GetCachedTableNames() {
-            ItemList<string> names = new ItemList<string>();
-            IHolder keys = this.entries.GetKeyCollection();
-            while (keys.lj()) {
-                names.Add(((string)(keys.lQ())));
+            lock (TableCache.syncRoot) {
+                ItemList<string> names = new ItemList<string>();
+                IHolder keys = this.entries.GetKeyCollection();
+                while (keys.lj()) {
+                    names.Add(((string)(keys.lQ())));
+                }
+                return names.H(typeof(string));
             }
-            return names.H(typeof(string));
         }
 
         /// <summary>
@@ -181,10 +185,13 @@ namespace MongoDbProvider {
             object lockObject = TableCache.syncRoot;
             System.Threading.Monitor.Enter(((object)(lockObject)));
             try {
-                // The argument is cast to QueryExecutor2 before the switch, including for action
-                // 1, where it is then also read as a table name.
-                QueryExecutor2 executor = ((QueryExecutor2)(argument));
-                Ts store = executor.GetContext().GetLocationStore();
+                // For action 1 the argument is a table name and the location store remembered
+                // from the last query is used.
+                QueryExecutor2 executor = (argument as QueryExecutor2);
+                if ((executor != null)) {
+                    this.locationStore = executor.GetContext().GetLocationStore();
+                }
+                Ts store = this.locationStore;
                 EvdeFen.Sql.IDataAccess dataAccess = null;
                 switch (action) {
                     case 1:
@@ -304,7 +311,7 @@ namespace MongoDbProvider {
             while ((index < names.Length)) {
                 string tableName = names[index];
                 CacheEntry entry = this.cache.GetEntry(tableName);
-                if ((entry.IsExpired() != false)) {
+                if (((entry != null) && (entry.IsExpired() != false))) {
                     this.cache.RemoveTable(tableName);
                 }
                 index++;
