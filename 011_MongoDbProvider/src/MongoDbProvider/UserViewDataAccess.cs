@@ -87,7 +87,7 @@ namespace MongoDbProvider
       {
         string g = connection.GetCatalogName();
         string h = GetUserViewsSchema();
-        if (handlers != null)
+        if (handlers != null && (a == null || StringUtil.eq(a, g)) && (b == null || StringUtil.eq(b, h)))
         {
           for (int j = 0; j < handlers.MW(); j++) {
             UserViewHandler l = handlers.sV(j);
@@ -239,11 +239,11 @@ namespace MongoDbProvider
 
       /// <summary>
       /// Handlers are applied in turn, each getting the output of the one before. Only a table that
-      /// is both a nested join and a nested query is sent to the base visitor instead.
+      /// is a nested join or a nested query is sent to the base visitor instead.
       /// </summary>
       override protected SqlTable Visit(SqlTable a) {
         EvdeFen.Sql.SqlTable d;
-        if (!(a.IsNestedJoinTable() && a.IsNestedQueryTable()))
+        if (!(a.IsNestedJoinTable() || a.IsNestedQueryTable()))
         {
           EvdeFen.Sql.SqlTable b = a;
           using (ItemEnumerator<UserViewHandler> e = handlers.c()) {
