@@ -99,12 +99,12 @@ namespace MongoDbProvider {
 		}
 
 		/// <summary>
-		/// Waits at most once. A wake-up with an empty queue returns null, and the worker's loop
-		/// then ends with the thread exiting, so a pool can shrink below its worker count.
+		/// Waits until the queue holds an item or the pool is shut down. Null is returned only after
+		/// shutdown, and the worker's loop then ends with the thread exiting.
 		/// </summary>
 		private WorkItem NextWorkItem(Worker worker) {
 			lock (queueLock) {
-				if (queue.MW() <= 0) {
+				while (queue.MW() <= 0 && state <= 1) {
 					if (IsTracing()) {
 						Trace("[{0}] {1}", worker.GetThreadName(), " <wait> ");
 					}
