@@ -80,7 +80,7 @@ namespace MongoDbProvider
 					Initialize();
 					// finished is set by MoveNext when the first element is missing, so an empty
 					// match gives no rows.
-					result = !finished;
+					result = !finished && document != null;
 				}
 				else
 				{
@@ -175,8 +175,6 @@ namespace MongoDbProvider
 
 			private string GetElementValue(string columnName)
 			{
-				string currentPath = document.GetCurrentDirectory();
-
 				try
 				{
 					document.SetWorkingDirectory(columnName);
@@ -190,7 +188,7 @@ namespace MongoDbProvider
 				{
 					// The position is restored even when the child lookup fails, so later columns
 					// in the same row still read from the current element.
-					document.SetWorkingDirectory(FormatIndexedPath(currentPath, index));
+					document.SetWorkingDirectory(FormatIndexedPath(rootPath, index));
 				}
 			}
 
