@@ -313,8 +313,8 @@ namespace MongoDbProvider
 			columns[IsReadOnlyIndex] = CreateColumn(IsReadOnlyIndex, "IsReadOnly");
 			columns[IsKeyIndex] = CreateColumn(IsKeyIndex, "IsKey");
 			columns[NumericPrecisionIndex] = CreateIntColumn(NumericPrecisionIndex, "NumericPrecision");
-			columns[IsHiddenIndex] = CreateColumn(IsKeyIndex, "IsHidden");
-			columns[IsArrayIndex] = CreateColumn(IsKeyIndex, "IsArray");
+			columns[IsHiddenIndex] = CreateColumn(IsHiddenIndex, "IsHidden");
+			columns[IsArrayIndex] = CreateColumn(IsArrayIndex, "IsArray");
 			columns[IsPseudoColumnIndex] = CreatePseudoColumn(IsPseudoColumnIndex, "IsPseudoColumn", true);
 			InitializeColumns();
 		}
@@ -730,7 +730,8 @@ namespace MongoDbProvider
 				{
 					// client side filtering
 					if (catalogName.columnName != null && !StringUtil.IsLike(catalogName.columnName, foreignKey.GetFkCatalogName()) ||
-						schemaName.columnName != null && !StringUtil.IsLike(schemaName.columnName, foreignKey.GetFkSchemaName()))
+						schemaName.columnName != null && !StringUtil.IsLike(schemaName.columnName, foreignKey.GetFkSchemaName()) ||
+						tableName.columnName != null && !StringUtil.IsLike(tableName.columnName, fkType == 2 ? foreignKey.GetPkTableName() : foreignKey.GetFkTableName()))
 					{
 						continue;
 					}
