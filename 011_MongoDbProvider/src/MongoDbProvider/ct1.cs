@@ -34,6 +34,9 @@ namespace MongoDbProvider {
       // the symbol table instead. This is the continuation path for a later page.
       if (parser == null) {
         parser = (SqlParser) symbols.lb("query");
+        if (parser == null) {
+          return;
+        }
         parameters = (QueryParameterCollection) symbols.lb("parameters");
         queryId = (string) symbols.lb("queryid");
 
@@ -73,8 +76,8 @@ namespace MongoDbProvider {
         query = new SQLQuery(parser, (parser.GetStatement() == null ? 0x4 : 0x1));
       }
 
-      // This check can only succeed on the continuation path, when the symbol table has no "query"
-      // object.
+      // A continuation whose symbol table has no "query" object has already returned above, so
+      // parser is set here.
       if (parser == null) {
         return;
       }
@@ -185,9 +188,8 @@ namespace MongoDbProvider {
         ResultEnvelope envelope = new ResultEnvelope(null, new RowContext(false, ordinals, row, null));
         rows.nd(envelope);
       }
-      // If the page had no rows, row is still null at this point. The assignment then throws
-      // NullReferenceException.
-      if (!tokenWritten && nextPageToken != null) {
+      // If the page had no rows, row is still null at this point and the assignment is skipped.
+      if (!tokenWritten && nextPageToken != null && row != null) {
         row.D((int) ordinals.k("rows@next"), nextPageToken);
       }
     }
