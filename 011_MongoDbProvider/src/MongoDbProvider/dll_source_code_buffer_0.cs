@@ -253,7 +253,7 @@ namespace MongoDbProvider{
                 leftColumns=this.ExpandColumns(operation.GetLeft(), columns, resolver);
                 foreach(SqlColumn column in leftColumns)
                 {
-                    result.Add(column);
+                    result.Add(ColumnBinder.p(column, columns));
                 }
                 right=operation.GetRight();
                 rightColumns=this.ExpandColumns(right, columns, resolver);
