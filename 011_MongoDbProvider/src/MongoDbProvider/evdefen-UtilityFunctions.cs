@@ -116,13 +116,18 @@ namespace MongoDbProvider
             else
             {
                 object greatest = args[0];
+                if (this.IsNull(greatest))
+                {
+                    return null;
+                }
+
                 // Comparison goes through the context comparer, so ordering follows the engine's
                 // rules for mixed types.
                 IValueComparer comparer = context.GetComparer();
                 for (int i = 1; i < args.Length; i++)
                 {
                     object value = args[i];
-                    // Only arguments after the first are checked for null here.
+                    // Arguments after the first are checked for null here.
                     check = !this.IsNull(value);
                     if (!check)
                     {
