@@ -184,8 +184,7 @@ namespace MongoDbProvider {
 			return result;
 		}
 		public void TestConnection() {
-			// The retry below happens after this call, so a retried test authenticates again from
-			// the top with the expiry setting just written.
+			// The retry below authenticates again with the expiry setting just written.
 			AuthenticateWithMode(CommandBehavior2.Test);
 			bool missing;
 			try {
@@ -199,10 +198,12 @@ namespace MongoDbProvider {
 				missing = !StringUtil.vt(ex,typeof(AuthenticationException)) || GetInitiateMode() == 0;
 				if(!missing) {
 					// Setting the expiry to "1" makes the stored token count as expired so the
-					// recursive call signs in again; if that attempt fails the same way, it
-					// retries again, so there is no fixed retry count.
+					// second attempt signs in again; a failure of that attempt goes to the caller.
 					Connection.q("oauthexpiresin",(object) "1");
-					TestConnection();
+					AuthenticateWithMode(CommandBehavior2.Test);
+					if(J != null) {
+						J.TestConnection();
+					}
 				}else{
 					throw;
 				}
@@ -1269,15 +1270,14 @@ namespace MongoDbProvider {
 			// Scan up to 5K.
 			//
 			int limit = 5000;
-			// Scans from offset up to min(count, 5000), compared against offset, so for a nonzero
-			// offset fewer bytes, or none, are scanned.
+			// Scans min(count, 5000) bytes starting at offset.
 			bool flag = count >= 5000;
 			if(!flag) {
 				limit = count;
 			}
 
 			int index = offset;
-			while(index < limit) {
+			while(index < offset + limit) {
 				// Allows bytes 0x2B through 0x7A plus space, CR, LF and tab.
 				flag = (bytes[index] >= 0x2b || bytes[index] == 0x20 || bytes[index] == 0x0d || bytes[index] == 0x0a || bytes[index] == 0x09) &&
 					!(bytes[index] > 0x7a);
