@@ -1364,6 +1364,7 @@ namespace System.Data.CData.MongoDB {
 			// Dropping the dictionary discards every pass-through value. The next read of
 			// UndocumentedProperties then starts with an empty one.
 			_undocumentedProperties = null;
+			base.Clear();
 		}
 
 		/// <summary>
