@@ -568,7 +568,7 @@ namespace System.Data.CData.MongoDB {
     }
     
     /// <summary>
-    /// Precision here counts only digits before the decimal point.
+    /// Precision here counts the digits before and after the decimal point.
     /// </summary>
     public int GetPrecision() {
       return _bigDecimal.GetIntegerDigitCount();
