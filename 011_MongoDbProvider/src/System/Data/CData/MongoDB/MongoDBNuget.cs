@@ -162,6 +162,7 @@ namespace System.Data.CData.MongoDB {
             param.ParamDbType = this.ParamDbType;
             param.TypeExplicit = this.TypeExplicit;
             param.ValueSize = this.ValueSize;
+            param.SourceColumnNullMapping = this.SourceColumnNullMapping;
             return param;
         }
         object ICloneable.Clone() {
