@@ -760,7 +760,7 @@ namespace RedshiftProvider
 			
 			AliasDictionary<string, object> tmp = new AliasDictionary<string, object>();
 			int num_ok = 0;
-			foreach (EvdeFen.Sql.SqlColumn cur in columns) 
+			foreach (EvdeFen.Sql.SqlColumn cur in s.GetColumns()) 
 			{
 				string fieldName = cur.GetColumnName().ToLower();
 				// Each lower-cased column name is counted once. The match holds only when the
@@ -771,7 +771,7 @@ namespace RedshiftProvider
 					num_ok++;
 				}
 			}
-			return num_ok == columnNames.Count();
+			return num_ok == columnNames.Count() && s.GetColumns().Size() == columns.Size();
 		}
 
 		protected internal override void BindParameters(EvdeFen.Sql.SqlStatement st, EvdeFen.Sql.QueryParameterCollection ps) {
