@@ -39,8 +39,8 @@ namespace RedshiftProvider
 
         /// <summary>
         /// On the first call, or after the combinations are exhausted, a new base row is fetched.
-        /// If advancing fails, one more base row is tried. A base row whose sources yield nothing
-        /// is therefore skipped, but only once per call.
+        /// If advancing fails, further base rows are tried until one yields a row. A base row whose
+        /// sources yield nothing is therefore skipped.
         /// </summary>
         public override bool Next()
         {
@@ -63,14 +63,15 @@ namespace RedshiftProvider
             // When the sources are exhausted, the combinations for this base row have run out.
             needsNextRow = !d;
             g = !needsNextRow;
-            if (!g)
+            while (!g)
             {
                 d = NextBaseRow();
 
                 g = !d;
                 if (!g)
                 {
-                    AdvanceSources();
+                    d = AdvanceSources();
+                    g = d;
                 }
             }
 
@@ -262,7 +263,13 @@ namespace RedshiftProvider
                     c.Reset(false);
                     pending.v(c);
 
-                    return AdvanceActive();
+                    g = AdvanceActive();
+                    if (!g)
+                    {
+                        return false;
+                    }
+
+                    continue;
                 }
 
                 active.v(c);
