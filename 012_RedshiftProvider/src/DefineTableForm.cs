@@ -858,21 +858,18 @@ namespace RedshiftProvider
 			{
 				this.errorMessage = null;
 				this.state = 1;
-				this.UpdateState();
 			}
 
 			private void SetSucceeded()
 			{
 				this.workerThread = null;
 				this.state = 3;
-				this.UpdateState();
 			}
 
 			private void SetFailed()
 			{
 				this.workerThread = null;
 				this.state = 4;
-				this.UpdateState();
 			}
 
 			private void Reset()
@@ -905,6 +902,7 @@ namespace RedshiftProvider
 						Monitor.Exit(obj);
 					}
 				}
+				this.UpdateState();
 				RedshiftProvider.TableDefinitionArgs args = b as RedshiftProvider.TableDefinitionArgs;
 				bool hasHandler = this.defineTableHandler != null;
 				if (hasHandler)
@@ -938,6 +936,7 @@ namespace RedshiftProvider
 						Monitor.Exit(obj);
 					}
 				}
+				this.UpdateState();
 			}
 
 			/// <summary>
