@@ -162,6 +162,7 @@ namespace RedshiftProvider
             private TypedList<TypedList<string>> rows;
             private TypedList<string> currentRow;
             private int position;
+            private int headerCount;
 
             public GroupedValueCollector()
             {
@@ -231,7 +232,7 @@ namespace RedshiftProvider
                 if (!c)
                 {
                     // If a header name repeats, the later position replaces the earlier one.
-                    columnIndexes.SetValue(StringHelper.Rl(b), (object)columnIndexes.GetCount());
+                    columnIndexes.SetValue(StringHelper.Rl(b), (object)headerCount++);
                 }
                 else
                 {
