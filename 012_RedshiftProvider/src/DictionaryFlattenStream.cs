@@ -86,7 +86,7 @@ namespace RedshiftProvider
 							// A new aggregate starts only when none is running or the id lies
 							// outside the current one, so nested matches stay in the running
 							// aggregate.
-							if (valueAggregator.j() || !valueAggregator.S().StartsWith(id))
+							if (valueAggregator.j() || !id.StartsWith(valueAggregator.S()))
 							{
 								valueAggregator.R(id);
 								rowDetectionIDs = null;
