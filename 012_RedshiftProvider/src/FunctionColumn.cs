@@ -29,8 +29,8 @@ namespace RedshiftProvider
             int ai; // array index
             ColumnInfo resolvedColumn;
 
-            // Sized by operand count, but one slot is written per node each operand yields, so
-            // this assumes one node per operand.
+            // Sized by operand count; one slot is written per node each operand yields, so the
+            // array grows when an operand yields more than one node.
             args = new IFunctionArg[GetOperands().j()];
             ai = 0;
             using (ListEnumerator<IRecordRow> operands = GetOperands().K())
@@ -64,6 +64,8 @@ namespace RedshiftProvider
 
                         pos++;
 
+                        if (ai == args.Length)
+                            Array.Resize(ref args, ai + 1);
                         args[ai++] = new ArgumentPair(ci, constCi);
                     }
                 }
