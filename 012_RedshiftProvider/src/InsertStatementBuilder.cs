@@ -53,7 +53,7 @@ namespace RedshiftProvider
 				valuePresent = true;
 				// Make sure the buffer hasn't exceeded the maximum packet size, if it has
 				// trim the buffer back to the last value placed into the builder and break out the loop
-				if (first.Q() > connection.GetMaxPacketSize()) 
+				if (lastValueSize > 0 && first.Q() > connection.GetMaxPacketSize()) 
 				{
 					first.y(lastValueSize);
 					break;
