@@ -186,8 +186,9 @@ namespace RedshiftProvider
 					// When the buffer is not kept, everything before the current token is dropped
 					// and positions start again from there. Node offsets from before this point
 					// then refer to text that is gone.
-					b.IT(ArchiveUtil.iC(buffer, tokenStart - 1));
-					tokenStart = 1;
+					int tmpKeep = (tokenStart > 0) ? (tokenStart - 1) : 0;
+					b.IT(ArchiveUtil.iC(buffer, tmpKeep));
+					tokenStart -= tmpKeep;
 					// pos becomes the length of the kept tail, so parsing resumes right where the
 					// new text begins.
 					pos = b.Q();
@@ -198,6 +199,9 @@ namespace RedshiftProvider
 
 			// tmpEnd is fixed here; ParseNext moves pos, and may move it past the end of the
 			// buffer on purpose so that the loop stops.
+			if (pos > buffer.Length - pContent.Length) {
+				pos = buffer.Length - pContent.Length;
+			}
 			int tmpEnd = pos + pContent.Length;
 			while (tmpEnd > pos) {
 				ParseNext();
