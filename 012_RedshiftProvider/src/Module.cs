@@ -95,9 +95,8 @@ namespace RedshiftProvider
             else
             { 
 
-                // With no schema given, the schema filter is applied to the relation name column
-                // rather than the namespace name, so the same helper gets a different target here.
-                CatalogQueryHelper.AppendSchemaFilter(queryTxt.IT("AND "), "c.relname");
+                // With no schema given, the schema filter is applied to the namespace name column.
+                CatalogQueryHelper.AppendSchemaFilter(queryTxt.IT("AND "), "n.nspname");
 
             }
             // Ordering by schema, table and attnum gives the column list in declaration order
@@ -374,7 +373,8 @@ namespace RedshiftProvider
             {
                 EvdeFen.Sql.ColumnInfo columnInfo = lstColumn.cY(i);
                 string columnName = columnInfo.GetColumnName();
-                if (dictKeyRef.ContainsKey( columnName))
+                if (dictKeyRef.ContainsKey( columnName)
+                    && string.Equals(columnInfo.GetExtraInfo("table OID"), tableOid))
                 {
                     var strValue = dictKeyRef.R(columnName);
                     GetConnection().LogMessage(
@@ -439,16 +439,15 @@ namespace RedshiftProvider
             string schema = null;
             string database = null;
 
-            // Takes identifier parts from the right: table, then schema, then database. Index 0 is
-            // never consumed by these checks, so a one-part name keeps the raw text before "(" as
-            // the table.
+            // Takes identifier parts from the right: table, then schema, then database. With no
+            // parts, the raw text before "(" stays as the table.
             string[] splits2 = ParameterChecker.C(new EvdeFen.Sql.SqlTokenizer(foreignKeys[0]));
             int j = splits2.Length - 1;
-            if(j > 0)
+            if(j >= 0)
                 table = splits2[j--];
-            if(j > 0)
+            if(j >= 0)
                 schema = splits2[j--];
-            if(j > 0)
+            if(j >= 0)
                 database = splits2[j--];
             // Missing qualifiers default to the current database and schema returned by the
             // constraint query.
