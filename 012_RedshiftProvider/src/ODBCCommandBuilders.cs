@@ -66,13 +66,15 @@ namespace RedshiftProvider {
                         result = false;
                         return result;
                     }
-                    // Both sides of an equality are walked, so column = column or value = value
-                    // also passes here. The count check in ClassifyCriteria catches some of these;
+                    // Both sides of an equality are walked, and together they must add exactly
+                    // one column and one value, so column = column or value = value fails here;
                     // for example, a = 1 AND b = 2 gives 2 columns and 2 values.
                     SqlCriteria sqlCriteria = (SqlCriteria)expression;
                     if (sqlCriteria.GetOperator() == ComparisonType.EQUAL)
                     {
-                        result = (DeleteBuilder.CollectEqualities(sqlCriteria.GetLeft(), columns, values) && DeleteBuilder.CollectEqualities(sqlCriteria.GetRight(), columns, values));
+                        int columnCount = columns.Size();
+                        int valueCount = values.Size();
+                        result = (DeleteBuilder.CollectEqualities(sqlCriteria.GetLeft(), columns, values) && DeleteBuilder.CollectEqualities(sqlCriteria.GetRight(), columns, values) && columns.Size() == columnCount + 1 && values.Size() == valueCount + 1);
                         return result;
                     }
                     result = false;
