@@ -1126,8 +1126,10 @@ namespace RedshiftProvider {
                     this.remainingRows = this.limit;
                     if ((this.skip >= 0)) {
                         this.remainingRows = (this.remainingRows + this.skip);
-                        toSkip = this.skip;
                     }
+                }
+                if ((this.skip >= 0)) {
+                    toSkip = this.skip;
                 }
             }
             ObjectList2<IRowList> rows = this.JoinBatch(((ObjectList2<IRowList>)(null)));
@@ -1170,9 +1172,9 @@ namespace RedshiftProvider {
             if ((this.child != null)) {
                 childReady = this.child.TryPrefetch(fromStart);
                 if ((childReady == false)) {
-                    // Only a full restart may advance this level; a continuation with an exhausted
-                    // child reports no rows.
-                    return (fromStart && (this.HasJoin() && (this.FillPageWindow(false) && this.child.TryPrefetch(true))));
+                    // An exhausted child makes this level load its next window and restart the
+                    // child from the start.
+                    return (this.HasJoin() && (this.FillPageWindow(false) && this.child.TryPrefetch(true)));
                 }
                 if ((fromStart == false)) {
                     return true;
