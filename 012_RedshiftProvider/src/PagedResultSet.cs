@@ -371,6 +371,8 @@ namespace RedshiftProvider
 			rslt.pageOffset = pageOffset;
 			rslt.pageCache = pageCache;
 			rslt.pageIndex = pageIndex;
+			rslt.columnMetadata = columnMetadata;
+			rslt.readers = readers;
 			base.CopyStateTo(results);
 		}
 
@@ -673,6 +675,7 @@ namespace RedshiftProvider
 			if (pageCache != null && pageIndex < pageCache.Count())
 			{
 				PagedResultSet.CachedPage coll = (PagedResultSet.CachedPage)pageCache.Get(pageIndex);
+				pageOffset += (rows == null) ? 0 : rows.Count();
 				columnBindings = coll.Columns;
 				rows = coll.Rows;
 				rowIndex = 0;
