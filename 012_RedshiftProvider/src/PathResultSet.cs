@@ -36,11 +36,12 @@ namespace RedshiftProvider
 
         /// <summary>
         /// Passing true discards the parsed document so that the next MoveNext re-reads the column
-        /// from the current base row. Passing false only rewinds.
+        /// from the current base row. Passing false only rewinds; a non-array value is read again
+        /// from the current base row so that its single row is reported again.
         /// </summary>
         public void Reset(bool d)
         {
-            bool e = !d;
+            bool e = !d && isArray;
             if (!e)
             {
                 navigator = null;
