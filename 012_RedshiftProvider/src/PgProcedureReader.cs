@@ -110,12 +110,12 @@ namespace RedshiftProvider
 		}
 
 		/// <summary>
-		/// Doubles single quotes so the name stays inside its literal; for example O'Brien becomes
-		/// O''Brien.
+		/// Doubles backslashes and single quotes so the name stays inside its literal; for example
+		/// O'Brien becomes O''Brien.
 		/// </summary>
 		private static string EscapeLiteral(string value)
 		{
-			return value.Replace("'", "''");
+			return value.Replace("\\", "\\\\").Replace("'", "''");
 		}
 
 		public SpInfo[] ReadProcedures
