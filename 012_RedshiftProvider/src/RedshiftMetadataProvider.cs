@@ -1724,6 +1724,7 @@ namespace RedshiftProvider {
                 try {
                     dx = dx.GetNext();
                 } catch (Exception) {
+                    dx = null;
                 }
             }
 
