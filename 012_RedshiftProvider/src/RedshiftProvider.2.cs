@@ -264,7 +264,11 @@ namespace RedshiftProvider {
       // trailing closing quote is treated the same way as before a comma.
       flag = (end != -1);
       if (!flag) {
-        end = header.Length - 1;
+        end = header.Length;
+        flag = (end <= start || header[end - 1] != '"');
+        if (!flag) {
+          end--;
+        }
       }
       string result = StringUtil3.x(header, start, end);
       return result;
