@@ -907,6 +907,10 @@ namespace RedshiftProvider {
                 break;
               }
             }
+            support = KeyColumn == null;
+            if (!support) {
+              break;
+            }
           }
           support = !(KeyColumn == null);
           if (!support) {
