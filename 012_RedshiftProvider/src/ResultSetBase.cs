@@ -184,6 +184,10 @@ namespace RedshiftProvider
         internal void Reopen(Boolean isAsync, Boolean sendOutput)
         {
             Close();
+            lock (this.rows)
+            {
+                this.completed = false;
+            }
             this.cursor = this.CreateFetchOperation(DataReaderOptions.Rewind, isAsync, sendOutput);
         }
         /// <summary>
