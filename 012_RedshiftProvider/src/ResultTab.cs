@@ -162,13 +162,15 @@ namespace RedshiftProvider
             }
             int thread_no = 0;
             // Moves to the next slot in round-robin order, then busy-waits below until the worker
-            // has started a fetch on it (state 1).
+            // has started a fetch on it (state 1) or has stopped.
             Interlocked.Increment(ref readIndex);
             thread_no = readIndex;
             FetchSlot thread = slots[thread_no % slots.Length];
-            while (1 != thread.state)
+            while (1 != thread.state && !stopping)
                 lock (thread)
                     ResourceCleanup.j(thread, 20);
+            if (1 != thread.state)
+                return false;
             // Clears the cached page so the next read fetches fresh rows.
             this.b = null;
             return true;
@@ -365,7 +367,9 @@ namespace RedshiftProvider
                     FetchSlot thread = slots[index % slots.Length];
                     // Blocks until a slot's page has been read and its permit returned, which
                     // limits running fetches to ThreadCount.
-                    slotSemaphore.WaitOne();
+                    while (!slotSemaphore.WaitOne(200))
+                        if (stopping)
+                            return;
                     // The chosen slot may still be fetching (state 1). Wait until it finishes
                     // before reusing it.
                     while (1 == thread.state)
@@ -457,8 +461,8 @@ namespace RedshiftProvider
                 }
                 catch (Exception e)
                 {
-                    // Any scheduling failure stops the worker for good. Readers blocked in
-                    // MoveNext on a slot that never starts are not released by this.
+                    // Any scheduling failure stops the worker for good. Readers waiting in
+                    // MoveNext on a slot that never starts see stopping and end the read.
                     stopping = true;
                     LogError(e);
                     return;
@@ -773,13 +777,14 @@ namespace RedshiftProvider
         {
 
             // When a query's pages run out, a new provider is created for the next query with the
-            // same parameters, paging and properties. The old provider is not closed here.
+            // same parameters, paging and properties. The old provider is closed first.
             if (!provider.MoveNext())
             {
                 if (queryIndex + 1 >= queries.Length)
                 {
                     return false;
                 }
+                provider.Close();
                 queryIndex++;
                 SQLQuery query = queries[queryIndex];
                 provider = engine.e(query, parameters, pageSize, this.offset, name, this.properties);
