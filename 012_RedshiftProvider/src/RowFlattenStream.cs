@@ -17,6 +17,7 @@ namespace RedshiftProvider
 
 		private int[] startPosition;
 		private int startpos_index;
+		private int excludedIndex = -1;
 
 		public override IProcedureSink<string, string> GetMap()
 		{
@@ -113,7 +114,7 @@ namespace RedshiftProvider
 								current_row("");
 							}
 
-							if (Output.C() < 2)
+							if (Output.C() < 2 && excludedIndex < 0)
 							{
 								if (aik && !SkipFirst)
 								{
@@ -127,10 +128,11 @@ namespace RedshiftProvider
 						}
 						else
 						{
-							// An element past the limit clears the whole segment path, so its
+							// An element past the limit is marked as excluded, so its
 							// children produce no columns.
-							startpos_index = -1;
-							Segments.y(0);
+							current_row("");
+							if (excludedIndex < 0)
+								excludedIndex = startpos_index;
 						}
 					}
 					else
@@ -186,7 +188,7 @@ namespace RedshiftProvider
 					}
 					else if (charsNotBlank || aih.y() != 0 && aih.y() != 1)
 					{
-						if (Output.C() < 2 && Segments.Q() > 0)
+						if (Output.C() < 2 && Segments.Q() > 0 && excludedIndex < 0)
 						{
 							if (charsNotBlank)
 							{
@@ -277,6 +279,8 @@ namespace RedshiftProvider
 				return ;
 			Segments.y(startPosition[startpos_index]);
 			startpos_index--;
+			if (startpos_index < excludedIndex)
+				excludedIndex = -1;
 		}
 	}
 }
