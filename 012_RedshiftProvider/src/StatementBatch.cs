@@ -28,7 +28,7 @@ namespace RedshiftProvider
 				}
 
 				first.IT(query);
-				if (first.Q() > connection.GetMaxPacketSize()) 
+				if (valuePresent && first.Q() > connection.GetMaxPacketSize()) 
 				{
 					first.y(lastValueSize);
 					break;
