@@ -159,8 +159,6 @@ namespace RedshiftProvider
         /// </summary>
         private string FindElement(string b)
         {
-            string c = navigator.S();
-
             try
             {
                 navigator.Q(b);
@@ -172,7 +170,7 @@ namespace RedshiftProvider
             }
             finally
             {
-                navigator.Q(this.IndexedPath(c, index));
+                navigator.Q(this.IndexedPath(rootPath, index));
             }
         }
 
@@ -196,6 +194,7 @@ namespace RedshiftProvider
             b = (string)resultSet.GetValue(columnIndex);
 
             c = StringHelper.Ro(b);
+            this.finished = c;
             if (!c)
             {
                 navigator = new XmlNavigator();
