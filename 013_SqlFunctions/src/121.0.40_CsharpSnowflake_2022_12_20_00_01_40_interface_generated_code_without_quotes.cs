@@ -263,7 +263,7 @@ namespace SqlFunctions
                 if (1 == aggregate.GetParameters().Size() && aggregate.GetParameters().Get(0) is EvdeFen.Sql.SqlFormulaColumn)
                 {
                     EvdeFen.Sql.SqlFormulaColumn negate = (EvdeFen.Sql.SqlFormulaColumn)aggregate.GetParameters().Get(0);
-                    if (Utilities.EqualsIgnoreCase("NEGATE", negate.GetColumnName()))
+                    if (Utilities.EqualsIgnoreCase("NEGATE", negate.GetColumnName()) && !Utilities.EqualsIgnoreCase("COUNT", aggregate.GetColumnName()))
                     {
                         // Example: MIN(NEGATE(x)) becomes NEGATE(MAX(x)), and MAX(NEGATE(x))
                         // becomes NEGATE(MIN(x)), since negation flips the order of values.
