@@ -44,12 +44,20 @@ namespace SqlFunctions
             {
                 negation = (EvdeFen.Sql.SqlConditionNot)condition;
                 inner = negation.GetCondition();
-                // The inner condition of NOT is only wrapped when it is a bare expression; a NOT
-                // around a condition node is left as it is and is not descended into.
+                // The inner condition of NOT is wrapped when it is a bare expression; a NOT
+                // around a condition node has that node rewritten in turn.
                 if (!(inner is EvdeFen.Sql.SqlConditionNode))
                 {
                     trueValue = new EvdeFen.Sql.SqlValue(EvdeFen.Sql.SqlValueType.BOOLEAN, "TRUE");
                     result = new EvdeFen.Sql.SqlConditionNot(new EvdeFen.Sql.SqlCriteria(inner, EvdeFen.Sql.ComparisonType.IS, "PREDICT TRUE", (EvdeFen.Sql.SqlExpression)new EvdeFen.Sql.SqlValueExpression(trueValue)));
+                }
+                else
+                {
+                    EvdeFen.Sql.SqlConditionNode rewrittenInner = this.Rewrite((EvdeFen.Sql.SqlConditionNode)inner);
+                    if (rewrittenInner != inner)
+                    {
+                        result = new EvdeFen.Sql.SqlConditionNot(rewrittenInner);
+                    }
                 }
             }
             else 
