@@ -300,9 +300,10 @@ namespace SqlFunctions
 
         protected internal override string GetIdentityValueSql(string catalog, string schema, string table, string column)
         {
-            string[] args = new string[1];
-            args[0] = catalog;
-            // The format references {1}, but only one argument is supplied.
+            string[] args = new string[2];
+            // The caller passes the identity column first, so "catalog" holds the column name.
+            args[1] = catalog;
+            // The identity value is aliased with the column name.
             return Utilities.FormatWithArgs("SELECT @@Identity AS {1}", args);
         }
 
