@@ -118,9 +118,12 @@ namespace SqlFunctions {
             value = "";
           }
         } else if (Utilities.EqualsIgnoreCase(GROUP_BY, itemName)){
-          // Unlike Orderby, this cast has no type check, so a non-select statement makes the cast
-          // fail. Resolve then wraps that failure.
-          value = original.BuildGroupBy(((SqlSelectStatement)statement).GetGroupBy());
+          // Like Orderby, a non-select statement resolves to "".
+          if (statement is SqlSelectStatement){
+            value = original.BuildGroupBy(((SqlSelectStatement)statement).GetGroupBy());
+          } else {
+            value = "";
+          }
         } else if (Utilities.EqualsIgnoreCase(LIMIT, itemName)){
           if (statement is SqlQueryStatement){
             value = original.BuildExpr(((SqlQueryStatement)statement).GetLimitExpr());
