@@ -385,7 +385,7 @@ namespace SqlFunctions {
                     av = OutputPath.Equals("");
                     if (!av) {
                         // Refuses to extract over the archive being read, comparing full paths.
-                        av = !new FileHandle(aa).GetFullPath().Equals(new FileHandle(OutputPath).GetFullPath());
+                        av = !string.Equals(new FileHandle(aa).GetFullPath(), new FileHandle(OutputPath).GetFullPath(), IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
                         if (!av) {
                             throw new System.IO.IOException("Archive may not be overwritten when decompressing.");
                         }
