@@ -54,8 +54,8 @@ namespace SqlFunctions
         }
 
         /// <summary>
-        /// Done as a copy through 4 KB buffers. The source blob is not deleted, and the upload is
-        /// only sent when output is disposed in the finally block.
+        /// Done as a copy through 4 KB buffers, then the source blob is deleted. The upload is only
+        /// sent when output is disposed after the whole source was read.
         /// </summary>
         public void MoveFile(string source, string target)
         {
@@ -66,6 +66,7 @@ namespace SqlFunctions
             try
             {
                 Stream output = new AzureFileSystem.AzureWriteStream(targetLocation);
+                bool completed = false;
                 try
                 {
                     byte[] buffer = new byte[4096];
@@ -74,10 +75,11 @@ namespace SqlFunctions
                     {
                         output.Write(buffer, 0, count);
                     }
+                    completed = true;
                 }
                 finally
                 {
-                    if ((output != null))
+                    if (((output != null) && completed))
                     {
                         output.Dispose();
                     }
@@ -90,6 +92,7 @@ namespace SqlFunctions
                     input.Dispose();
                 }
             }
+            this.DeleteFile(source);
         }
 
         public void DeleteFile(string path)
@@ -124,6 +127,7 @@ namespace SqlFunctions
             HttpWebResponse response = request.GetPropertiesResponse();
             long result;
             System.DateTime modified = response.LastModified;
+            response.Close();
             modified = modified.ToLocalTime();
             result = EpochTime.ToUtcMillis(modified.Ticks);
             return result;
@@ -197,6 +201,7 @@ namespace SqlFunctions
             private string account;
             private string sharedKey;
             private string path = "";
+            private string scheme;
             private string component;
             private string contentType;
             private bool isHostAccount;
@@ -204,6 +209,7 @@ namespace SqlFunctions
             public AzureLocation(string url)
             {
                 System.Uri uri = new System.Uri(url);
+                scheme = uri.Scheme;
                 host = uri.Host;
                 port = uri.Port;
                 this.ParsePath(uri.AbsolutePath);
@@ -274,6 +280,7 @@ namespace SqlFunctions
                 clone.port = port;
                 clone.sharedKey = sharedKey;
                 clone.host = host;
+                clone.scheme = scheme;
                 int index = path.LastIndexOf('/');
                 if ((index > 0))
                 {
@@ -289,6 +296,7 @@ namespace SqlFunctions
             public System.Uri ToUri()
             {
                 System.UriBuilder builder = new System.UriBuilder();
+                builder.Scheme = scheme;
                 builder.Host = host;
                 builder.Port = port;
                 builder.Path = path;
@@ -418,6 +426,7 @@ namespace SqlFunctions
             {
                 request.Method = "DELETE";
                 this.Send();
+                this.response.Close();
             }
 
             public void CreateContainer()
@@ -426,6 +435,7 @@ namespace SqlFunctions
                 request.Headers["x-ms-prop-publicaccess"] = "true";
                 request.ContentLength = 0;
                 this.Send();
+                this.response.Close();
             }
 
             /// <summary>
