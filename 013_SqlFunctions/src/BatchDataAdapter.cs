@@ -20,6 +20,7 @@ namespace SqlFunctions {
         private IBatchOperationMgr batchManager;
         private IList<IDbCommand> batchCommands;
         private IList<QueryParameterCollection> batchParameters;
+        private IList<IDataParameter[]> batchRowParameters;
 
         /// <summary>
         /// Gets the connection.
@@ -53,10 +54,11 @@ namespace SqlFunctions {
         /// Initializes batching for the <see cref="T:System.Data.Common.DbDataAdapter" />.
         /// </summary>
         protected override void InitializeBatching() {
-            // Commands and their derived parameter collections live in two parallel lists. Entry n
-            // of one always belongs to entry n of the other.
+            // Commands, their derived parameter collections and their copied parameters live in
+            // parallel lists. Entry n of one always belongs to entry n of the others.
             batchCommands = new List<IDbCommand>();
             batchParameters = new List<QueryParameterCollection>();
+            batchRowParameters = new List<IDataParameter[]>();
         }
 
         /// <summary>
@@ -70,6 +72,21 @@ namespace SqlFunctions {
             // parameters do not reach the batch. The cast requires every batched command to derive
             // from QueryCommandBase.
             batchParameters.Add(((QueryCommandBase)command).DeriveParameters());
+            // The same command object is queued once per row, so its parameters are copied here
+            // for GetBatchedParameter.
+            var rowParameters = new IDataParameter[(command.Parameters == null) ? 0 : command.Parameters.Count];
+            for (var i = 0; i < rowParameters.Length; i++) {
+                var source = (IDataParameter)command.Parameters[i];
+                var copy = command.CreateParameter();
+                copy.ParameterName = source.ParameterName;
+                copy.DbType = source.DbType;
+                copy.Direction = source.Direction;
+                copy.SourceColumn = source.SourceColumn;
+                copy.SourceVersion = source.SourceVersion;
+                copy.Value = source.Value;
+                rowParameters[i] = copy;
+            }
+            batchRowParameters.Add(rowParameters);
             // The returned identifier is the command's position in both lists. For example, the
             // third command added returns 2.
             return batchCommands.Count - 1;
@@ -81,6 +98,7 @@ namespace SqlFunctions {
         protected override void ClearBatch() {
             batchCommands.Clear();
             batchParameters.Clear();
+            batchRowParameters.Clear();
             // The batch manager is created lazily in ExecuteBatch, so clearing before the first
             // execution dereferences a null manager.
             batchManager.ClearBatch();
@@ -134,6 +152,7 @@ namespace SqlFunctions {
             batchManager = null;
             batchCommands = null;
             batchParameters = null;
+            batchRowParameters = null;
         }
 
         /// <summary>
@@ -147,16 +166,16 @@ namespace SqlFunctions {
             // The identifier is checked against the manager's count, not against the local command
             // list. The two agree only after FlushBatchOperation has run.
             ValidateCommandIdentifier(commandIdentifier);
-            var command = batchCommands[commandIdentifier];
+            var parameters = batchRowParameters[commandIdentifier];
             // A command with no parameter collection counts as having zero parameters, so any
             // index is out of range.
-            var parameterCount = (command.Parameters == null) ? 0 : command.Parameters.Count;
+            var parameterCount = (parameters == null) ? 0 : parameters.Length;
 
             if (parameterIndex < 0 || parameterIndex >= parameterCount) {
                 throw new ArgumentOutOfRangeException("parameterIndex");
             }
 
-            var value = (IDataParameter)command.Parameters[parameterIndex];
+            var value = parameters[parameterIndex];
             return value;
         }
 
