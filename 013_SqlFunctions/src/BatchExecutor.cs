@@ -101,10 +101,20 @@ namespace SqlFunctions
                         resultSet = statement.Execute(nP.GetParameters());
                         ResultState state = context.GetSettings();
                         num2 = resultSet.GetRowsAffected();
-                        successes.Add(true);
                         // The key is taken from the first result row of the context's settings
                         // after each execute.
-                        keys.Add(state.GetResults().GetItem(0).GetValueByName(text));
+                        string itemKey = null;
+                        try
+                        {
+                            itemKey = state.GetResults().GetItem(0).GetValueByName(text);
+                        }
+                        catch (Exception)
+                        {
+                            itemKey = null;
+                        }
+
+                        successes.Add(true);
+                        keys.Add(itemKey);
                         ex = null;
                         errors.Add(null);
                     }
