@@ -75,9 +75,11 @@ namespace SqlFunctions {
 				return rets;
 			}
 			catch (Exception e) {
-				// Rolls back even when auto-commit was never disabled; the cause chain is wrapped
+				// Rolls back only when auto-commit was disabled here; the cause chain is wrapped
 				// into the thrown exception.
-				_conn.RollbackWork();
+				if (autoCommit) {
+					_conn.RollbackWork();
+				}
 				throw new DetailedException("Batch", ExceptionFormatter.GetMessageChain(e), e);
 			}
 			finally {
