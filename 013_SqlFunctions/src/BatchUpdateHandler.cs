@@ -150,6 +150,8 @@ namespace SqlFunctions {
 					this.AddParameterTypes(this.Parameters, parameterList);
 				}
 				this.Context.CallWithOptions(new AsyncQueryCommand(), this.Parameters, this);
+			} catch (DetailedException ex) {
+				throw ex;
 			} catch (System.Exception nex) {
 				throw new DetailedException("CoreException", Utilities.GetExceptionMessage(nex));
 			}
