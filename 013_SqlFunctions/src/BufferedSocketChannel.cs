@@ -666,7 +666,10 @@ internal abstract class BufferedSocketChannel : SynchronizedComponent, IChannel
         }
 
         ResumeReceive();
-      } catch {
+      } catch (TlsException e) {
+        Fail(e);
+      } catch (System.Exception e) {
+        Fail(new TlsException(e));
       }
     }
 
