@@ -337,9 +337,10 @@ namespace SqlFunctions {
         </summary>
          */
         private object ConvertValue(string value, int n, int d) {
-            if (n == 3) {
+            if (n == 3 && value != null) {
                 // For type 3 only "1", "y", "yes", "true" and "T" give true; anything else,
-                // including an empty string, gives false. All other types stay as text.
+                // including an empty string, gives false; a null stays null. All other types stay
+                // as text.
                 if (value.Equals("1") ||
                     StringSlicer.t(value, "y") ||
                     StringSlicer.t(value, "yes") ||
