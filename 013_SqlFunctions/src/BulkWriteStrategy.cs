@@ -84,6 +84,7 @@ namespace SqlFunctions
                 {
                     rowCount++;
                     TextBuilder keyBuilder = null;
+                    bool keyHasNull = false;
                     // The interrupt flag is polled on rows 1, 101, 201 and so on, not on every
                     // row.
                     if (options.Prefix != null && (rowCount - 1) % 100 == 0 && !StatementRegistry.GetFlag(options.Prefix))
@@ -183,8 +184,13 @@ namespace SqlFunctions
                             if (value != null && value != DBNull.Value)
                             {
                                 // Key parts are separated by '\0', so ("ab","c") and ("a","bc")
-                                // give different keys. Null key parts add nothing to the key.
+                                // give different keys. A row with a null key part is never a
+                                // duplicate.
                                 keyBuilder.uS(value.ToString()).uS('\0');
+                            }
+                            else
+                            {
+                                keyHasNull = true;
                             }
                         }
                         if (Logger != null)
@@ -244,7 +250,7 @@ namespace SqlFunctions
                             result.Result = timestamp;
                         }
                     }
-                    if (keyBuilder != null)
+                    if (keyBuilder != null && !keyHasNull)
                     {
                         string key = keyBuilder.ToString();
                         if (RowCache.ContainsKey(key))
