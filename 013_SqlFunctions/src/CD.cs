@@ -103,7 +103,7 @@ namespace SqlFunctions
 			}
 			if (!settings.PoolingEnabled)
 			{
-				connection.Close();
+				DestroyConnection(connection);
 				return;
 			}
 			// An idle-state connection is never put back in the queue; it is destroyed instead.
@@ -149,6 +149,7 @@ namespace SqlFunctions
 			{
 				foreach (PooledConnection connection in idle)
 				{
+					available.WaitOne(0);
 					try
 					{
 						DestroyConnection(connection);
@@ -158,8 +159,8 @@ namespace SqlFunctions
 					}
 				}
 				idle.Clear();
-				// The semaphore is not drained here, so its permits can outnumber the queued
-				// connections after this call.
+				// One semaphore permit is taken for each queued connection, so the permits match
+				// the empty queue after this call.
 				Interlocked.Exchange(ref idleCount, 0);
 			}
 		}
@@ -226,10 +227,13 @@ namespace SqlFunctions
 			{
 				lock (idle)
 				{
-					// A permit from the semaphore pairs with exactly one Enqueue in
-					// ReleaseConnection, so the queue holds an item once the wait has succeeded.
-					Interlocked.Decrement(ref idleCount);
-					connection = idle.Dequeue();
+					// A permit from the semaphore pairs with one Enqueue in ReleaseConnection; the
+					// queue is still checked, as ClearIdle can empty it after a permit was taken.
+					if (idle.Count > 0)
+					{
+						Interlocked.Decrement(ref idleCount);
+						connection = idle.Dequeue();
+					}
 				}
 			}
 			return connection;
@@ -316,6 +320,7 @@ namespace SqlFunctions
 				// count passes through a state one lower rather than one over.
 				DestroyConnection(previous);
 				connections.Add(connection);
+				Interlocked.Increment(ref totalCount);
 			}
 			return connection;
 		}
