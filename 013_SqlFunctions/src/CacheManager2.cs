@@ -222,8 +222,8 @@ namespace SqlFunctions {
                 }
                 return Path.Combine(retval, "SnowflakeEFCache.db");
             }
-            // With no location set, this returns null or an empty value as read, not a file path.
-            return retval;
+            // With no location set, this falls back to the default cache file path.
+            return GetCacheFilePath();
         }
         private static Object syncLock = ConnectionBase.syncLock;
     }
