@@ -88,7 +88,7 @@ namespace SqlFunctions
 				{
 					attributeValue = attributeValue.ToLower();
 					bool isKnown = attributeValue.Equals("low") || attributeValue.Equals("belownormal") || attributeValue.Equals("normal") || attributeValue.Equals("abovenormal") ||
-					               attributeValue.Equals("high") || attributeValue.Equals("notremoveable");
+					               attributeValue.Equals("high") || attributeValue.Equals("notremoveable") || attributeValue.Equals("notremovable");
 					if (!isKnown)
 					{
 						throw new ParseFailure(name, "Cache priority must be one of the following: Low, BelowNormal, Normal, AboveNormal, High, NotRemovable.", node);
@@ -459,12 +459,15 @@ namespace SqlFunctions
 				byte[] chunk = new byte[204800];
 				input = (StreamWrapper) fileService.OpenRead(cacheFile, "r", false);
 				int count = 0;
+				System.Text.Decoder decoder = System.Text.Encoding.UTF8.GetDecoder();
+				char[] chars = new char[System.Text.Encoding.UTF8.GetMaxCharCount(chunk.Length)];
 
 				while ((count = input.Read(chunk)) != -1)
 				{
-					// Each chunk is decoded on its own, so a multi-byte UTF-8 character split
-					// across a chunk boundary is decoded in two pieces.
-					writer.x(Utf8Encoder.I(chunk, 0, count));
+					// One decoder is kept across chunks, so a multi-byte UTF-8 character split
+					// across a chunk boundary is decoded whole.
+					int charCount = decoder.GetChars(chunk, 0, count, chars, 0);
+					writer.x(new string(chars, 0, charCount));
 				}
 
 				complete = true;
