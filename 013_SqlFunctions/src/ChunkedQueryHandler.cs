@@ -127,6 +127,7 @@ namespace SqlFunctions {
 					this.rowOffset = Utilities.ParseIntOrDefault(nextRows, 0);
 					long startTime = SystemUtil.GetUnixTimeMilliseconds();
 					if (cursor.MoveNext()){
+						this.cursorAdvanced = true;
 						this.ReadBufferedRows(startTime);
 					}else{
 						this.ResetCursor();
@@ -293,9 +294,10 @@ namespace SqlFunctions {
 		/// 50 rows adds "150".
 		/// </summary>
 		private void ReadBufferedRows(long startTime) {
-			if (!this.cursor.MoveNext()) {
+			if (!this.cursorAdvanced && !this.cursor.MoveNext()) {
 				return;
 			}
+			this.cursorAdvanced = false;
 			this.cursor.GetCurrent();
 
 			IRowSource rows = this.rowBuffer.f();
@@ -485,6 +487,7 @@ namespace SqlFunctions {
 		private TypedHashtable<string, string> keyColumns;
 		private PropertyMap columnIndexes = null;
 		private ICommandHandle cursor = null;
+		private bool cursorAdvanced = false;
 		private bool isJoinQuery = false;
 		private int rowOffset = 0;
 		private RowBuffer rowBuffer = null;
