@@ -209,6 +209,7 @@ namespace SqlFunctions
 		public virtual void SetAuthTag (byte [] tag)
 		{
 			authTag.I (tag);
+			authTagText.Q ();
 		}
 
 		public virtual byte [] GetAuthTag ()
@@ -220,6 +221,7 @@ namespace SqlFunctions
 		{
 			authTag.Q ();
 			CryptoHelper.AppendHex (hex, authTag);
+			authTagText.Q ();
 		}
 
 		public string GetError ()
@@ -998,6 +1000,7 @@ namespace SqlFunctions
 				if (aead && encrypt)
 				{
 					authTag.Q ();
+					authTagText.Q ();
 					byte [] tag = ((IAeadTransform) transform).oY ();
 					if (includeAuthTag)
 					{
