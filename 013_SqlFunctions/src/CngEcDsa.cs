@@ -1045,8 +1045,10 @@ namespace SqlFunctions
 
             if (rawSignature)
             {
-                // Raw form is r||s exactly as serialized, with no padding to the field size. Its
-                // length can therefore vary from one signature to the next.
+                // Raw form is r||s with each half left-padded to the byte length of the order, so
+                // both halves have the same length.
+                rb = ToFixedLength(rb, orderLength);
+                sb = ToFixedLength(sb, orderLength);
                 signature = new byte[rb.Length + sb.Length];
                 SystemUtil.CopyArray(rb, 0, signature, 0, rb.Length);
                 SystemUtil.CopyArray(sb, 0, signature, rb.Length, sb.Length);
@@ -1079,9 +1081,9 @@ namespace SqlFunctions
 
             byte[] rBytes;
             byte[] sBytes;
-            // The signature format is detected from its bytes, not from rawSignature. Digest
-            // reduction below follows the detected format, and must pair with the same rule used
-            // when signing.
+            // The signature format is detected from its bytes. The digest is reduced mod n, as
+            // SignHashManaged does, only for a DER signature while this instance signs in DER form;
+            // otherwise its leftmost bits are kept, as raw signing and standard signers do.
             bool isDer = CryptoHelper.gW(signature);
 
             if (isDer)
@@ -1124,25 +1126,25 @@ namespace SqlFunctions
             }
             else
             {
-                // In raw form, r is taken to be exactly as long as the hash and s is everything
-                // after it. This holds only when the hash length matches the curve's coordinate
-                // size, for example SHA-256 on P-256.
-                if (signature.Length <= hash.Length)
+                // In raw form, r is taken to be the first half of the signature and s is
+                // everything after it, since both halves are padded to the same size.
+                int rLength = signature.Length / 2;
+                if (rLength <= 0)
                 {
                     return false;
                 }
 
-                rBytes = new byte[hash.Length];
-                SystemUtil.CopyArray(signature, 0, rBytes, 0, hash.Length);
+                rBytes = new byte[rLength];
+                SystemUtil.CopyArray(signature, 0, rBytes, 0, rLength);
 
-                int sLength = signature.Length - hash.Length;
+                int sLength = signature.Length - rLength;
                 if (sLength <= 0)
                 {
                     return false;
                 }
 
                 sBytes = new byte[sLength];
-                SystemUtil.CopyArray(signature, hash.Length, sBytes, 0, sLength);
+                SystemUtil.CopyArray(signature, rLength, sBytes, 0, sLength);
             }
 
             byte[] orderBytes = curve.t;
@@ -1221,7 +1223,7 @@ namespace SqlFunctions
             BigNumber.A(rBytes, 0, rBytes.Length, r);
             BigNumber.A(sBytes, 0, sBytes.Length, s);
 
-            if (!isDer)
+            if (isDer && !rawSignature)
             {
                 if (BigNumber.g(order, e))
                 {
