@@ -124,7 +124,7 @@ namespace SqlFunctions {
 		/// <returns>Input value to process or -1 if no input is left.</returns>
 		internal int ReadByte() {
 			int value;
-			if (IsInputExhausted()) {
+			if (this.InputPosition == InputEnd) {
 				value = -1;
 			} else {
 				// Masking with 0xFF keeps the value from 0 to 255, so -1 can only mean no input.
