@@ -119,7 +119,7 @@ namespace SqlFunctions
       // Drops the last character and tries digit suffixes: "CUSTNM" with a max of 6 tries
       // "CUSTN0", "CUSTN1" and so on; when the digits no longer fit, it shortens the stem again.
       string stem = StringSlicer.Slice(name, 0, name.Length - 1);
-      int room = maxLength - stem.Length;
+      int room = maxLength > 0 ? maxLength - stem.Length : int.MaxValue;
       for (int suffix = 0; ; suffix++)
       {
         if (suffix.ToString().Length > room)
