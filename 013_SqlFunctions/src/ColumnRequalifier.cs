@@ -184,7 +184,7 @@ namespace SqlFunctions {
 				NormalizeCondition(columns, tableRef, leftRef, joinType, limitOffset);
 				NormalizeCondition(columns, tableRef, rightRef, joinType, limitOffset);
 				// When a side was consumed into a join, the logic node collapses to the remaining
-				// side. When both sides were consumed, conditionRef keeps the original node.
+				// side. When both sides were consumed, the logic node is removed.
 				if (null != leftRef[0] && null != rightRef[0]) 
 				{
 					conditionRef[0] = new EvdeFen.Sql.SqlCondition(leftRef[0], logic.GetLogicOp(), rightRef[0]);
@@ -196,6 +196,10 @@ namespace SqlFunctions {
 				else if (null != rightRef[0]) 
 				{
 					conditionRef[0] = rightRef[0];
+				}
+				else 
+				{
+					conditionRef[0] = null;
 				}
 			}
 			else if (condition is EvdeFen.Sql.SqlConditionNot && EvdeFen.Sql.JoinType.LEFT_SEMI == joinType) 
