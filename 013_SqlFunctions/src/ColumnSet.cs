@@ -313,10 +313,10 @@ namespace SqlFunctions
             { result = 0; }
             else
             { 
-                for(index = 0; index < ((ItemList<IComparableItem>)this).CountItems(); index++)
+                for(index = 0; index < ((ItemList<IComparableItem>)this).CountItems() && index < other.GetCount(); index++)
                 {
-                    // other must have at least as many items as this set, or GetItem(index) reads
-                    // past its end.
+                    // The loop stops at the end of the shorter set, so GetItem(index) stays in
+                    // range on both sides.
                     left = GetItem(index); right = other.GetItem(index);
                     difference = left.CompareValue(right);
                     if(difference != 0) 
