@@ -120,8 +120,8 @@ namespace SqlFunctions {
         }
 
         /// <summary>
-        /// Collects every key column into one PRIMARY KEY clause and every unique column into one
-        /// shared UNIQUE clause, keeping column order. Keys "a" and "b" with unique "c" give
+        /// Collects every key column into one PRIMARY KEY clause and gives each unique column its
+        /// own UNIQUE clause, keeping column order. Keys "a" and "b" with unique "c" give
         /// "PRIMARY KEY(a, b), UNIQUE(c)". The method returns null when no column is a key or
         /// unique.
         /// </summary>
@@ -146,7 +146,7 @@ namespace SqlFunctions {
                             if (uniques.GetLength() > 0) {
                                 uniques.Append(", ");
                             }
-                            uniques.Append(name);
+                            uniques.Append("UNIQUE(").Append(name).Append(")");
                         }
                     }
                 }
@@ -163,7 +163,7 @@ namespace SqlFunctions {
                 if (keys.GetLength() > 0) {
                     constraint.Append(", ");
                 }
-                constraint.Append("UNIQUE(").Append(uniques.ToString()).Append(")");
+                constraint.Append(uniques.ToString());
             }
             string result = constraint.GetLength() > 0 ? constraint.ToString() : null;
             return result;
