@@ -219,7 +219,7 @@ namespace SqlFunctions
                     m = !g.Kind.Equals("file");
                     if (!m)
                     {
-                        m = this.sourceMask != null && !MelmeTroUtils.StringsEqualIgnoreCase(g.Name, this.sourceMask);
+                        m = this.sourceMask != null && !WildcardMatcher.IsMatchIgnoreCase(g.Name, this.sourceMask);
                         if (!m)
                         {
                             CopySingleFile(g.FullPath, l);
