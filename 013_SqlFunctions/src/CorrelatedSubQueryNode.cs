@@ -137,7 +137,7 @@ namespace SqlFunctions
 				this.columnInfos[index] = column.CreateColumnInfo(-1, offset);
 				String columnName = column.GetDisplayName();
 				String tableAlias = column.GetTableAlias();
-				Boolean found = true;
+				Boolean found = false;
 
 				foreach (var item in executor.GetResultItemsFor(null)) {
 					String itemName = item.GetDisplayName();
