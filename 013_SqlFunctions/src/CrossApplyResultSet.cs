@@ -60,11 +60,12 @@
 
                 // The current source row is used up, so the next row is fetched. A source row
                 // whose readers yield nothing is skipped rather than repeated.
-                if (this.needNext) {
+                while (this.needNext) {
                     advanced = FetchSourceRow();
 
                     if (advanced) {
-                        this.AdvanceReaders();
+                        advanced = this.AdvanceReaders();
+                        this.needNext = !advanced;
                     }
                 }
 
@@ -200,7 +201,12 @@
                     if (!moved) {
                         reader.Reset(false);
                         this.readersToInit.p(reader);
-                        return AdvancePendingReaders();
+
+                        if (!AdvancePendingReaders()) {
+                            return false;
+                        }
+
+                        continue;
                     }
 
                     readersToAdvance.p(reader);
