@@ -306,14 +306,14 @@ namespace SqlFunctions
 		}
 
 		/// <summary>
-		/// Count is clipped so it never runs past the end of the buffer. GetNonZeroBytes means a
-		/// 0x00 byte is never written.
+		/// Count is clipped so it never runs past the end of the buffer. GetBytes may write any
+		/// byte value, including 0x00.
 		/// </summary>
 		public static void FillRandomBytesFrom(RandomNumberGenerator generator, byte[] buffer, int offset, int count)
 		{
 			count = Math.Min(count, buffer.Length - offset);
 			byte[] array = new byte[count];
-			generator.GetNonZeroBytes(array);
+			generator.GetBytes(array);
 			Array.Copy(array, 0, buffer, offset, count);
 		}
 
@@ -516,13 +516,17 @@ namespace SqlFunctions
 				}
 				else
 				{
-					// AsymmetricKey always goes through ECDSA here; EdDSA keys are handled only in
-					// VerifyData.
+					// AsymmetricKey goes through EdDSA or ECDSA here, chosen as in SignCore.
 					flag = (key is AsymmetricKey);
 					if (flag)
 					{
-						AsymmetricAlgorithm asymmetricAlgorithm2 = CryptoUtil.CreateAsymmetricAlgorithm("ECDSA");
+						bool isEdDsa = EcCurveHelper.PA((AsymmetricKey)key);
+						AsymmetricAlgorithm asymmetricAlgorithm2 = CryptoUtil.CreateAsymmetricAlgorithm(isEdDsa ? "EdDSA" : "ECDSA");
 						EcCurveHelper ecCurveHelper = (EcCurveHelper)asymmetricAlgorithm2;
+						if (isEdDsa)
+						{
+							ecCurveHelper.f(true);
+						}
 						ecCurveHelper.vT((AsymmetricKey)key);
 						result2 = ecCurveHelper.V(hash, signature);
 						return result2;
@@ -655,8 +659,8 @@ namespace SqlFunctions
 		}
 
 		/// <summary>
-		/// A shorter input gains only one zero byte, whatever the shortfall, so 2 bytes padded to
-		/// length 4 gives 3 bytes. A longer input loses at most one leading zero.
+		/// A shorter input gains leading zero bytes up to the length, so 2 bytes padded to
+		/// length 4 gives 4 bytes. A longer input loses at most one leading zero.
 		/// </summary>
 		public static byte[] PadToLength(byte[] data, int length)
 		{
@@ -671,8 +675,8 @@ namespace SqlFunctions
 				flag = (data.Length < length);
 				if (flag)
 				{
-					byte[] array = new byte[data.Length + 1];
-					Array.Copy(data, 0, array, 1, data.Length);
+					byte[] array = new byte[length];
+					Array.Copy(data, 0, array, length - data.Length, data.Length);
 					array[0] = 0;
 					result = array;
 				}
@@ -704,7 +708,7 @@ namespace SqlFunctions
 
 		/// <summary>
 		/// A size is valid if it falls within any entry and sits on that entry's step. A zero step
-		/// causes a division by zero.
+		/// accepts only the entry's minimum size.
 		/// </summary>
 		public static bool IsValidKeySize(KeySizes[] legalSizes, int size)
 		{
@@ -715,7 +719,7 @@ namespace SqlFunctions
 				if (flag)
 				{
 					int num = size - CryptoUtil.GetMinSize(keySizes);
-					bool flag2 = num % CryptoUtil.GetSkipSize(keySizes) == 0;
+					bool flag2 = (CryptoUtil.GetSkipSize(keySizes) == 0) ? (num == 0) : (num % CryptoUtil.GetSkipSize(keySizes) == 0);
 					if (flag2)
 					{
 						return true;
@@ -960,7 +964,7 @@ namespace SqlFunctions
 								}
 								else
 								{
-									flag = (data[num2++] != 2);
+									flag = (data[num2++] != 2 || num2 >= num);
 									if (flag)
 									{
 										result = false;
