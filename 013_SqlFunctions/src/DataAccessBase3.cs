@@ -571,6 +571,10 @@ namespace SqlFunctions
 			try
 			{
 				EnsureOpened();
+				if (Connection.State == ConnectionState.Closed)
+				{
+					Connection.Open();
+				}
 				LogMessage("Invoking testConnection", InfoLogLevel);
 				MethodInfo methodInfo = Connection.GetType().GetMethod("TestConnection");
 				if (methodInfo != null)
@@ -2160,15 +2164,15 @@ namespace SqlFunctions
 
 		/// <summary>
 		/// Builds the parameter list from the procedure's metadata, one entry per declared
-		/// parameter. The names are taken from the procedure text, which must give three parts
-		/// here.
+		/// parameter. The names are taken from the procedure text, which may give one, two or
+		/// three parts here.
 		/// </summary>
 		private QueryParameterCollection BuildStoredProcParameters(string query, QueryParameterCollection queryParams)
 		{
 			string[] names = TokenSkipper.Q(new SqlTokenizer(query));
-			string catalog = names[0];
-			string schema = names[1];
-			string procedure = names[2];
+			string catalog = names.Length >= 3 ? names[0] : null;
+			string schema = names.Length >= 3 ? names[1] : names.Length == 2 ? names[0] : null;
+			string procedure = names.Length >= 3 ? names[2] : names[names.Length - 1];
 			SpParameterInfo[] spInfos = GetProcedureParameters(catalog, schema, procedure);
 
 			// Values are matched by position only when every supplied parameter is unnamed. One
@@ -2680,9 +2684,9 @@ namespace SqlFunctions
 			if (queryData.GetCommandType() == 4)
 			{
 				string[] names = TokenSkipper.Q(new SqlTokenizer(parser.GetOriginal()));
-				catalog = names[0];
-				schema = names[1];
-				procedure = names[2];
+				catalog = names.Length >= 3 ? names[0] : null;
+				schema = names.Length >= 3 ? names[1] : names.Length == 2 ? names[0] : null;
+				procedure = names.Length >= 3 ? names[2] : names[names.Length - 1];
 			}
 			else if (queryData.GetQuery().GetExec() != null)
 			{
