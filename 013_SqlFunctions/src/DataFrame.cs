@@ -9,7 +9,7 @@ namespace SqlFunctions {
             data = new byte[length];
             if(length > 0)
             {
-                SystemUtil.CopyArray(source, 0, data, 0, length);
+                SystemUtil.CopyArray(source, offset, data, 0, length);
             }
         }
         
