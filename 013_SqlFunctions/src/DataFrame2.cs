@@ -10,7 +10,7 @@ namespace SqlFunctions {
         public void SetData(byte[] buffer, int offset, int length) {
             this.data = new byte[length];
             if (length > 0x00) {
-                ArrayHelper.Copy(buffer, 0x00, this.data, 0x00, length);
+                ArrayHelper.Copy(buffer, offset, this.data, 0x00, length);
             }
         }
 
