@@ -829,7 +829,7 @@ namespace SqlFunctions {
             TextBuilder script = new TextBuilder(columnInfo.Length * 200);
             TextBuilder pseudoColumns = new TextBuilder();
             script.uS("<api:script xmlns:api=\"http://apiscript.example/ns?v1\" xmlns:xs=\"http://www.rsbscript.example/ns/rsbscript/2\" xmlns:other=\"http://apiscript.example/ns?v1\">\r\n");
-            script.uS("  <api:info title=\"" + text + "\" description=\"" + tableInfo.GetRemark() + "\"" + extraInfo + ">" + "\r\n");
+            script.uS("  <api:info title=\"" + text + "\" description=\"" + Utilities.EncodeHtml(Utilities.FirstNonEmpty(tableInfo.GetRemark(), "")) + "\"" + extraInfo + ">" + "\r\n");
             foreach (EvdeFen.Sql.ColumnInfo columnInfo2 in columnInfo) {
                 bool pseudoColumn = false;
                 try {
@@ -1081,10 +1081,14 @@ namespace SqlFunctions {
                     string text3 = null;
                     string text4 = null;
                     string text5;
-                    // A name with one part is a bare table name; otherwise the first three tokens
-                    // are read as catalog, schema and table.
+                    // A name with one part is a bare table name, two parts are schema and table;
+                    // otherwise the first three tokens are read as catalog, schema and table.
                     if (array.Length == 1) {
                         text5 = array[0];
+                    }
+                    else if (array.Length == 2) {
+                        text4 = array[0];
+                        text5 = array[1];
                     }
                     else {
                         text3 = array[0];
