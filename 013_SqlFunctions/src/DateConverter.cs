@@ -21,10 +21,8 @@ namespace SqlFunctions
                 // For example "1" gives 864000000000 + 621355968000000000 = 621356832000000000
                 // ticks, midnight of 1970-01-02.
                 d = Utilities.ParseLongOrDefault(b, 0L) * TicksPerDay + UnixEpochTicks;
-                // The current UTC offset is subtracted. It is taken from now, not from the
-                // converted date, so dates across a daylight-saving change are shifted by today's
-                // offset.
-                e = (long)System.DateTimeOffset.Now.Offset.TotalMilliseconds * MillisecondTicks;
+                // The local UTC offset in effect on the converted date is subtracted.
+                e = (long)System.TimeZoneInfo.Local.GetUtcOffset(new DateTime(d, DateTimeKind.Local)).TotalMilliseconds * MillisecondTicks;
                 f = Utilities.LongToString(d - e);
             }
             else
