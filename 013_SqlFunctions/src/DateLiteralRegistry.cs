@@ -13,12 +13,12 @@ namespace SqlFunctions {
         protected internal static ItemList<DateLiteral> literalHandlers;
         /// <summary>
         /// Uses double-checked locking, so only one thread builds the list. Readers that find it
-        /// non-null skip the lock.
+        /// fully built skip the lock.
         /// </summary>
         protected internal static void InitializeHandlers(ConnectionBase connection)
         {
             var lockObject = default(object);
-            bool flag = literalHandlers != null;
+            bool flag = handlersReady;
             if (!flag)
             {
                 string configAsString = ProviderConfiguration.ConfigReader.GetConfigAsString(DbOptions.AllowDateLiterals, "All");
@@ -67,6 +67,7 @@ namespace SqlFunctions {
                                 literalHandlers.Add(new NextNQuartersRange(connection));
                                 literalHandlers.Add(new LastNYearsRange(connection));
                                 literalHandlers.Add(new NextNYearsRange(connection));
+                                handlersReady = true;
                             }
                         }
                     }
@@ -131,5 +132,6 @@ namespace SqlFunctions {
             return result;
         }
         private static object syncRoot = new object();
+        private static volatile bool handlersReady;
     }
 }
