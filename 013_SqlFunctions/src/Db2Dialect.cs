@@ -122,6 +122,10 @@ namespace SqlFunctions {
       SqlCollection<SqlColumnDefinition> columndefs = new SqlCollection<SqlColumnDefinition>();
 
       tok.NextToken();
+      value = tok.LookaheadToken2();
+      if(value.Equals("COLUMN")) {
+        tok.NextToken();
+      }
       value = tok.NextToken();
       SqlColumnDefinition columndef = new SqlColumnDefinition();
 
@@ -129,8 +133,8 @@ namespace SqlFunctions {
 
       value = tok.LookaheadToken2();
 
-      // An ALTER not followed by SET DATA TYPE falls through to the base parser after the column
-      // name has already been consumed.
+      // An ALTER not followed by SET DATA TYPE is rejected, since the column name has already
+      // been consumed.
       if (value.Equals("SET")) {
         tok.NextToken();
 
@@ -151,6 +155,7 @@ namespace SqlFunctions {
         }
       }
 
+      throw new DetailedException("DB2Dialect", "Alter column action must be followed by SET DATA TYPE.");
     } else if(value.Equals("DROP")) {
       SqlCollection<SqlColumnDefinition> columndefs = new SqlCollection<SqlColumnDefinition>();     
       
