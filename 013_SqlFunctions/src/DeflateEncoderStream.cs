@@ -69,6 +69,7 @@ namespace SqlFunctions {
 				try {
 					listener.ForwardWrite(data, offset, count);
 				} catch (Exception) {
+					throw;
 				}
 			}
 			this.Position += count;
