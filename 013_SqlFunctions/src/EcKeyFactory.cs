@@ -82,9 +82,11 @@ namespace SqlFunctions
                 myDerEncoder = new AsnElement();
                 myDerEncoder.A(encodedParams, 48);
 
-                // The encoded point goes straight into the BIT STRING. No leading byte is added
-                // here, unlike the RSA and DSA encoders.
-                byte[] encodedPublicKey = EcPointEncoding.g(point.AffineX().V(), point.AffineY().V(), fp);
+                // The encoded point goes into the BIT STRING after a leading zero unused-bits byte,
+                // as in the RSA and DSA encoders.
+                byte[] encodedPoint = EcPointEncoding.g(point.AffineX().V(), point.AffineY().V(), fp);
+                byte[] encodedPublicKey = new byte[encodedPoint.Length + 1];
+                Array.Copy(encodedPoint, 0, encodedPublicKey, 1, encodedPoint.Length);
 
                 myDerEncoder.A(encodedPublicKey, 3);
                 myDerEncoder.Fm();
