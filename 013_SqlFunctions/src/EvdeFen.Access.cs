@@ -362,6 +362,7 @@ namespace SqlFunctions {
             if (resources.ContainsTable(resource)) {
                 if (!createStatement.GetCreateIfNotExists())
                     throw ErrorFactory.O("ExecuteException", "The table [{0}] already exists.", resource.GetName());
+                return;
             }
 
             // Ordinals follow declaration order starting at 0.
@@ -376,8 +377,6 @@ namespace SqlFunctions {
                 columnDefinitions.Add(info);
             }
 
-            // With IF NOT EXISTS and an existing table, a second entry is still added; lookups
-            // return the first match, so the older table keeps answering.
             SaveResource(new CachedTable(resource, columnDefinitions));
         }
 
