@@ -357,10 +357,10 @@ namespace SqlFunctions {
 							SqlColumn sc = subColumns.Get(b);
 							if (sc is SqlWildcardColumn)
 								continue;
-							// Inserting at a + b rather than a + first leaves gaps when a wildcard
-							// is skipped earlier in the subquery list; the position math relies on
-							// it.
-							columns.Add(a + b, new SqlGeneralColumn(col.GetTable(), sc.GetAlias()));
+							// Inserting at a + first keeps the added columns contiguous when a
+							// wildcard is skipped earlier in the subquery list; the position math
+							// relies on it.
+							columns.Add(a + first, new SqlGeneralColumn(col.GetTable(), sc.GetAlias()));
 							++first;
 						}
 						length += first;
