@@ -53,13 +53,17 @@ namespace SqlFunctions
 		}
 		public void Replay(RequestContext context, bool keepOutput)
 		{
-			// Parameters are reset on each replay. The URL and suffix are parsed again only when
-			// the operation is still unresolved, so a builder object runs with empty parameters.
+			// Parameters are reset on each replay. The URL and suffix are parsed again only for
+			// an operation given as a URL, so a builder object runs with empty parameters.
 			this.parameters	= new MirorelItem();
 			
 			if (this.operation == null)
 			{
 				this.operation 	= context.FindDocument(this.operationName);
+			}
+			
+			if (!MelmeTroUtils.IsEmpty(this.operationUrl))
+			{
 				MelmeTroUtils.ParseQueryInto(this.operationUrl + this.querySuffix, this.parameters);
 			}
 			
