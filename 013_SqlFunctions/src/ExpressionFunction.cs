@@ -81,7 +81,7 @@ namespace SqlFunctions
 				}
 				else
 				{
-					rValue = new SqlValue(SqlUtilities.GetSqlValueTypeFromObject(args[1]), args[2].ToString());
+					rValue = new SqlValue(SqlUtilities.GetSqlValueTypeFromObject(args[2]), args[2].ToString());
 				}
 				SqlOperationExpression sqlOperationExpression = new SqlOperationExpression(operation, new SqlValueExpression(lValue), new SqlValueExpression(rValue));
 				SqlValue sqlValue = sqlOperationExpression.Evaluate();
