@@ -791,6 +791,7 @@ namespace SqlFunctions
 			HasInputReference = false;
 			NeedsCommit = false;
             this.NeedsSave = false;
+            savedAuthToken = net.bol.P;
 
             string operation = OperationParam.Evaluate(net);
 			try
