@@ -175,7 +175,7 @@ namespace SqlFunctions {
 
 				if (!Utilities.IsNullOrEmpty(constraintName)) {
 					int primaryKeyIndex = (int)row.GetTable()["PrimaryKeyName"];
-					ObjectList values = (ObjectList)row.GetList().Clone();
+					ObjectList values = this.foreignKeys.ContainsKey(columnId) ? (ObjectList)item.GetList() : (ObjectList)row.GetList().Clone();
 					values.SetAt(primaryKeyIndex, constraintName);
 					item.SetList(values);
 				}
