@@ -11,6 +11,8 @@ namespace SqlFunctions {
     /// </summary>
     private static TypedHashtable<string, System.Type> lookupDct = null;
 
+    private static readonly object lookupLock = new object();
+
     /// <summary>
     /// Maps a key in the form "MELMETRO.FORMATTERS.NAME" to the class that implements it. An unknown
     /// key returns null.
@@ -18,6 +20,7 @@ namespace SqlFunctions {
     public static System.Type GetFormatterType(string formatter) {
       // Every entry is added on the first call, so keys added later in this block are only seen
       // through this method.
+      lock (lookupLock) {
       if (lookupDct == null) {
         lookupDct = new TypedHashtable<string, System.Type>();
         // Keys are compared exactly as stored, in uppercase, so callers must pass uppercase keys.
@@ -207,6 +210,7 @@ namespace SqlFunctions {
         lookupDct.SetItem("MELMETRO.FORMATTERS.YUIBUTTON",          typeof(YuiButtonFormatter));
         lookupDct.SetItem("MELMETRO.FORMATTERS.YUIDATEPICKER",      typeof(YuiDatePickerFormatter));
         lookupDct.SetItem("MELMETRO.FORMATTERS.YUIRTE",             typeof(YuiRteFormatter));
+	  }
 	  }
 
 	  // The ContainsKey check comes first so that a missing key returns null instead of whatever
