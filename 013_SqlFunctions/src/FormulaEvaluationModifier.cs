@@ -123,7 +123,16 @@ namespace SqlFunctions {
                         // node costs one round trip.
                         IResultSet resultSet = new StatementFactory().CreateField(connection, 1, text).Execute(null);
                         // Only the presence of a first row matters. Its values are never read.
-                        if (resultSet.Next())
+                        bool hasRow;
+                        try
+                        {
+                            hasRow = resultSet.Next();
+                        }
+                        finally
+                        {
+                            resultSet.Close();
+                        }
+                        if (hasRow)
                         {
                             SqlValueExpression result = new SqlValueExpression(SqlValueType.BOOLEAN, "true");
                             return result;
