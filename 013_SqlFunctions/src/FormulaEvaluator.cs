@@ -353,11 +353,19 @@ namespace SqlFunctions
                     {
                         right = new SqlValueExpression(SqlValue.GetNullValueInstance());
                     }
+                    else if (value is string)
+                    {
+                        // The right side keeps its string, boolean or number type, as the left
+                        // side does.
+                        right = new SqlValueExpression(SqlValueType.STRING, value.ToString());
+                    }
+                    else if (value is bool)
+                    {
+                        right = new SqlValueExpression(SqlValueType.BOOLEAN, value.ToString());
+                    }
                     else
                     {
-                        // The right side is always wrapped as STRING, whatever the type of its
-                        // value.
-                        right = new SqlValueExpression(SqlValueType.STRING, value.ToString());
+                        right = new SqlValueExpression(SqlValueType.NUMBER, value.ToString());
                     }
                 }
                 try
