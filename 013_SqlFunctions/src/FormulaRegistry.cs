@@ -126,7 +126,7 @@ namespace SqlFunctions
                                     SqlCollection<SqlColumn> innerColumns = new SqlCollection<SqlColumn>();
                                     innerColumns.Add((SqlColumn)parameter);
                                     select.SetColumns(innerColumns);
-                                    select.SetTable(statement.GetTable());
+                                    select.SetTable(table);
                                     CollectFormulas(select, metadataByTable);
                                 }
                             }
