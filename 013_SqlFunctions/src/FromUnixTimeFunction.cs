@@ -11,6 +11,10 @@ namespace SqlFunctions
 		public override object Evaluate(object[] args)
 		{
 			ValidateArgs(args);
+			if (IsNullValue(args[0]))
+			{
+				return null;
+			}
 			long time = ValueConverter.ToLong(args[0], -1L);
 			bool inSeconds = true;
 			if (args.Length > 1)
