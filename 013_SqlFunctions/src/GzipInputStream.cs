@@ -16,6 +16,7 @@ namespace SqlFunctions {
             // The mask keeps the CRC unsigned so that it compares correctly with the 32-bit
             // checksum.
             long crc = ReadLittleEndian(footer,0,4) & 4294967295L;
+            storedSize = ReadLittleEndian(footer,4,4) & 4294967295L;
             bool valid = crc == checksum.GetPosition();
             if (!valid) {
                 throw new TlsException(127,"The CRC-32 checksum is incorrect.");
