@@ -200,8 +200,10 @@ namespace SqlFunctions {
             {
                 string name = ((HeaderField)headers.GetItem(index)).x().ToLower();
                 string value = ((HeaderField)headers.GetItem(index)).V();
+                // The table is also the decode table, so only its static entries (1 to 61) are
+                // the same for the peer. Its dynamic entries are the peer's, never referenced here.
                 int tableIndex = table.J(new HeaderField(name, value));
-                if(tableIndex != -1)
+                if(tableIndex != -1 && tableIndex <= 61)
                 {
                     byte[] encoded = EncodeInteger(tableIndex, 7);
                     encoded[0] |= 128;
@@ -210,7 +212,7 @@ namespace SqlFunctions {
                 else
                 {
                     tableIndex = table.N(name);
-                    if(tableIndex != -1)
+                    if(tableIndex != -1 && tableIndex <= 61)
                     {
                         byte[] encoded = EncodeInteger(tableIndex, 6);
                         encoded[0] |= 64;
@@ -302,6 +304,11 @@ namespace SqlFunctions {
                     }
                     value = ReadString(buffer);
                     table.c(name, value);
+                }
+                else if((first & 32) == 32)
+                {
+                    DecodeInteger(buffer, 5);
+                    continue;
                 }
                 else if((first & 16) == 16)
                 {
