@@ -68,14 +68,14 @@ namespace SqlFunctions {
 
         /* Pass received data to the current stream. */
         public void ReceiveData(byte[] buffer, int offset, int count, bool endStream) {
-            if (this.stream.GetSession() != null) {
+            if (this.stream != null && this.stream.GetSession() != null) {
                 this.stream.ReceiveData(buffer, offset, count, endStream);
             }
         }
 
         /* End the current stream. */
         public void EndStream() {
-            if (this.stream.GetSession() != null) {
+            if (this.stream != null && this.stream.GetSession() != null) {
                 this.stream.EndStream();
             }
         }
@@ -92,7 +92,7 @@ namespace SqlFunctions {
 
         /* Send data on the current stream. */
         public void SendStreamData(byte[] data, int length, bool endStream) {
-            if (this.stream.GetSession() != null) {
+            if (this.stream != null && this.stream.GetSession() != null) {
                 this.stream.SendStreamData(data, length, endStream);
             }
         }
