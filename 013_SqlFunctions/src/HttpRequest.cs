@@ -649,7 +649,9 @@ internal sealed class HttpRequest : ClientBase {
 			headers.Add(urlHost);
 		else
 			headers.Add(urlHost + ":" + urlPort);
+		string pendingCookies = httpCookies;
 		SentHeaderBytes = EncodeRequestHeaders(method);
+		httpCookies = pendingCookies;
 		string[] lines = Utf8Encoder.FF(BuildRequestText(method, false), "\r\n");
 		foreach (string line in lines) {
 			int colon = line.IndexOf(":");
@@ -657,7 +659,7 @@ internal sealed class HttpRequest : ClientBase {
 				continue;
 			string name = StringSlicer.g(line, 0, colon).Trim();
 			string value = StringSlicer.c(line, colon + 1).Trim();
-			if (!StringSlicer.t(name, "Host")) {
+			if (!StringSlicer.t(name, "Host") && !StringSlicer.t(name, "Connection")) {
 				headers.Add(name);
 				headers.Add(value);
 			}
@@ -724,7 +726,9 @@ internal sealed class HttpRequest : ClientBase {
 		if (contentType != null && contentType.Length > 0)
 			request.ContentType = contentType;
 		request.AllowWriteStreamBuffering = false;
+		string pendingCookies = httpCookies;
 		SentHeaderBytes = EncodeRequestHeaders(method);
+		httpCookies = pendingCookies;
 
 		ObjectList requestHeaders = new ObjectList();
 		HeaderParser.D(requestHeaders, BuildRequestText(method, false));
@@ -947,13 +951,14 @@ internal sealed class HttpRequest : ClientBase {
 							CheckCancelled(request);
 							bytesTransferred += read;
 							if (TransferMode == 1) {
-								// The cap is checked after bytesTransferred is increased, so it
-								// can shrink the last read to zero or below. Only a positive count
-								// is kept.
+								// The cap is measured against the bytes counted before this read,
+								// so it can shrink the kept count to zero or below. Only a positive
+								// count is kept.
+								int keep = read;
 								if (transferredDataLimit > 0L)
-									read = Math.Min(read, (int)(transferredDataLimit - bytesTransferred));
-								if (read > 0)
-									transferredData.K(buffer, 0, read);
+									keep = (int)Math.Min((long)read, transferredDataLimit - (bytesTransferred - read));
+								if (keep > 0)
+									transferredData.K(buffer, 0, keep);
 								OnTransfer(1, bytesTransferred, Utf8Encoder.D(buffer, 0, read));
 							} else if (TransferMode == 2) {
 								try {
