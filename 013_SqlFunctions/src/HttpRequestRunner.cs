@@ -646,6 +646,8 @@ namespace SqlFunctions
 				// Each call starts out assuming the connection can be reused. Only a socket error
 				// during the send sets it to be discarded.
 				m_bDiscardConnection = false;
+				m_oRetryException = null;
+				m_bHasErrorResponse = false;
 
 				InitializeContext(p_sMethodType);
 				long l_lEnd = SystemUtil.GetUnixTimeMilliseconds();
@@ -1344,8 +1346,8 @@ namespace SqlFunctions
 					}
 
 					// Raw bytes are only used as the submitted text when no file-data string was
-					// set. An empty string set from SetPostDataUrl keeps priority.
-					if (m_postFileData == null && m_postData != null)
+					// set or it is empty, as SetPostDataUrl leaves it after reading a file.
+					if (Utilities.IsNullOrEmpty(m_postFileData) && m_postData != null)
 					{
 						m_postFileData = Utilities.ToUtf8StringOrNull(m_postData);
 					}
