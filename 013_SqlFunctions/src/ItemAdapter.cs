@@ -105,6 +105,7 @@ namespace SqlFunctions
 
 		public override ObjectList ResolveAllValues(String pattern, bool resolve)
 		{
+		    bool matchAll = pattern == null;
 		    if (pattern == null)
 		    {
 		        pattern = "*";
@@ -116,7 +117,7 @@ namespace SqlFunctions
 		        String text = names[i];
 		        // The pattern is compared as a whole name, ignoring case. A pattern such as "*" is
 		        // not treated as a wildcard here.
-		        if (MelmeTroUtils.StringsEqualIgnoreCase(text, pattern))
+		        if (matchAll || MelmeTroUtils.StringsEqualIgnoreCase(text, pattern))
 		        {
 		            matches.Add(text);
 		        }
