@@ -99,7 +99,9 @@ internal sealed class UnsetStatement : IDataBinding {
 			if (declaration != null) {
 				// Namespace removal runs before the attribute/item removal, so both can happen in
 				// one statement.
-				target.RemoveExtraAttr(declaration.W, declaration.X);
+				if (target != null) {
+					target.RemoveExtraAttr(declaration.W, declaration.X);
+				}
 			} else {
 				throw new ParseFailure(statement.GetKeywordName(), "Invalid namespace declaration: " + statement.ns.Evaluate(context), statement.element);
 			}
@@ -345,6 +347,8 @@ internal sealed class EventProcessor {
 
 	public bool StopRequested = false;
 
+	public bool Exiting = false;
+
 
 	public EventProcessor(GatewayClient client, ObjectList events) {
 		this.gateway = client;
@@ -358,7 +362,7 @@ internal sealed class EventProcessor {
 		int idle = 0;
 		// Worker exits on a stop request or after 20 consecutive empty polls; roughly 20 waits of
 		// up to 100 units each. The dispatcher starts a new worker when this one is no longer
-		// alive.
+		// alive or has marked itself as exiting.
 		while (!StopRequested && idle < 20) {
 			QueuedEvent current = null;
 			// Events stay queued while the gateway has no HTTP client; this polls every 500 ms,
@@ -383,6 +387,11 @@ internal sealed class EventProcessor {
 						idle++;
 
 						ThreadUtil.D(queue, 100);
+						if (queue.GetCount() > 0) {
+							idle = 0;
+						} else if (idle >= 20) {
+							Exiting = true;
+						}
 					}
 					ThreadUtil.f(queue);
 				}
@@ -549,8 +558,9 @@ internal sealed class EventDispatcher {
 
 					// A worker that ended after its idle limit is replaced by a new thread on the
 					// next publish.
-					if (worker == null || !worker.IsAlive)
+					if (worker == null || !worker.IsAlive || processor.Exiting)
 					{
+						processor.Exiting = false;
 						worker = new System.Threading.Thread(new System.Threading.ThreadStart(processor.ProcessQueue));
 						worker.Start();
 					}
