@@ -341,7 +341,7 @@ namespace SqlFunctions
 						}
 						if (hasNameElements && NameElementMap.ContainsKey(currentPath))
 						{
-							Path.WriteValue(currentPath, (string) NameElementMap.GetValue(currentPath), token);
+							Path.WriteValue(currentPath + "[nameElement]", (string) NameElementMap.GetValue(currentPath), Reader.l(Reader.Q() - 2));
 						}
 					}
 				}
