@@ -711,7 +711,7 @@ namespace SqlFunctions
 					{
 						deriver.W(iv);
 					}
-					deriver.t(iterations, key, null, deriveIv);
+					deriver.t(iterations, key, derivedIv, deriveIv);
 					byte[] cipherIv = deriveIv ? derivedIv : iv;
 					if (((explicitIv != null) && (explicitIv.Length > 0)))
 					{
@@ -750,6 +750,7 @@ namespace SqlFunctions
 						throw new TlsException(271, TlsException.V(ex));
 					}
 					CryptoUtil.SetMode(cipher, System.Security.Cryptography.CipherMode.CBC);
+					CryptoUtil.SetPadding(cipher, System.Security.Cryptography.PaddingMode.None);
 					try
 					{
 						byte[] passwordBytes = StringUtil.fB(password);
@@ -1331,7 +1332,7 @@ namespace SqlFunctions
 			if ((issuer.GetKeyType() == 1))
 			{
 				System.Security.Cryptography.RSAParameters rsaParameters = (System.Security.Cryptography.RSAParameters)KeyFormats.GetRsaKeyObject(issuer);
-				bool valid = CryptoUtil.VerifyData(rsaParameters, certificate.egk.j, certificate.m.L(), KeyFormats.RsaHashName(certificate.q.x.v));
+				bool valid = CryptoUtil.VerifyData(rsaParameters, StringUtil.L(certificate.egk.j, 1, (certificate.egk.j.Length - 1)), certificate.m.L(), KeyFormats.RsaHashName(certificate.q.x.v));
 				return valid;
 			}
 			else
