@@ -49,7 +49,7 @@ namespace SqlFunctions {
                             SetQueryAndRefresh(SqlParser.Parse(builder.Build()));
                         }
                     }
-                    else {
+                    else if (cur == null) {
                         throw new DetailedException("", ErrorFactory.Q("The table '{0}' was not found in the metadata database.", new object[] { tableName }));
                     }
                 }
