@@ -360,6 +360,17 @@ namespace SqlFunctions
 
      return num9;
     }
+    case 10:
+    {
+     short s = Convert.ToInt16(o1);
+     short s2 = Convert.ToInt16(o2);
+     if (s > s2)
+     {
+      return s2;
+     }
+
+     return s;
+    }
     case 1:
     {
      byte b = ValueConverter.ToByte(o1, 0);
