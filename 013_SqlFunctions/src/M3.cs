@@ -318,7 +318,7 @@ namespace SqlFunctions {
                     if (!ContainsName(names, key)) { columns.Add(SqlMetadataHelper.CreateColumnInfo(catalogName, schemaName, tableName, keys.m(index), "2000", ordinalIndex++, "string", false, true, null, "", "",
                         "", false, null, false)); names.Add(key); }
                 }
-            } else {
+            } else if (rows != null) {
                 SourceEnumerator<ResultRow> enumerator = rows.GetTypedEnumerator();
                 try {
                     while (enumerator.MoveNext()) {
