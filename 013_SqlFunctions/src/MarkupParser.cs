@@ -2027,7 +2027,7 @@ namespace SqlFunctions
 		  break;
 		}
 	      
-	      if (d != '=')
+	      if (d == '>')
 		{
 		  AttributeValueDone();
 		}
