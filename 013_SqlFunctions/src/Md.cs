@@ -244,9 +244,17 @@ namespace SqlFunctions
 						sis = (StreamWrapper)ios.OpenRead(fileName, "r", false);
 						byte[] buf = new byte[10240];
 						int size;
-						// Copies in 10240-byte blocks, each decoded as UTF-8 before writing.
+						System.Text.Decoder utf8 = System.Text.Encoding.UTF8.GetDecoder();
+						char[] chars = new char[System.Text.Encoding.UTF8.GetMaxCharCount(10240)];
+						// Copies in 10240-byte blocks, decoded as UTF-8 before writing; a character
+						// split across blocks is completed with the next block.
 						while ((size = sis.ReadBlock(buf, 0, 10240)) > 0) {
-							slist.Write(Utf8Encoder.Decode(buf, 0, size));
+							int count = utf8.GetChars(buf, 0, size, chars, 0, false);
+							slist.Write(new string(chars, 0, count));
+						}
+						int rest = utf8.GetChars(buf, 0, 0, chars, 0, true);
+						if (rest > 0) {
+							slist.Write(new string(chars, 0, rest));
 						}
 					}
 					finally {
