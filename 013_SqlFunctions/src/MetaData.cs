@@ -857,8 +857,9 @@ namespace SqlFunctions {
       // visited.
       XmlNode2 _onode = _currNode;
       while (_onode != null) {
+        XmlNode2 _pnode = _onode.GetParent();
         _onode.Reset();
-        _onode = _onode.GetParent();
+        _onode = _pnode;
       }
       _currNode = null;
       _wereTherechildren = true;
