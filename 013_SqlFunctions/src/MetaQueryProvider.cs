@@ -734,37 +734,38 @@ namespace SqlFunctions
 
         /// <summary>
         /// Writes three rows for one foreign-key column: the foreign-keys row, a constraints row
-        /// typed 'FOREIGN KEY', and a constraint-columns row. The key name is used for every id, so
-        /// a key spanning several columns repeats the same Id in the constraints and foreign-keys
-        /// tables.
+        /// typed 'FOREIGN KEY', and a constraint-columns row. Every id is the key name joined to the
+        /// column name, so a key spanning several columns produces several single-column
+        /// constraints; the key name itself is kept as ConstraintName.
         /// </summary>
         private void InsertForeignKey(DataAccessBase3 cache, string foreignKeyName, string catalogName, string schemaName, string tableName, string columnName, string referencedCatalogName, string referencedSchemaName, string referencedTableName, string referencedColumnName, int ordinal)
         {
             string text = MetaQueryProvider.BuildInsert(this.ToSqlTable(MetaQueryProvider.foreignKeysTable), MetaQueryProvider.CreateParameterColumns(MetaQueryProvider.foreignKeysColumns));
+            string keyId = foreignKeyName + "_" + columnName;
             QueryParameterCollection queryParameterCollection = new QueryParameterCollection();
-            queryParameterCollection.Add(new QueryParameter("p0", 16, foreignKeyName));
-            // FromColumnId (p1) is the referenced column and ToColumnId (p2) the owning column.
+            queryParameterCollection.Add(new QueryParameter("p0", 16, keyId));
+            // ToColumnId (p1) is the owning column and FromColumnId (p2) the referenced column.
             // This matches the direction of the live rewrite.
             queryParameterCollection.Add(new QueryParameter("p1", 16, MetaQueryProvider.BuildBracketedId(new string[]
-            {
-                referencedCatalogName,
-                referencedSchemaName,
-                referencedTableName,
-                referencedColumnName
-            })));
-            queryParameterCollection.Add(new QueryParameter("p2", 16, MetaQueryProvider.BuildBracketedId(new string[]
             {
                 catalogName,
                 schemaName,
                 tableName,
                 columnName
             })));
-            queryParameterCollection.Add(new QueryParameter("p3", 16, foreignKeyName));
+            queryParameterCollection.Add(new QueryParameter("p2", 16, MetaQueryProvider.BuildBracketedId(new string[]
+            {
+                referencedCatalogName,
+                referencedSchemaName,
+                referencedTableName,
+                referencedColumnName
+            })));
+            queryParameterCollection.Add(new QueryParameter("p3", 16, keyId));
             queryParameterCollection.Add(new QueryParameter("p4", 11, ordinal));
             this.ExecuteStatement(cache, text, queryParameterCollection);
             text = MetaQueryProvider.BuildInsert(this.ToSqlTable(MetaQueryProvider.constraintsTable), MetaQueryProvider.CreateParameterColumns(MetaQueryProvider.constraintsColumns));
             queryParameterCollection = new QueryParameterCollection();
-            queryParameterCollection.Add(new QueryParameter("p0", 16, foreignKeyName));
+            queryParameterCollection.Add(new QueryParameter("p0", 16, keyId));
             queryParameterCollection.Add(new QueryParameter("p1", 16, MetaQueryProvider.BuildBracketedId(new string[]
             {
                 catalogName,
@@ -776,8 +777,8 @@ namespace SqlFunctions
             this.ExecuteStatement(cache, text, queryParameterCollection);
             queryParameterCollection.Clear();
             text = MetaQueryProvider.BuildInsert(this.ToSqlTable(MetaQueryProvider.constraintColumnsTable), MetaQueryProvider.CreateParameterColumns(MetaQueryProvider.constraintColumnsColumns));
-            queryParameterCollection.Add(new QueryParameter("p0", 16, foreignKeyName));
-            queryParameterCollection.Add(new QueryParameter("p1", 16, foreignKeyName));
+            queryParameterCollection.Add(new QueryParameter("p0", 16, keyId));
+            queryParameterCollection.Add(new QueryParameter("p1", 16, keyId));
             queryParameterCollection.Add(new QueryParameter("p2", 16, MetaQueryProvider.BuildBracketedId(new string[]
             {
                 catalogName,
