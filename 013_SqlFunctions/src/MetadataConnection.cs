@@ -340,7 +340,7 @@ namespace SqlFunctions
                             // example, columns ordered T1,T1,T2,T1 produce three generations: T1,
                             // then T2, then T1 again. The grouping therefore depends on the
                             // columns arriving grouped by table.
-                            foreach (ColumnInfo column in columns)
+                            foreach (ColumnInfo column in columns ?? new ColumnInfo[] { })
                             {
                                 if (!Utilities.EqualsIgnoreCase(lastTable, column.GetTableName()) || !Utilities.EqualsIgnoreCase(lastSchema, column.GetSchemaName()) || !Utilities.EqualsIgnoreCase(lastCatalog, column.GetCatalogName()))
                                 {
@@ -465,10 +465,9 @@ namespace SqlFunctions
                         }
                         positions.SetItem(positionKey, position);
                         PropertyMap properties = new PropertyMap();
-                        // The pre-increment means the value passed is one more than the stored
-                        // counter; the first row of an index passes 2. The counter stored in the
-                        // map is not affected by this increment.
-                        indexes.Add(new IndexInfo(GetCatalogOrDefault(catalogName), GetSchemaOrDefault(schemaName), tableName, indexName, columnName, isUnique, isKey, indexType, "A", ++position, properties));
+                        // The value passed is the stored counter; the first row of an index
+                        // passes 1.
+                        indexes.Add(new IndexInfo(GetCatalogOrDefault(catalogName), GetSchemaOrDefault(schemaName), tableName, indexName, columnName, isUnique, isKey, indexType, "A", position, properties));
                     }
                 }
                 return indexes.ToArrayOf(typeof(IndexInfo));
@@ -915,11 +914,6 @@ namespace SqlFunctions
                     continue;
                 }
                 string columnName = row.uT("ColumnName");
-                if (connection.LV())
-                {
-                    columnName = columnName?.ToUpper();
-                    rowTableName = rowTableName?.ToUpper();
-                }
                 // Catalog and schema are carried over from earlier rows when a row leaves them
                 // null, so each row inherits the last reported names.
                 if (multipleSchemas || multipleCatalogs)
@@ -940,6 +934,11 @@ namespace SqlFunctions
                 if (row.uT("ColumnName") != null)
                 {
                     columnName = row.uT("ColumnName");
+                }
+                if (connection.LV())
+                {
+                    columnName = columnName?.ToUpper();
+                    tableName = tableName?.ToUpper();
                 }
                 // A hidden column takes no ordinal here. For a visible column, the post-increment
                 // below passes the current value; for example, visible A and C get 0 and 1.
