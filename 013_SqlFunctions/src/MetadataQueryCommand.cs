@@ -36,6 +36,8 @@ namespace SqlFunctions
 			// Index maps are rebuilt on every Build so columns from an earlier call do not shift
 			// the new positions.
 			sqlText = "";
+			chunks = new ChunkCollection();
+			headers = null;
 			columnIndexes = new TypedHashtable<string, int>();
 			columnsByIndex = new TypedHashtable<int, TransferOptions>();
 			// objecttype picks both the SHOW or DESC statement and the column renaming; any other
