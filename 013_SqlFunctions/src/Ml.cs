@@ -831,7 +831,7 @@ namespace SqlFunctions
             {
                 string warning = secondaryKeys.GetElement(i);
 
-                if (xmlParser.TestFlag(warning))
+                if (xmlParser.TestFlag(warning) || (warning.IndexOf('@') > -1))
                 {
                     string part = warning;
                     string q = null;
