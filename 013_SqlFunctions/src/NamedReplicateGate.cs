@@ -72,29 +72,52 @@ namespace SqlFunctions
 					states.SetItem(name, state);
 				}
 
-				bool available = state.isAvailable;
-
-				if(available)
+				lock (state)
 				{
-					state.isAvailable = false;
+					bool available = state.isAvailable;
 
-					return;
+					if(available)
+					{
+						state.isAvailable = false;
+
+						return;
+					}
 				}
 			}
 
-			// Waits to be pulsed or for the timeout to pass. When the wait returns, this method
-			// returns without taking the gate, and isAvailable is left as it is.
+			// Waits to be pulsed or for the timeout to pass. The gate is taken if it is free;
+			// otherwise busy is reported once the timeout has passed.
 			lock (state)
 			{
 				try
 				{
-					Wait(state, timeout);
+					int start = Environment.TickCount;
+
+					while(!state.isAvailable)
+					{
+						int remaining = timeout;
+
+						if(timeout != System.Threading.Timeout.Infinite)
+						{
+							remaining = timeout - (Environment.TickCount - start);
+
+							if(remaining <= 0)
+								break;
+						}
+
+						Wait(state, remaining);
+					}
 				}
 				catch(Exception)
 				{
 					// Any failure while waiting is reported as busy.
 					throw new ReplicateBusyException("Replicate is busy.");
 				}
+
+				if(!state.isAvailable)
+					throw new ReplicateBusyException("Replicate is busy.");
+
+				state.isAvailable = false;
 			}
 		}
 
@@ -110,12 +133,12 @@ namespace SqlFunctions
 				{
 					GateState state = states.GetItem(this.name);
 
-					state.isAvailable = true;
-				
 					// Wakes at most one waiter. The state lock is taken while the global lock is
 					// still held.
 					lock (state)
 					{
+						state.isAvailable = true;
+
 						Pulse(state);
 					}
 				}
