@@ -31,6 +31,7 @@ namespace SqlFunctions
 				socket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.IP);
 			}
 			byte[] output = new byte[2048];
+			GCHandle outputHandle = GCHandle.Alloc(output, GCHandleType.Pinned);
 			socket.IOControl(unchecked((int)0x48000016), new byte[]{
 }, output);
 			Marshal.Copy(output, 0, buffer, output.Length);
@@ -68,6 +69,7 @@ namespace SqlFunctions
 				index++;
 				offset += System.IntPtr.Size * 2;
 			}
+			outputHandle.Free();
 			System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
 			return (System.Collections.ArrayList)addresses;
 		}
