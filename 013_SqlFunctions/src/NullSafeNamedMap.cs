@@ -71,6 +71,10 @@ namespace SqlFunctions
                     while (keyEnum.MoveNext())
                     {
                         IRowListCursor key = keyEnum.Current;
+                        if (key == null)
+                        {
+                            key = nullKey;
+                        }
                         Remove(key);
                     }
                 }
