@@ -89,7 +89,7 @@ namespace SqlFunctions {
 
       // A batch is given when the caller wants the statements collected in it, as Describe does.
       if (batch != null)
-        context.RemoveCallback(new FeedWriter(batch));
+        context.SetCallback(new FeedWriter(batch));
 
       PropertyMap headers = request == null ? null : request.GetHeaders();
       if (headers == null)
