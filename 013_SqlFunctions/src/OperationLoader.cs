@@ -140,7 +140,7 @@ namespace SqlFunctions
                 o = !(m == null);
                 if (!o)
                 {
-                    e = f.FindRecordAt(l, b);
+                    e = f.FindRecordAt(a, b);
                     m = Instantiate(e, b);
                     // Kinds 1 and 5 stop here; only the formatter kinds 2, 3 and 4 go on.
                     o = (m != null || (b != 2 && b != 3 && !(b == 4)));
