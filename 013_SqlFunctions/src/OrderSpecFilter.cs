@@ -5,21 +5,18 @@ namespace SqlFunctions {
 	/// by alias is checked against that column's expression.
 	/// </summary>
 	internal sealed class OrderSpecFilter : EvdeFen.Sql.SqlModifier {
-		/// <summary>
-		/// One comparer is shared by every call and holds its alias as state, so concurrent use
-		/// could mix up aliases.
-		/// </summary>
-		private static OrderSpecFilter.AliasComparer<EvdeFen.Sql.SqlColumn> aliasComparer = new OrderSpecFilter.AliasComparer<EvdeFen.Sql.SqlColumn>();
-
 		protected override EvdeFen.Sql.SqlOrderSpec Visit(EvdeFen.Sql.SqlOrderSpec orderSpec) {
 			EvdeFen.Sql.SqlExpression expr = orderSpec.GetExpr();
 			
 			if (expr is EvdeFen.Sql.SqlGeneralColumn) 
 			{
 				string alias = ((EvdeFen.Sql.SqlGeneralColumn) expr).GetAlias();
-				aliasComparer.SetAlias(alias);
+				// A comparer holds its alias as state, so each call creates its own; a shared one
+				// under concurrent use could mix up aliases.
+				OrderSpecFilter.AliasComparer<EvdeFen.Sql.SqlColumn> callComparer = new OrderSpecFilter.AliasComparer<EvdeFen.Sql.SqlColumn>();
+				callComparer.SetAlias(alias);
 				EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> matches = new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>();
-				EvdeFen.Sql.SqlUtilities.FetchElement(_statement.GetColumns(), matches, aliasComparer);
+				EvdeFen.Sql.SqlUtilities.FetchElement(_statement.GetColumns(), matches, callComparer);
 
 				// An alias is resolved only when exactly one select column matches and it can be
 				// evaluated. Otherwise the sort term is kept.
