@@ -548,6 +548,8 @@ namespace SqlFunctions
 			copy.rows = new ItemList<ResultRow>();
 			copy.rows.AddRange(rows);
 			copy.columnBindings = columnBindings;
+			copy.columnMetas = columnMetas;
+			copy.columnAccessors = columnAccessors;
 			copy.currentIndex = this.currentIndex;
 			copy.rowOffset = rowOffset;
 			copy.pageCache = pageCache;
@@ -974,6 +976,7 @@ namespace SqlFunctions
 			{
 				page = (CachedPage)pageCache.GetPage(pageIndex);
 				columnBindings = page.Bindings;
+				rowOffset += rows == null ? 0 : rows.CountItems();
 				rows = page.Rows;
 				this.currentIndex = 0;
 				result = true;
@@ -1004,6 +1007,11 @@ namespace SqlFunctions
 					flag = !(nextRows.CountItems() == 0);
 					if (!flag)
 					{
+						if (pageCache == null)
+						{
+							rowOffset += previousCount;
+						}
+
 						result = FetchNextPage();
 					}
 					else
