@@ -156,9 +156,19 @@ namespace SqlFunctions {
 		/// and the first did not.
 		/// </summary>
 		private byte[] Decrypt(byte[] data, string algorithm, Asn1Value parameters) {
-            byte[] result = DecryptWithPassword(data, algorithm, parameters);
+            byte[] result = null;
+            Exception firstError = null;
+            try
+            {
+                result = DecryptWithPassword(data, algorithm, parameters);
+            }
+            catch (ExceptionFormatter ex)
+            {
+                if (!(R.Equals("") || R.Equals("\0"))) throw;
+                firstError = ex;
+            }
 
-            if((R.Equals("") || R.Equals("\0")) && !AsnElement.ME(result))
+            if((R.Equals("") || R.Equals("\0")) && (result == null || !AsnElement.ME(result)))
             {
                 string savedPassword = R;
                 try
@@ -177,6 +187,7 @@ namespace SqlFunctions {
                     R = savedPassword;
                 }
             }
+            if (result == null) throw firstError;
             return result;
         }
 
@@ -281,7 +292,7 @@ namespace SqlFunctions {
 				// keyAlgorithm is set inside DecodePrivateKey, so this check must come after that
 				// call.
 				if(keyAlgorithm.Equals("1.2.840.113549.1.1.1")) {
-					return Utf8Encoder.xr(Utf8Encoder.I(keyData, "RSA PRIVATE KEY"));
+					return Utf8Encoder.xr(Utf8Encoder.I(keyData, "PRIVATE KEY"));
 				} else if(keyAlgorithm.Equals("1.2.840.10040.4.1")) {
 					return Utf8Encoder.xr(Utf8Encoder.I(keyData, "DSA PRIVATE KEY"));
 				}
