@@ -102,6 +102,7 @@ namespace System.Data.CData.Elasticsearch {
 			p.ParamDbType = ParamDbType;
 			p.IsTypeExplicit = IsTypeExplicit;
 			p.Size2 = Size2;
+			p.SourceNullMapping = SourceNullMapping;
 			return p;
 		}
 
