@@ -134,8 +134,8 @@ namespace RedshiftProvider
                 schema = "Redshift"; // Default schema is the provider name
             }
             // Unlike the catalog path, schema is not turned into "" here, so after open a missing
-            // schema stays null and ToUpper would throw if upper-casing were on.
-            if (IsUpperCaseIdentifiers())
+            // schema stays null and is returned as null.
+            if (IsUpperCaseIdentifiers() && schema != null)
             {
                 schema = schema.ToUpper();
             }
@@ -1840,6 +1840,7 @@ namespace RedshiftProvider
             _connectionConverter = null;
             _dbOption = null;
             _cacheFactory = null;
+            _metadataAccess = null;
         }
 
         /// <summary>
