@@ -2336,7 +2336,7 @@ namespace MongoDbProvider
 
     /// <summary>
     /// The profile schema has priority. The "MongoDB" default applies only before open. With
-    /// resolved=true and no schema, the ToUpper call below throws on null.
+    /// resolved=true and no schema, null is returned.
     /// </summary>
     private string ResolveSchemaName(bool resolved)
     {
@@ -2351,7 +2351,7 @@ namespace MongoDbProvider
       }
       if (!resolved && schema == null)
         schema = "MongoDB";
-      if (this.IsUpperCaseIdentifiers())
+      if (this.IsUpperCaseIdentifiers() && schema != null)
         schema = schema.ToUpper();
       return schema;
     }
