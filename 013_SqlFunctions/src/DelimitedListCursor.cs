@@ -126,6 +126,7 @@
                 private TypedList<TypedList<string>> rows;
                 private TypedList<string> currentRow;
                 private int position;
+                private int headerCount;
 
                 public NestedListSink() {
                     headerRead = false;
@@ -189,7 +190,7 @@
                     } else {
                         // A repeated header name is overwritten, so that name maps to the position
                         // of its later occurrence.
-                        columnIndexes.ReplaceValue(Utilities.ToLowerInvariantCulture(item), columnIndexes.GetCount());
+                        columnIndexes.ReplaceValue(Utilities.ToLowerInvariantCulture(item), headerCount++);
                     }
                 }
 
