@@ -162,6 +162,7 @@ namespace MongoDbProvider
 				private ColumnCollection<ColumnCollection<String>> rows;
 				private ColumnCollection<String> currentRow;
 				private int position;
+				private int headerCount;
 
 				public CsvRowHandler()
 				{
@@ -246,7 +247,7 @@ namespace MongoDbProvider
 					{
 						// Each header cell maps to the next column index, so the first name gets
 						// 0. A duplicate name is passed to c again.
-						columnIndexes.c(StringUtil.cj(value), columnIndexes.B());
+						columnIndexes.c(StringUtil.cj(value), headerCount++);
 					}
 					else
 					{
