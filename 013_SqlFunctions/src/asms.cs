@@ -695,7 +695,7 @@ namespace SqlFunctions
                         {
                             // Aggregation restarts at a mapped path when none is active or when
                             // the active one is not a prefix of it.
-                            if (j.O() || !j.s().StartsWith(path))
+                            if (j.O() || !path.StartsWith(j.s()))
                             {
                                 j.r(path);
                                 // Once aggregation begins, the outstanding-path set is dropped and
