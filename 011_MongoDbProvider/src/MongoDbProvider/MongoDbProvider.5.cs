@@ -428,6 +428,10 @@ namespace MongoDbProvider
                             info = node.hf(-1, columnIndex);
                         }
                         columnIndex++;
+                        if (argumentIndex == functionArguments.Length)
+                        {
+                            System.Array.Resize(ref functionArguments, argumentIndex + 1);
+                        }
                         functionArguments[argumentIndex++] = new FunctionArgument(info, value);
                     }
                 }
