@@ -54,7 +54,7 @@ namespace RedshiftProvider
 				ValuesListStep.AppendFormattedValues(connection, first, val1, "'", "''", ',');
 				first.IT(")");
 				valuePresent = true;
-				if (first.Q() > connection.GetMaxPacketSize()) 
+				if (lastValueSize > 0 && first.Q() > connection.GetMaxPacketSize()) 
 				{
 					first.y(lastValueSize);
 					break;
