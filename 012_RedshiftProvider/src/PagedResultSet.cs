@@ -698,7 +698,12 @@ namespace RedshiftProvider
 
 			// An empty page is skipped by recursion until rows arrive or the pager runs out.
 			if (additionalResults.Count() == 0)
+			{
+				// Without a cache the old rows were cleared, so their count is added here.
+				if (pageCache == null)
+					pageOffset += currentRows;
 				return MoveToNextPage();
+			}
 
 			// The offset grows by the size of the page just left, keeping absolute positions
 			// continuous.
