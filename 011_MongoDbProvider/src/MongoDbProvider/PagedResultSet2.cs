@@ -343,8 +343,8 @@ namespace MongoDbProvider
 			if (flag)
 			{
 				Object page = this.pageBuffer.GetPage(this.pageIndex);
-				inner.RestoreState(page);
 				this.rowOffset += inner.RowCount();
+				inner.RestoreState(page);
 				result = this._innerRS.Next();
 			}
 			else
