@@ -35,15 +35,16 @@
             }
 
             public void Reset(bool full) {
-                if (full) {
+                // A non-array value is loaded again so that its single row is reported again.
+                if (full || !this.isArray) {
                     this.reader = null;
                     this.isArray = false;
                     loaded = false;
                     count = 0;
                 }
 
-                // A partial reset only rewinds, keeping the parsed document. index -1 means the
-                // cursor sits before the first element.
+                // A partial reset of an array only rewinds, keeping the parsed document. index -1
+                // means the cursor sits before the first element.
                 index = -1;
             }
 
