@@ -31,11 +31,12 @@ namespace SqlFunctions
 
     /// <summary>
     /// reset true discards the parsed document so the next step reloads from the current source
-    /// row; false only rewinds the position.
+    /// row; false only rewinds the position of an array.
     /// </summary>
     public void SetNullable(bool reset)
     {
-      if (reset)
+      // A non-array value is loaded again so that its single row is reported again.
+      if (reset || !isArray)
       {
         document = null;
         isArray = false;
