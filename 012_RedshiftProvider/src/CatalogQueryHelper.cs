@@ -35,9 +35,9 @@ namespace RedshiftProvider
             }
             if (value != null)
             {
-                // Single quotes are doubled so the value stays inside the SQL literal. For
-                // example, O'Neil becomes O''Neil.
-                value = value.Replace("'", "''");
+                // Backslashes and single quotes are doubled so the value stays inside the SQL
+                // literal. For example, O'Neil becomes O''Neil.
+                value = value.Replace("\\", "\\\\").Replace("'", "''");
             }
             // A null value produces an empty literal ''.
             builder.IT(prefix).IT(column).IT("='").IT(value).IT("'");
