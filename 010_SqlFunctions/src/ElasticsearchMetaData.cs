@@ -276,12 +276,11 @@ namespace SqlFunctions {
           hasBuilder = true;
         }
 
-        // A failure while getting the next link is swallowed; the loop then continues with the
-        // current link, so it relies on GetNext succeeding or eventually returning null.
+        // A failure while getting the next link ends the walk.
         try {
           curBuilder = curBuilder.GetNext();
         }
-        catch (Exception) { }
+        catch (Exception) { curBuilder = null; }
       }
 
       return hasBuilder;
