@@ -286,11 +286,11 @@ namespace MongoDbProvider {
         }
 
         try {
-          // Exceptions from GetNext are swallowed, which leaves d unchanged; if it keeps throwing,
-          // this loop never ends.
+          // An exception from GetNext ends the walk.
           d = d.GetNext();
         }
         catch (Exception) {
+          d = null;
         }
       }
 
