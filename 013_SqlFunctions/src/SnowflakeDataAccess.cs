@@ -1881,6 +1881,7 @@ namespace SqlFunctions {
                     access = access.GetNext();
                 }
                 catch (Exception) {
+                    access = null;
                 }
                 
             }
