@@ -988,8 +988,8 @@ internal sealed class ReplicateCommand : DataQueryBase
     }
 
     /// <summary>
-    /// Each source table is searched in turn. A later table that also has a candidate overwrites
-    /// the key found for an earlier one, because the outer loop has no break.
+    /// Each source table is searched in turn. The first table that gives a key ends the search, so
+    /// a later table does not overwrite it.
     /// </summary>
     public override EvdeFen.Sql.SqlColumn GetKeyColumn()
     {
@@ -1079,6 +1079,10 @@ internal sealed class ReplicateCommand : DataQueryBase
               // resolved.
               break;
             }
+          }
+          if (this.KeyColumn != null)
+          {
+            break;
           }
         }
         bool missing = this.KeyColumn == null;
