@@ -1573,6 +1573,10 @@ namespace SqlFunctions {
                                     break;
                                 }
                             }
+
+                            if (column != null) {
+                                break;
+                            }
                         }
                     } finally {
                         if (enumerator != null)
