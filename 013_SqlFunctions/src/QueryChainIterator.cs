@@ -97,6 +97,8 @@ namespace SqlFunctions
             {
                 return false;
             }
+            // The used-up result is closed (Begin) before it is replaced.
+            this.current.Begin();
             this.queryIndex++;
             SQLQuery query = this.queries[this.queryIndex];
             this.current = this.dataAccess.CreateStreamingResult(query, this.parameters, this.option, this.pageSize, this.resultName, this.properties);
