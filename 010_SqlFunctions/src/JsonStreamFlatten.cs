@@ -24,6 +24,7 @@ namespace SqlFunctions {
     /// </summary>
     private int[] columnLevels = new int[64];
     private int columnLevelTop = -1;
+    private int excludedLevel = -1;
 
     public JsonStreamFlatten(IScriptContext c) : base(c)  {
       OutputState.SetTrackHeaders(true);
@@ -127,8 +128,8 @@ namespace SqlFunctions {
               // The loop walks back over the empty or null positions that follow an array bracket,
               // to find the real enclosing token.
               for (i = this.Parser.GetPosition() - 2; JsonHandler.IsAfterArrayBracket(this.Parser, i); i--) {} //skip all nulls/empty strings
-              // Once past MaxDepth, the column-name stack is reset and PathBuffer2 is cleared, so
-              // deeper content does not add to the name.
+              // Once past MaxDepth, the element is marked as excluded, so its content writes no
+              // columns and the enclosing name is kept.
               if (IsWithinDepth(this.Parser.GetIndex(i))) {
                 if (this.Parser.GetString(i).Equals("["))
                   this.PushColumnLevel("[" + this.Parser.GetIndex(i) + "]");
@@ -137,7 +138,7 @@ namespace SqlFunctions {
 
                 // Only the first level is pushed here, which keeps nested paths from being tracked
                 // twice.
-                if (this.PathStack.NextDepth() < 2) {
+                if (this.PathStack.NextDepth() < 2 && this.excludedLevel < 0) {
                   if (this.IsObjectStart && !this.EmitArrayIndex) {
                     st2 = this.PathBuffer2.ToString();
                     this.PathStack.Push(st2);
@@ -152,8 +153,9 @@ namespace SqlFunctions {
                   }
                 }
               } else {
-                this.columnLevelTop = -1;
-                this.PathBuffer2.C(0);
+                this.PushColumnLevel("");
+                if (this.excludedLevel < 0)
+                  this.excludedLevel = this.columnLevelTop;
               }
             } else {
               this.PushColumnLevel("/" + str); //add the element separator to the column name
@@ -202,7 +204,7 @@ namespace SqlFunctions {
           else if (isNum || !(Parser.GetLength() == 0 || Parser.GetLength() == 1)) {
             // For example, with MaxDepth 2, indices 0 and 1 write "tags[0]" and "tags[1]", and
             // index 2 is dropped.
-            if (PathStack.NextDepth() < 2 && this.PathBuffer2.U() > 0) {
+            if (PathStack.NextDepth() < 2 && this.PathBuffer2.U() > 0 && this.excludedLevel < 0) {
               if (isNum) { //add in array notation for scalar values
                 key = this.Parser.GetIndex(this.Parser.GetPosition() - 1);
                 if (IsWithinDepth(key)) {
@@ -286,6 +288,8 @@ namespace SqlFunctions {
     }
      this.PathBuffer2.C(this.columnLevels[this.columnLevelTop]);
      this.columnLevelTop--;
+     if (this.columnLevelTop < this.excludedLevel)
+       this.excludedLevel = -1;
    }
  }
 }
