@@ -16,6 +16,7 @@ namespace MongoDbProvider
 		private int[] auxMarks;
 
 		private int auxDepth = -1;
+		private int auxExcluded = -1;
 		public override TypedHashtable<string, string> GetLookup()
 		{
 			TypedHashtable<string, string> lookup = collector.Lookup();
@@ -130,7 +131,7 @@ namespace MongoDbProvider
 									{
 										this.PushAux("");
 									}
-									check = this.pathTracker.Count() >= 2;
+									check = this.pathTracker.Count() >= 2 || this.auxExcluded >= 0;
 									if (!check)
 									{
 										check = !this.inObject || this.lastPath;
@@ -150,10 +151,14 @@ namespace MongoDbProvider
 								}
 								else
 								{
-									// An index beyond the limit clears the aux path, so deeper
-									// values are not emitted under it.
-									this.auxDepth = -1;
-									this.auxOutput.SetLength(0);
+									// An index beyond the limit is marked as excluded, so deeper
+									// values are not emitted under it and the aux path is kept.
+									this.PushAux("");
+									check = this.auxExcluded >= 0;
+									if (!check)
+									{
+										this.auxExcluded = this.auxDepth;
+									}
 								}
 							}
 							else
@@ -227,7 +232,7 @@ namespace MongoDbProvider
 							check = !emptyToken && (base.pathStack.Depth() == 0 || base.pathStack.Depth() == 1);
 							if (!check)
 							{
-								check = this.pathTracker.Count() >= 2 || !(this.auxOutput.Length() > 0);
+								check = this.pathTracker.Count() >= 2 || !(this.auxOutput.Length() > 0) || this.auxExcluded >= 0;
 								if (!check)
 								{
 									check = !emptyToken;
@@ -346,6 +351,11 @@ namespace MongoDbProvider
 			{
 				this.auxOutput.SetLength(this.auxMarks[this.auxDepth]);
 				this.auxDepth--;
+				check = this.auxDepth >= this.auxExcluded;
+				if (!check)
+				{
+					this.auxExcluded = -1;
+				}
 			}
 		}
 	}
