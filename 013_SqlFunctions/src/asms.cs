@@ -845,6 +845,8 @@ namespace SqlFunctions
 
     internal partial class JsonFlattenWriter : JsonStream
     {
+        private int excludedSegment = -1;
+
         public override TypedHashtable<string, string> GetFlattenedRows()
         {
             TypedHashtable<string, string> rows = base.Path.B();
@@ -944,7 +946,7 @@ namespace SqlFunctions
                             }
                             // A subtree start is recorded only at depth below 2, so deeper
                             // containers stay inside their parent's flattened text.
-                            if (aiq.J() < 2)
+                            if (aiq.J() < 2 && excludedSegment < 0)
                             {
                                 if (ObjectOpen && !J)
                                 {
@@ -958,10 +960,13 @@ namespace SqlFunctions
                         }
                         else
                         {
-                            // Beyond the depth limit the segment stack and buffer are cleared, so
-                            // these elements build no path.
-                            this.Q = -1;
-                            ais.U(0);
+                            // Beyond the depth limit the element is marked as excluded, so it
+                            // builds no columns and the enclosing path is kept.
+                            PushSegment("");
+                            if (excludedSegment < 0)
+                            {
+                                excludedSegment = this.Q;
+                            }
                         }
                     }
                     else
@@ -1017,7 +1022,7 @@ namespace SqlFunctions
                     {
                         // Values near the top of the stack become their own properties while a
                         // segment path exists, as well as being added to the flattened text.
-                        if (aiq.J() < 2 && ais.B() > 0)
+                        if (aiq.J() < 2 && ais.B() > 0 && excludedSegment < 0)
                         {
                             if (isEmpty)
                             {
@@ -1110,6 +1115,10 @@ namespace SqlFunctions
             {
                 ais.U(this.i[this.Q]);
                 this.Q--;
+                if (this.Q < excludedSegment)
+                {
+                    excludedSegment = -1;
+                }
             }
         }
     }
