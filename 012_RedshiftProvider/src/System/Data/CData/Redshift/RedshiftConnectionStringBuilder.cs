@@ -945,6 +945,7 @@ namespace System.Data.CData.Redshift {
       // Setting this to null drops all hidden options. The UndocumentedProperties getter creates a
       // new, empty dictionary the next time it is read.
       _undocumentedProperties = null;
+      base.Clear();
     }
 
       /// <include file='RedshiftConnectionStringBuilder.xml' path='docs/members[@name="keys"]/InternalUse/*'/>
