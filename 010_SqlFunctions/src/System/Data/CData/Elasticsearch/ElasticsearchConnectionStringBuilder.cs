@@ -1993,6 +1993,7 @@ namespace System.Data.CData.Elasticsearch {
       // Setting the field to null discards all hidden settings. UndocumentedProperties recreates
       // an empty dictionary on next access.
       this._undocumentedProperties = null;
+      base.Clear();
     }
 
     /// <summary>
