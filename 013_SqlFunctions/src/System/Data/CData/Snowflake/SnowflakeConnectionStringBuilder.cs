@@ -1164,6 +1164,7 @@ namespace System.Data.CData.Snowflake
       // Setting this to null drops all extra options. The next read of UndocumentedProperties
       // creates a new, empty dictionary.
       _undocumentedProperties = null;
+      base.Clear();
     }
 
     /// <summary>
