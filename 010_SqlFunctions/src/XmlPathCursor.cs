@@ -120,9 +120,6 @@ namespace SqlFunctions
     // Evaluates a path against the document, then restores the current position.
     private String QueryPath(String path)
     {
-      // Saves the current position so the path query does not move the cursor off the current
-      // element.
-      String existing = document.GetDirectory();
       try
       {
         document.SetPattern(path);
@@ -135,7 +132,7 @@ namespace SqlFunctions
       finally
       {
         // Runs even after a failed query so the cursor always returns to the current element.
-        document.SetPattern(IndexedPath(existing, index));
+        document.SetPattern(IndexedPath(rootPath, index));
       }
     }
 
@@ -149,6 +146,7 @@ namespace SqlFunctions
       index = 0;
       finished = false;
       String data = (String) resultSet.GetValue(columnIndex);
+      finished = StringUtil.Xh(data);
       if (!StringUtil.Xh(data))
       {
         document = new DirectoryAdapter();
