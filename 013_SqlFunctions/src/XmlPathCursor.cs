@@ -130,15 +130,13 @@
             /// always restores the current indexed item so later lookups on this row still work.
             /// </summary>
             private string FindPathValue(string name) {
-                string root = document.GetDefaultName();
-				
 				try {
                     document.SetPassword(name);
                     return document.GetPath();
                 } catch (Exception) {
                     return null;
                 } finally {
-                    document.SetPassword(IndexedPath(root, position));
+                    document.SetPassword(IndexedPath(rootPath, position));
                 }
             }
 
@@ -149,6 +147,7 @@
                     position = 0;
                     this.exhausted = false;
                     string xml = (string)resultSet.GetValue(ordinal);
+                    this.exhausted = Utilities.IsNullOrEmpty(xml);
 
                     if (!Utilities.IsNullOrEmpty(xml)) {
                         document = new ArchiveWrapper();
