@@ -54,15 +54,16 @@ public abstract class AdoConnection : DbConnection, ILineWriter, ITransformListe
       
       for(int index=0; index<row.CountByName(field); index++) {
         // The alias is added only when it is not already a field name of its own. Otherwise the
-        // alias key could collide with that field's key, and Hashtable.Add would throw.
+        // alias key could collide with that field's key, and Hashtable.Add would throw. An alias
+        // already taken by a field with another prefix keeps its first value.
         bool addAlias=!(alias==null||fieldNames.Contains(alias));
         if(row.CountByName(field)==1){
-          if(addAlias){
+          if(addAlias&&!map.ContainsKey(alias)){
             map.Add(alias,row.GetNamedOccurrence(field,index));
           }
           map.Add(field,row.GetNamedOccurrence(field,index));
         } else {
-          if(addAlias){
+          if(addAlias&&!map.ContainsKey(alias  + "#"  + (index  + 1))){
             // A field that occurs more than once gets a one-based suffix on every occurrence. For
             // example, a field "x" seen twice yields keys "x#1" and "x#2", and the plain "x" key
             // is never added. This keeps Hashtable.Add from throwing on a duplicate key.
@@ -149,6 +150,8 @@ public abstract class AdoConnection : DbConnection, ILineWriter, ITransformListe
         string key=(string)keys.GetObject();
         ConnectionOptions.ReplaceValue(key,InnerConnection.connectionProperties.t(key));
       }
+      ConnectionPoolManager.GetInstance().ReleaseConn(InnerConnection);
+      InnerConnection=null;
     }
     
     // The pool is keyed by PoolKey together with the target framework name, so identical strings
