@@ -112,15 +112,15 @@ namespace SqlFunctions {
           // with two values yields "a#1" and "a#2".
           if (dispRow.GetValueCount(colName) == 1) 
           {
-            if (tableName != null && !writeToProps.Contains(tableName))
+            if (tableName != null && !writeToProps.Contains(tableName) && !newProperties.ContainsKey(tableName))
               newProperties.Add(tableName, dispRow.GetIndexedValue(colName, i));
-            // Hashtable.Add throws on a duplicate key. If a derived table key equals a key already
-            // added, the whole call fails.
+            // A derived table key that was already added keeps its first value, so Hashtable.Add
+            // does not throw on a duplicate key.
             newProperties.Add(colName, dispRow.GetIndexedValue(colName, i));
           } 
           else
           {
-            if (tableName != null && !writeToProps.Contains(tableName))
+            if (tableName != null && !writeToProps.Contains(tableName) && !newProperties.ContainsKey(tableName + "#" + (i + 1)))
               newProperties.Add(tableName + "#" + (i + 1), dispRow.GetIndexedValue(colName, i));
             newProperties.Add(colName + "#" + (i + 1), dispRow.GetIndexedValue(colName, i));
           }
@@ -222,14 +222,16 @@ namespace SqlFunctions {
           String key = (String)e.Yi();
           AcquireOptions.o(key, ManagedConnection.ConnectionProperties.W(key));
         }
+        ConnectionPool2.GetInstance().ReleaseConn(ManagedConnection);
+        ManagedConnection = null;
       }
 
       // The log handler travels to the pool as an ordinary option under "_logsinkevent", so the
       // pooled connection can raise log events back to this object.
       if (LogEventHandler != null) // Transfer LogEvent into connection properties
         AcquireOptions.o("_logsinkevent", LogEventHandler);
-      // The key and options decide which pooled connection is handed back; ManagedConnection is
-      // replaced even if it was set before.
+      // The key and options decide which pooled connection is handed back; an earlier one was
+      // released above.
       ManagedConnection = (PooledConnection)ConnectionPool2.GetInstance().Acquire(ProviderConfig.EditionName, ConnectionKey, 
         AcquireOptions);
 
