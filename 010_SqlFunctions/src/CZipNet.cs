@@ -346,7 +346,7 @@ namespace SqlFunctions
 				{
 					// Extracting onto the archive being read is refused; both sides are compared
 					// as resolved full paths.
-					if (new FileEntry2(path).ResolvedFullPath().Equals(new FileEntry2(archiveName).ResolvedFullPath()))
+					if (PathEquals(new FileEntry2(path).ResolvedFullPath(), new FileEntry2(archiveName).ResolvedFullPath()))
 					{
 						throw new System.IO.IOException("Archive may not be overwritten when decompressing.");
 					}
