@@ -17,6 +17,7 @@ namespace SqlFunctions {
         private IBatchOperationMgr batchManager;
         private int batchCount = 0;
         private IDbCommand lastCommand;
+        private System.Collections.Generic.List<IDataParameter[]> rowParameters = new System.Collections.Generic.List<IDataParameter[]>();
         /// <summary>
         /// Create a new connection from type object.
         /// </summary>
@@ -40,10 +41,11 @@ namespace SqlFunctions {
         protected override void InitializeBatching() {
             this.batchCount = 0;
             this.lastCommand = null;
+            this.rowParameters.Clear();
         }
         /// <summary>
-        /// Only the last added command is kept. GetBatchedParameter reads the parameters of that
-        /// command, whatever identifier it is given.
+        /// The same command object is queued once per row, so its parameters are copied for
+        /// GetBatchedParameter, which reads the copy of the given identifier.
         /// </summary>
         protected override int AddToBatch(IDbCommand command) {
             this.lastCommand = command;
@@ -56,6 +58,19 @@ SqlParser statement = elasticsearchCommand.GetSqlParser(command.CommandText);
                 this.CreateBatchManager(statement.GetStatement());
             }
             this.batchManager.AddBatch(statement, elasticsearchCommand.DeriveParameters());
+            IDataParameter[] parameters = new IDataParameter[(command.Parameters == null) ? 0 : command.Parameters.Count];
+            for (int i = 0; i < parameters.Length; i++) {
+                IDataParameter source = (IDataParameter)command.Parameters[i];
+                IDataParameter copy = command.CreateParameter();
+                copy.ParameterName = source.ParameterName;
+                copy.DbType = source.DbType;
+                copy.Direction = source.Direction;
+                copy.SourceColumn = source.SourceColumn;
+                copy.SourceVersion = source.SourceVersion;
+                copy.Value = source.Value;
+                parameters[i] = copy;
+            }
+            this.rowParameters.Add(parameters);
             // Returns the index of this command in the batch, counting from 0, and then moves the
             // counter on.
             return this.batchCount++;
@@ -63,6 +78,7 @@ SqlParser statement = elasticsearchCommand.GetSqlParser(command.CommandText);
         protected override void ClearBatch() {
             this.batchCount = 0;
             this.lastCommand = null;
+            this.rowParameters.Clear();
             if ((this.batchManager != null)) {
                 this.batchManager.ClearBatch();
             }
@@ -102,18 +118,18 @@ Exception ex = this.batchManager.GetBatchError(commandCount);
             }
             this.batchCount = 0;
             this.lastCommand = null;
+            this.rowParameters.Clear();
         }
         protected override IDataParameter GetBatchedParameter(int commandIdentifier, int parameterIndex) {
             this.ValidateCommandIdentifier(commandIdentifier);
-// A missing command or a missing parameter collection counts as zero parameters, so any index is
-// then out of range.
-int numberOfParameters = ((this.lastCommand == null) 
-                        || (this.lastCommand.Parameters == null)) ? 0 : this.lastCommand.Parameters.Count;
+// An identifier with no copied row, or a command without a parameter collection, counts as zero
+// parameters, so any index is then out of range.
+int numberOfParameters = (commandIdentifier < 0 || commandIdentifier >= this.rowParameters.Count) ? 0 : this.rowParameters[commandIdentifier].Length;
             if (((parameterIndex < 0) 
                         || (parameterIndex >= numberOfParameters))) {
                 throw new ArgumentOutOfRangeException("parameterIndex");
             }
-            return ((IDataParameter)(this.lastCommand.Parameters[parameterIndex]));
+            return this.rowParameters[commandIdentifier][parameterIndex];
         }
         protected override bool GetBatchedRecordsAffected(int commandIdentifier, out int recordsAffected, out Exception error) {
             if ((this.batchManager == null)) {
