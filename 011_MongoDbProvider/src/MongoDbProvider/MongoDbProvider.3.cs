@@ -445,8 +445,8 @@ namespace MongoDbProvider {
     }
     /// <summary>
     /// Auto-commit is switched off only if it was on and the manager exposes data access. Only in
-    /// that case is the batch committed here and auto-commit restored in finally. A failure always
-    /// triggers a rollback and is wrapped in a ResolverException.
+    /// that case is the batch committed here, a failure rolled back, and auto-commit restored in
+    /// finally. A failure is always wrapped in a ResolverException.
     /// </summary>
     public int[] ExecuteBatch() {
       bool autoCommitDisabled = false;
@@ -468,8 +468,10 @@ namespace MongoDbProvider {
         }
         return results;
       } catch (Exception ex) {
-        // Rollback runs even when auto-commit was never changed.
-        this.connection.RollbackTransaction();
+        // Rollback runs only when this call turned auto-commit off.
+        if (autoCommitDisabled) {
+          this.connection.RollbackTransaction();
+        }
         throw new ResolverException("Batch", ExceptionFormatter.GetMessage(ex), ex);
       } finally {
         // The counter advances after every execution attempt, whether it succeeded or failed.
