@@ -336,9 +336,12 @@ namespace SqlFunctions
       }
       catch (Exception ex)
       {
-        // Any failure that escapes group execution rolls back the whole connection transaction
+        // Any failure that escapes group execution rolls back the transaction this method opened
         // before the wrapped exception is rethrown.
-        connection.RollbackWork();
+        if (autoCommitDisabled)
+        {
+          connection.RollbackWork();
+        }
         throw new DetailedException("Batch", ExceptionFormatter.L(ex), ex);
       }
       finally
