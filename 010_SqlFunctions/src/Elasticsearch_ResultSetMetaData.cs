@@ -471,9 +471,9 @@ private static String GetQuotedName(TableTarget target) {
 }
 
 private Object ConvertValue(String value, int dataType, int unused) {
-    if (dataType == 3) {
+    if (dataType == 3 && value != null) {
     // Only "1" is matched exactly; "y", "yes", "true" and "T" go through StringUtil2.J. Anything
-    // else, including an empty string, is false. A null value throws here.
+    // else, including an empty string, is false. A null value stays null.
     if (value.Equals("1") || StringUtil2.J(value, "y") || StringUtil2.J(value, "yes") || StringUtil2.J(value, "true") || StringUtil2.J(value, "T")) {
     return true;
     }
