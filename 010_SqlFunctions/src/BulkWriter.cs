@@ -198,6 +198,7 @@ namespace SqlFunctions
                     nextTime += now - lastStamp;
                     lastStamp = now;
                     rowCount += 1;
+                    bool keyHasNull = false;
 
                     // Checks cancellation.
                     if (options.Prefix != null && (rowCount - 1) % 100 == 0)
@@ -347,6 +348,10 @@ namespace SqlFunctions
                             {
                                 keyBuilder.Ym(value.ToString()).Ym('\0');
                             }
+                            else
+                            {
+                                keyHasNull = true;
+                            }
                         }
 
                         if (Logger != null && LogLevel >= DataAccessBase2.debugLogLevel)
@@ -406,12 +411,12 @@ namespace SqlFunctions
                         result.Accumulate(maxValue);
                     }
 
-                    // Checks duplication.
+                    // Checks duplication. A row with a null key part is never a duplicate.
                     if (keyBuilder != null && keyBuilder.U() > 0)
                     {
                         string key = keyBuilder.ToString();
                         keyBuilder.C(0);
-                        if (RowCache.ContainsKey(key))
+                        if (!keyHasNull && RowCache.ContainsKey(key))
                         {
                             rowCount -= 1;
                             RowCache.Put(key, rowValues.Clone());
@@ -422,7 +427,7 @@ namespace SqlFunctions
 
                             continue;
                         }
-                        else
+                        else if (!keyHasNull)
                         {
                             RowCache.Put(key, null);
                         }
