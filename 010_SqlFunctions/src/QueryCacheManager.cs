@@ -270,10 +270,10 @@ private String GetCacheDatabasePath() {
     }
 
     // With a cache location set, the file name is fixed and does not use CacheFileName; with none,
-    // the empty or null location is returned unchanged.
+    // the default cache file path is used.
     return System.IO.Path.Combine(location, "ElasticsearchEFCache.db");
     } else {
-    return location;
+    return GetCacheFilePath();
     }
 }
 
