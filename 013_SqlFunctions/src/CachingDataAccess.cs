@@ -193,6 +193,11 @@ namespace SqlFunctions
         /// <returns>An array of TableInfos which represents view information.</returns>
         public TableInfo[] GetViews(string catalog, string schema, string viewNamePattern)
         {
+            // A lookup of every view goes to the source: the cache may hold only views asked for one by one.
+            if (viewNamePattern == null)
+            {
+                return next.GetViews(catalog, schema, viewNamePattern);
+            }
             IDataAccess ds = connection.CreateCacheAccess(false);
             
             TableInfo[] views = null;
@@ -200,9 +205,10 @@ namespace SqlFunctions
             QueryParameterCollection parameters = new QueryParameterCollection();
             TextBuilder sbSQL = new TextBuilder();
             
-            // As with tables, the view name pattern does not narrow the cached rows.
+            // As with tables, catalog, schema and view name filter the cache.
             AppendCondition(sbSQL, parameters, "catalogname", catalog);
             AppendCondition(sbSQL, parameters, "schemaname", schema);
+            AppendCondition(sbSQL, parameters, "tablename", viewNamePattern);
             
             IResultSet rs = SelectCachedTable(ds, "sys_views", sbSQL.ToString(), parameters);
             if (rs != null)
@@ -244,8 +250,8 @@ namespace SqlFunctions
             
             AppendCondition(sbSQL, parameters, "catalogname", catalog);
             AppendCondition(sbSQL, parameters, "schemaname", schema);
-            // Columns are the only lookup that also filters the cache on the table name, so
-            // per-table column lists can be cached and found separately.
+            // The table name also filters the cache, so per-table column lists can be cached and
+            // found separately.
             AppendCondition(sbSQL, parameters, "tablename", tableName);
             
             IResultSet rs = SelectCachedTable(ds, "sys_tablecolumns", sbSQL.ToString(), parameters);
