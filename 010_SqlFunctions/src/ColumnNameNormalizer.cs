@@ -122,7 +122,7 @@ namespace SqlFunctions {
                 return null;
             }
             String stem = StringUtil2.U(name, 0, name.Length - 1);
-            int room = maxLength - stem.Length;
+            int room = maxLength > 0 ? maxLength - stem.Length : int.MaxValue;
             for (int suffix = 0; true; suffix++) {
                 if ((string.Concat(suffix).Length > room)) {
                     return FindUniqueName(names, table, stem, maxLength);
