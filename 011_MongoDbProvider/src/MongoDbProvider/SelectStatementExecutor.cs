@@ -645,7 +645,7 @@ namespace MongoDbProvider {
       // The last character is dropped and a numeric suffix is tried in its place; for "CustNam"
       // with limit 7 the candidates are "CustNa0", "CustNa1", and so on, up to "CustNa9".
       String stem = NameEquality.p(name, 0, name.Length - 1);
-      int room = maxLength - stem.Length;
+      int room = maxLength > 0 ? maxLength - stem.Length : int.MaxValue;
       for (int suffix = 0; true; suffix++) {
 
         // Once the suffix needs more digits than the room left, the stem is shortened by one more
