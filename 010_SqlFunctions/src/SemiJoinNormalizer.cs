@@ -354,8 +354,13 @@ namespace SqlFunctions
                 // subquery joins onto the table the first merge produced.
                 NormalizeSubquery(pColumns, pTableRef, l_leftRef, pJoinType, pLimitOffsetRef, pMetadata);
                 NormalizeSubquery(pColumns, pTableRef, l_rightRef, pJoinType, pLimitOffsetRef, pMetadata);
-                // If both parts are changed, rebuild the condition.
-                if (l_leftRef[0] != l_left && l_rightRef[0] != l_right)
+                // If both parts were absorbed into joins, the condition is removed. If both parts
+                // are changed, rebuild the condition.
+                if (null == l_leftRef[0] && null == l_rightRef[0])
+                {
+                    pCriteriaRef[0] = null;
+                }
+                else if (l_leftRef[0] != l_left && l_rightRef[0] != l_right)
                 {
                     pCriteriaRef[0] = new SqlCondition(l_leftRef[0], l_logicCondition.GetLogicOp(), l_rightRef[0]);
                 }
