@@ -207,7 +207,7 @@ namespace SqlFunctions
 
         /// <summary>
         /// Kinds are picked as in AreEqual, and orEqual turns &gt; into &gt;=. Kinds outside 1 to 4
-        /// give false. In the date kind, only the converted right value is checked for null.
+        /// give false. In the date kind, a converted value that is null gives false.
         /// </summary>
         private static bool IsGreater(object left, object right, bool orEqual)
         {
