@@ -107,9 +107,9 @@ namespace SqlFunctions
         }
 
         /// <summary>
-        /// Writes the PRIMARY KEY and UNIQUE clauses, comma-joined, e.g. "PRIMARY KEY(A), UNIQUE(B,
-        /// C)". A column flagged both ways lands in both. Returns null when neither kind is
-        /// present.
+        /// Writes the PRIMARY KEY clause and one UNIQUE clause per unique column, comma-joined, e.g.
+        /// "PRIMARY KEY(A), UNIQUE(B), UNIQUE(C)". A column flagged both ways lands in both. Returns
+        /// null when neither kind is present.
         /// </summary>
         public override string BuildTableConstraint(EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumnDefinition> coldefs)
         {
@@ -140,7 +140,7 @@ namespace SqlFunctions
                         {
                             if (uniqs.U() > 0)
                                 uniqs.Ym(", ");
-                            uniqs.Ym(colNameStr);
+                            uniqs.Ym("UNIQUE(").Ym(colNameStr).Ym(")");
                         }
                     }
                 }
@@ -161,7 +161,7 @@ namespace SqlFunctions
             {
                 if (keys.U() > 0)
                     sb.Ym(", ");
-                sb.Ym("UNIQUE(").Ym(uniqs.ToString()).Ym(")");
+                sb.Ym(uniqs.ToString());
             }
             string ret = sb.U() > 0 ? sb.ToString() : null;
             return ret;
