@@ -148,9 +148,8 @@ namespace SqlFunctions {
 
 
 		public void ClearAll() {
-			// This locks on the map object, while Acquire locks on syncRoot and swaps the map, so
-			// the two locks do not exclude each other.
-			lock(pools) {
+			// This locks on syncRoot, the same lock Acquire takes while it swaps the map.
+			lock(syncRoot) {
 				IObjectHolder keyset = pools.GetKeyList();
 				while(keyset.IsDirty()) {
 					string temp = (string)keyset.GetObject();
@@ -176,7 +175,7 @@ namespace SqlFunctions {
 
 
 		public static void CleanupPools(object args) {
-			lock(pools) {
+			lock(syncRoot) {
 				if(pools.Count == 0)
 					return;
 				ICollection values = pools.Values;
