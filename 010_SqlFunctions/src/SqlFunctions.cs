@@ -415,10 +415,9 @@ internal class ConnectionPool2 : EvdeFen.Sql.IConnectionPool {
     public void ClearAll() {
         IValueSource keys;
         string key;
-        TypedHashtable<string, ConnectionPool> current;
-        // Locks on the map instance read at entry. Acquire swaps in a new map under syncRoot, so
-        // this lock does not block pool creation.
-        System.Threading.Monitor.Enter(current=pools);
+        object current;
+        // Locks on syncRoot, the same lock Acquire takes while it swaps in a new map.
+        System.Threading.Monitor.Enter(current=syncRoot);
         try {
             keys=pools.GetKeyList();
             while(keys.YO()) {
@@ -454,8 +453,8 @@ internal class ConnectionPool2 : EvdeFen.Sql.IConnectionPool {
 
     public static void OnCleanupTimer(object state) {
         System.Collections.ICollection values;
-        TypedHashtable<string, ConnectionPool> current;
-        System.Threading.Monitor.Enter(current=pools);
+        object current;
+        System.Threading.Monitor.Enter(current=syncRoot);
         try {
             bool hasPools=!(pools.Count==0);
             if(hasPools) {
