@@ -133,9 +133,7 @@ namespace SqlFunctions
 				this.columnInfos[i] = child.CreateColumnInfo(-1, position);
 				string columnAlias = child.GetColumnAlias();
 				string tableAlias = child.GetTableAlias();
-				bool found = true;
-				// The found flag starts as true, so the outer column search never leads to the
-				// exception below.
+				bool found = false;
 				ItemEnumerator<ISqlQueryNode> enumerator = plan.GetColumns(null).CreateEnumerator();
 				try
 				{
