@@ -410,6 +410,9 @@ namespace SqlFunctions {
             try {
                 try {
                     EnsureConnection();
+                    if (connection.State == ConnectionState.Closed) {
+                        connection.Open();
+                    }
                     LogWithLevel("Invoking testConnection", debugLogLevel);
                     // TestConnection is called through reflection only when the connection type
                     // defines it. Otherwise, reaching an open connection counts as success.
