@@ -333,21 +333,22 @@ namespace SqlFunctions {
 		protected internal static RecordList<DateLiteral> handlers;
 		private const int NumericDataType = 11;
 		private static object syncRoot = new object();
+		private static volatile bool handlersReady;
 		/// <summary>
 		/// The handler list is built once per process and shared. The session passed on the first
 		/// call is the one every handler keeps. An empty AllowDateLiterals setting leaves the list
 		/// null, so no literal is ever recognised.
 		/// </summary>
 		protected internal static void EnsureHandlers(IDataSession session) {
-			if (handlers != null) {
+			if (handlersReady) {
 				return;
 			}
 			String allowed = ProviderSetup.OptionBuilder.GetConfigAsString(DbOptions.AllowDateLiterals, "All");
 			if (StringUtil.Xh(allowed)) {
 				return;
 			}
-			// Double-checked lock: the outer null test avoids locking after the list exists, and
-			// the inner test stops two threads both building it.
+			// Double-checked lock: the outer ready test avoids locking once the list is complete,
+			// and the inner test stops two threads both building it.
 			lock(syncRoot) {
 			if (handlers == null) {
 				// Only the value "All" fills the list. Any other non-empty value leaves handlers
@@ -381,6 +382,7 @@ namespace SqlFunctions {
 					handlers.Add(new NextNQuartersRange(session));
 					handlers.Add(new LastNYearsRange(session));
 					handlers.Add(new NextNYearsRange(session));
+					handlersReady = true;
 				}
 			}
 		}
