@@ -120,12 +120,17 @@ namespace SqlFunctions
       {
         columns = new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumnDefinition>();
         tokenizer.NextToken();
+        token = tokenizer.LookaheadToken2();
+        if (token.Equals("COLUMN"))
+        {
+          tokenizer.NextToken();
+        }
         token = tokenizer.NextToken();
         column = new EvdeFen.Sql.SqlColumnDefinition();
         column.ColumnName = EvdeFen.Sql.DialectUtilities.ParseIdentifierName(token, this);
         token = tokenizer.LookaheadToken2();
-        // Only ALTER <column> SET DATA TYPE is recognised. Any other ALTER form goes on to the
-        // base parser after the consumed tokens.
+        // Only ALTER [COLUMN] <column> SET DATA TYPE is recognised. Any other ALTER form is
+        // rejected, since the column name has already been consumed.
         if (token.Equals("SET"))
         {
           tokenizer.NextToken();
@@ -146,6 +151,7 @@ namespace SqlFunctions
             return new EvdeFen.Sql.AlterColumnAction(columns);
           }
         }
+        throw new LogException("DB2Dialect", "Alter column action must be followed by SET DATA TYPE.");
       }
       else if (token.Equals("DROP"))
       {
