@@ -95,11 +95,14 @@ namespace SqlFunctions
     public void ReadFeedFile(RequestContext context, bool copyStreams)
 	{
 			// Parameters are reset on each run. They are reparsed from the statement and the
-			// suffix only while the operation has not been looked up yet.
+			// suffix whenever the keyword was given as a statement.
 			parameters = new AttributeItem();
 			if (operation == null)
 			{
     			operation = context.eM(operationName);
+			}
+			if (!string.IsNullOrEmpty(statement))
+			{
 				TextUtil2.o(statement + querySuffix, parameters);
 			}
 
