@@ -810,6 +810,7 @@ namespace SqlFunctions
 			TemplateScopeOpen = false;
 			ReferenceScopeOpen = false;
 			FeedScopeOpen = false;
+			savedAuthToken = context.Session.AuthToken;
 			string myName = OperationName.Evaluate(context);
 			try
 			{
