@@ -1039,18 +1039,18 @@ public class FlexibleDateTime
 				}
 				if (second >= 60 || second < 0)
 				{
-					minute += second / 60;
-					second %= 60;
+					minute += (second - (second < 0 ? 59 : 0)) / 60;
+					second = (second % 60 + 60) % 60;
 				}
 				if (minute >= 60 || minute < 0)
 				{
-					hour += minute / 60;
-					minute %= 60;
+					hour += (minute - (minute < 0 ? 59 : 0)) / 60;
+					minute = (minute % 60 + 60) % 60;
 				}
 				if (hour >= 24 || hour < 0)
 				{
-					day += hour / 24;
-					hour %= 24;
+					day += (hour - (hour < 0 ? 23 : 0)) / 24;
+					hour = (hour % 24 + 24) % 24;
 				}
 				if (day >= 29 || day < 1)
 				{
@@ -1073,7 +1073,7 @@ public class FlexibleDateTime
 						}
 						else if (month == 3)
 						{
-							day -= FlexibleDateTime.IsLeapYear(year) ? 29 : 28;
+							day += FlexibleDateTime.IsLeapYear(year) ? 29 : 28;
 						}
 						else
 						{
@@ -1481,12 +1481,16 @@ public class FlexibleDateTime
 				// Takes the text between "Date(" and the first ')'.
 				content = SqlFunctions.StringSlicer.g(text, start + 5, text.IndexOf(")"));
 			}
-			// A '+' is searched for first. For a '-' sign, a leading minus on a pre-1970 count is
-			// also found by LastIndexOf when no offset follows.
+			// A '+' is searched for first. A '-' at index 0 is the sign of a pre-1970 count, not
+			// an offset.
 			int offsetIndex = content.LastIndexOf("+");
 			if (offsetIndex < 0)
 			{
 				offsetIndex = content.LastIndexOf("-");
+				if (offsetIndex == 0)
+				{
+					offsetIndex = -1;
+				}
 			}
 			long ticks = 0;
 			if (offsetIndex > -1)
