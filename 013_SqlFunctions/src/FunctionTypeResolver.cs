@@ -16,6 +16,8 @@ namespace SqlFunctions
         {
             // The table is built on the first call and kept in a static field. Every later call
             // reuses it without rebuilding.
+            lock (functionDictionaryLock)
+            {
             if (functionDictionary == null)
             {
                 functionDictionary = new TypedHashtable<string, Type>();
@@ -103,6 +105,7 @@ namespace SqlFunctions
                 functionDictionary.SetItem("MELMETRO.FORMATTERS.XML_EXTRACT", typeof(XmlExtractFormatter));
                 functionDictionary.SetItem("MELMETRO.FORMATTERS.YEAR2", typeof(Year2Formatter));
             }
+            }
 
             // Checking ContainsKey first means GetItem is only reached for keys that are present.
             bool containsFunction = functionDictionary.ContainsKey(name);
@@ -123,5 +126,7 @@ namespace SqlFunctions
         /// Stays null until ResolveFunctionType runs for the first time.
         /// </summary>
         static TypedHashtable<string, Type> functionDictionary = null;
+
+        private static readonly object functionDictionaryLock = new object();
     }
 }
