@@ -623,10 +623,11 @@ namespace SqlFunctions
     {
         /// <summary>
         /// This table is built lazily on first use, not in a static constructor. The null check and
-        /// fill are not synchronized, so callers on separate threads at first use can each build a
-        /// table.
+        /// fill run under a lock, so a caller on another thread never sees a partly filled table.
         /// </summary>
         private static TypedHashtable<string, Type> functionTypes = null;
+
+        private static readonly object functionTypesLock = new object();
 
         /// <summary>
         /// Keys are matched exactly as stored, in upper case with the full prefix, so the caller
@@ -635,6 +636,8 @@ namespace SqlFunctions
         /// </summary>
         public static Type GetFunctionType(string s)
         {
+            lock (functionTypesLock)
+            {
             if (functionTypes == null)
             {
                 functionTypes = new TypedHashtable<string, Type>();
@@ -717,6 +720,7 @@ namespace SqlFunctions
                 functionTypes.Put("MELMETRO.FORMATTERS.UPPER", typeof(UpperFunction2));
                 functionTypes.Put("MELMETRO.FORMATTERS.XML_EXTRACT", typeof(XmlExtractFunction2));
                 functionTypes.Put("MELMETRO.FORMATTERS.YEAR2", typeof(YearFunction2));
+            }
             }
             if (functionTypes.ContainsKey(s))
             {
