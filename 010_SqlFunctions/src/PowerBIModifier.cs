@@ -33,7 +33,13 @@ namespace SqlFunctions {
 					String q = sb.Build();
 					DataQueryBase conn = new CommandFactory().CreateCommand(connection, 1, q);
 					IResultSet rset = conn.ExecuteQuery2(null);
-					if (rset.Next()) {
+					bool hasRow;
+					try {
+						hasRow = rset.Next();
+					} finally {
+						rset.Close();
+					}
+					if (hasRow) {
 						return new SqlValueExpression(SqlValueType.BOOLEAN, "true");
 					}
 					return new SqlValueExpression(SqlValueType.BOOLEAN, "false");
