@@ -16,9 +16,13 @@ namespace SqlFunctions {	using System;
 		public override System.Object Evaluate(FunctionEvaluationContext fec, object[] args)
 		{
 			ValidateArgumentCount(args);
+			if (IsNullValue(args[0]))
+			{
+				return null;
+			}
 
-			// A null or unreadable value becomes -1, which gives a date just before the epoch
-			// rather than null.
+			// An unreadable value becomes -1, which gives a date just before the epoch. A null
+			// value gives null.
 			long totalMillis = Converter.GetValueAsLong(args[0],-1);
 			bool isSeconds = true;
 
