@@ -365,6 +365,10 @@ namespace MongoDbProvider
         public override object Evaluate(FunctionEvaluationContext context, object[] args)
         {
             CheckArguments(args);
+            if (this.IsNull(args[0]))
+            {
+                return null;
+            }
             // A value that cannot be converted becomes -1. In seconds that is one second before
             // the epoch.
             long time = SqlFunctionBase.Converter.GetValueAsLong(args[0], -1L);
