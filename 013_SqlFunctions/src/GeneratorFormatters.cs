@@ -20,15 +20,13 @@ namespace SqlFunctions {
 private static char[] HexDigits = new Char[]{'0', '1', '2', '3', '4', '5', '6', '7', '8', '9'
       , 'A', 'B', 'C', 'D', 'E', 'F'};
     
-/// <summary>
-/// 0 selects SQL output, with + and CHAR(n). 1 selects SQLite output, with || and x'hh'.
-/// </summary>
-private int dbType = 0;
 public override string Evaluate(string value, string[] args) {
       // Quoting is on unless the second argument is "false", compared case-insensitively. Any
       // other value keeps it on.
       var quoted = true;
-      dbType = 0;
+      // 0 selects SQL output, with + and CHAR(n). 1 selects SQLite output, with || and x'hh'. It
+      // is kept per call, so calls on a shared instance do not change each other's dialect.
+      var dbType = 0;
       if (args != null)
         if (args.Length > 0) {
           if ((args[0].ToLower().Equals("sqlite"))) {
@@ -97,7 +95,7 @@ case (';'): {
               result = (result + concatOperator) + (" ");
             }
             
-            result = (result + EncodeChar(ch)) + (" ");
+            result = (result + EncodeChar(ch, dbType)) + (" ");
             break;
           }
           
@@ -132,10 +130,10 @@ if ((inLiteral) && (quoted)) {
     }   // Evaluate(string value, string[] args)
     
 /// <summary>
-/// Turns one character into an expression of the current dialect. Any other dbType value yields an
+/// Turns one character into an expression of the given dialect. Any other dbType value yields an
 /// empty string.
 /// </summary>
-private string EncodeChar(char ch) {
+private string EncodeChar(char ch, int dbType) {
       switch (dbType) {
         
 case (0): {
@@ -155,7 +153,7 @@ default: {
           return "";
         }
       }
-    }   // EncodeChar(char ch)
+    }   // EncodeChar(char ch, int dbType)
   }
   
 class UrlDecodeFormatter : AttributeFormatterBase, IAttributeFormatter {
@@ -625,8 +623,8 @@ class TrimFormatter : AttributeFormatterBase, IAttributeFormatter {
     }   // GetHelpXml()
     
 /// <summary>
-/// Digit values 0 to 61, in this order, for both parsing and output. Case matters, so 'A' is 10 and
-/// 'a' is 36.
+/// Digit values 0 to 61, in this order, for both parsing and output. Above radix 36 case matters,
+/// so 'A' is 10 and 'a' is 36.
 /// </summary>
 private static string Digits = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
 /// <summary>
@@ -690,7 +688,12 @@ public static long ParseRadix(string text, int radix) {
       if ((radix) != (10)) {
         weight = 1;
         for (i = length - 1; (i) >= (0); i--) {
-          digit = (Digits).IndexOf(chars[i]);
+          // Up to radix 36 a lowercase letter is read as its uppercase digit, so "ff" in radix 16
+          // is 255. A character that is not a digit of the radix, such as a sign, is an error.
+          digit = (Digits).IndexOf(((radix) <= (36)) ? (Char.ToUpperInvariant(chars[i])) : (chars[i]));
+          if (((digit) < (0)) || ((digit) >= (radix))) {
+            throw new FormatException("Invalid digit '" + chars[i] + "' for radix " + radix + ".");
+          }
           total += digit * weight;
           weight *= radix;
         }
