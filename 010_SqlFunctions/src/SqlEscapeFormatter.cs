@@ -2,7 +2,6 @@ using System;
 
 namespace SqlFunctions {
 	internal class SqlEscapeFormatter : FormatterBase, IPathResolver {
-		private int hashType = 0;
 		private static char[] HEX_TABLE = new char[]{'0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'A', 'B', 'C', 'D', 'E', 'F'};
 
 		public new string GetFormatterInfo() {
@@ -14,7 +13,7 @@ namespace SqlFunctions {
 		}
 
 		public override string Evaluate(string str, string[] columns) {
-			hashType = 0;
+			int hashType = 0;
 			if (columns != null && columns.Length > 0) {
 				if (columns[0].ToLower().Equals("sqlite")) {
 					hashType = 1;
@@ -58,7 +57,7 @@ namespace SqlFunctions {
 						if (output.Length > 0) {
 							output += catSymbol + " ";
 						}
-						output += this.Escape(ch) + " ";
+						output += this.Escape(ch, hashType) + " ";
 						break;
 					default:
 						if (!insideString) {
@@ -80,7 +79,7 @@ namespace SqlFunctions {
 			return output;
 		}
 
-		private string Escape(char ch) {
+		private string Escape(char ch, int hashType) {
 			switch (hashType) {
 				case 0:
 					return "CHAR(" + (int)ch + ")";
