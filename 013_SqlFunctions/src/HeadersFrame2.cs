@@ -243,6 +243,9 @@ namespace SqlFunctions {
                     }
                     value = DecodeString(buffer);
                     table.Add(0x3E, name, value);
+                } else if ((first & 0x20) == 0x20) {
+                    DecodeInteger(buffer, 0x05);
+                    continue;
                 } else if ((first & 0x10) == 0x10) {
                     if ((first == 0x10) != true) {
                         tableIndex = DecodeInteger(buffer, 0x04);
