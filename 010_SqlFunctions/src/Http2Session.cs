@@ -184,7 +184,7 @@ namespace SqlFunctions
 
         public void ReceiveData(byte[] data, int offset, int count, bool endStream)
         {
-            bool noSession = this.stream.b() == null;
+            bool noSession = this.stream == null || this.stream.b() == null;
             if (!noSession)
             {
                 this.stream.S(data, offset, count, endStream);
@@ -193,7 +193,7 @@ namespace SqlFunctions
 
         public void EndStream()
         {
-            bool noSession = this.stream.b() == null;
+            bool noSession = this.stream == null || this.stream.b() == null;
             if (!noSession)
             {
                 this.stream.S();
