@@ -103,6 +103,16 @@ namespace SqlFunctions
 				}
 			}
 
+			public override System.IAsyncResult BeginRead(byte[] buffer, int offset, int count, System.AsyncCallback callback, object state)
+			{
+				return this.inner.BeginRead(buffer, offset, count, callback, state);
+			}
+
+			public override System.IAsyncResult BeginWrite(byte[] buffer, int offset, int count, System.AsyncCallback callback, object state)
+			{
+				return this.inner.BeginWrite(buffer, offset, count, callback, state);
+			}
+
 			public override int EndRead(System.IAsyncResult asyncResult)
 			{
 				return this.inner.EndRead(asyncResult);
