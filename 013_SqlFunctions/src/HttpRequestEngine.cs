@@ -998,7 +998,9 @@ namespace SqlFunctions
 
 			// SentRequest is set here only because BuildHeaders runs. It is overwritten below with
 			// the actual HTTP/2 header list.
+			string pendingCookies = cookieHeader;
 			SentRequest = EncodeRequestHeaders(method);
+			cookieHeader = pendingCookies;
 			string[] lines = StringUtil.z(BuildHeaders(method, false), "\r\n");
 			int index = 0;
 			while (index < lines.Length) {
@@ -1111,7 +1113,9 @@ namespace SqlFunctions
 			// request stream is taken. That is why headers are copied before the upload.
 			request.AllowWriteStreamBuffering = false;
 			
+			string pendingCookies = cookieHeader;
 			SentRequest = EncodeRequestHeaders(method);
+			cookieHeader = pendingCookies;
 
 			AttributeList requestHeaders = new AttributeList();
 			HeaderParser.J(requestHeaders, BuildHeaders(method, false));
@@ -1397,15 +1401,15 @@ namespace SqlFunctions
 							bytesTransferred += read;
 				
 							if (bodyReadMode == 1) {
+								int stored = read;
 								if (transferredDataLimit > 0L) {
-									// transferredDataLimit is compared with the running total, so
-									// once bytesTransferred passes the limit the count goes to
-									// zero or below and nothing more is stored.
-									read = Math.Min(read, (int)(transferredDataLimit - bytesTransferred));
+									// Stored bytes are capped at the limit, measured against
+									// what is already stored.
+									stored = Math.Min(stored, (int)(transferredDataLimit - transferredData.h()));
 								}
 					
-								if (read > 0) {
-									transferredData.x(buffer, 0, read);
+								if (stored > 0) {
+									transferredData.x(buffer, 0, stored);
 								}
 
 								OnPacket(1, bytesTransferred, StringUtil.L(buffer, 0, read));
@@ -1560,7 +1564,7 @@ namespace SqlFunctions
 					uploadSize = GetCharsetMode() + postData.Length;
 				}
 
-				if (uploadSize > 0L || useChunkedEncoding == true) {
+				if (uploadSize > 0L || (useChunkedEncoding == true && sendBody == true && this.ShouldSendBody())) {
 					LogMessage("Upload Size: " + uploadSize, "Info");
 					chunks[0].W = uploadSize;
 					bytesReceived = 0L;
@@ -1701,13 +1705,13 @@ namespace SqlFunctions
 				}
 
 				AttributeList headers = BuildHttp2Headers(method);
-				// The second argument is true when the headers frame also ends the stream, that
-				// is, when there is no body.
-				http2.OpenStream(headers, uploadSize == 0L);
-
 				// && binds tighter than ||, so a chunked upload with no known size counts as a
 				// body only when a source stream is set.
 				hasBody = uploadSize > 0L || useChunkedEncoding == true && base.sourceStream != null;
+				// The second argument is true when the headers frame also ends the stream, that
+				// is, when there is no body.
+				http2.OpenStream(headers, hasBody == false);
+
 				if (hasBody == true) {
 					LogMessage("Upload Size: " + uploadSize, "Info");
 					chunks[0].W = uploadSize;
