@@ -1077,7 +1077,7 @@ internal sealed class HttpRequest : ClientBase {
 				long uploadSize = 0L;
 				if (sendBody && ShouldSendBody())
 					uploadSize = h() + postData.Length;
-				if (uploadSize > 0L || (useChunkedEncoding && chm != null)) {
+				if (uploadSize > 0L || (useChunkedEncoding && chm != null && sendBody && ShouldSendBody())) {
 					LogDetail("Upload Size: " + uploadSize, "Info");
 					chr[0].K = uploadSize;
 					base.l = 0L;
