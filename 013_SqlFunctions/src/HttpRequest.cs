@@ -1172,9 +1172,10 @@ internal sealed class HttpRequest : ClientBase {
 			if (sendBody && ShouldSendBody())
 				uploadSize = h() + postData.Length;
 			ObjectList headers = BuildHttp2Headers(method);
+			bool hasBody = uploadSize > 0L || (useChunkedEncoding && chm != null);
 			// When there is no body, the header frame also ends the stream.
-			http2Context.e(headers, uploadSize == 0L);
-			if (uploadSize > 0L || (useChunkedEncoding && chm != null)) {
+			http2Context.e(headers, !hasBody);
+			if (hasBody) {
 				LogDetail("Upload Size: " + uploadSize, "Info");
 				chr[0].K = uploadSize;
 				base.l = 0L;
