@@ -747,7 +747,9 @@ namespace SqlFunctions {
       else {
         ad.Add(urlServer + ":" + urlPort);
       }
+      string pendingCookies = cookieHeader;
       sentHeaders = EncodeRequestHeaders(ab);
+      cookieHeader = pendingCookies;
       string[] af = StringHelper.y(BuildHeaders(ab, false), "\r\n");
       for (int aj = 0; (aj < af.Length); aj++) {
         string ak = af[aj];
@@ -828,7 +830,9 @@ namespace SqlFunctions {
         an.ContentType = contentType;
       }
       an.AllowWriteStreamBuffering = false;
+      string pendingCookies = cookieHeader;
       sentHeaders = EncodeRequestHeaders(ab);
+      cookieHeader = pendingCookies;
       HeaderList at = new HeaderList();
       HeaderParser.C(at, BuildHeaders(ab, false));
       foreach (HeaderField2 bb in at) {
