@@ -1094,11 +1094,12 @@ namespace SqlFunctions {
                 bytesTransferred += ck;
                 totalBytes += ck;
                 if (outputMode == 1) {
+                  int stored = ck;
                   if (transferredDataLimit > 0L) {
-                    ck = Math.Min(ck, (int)(transferredDataLimit - bytesTransferred));
+                    stored = Math.Min(stored, (int)(transferredDataLimit - transferredData.J()));
                   }
-                  if (ck > 0) {
-                    transferredData.e(cl, 0, ck);
+                  if (stored > 0) {
+                    transferredData.e(cl, 0, stored);
                   }
                   wA(1, bytesTransferred, StringHelper.r(cl, 0, ck));
                 }
