@@ -1379,14 +1379,14 @@ namespace SqlFunctions {
             ak = (F() + postData.Length);
           }
           HeaderList an = BuildHttp2Headers(ab);
-          http2.StartStream(an, ak == 0);
-
-
-
-
-
-
           am = ((ak > 0L) || (useChunked && cza != null));
+          http2.StartStream(an, am == false);
+
+
+
+
+
+
           if (am)
           {
             LogVerbose("Upload Size: " + ak, "Info");
