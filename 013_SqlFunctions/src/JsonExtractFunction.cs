@@ -114,6 +114,7 @@ namespace SqlFunctions
 									if (flag14)
 									{
 										flag10 = true;
+										indexBuilder.U(0);
 									}
 									else
 									{
