@@ -409,7 +409,15 @@ namespace SqlFunctions {
 					}
 					OutputState.EnterGroup(path);
 					if(HasNameElements && NameElements.ContainsKey(path)) {
-						OutputState.AddPrefixedColumn(path, (string)NameElements.W(path), token);
+						// On an opening bracket, the name is found past the bracket entries as for a
+						// repeated item.
+						string name = token;
+						int position = Parser.GetPosition() - 2;
+						while(name.Equals("[") || name.Equals("{")) {
+							name = Parser.GetString(position);
+							position--;
+						}
+						OutputState.AddPrefixedColumn(path + "[nameElement]", (string)NameElements.W(path), name);
 					}
 					return true;
 				}
