@@ -36,8 +36,8 @@ namespace SqlFunctions
 				if (lastRows != null && lastRows.CountItems() > 0)
 				{
 					IValueNode firstRow = lastRows.GetAt(0);
-					// Only the first cached row decides whether a requery is needed. An empty
-					// column list, or no key metadata, leads to the exception below.
+					// Only the first cached row decides whether a requery is needed. No key
+					// metadata leads to the exception below.
 					if (keyColumns != null && parser.GetSelect().GetColumns().Size() > 0)
 					{
 						foreach (SqlColumn column in parser.GetSelect().GetColumns())
@@ -61,7 +61,7 @@ namespace SqlFunctions
 							this.ReplaceParser(SqlParser.Parse(builder.Build()));
 						}
 					}
-					else
+					else if (keyColumns == null)
 					{
 						string source = "";
 						throw new LogException(source, ErrorFactory.Format("The table '{0}' was not found in the metadata database.", new object[] {catalogName}));
