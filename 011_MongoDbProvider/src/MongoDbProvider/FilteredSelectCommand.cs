@@ -44,7 +44,7 @@ namespace MongoDbProvider
             ResultRow lastRow = lastResults.sV(0);
             // Only the first cached row is used to decide on a requery and to build its key
             // criteria.
-            if (tableMetadata == null || Parser.GetSelect().GetColumns().Size() <= 0) {
+            if (tableMetadata == null) {
                 throw new ResolverException("", MessageFormatter.v("The table '{0}' was not found in the metadata database.", new object[] { tableName }));
             }
 
