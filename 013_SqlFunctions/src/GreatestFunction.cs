@@ -361,7 +361,7 @@ namespace SqlFunctions
 		/// <summary>
 		/// Both values are converted to the resolved type before comparing, so the returned object
 		/// takes that type. For example, int 3 and double 2.5 yield the double 3.0. Types without a
-		/// case, including 10, 5 and 17, return the first value unchanged.
+		/// case, including 5 and 17, return the first value unchanged.
 		/// </summary>
 		private static object Greater(object first, object second, int dataType)
 		{
@@ -430,6 +430,21 @@ namespace SqlFunctions
 				else
 				{
 					result = num4;
+				}
+				return result;
+			}
+			case 10:
+			{
+				short s = System.Convert.ToInt16(first);
+				short s2 = System.Convert.ToInt16(second);
+				object result;
+				if (s >= s2)
+				{
+					result = s;
+				}
+				else
+				{
+					result = s2;
 				}
 				return result;
 			}
