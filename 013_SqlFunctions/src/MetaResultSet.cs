@@ -117,7 +117,7 @@ namespace SqlFunctions
 
         public int GetColumnCount()
         {
-            int result = this.rows.GetItem(this.rowIndex).GetCount();
+            int result = this.columns.Length;
             return result;
         }
 
