@@ -86,7 +86,7 @@ namespace SqlFunctions
 
         public int GetColumnCount()
         {
-            return rows.GetAt(position).Length;
+            return columns.Length;
         }
 
         public int GetRowsAffected()
