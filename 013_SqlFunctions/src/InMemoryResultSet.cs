@@ -63,12 +63,16 @@ namespace SqlFunctions
         }
 
         /// <summary>
-        /// Never moves the cursor; only reports whether a lies between 0 and the current position,
-        /// excluding the position.
+        /// Moves to row a when that row exists, or before the first row for -1; otherwise the
+        /// cursor stays and false is returned.
         /// </summary>
         public bool Absolute(int a)
         {
-            bool txt = a >= 0 && a < position;
+            bool txt = a >= -1 && a < rows.CountItems();
+            if (txt)
+            {
+                position = a;
+            }
             return txt;
         }
 
@@ -114,12 +118,11 @@ namespace SqlFunctions
         }
 
         /// <summary>
-        /// Counts the values in the current row, not the metadata columns, so it needs a current
-        /// row.
+        /// Counts the metadata columns, so it needs no current row.
         /// </summary>
         public int GetColumnCount()
         {
-            int num = rows.GetItem(position).Length;
+            int num = columns.Length;
             return num;
         }
 
