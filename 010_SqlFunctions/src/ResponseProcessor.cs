@@ -217,7 +217,7 @@ namespace SqlFunctions {
             }
             for (int c = 0; c < this.fallbackUrls.Size(); c++) {
                 string path = this.fallbackUrls.Get(c);
-                if (xmlReader.HasEntry(path)) {
+                if (xmlReader.HasEntry(path) || path.IndexOf('@') > -1) {
                     string element = path;
                     string attribute = null;
                     if (path.IndexOf('@') > -1 && path.IndexOf('@') < path.Length - 1) {
