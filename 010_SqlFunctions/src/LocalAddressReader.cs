@@ -22,6 +22,7 @@ if(ipv6) {
 				socket=new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.IP);
                 }
 byte[]           output=new byte[2048];
+GCHandle         outputHandle=GCHandle.Alloc(output, GCHandleType.Pinned);
 socket.IOControl(0x48000016, new byte[0], output);
 Marshal.Copy(output, 0, buffer, output.Length);
             // The reply starts with an entry count. Entries begin IntPtr.Size bytes in and are two
@@ -51,6 +52,7 @@ address=new IPAddress(bytes);
 addresses.Add(address);
 offset+=IntPtr.Size*2;
 }
+outputHandle.Free();
 Marshal.FreeHGlobal(buffer);
 ArrayList           result=addresses;
 return result;
