@@ -86,7 +86,7 @@ namespace SqlFunctions
 				Clear();			
 			} else {
 				foreach (INodeSet expr in collection) {
-					Remove(expr);
+					Remove(expr == null ? pseudoNullKey : expr);
 				}
 			}
 		}
