@@ -10,15 +10,6 @@ namespace SqlFunctions
     /// </summary>
     internal sealed class OrderByAliasResolver : SqlModifier
     {
-        #region Field
-
-        /// <summary>
-        /// Compares the select list columns with an alias.
-        /// </summary>
-        private static AliasComparer<SqlColumn> aliasComparer = new AliasComparer<SqlColumn>();
-
-        #endregion
-
         #region Method
 
         protected override SqlOrderSpec Visit(SqlOrderSpec pParam)
@@ -28,10 +19,11 @@ namespace SqlFunctions
             {
                 string l_alias = ((SqlGeneralColumn)l_expression).GetAlias();
                 // Match the columns by the alias.
-                aliasComparer.SetAlias(l_alias);
+                AliasComparer<SqlColumn> l_comparer = new AliasComparer<SqlColumn>();
+                l_comparer.SetAlias(l_alias);
                 // Find the select list columns with the alias.
                 SqlCollection<SqlColumn> l_columns = new SqlCollection<SqlColumn>();
-                SqlUtilities.FetchElement(_statement.GetColumns(), l_columns, aliasComparer);
+                SqlUtilities.FetchElement(_statement.GetColumns(), l_columns, l_comparer);
                 // The alias is resolved only when exactly one select column matches and that
                 // column is constant. A wildcard also counts as a match, so a SELECT with * never
                 // resolves the alias and the item is kept.
