@@ -128,7 +128,7 @@ namespace SqlFunctions
                         parameter = new QueryParameter(paramName, value.GetOriginalValue());
                     }
 
-                    // A null parameter collection passed to the constructor would fail here.
+                    // Only reached when a parameter collection was passed to the constructor.
                     parameters.Add(parameter);
                     return column;
                 }
