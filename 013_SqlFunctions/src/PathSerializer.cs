@@ -466,7 +466,7 @@ namespace SqlFunctions {
                 }
                 if (inNestedElement) {
                     ElementIndexStack.Add(nestedPath.B());
-                    nestedPath.uS("/").uS(UsePrefix ? CurrentPrefix + ":" : "").uS(localName);
+                    nestedPath.uS("/").uS(UsePrefix && !Utilities.IsNullOrEmpty(CurrentPrefix) ? CurrentPrefix + ":" : "").uS(localName);
                 }
                 if (useAggregateColumns) {
                     aggregatePath = usePrimaryPath ? PrimaryPath.ToString() : BasePath.ToString();
@@ -515,8 +515,10 @@ namespace SqlFunctions {
                         nestedPath.U(0);
                         ElementIndexStack.Clear();
                         ElementIndexStack.Add(nestedPath.B());
-                        nestedPath.uS("/").uS(UsePrefix ? CurrentPrefix + ":" : "").uS(localName);
-                        UpdateOccurrence(localName);
+                        nestedPath.uS("/").uS(UsePrefix && !Utilities.IsNullOrEmpty(CurrentPrefix) ? CurrentPrefix + ":" : "").uS(localName);
+                        if (!usePrimaryPath) {
+                            UpdateOccurrence(localName);
+                        }
                         // The writer and mapper are created lazily and reused, and are cleared
                         // each time a new nested part starts so that earlier content does not leak
                         // in.
@@ -537,6 +539,7 @@ namespace SqlFunctions {
                         }
                     }
                 }
+                attributeSelector = null;
                 for (int i = 0; i < SegmentCount; i++) {
                     string column = null;
                     string primaryKey = (usePrimaryPath ? PrimaryPath.ToString() : path) + "@" + SegmentSource.GetParameterName(i);
@@ -702,10 +705,10 @@ namespace SqlFunctions {
                 } else if (autoColumns && InGroup) {
                     if (!(skipParentColumns && parentPaths.ContainsKey((object) primaryPath))) {
                         column = BuildColumnName("/");
-                        // Removes a trailing "_n" occurrence suffix from leaf columns that hold
-                        // text, so repeated leaves go to one column as multiple values.
+                        // Removes a trailing occurrence suffix (separator and n) from leaf columns
+                        // that hold text, so repeated leaves go to one column as multiple values.
                         if (valueBuffer.B() > 0) {
-                            string suffix = "_" + Utilities.IntToString(OccurrenceCount);
+                            string suffix = pathSeparator + Utilities.IntToString(OccurrenceCount);
                             if (OccurrenceCount > 0 && column.EndsWith(suffix)) {
                                 column = StringSlicer.g(column, 0, column.Length - suffix.Length);
                             }
