@@ -665,7 +665,7 @@ namespace SqlFunctions
 				if (inNestedElement)
 				{
 					repeatPathStarts.Add(nestedPath.U());
-					nestedPath.Ym("/").Ym(usePrefixes ? namespacePrefix + ":" : "").Ym(localName);
+					nestedPath.Ym("/").Ym(usePrefixes && !StringUtil.Xh(namespacePrefix) ? namespacePrefix + ":" : "").Ym(localName);
 				}
 				if (hasJoinedColumns)
 				{
@@ -721,8 +721,11 @@ namespace SqlFunctions
 						nestedPath.C(0);
 						repeatPathStarts.Clear();
 						repeatPathStarts.Add(nestedPath.U());
-						nestedPath.Ym("/").Ym(usePrefixes ? namespacePrefix + ":" : "").Ym(localName);
-						UpdateIndex(localName);
+						nestedPath.Ym("/").Ym(usePrefixes && !StringUtil.Xh(namespacePrefix) ? namespacePrefix + ":" : "").Ym(localName);
+						if (!useIndexedPaths)
+						{
+							UpdateIndex(localName);
+						}
 						if (nestedFormat == NestedXml)
 						{
 							if (xmlWriter == null)
@@ -749,6 +752,7 @@ namespace SqlFunctions
 						}
 					}
 				}
+				attributeFilter = "";
 				for (int i = 0; i < attributeCount; i++)
 				{
 					string column = null;
@@ -994,9 +998,10 @@ namespace SqlFunctions
                                 column = BuildColumnName("/");
                                 if (textBuffer.U() > 0)
                                 {
-                                    // If the generated name ends in "_n" and the current index is
-                                    // n, that suffix is stripped from text-bearing elements.
-                                    string suffix = "_" + StringUtil.Xv(currentIndex);
+                                    // If the generated name ends in the name separator and n, and the
+                                    // current index is n, that suffix is stripped from text-bearing
+                                    // elements.
+                                    string suffix = nameSeparator + StringUtil.Xv(currentIndex);
                                     if (currentIndex > 0 && column.EndsWith(suffix))
                                     {
                                         column = StringUtil2.U(column, 0, column.Length - suffix.Length);
