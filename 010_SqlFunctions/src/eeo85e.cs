@@ -473,16 +473,26 @@ namespace SqlFunctions
 		}
 		/// <summary>
 		/// With an empty password, some tools encrypt using an empty string and others using a
-		/// single NUL character. If the first result is not well-formed ASN.1, the other form is
-		/// tried once. The field is always restored in finally, so later bags still decrypt with
-		/// the caller's password, and any failure of the retry is discarded.
+		/// single NUL character. If the first attempt fails or its result is not well-formed ASN.1,
+		/// the other form is tried once. The field is always restored in finally, so later bags
+		/// still decrypt with the caller's password, and any failure of the retry is discarded.
 		/// </summary>
 		private byte[] DecryptWithFallback(byte[] bytes, string oid, AsnElement algParams)
 		{
-			byte[] array = DecryptData(bytes, oid, algParams);
+			byte[] array = null;
+			CryptoException error = null;
+			try
+			{
+				array = DecryptData(bytes, oid, algParams);
+			}
+			catch (CryptoException ex)
+			{
+				if (!(password.Equals("") || password.Equals("\0"))) throw;
+				error = ex;
+			}
 			// The retry applies only to an empty password or a lone "\0". A wrong non-empty
 			// password returns whatever the first attempt produced.
-			if ((password.Equals("") || password.Equals("\0")) && !Asn1Node.tm(array))
+			if ((password.Equals("") || password.Equals("\0")) && (array == null || !Asn1Node.tm(array)))
 			{
 				string text = password;
 				try
@@ -502,6 +512,7 @@ namespace SqlFunctions
 					password = text;
 				}
 			}
+			if (array == null) throw error;
 			return array;
 		}
 		private byte[] DecryptData(byte[] bytes, string oid, AsnElement algParams)
