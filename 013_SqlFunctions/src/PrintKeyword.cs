@@ -2,7 +2,7 @@ namespace SqlFunctions {
 	using System;
 
 	/// <summary>
-	/// Handler for the print keyword: writes its literal body, or the evaluated body when
+	/// Handler for the print keyword: writes its evaluated body, or the literal body when
 	/// literal="true", to the current output and optionally to the feed.
 	/// </summary>
 	internal sealed class PrintKeyword : IDataBinding {
@@ -100,12 +100,12 @@ namespace SqlFunctions {
 		}
 		
 		/// <summary>
-		/// When literal is false the stored text is returned unevaluated; when true it is parsed
+		/// When literal is true the stored text is returned unevaluated; when false it is parsed
 		/// once into a cached FormatTemplate and evaluated on each run.
 		/// </summary>
 		internal static string GetContent(PrintKeyword mirorelPrint, RequestContext rsc) {
 			string ret = "";
-			if (mirorelPrint.literal == false) {
+			if (mirorelPrint.literal == true) {
 				ret = mirorelPrint.literalcs.ToString();
 			} else {
 				if (mirorelPrint.strLiteral == null)
