@@ -206,6 +206,7 @@ namespace SqlFunctions {
 				}
 			} else if (state == STATE_COLUMN_DATA) {
 				this.columnName = block;
+				text = null;
 				// Child elements of a table element are columns; the type attribute goes with the
 				// column value.
 				this.columnType = reader.h("type");
