@@ -126,6 +126,10 @@ namespace SqlFunctions {
 		}
     
     public bool RestartSlices() {
+      // Once a slice was left, cleared slices reload, so every slice and the seen keys start over.
+      if (currentExecutor != firstExecutor) {
+        Close();
+      }
       currentExecutor = firstExecutor;
       return firstExecutor != null && firstExecutor.LoadAndReset(seenKeys);
     }
