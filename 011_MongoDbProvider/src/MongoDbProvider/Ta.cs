@@ -712,7 +712,10 @@ namespace MongoDbProvider
 		private void CleanupChangelist(string name)
 		{
 			if (!StringUtil.IsEmpty(name))
+			{
 				QueryStatLoader.Y(name);
+				Options.Name = null;
+			}
 		}
 
 		/// <summary>
@@ -1197,7 +1200,7 @@ namespace MongoDbProvider
 
             // Only the first transformer in the pipe is called here.
             if (pipe.MW() > 0)
-                pipe.sV(0).TransformColumns(args);
+                pipe.sV(0).TransformRows(args);
 		}
 	}
 }
