@@ -20,6 +20,7 @@ namespace SqlFunctions {
         ///</summary>
         private TypedHashtable<String, TimedEntry> tables = new TypedHashtable<String, TimedEntry>();
         private ExpiryMonitor monitor = null;
+        private CacheManager2 driverConfig = null;
 
 
         private static TypedHashtable<String, QueryCache> instances = new TypedHashtable<String, QueryCache>();
@@ -46,13 +47,15 @@ namespace SqlFunctions {
             }
         }
         public string[] GetCachedTableNames() {
-            ItemList<String> names = new ItemList<String>();
-            IObjectHolder keys = tables.GetKeyList();
-            // Keys are collected while IsDirty reports that more remain.
-            while (keys.IsDirty()) {
-                names.Add((String)keys.GetObject());
+            lock (syncRoot) {
+                ItemList<String> names = new ItemList<String>();
+                IObjectHolder keys = tables.GetKeyList();
+                // Keys are collected while IsDirty reports that more remain.
+                while (keys.IsDirty()) {
+                    names.Add((String)keys.GetObject());
+                }
+                return names.ToArrayOf(typeof(String));
             }
-            return names.ToArrayOf(typeof(String));
         }
         public TimedEntry GetEntry(string name) {
             // Table names are keyed in lower case, so lookups ignore case.
@@ -150,8 +153,13 @@ namespace SqlFunctions {
         }
         private object Dispatch(int action, object b) {
             lock (syncRoot) {
-                DataStatementBase info = (DataStatementBase)b;
-                CacheManager2 fs = info.GetConnection().GetDriverConfig();
+                // For action 1 the argument is a table name and the driver config remembered from
+                // the last statement is used.
+                DataStatementBase info = b as DataStatementBase;
+                if (info != null) {
+                    driverConfig = info.GetConnection().GetDriverConfig();
+                }
+                CacheManager2 fs = driverConfig;
                 EvdeFen.Sql.IDataAccess conn = null;
                 switch (action) {
                     default:
