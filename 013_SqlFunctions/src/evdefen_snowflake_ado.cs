@@ -28,7 +28,7 @@ namespace SqlFunctions
             foreach (string text in this.cache.GetCachedTableNames())
             {
                 TimedEntry entry = this.cache.GetEntry(text);
-                bool flag = entry.IsExpired();
+                bool flag = entry != null && entry.IsExpired();
                 if (flag)
                 {
                     this.cache.InvalidateTable(text);
