@@ -146,15 +146,18 @@ namespace SqlFunctions
 
         public string[] GetTableNames()
         {
-            RecordList<string> names = new RecordList<string>();
-            IValueSource keys = this.tables.GetKeyList();
-            while (keys.YO())
+            lock (syncRoot)
             {
-                names.Add((string)keys.Yi());
-            }
+                RecordList<string> names = new RecordList<string>();
+                IValueSource keys = this.tables.GetKeyList();
+                while (keys.YO())
+                {
+                    names.Add((string)keys.Yi());
+                }
 
-            string[] result = names.ToTypedArray(typeof(string));
-            return result;
+                string[] result = names.ToTypedArray(typeof(string));
+                return result;
+            }
         }
 
         public CacheEntry2 GetTableEntry(string tableName)
