@@ -507,8 +507,8 @@ namespace MongoDbProvider
 						if (al)
 						{
 							// With aliases on, a plain column is looked up by its alias instead of
-							// its name.
-							ad = (this.useAliases ? z.GetAlias() : z.GetColumnName());
+							// its name, or by its name when it has no alias.
+							ad = ((this.useAliases && z.GetAlias() != null) ? z.GetAlias() : z.GetColumnName());
 							al = a;
 							if (al)
 							{
