@@ -371,8 +371,9 @@ namespace SqlFunctions
             // Evaluated formula columns are left unbound so ReadValue computes them.
             if (meta == null || !meta.EvaluateFormula || meta.Formula == null)
             {
-              // With useAliases the column's alias is looked up instead of its name.
-              string name = this.useAliases ? column.GetAlias() : column.GetColumnName();
+              // With useAliases the column's alias is looked up instead of its name, or its name
+              // when it has no alias.
+              string name = (this.useAliases && column.GetAlias() != null) ? column.GetAlias() : column.GetColumnName();
               if (isJoin)
               {
                 EvdeFen.Sql.SqlTable table = column.GetTable();
