@@ -36,6 +36,9 @@ namespace SqlFunctions {
 			}
 			if (p == null) {
 				p=(SqlParser)rp.GetContextObject("query");
+				if (p == null) {
+					return;
+				}
 				parameters=(QueryParameterCollection)rp.GetContextObject("parameters");
 				name = (string)rp.GetContextObject("queryid");
 				query=new SQLQuery(p, p.GetStatement() == null ? 4 : 1, name);
