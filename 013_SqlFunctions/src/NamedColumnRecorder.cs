@@ -524,6 +524,8 @@ namespace SqlFunctions  {
             string pageToken;
             if (parser == null) {
                 parser = (SqlParser) editor.GetContextObject ("query");
+                if (parser == null)
+                    return;
                 paramList = (QueryParameterCollection) editor.GetContextObject ("parameters");
                 string queryid = (string)editor.GetContextObject ("queryid");
                 
