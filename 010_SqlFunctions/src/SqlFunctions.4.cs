@@ -232,12 +232,11 @@ namespace SqlFunctions
 				{
 					SqlOperationExpression sqlOperationExpression = (SqlOperationExpression)expression;
 					EvdeFen.Sql.SqlExpression left = sqlOperationExpression.GetLeft();
-					// Columns from the left operand are added as found, while those from the right
-					// operand are resolved against the source columns.
+					// Columns from both operands are resolved against the source columns.
 					SqlCollection<SqlColumn> SQLCollection3 = this.ExtractColumns(sqlOperationExpression.GetLeft(), columns, resolver);
 					foreach (SqlColumn SQLColumn2 in SQLCollection3)
 					{
-						SQLCollection.Add(SQLColumn2);
+						SQLCollection.Add(Normalizer.ResolveColumn(SQLColumn2, columns));
 					}
 					EvdeFen.Sql.SqlExpression right = sqlOperationExpression.GetRight();
 					SqlCollection<SqlColumn> sqlCollection4 = this.ExtractColumns(right, columns, resolver);
