@@ -27,13 +27,16 @@ namespace SqlFunctions {	using IFunctionArg = EvdeFen.Sql.IFunctionArg;
 			else
 			{
 				object temp = args[0];
+				if (IsNullValue(temp))
+				{
+					return null;
+				}
 				IValueComparer comparer = fec.GetComparer();
 
 				for (int i = 1; i < args.Length; i++)
 				{
 					object other = args[i];
-					// Any null after the first argument makes the whole result null. A null first
-					// argument is only compared, not checked here.
+					// Any null argument makes the whole result null.
 					if (IsNullValue(other))
 					{
 						return null;
