@@ -3,8 +3,7 @@ using EvdeFen.Sql;
 namespace SqlFunctions
 {
     /// <summary>
-    /// LEAST over one or more arguments. Any null after the first argument makes the result null. A
-    /// null first argument is not checked.
+    /// LEAST over one or more arguments. With two or more arguments, any null makes the result null.
     /// </summary>
     internal class Least : ScalarFunctionBase
     {
@@ -25,6 +24,10 @@ namespace SqlFunctions
             {
                 object re, b;
                 re = args[0];
+                if (base.IsNullValue(re))
+                {
+                    return null;
+                }
 
                 // The session comparer decides ordering, so mixed types compare by its rules and
                 // not by .NET defaults.
