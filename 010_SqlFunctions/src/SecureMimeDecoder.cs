@@ -593,9 +593,8 @@ namespace SqlFunctions
       {
         num = count;
       }
-      // The limit is an end index, not a count from offset, so a non-zero offset checks fewer
-      // bytes.
-      for (int i = offset; i < num; i++)
+      // The limit is a count from offset.
+      for (int i = offset; i < offset + num; i++)
       {
         bool flag2 = (((int)data[i] >= 43 || data[i] == 32 || data[i] == 13 || data[i] == 10 || data[i] == 9) && (int)data[i] <= 122);
         if (!flag2)
