@@ -307,7 +307,11 @@ namespace SqlFunctions {
 			} catch(LogException e) {
 				if(StringUtil.OJ(e, typeof(OAuthExpiredException)) && this.GetInitiateMode() > 0) {
 					this.connection.q("oauthexpiresin", "1");
-					this.TestConnection();
+					// Retried once; a second failure reaches the caller.
+					this.Authenticate(AccessMode.Query);
+					if(this.inner != null) {
+						this.inner.TestConnection();
+					}
 				} else {
 					throw;
 				}
