@@ -208,11 +208,11 @@ namespace MongoDbProvider {
 				global::PrivateKeyInfo privateKeyInfo1 = new global::PrivateKeyInfo();
 				privateKeyInfo1.P.V = 0;
 				// This is the PKCS#1 rsaEncryption OID. The key is wrapped in a PKCS#8
-				// PrivateKeyInfo, but it is still labelled "RSA PRIVATE KEY".
+				// PrivateKeyInfo, so it is labelled "PRIVATE KEY".
 				privateKeyInfo1.T.W.H = "1.2.840.113549.1.1.1";
 				privateKeyInfo1.cxy.cgo = rsa1.i();
 				privateKeyInfo1.t.r = false;
-				return Asn1Utilities.vA(Asn1Utilities.p(privateKeyInfo1.i(), "RSA PRIVATE KEY"));
+				return Asn1Utilities.vA(Asn1Utilities.p(privateKeyInfo1.i(), "PRIVATE KEY"));
 	        
 			} else if (pcert != null && pcert.PrivateKey is System.Security.Cryptography.DSA) {
 				// This cast requires a CSP-backed DSA key. A CNG DSA key passes the check above
