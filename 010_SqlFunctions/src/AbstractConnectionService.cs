@@ -80,8 +80,20 @@ namespace SqlFunctions {
 					return;
 				}
 				try {
-					Monitor.Wait(notifier, millis);
+					int start = Environment.TickCount;
+					while (!notifier.Signalled) {
+						int remaining = millis;
+						if (millis != Timeout.Infinite) {
+							remaining = millis - (Environment.TickCount - start);
+							if (remaining <= 0) break;
+						}
+						Monitor.Wait(notifier, remaining);
+					}
 				} catch (Exception) {
+					throw new ReplicaBusyException("Replicate is busy.");
+				}
+				// Without a signal the lock is still held by another caller, so busy is reported.
+				if (!notifier.Signalled) {
 					throw new ReplicaBusyException("Replicate is busy.");
 				}
 				notifier.Signalled = false;
