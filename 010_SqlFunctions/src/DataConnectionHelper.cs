@@ -1526,12 +1526,16 @@ namespace SqlFunctions
 					string catalogPart = null;
 					string schemaPart = null;
 					string tablePart;
-					// A one-part name is a bare table. Any other count is read as catalog, schema,
-					// table, so the name must have exactly three parts. A two-part name would fail
-					// on parts[2], and ReadColumnList catches and logs that.
+					// A one-part name is a bare table, a two-part name is schema and table. Any
+					// other count is read as catalog, schema, table.
 					if (parts.Length == 1)
 					{
 						tablePart = parts[0];
+					}
+					else if (parts.Length == 2)
+					{
+						schemaPart = parts[0];
+						tablePart = parts[1];
 					}
 					else
 					{
