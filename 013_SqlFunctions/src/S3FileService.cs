@@ -39,8 +39,8 @@ namespace SqlFunctions
             return d;
         }
         /// <summary>
-        /// Streams the source GET body into a destination PUT in 4096-byte chunks. The PUT
-        /// completes only when m is disposed in the inner finally.
+        /// Streams the source GET body into a destination PUT in 4096-byte chunks, then deletes the
+        /// source. The PUT completes only when m is disposed after the whole source was read.
         /// </summary>
         public void MoveFile(string a, string b)
         {
@@ -52,6 +52,7 @@ namespace SqlFunctions
             {
                 System.IO.Stream m;
                 m = new S3FileService.S3WriteStream(d);
+                bool q = false;
                 try
                 {
                     byte[] n = new byte[4096];
@@ -60,10 +61,11 @@ namespace SqlFunctions
                     {
                         m.Write(n, 0, o);
                     }
+                    q = true;
                 }
                 finally
                 {
-                    bool p = m != null;
+                    bool p = m != null && q;
                     if (p)
                     {
                         ((System.IDisposable)(m)).Dispose();
@@ -78,6 +80,7 @@ namespace SqlFunctions
                     ((System.IDisposable)(l)).Dispose();
                 }
             }
+            DeleteFile(a);
         }
         public void DeleteFile(string a)
         {
@@ -105,7 +108,9 @@ namespace SqlFunctions
             S3FileService.S3Path b = ParseLocation(a);
             S3FileService.S3Request c = new S3FileService.S3Request(b);
             System.Net.HttpWebResponse d = c.SendHead();
-            return EpochTime.ToUtcMillis(d.LastModified.ToLocalTime().Ticks);
+            System.DateTime e = d.LastModified;
+            d.Close();
+            return EpochTime.ToUtcMillis(e.ToLocalTime().Ticks);
         }
         /// <summary>
         /// Any failure is ignored. A real problem then surfaces on the request that follows.
@@ -172,6 +177,7 @@ namespace SqlFunctions
         internal sealed class S3Path
         {
             string host;
+            string scheme;
             string path = "";
             int port;
             string bucket;
@@ -183,6 +189,7 @@ namespace SqlFunctions
             public S3Path(string a)
             {
                 System.Uri b = new System.Uri(a);
+                scheme = b.Scheme;
                 host = b.Host;
                 port = b.Port;
                 this.SetPath(b.AbsolutePath);
@@ -244,6 +251,7 @@ namespace SqlFunctions
                 a.secretKey = this.secretKey;
                 a.accessKey = GetAccessKey();
                 a.host = host;
+                a.scheme = scheme;
                 a.path = "/";
                 S3FileService.S3Path b = a;
                 return b;
@@ -251,6 +259,7 @@ namespace SqlFunctions
             public System.Uri BuildUri()
             {
                 System.UriBuilder a = new System.UriBuilder();
+                a.Scheme = scheme;
                 a.Host = host;
                 a.Port = port;
                 a.Path = path;
@@ -395,6 +404,7 @@ namespace SqlFunctions
             {
                 this.request.Method = "DELETE";
                 Send();
+                response.Close();
             }
             public void SendCreateBucket()
             {
@@ -403,6 +413,7 @@ namespace SqlFunctions
                 // An explicit zero length lets the PUT go out with an empty body.
                 this.request.ContentLength = 0;
                 Send();
+                response.Close();
             }
             /// <summary>
             /// x-amz-date must be set before Sign, because the signature covers the x-amz headers.
