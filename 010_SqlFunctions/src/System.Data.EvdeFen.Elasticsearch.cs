@@ -343,7 +343,12 @@ namespace SqlFunctions
 				}
 				catch (System.Exception ex)
 				{
-					this.connection.RollbackTransaction();
+					// Only a transaction this call opened by turning auto-commit off is rolled back.
+					flag = autoCommitChanged;
+					if (flag)
+					{
+						this.connection.RollbackTransaction();
+					}
 					throw new LogException("Batch", ExceptionFormatter.T(ex), ex);
 				}
 				finally
