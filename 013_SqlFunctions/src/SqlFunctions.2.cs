@@ -165,8 +165,11 @@ internal class BatchOperationManager : EvdeFen.Sql.IBatchOperationMgr {
       return rowCounts;
     } catch (System.Exception e) {
       // Per-group statement errors are caught inside ExecuteOperation and recorded on the items.
-      // Only errors that escape it, or that come from the commit, reach this rollback.
-      context.RollbackWork();
+      // Only errors that escape it, or that come from the commit, reach this rollback, which runs
+      // only when this method turned autocommit off.
+      if (autoCommitChanged == true) {
+        context.RollbackWork();
+      }
       throw new DetailedException("Batch", ExceptionFormatter.L(e), e);
     } finally {
       // The counter advances on success and on failure, so the next run always gets a new value.
