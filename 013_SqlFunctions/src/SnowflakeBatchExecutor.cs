@@ -133,6 +133,9 @@ namespace SqlFunctions {
 
 				Context.CallWithOptions(new AsyncQueryCommand(), Parameters, this);
 			}
+			catch (DetailedException ex) {
+				throw ex;
+			}
 			catch (Exception ex) {
 				throw new DetailedException("CoreException", Utilities.GetExceptionMessage(ex));
 			}
