@@ -586,7 +586,10 @@ namespace SqlFunctions {
 	            connState = 2;
 	        }
 	        this.ScheduleFlush();
-	    } catch {
+	    } catch (ExceptionFormatter e) {
+	        this.SetError(e);
+	    } catch (System.Exception e) {
+	        this.SetError(new ExceptionFormatter(e));
 	    }
 	}
 
