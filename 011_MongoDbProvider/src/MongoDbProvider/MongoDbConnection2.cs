@@ -1634,6 +1634,7 @@ namespace MongoDbProvider
       this.connectionProperties = new TypedHashtable<string, object>();
       this.isOpen = false;
       this.dataAccess = (IDataAccess) null;
+      this.metadataAccess = (IDataAccess) null;
       this.primaryFormatter = (ValueProvider) null;
       this.secondaryFormatter = (ValueProvider) null;
       this.cacheStore = (kr) null;
