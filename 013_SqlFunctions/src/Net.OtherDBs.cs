@@ -1261,6 +1261,7 @@ namespace SqlFunctions {
       connectionProperties = new TypedHashtable<string, object>();
       isOpen = false;
       dataAccess = null;
+      metadataAccess = null;
       defaultConverter = null;
       connectionConverter = null;
       // The option definition is dropped here and rebuilt lazily by GetDbOptionDefinition.
@@ -2410,7 +2411,7 @@ namespace SqlFunctions {
     /// </summary>
     private MetadataCacheAccess GetMetadataAccess() {
       // Built once per connection. The proxy sits inside the caching layer, so cached entries are
-      // already case-normalized and filtered. Reset clears the cache entry but keeps this
+      // already case-normalized and filtered. Reset clears the cache entry and drops this
       // instance.
       if (metadataAccess == null) {
         IDataAccess access = GetDataAccess();
