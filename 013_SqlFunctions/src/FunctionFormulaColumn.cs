@@ -29,8 +29,8 @@ namespace SqlFunctions
 
         protected override EvdeFen.Sql.ColumnInfo CreateColumnInfo( IQueryExecutor provider )
         {
-            // One argument slot per child, yet the loop adds one for every branch of every child,
-            // so each child is expected to expose exactly one branch.
+            // One argument slot per child; the loop adds one for every branch of every child, so
+            // the array grows when a child exposes more than one branch.
             EvdeFen.Sql.IFunctionArg[] args = new EvdeFen.Sql.IFunctionArg[GetChildren().CountItems()];
 
             int argsIndex = 0;
@@ -64,6 +64,8 @@ namespace SqlFunctions
 
                     ++colIndex;
 
+                    if( argsIndex == args.Length )
+                        Array.Resize( ref args , argsIndex + 1 );
                     args[argsIndex++] = new FunctionArgument( refColInfo , refValue );
                 }
             }
