@@ -37,8 +37,8 @@ namespace SqlFunctions
 
         protected override EvdeFen.Sql.ColumnInfo CreateColumnInfo(IJoinPlan plan)
         {
-            // Sized by operand count but filled once per child of each operand, so this assumes
-            // one child per operand; more children overflow the array.
+            // Sized by operand count but filled once per child of each operand, so the array
+            // grows when an operand has more than one child.
             EvdeFen.Sql.IFunctionArg[] args = new EvdeFen.Sql.IFunctionArg[GetOperands().CountItems()];
             int argIndex = 0;
 
@@ -72,6 +72,8 @@ namespace SqlFunctions
                         }
 
                         ordinal++;
+                        if (argIndex == args.Length)
+                            System.Array.Resize(ref args, argIndex + 1);
                         args[argIndex++] = new FunctionArgument(binding, value);
                     }
                 }
