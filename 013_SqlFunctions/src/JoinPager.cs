@@ -1254,8 +1254,11 @@ namespace SqlFunctions
 					if (offset >= 0)
 					{
 						remaining += offset;
-						skip = offset;
 					}
+				}
+				if (offset >= 0)
+				{
+					skip = offset;
 				}
 			}
 
