@@ -46,8 +46,8 @@ namespace MongoDbProvider
 
     /// <summary>
     /// Reads a new source row only when the buffers are exhausted; otherwise advances the buffer
-    /// stacks, and if they run out, fetches the next source row and advances once. The row counter
-    /// grows only on success, starting from -1.
+    /// stacks, and if they run out, fetches further source rows until one yields a row. The row
+    /// counter grows only on success, starting from -1.
     /// </summary>
     override public bool Next() {
       bool a = false;
@@ -63,10 +63,11 @@ namespace MongoDbProvider
       // A failed advance means the current source row is used up, so the next call must fetch
       // first.
       fetchPending = !b;
-      if (fetchPending) {
+      while (fetchPending) {
         b = FetchNext();
         if (b) {
-          Advance();
+          b = Advance();
+          fetchPending = !b;
         }
       }
       if (b) {
@@ -207,7 +208,10 @@ namespace MongoDbProvider
         if (!c) {
           d.hQ(false);
           pending.S(d);
-          return Backtrack();
+          if (!Backtrack()) {
+            return false;
+          }
+          continue;
         }
         active.S(d);
       }
