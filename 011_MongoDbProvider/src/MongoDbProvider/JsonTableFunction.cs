@@ -51,8 +51,9 @@ namespace MongoDbProvider
 			// Reset target.
 			public void hQ(bool full)
 			{
-				// Clear the parsed document on a full reset.
-				if (full)
+				// Clear the parsed document on a full reset, and for a non-array value so that its
+				// single row is reported again.
+				if (full || !isArray)
 				{
 					reader = null;
 					isArray = false;
