@@ -54,14 +54,15 @@ namespace SqlFunctions
 			}
 			
 			// AdvanceBuilders reports false when no more combinations remain for the current row;
-			// needsRead is then set so the following branch reads the next underlying row and
-			// primes its first combination.
+			// needsRead is then set so the following loop reads underlying rows until one primes
+			// its first combination.
 			b = AdvanceBuilders();
 			needsRead = !b;
-			if(needsRead) {
+			while(needsRead) {
 				b = ReadNextRow();
 				if (b) {
-					AdvanceBuilders();
+					b = AdvanceBuilders();
+					needsRead = !b;
 				}
 			}
 			if(b) {
@@ -200,9 +201,9 @@ namespace SqlFunctions
 		}
 		
 		/// <summary>
-		/// Walks pending: builders reporting IsPrimaryKey move to matched, and the first one that
-		/// does not is set non-nullable, requeued, and the sweep falls back to TakeMatched. Returns
-		/// true only when a combination for the current row is ready.
+		/// Walks pending: builders reporting IsPrimaryKey move to matched, and each one that does
+		/// not is set non-nullable and requeued, and TakeMatched runs before the sweep goes on.
+		/// Returns true only when a combination for the current row is ready.
 		/// </summary>
 		private bool AdvanceBuilders() {
 			if(pending.U()) {
@@ -214,7 +215,8 @@ namespace SqlFunctions
 				if(!bb) {
 					index.SetNullable(false);
 					pending.v(index);
-					return TakeMatched();
+					if(!TakeMatched()) return false;
+					continue;
 				}
 				matched.v(index);
 			}
