@@ -629,6 +629,16 @@ namespace SqlFunctions
                 }
             }
 
+            public override IAsyncResult BeginRead(byte[] buffer, int offset, int count, AsyncCallback callback, object state)
+            {
+                return stream.BeginRead(buffer, offset, count, callback, state);
+            }
+
+            public override IAsyncResult BeginWrite(byte[] buffer, int offset, int count, AsyncCallback callback, object state)
+            {
+                return stream.BeginWrite(buffer, offset, count, callback, state);
+            }
+
             public override int EndRead(IAsyncResult asyncResult)
             {
                 int count = stream.EndRead(asyncResult);
