@@ -610,6 +610,14 @@ namespace SqlFunctions
                     inner = null;
                 }
             }
+            public override System.IAsyncResult BeginRead(byte[] a, int b, int c, System.AsyncCallback d, object e)
+            {
+                return inner.BeginRead(a, b, c, d, e);
+            }
+            public override System.IAsyncResult BeginWrite(byte[] a, int b, int c, System.AsyncCallback d, object e)
+            {
+                return inner.BeginWrite(a, b, c, d, e);
+            }
             public override int EndRead(System.IAsyncResult a)
             {
                 int b = inner.EndRead(a);
