@@ -1013,7 +1013,7 @@ namespace SqlFunctions
 
 				string name = StringUtil.iL(line, 0, colon).Trim();
 				string value = StringUtil.MR(line, colon + 1).Trim();
-				if (StringUtil.MF(name, "Host")) {
+				if (StringUtil.MF(name, "Host") || StringUtil.MF(name, "Connection")) {
 					index++;
 					continue;
 				}
