@@ -759,8 +759,9 @@ namespace SqlFunctions {
         }
         string an = StringHelper.J(ak, 0, am).Trim();
         string ao = StringHelper.Cb(ak, am + 1).Trim();
-        // Ignore host header since it duplicates :authority value.
-        if (!StringHelper.CK(an, "Host")) {
+        // Ignore host header since it duplicates :authority value, and the connection header,
+        // which HTTP/2 does not allow.
+        if (!StringHelper.CK(an, "Host") && !StringHelper.CK(an, "Connection")) {
           ad.Add(an);
           ad.Add(ao);
         }
