@@ -111,10 +111,11 @@ namespace SqlFunctions{
                 lock(queue){
                     queue.Add(queued);
 
-                    // A thread is started only when none is alive, which restarts the worker after
-                    // an idle exit; this is checked under the lock so that two publishers cannot
-                    // start two threads.
-                    if (! (this.thread!=null && thread.IsAlive)){
+                    // A thread is started only when none is alive or the worker has marked itself
+                    // as exiting, which restarts the worker after an idle exit; this is checked
+                    // under the lock so that two publishers cannot start two threads.
+                    if (! (this.thread!=null && thread.IsAlive) || this.worker.Exiting){
+                        this.worker.Exiting=false;
                         // start the event loop as a thread
                         this.thread=new System.Threading.Thread(new System.Threading.ThreadStart(this.worker.Run));
                         // A background thread does not keep the process alive.

@@ -30,6 +30,12 @@ namespace SqlFunctions{
         /// </summary>
         public bool StopRequested=false;
 
+        /// <summary>
+        /// Set under the queue lock when the loop ends after its idle limit, so a publish made
+        /// before the thread has ended starts a new one.
+        /// </summary>
+        public bool Exiting=false;
+
 
         /// <summary>
         /// The event loop
@@ -55,6 +61,11 @@ namespace SqlFunctions{
                         }else{
                             i++;
                             QueueUtil.J(queue, 100);
+                            if (queue.T()>0){
+                                i=0;
+                            }else if (i>=20){
+                                Exiting=true;
+                            }
                         }
                         // QueueUtil.T is called under the lock after each take or wait, matching
                         // the call made when events are added.
