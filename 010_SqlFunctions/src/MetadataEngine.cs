@@ -1717,8 +1717,8 @@ namespace SqlFunctions {
 								state = 6;
 							} else {
 								tokenEnd = position - 1;
-								EndAttribute();
 								if (isClose) {
+									EndAttribute();
 									this.textStart = position;
 									if (buffer[position - 2] == '/') {
 										EmptyElement();
