@@ -2094,8 +2094,8 @@ namespace SqlFunctions {
 								}
 								else {
 									this.valueEnd = position - 1;
-									CompleteAttribute();
 									if (isClose) {
+										CompleteAttribute();
 										textStart = position;
 										if (buffer[position - 2] == '/') {
 											EmitEmptyElement();
