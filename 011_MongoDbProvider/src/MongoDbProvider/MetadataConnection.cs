@@ -295,9 +295,9 @@ namespace MongoDbProvider {
 							String catalogLastTable_0 = null;
 							String schemaLastTable_0 = null;
 							String tableLast_0 = null;
-							// output is read without a null check here, so this branch expects the
-							// column lookup to have returned an array.
-							ColumnInfo[] iter_0 = output;
+							// A null output (no column script and no chained layer) generates
+							// nothing.
+							ColumnInfo[] iter_0 = output ?? new ColumnInfo[0];
 							int i_0 = 0;
 							while (i_0 < iter_0.Length) {
 								ColumnInfo col_0 = iter_0[i_0];
