@@ -445,8 +445,9 @@ internal sealed class WrapperResultSet : PagedResultSetBase, ICounter {
 						if (col is EvdeFen.Sql.SqlGeneralColumn)
 						{
 							// With alias names on, general columns are matched by their select
-							// alias rather than their source name.
-							string text3 = this.useAlias ? col.GetAlias () : col.GetColumnName ();
+							// alias rather than their source name, or by their name when they have
+							// no alias.
+							string text3 = (this.useAlias && col.GetAlias () != null) ? col.GetAlias () : col.GetColumnName ();
 							if (flag)
 							{
 								EvdeFen.Sql.SqlTable sqlTable3 = col.GetTable ();
