@@ -380,7 +380,11 @@ namespace SqlFunctions {
 			} catch (TransientException) {
 				if (GetInitiateMode() != 0) {
 					connection.e("expiresin", "1");
-					TestConnection();
+					// Retried once; a second failure reaches the caller.
+					EnsureAuthorized(AccessMode.Execute);
+					if (nextAccess != null) {
+						nextAccess.TestConnection();
+					}
 				} else throw;
 			}
 		}
