@@ -148,8 +148,8 @@ internal sealed class ColumnRewriter : SqlModifier {
     return result;
   }
   /// <summary>
-  /// Walks a formula down to pushable leaf columns; parts that come from the right operand or from
-  /// a condition are passed through V along with the available columns.
+  /// Walks a formula down to pushable leaf columns; parts that come from either operand or from a
+  /// condition are passed through V along with the available columns.
   /// </summary>
   private SqlCollection<SqlColumn> ExtractColumns(SqlExpression expression, SqlCollection<SqlColumn> available, IFunctionResolver resolver) {
     SqlCollection<SqlColumn> result = new SqlCollection<SqlColumn>();
@@ -176,7 +176,7 @@ internal sealed class ColumnRewriter : SqlModifier {
         SqlOperationExpression operation = (SqlOperationExpression)expression;
         SqlCollection<SqlColumn> leftParts = ExtractColumns(operation.GetLeft(), available, resolver);
         foreach (SqlColumn part in leftParts) {
-          result.Add(part);
+          result.Add(global::ColumnRewriter.V(part, available));
         }
         SqlExpression right = operation.GetRight();
         SqlCollection<SqlColumn> rightParts = ExtractColumns(right, available, resolver);
