@@ -403,7 +403,12 @@ namespace SqlFunctions
                 if (StringUtil.IsInstanceOf(ex, typeof(OAuthExpiredException)) && authRequests.IsAuthEnabled(Connection))
                 {
                     Connection.SetConnectionValue("credentialsexpiresin", "1");
-                    TestConnection();
+                    // Retried once; a second failure reaches the caller.
+                    EnsureAuthorized(AccessMode.Execute);
+                    if (NextAccess != null)
+                    {
+                        NextAccess.TestConnection();
+                    }
                     return;
                 }
                 throw;
