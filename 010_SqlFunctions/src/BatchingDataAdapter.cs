@@ -60,15 +60,7 @@ SqlParser statement = elasticsearchCommand.GetSqlParser(command.CommandText);
             this.batchManager.AddBatch(statement, elasticsearchCommand.DeriveParameters());
             IDataParameter[] parameters = new IDataParameter[(command.Parameters == null) ? 0 : command.Parameters.Count];
             for (int i = 0; i < parameters.Length; i++) {
-                IDataParameter source = (IDataParameter)command.Parameters[i];
-                IDataParameter copy = command.CreateParameter();
-                copy.ParameterName = source.ParameterName;
-                copy.DbType = source.DbType;
-                copy.Direction = source.Direction;
-                copy.SourceColumn = source.SourceColumn;
-                copy.SourceVersion = source.SourceVersion;
-                copy.Value = source.Value;
-                parameters[i] = copy;
+                parameters[i] = (IDataParameter)((ICloneable)command.Parameters[i]).Clone();
             }
             this.rowParameters.Add(parameters);
             // Returns the index of this command in the batch, counting from 0, and then moves the

@@ -76,15 +76,7 @@ namespace SqlFunctions {
             // for GetBatchedParameter.
             var rowParameters = new IDataParameter[(command.Parameters == null) ? 0 : command.Parameters.Count];
             for (var i = 0; i < rowParameters.Length; i++) {
-                var source = (IDataParameter)command.Parameters[i];
-                var copy = command.CreateParameter();
-                copy.ParameterName = source.ParameterName;
-                copy.DbType = source.DbType;
-                copy.Direction = source.Direction;
-                copy.SourceColumn = source.SourceColumn;
-                copy.SourceVersion = source.SourceVersion;
-                copy.Value = source.Value;
-                rowParameters[i] = copy;
+                rowParameters[i] = (IDataParameter)((ICloneable)command.Parameters[i]).Clone();
             }
             batchRowParameters.Add(rowParameters);
             // The returned identifier is the command's position in both lists. For example, the
