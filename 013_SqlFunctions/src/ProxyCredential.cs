@@ -392,6 +392,7 @@ namespace SqlFunctions
             if ((this.userName.Length == 0 || this.password.Length == 0))
             {
                 this.AuthorizationHeader = "";
+                return;
             }
             switch (scheme)
             {
