@@ -47,6 +47,12 @@ namespace SqlFunctions
         private void CollectConditions(ItemList<ITreeNode> nodes, ItemList<SqlTable> tables, TypedHashtable<SqlTable, WhereCondition> conditions, TypedHashtable<SqlTable, string> ons)
         {
             SqlBuilder builder = SqlBuilder.CreateBuilder();
+            ItemList<ITreeNode> workingNodes = new ItemList<ITreeNode>();
+            for (int copyIndex = 0; copyIndex < nodes.CountItems(); copyIndex++)
+            {
+                workingNodes.Add(nodes.GetItem(copyIndex));
+            }
+            nodes = workingNodes;
             // Limit is kept only for a partial result over exactly one table. With more tables it
             // would cut rows before the join.
             bool partial = analyzer != null && analyzer.GetResultInfo() == ResultInfo.Partial;
