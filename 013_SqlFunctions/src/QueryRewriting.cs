@@ -589,7 +589,7 @@ namespace SqlFunctions
         //    returns - the generated hash code value
         public override int GetHashCode()
         {
-            int result = base.GetHashCode();
+            int result = this.name == null ? 0 : this.name.GetHashCode();
             return result;
         }
 
