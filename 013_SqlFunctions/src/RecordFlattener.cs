@@ -195,7 +195,7 @@ namespace SqlFunctions{
                         parentPath = StringSlicer.g(parentPath, 0, slash);
                         candidate = NormalizePath(GetCurrentPath().Substring(slash + 1), pathSeparator) + pathSeparator + name;
                         if (lowerCaseNames){
-                            name = name.ToLower();
+                            candidate = candidate.ToLower();
                         }
                     }
                     name = candidate;
