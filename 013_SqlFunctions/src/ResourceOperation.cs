@@ -70,7 +70,7 @@ namespace SqlFunctions
 			else if (isDatabase)
 			{
 					this.loader		= new ScriptParser((string)null);
-					((ScriptParser)this.loader).ParseScript(null, this.scriptName, MelmeTroUtils.RunDatabaseScript(context, this.path), null, null);
+					((ScriptParser)this.loader).ParseScript(null, this.scriptName, MelmeTroUtils.RunDatabaseScript(context, this.scriptName), null, null);
 			}
 			else if (isTemplate)
 			{
