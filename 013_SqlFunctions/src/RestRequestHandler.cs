@@ -283,7 +283,10 @@ namespace SqlFunctions
             try
             {
                 v.Get();
-                decoderWriter.Flush();
+                if (l != null)
+                {
+                    decoderWriter.Flush();
+                }
             }
             catch (FilterRule aa)
             {
@@ -352,7 +355,10 @@ namespace SqlFunctions
             try
             {
                 aa.Post();
-                decoderWriter.Flush();
+                if (m != null)
+                {
+                    decoderWriter.Flush();
+                }
             }
             catch (FilterRule ab)
             {
