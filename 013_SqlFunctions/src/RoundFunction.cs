@@ -20,7 +20,8 @@ namespace SqlFunctions
                 return null;
             string text = ArgumentCheckedFunctionBase.SharedMarker.ToStringValue(args[0], null);
             // The number of digits after the dot in the string form sets a first rounding pass
-            // that cleans up binary noise before the requested rounding.
+            // that cleans up binary noise before the requested rounding. Exponent forms skip that pass.
+            int expIndex = text.IndexOfAny(new[] { 'E', 'e' });
             int dotIndex = text.IndexOf('.');
             int sourcePrecision = 0;
             if (dotIndex > -1) sourcePrecision = (text.Substring(dotIndex + 1)).Length;
@@ -36,7 +37,7 @@ namespace SqlFunctions
                 // Any non-zero third argument selects truncation.
                 if (truncate != 0) truncateResult = true;
             }
-            double result = RoundUsingAwayFromZero(sourcePrecision, value);
+            double result = expIndex > -1 ? value : RoundUsingAwayFromZero(sourcePrecision, value);
             if (truncateResult)
                 result = TruncateUsingAwayFromZero(targetLength, result);
             else
