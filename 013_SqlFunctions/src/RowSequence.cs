@@ -350,6 +350,7 @@ namespace SqlFunctions
 				
 				if ( !hasRows )
 				{
+					currentBucket = null;
 					return;
 				}
 				
