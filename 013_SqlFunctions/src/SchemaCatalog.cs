@@ -315,7 +315,8 @@ namespace SqlFunctions
                 var queryPrefix = BuildCacheKey(catalog, schema, null);
                 queryPrefix = queryPrefix.Substring(0, queryPrefix.Length - 1);
                 
-                IObjectHolder keys = this.columnCache.GetKeyList();
+                var table = this.columnCache;
+                IObjectHolder keys = table.GetKeyList();
                 // This walks every cached key, so its cost grows with the total number of tables
                 // cached across all schemas.
                 while (keys.IsDirty())
@@ -327,7 +328,7 @@ namespace SqlFunctions
                     if (found == null)
                         found = new List<ColumnInfo>();
                     
-                    var cached = (ColumnInfo[])this.columnCache.GetItem(entryKey).Value;
+                    var cached = (ColumnInfo[])table.GetItem(entryKey).Value;
                     
                     foreach (ColumnInfo column in cached)
                         found.Add(column);
