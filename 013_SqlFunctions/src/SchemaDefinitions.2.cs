@@ -258,7 +258,7 @@ namespace SqlFunctions
 				new ColumnDefinition2("IsRowVersion", "FALSE", 255L, 3),
 				new ColumnDefinition2("DataType", "DataType", 255L, 1001),
 				new ColumnDefinition2("NonVersionedProviderType", "DataType", 255L, 1001),
-				new ColumnDefinition2("AllowDBNull", "CASE WHEN IsNullable = 1 THEN 'YES' ELSE 'NO' END", 255L, 3),
+				new ColumnDefinition2("AllowDBNull", "CASE WHEN IsNullable = 1 THEN TRUE ELSE FALSE END", 255L, 3),
 				new ColumnDefinition2("ProviderType", "DataType", 255L, 1001),
 				new ColumnDefinition2("IsExpression", "FALSE", 255L, 3),
 				new ColumnDefinition2("IsHidden", "IsHidden", 255L, 3),
