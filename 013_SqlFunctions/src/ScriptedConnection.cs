@@ -325,9 +325,9 @@ namespace SqlFunctions {
                 } else {
                   name = GetFileBaseName (fileName);
                 }
-                // IsHidden reads definition.OtherProperties, so a script without a definition
-                // reaches it with null.
-                if (IsHidden (definition)) {
+                // IsHidden reads definition.OtherProperties, so it is only asked when a definition
+                // exists.
+                if (definition != null && IsHidden (definition)) {
                   continue;
                 }
                 rows = cache.Describe (info);
