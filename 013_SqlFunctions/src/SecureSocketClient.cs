@@ -3701,7 +3701,7 @@ namespace SqlFunctions {    internal class SecureSocketClient:InteractiveSession
   /// </summary>
   internal void ResumeNegotiation() {
     bool u = connectionState == 2;
-    bool aa = !(sslMode == 1);
+    bool aa = !(effectiveSslMode == 1);
     if (!aa) {
       u = sslNegotiationState == 3;
     }
@@ -4276,8 +4276,8 @@ namespace SqlFunctions {    internal class SecureSocketClient:InteractiveSession
         FireConnected(u.A(), u.f());
       } else {
         FireConnected(0, "OK");
-        // A direct connection is marked ready here. Proxy connections become ready later through
-        // ResumeNegotiation.
+        // A proxied connection is marked ready here, once its tunnel is up. A direct connection
+        // becomes ready through ResumeNegotiation when the socket reports it can write.
         aa = firewallSettings == null || firewallSettings.GetProxyType() == 0 || !firewallSettings.IsEnabled();
         if (!aa) {
           MarkReady();
