@@ -100,11 +100,11 @@ namespace SqlFunctions {
         // A star in the parent expands into one non-flattened column per child bucket. Indexes
         // count up from the star's own output index, so the projection order is kept.
         if (text.Equals("*")) {
+          var index = node.GetOutputIndex();
           foreach (var childBucket in childMap.Values) {
             if (childBucket.HasAmbiguousSource()) {
               ThrowAmbiguousColumn(node.GetText(), node.GetTable());
             }
-            var index = node.GetOutputIndex();
             parentMap.RemoveColumn(node);
             foreach (var childNode in childBucket.GetColumns()) {
               if (childNode.IsFlattened()) {
@@ -509,8 +509,8 @@ namespace SqlFunctions {
         var index = -1;
         if (columnNode.IsOrdered()) {
           // A display name made only of digits, such as ORDER BY 2, is taken as a position. The
-          // parsed value is used directly as the index into the select list.
-          index = this.ParseOrdinal(columnNode.GetDisplayName());
+          // one-based position is converted to a zero-based index into the select list.
+          index = this.ParseOrdinal(columnNode.GetDisplayName()) - 1;
         }
         if (index < 0 && (columnNode.IsOrdered() || columnNode.IsGrouped() || columnNode.IsCorrelated())) {
           index = this.GetDefaultColumnIndex(columnNode, selectColumns);
