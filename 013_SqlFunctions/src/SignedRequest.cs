@@ -431,7 +431,7 @@ namespace SqlFunctions
 			      versionHeader.W("-version");
 			      this.AddHeader2(versionHeader.J(), ApiVersion());
 			      // payload is always empty here, so the hash is that of an empty body, encoded in
-			      // base64 by Sha256Hash.
+			      // lowercase hex by Sha256Hash.
 			      Sha256Hash(payload, payloadHash);
 			      this.AddHeader2("x-amz-content-sha256", payloadHash.J());
 			      extraHeaders.K(GetOtherHeaders());
@@ -1017,8 +1017,8 @@ namespace SqlFunctions
 			      key.O(digest.J(), digest.I());
 			      ComputeHmac(key, stringToSign.J(), digest);
 			      LogBuilder signature = new LogBuilder();
-			      // The final signature is written in base64, not hex.
-			      Base64Encode(digest, signature);
+			      // The final signature is written in lowercase hex.
+			      HexEncode(digest, signature);
 			      authorization.K("AWS4-HMAC-SHA256 Credential=");
 			      authorization.W(this.IsWindowsPlatform());
 			      authorization.W("/");
@@ -1042,7 +1042,15 @@ namespace SqlFunctions
 		    }
 		    protected internal void Sha256Hash(LogBuilder data, LogBuilder result)
 		    {
-			      Hash(data, "sha-256", 1, result);
+			      LogBuilder raw = new LogBuilder();
+			      Hash(data, "sha-256", 0, raw);
+			      result.Q();
+			      HexEncode(raw, result);
+		    }
+		    private void HexEncode(LogBuilder data, LogBuilder result)
+		    {
+			      byte[] bytes = StringUtil.fR(data.J());
+			      result.W(BitConverter.ToString(bytes).Replace("-", "").ToLowerInvariant());
 		    }
 		    protected internal void Hash(LogBuilder data, string algorithm, int format, LogBuilder result)
 		    {
