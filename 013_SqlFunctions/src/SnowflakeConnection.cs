@@ -695,12 +695,16 @@ EvdeFen . Sql . SqlSubQueryExpression subQuery = ( EvdeFen . Sql . SqlSubQueryEx
 if ( subQuery != null ) 
 {
 
+EvdeFen . Sql . SqlStatement outerStatement = this . statement ;
 try {
 // The subquery is walked with this same binder so that its columns get metadata too.
 subQuery . GetQuery ( ) . Accept ( this ) ;
 }
 catch ( System . Exception ex ) {
 throw new DetailedException ( "" , ExceptionFormatter.Format ( ex ) , ex ) ;
+}
+finally {
+this . statement = outerStatement ;
 }
 
 }
@@ -792,7 +796,7 @@ if ( connection != null && ! Utilities . IsNullOrEmpty ( tableName ) && Provider
 if ( ! tableName . ToLower ( ) . StartsWith ( "sys_" ) )
     {
 
-if ( columns . ContainsName ( meta . OriginalName ) )
+if ( columns != null && columns . ContainsName ( meta . OriginalName ) )
     {
 
 string internalName = columns . GetExtraInfo2 ( meta.OriginalName , "internalcolumnname" ) ;
@@ -926,6 +930,13 @@ private void BindJoinColumn ( int ordinal , EvdeFen . Sql . SqlColumn column , T
 {
 
 string tableName = column . GetTable ( ) != null ? column . GetTable ( ) . GetAlias ( ) : null ;
+
+if ( Utilities . IsNullOrEmpty ( tableName ) )
+    {
+
+tableName = defaultTable ;
+
+}
 
 EvdeFen . Sql . SqlTable resolved = statement . GetResolvedTable ( tableName ) ;
 
