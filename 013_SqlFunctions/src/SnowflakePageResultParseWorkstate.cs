@@ -6,8 +6,8 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// Pages one query's results while holding one of a limited number of concurrent slots per
-	/// connection and query. Reset acquires a slot and GetResults releases it, so each Reset must
-	/// be followed by exactly one GetResults.
+	/// connection and query. Reset acquires a slot and GetResults releases it, so each Reset that
+	/// returns must be followed by exactly one GetResults. A Reset that throws releases its slot.
 	/// </summary>
 	internal sealed class QueryPageIterator : RequestHandlerBase
 	{
@@ -39,35 +39,41 @@ namespace SqlFunctions
 		public override void Reset()
 		{
 			// Blocks for up to 120 seconds when every slot for this connection and query is taken.
-			// The slot is held until GetResults returns.
+			// The slot is held until GetResults returns, or released here if the setup below throws.
 			myIndex = QueryPageIterator.acquireIterator(this.ConnectionContext, queryId);
-			ObjectInfo info = null;
-			PropertyMap resFilter = null;
-			if((this.Target) is string) {
-				info = this.Context.ResolveObject((string)this.Target);
-			}
-			if(info != null || (this.Target) is IQueryBuilder) {
-				resFilter = this.Parameters;
-				if(resFilter == null) resFilter = new PropertyMap();
-				// The acquired slot index is passed down as "iterator@key". Only a string target
-				// that resolves, or an IQueryBuilder target, receives it.
-				resFilter.ReplaceValue("iterator@key", "" + myIndex);
-			}
-			if((this.Target) is IQueryBuilder) {
-				this.iterator = this.Context.DispatchDescriptor(this.Host, (IQueryBuilder)this.Target, resFilter, this.errorListener);
-			}
-			else {
-				this.iterator = this.Context.ApplyDescriptor(this.Host, info, resFilter, this.errorListener);
-			}
-			if (this.iterator != null) {
-				// Queue size comes from the connection property and defaults to 5000. A timeout of
-				// -1 here, and in WaitForItems, means waiting without limit.
-				this.iterator.SetMaxQueueSize(GetConnectionContext().GetNormalizedIntProperty(EvdeFen.Sql.DbOptions.ParallelPageProviderQueueSize, 5000));
-				this.iterator.SetOverflowPolicy(1);
-				this.iterator.SetTimeoutSeconds(-1);
-				if (this.errorListener is IDepthTracker) {
-					this.iterator.SetStateListener((IDepthTracker)this.errorListener);
+			try {
+				ObjectInfo info = null;
+				PropertyMap resFilter = null;
+				if((this.Target) is string) {
+					info = this.Context.ResolveObject((string)this.Target);
 				}
+				if(info != null || (this.Target) is IQueryBuilder) {
+					resFilter = this.Parameters;
+					if(resFilter == null) resFilter = new PropertyMap();
+					// The acquired slot index is passed down as "iterator@key". Only a string target
+					// that resolves, or an IQueryBuilder target, receives it.
+					resFilter.ReplaceValue("iterator@key", "" + myIndex);
+				}
+				if((this.Target) is IQueryBuilder) {
+					this.iterator = this.Context.DispatchDescriptor(this.Host, (IQueryBuilder)this.Target, resFilter, this.errorListener);
+				}
+				else {
+					this.iterator = this.Context.ApplyDescriptor(this.Host, info, resFilter, this.errorListener);
+				}
+				if (this.iterator != null) {
+					// Queue size comes from the connection property and defaults to 5000. A timeout of
+					// -1 here, and in WaitForItems, means waiting without limit.
+					this.iterator.SetMaxQueueSize(GetConnectionContext().GetNormalizedIntProperty(EvdeFen.Sql.DbOptions.ParallelPageProviderQueueSize, 5000));
+					this.iterator.SetOverflowPolicy(1);
+					this.iterator.SetTimeoutSeconds(-1);
+					if (this.errorListener is IDepthTracker) {
+						this.iterator.SetStateListener((IDepthTracker)this.errorListener);
+					}
+				}
+			}
+			catch {
+				releaseIterator(this.ConnectionContext, queryId, myIndex);
+				throw;
 			}
 		}
 		public override ItemList<ResultRow> GetResults()
