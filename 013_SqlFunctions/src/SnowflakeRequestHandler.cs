@@ -639,8 +639,8 @@ namespace SqlFunctions {
 		}
 
 		/// <summary>
-		/// Escapes double quotes and turns CR and LF into spaces, so raw SQL can sit inside a JSON
-		/// string on a single line.
+		/// Escapes double quotes, backslashes and control characters, except CR and LF, which become
+		/// spaces, so raw SQL can sit inside a JSON string on a single line.
 		/// </summary>
 		protected internal static String EscapeString(String a) {
 			TextBuilder f = new TextBuilder();
@@ -651,8 +651,14 @@ namespace SqlFunctions {
 				if (c == '\"') {
 					f.uS("\\\"");
 				}
+				else if (c == '\\') {
+					f.uS("\\\\");
+				}
 				else if (c == '\r' || c == '\n') {
 					f.uS(" ");
+				}
+				else if (c < ' ') {
+					f.uS("\\u" + ((int) c).ToString("x4"));
 				}
 				else {
 					f.uS(c);
