@@ -265,11 +265,11 @@ namespace SqlFunctions {
             SqlValue rightValue = right.Evaluate();
             Boolean  rightBool  = rightValue.GetValueAsBool(true);
 
-            // X AND TRUE reduces to X; X AND FALSE gives null here.
+            // X AND TRUE reduces to X; X AND FALSE gives a FALSE criteria here.
             if (rightBool) {
               result = SimplifyCondition(left);
             } else {
-              result = null;
+              result = new SqlCriteria(null, ComparisonType.FALSE, null);
             }
           } else {
             SqlExpression leftF  = SimplifyCondition(left);
@@ -629,9 +629,9 @@ namespace SqlFunctions {
           case ComparisonType.IS:
             result = new SqlCriteria(left, ComparisonType.IS_NOT, right);
             break;
-          // The custom operator value is passed as the comparison for the new criteria.
+          // A custom operator has no known opposite, so it stays wrapped in NOT.
           case ComparisonType.CUSTOM:
-            result = new SqlCriteria(left, c.GetCustomOp(), right);
+            result = new SqlConditionNot(c);
             break;
           // FALSE, LIKE and IN have no opposite operator here, so they stay wrapped in NOT.
           case ComparisonType.FALSE:
