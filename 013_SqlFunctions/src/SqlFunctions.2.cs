@@ -74,10 +74,10 @@ internal class BatchOperationManager : EvdeFen.Sql.IBatchOperationMgr {
       }
       // Create a batch query.
       BatchItem item = new BatchItem(batchStatement.GetBatchParser(), pCol);
-      group.AddItem(item);
-      items.Add(item);
       // Load the row into the temp table.
       batchStatement.Execute(pCol);
+      group.AddItem(item);
+      items.Add(item);
       // Count query.
       // Get all columns.
       group.IncrementItemCount();
@@ -97,13 +97,17 @@ internal class BatchOperationManager : EvdeFen.Sql.IBatchOperationMgr {
         if (groups != null) {
           IObjectHolder keys = groups.GetKeyList();
           BulkRowsTable cache = context.GetQueryCache();
-          // Temp tables are dropped one by one. The first failure stops the loop, but the finally
-          // block still resets the lists and the executed flag.
+          // Temp tables are dropped one by one. A failure to drop one table does not stop the loop,
+          // and the finally block still resets the lists and the executed flag.
           while (keys.IsDirty()) {
             string key = (string)keys.GetObject();
             BatchGroup group = groups.GetItem(key);
             if (group != null && group.GetSourceTable() != null) {
-              cache.DropTable(group.GetSourceTable());
+              try {
+                cache.DropTable(group.GetSourceTable());
+              } catch (System.Exception) {
+                // Do nothing if not able to drop temp table.
+              }
             }
           }
         }
