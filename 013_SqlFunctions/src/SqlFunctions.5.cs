@@ -344,18 +344,18 @@ namespace SqlFunctions
     /// </summary>
     private void FreeKey()
     {
-      bool check = !(this.keyObject != System.IntPtr.Zero);
-      if(!check)
-      {
-        System.Runtime.InteropServices.Marshal.FreeHGlobal(this.keyObject);
-        this.keyObject = System.IntPtr.Zero;
-      }
-
-      check = !(this.keyHandle != System.IntPtr.Zero);
+      bool check = !(this.keyHandle != System.IntPtr.Zero);
       if(!check)
       {
         BCryptNative.DestroyKey(this.keyHandle);
         this.keyHandle = System.IntPtr.Zero;
+      }
+
+      check = !(this.keyObject != System.IntPtr.Zero);
+      if(!check)
+      {
+        System.Runtime.InteropServices.Marshal.FreeHGlobal(this.keyObject);
+        this.keyObject = System.IntPtr.Zero;
       }
     }
 
