@@ -292,8 +292,7 @@ namespace SqlFunctions
 
             AppendBytes(array, 0, length);
 
-            if (length == array.Length)
-                WriteByteValue(0);
+            WriteByteValue(0);
         }
 
         public void WriteByteValue(int value)
