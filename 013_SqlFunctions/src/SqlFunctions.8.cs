@@ -846,7 +846,7 @@ namespace SqlFunctions
 
 						// The bound is checked against the count of all children, not only those
 						// that match the name. An index within childCount can still run past the
-						// last matching child.
+						// last matching child, and then no node is found.
 						if (i < 1 || i > childCount)
 						{
 							return(null);
@@ -877,6 +877,10 @@ namespace SqlFunctions
 								}
 							}
 							
+							if (subResult == null)
+							{
+								return(null);
+							}
 							// The stored occurrence is the index as written, before any
 							// isUpNodeCounted shift, so GetDisplayName and GetJsonSegment show the
 							// caller's number.
@@ -933,6 +937,10 @@ namespace SqlFunctions
 							}
 						}
 						
+						if (subResult == null)
+						{
+							return(null);
+						}
 						subResult.occurrence = n;
 					}
 					else
@@ -1042,6 +1050,10 @@ namespace SqlFunctions
 							}
 						}
 						
+						if (subResult == null)
+						{
+							return(null);
+						}
 						subResult.occurrence = ParseNumber(indexStr);
 					}
 					else if (indexStr.StartsWith("last()"))
@@ -1081,6 +1093,10 @@ namespace SqlFunctions
 							}
 						}
 						
+						if (subResult == null)
+						{
+							return(null);
+						}
 						subResult.occurrence = n;
 					}
 					else
