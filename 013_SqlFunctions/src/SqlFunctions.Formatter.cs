@@ -252,9 +252,10 @@ namespace SqlFunctions
 
         private ParseFailure CreateValueError(RequestContext context, string value, System.Exception error)
         {
-            // A null name is replaced by a fixed label, and the field stays set for later errors.
-            if(formatterName==null)
-                formatterName    = "[] - ValueOf";
+            // A null name is shown as a fixed label in this message only.
+            string shownName    = formatterName;
+            if(shownName==null)
+                shownName    = "[] - ValueOf";
 
             string parameterText    = "";
             if(parameterTemplates!=null)
@@ -273,7 +274,7 @@ namespace SqlFunctions
                 }
             }
 
-            return new ParseFailure("mirorel:format", "Formatter "+formatterName+" failed in the evaluation of "+source.Trim()+". The error was:\n"+ExceptionFormatter.L(error)+"\nValue: "+value+"\nParameters: "+parameterText,node );
+            return new ParseFailure("mirorel:format", "Formatter "+shownName+" failed in the evaluation of "+source.Trim()+". The error was:\n"+ExceptionFormatter.L(error)+"\nValue: "+value+"\nParameters: "+parameterText,node );
         }
 
         public string CallStatic(    RequestContext     context,
