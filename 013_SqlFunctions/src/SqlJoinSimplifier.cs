@@ -310,7 +310,7 @@ namespace SqlFunctions
 					}
 
 					if (removable) {
-						removable = IsRemovableJoin(rightTable);
+						removable = IsRemovableJoin(join.GetTable());
 					}
 				} else {
 					removable = true;
