@@ -58,8 +58,7 @@ namespace SqlFunctions
 		/// The resultset returned from the query.
 		/// A new query with expanded wildcards.
 		private static SqlQueryStatement resolveAsterisks( SqlQueryStatement sqlqs, IResultSet rResults ) {
-			// For a union, only the left branch is resolved and returned, so the right side and
-			// the union itself are dropped from the result.
+			// For a union, both branches are resolved and a new union is built from them.
 			if( sqlqs != null && isComplexSelect( sqlqs ) ) {
 				if( !( sqlqs is SqlSelectUnionStatement ) ) {
 					SqlSelectStatement sqlss = (SqlSelectStatement) sqlqs;
@@ -200,8 +199,16 @@ namespace SqlFunctions
 					return sss;
 				}
 				SqlSelectUnionStatement ssus = (SqlSelectUnionStatement) (object) sqlqs;
+				SqlQueryStatement newLeft = resolveAsterisks( ssus.GetLeft(), rResults );
+				SqlQueryStatement newRight = resolveAsterisks( ssus.GetRight(), rResults );
 
-				return resolveAsterisks( ssus.GetLeft(), rResults );
+				SqlSelectUnionStatement newQuery = new SqlSelectUnionStatement(
+                                                            newLeft, ssus.GetDialectProcessor() );
+
+				newQuery.SetUnionType( ssus.GetUnionType() );
+				newQuery.SetRight( newRight );
+
+				return newQuery;
 			}
 			return sqlqs;
 		}
