@@ -148,9 +148,10 @@ namespace SqlFunctions {
         ExecuteAndClose(new SQLQuery(new SqlParser(dropTableQuery, null, StatementType.UNKNOWN), 1), null, 0);
       }
 
-      // CREATE TABLE ... AS SELECT takes its column layout and rows from the source table.
-      // Constraints such as primary keys are not carried over by SQLite.
-      string copyTableQuery = Utilities.FormatWithArgs("CREATE TABLE {0} AS SELECT * FROM {1};", new string[] { copiedTableNameWithQuote, srcTableNameWithQuote });
+      // CREATE TABLE ... AS SELECT takes its column layout from the source table; WHERE 0 leaves it
+      // empty, as callers copy the rows they want. Constraints such as primary keys are not carried
+      // over by SQLite.
+      string copyTableQuery = Utilities.FormatWithArgs("CREATE TABLE {0} AS SELECT * FROM {1} WHERE 0;", new string[] { copiedTableNameWithQuote, srcTableNameWithQuote });
       ExecuteAndClose(new SQLQuery(new SqlParser(copyTableQuery, null, StatementType.UNKNOWN), 1), null, 0);
 
       return copiedTable;
