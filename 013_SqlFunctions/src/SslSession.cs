@@ -271,7 +271,7 @@ throw new ExceptionFormatter(ah,283,ah.Message);
 }
 stream.j(sendBuffer, 0, ag, 1, af);
 if(ad == 2) {
-	byte[] ai = new byte[ac];
+	byte[] ai = new byte[af];
 	Array.Copy(aa, ab, ai, 0, af);
 	stream.GY(ai);
 }
