@@ -18,7 +18,7 @@ namespace SqlFunctions
             ValidateArgs(args);
             // A null source counts as no match; a null prefix is an error.
             if (IsNullValue(args[0]))
-                return false;
+                return 0;
             if (IsNullValue(args[1]))
                 throw ErrorMessages.CreateException("Function", ErrorMessages.FormatMessage("The parameter is not a valid value."));
             string source = ArgumentCheckedFunctionBase.SharedMarker.ToStringValue(args[0], "").ToUpper();
