@@ -76,12 +76,17 @@ namespace SqlFunctions
             string whereClause = this.BuildWhereClause();
             TextBuilder setClause = new TextBuilder();
             SourceEnumerator<ColumnValue> afterEnumerator = After.GetTypedEnumerator();
+            string firstName = null;
             try
             {
                 while (afterEnumerator.MoveNext())
                 {
                     ColumnValue column = afterEnumerator.Current;
                     string value = column.Value;
+                    if (firstName == null)
+                    {
+                        firstName = column.Name;
+                    }
                     bool unchanged = false;
                     SourceEnumerator<ColumnValue> beforeEnumerator = Before.GetTypedEnumerator();
                     try
@@ -136,6 +141,13 @@ namespace SqlFunctions
                 {
                     ((IDisposable)afterEnumerator).Dispose();
                 }
+            }
+            // When no value differs, the first After column is assigned to itself so the SET
+            // clause is never empty.
+            if (setClause.B() == 0 && firstName != null)
+            {
+                string firstColumn = StatementBuilder.EscapeIdentifier(StatementBuilder.Unquote(firstName));
+                setClause.uS("[").uS(firstColumn).uS("]").uS("=").uS("[").uS(firstColumn).uS("]");
             }
             TextBuilder sql = new TextBuilder();
             sql.uS("UPDATE ").uS("[").uS(StatementBuilder.EscapeIdentifier(this.TableName)).uS("]").uS(" SET ").uS(setClause.ToString()).uS(" WHERE ").uS(whereClause);
