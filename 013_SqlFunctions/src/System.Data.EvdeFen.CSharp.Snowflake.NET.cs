@@ -648,7 +648,7 @@ namespace SqlFunctions
 			if (flag) {
 				flag = !this.ContainsName(name);
 				if (flag) {
-					this.Items.Add (this.GetByName (name));
+					this.Items.Add (other.GetByName (name));
 					this.nameIndex = null;
 				}
 			} else {
@@ -1027,20 +1027,20 @@ namespace SqlFunctions
 
 		protected internal override string GetValueByName (EvdeFen.Sql.ColumnInfo column, string fieldName)
 		{
-			bool flag = !Utilities.EqualsIgnoreCase("CatalogName", fieldName);
+			bool flag = Utilities.EqualsIgnoreCase("CatalogName", fieldName);
 			string result;
 			if (flag) {
 				result = column.GetCatalogName();
 			} else {
-				flag = !Utilities.EqualsIgnoreCase("SchemaName", fieldName);
+				flag = Utilities.EqualsIgnoreCase("SchemaName", fieldName);
 				if (flag) {
 					result = column.GetSchemaName();
 				} else {
-					flag = !Utilities.EqualsIgnoreCase("TableName", fieldName);
+					flag = Utilities.EqualsIgnoreCase("TableName", fieldName);
 					if (flag) {
 						result = column.GetTableName();
 					} else {
-						flag = !Utilities.EqualsIgnoreCase("ColumnName", fieldName);
+						flag = Utilities.EqualsIgnoreCase("ColumnName", fieldName);
 						if (flag) {
 							result = column.GetColumnName();
 						} else {
