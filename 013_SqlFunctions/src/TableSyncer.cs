@@ -373,7 +373,7 @@ namespace SqlFunctions {
     /// Applies the column diff in order: add new columns, then rename, then change types or sizes,
     /// then drop obsolete columns. Each step is gated by its option flag: 2 adds, 8 renames, 32
     /// changes types, 16 changes sizes, 4 drops. A new column with flag 2 unset aborts the whole
-    /// sync. Returns true when a column was added, renamed or altered.
+    /// sync. Returns true when a column was added, renamed, altered or dropped.
     /// </summary>
     protected internal virtual bool AlterTableSchema(
   SqlTable table, ColumnInfo[] sourceColumns, ColumnInfo[] cacheColumns, ParseOptions options)
@@ -597,6 +597,7 @@ namespace SqlFunctions {
                     new string[1]{
                       column.GetColumnAlias()
                     });
+              changed = true;
             } catch (Exception ex) {
               error = ex;
               if (this.Logger != null)
@@ -612,7 +613,7 @@ namespace SqlFunctions {
           }
           index++;
         }
-        // Dropping a column does not set changed, so a drop on its own does not make
+        // Dropping a column also sets changed, so a drop on its own makes
         // ResolveColumns read the columns again.
         result = changed;
       }
