@@ -196,8 +196,8 @@ namespace SqlFunctions
 
             while (rs.Next())
             {
-                ObjectList values = new ObjectList(columnMap.GetCount());
-                values.Truncate(columnMap.GetCount());
+                ObjectList values = new ObjectList(metadata.Length);
+                values.Truncate(metadata.Length);
                 row.SetColumns(columnMap);
 
                 for (int i = 0; i < metadata.Length; i++)
