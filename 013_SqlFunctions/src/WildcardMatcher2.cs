@@ -13,6 +13,10 @@ namespace SqlFunctions {
       return MatchAt(text.ToCharArray(), 0, pattern.ToCharArray(), 0, ignoreCase);
    }
 
+   private static bool InRange(char start, char end, char c) {
+      return ((start <= c) && (c <= end)) || ((start >= c) && (end <= c));
+   }
+
    public static bool MatchAt(char[] text, int textPos, char[] pattern, int patternPos, bool ignoreCase) {
 
       while (true) {
@@ -53,7 +57,8 @@ namespace SqlFunctions {
                if ((pattern.Length == patternPos) || (pattern[patternPos] == ']')) {
                   return false;
                }
-               if (pattern[patternPos] == text[textPos]) {
+               if ((pattern[patternPos] == text[textPos])
+                     || (ignoreCase && (char.ToUpper(pattern[patternPos]) == char.ToUpper(text[textPos])))) {
                   break;
                }
                else if ((patternPos + 1 < pattern.Length) && (pattern[patternPos + 1] == '-')) {
@@ -68,6 +73,11 @@ namespace SqlFunctions {
                   }
                   // Also accepts ranges written high to low, so "f-a" accepts 'c' as well.
                   if ((pattern[patternPos] >= text[textPos]) && (rangeEnd <= text[textPos])) {
+                     break;
+                  }
+                  // With ignoreCase, the upper- and lower-case forms of the character are tried too.
+                  if (ignoreCase && (InRange(pattern[patternPos], rangeEnd, char.ToUpper(text[textPos]))
+                        || InRange(pattern[patternPos], rangeEnd, char.ToLower(text[textPos])))) {
                      break;
                   }
                   patternPos += 2;
