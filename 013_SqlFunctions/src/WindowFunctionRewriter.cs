@@ -125,16 +125,16 @@ namespace SqlFunctions
                             ComparisonType.EQUAL,
                             new SqlGeneralColumn(partitionTable, outerColumn.GetAlias())));
                     }
-                    SqlCriteria joinCondition = null;
+                    SqlConditionNode joinCondition = null;
                     if (joinCriteria.CountItems() > 0)
                     {
                         joinCondition = joinCriteria.GetItem(0);
                         // Several partition conditions are chained by nesting, each new condition
                         // wrapping the previous ones.
                         for (j = 1; j < joinCriteria.CountItems(); j++)
-                            joinCondition = new SqlCriteria
+                            joinCondition = new SqlCondition
                                 (joinCondition,
-                                ComparisonType.EQUAL, joinCriteria.GetItem(j));
+                                SqlLogicalOperator.And, joinCriteria.GetItem(j));
                     }
                     // A window without partitions gets a null condition, joining its one-row
                     // subquery to every row.
