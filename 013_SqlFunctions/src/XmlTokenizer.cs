@@ -671,9 +671,9 @@ namespace SqlFunctions {
 		public void SetAllowLeadingDigit(bool value) {
 			if (value) {
 				EnsureOwnCharClasses();
-			}
-			for (int ch = 48; ch < 58; ch++) {
-				charClasses[ch] = (byte)(charClasses[ch] | 2);
+				for (int ch = 48; ch < 58; ch++) {
+					charClasses[ch] = (byte)(charClasses[ch] | 2);
+				}
 			}
 			this.allowLeadingDigit = value;
 		}
