@@ -890,7 +890,7 @@ internal sealed class SegmentStream : StreamWrapper
     int i = Source.L(dest, offset, nbytes);
     if (i > 0)
     {
-      Position += nbytes;
+      Position += i;
     }
     return i;
   }
