@@ -104,7 +104,7 @@ namespace SqlFunctions
  {
  flags |= 1;
  }
- if( Sink.IsSeekable() )
+ if( entry.f() || Sink.IsSeekable() )
  {
  flags |= 8;
  }

@@ -93,7 +93,8 @@ namespace SqlFunctions
  }
 
       /// <summary>
-      /// Always false, so GetFlags never sets bit 3 for this sink.
+      /// Always false, so for this sink GetFlags sets bit 3 only for an entry that always writes a
+      /// trailing descriptor.
       /// </summary>
       public bool IsSeekable()
  {
