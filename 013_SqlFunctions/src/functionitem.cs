@@ -231,7 +231,11 @@ namespace SqlFunctions {
           // A NULL literal first argument takes its type from the second argument, since that is
           // the value that will be returned.
           if (args[0].GetStaticBinding().GetValueType() == SqlValueType.NULL && (args.Length > 1)) {
-            columnType = args[1].GetStaticBinding().GetDataType();
+            if (args[1].GetStaticBinding() != null){
+              columnType = args[1].GetStaticBinding().GetDataType();
+            } else if (args[1].GetDynamicBinding() != null){
+              columnType = args[1].GetDynamicBinding().GetDataType();
+            }
           } else {
             columnType = args[0].GetStaticBinding().GetDataType();
           }
