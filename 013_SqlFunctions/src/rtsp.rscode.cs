@@ -60,7 +60,7 @@ namespace SqlFunctions
                             string name = array[l];
                             FieldInfo2 field = MelmeTroUtils.ParseItemName(name);
                             this.columns.Add(name);
-                            this.header += this.PadColumn(field.N);
+                            this.header += this.PadColumn(field != null ? field.N : name);
                             this.row += this.PadColumn(this.JoinValues(record.FindValues(name, true)));
                             this.columnCount++;
                         }
