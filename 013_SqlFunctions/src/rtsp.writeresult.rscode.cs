@@ -104,6 +104,10 @@ namespace SqlFunctions
 				{
 					throw new ParseFailure(this.GetKeywordName(), ex.GetMessage(), this.node);
 				}
+				catch (ArgumentException ex)
+				{
+					throw new ParseFailure(this.GetKeywordName(), ex.Message, this.node);
+				}
 			}
 		}
 
