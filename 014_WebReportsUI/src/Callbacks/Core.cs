@@ -241,8 +241,8 @@ namespace WebReports.UI.Callbacks
 
         #region DeleteCookie()
         /// <summary>
-        /// Works on the response cookie collection, not the request's, so a cookie already stored
-        /// in the browser is left alone unless it was set during this response.
+        /// Removes any cookie of this name set during this response and sends an expired one in
+        /// its place, so a cookie already stored in the browser is deleted as well.
         /// </summary>
         [AjaxMethod(AjaxSessionStateRequirement.ReadOnly)]
         public static void DeleteCookie(string name)
@@ -252,6 +252,9 @@ namespace WebReports.UI.Callbacks
             {
                 cookies.Cookies.Remove(name);
             }
+            var expiredCookie = new System.Web.HttpCookie(name);
+            expiredCookie.Expires = DateTime.Now.AddDays(-1);
+            cookies.Cookies.Add(expiredCookie);
         }
         #endregion
 
