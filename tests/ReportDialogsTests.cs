@@ -82,6 +82,9 @@ public class ReportDialogsTests
             // a filter on a column the data object lacks: the code's own message
             var mistake = new { FilterGridInfo = "<table>" + FilterRow("customers.nosuch", "x") + "</table>" };
             Assert.Equal("ColumnNotFound", (string)site.Call("Controls.ReportFiltersDialog.OkCallback", AdminSite.Obj("Client.ClientReportFilters", mistake), reportData, null)["messageText"]);
+            // an empty row of the grid (no field chosen yet) is left out
+            var blank = new { FilterGridInfo = "<table>" + FilterRow("customers.region", "South") + "<tr><td></td><td></td><td></td></tr></table>" };
+            V(site, site.Call("Controls.ReportFiltersDialog.OkCallback", AdminSite.Obj("Client.ClientReportFilters", blank), reportData, null));
         }
     }
 

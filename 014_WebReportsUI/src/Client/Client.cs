@@ -785,7 +785,7 @@ namespace WebReports.UI.Client
 
             // A leading "=" marks a formula; formulas skip the entity and column lookups below and
             // get data type 0 until their own type is worked out.
-            bool isFormula = (text.Length > 0 && text[0] == '=');  // isFormula
+            bool isFormula = (!string.IsNullOrEmpty(text) && text[0] == '=');  // isFormula
 
             if (String.IsNullOrWhiteSpace(text) && !isFormula)
 			{
