@@ -84,9 +84,9 @@ namespace WebReports.UI.Client
             ReportCrossTab themeCrossTab = null;
             ReportCrossTab baseCrossTab = null;
 
-            // Only the row total values are passed through RemoveScriptAttacks; the column total
-            // values are used as sent.
+            // The row total values and the column total text are passed through RemoveScriptAttacks.
             RowGrandTotalPlacement = Utilities.RemoveScriptAttacks(RowGrandTotalPlacement);
+            ColumnGrandTotalText = Utilities.RemoveScriptAttacks(ColumnGrandTotalText);
             RowGrandTotalText = Utilities.RemoveScriptAttacks(RowGrandTotalText); 
             if (Theme == "custom")
                 report.Theme = "custom";
