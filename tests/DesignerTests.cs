@@ -165,6 +165,11 @@ public class DesignerTests
             Assert.Equal("ReportNameEmptyFolderMsg", (string)site.Call("Controls.SimpleDesignCtrl.SaveExpressCallback", AdminSite.Obj("Client.ClientExpressReport", express("", "customers.region")), false, true, null)["messageText"]);
             Assert.Equal("ColumnNotFound", (string)site.Call("Controls.SimpleDesignCtrl.SaveExpressCallback", AdminSite.Obj("Client.ClientExpressReport", express("Sales\\North", "customers.nosuch")), false, true, null)["messageText"]);
             Assert.Equal(xml, File.ReadAllText(file));
+
+            // saved as an advanced report with its fields taken out while the region group keeps its total: blank columns, no fault
+            var bare = JObject.FromObject(express("Sales\\Bare", "customers.region"));
+            bare["Layout"]["Columns"] = new JArray();
+            Assert.True((bool)site.Call("Controls.SimpleDesignCtrl.SaveAdvancedCallback", AdminSite.Obj("Client.ClientAdvancedReport", bare), true, true, null)["value"]["didSaveOccur"]);
         }
     }
 

@@ -51,7 +51,12 @@ namespace WebReports.UI.Client
 				// An empty layout becomes five blank columns, and the default title spans all
 				// five.
 				for (var i = 0; i < 5; ++i)
-					Columns.Add(new ClientSimpleReportLayoutColumn());
+				{
+					var blankColumn = new ClientSimpleReportLayoutColumn();
+					foreach (var blankGroup in Groups)
+						blankColumn.GroupTotalCells.Add(new ClientCell());
+					Columns.Add(blankColumn);
+				}
 
 				if (pageInfo.SetupData.ReportDesignerMode != wrReportDesignerMode.DashboardDesigner || builder.HasPageHeader)
 				{
