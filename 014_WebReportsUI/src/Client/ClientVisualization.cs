@@ -141,13 +141,13 @@ namespace WebReports.UI.Client
             ClientVisualizationColumn result = new ClientVisualizationColumn
             {
                 CategoryName = column.CategoryName,
-                DataObjectName = entityColumn.GetEntity().Name,
+                DataObjectName = entityColumn != null ? entityColumn.GetEntity().Name : entity.Name,
                 FieldName = entityColumn != null ? entityColumn.Name : column.FieldName,
                 AggregateType = column.AggregateType,
                 GroupBy = column.GroupBy,
                 OrderBy = column.OrderBy,
                 AscendingOrder = column.AscendingOrder,
-                DataType = EntityColumn.GetDataType(entityColumn.FormatDataType)
+                DataType = entityColumn != null ? EntityColumn.GetDataType(entityColumn.FormatDataType) : null
             };
             return result;
         }
