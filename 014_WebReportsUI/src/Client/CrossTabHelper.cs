@@ -156,11 +156,17 @@ namespace WebReports.UI.Client
                 oldCrossCells = new Cell[0];
             }
 
+            // A cross-tab anchored at the target cell is replaced, so its whole block is cleared too.
+            Cell anchorCell = report.Cells.FirstOrDefault(c => c.Row == rowIdx && c.Col == colIdx);
+            Cell[] replacedCells = anchorCell == null ? new Cell[0] : report.Cells.GetCellsByCrossTabId(anchorCell.CrossTabId);
+            int clearRows = replacedCells.Select(c => c.Row + c.RowSpan - rowIdx).Concat(new[] { numRows }).Max();
+            int clearCols = replacedCells.Select(c => c.Col + c.ColSpan - colIdx).Concat(new[] { numCols }).Max();
+
             foreach (Cell cell in section.Cells)
             {
-                // Every cell right of and below the anchor in the section is cleared, not just the
-                // grid area; cells belonging to the given cross-tab are kept.
-                if (cell.Row >= rowIdx && cell.Col >= colIdx)
+                // Every cell of the section inside the target grid area (and the replaced
+                // cross-tab's block) is cleared; cells belonging to the given cross-tab are kept.
+                if (cell.Row >= rowIdx && cell.Row < rowIdx + clearRows && cell.Col >= colIdx && cell.Col < colIdx + clearCols)
                 {
                     bool remove = true;
                     foreach (Cell oldCell in oldCrossCells) {
