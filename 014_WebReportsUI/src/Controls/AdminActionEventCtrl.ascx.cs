@@ -103,7 +103,7 @@ namespace WebReports.UI.Controls
             {
                 this.ActionEventNameInput.Value = ae.Name;
                 this.FunctionString.SetWrapperAttribute("data-key", ae.ServerCode.FunctionName);
-                this.AdminNewActionEventTitle.InnerHtml = ae.Name;
+                this.AdminNewActionEventTitle.InnerText = ae.Name;
                 this.wrEventListDD.Value = ae.UserAction.ToString();
                 this.wrGlobalEventListDD.Value = ae.EventType.ToString();
                 this.ActionEventActionsInput.Value = ae.UIActionItems.DisplayString;
