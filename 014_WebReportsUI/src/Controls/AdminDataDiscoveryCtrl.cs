@@ -166,10 +166,10 @@ namespace WebReports.UI.Controls
             masterNode.Attributes["data-sourceid"] = sourceId.ToString();
             masterNode.Attributes["data-sourcename"] = sourceName;
 
-            // Missing connection details add a no-info child, but loading below is still
-            // attempted.
+            // Missing connection details add a no-info child, and loading below is skipped.
             if (dbType == "" || dataConnStr == "")
             {
+                dbNotFound = true;
                 masterNode.Attributes["data-error"] = "1";
                 masterNode.Nodes.Add(pageInfo.LanguageDict.GetInfo("AdminObjectsNoInfo").Html, TreeNode.NodeType.Any);
             }
@@ -183,6 +183,7 @@ namespace WebReports.UI.Controls
             }
             catch (Exception)
             {
+                dbNotFound = true;
                 masterNode.Attributes["data-error"] = "1";
                 masterNode.Html += ": Object load error (see log for details).";
             }
@@ -197,11 +198,10 @@ namespace WebReports.UI.Controls
                 case "db2":
                 case "informix":
                 case "cdata":
-                    LoadObjectNames(masterNode, "Tables", "table", source.DbType, dataConnStr, sourceId.ToString(), sourceName);
-                    LoadObjectNames(masterNode, "Views", "view", source.DbType, dataConnStr, sourceId.ToString(), sourceName);
-                    // dbNotFound is never set to true here, so these branches always run.
                     if (!dbNotFound)
                     {
+                        LoadObjectNames(masterNode, "Tables", "table", source.DbType, dataConnStr, sourceId.ToString(), sourceName);
+                        LoadObjectNames(masterNode, "Views", "view", source.DbType, dataConnStr, sourceId.ToString(), sourceName);
                         LoadObjectNames(masterNode, "Functions", "function", source.DbType, dataConnStr, sourceId.ToString(), sourceName);
                         LoadObjectNames(masterNode, "Procedures", "procedure", source.DbType, dataConnStr, sourceId.ToString(), sourceName);
                     }
@@ -219,7 +219,10 @@ namespace WebReports.UI.Controls
                     }
                     break;
                 case "file":
-                    LoadObjectNames(masterNode, "Tables", "xmltable", null, dataConnStr, sourceId.ToString(), sourceName);
+                    if (!dbNotFound)
+                    {
+                        LoadObjectNames(masterNode, "Tables", "xmltable", null, dataConnStr, sourceId.ToString(), sourceName);
+                    }
                     break;
             }
 
