@@ -132,7 +132,7 @@ namespace WebReports.UI.Controls
                 string alias = doResponseInfo.SimpleName[0].ToString().ToUpper() + doResponseInfo.SimpleName.Substring(1);
                 // Incomplete objects use the request's source id. Alias clashes fall back to the
                 // id, e.g. an existing "Orders" gives "dbo_Orders_3".
-                string id = GetComposedEntityId(doResponseInfo.SimpleName);
+                string id = GetComposedEntityId(doResponseInfo.SimpleName, doResponseInfo.SchemaName);
                 if (PageInfo.SetupData.Entities.ExistsName(alias))
                 {
                     alias = id;
