@@ -203,10 +203,10 @@ namespace WebReports.UI.Controls
                     {
                         var gridRow = MetadataGrid.Rows.AddNewRow();
 
-                        // The column name is written unencoded to both the row attribute and the
+                        // The column name is HTML-encoded for both the row attribute and the
                         // name cell, while alias, description, value and formula below are
-                        // attribute-encoded; type and date format are also written as they stand.
-                        gridRow.Attributes["data-columnname"] = gridRow.Cells.GetCell("name").Text = metaData.ColumnName;
+                        // attribute-encoded; type and date format are written as they stand.
+                        gridRow.Attributes["data-columnname"] = gridRow.Cells.GetCell("name").Text = System.Web.HttpUtility.HtmlEncode(metaData.ColumnName);
                         if (!String.IsNullOrEmpty(metaData.MnemonicName))
                         {
                             gridRow.Attributes["data-alias"] = System.Web.HttpUtility.HtmlAttributeEncode(metaData.MnemonicName);
