@@ -54,11 +54,11 @@ namespace WebReports.UI.Controls
                 String error = "";
                 if (x.InnerException != null) { error = x.InnerException.Message; }
                 error = error + " " + x.Message;
-                logger.ErrorFormat("LoadData: Connection Failed: {0} {1}: {2}", dataSource.DbType, dataConnStr, x.Message);
+                logger.ErrorFormat("LoadData: Connection Failed: {0} {1}: {2}", dataSource.DbType, sourceName, x.Message);
                 dataSourceNode.Attributes["data-error"] = "1";
                 dataSourceNode.Html += ": Object load error (see log for details).";
             }
-            logger.DebugFormat("LoadData: Connection Succeeded: {0} {1}", dataSource.DbType, dataConnStr);
+            logger.DebugFormat("LoadData: Connection Succeeded: {0} {1}", dataSource.DbType, sourceName);
             switch (sourceType)
             {
                 case "mssql":
