@@ -274,8 +274,8 @@ namespace WebReports.UI.Controls
         return new AutofillResponse( )
         {
           Provider = "System.Data.Odbc",
-          TableSchema = "Collection:\"Tables\", Restrictions:[\"@database@\", null, null, null], NameColumn:\"table_name\", SchemaColumn:\"table_schema\"",
-          ViewSchema = "Collection:\"Views\", Restrictions:[null, null, null], NameColumn:\"table_name\", SchemaColumn:\"table_schema\"",
+          TableSchema = "Collection:\"Tables\", Restrictions:[\"@database@\", null, null], NameColumn:\"table_name\", SchemaColumn:\"TABLE_SCHEM\"",
+          ViewSchema = "Collection:\"Views\", Restrictions:[null, null, null], NameColumn:\"table_name\", SchemaColumn:\"TABLE_SCHEM\"",
           FunctionSchema = "",
           ProcedureSchema = ""
         };
