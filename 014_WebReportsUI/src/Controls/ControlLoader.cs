@@ -229,7 +229,10 @@ namespace WebReports.UI.Controls
                             case "HiddenField":
                                 break;
                             default:
-                                ((WebControl)child).Attributes["runat"] = "server";
+                                if (child is WebControl)
+                                {
+                                    ((WebControl)child).Attributes["runat"] = "server";
+                                }
                                 break;
                         }
                         break;
@@ -345,7 +348,7 @@ namespace WebReports.UI.Controls
             ResponseContent response = new ResponseContent();
             // Scripts are collected from the whole page, not just the control block, then removed
             // from the returned HTML.
-            foreach (Match scriptMatch in Regex.Matches(html, @"<script\s?(src=['""](?<src>.+?)['""])?.*?>(?<body>.*?)</script>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+            foreach (Match scriptMatch in Regex.Matches(html, @"<script(?:[^>]*?\ssrc=['""](?<src>[^'""]+)['""])?[^>]*>(?<body>.*?)</script>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
             {
                 string srcMatch = scriptMatch.Groups["src"].Value;
                 string bodyMatch = scriptMatch.Groups["body"].Value;
