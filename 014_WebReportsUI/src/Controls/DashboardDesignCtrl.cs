@@ -504,6 +504,7 @@ namespace WebReports.UI.Controls {
 				BaseDesignCtrl designCtrl   = (BaseDesignCtrl)control.LoadControl("DashboardDesignCtrl");
 				designCtrl.Initialize(pageInfo);
 				designCtrl.IsApi = isApi;
+				((DashboardDesignCtrl)designCtrl).ReadOnlyMode = designerReadOnlyMode;
 
 				ResponseContent result;
 				// Only HTML output needs the rendered markup. For other export types an empty
