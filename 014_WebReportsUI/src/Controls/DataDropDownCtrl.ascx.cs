@@ -97,7 +97,7 @@ namespace WebReports.UI.Controls
 				{
 					HtmlGenericControl option = new HtmlGenericControl("option");
 					option.Attributes["value"] = item.Value;
-					option.InnerHtml = item.Text;
+					option.InnerText = item.Text;
 					// Only an exact string match with Value marks an option as selected; if
 					// nothing matches, the browser selects the first option.
 					if (item.Value == Value)
