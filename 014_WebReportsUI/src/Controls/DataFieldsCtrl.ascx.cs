@@ -113,8 +113,7 @@ namespace WebReports.UI.Controls
             foreach (Entity entity in ent)
             {
                 // IndexOf gives this entity's position in the collection, so tree ids here start
-                // at zero and line up with the dropdown order, unlike the setup path, which starts
-                // them at one.
+                // at zero and line up with the dropdown order, as in the setup path.
                 int count = ent.IndexOf(entity);
                 ListItem item = new ListItem(entity.Name, entity.CanFilterDropdown.ToString());
                 if (this.uiWindow == wrUiWindow.Base)
@@ -146,7 +145,7 @@ namespace WebReports.UI.Controls
 
         /// <summary>
         /// The setup path always colours the dropdown items, whatever the window, and numbers trees
-        /// from one because the counter is incremented before use.
+        /// from zero to match the dropdown positions.
         /// </summary>
         private void LoadDataFromSetup()
         {
@@ -157,9 +156,8 @@ namespace WebReports.UI.Controls
                 item.Attributes.Add("style", String.Format("color:{0};", entity.Color.Name));
                 item.Attributes.Add("data-color", entity.Color.Name);
                 this.EntitiesDD.Items.Add(item);
-                // With ++count the first tree is "DataFieldsTree1", so any script that pairs trees
-                // with dropdown positions has to allow for this offset.
-                AddEntityDataTree(entity, ++count, uiWindow);
+                // The first tree is "DataFieldsTree0", matching the first dropdown position.
+                AddEntityDataTree(entity, count++, uiWindow);
             }
         }
 
