@@ -351,9 +351,9 @@ namespace WebReports.UI.Controls
 
       PopupMenuItem advancedItem = new PopupMenuItem("OptionsMenuAdvanced", "advanced", null, false, false, false, true, false, false, false);
       wrOptionsMenu.AddItem(advancedItem, null);
-      // The advanced parent is shown only if joins or events are enabled. The report parameter and
-      // SQL entries under it can still be enabled on their own.
-      advancedItem.Visible = PageInfo.SetupData.General.IsShowJoinsWindow || PageInfo.SetupData.General.IsShowEventsWindow;
+      // The advanced parent is shown if any of the entries under it are enabled.
+      advancedItem.Visible = PageInfo.SetupData.General.IsShowJoinsWindow || PageInfo.SetupData.General.IsShowEventsWindow
+        || PageInfo.SetupData.General.IsShowReportParametersWindow || PageInfo.SetupData.General.IsShowSQLWindow;
 
       renameItem = new PopupMenuItem("OptionsAdvancedMenuJoins", "joins", "Images/Join.png", false, false, false, true, false, false, false);
       renameItem.Visible = PageInfo.SetupData.General.IsShowJoinsWindow;
