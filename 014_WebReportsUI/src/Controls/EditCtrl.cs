@@ -358,7 +358,7 @@ namespace WebReports.UI.Controls {
         {
             HtmlGenericControl container = new HtmlGenericControl("div");
             tblIdv.Controls.Add(container);
-            container.ID = "TextInputDiv";
+            container.ID = id;
             container.Attributes["class"] = className;
 
             return container;
