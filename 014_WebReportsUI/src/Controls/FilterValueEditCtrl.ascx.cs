@@ -71,9 +71,9 @@ namespace WebReports.UI.Controls
       HtmlGenericControl MainDiv = new HtmlGenericControl("div");
       Controls.Add(MainDiv);
       MainDiv.ID = ID;
-      // A supplied class gets a trailing space and replaces the default container class rather
-      // than adding to it.
-      MainDiv.Attributes["class"] = cssClass != null ? cssClass + " " : "wrFilterValueCtrlContainer";
+      // A supplied class is added in front of the default container class rather than replacing
+      // it.
+      MainDiv.Attributes["class"] = cssClass != null ? cssClass + " wrFilterValueCtrlContainer" : "wrFilterValueCtrlContainer";
       // Keeps a reference to the main div's children; nothing else in this class reads it.
       parentControls = MainDiv.Controls;
 
