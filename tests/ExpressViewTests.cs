@@ -254,6 +254,8 @@ public class ExpressViewTests
             string html = (string)Value(site.Call("Controls.FormulaEditorDialog.LoadEntitiesCallback", AdminSite.Obj("string[]", new[] { "orders" }), "FormulaEditor", true))["Html"];
             Assert.Contains("drag-text=\"ROUND\"", html);
             Assert.Contains("FormulaArea", html);
+            // the functions it leaves out, as JSON in a hidden input (encoded once, so the client parses it)
+            Assert.Contains("value=\"{&quot;CategoriesToExclude&quot;:[&quot;Formatting&quot;]", html);
             var infos = Value(site.Call("Controls.ExpressViewDesignCtrl.GetFormulaFilterInfoBatch", AdminSite.Obj("Client.ClientFormulaFilterInfo[]", new[] {
                 new { FilterText = "=[orders.amount] * 2", ReportName = "", UdfData = "" }, new { FilterText = "=ROUND([orders.amount] *", ReportName = "", UdfData = "" } })));
             // the good formula is a number the database can compute; the broken one has no type and stays out of SQL

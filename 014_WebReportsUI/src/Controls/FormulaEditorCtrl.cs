@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using WebReports.Api.Common;
@@ -156,9 +155,9 @@ namespace WebReports.UI.Controls
 				}
 			}
 
-			// The value is HTML-attribute encoded because the JSON is placed in a hidden input's
-			// value.
-			FunctionExclusionInfo.Value = HttpUtility.HtmlAttributeEncode(Json.Serialize(functionExclusionInfo));
+			// The JSON is placed in a hidden input's value, which the control encodes when
+			// rendered.
+			FunctionExclusionInfo.Value = Json.Serialize(functionExclusionInfo);
 
 			FunctionsTree.SearchMode = TreeCtrl.SearchModes.FilterTree;
 			FunctionsTree.SearchBoxFilterModePlaceholderId = "FormulaEditorFunctionSearchPlaceholder";
