@@ -26,9 +26,10 @@ namespace WebReports.UI.Controls
 		protected static readonly Logger logger = Log.GetLogger("Lanvalin Logger");
 
 		/// <summary>
-		/// Static, so every request shares one timer; SetTimer replaces it on each GeocodeData
+		/// Per thread, so each request has its own timer; SetTimer replaces it on each GeocodeData
 		/// call.
 		/// </summary>
+		[ThreadStatic]
 		private static System.Timers.Timer asyncTimer;
 
 		protected HtmlGenericControl MainDiv;
@@ -262,10 +263,11 @@ namespace WebReports.UI.Controls
 					if (insertEmptyResult)
 					{
 						// Retries without the first comma-separated part. For example, "12 Main
-						// St, Springfield, IL" retries as "Springfield, IL". The +2 assumes a
-						// space after the comma. With no comma, IndexOf returns -1, so the first
-						// character is dropped.
-						string newSearchText = geocodeResult.LocationToSearch.LocationName.Substring(geocodeResult.LocationToSearch.LocationName.IndexOf(',') + 2);
+						// St, Springfield, IL" retries as "Springfield, IL". With no comma, the
+						// whole name is searched again.
+						int commaIndex = geocodeResult.LocationToSearch.LocationName.IndexOf(',');
+						string newSearchText = commaIndex == -1 ? geocodeResult.LocationToSearch.LocationName
+							: geocodeResult.LocationToSearch.LocationName.Substring(commaIndex + 1).Trim();
 
 						// This retry is synchronous and runs after the timer has stopped, so it is
 						// not held to the 5-second limit.
@@ -398,7 +400,7 @@ namespace WebReports.UI.Controls
 		{
 			// Disabling the timer in its first tick is what marks the request as timed out, even
 			// though AutoReset is true.
-			asyncTimer.Enabled = false;
+			((System.Timers.Timer)source).Enabled = false;
 		}
 
 		/// <summary>
