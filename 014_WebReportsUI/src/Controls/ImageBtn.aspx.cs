@@ -125,7 +125,7 @@ namespace WebReports.UI.Controls
             // "Save.gif" is kept as it is.
             htmlImage.Src = String.Format("Images/{0}", (imageName.Contains(".") ? imageName : imageName + ".png"));
             htmlImage.Alt = ".";
-            htmlImage.ID = ID;
+            htmlImage.ID = String.Format("BtnImage_{0}", ID);
             btn.Controls.Add(htmlImage);
         }
     }
