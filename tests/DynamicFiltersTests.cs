@@ -58,6 +58,8 @@ public class DynamicFiltersTests
             string reportData = SavedReport(site, "Sales\\Link");
             string html = (string)V(site, site.Call("Controls.LinkedReportFieldsCtrl.ReloadCallback", "Sales\\Link", reportData, null))["Html"];
             Assert.Contains("<option selected=\"selected\" value=\"customers\">", html);
+            // a linked report that is no longer in the store: the tab opens empty
+            Assert.DoesNotContain("<option", (string)V(site, site.Call("Controls.LinkedReportFieldsCtrl.ReloadCallback", "Sales\\Gone", reportData, null))["Html"]);
             // another pair of data objects chosen: the grid offers their columns for the rows the user adds
             Assert.Contains("<option value=\"customer_id\">", (string)V(site, site.Call("Controls.LinkedReportFieldsGridCtrl.ReloadCallback", "customers", "orders"))["Html"]);
             // the fields tab of the dialog opened on a link: each linked pair a row, its two fields chosen from their data objects' columns

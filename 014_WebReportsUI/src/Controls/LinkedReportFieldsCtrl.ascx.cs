@@ -121,7 +121,7 @@ namespace WebReports.UI.Controls
 
             // Only Adhoc, Express and SqlExpress reports can be linked; any other type clears the
             // link.
-            if (ro.ReportType == wrReportType.Adhoc || ro.ReportType == wrReportType.Express || ro.ReportType == wrReportType.SqlExpress)
+            if (ro != null && (ro.ReportType == wrReportType.Adhoc || ro.ReportType == wrReportType.Express || ro.ReportType == wrReportType.SqlExpress))
             {
                 linkedReportObject = ro;
             }
