@@ -27,6 +27,10 @@ namespace WebReports.UI.Controls
         /// plain list box.
         /// </summary>
         private bool isFlat = true;
+        /// <summary>
+        /// Texts of the group nodes above the item being processed, from the root down.
+        /// </summary>
+        private System.Collections.Generic.List<string> parentPath = new System.Collections.Generic.List<string>();
 
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -136,11 +140,11 @@ namespace WebReports.UI.Controls
                 if (groupItem.GroupContent != null)
                 {
                     groupItem.GroupContent.Key = element.Key;
-                    // The path holds just this node's text, so selection is looked up by a single
-                    // label, even for nested nodes.
-                    AddContent(groupItem.GroupContent, tree, new string[] {node.Text});
+                    // The path holds the texts of the parent groups followed by this node's text.
+                    AddContent(groupItem.GroupContent, tree, this.parentPath.Concat(new string[] {node.Text}).ToArray());
                 }
 
+                this.parentPath.Add(node.Text);
                 foreach (ListItemElement item in groupItem.Items)
                 {
                     ProcessItem(item, node.Nodes, tree);
@@ -149,18 +153,19 @@ namespace WebReports.UI.Controls
                 {
                     ProcessItem(item, node.Nodes, tree);
                 }
+                this.parentPath.RemoveAt(this.parentPath.Count - 1);
             }
             else
             {
-                AddContent((ListContentItem)element, tree, new string[] {node.Text} );
+                AddContent((ListContentItem)element, tree, this.parentPath.Concat(new string[] {node.Text}).ToArray());
             }
         }
 
         public void AddContent(ListContentItem content, TreeCtrl tree, string[] nodePath)
         {
             // A single top-level entry is always shown, even when not marked Selected; with one
-            // group holding several items, each of them passes this test.
-            bool selected = (content.Selected && !this.alreadySelected) || listItemCollection.Count == 1;
+            // group holding several items, only the first of them passes this test.
+            bool selected = (content.Selected || listItemCollection.Count == 1) && !this.alreadySelected;
             HtmlGenericControl contentDiv = new HtmlGenericControl("div");
             contentDiv.Controls.Add(content);
             if (!string.IsNullOrEmpty(content.Key))
