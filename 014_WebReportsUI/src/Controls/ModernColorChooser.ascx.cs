@@ -25,7 +25,7 @@ namespace WebReports.UI.Controls
 
         this.ModernColorChooserFontColorButtonText.Style.Add("color", this.Value);
 
-        this.ModernColorChooserFontColorButtonColorBlock.Style.Add("backgroundColor", this.Value);
+        this.ModernColorChooserFontColorButtonColorBlock.Style.Add("background-color", this.Value);
 
       } else if (!string.IsNullOrEmpty(this.ButtonIcon))
       {
@@ -40,11 +40,11 @@ namespace WebReports.UI.Controls
         this.ModernColorChooserCustomIconDiv.Visible = true;
         this.ModernColorChooserCustomIconDiv.Style.Add("background-image", UIUtilities.GetImageSource(this.ButtonIcon, PageInfo));
 
-        this.ModernColorChooserFontColorButtonColorBlock.Style.Add("backgroundColor", this.Value);
+        this.ModernColorChooserFontColorButtonColorBlock.Style.Add("background-color", this.Value);
         
       } else {
 
-        this.ModernColorChooserColorDisplay.Style.Add("backgroundColor", this.Value);
+        this.ModernColorChooserColorDisplay.Style.Add("background-color", this.Value);
 
       }
 
