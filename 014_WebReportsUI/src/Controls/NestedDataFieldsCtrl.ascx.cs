@@ -128,7 +128,7 @@ namespace WebReports.UI.Controls {
 		}
 		/// <summary>
 		/// Picks the icon and tooltip for a column by its data type. Any type not listed, such as a
-		/// boolean or one added later, throws, which aborts building that entity's columns.
+		/// boolean or one added later, gets no icon and no tooltip.
 		/// </summary>
 		private static TreeImageInfo GetTreeImageInfoFromColumn(PageInfo pageInfo, EntityColumn column) {
 			switch (column.FormatDataType) {
@@ -149,7 +149,7 @@ namespace WebReports.UI.Controls {
 				case FormatDataType.image:
 					return new TreeImageInfo { ImageName = "TreeImage.png", ImageTooltip = pageInfo.LanguageDict.GetInfo("VisualizationDataTypeImage").Html };
 				default:
-					throw new Exception("Unhandled data type");
+					return new TreeImageInfo { ImageName = null, ImageTooltip = null };
 			}
 		}
 		#endregion
@@ -197,8 +197,10 @@ namespace WebReports.UI.Controls {
 								if (!entityNameDict.TryGetValue(joinableEntityName, out dictValue)) {
 									entityNameDict.Add(joinableEntityName, 0);
 									var joinedEntity = pageInfo.SetupData.Entities.GetEntity(joinableEntityName, false, true);
-									// The lookup result is added without a null check.
-									joinableEntityCollection.Add(joinedEntity);
+									// Joins may name entities missing from setup data; those are skipped.
+									if (joinedEntity != null) {
+										joinableEntityCollection.Add(joinedEntity);
+									}
 								}
 							}
 						}
@@ -458,6 +460,19 @@ namespace WebReports.UI.Controls {
 			PageInfo pageInfo = SessionVar.GetPageInfo(true);
 			if (reportName != null) { // Support for loading the nodes of embedded dashboards...tree is loaded or searched but there is no report object initialized at the time, but we still want to support viewing columns
 				pageInfo.ReportObjectFactory.LoadFromRepository(reportName, false);
+			}
+			int sep = fullName.LastIndexOf("|*{*}*|");
+			string lookupName = sep != -1 ? fullName.Substring(sep + "|*{*}*|".Length) : fullName;
+			Entity lookupEntity = pageInfo.SetupData.Entities.GetEntity(pageInfo, sep != -1 ? fullName.Substring(0, sep) : "", lookupName)
+				?? pageInfo.SetupData.Entities.GetEntity(pageInfo, string.Empty, lookupName);
+			if (lookupEntity != null) {
+				string dataObjectId = (!String.IsNullOrEmpty(lookupEntity.ClonedFrom) && lookupEntity.Affinity == ObjectAffinity.Custom)
+					? lookupEntity.ClonedFrom : lookupEntity.Id;
+				bool isCustomSQLObject = lookupEntity.Affinity == ObjectAffinity.Custom && lookupEntity.ObjectType == "sql";
+				bool allowed = isCustomSQLObject
+					? (pageInfo.SetupData.Roles.ActiveRole.Security.IncludeReportCustomSQLObjects || pageInfo.SetupData.General.IsAllowReportCustomSQLObjects)
+					: pageInfo.SetupData.Roles.ActiveRole.Security.DataObjects.IsAllowed(dataObjectId);
+				if (!allowed) { return new List<ClientTreeNode>(); }
 			}
 			List<TreeNode> nodes = GetEntityColumnTreeNodes(pageInfo, fullName);
 			// A null result means a load error and is shown as a user message. An empty list, for
