@@ -186,7 +186,7 @@ namespace WebReports.UI.Controls
             }
 
             DataObjectBase dataObject;
-            if (string.IsNullOrWhiteSpace(filterValueList.Reports[0].Name) && pageInfo.SetupData.Entities.GetEntity(objectName) == null)
+            if (!string.IsNullOrWhiteSpace(filterValueList.Reports[0].Name) && pageInfo.SetupData.Entities.GetEntity(objectName) == null)
             {
 				// Make sure all of the reports in the list are in memory
                 foreach (ClientFilterValueReport filterReport in filterValueList.Reports)
