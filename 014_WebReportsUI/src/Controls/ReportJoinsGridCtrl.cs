@@ -67,8 +67,8 @@ namespace WebReports.UI.Controls
             c.Template.Custom.UserControl = cjIc;
 			
 
-			// Edit and delete columns exist only in advanced mode. The Cartesian rows below
-			// disable these cells, so the cells must exist.
+			// Edit and delete columns exist only in advanced mode. In that mode the Cartesian
+			// rows below disable these cells.
 			if (pageInfo.SetupData.General.IsShowAdvancedJoins)
 			{
 				c = JoinsGrid.Columns.AddNewColumn();
@@ -133,8 +133,11 @@ namespace WebReports.UI.Controls
                 HtmTableRow htmlRow = JoinsGrid.Rows.AddNewRow();
                 htmlRow.Cells.GetCell("item").ObjectValue = groupJoins;
 
-                htmlRow.Cells.GetCell("edit").IsDisabled = true;
-                htmlRow.Cells.GetCell("delete").IsDisabled = true;
+                if (pageInfo.SetupData.General.IsShowAdvancedJoins)
+                {
+                    htmlRow.Cells.GetCell("edit").IsDisabled = true;
+                    htmlRow.Cells.GetCell("delete").IsDisabled = true;
+                }
 
                 // set attribute for javascript so it knows which table this is associated with
                 htmlRow.AddAttribute("data-cartesian-entity", cartesianJoins[start].OneEntityName);
