@@ -38,6 +38,8 @@ public class DesignerTests
             Assert.Contains("<option value=\"desc\" selected=\"selected\">", html);
             Assert.Contains(">Customers by region</textarea>", (string)site.Call("Controls.ReportDescriptionDialog.LoadCallback", reportData)["value"]["Html"]);
             Assert.Equal("Sales\\Regions", (string)site.Call("Controls.ReportNameDialog.LoadCallback", reportData)["value"]["Data"]["Name"]);
+            // the standalone name dialog on a name without a folder shows that name
+            Assert.Contains("value=\"Regions\"", (string)site.Call("Controls.ReportNameDialog.LoadStandaloneCallback", "Regions")["value"]["Html"]);
 
             // the general options dialog: its options changed as the client sends them back, then shown again
             var options = (JObject)site.Call("Controls.ReportOptionsGeneralDialog.LoadCallback", reportData)["value"]["Data"];

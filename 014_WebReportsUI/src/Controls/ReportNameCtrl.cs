@@ -53,10 +53,10 @@ namespace WebReports.UI.Controls
 				if (!String.IsNullOrEmpty(ReportName))
 				{
 					// If there is no backslash, pos is -1, so the whole string becomes the name.
-					// In that case Substring(0, -1) throws.
+					// In that case the folder part is empty.
 					int pos = ReportName.LastIndexOf('\\');
 					ReportNameTb.Value = ReportName.Substring(pos + 1, ReportName.Length - (pos + 1));
-					ReportsCtrl.SetSelectedReportName(ReportName.Substring(0, pos), expandSelectedNode ? TreeCtrl.ExandNodesType.ExpandPath : TreeCtrl.ExandNodesType.CollapseAll);
+					ReportsCtrl.SetSelectedReportName(ReportName.Substring(0, Math.Max(pos, 0)), expandSelectedNode ? TreeCtrl.ExandNodesType.ExpandPath : TreeCtrl.ExandNodesType.CollapseAll);
 				}
 			}
 
