@@ -96,7 +96,7 @@ namespace WebReports.UI.Controls
                 // The sort text is HTML-attribute-encoded so any formula characters survive in the
                 // attribute.
                 row.AddAttribute("data-originalsorttext", HttpUtility.HtmlAttributeEncode(sort.SortText));
-                row.AddAttribute("data-title", sort.Title);
+                row.AddAttribute("data-title", HttpUtility.HtmlAttributeEncode(sort.Title));
             }
         }
 
