@@ -673,6 +673,13 @@ namespace WebReports.UI.Controls
                 throw new WrUserMessage("ReportReadOnlyMsg");
             }
 
+            // The folder the report ends up in must be writable as well.
+            if (newFullName.IndexOf('\\') >= 0
+                && pageInfo.SetupData.Roles.ActiveRole.Security.Folders.GetFolderAttributes(newFullName.Substring(0, newFullName.LastIndexOf('\\'))).ReadOnly)
+            {
+                throw new WrUserMessage("ReportFolderReadOnlyMsg");
+            }
+
             // Only the last segment is validated. An empty newFullName is already rejected as
             // blank here, so the whitespace test below only stops names made entirely of spaces
             // that passed.
