@@ -260,6 +260,14 @@ namespace WebReports.UI.Controls
 				schedulerJob = new SchedulerJob(pageInfo);
 				schedulerJob.LoadXml(str, false, false);
 			}
+
+			if (!pageInfo.SetupData.General.IsEnableScheduling ||
+				!pageInfo.SetupData.General.IsShowScheduleReports ||
+				!pageInfo.ReportObjectFactory.Active.IsExecuteAllowed)
+			{
+				throw new WrUserMessage("ReportAccessDeniedMsg");
+			}
+
 			control.SchedulerJob = schedulerJob;
 			control.ScheduleParametersCtrl.SchedulerJob = schedulerJob;
 
