@@ -82,6 +82,12 @@ namespace WebReports.UI.Controls
 		{
 			PageInfo pageInfo = SessionVar.GetPageInfo(true);
 
+			if (pageInfo.SetupData.ReportDesignerMode != wrReportDesignerMode.ETL &&
+				(!pageInfo.SetupData.General.IsEnableScheduling || !pageInfo.SetupData.General.IsShowScheduleReportsManager))
+			{
+				throw new WrUserMessage("ReportAccessDeniedMsg");
+			}
+
 			// Flush out old jobs from schedulers
 			if (flush)
 			{
@@ -103,6 +109,12 @@ namespace WebReports.UI.Controls
 		public static ScheduleReportManagerReloadCallbackData DeleteCallback(string jobId, int hostIdx, bool isSynchronous)
 		{
 			PageInfo pageInfo = SessionVar.GetPageInfo(true);
+
+			if (pageInfo.SetupData.ReportDesignerMode != wrReportDesignerMode.ETL &&
+				(!pageInfo.SetupData.General.IsEnableScheduling || !pageInfo.SetupData.General.IsShowScheduleReportsManager))
+			{
+				throw new WrUserMessage("ReportAccessDeniedMsg");
+			}
 
 			ReportScheduler scheduler = new ReportScheduler(pageInfo, isSynchronous);
 			Guid guid = new Guid(jobId);
