@@ -140,7 +140,7 @@ namespace WebReports.UI.Controls
 			for (int idx = 0; idx < allJobs.Count; idx++)
 			{
 				List<JobInfo> jobs = allJobs[idx];
-				jobs.Sort(delegate(JobInfo a, JobInfo b)
+				jobs?.Sort(delegate(JobInfo a, JobInfo b)
 				{
 					return -a.LastExecuteDate.CompareTo(b.LastExecuteDate);
 				});
@@ -195,7 +195,9 @@ namespace WebReports.UI.Controls
 						{
 							row.Cells.GetCell("schedulename").Tooltip = 
 								$"Last Used:{job.LastReExecute:s} JobId:{job.JobId.ToString()} State:{(job.IsCacheValid ? "valid" : "invalid")} Visibility:{schedulerJob.ScheduleInfo.CacheVisibility}";
-							row.Cells.GetCell("schedulename").Text = string.Format(pageInfo.LanguageDict.GetInfo("ScheduleReportManagerScheduleNameCache").Html, job.Name);
+							row.Cells.GetCell("schedulename").Text = string.Format(
+								pageInfo.LanguageDict.GetInfo("ScheduleReportManagerScheduleNameCache").Html,
+								Utilities.RemoveScriptAttacks(job.Name));
 						}
 						else
 						{
