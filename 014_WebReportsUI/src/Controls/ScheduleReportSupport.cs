@@ -155,9 +155,12 @@ namespace WebReports.UI.Controls
                 scheduleInfo.ClientTimeZoneName = pageInfo.SetupData.General.ClientTimeZoneName;
             }
 
-            // Set again for every job type, so all schedules get a cache visibility and a bad
-            // value fails here even when the job is not a cache job.
-            scheduleInfo.CacheVisibility = (wrCacheVisibility)int.Parse(package.cacheVisibility);
+            // Set again for every job type that supplies one, so those schedules get a cache
+            // visibility and a bad value fails here even when the job is not a cache job.
+            if (!String.IsNullOrEmpty(package.cacheVisibility))
+            {
+                scheduleInfo.CacheVisibility = (wrCacheVisibility)int.Parse(package.cacheVisibility);
+            }
 
             
 
