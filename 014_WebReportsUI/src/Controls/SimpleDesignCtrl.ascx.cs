@@ -119,11 +119,16 @@ namespace WebReports.UI.Controls
                 this.SimpleDesignToolbarCtrl.Visible = false;
                 SimpleDesignTabCtrl.TabItems.DeleteTabItemByKey("options");
                 
-                // CrossTab also drops sorts. If sorts was the default tab, the lookup on the next
-                // line refers to a tab that has been deleted.
+                // CrossTab also drops sorts. If sorts was the default tab, the next tab still
+                // present is selected instead.
                 if (this.reportType == ReportDesignType.CrossTab)
                 {
                     SimpleDesignTabCtrl.TabItems.DeleteTabItemByKey("sorts");
+
+                    if (defaultSelectedTab == "sorts")
+                    {
+                        defaultSelectedTab = suppressFiltersInterface ? "layout" : "filters";
+                    }
                 }
 
                 SimpleDesignTabCtrl.TabItems.GetTabItemByKey(defaultSelectedTab).Selected = true;
