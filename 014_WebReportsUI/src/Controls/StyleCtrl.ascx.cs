@@ -39,15 +39,18 @@ namespace WebReports.UI.Controls
 		{
 			UIUtilities.RegisterJavascriptResource(this, new string[] {"StyleCtrl", "FontDropDownCtrl"});
 
-			StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeAll").Html, "all"));
-			// These values name the comparison the condition uses, so the client script must use
-			// the same strings.
-			StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeEqual").Html, "equal"));
-			StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeNotEqual").Html, "notequal"));
-			StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeGreater").Html, "greaterthan"));
-			StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeGreaterEqual").Html, "greaterthanequal"));
-			StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeLess").Html, "lessthan"));
-			StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeLessEqual").Html, "lessthanequal"));
+			if (StyleScope.Items.Count == 0)
+			{
+				StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeAll").Html, "all"));
+				// These values name the comparison the condition uses, so the client script must use
+				// the same strings.
+				StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeEqual").Html, "equal"));
+				StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeNotEqual").Html, "notequal"));
+				StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeGreater").Html, "greaterthan"));
+				StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeGreaterEqual").Html, "greaterthanequal"));
+				StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeLess").Html, "lessthan"));
+				StyleScope.Items.Add(new ListItem(pageInfo.LanguageDict.GetInfo("HtmlViewerStyleScopeLessEqual").Html, "lessthanequal"));
+			}
 		}
 
 		/// <summary>
