@@ -23,6 +23,7 @@ namespace WebReports.UI.Controls
             // Called without children, so the input is built during init, early enough to take
             // part in postback loading.
             RenderControl(false);
+            base.OnInit(e);
         }
 
         /// <summary>
