@@ -184,6 +184,22 @@ public class AdminTests : IClassFixture<AdminSite>
     }
 
     [Fact]
+    public void AdminPageShowsItsWarningsUnderARedHeading()
+    {
+        using (var warned = new AdminSite(root =>
+        {
+            string fn = Path.Combine(root, "Config/WebReports.xml");
+            File.WriteAllText(fn, File.ReadAllText(fn).Replace("</WebReportsConfig>", "<ServerEvents><ServerEvent Id=\"1\" Name=\"Audit\">"
+                + "<GlobalEventType>OnReportExecuteStart</GlobalEventType><DataSourceId>9</DataSourceId>"
+                + "<FunctionName>Hooks.Audit</FunctionName></ServerEvent></ServerEvents></WebReportsConfig>"));
+        }))
+        {
+            Assert.Contains("<span style=\"color:red\">", warned.AdminPage);
+            Assert.Contains("<br>Server Event &#39;Audit&#39; has invalid datasource id 9", warned.AdminPage);
+        }
+    }
+
+    [Fact]
     public void GeneralSettingsSaveAndReload()
     {
         object main = new { ReportPath = "Reports", TempPath = "Temp", AllowHtmlOutput = true, AllowPdfOutput = true, AllowCsvOutput = true,

@@ -48,8 +48,8 @@ namespace WebReports.UI.Controls
                     adminLoadingIssues = "Admin Loading Issues";
                 }
 
-                AdminMsgs.InnerText = "<span style=\"color:red\">" + adminLoadingIssues + "</span><br>" +
-                        String.Join("<br>", pageInfo.AdminMsgs);
+                AdminMsgs.InnerHtml = "<span style=\"color:red\">" + adminLoadingIssues + "</span><br>" +
+                        String.Join("<br>", pageInfo.AdminMsgs.Select(HttpUtility.HtmlEncode));
 
                 // Clearing keeps the same warnings from being shown again on a later request that
                 // reuses this page info.
