@@ -1,3 +1,4 @@
+using System.Net;
 using System.Text;
 using WebReports.Api.Common;
 using WebReports.Api.Reports;
@@ -13,7 +14,7 @@ public class DesignGroupCtrlDDHtml
             StartGroup(html, pageInfo.LanguageDict.GetInfo("ReportFiltersDataCategoryLbl", false).Html);
             foreach (string entityName in report.Sorts.EntityNames)
             {
-                AddOption(html, entityName);
+                AddOption(html, WebUtility.HtmlEncode(entityName));
             }
             EndGroup(html);
 
@@ -22,7 +23,7 @@ public class DesignGroupCtrlDDHtml
             {
                 if (!sort.IsFormula)
                 {
-                    AddOption(html, sort.SortText);
+                    AddOption(html, WebUtility.HtmlEncode(sort.SortText));
                 }
             }
             EndGroup(html);
