@@ -109,7 +109,6 @@ namespace WebReports.UI
                     {
                         string cookie = Response.Headers["Set-Cookie"];
                         Response.Headers["x-lanvalin-samesite"] = "force-none";
-                        Response.Headers["x-lanvalin-orig-cookie"] = Response.Headers["Set-Cookie"];
                         cookie = cookie.Replace("SameSite=Lax", "SameSite=None");
                         cookie = cookie.Replace("SameSite=Strict", "SameSite=None");
                         if (!cookie.Contains("SameSite"))
@@ -131,7 +130,6 @@ namespace WebReports.UI
                 {
                     string cookie = Response.Headers["Set-Cookie"];
                     Response.Headers["x-lanvalin-samesite"] = "remove";
-                    Response.Headers["x-lanvalin-orig-cookie"] = Response.Headers["Set-Cookie"];
                     Regex sameSiteRegex = new Regex(";?\\s*SameSite=\\w+");
                     cookie = sameSiteRegex.Replace(cookie, "");
                     Response.Headers["Set-Cookie"] = cookie;
