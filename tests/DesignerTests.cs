@@ -65,6 +65,12 @@ public class DesignerTests
             Assert.Equal("count", (string)reopened["Columns"][1]["AggregateMethod"]);
             Assert.Equal("Customers.region", (string)reopened["Groups"][0]["Name"]);
             Assert.True((bool)reopened["HasReportTotal"]);
+            // a median column keeps its function when the theme opens again
+            var medians = new { Columns = new[] { new { Width = 200, HeaderCell = new { Text = "Customer" }, BodyCell = new { Text = "Customers.name" },
+                AggregateMethod = "median", GroupTotalCells = new[] { new { Text = "" } } } }, Groups = layout.Groups, HasReportTotal = true };
+            site.Call("Controls.SimpleLayoutAdvancedCtrl.SaveAsThemeCallback", "Medians", AdminSite.Obj("Client.ClientSimpleReportLayout", medians));
+            var withMedian = site.Call("Controls.SimpleLayoutAdvancedPreviewCtrl.GetThemeCallback", "Medians")["value"]["Columns"];
+            Assert.Contains("median", withMedian.Select(c => (string)c["AggregateMethod"]));
         }
     }
 

@@ -450,8 +450,8 @@ public class ClientHelper
     }
 
     /// <summary>
-    /// Only None through DistinctCount have their own text here. Any other method is written as
-    /// "none", which parses back as None.
+    /// Every method accepted by StringToAggMethod has its own text here. Any other method is written
+    /// as "none", which parses back as None.
     /// </summary>
     public static string AggMethodToString(CellAggFunction.AggMethod aggMethod)
     {
@@ -463,6 +463,10 @@ public class ClientHelper
             case CellAggFunction.AggMethod.Maximum: return "maximum";
             case CellAggFunction.AggMethod.Count: return "count";
             case CellAggFunction.AggMethod.DistinctCount: return "distinctcount";
+            case CellAggFunction.AggMethod.Variance: return "variance";
+            case CellAggFunction.AggMethod.StandardDeviation: return "standarddeviation";
+            case CellAggFunction.AggMethod.Median: return "median";
+            case CellAggFunction.AggMethod.Mode: return "mode";
             default: return "none";
         }
     }
@@ -814,10 +818,10 @@ public class ClientHelper
                 tableCell.AddAttribute("data-u-lnkflds", System.Web.HttpUtility.HtmlAttributeEncode(reportCell.LinkedReportData.LinkedReportFields.DelimitedString));
         }
 
-        // The action list is written as it is, without HTML-attribute encoding, unlike the
-        // linked-report and conditional values.
+        // The action list is HTML-attribute-encoded, like the linked-report and conditional
+        // values.
         if (reportCell.ActionItems.Count > 0)
-            tableCell.AddAttribute("data-u-lnkact", reportCell.ActionItems.DelimitedString);
+            tableCell.AddAttribute("data-u-lnkact", System.Web.HttpUtility.HtmlAttributeEncode(reportCell.ActionItems.DelimitedString));
 
         if (reportCell.SuppressDuplicatesFlag)
             tableCell.AddAttribute("data-u-supdup", 1);
