@@ -49,8 +49,13 @@ public class ImageUploadHandler : Page
 
       if (t == "image")
       {
+        string ext = Path.GetExtension(fileName);
+        if (Array.IndexOf(new[] { ".png", ".jpg", ".jpeg", ".jpe", ".jfif", ".gif", ".bmp", ".tif", ".tiff", ".ico" }, ext.ToLowerInvariant()) < 0)
+        {
+          throw new Exception("File is not a valid image.");
+        }
         // Add guid to prevent collisions in the event that multiple images with the same name are uploaded
-        string tempName = string.Format("img_{0}{1}", Utilities.GetGuid(), Path.GetExtension(fileName));
+        string tempName = string.Format("img_{0}{1}", Utilities.GetGuid(), ext);
         string savePath = Path.Combine(oPageInfo.SetupData.TempPath, tempName);
         string src = Utilities.GetFullImageSrc(oPageInfo, tempName);
 
