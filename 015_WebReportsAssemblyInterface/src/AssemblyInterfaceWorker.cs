@@ -18,6 +18,7 @@ namespace WebReports.AssemblyInterface
         Assembly assembly;
 
         Dictionary<string, Type> services = new Dictionary<string, Type>();
+        Dictionary<string, Assembly> resolvedAssemblies = new Dictionary<string, Assembly>();
         private object lockObj = new object();
 
         public override object InitializeLifetimeService()
@@ -134,13 +135,30 @@ namespace WebReports.AssemblyInterface
             var dllFile = Path.Combine(AssemblyPathName, name + ".dll");
             var pdbFile = Path.ChangeExtension(dllFile, "pdb");
 
-            if (isDebugging && File.Exists(pdbFile))
+            if (!File.Exists(dllFile))
             {
-                return Assembly.Load(File.ReadAllBytes(dllFile), File.ReadAllBytes(pdbFile));
+                return null;
             }
-            else
+
+            lock (resolvedAssemblies)
             {
-                return Assembly.Load(File.ReadAllBytes(dllFile));
+                Assembly loaded;
+                if (resolvedAssemblies.TryGetValue(dllFile, out loaded))
+                {
+                    return loaded;
+                }
+
+                if (isDebugging && File.Exists(pdbFile))
+                {
+                    loaded = Assembly.Load(File.ReadAllBytes(dllFile), File.ReadAllBytes(pdbFile));
+                }
+                else
+                {
+                    loaded = Assembly.Load(File.ReadAllBytes(dllFile));
+                }
+
+                resolvedAssemblies[dllFile] = loaded;
+                return loaded;
             }
         }
 
