@@ -84,16 +84,18 @@ namespace WebReports.HttpResource {
 				DirectoryInfo customDir = new DirectoryInfo( PathInfo.RemoveCookielessSessionID( Path.Combine( context.Server.MapPath( "." ), "Css" ) ) );
 				foreach( FileInfo fi in customDir.GetFiles( "*.*" ) ){
 					bool exists = true;
+					// The base name is the text before the first dot, so "Grid.min.css"
+					// compares as "Grid". A file name with no dot is taken whole as its
+					// base name.
+					int dotIndex = fi.Name.IndexOf( "." );
+					string baseName = dotIndex < 0 ? fi.Name : fi.Name.Substring( 0, dotIndex );
 					foreach( string s in excludedFiles ) {
-						// The base name is the text before the first dot, so "Grid.min.css"
-						// compares as "Grid". A file name with no dot makes IndexOf return -1 and
-						// Substring throw, which fails the whole request.
-						if( s == fi.Name.Substring( 0, fi.Name.IndexOf( "." ) ) ) {
+						if( s == baseName ) {
 							exists = false;
 						}
 					}
 					if( exists ) {
-						customFiles.Add( fi.Name.Substring( 0, fi.Name.IndexOf( "." ) ) );
+						customFiles.Add( baseName );
 					}
 				}
 
