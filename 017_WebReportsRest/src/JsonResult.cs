@@ -11,7 +11,7 @@ namespace WebReports.Rest
         public JsonResult()
         {
             ContentType = "application/json";
-            ContentEncoding = Encoding.Default;
+            ContentEncoding = Encoding.UTF8;
             Data = null;
         }
 
