@@ -51,25 +51,24 @@ namespace WebReports.Rest
                         s.Password = (String)dictionary[key];
                         break;
                     case "Recurrence":
-                        // Nested values are cast directly to the target types. Each entry must
-                        // already hold that type at runtime, or the cast throws
-                        // InvalidCastException.
-                        s.Recurrence = (ScheduleRecurrence)dictionary[key];
+                        // Nested values are converted to the target types by the serializer,
+                        // since they arrive as dictionaries and lists.
+                        s.Recurrence = serializer.ConvertToType<ScheduleRecurrence>(dictionary[key]);
                         break;
                     // Both properties receive the same array instance, so a change made through
                     // one is seen through the other.
                     case "Filters":
-                        s.Filters = (ScheduleFilterListResource[])dictionary[key];
-                        s.FiltersArray = (ScheduleFilterListResource[])dictionary[key];
+                        s.Filters = serializer.ConvertToType<ScheduleFilterListResource[]>(dictionary[key]);
+                        s.FiltersArray = s.Filters;
                         break;
                     case "Parameters":
-                        s.Parameters = (ScheduleParameterListResource[])dictionary[key];
+                        s.Parameters = serializer.ConvertToType<ScheduleParameterListResource[]>(dictionary[key]);
                         break;
                     case "Batch":
-                        s.Batch = (ScheduleBatchInfo)dictionary[key];
+                        s.Batch = serializer.ConvertToType<ScheduleBatchInfo>(dictionary[key]);
                         break;
                     case "Recipients":
-                        s.Recipients = (ScheduleRecipientInfo)dictionary[key];
+                        s.Recipients = serializer.ConvertToType<ScheduleRecipientInfo>(dictionary[key]);
                         break;
                     default:
                         break;
