@@ -62,9 +62,8 @@ namespace WebReports.Rest.Services.Accessors
         public TClientResource AuthCreateResource(string sid, string bid, TClientResource clientResource)
         {
             var api = AuthCreateApi(sid);
-            // Calls AuthCreateApi a second time, so the base resource comes from a different Api
-            // instance than the one that is saved below.
-            var baseApiResource = GetBaseApiResource(AuthCreateApi(sid), bid);
+            // The base resource comes from the same Api instance that is saved below.
+            var baseApiResource = GetBaseApiResource(api, bid);
             if (baseApiResource == null)
             {
                 throw new LanvalinRestException(LanvalinRestExceptionId.ResourceNotFound);
@@ -100,16 +99,14 @@ namespace WebReports.Rest.Services.Accessors
         {
             var isAuthorized = false;
             var api = UnAuthCreateApi(sid, out isAuthorized);
-            // The base lookup uses AuthCreateApi, so authorization is enforced even on this
-            // unauthorized path, and it uses an Api other than the one saved below.
-            var baseApiResource = GetBaseApiResource(AuthCreateApi(sid), bid);
+            // The base lookup uses the same Api that is saved below.
+            var baseApiResource = GetBaseApiResource(api, bid);
             if (baseApiResource == null)
             {
                 throw new LanvalinRestException(LanvalinRestExceptionId.ResourceNotFound);
             }
 
-            // isAuthorized comes from the first Api, while the base resource comes from the
-            // second.
+            // isAuthorized and the base resource both come from the same Api.
             var result = CreateResource(baseApiResource, clientResource, isAuthorized);
             if (api == null || !api.DeferRestSaveData)
             {
