@@ -149,6 +149,10 @@ namespace WebReports.Rest.Services
             List <DataSourceListItemResource> rtnValue = new List<DataSourceListItemResource>();
             foreach (var ds in apiBase.DataSources)
             {
+                if (shouldInclude != null && !shouldInclude(ds, isAuthorized))
+                {
+                    continue;
+                }
                 rtnValue.Add(new DataSourceListItemResource() { Id = ds.Id.ToString(), Name =  ds.Name });
             }
             return rtnValue;
