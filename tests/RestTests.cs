@@ -124,6 +124,8 @@ namespace WebReports.Tests
             var field = Rest("GET", "Entities/big/Fields/amount" + q, null, HttpStatusCode.OK);
             Assert.Equal("Amount", (string)field["Name"]);
             Assert.False((bool)field["IsVisible"]);
+            Rest("PUT", "Entities/big/Fields/amount" + q, new { Name = "Total", Filterable = "Yes", IsVisible = true, ColumnSource = "Physical" }, HttpStatusCode.NoContent);
+            Assert.Equal("Total", (string)Rest("GET", "Entities/big/Fields/amount" + q, null, HttpStatusCode.OK)["Name"]);
             Rest("PUT", "Entities/big" + q, new { Name = "Big", DataName = "orders", DataSourceId = "1", SchemaAccessType = "Default" }, HttpStatusCode.NoContent);
             Assert.Equal("Table", (string)Rest("GET", "Entities/big" + q, null, HttpStatusCode.OK)["DataType"]);
             Rest("PUT", "Entities/big" + q, new { Name = "Big" }, HttpStatusCode.Conflict);
