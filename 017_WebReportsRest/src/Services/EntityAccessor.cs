@@ -124,13 +124,13 @@ namespace WebReports.Rest.Services
             if (clientResource.KeyColumns != null && clientResource.KeyColumns.Length > 0)
             {
                 foreach (var keyColumn in clientResource.KeyColumns)
-                { apiResource.KeyColumns.Add(new KeyColumn(clientResource.Name, keyColumn, JoinExpressionType.InnerJoin)); }
+                { apiResource.KeyColumns.Add(new KeyColumn(apiResource.Name, keyColumn, JoinExpressionType.InnerJoin)); }
             }
             
             if (clientResource.TenantColumns != null && clientResource.TenantColumns.Length > 0)
             {
                 foreach (var parameter in clientResource.TenantColumns)
-                { apiResource.Tenants.Add(clientResource.Name, parameter.Column, parameter.Parameter); }
+                { apiResource.Tenants.Add(apiResource.Name, parameter.Column, parameter.Parameter); }
             }
 
             if ((isComplete) || 
