@@ -312,9 +312,9 @@ namespace WebReports.Rest.Services
             }
             else
             {
-                // This replaces the column name, so the result is null when the metadata has no
-                // mnemonic name.
-                resource.Name = apiResource.ColumnMetaData.MnemonicName;
+                // A mnemonic name replaces the column name. Without one, the column name stays.
+                if (!string.IsNullOrEmpty(apiResource.ColumnMetaData.MnemonicName))
+                    resource.Name = apiResource.ColumnMetaData.MnemonicName;
                 resource.Value = apiResource.ColumnMetaData.ColumnValue;
                 resource.Description = apiResource.ColumnMetaData.ColumnDescription;
                 resource.ColumnSource = apiResource.ColumnMetaData.ColumnSource.ToString();
