@@ -261,6 +261,10 @@ namespace WebReports.Tests
             Assert.Equal("2025", (string)list.First(e => (string)e["name"] == "Year")["entity"][0]["name"]);
             Rest("DELETE", "Folders/Year/2025" + q, null, HttpStatusCode.NoContent);
             Rest("DELETE", "Folders/Year/2025" + q, null, HttpStatusCode.NotFound);
+            // a nested path whose first folder is missing makes both
+            Assert.Equal("Created", (string)Rest("POST", "Folders/Month/May" + q, "", HttpStatusCode.OK)["Status"]);
+            Assert.Equal("Exists", (string)Rest("GET", "Folders/Month/May" + q, null, HttpStatusCode.OK)["Status"]);
+            Rest("DELETE", "Folders/Month" + q, null, HttpStatusCode.NoContent);
         }
 
         [Fact]

@@ -63,10 +63,15 @@ namespace WebReports.Rest.Services
             }
             else
             {
-                // For nested paths the first segment is treated as an existing parent and is never
-                // created or checked.
+                // For nested paths the first segment is created under the root if it is missing.
                 string rootOfPath = pathParts[0];
                 var status = FolderResource.FolderStatus.Exists;
+                if (!currentApi.ReportManagement.ExistFolder(rootOfPath))
+                {
+                    currentApi.ReportManagement.AddFolder("", rootOfPath);
+                    status = FolderResource.FolderStatus.Created;
+                    RESTResponse.IndicateOk();
+                }
                 
                 for (int folderCount = 1; folderCount < pathParts.Length; folderCount++)
                 {
