@@ -343,17 +343,19 @@ namespace WebReports.Rest.Services
                 }
 
                 // A supplied list replaces the stored one in full, and an empty list clears it. On
-                // a complete save a null list makes AddRange throw ArgumentNullException.
+                // a complete save a null list also clears it.
                 if (isComplete || clientResource.Namespaces != null)
                 {
                     apiResource.CustomFunction.Namespaces.Clear();
-                    apiResource.CustomFunction.Namespaces.AddRange(clientResource.Namespaces);
+                    if (clientResource.Namespaces != null)
+                        apiResource.CustomFunction.Namespaces.AddRange(clientResource.Namespaces);
                 }
 
                 if (isComplete || clientResource.References != null)
                 {
                     apiResource.CustomFunction.References.Clear();
-                    apiResource.CustomFunction.References.AddRange(clientResource.References);
+                    if (clientResource.References != null)
+                        apiResource.CustomFunction.References.AddRange(clientResource.References);
                 }
 
                 if (isComplete || !string.IsNullOrWhiteSpace(clientResource.ProgramCode))
