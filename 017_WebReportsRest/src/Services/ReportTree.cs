@@ -41,9 +41,9 @@ namespace WebReports.Rest.Services
         {
             var doc = new XmlDoc();
             doc.LoadXml(xml);
-            // Only the first child of the document is walked, so the list must be the document's
-            // first node.
-            PopulateFromXml(doc.ChildNodes[0]);
+            // Only the root element of the document is walked, so the list must be the document's
+            // root element.
+            PopulateFromXml(doc.DocumentElement);
         }
 
         public void PopulateFromXml(System.Xml.XmlNode xmlNode)
