@@ -306,7 +306,8 @@ namespace WebReports.Rest.Services
 
             // Action
             if (isComplete || !string.IsNullOrEmpty(clientResource.ApiAction))
-                api.Action = (wrApiAction)Enum.Parse(typeof(wrApiAction), clientResource.ApiAction);
+                api.Action = string.IsNullOrEmpty(clientResource.ApiAction) ? default(wrApiAction)
+                    : (wrApiAction)Enum.Parse(typeof(wrApiAction), clientResource.ApiAction);
 
             // ShowTabs
             if (isComplete || clientResource.ShowTabs.HasValue)
@@ -458,6 +459,10 @@ namespace WebReports.Rest.Services
                                 throw new LanvalinRestException(LanvalinRestExceptionId.InvalidRequest, "Either Name or both EntityName and ColumnName need to be specified.");
                             }
                             currentItem.Name = string.Format("{0}.{1}", currentItem.EntityName, currentItem.ColumnName);
+                        }
+                        else if (string.IsNullOrEmpty(currentItem.Name))
+                        {
+                            currentItem.Name = currentItem.FormulaText;
                         }
 
                         bool itemExists = false;
