@@ -146,17 +146,16 @@ namespace WebReports.Rest.Services.V1
         public bool ShouldSerializeRepeatEveryEndTime() { return !IsImmediate && RepeatEvery; }
 
         /// <summary>
-        /// Throws NullReferenceException if RecurrenceRange is null while the schedule is not
-        /// immediate, so callers must set it for every recurring schedule. The comparison ignores
-        /// case, so "EndByDate" and "endbydate" both match.
+        /// Returns false if RecurrenceRange is null, so the range end date is then left out. The
+        /// comparison ignores case, so "EndByDate" and "endbydate" both match.
         /// </summary>
-        public bool ShouldSerializeRangeEndDate() { return !IsImmediate && RecurrenceRange.ToLower() == "endbydate"; }
+        public bool ShouldSerializeRangeEndDate() { return !IsImmediate && RecurrenceRange != null && RecurrenceRange.ToLower() == "endbydate"; }
         /// <summary>
         /// The match string is compared exactly after lower-casing, so the client must send this
-        /// spelling, "EndAfterNOccurences". Like the rule above, it throws when RecurrenceRange is
-        /// null and IsImmediate is false.
+        /// spelling, "EndAfterNOccurences". Like the rule above, it returns false when
+        /// RecurrenceRange is null.
         /// </summary>
-        public bool ShouldSerializeOccurrencesToEnd() { return !IsImmediate && RecurrenceRange.ToLower() == "endafternoccurences"; }
+        public bool ShouldSerializeOccurrencesToEnd() { return !IsImmediate && RecurrenceRange != null && RecurrenceRange.ToLower() == "endafternoccurences"; }
     }
 
     /// <summary>
