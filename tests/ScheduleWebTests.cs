@@ -128,6 +128,10 @@ namespace WebReports.Tests
             // the name-only PATCH kept the filter's operator (as the engine prints it, InList) and both its values
             Assert.Equal(WebReports.Api.wrFilterOperator.OneOf, Enum.Parse(typeof(WebReports.Api.wrFilterOperator), (string)mondays["Filters"][0]["Operator"]));
             Assert.Equal(new[] { "North", "East" }, mondays["Filters"][0]["Values"].Select(v => (string)v));
+            // a PATCH of the filters saves them
+            var south = new[] { new { FilterText = "Customers.region", Operator = "OneOf", AndFlag = true, Values = new[] { "South" } } };
+            site.Rest("PATCH", "Schedules/" + id + q, new { Filters = south }, HttpStatusCode.NoContent);
+            Assert.Equal(new[] { "South" }, site.Rest("GET", "Schedules/" + id + q, null, HttpStatusCode.OK)["Filters"][0]["Values"].Select(v => (string)v));
             Assert.Equal(2, site.Rest("GET", "Schedules" + q, null, HttpStatusCode.OK).Count());
             Assert.Equal(id, (string)site.Rest("POST", "Schedules/Flush" + q, new { }, HttpStatusCode.OK).Single()["Id"]);
 

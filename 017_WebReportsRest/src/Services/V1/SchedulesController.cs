@@ -92,11 +92,11 @@ namespace WebReports.Rest.Services.V1
 				{
 					existingSchedule.Batch.BatchEmailField = clientResource.Batch.BatchEmailField;
 				}
-				if ( !String.IsNullOrEmpty( clientResource.Batch.ToAddresses.ToString() ) )
+				if ( clientResource.Batch.ToAddresses != null && clientResource.Batch.ToAddresses.Length > 0 )
 				{
 					existingSchedule.Batch.ToAddresses = clientResource.Batch.ToAddresses;
 				}
-				if ( !String.IsNullOrEmpty( clientResource.Batch.CcAddresses.ToString() ) )
+				if ( clientResource.Batch.CcAddresses != null && clientResource.Batch.CcAddresses.Length > 0 )
 				{
 					existingSchedule.Batch.CcAddresses = clientResource.Batch.CcAddresses;
 				}
@@ -126,7 +126,7 @@ namespace WebReports.Rest.Services.V1
 						existingSchedule.Recurrence.ScheduleTime = clientResource.Recurrence.ScheduleTime;
 					}
 
-					if ( !String.IsNullOrEmpty( clientResource.Recurrence.RecurrenceType.ToString() ) )
+					if ( !String.IsNullOrEmpty( clientResource.Recurrence.RecurrenceType ) )
 					{
 						existingSchedule.Recurrence.RecurrenceType = clientResource.Recurrence.RecurrenceType.ToString();
 					}
@@ -894,6 +894,8 @@ namespace WebReports.Rest.Services.V1
 			{
 				ScheduleResource parsedSchedule = JsonConvert.DeserializeObject<ScheduleResource>( ReadRequestBody(), new ScheduleConverterDeserialize() );
 				restSchedule.FiltersArray = parsedSchedule.FiltersArray;
+				existingSchedule.Filters = restSchedule.Filters;
+				existingSchedule.FiltersArray = parsedSchedule.FiltersArray;
 			}
 			ScheduleResource savedSchedule = FunctionalSaveScheduleChanges( api, id, existingSchedule, restSchedule );
 			// The merged schedule is written through AuthCreateResource, with the accessor built
@@ -912,6 +914,8 @@ namespace WebReports.Rest.Services.V1
 			{
 				ScheduleResource parsedSchedule = JsonConvert.DeserializeObject<ScheduleResource>( ReadRequestBody(), new ScheduleConverterDeserialize() );
 				restSchedule.FiltersArray = parsedSchedule.FiltersArray;
+				existingSchedule.Filters = restSchedule.Filters;
+				existingSchedule.FiltersArray = parsedSchedule.FiltersArray;
 			}
 			ScheduleResource savedSchedule = FunctionalSaveScheduleChanges( api, id, existingSchedule, restSchedule );
 			seAccessor.AuthCreateResource( api, savedSchedule, true );
@@ -1497,8 +1501,19 @@ namespace WebReports.Rest.Services.V1
 
 					if ( !String.IsNullOrWhiteSpace( GroupFilterGridHtml ) )
 					{
-						// Group filters are cleared only when group grid HTML is present.
+						// Group filters are cleared and rebuilt only when group grid HTML is present.
 						pageInfo.Report.GroupFilters.Clear();
+
+						HtmTable groupFilterGrid = new HtmTable( GroupFilterGridHtml );
+
+						foreach ( HtmTableRow row in groupFilterGrid.Rows )
+						{
+							GroupFilter groupFilter = GetGroupFilterFromGridRow( pageInfo, row );
+							if ( groupFilter != null )
+							{
+								pageInfo.Report.GroupFilters.Add( groupFilter );
+							}
+						}
 					}
 
 				}
