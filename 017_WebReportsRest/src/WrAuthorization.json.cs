@@ -86,8 +86,12 @@ namespace WebReports.Rest
                     errorHandler.LogSilentError("Authorization", "Client provided an invalid Authorization header. The header value contained no spaces - it should contain one space.");
                 }
             }
-            // set the unauthorized response and throw the exception
-            throw new LanvalinRestException(LanvalinRestExceptionId.UnAuthorized);
+            // set the unauthorized response and throw the exception when authorization is required
+            if (mustBeAuthorized)
+            {
+                throw new LanvalinRestException(LanvalinRestExceptionId.UnAuthorized);
+            }
+            return false;
         }
 
 
