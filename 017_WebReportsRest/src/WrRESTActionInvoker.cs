@@ -134,7 +134,7 @@ namespace WebReports.Rest
                                 requestMethod = "PATCH";
                             }
                         }
-                        if (!string.IsNullOrEmpty(requestMethod))
+                        if (!string.IsNullOrEmpty(requestMethod) && actionInfo != null)
                         {
                             actionInfo.ActionName = string.Format("{0}_{1}_{2}", serviceName, actionInfo.ActionName, requestMethod);
                         }
