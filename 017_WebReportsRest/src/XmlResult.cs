@@ -11,7 +11,7 @@ namespace WebReports.Rest
         public XmlResult()
         {
             ContentType = "application/xml";
-            ContentEncoding = Encoding.Default;
+            ContentEncoding = Encoding.UTF8;
             Data = null;
         }
 
