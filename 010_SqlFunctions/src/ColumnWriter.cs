@@ -260,7 +260,7 @@ namespace SqlFunctions {
 						newCol=NormalizeName(this.GetCurrentPath().Substring(lastIndex+1),pathSeparator)+pathSeparator+name;
 						if (this.lowerCaseNames)
 						{
-							name=name.ToLower();
+							newCol=newCol.ToLower();
 						}
 					}
 					if ((trimLeadingDot & newCol.StartsWith(".")))
