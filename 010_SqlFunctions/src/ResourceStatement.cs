@@ -95,7 +95,7 @@ namespace SqlFunctions
 		    else if (database)
 		    {
 		        Engine = new ScriptRunner((string) null);
-		        ((ScriptRunner) Engine).ParseScript(null, fileName, TextUtil2.mH(context, path), null, null);
+		        ((ScriptRunner) Engine).ParseScript(null, fileName, TextUtil2.mH(context, fileName), null, null);
 		    }
 		    else if (template)
 		    {
