@@ -287,9 +287,10 @@ namespace SqlFunctions
             retVal = null;
          else
          {
-            // The string form is read only to count the digits after the decimal point. The
-            // numeric value is taken separately below.
+            // The string form is read only to count the digits after the decimal point and to spot
+            // an exponent form. The numeric value is taken separately below.
             String strArg = ScalarFunctionBase.Converter.GetValueAsString(args[0], null);
+            int expIdx = strArg.IndexOfAny(new[] { 'E', 'e' });
             int idx = strArg.IndexOf('.');
 
             int argDecimalPlaces = 0;
@@ -313,8 +314,8 @@ namespace SqlFunctions
 
             // The value is first rounded to the number of digits its own text shows after the '.',
             // which clears binary noise such as 2.675 stored as 2.67499..., before the requested
-            // rounding runs.
-            double result = RoundNonTruncate(argDecimalPlaces, arg0);
+            // rounding runs. Exponent forms skip that pass.
+            double result = expIdx > -1 ? arg0 : RoundNonTruncate(argDecimalPlaces, arg0);
 
             // Any non-zero third argument selects truncation instead of rounding.
             if (shouldTruncate)
