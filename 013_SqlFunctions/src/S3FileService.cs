@@ -416,6 +416,14 @@ namespace SqlFunctions
                 response.Close();
             }
             /// <summary>
+            /// Sends the PUT whose body S3WriteStream wrote and closes its response.
+            /// </summary>
+            public void SendUpload()
+            {
+                Send();
+                response.Close();
+            }
+            /// <summary>
             /// x-amz-date must be set before Sign, because the signature covers the x-amz headers.
             /// Sending again refreshes both the date and the signature.
             /// </summary>
@@ -486,9 +494,15 @@ namespace SqlFunctions
             }
             private string GetResource()
             {
-                // An empty path yields "/logs". A path without a leading slash gets one inserted,
-                // so "a.txt" becomes "/logs/a.txt".
+                // In virtual-host style the bucket goes in front: with bucket "logs" an empty path
+                // yields "/logs", and "a.txt" gets a slash inserted and becomes "/logs/a.txt". In path
+                // style the path already starts with the bucket segment, so no bucket is put in front.
                 string a = "/"+target.GetBucket();
+                bool v = this.request.RequestUri.Host.EndsWith(".s3.amazonaws.com", System.StringComparison.CurrentCultureIgnoreCase);
+                if (!v)
+                {
+                    a = "";
+                }
                 string b = target.GetPath();
                 bool c = string.IsNullOrEmpty(b);
                 if (!c)
@@ -606,7 +620,7 @@ namespace SqlFunctions
                 if (b)
                 {
                     inner.Close();
-                    this.request.Send();
+                    this.request.SendUpload();
                     inner = null;
                 }
             }
