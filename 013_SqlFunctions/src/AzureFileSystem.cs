@@ -439,6 +439,15 @@ namespace SqlFunctions
             }
 
             /// <summary>
+            /// Sends the PUT whose body AzureWriteStream wrote and closes its response.
+            /// </summary>
+            public void SendUpload()
+            {
+                this.Send();
+                this.response.Close();
+            }
+
+            /// <summary>
             /// x-ms-date has to be set before Sign, because every x-ms- header is part of the
             /// signed text.
             /// </summary>
@@ -621,10 +630,10 @@ namespace SqlFunctions
                 if (((disposing == true)
                             && (stream != null)))
                 {
-                    // The body is closed before Send, which signs and completes the PUT. Setting
+                    // The body is closed before SendUpload, which signs and completes the PUT. Setting
                     // stream to null stops a second Dispose from sending it again.
                     stream.Close();
-                    request.Send();
+                    request.SendUpload();
                     stream = null;
                 }
             }
