@@ -291,7 +291,8 @@ namespace SqlFunctions
 					// is empty and every cached key matches.
 					prefix = prefix.Substring(0, prefix.Length - 3);
 				}
-				IValueSource keys = columnCache.GetKeyList();
+				TypedHashtable<string, TimedValue> table = columnCache;
+				IValueSource keys = table.GetKeyList();
 				while (keys.YO())
 				{
 					string cachedKey = (string)keys.Yi();
@@ -301,7 +302,7 @@ namespace SqlFunctions
 						{
 							columns = new RecordList<ColumnInfo>();
 						}
-						ColumnInfo[] cached = (ColumnInfo[])columnCache.GetItem(cachedKey).A;
+						ColumnInfo[] cached = (ColumnInfo[])table.GetItem(cachedKey).A;
 						foreach (ColumnInfo item in cached)
 						{
 							columns.Add(item);
