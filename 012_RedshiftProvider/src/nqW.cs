@@ -262,7 +262,8 @@ namespace RedshiftProvider
 			// schema "PUBLIC" the prefix is "DEV\0PUBLIC\0" before trimming and "DEV\0PUBLIC"
 			// after.
 			prefix = StringUtil3.x(prefix, 0, prefix.Length - 1);
-			IBoxedValue keys = columnCache.i();
+			AliasDictionary<string, CacheSlot> cache = columnCache;
+			IBoxedValue keys = cache.i();
 			while (keys.HasNext())
 			{
 				string cachedKey = (string)keys.Next();
@@ -272,7 +273,7 @@ namespace RedshiftProvider
 					{
 						result = new ItemList<ColumnInfo>();
 					}
-					ColumnInfo[] cached = (ColumnInfo[])columnCache.R(cachedKey).G;
+					ColumnInfo[] cached = (ColumnInfo[])cache.R(cachedKey).G;
 					foreach (ColumnInfo column in cached)
 					{
 						result.Add(column);
