@@ -2496,7 +2496,7 @@ namespace SqlFunctions {
   }
   internal void CheckSslReady() {
   bool z = (connectionState == 2);
-  if (sslMode == 1) {
+  if (SslInitMode == 1) {
     z = (SslStage == 3);
   }
   if (z) {
