@@ -3967,7 +3967,7 @@ namespace SqlFunctions
 			bool aa = this.state == 2;
 			// Under protocol 1 the close signal waits for the TLS handshake (stage 3) rather than
 			// for the connected state.
-			bool ab = this.protocolVersion != 1;
+			bool ab = this.effectiveProtocolVersion != 1;
 			if (!ab)
 			{
 				aa = (this.connectStage == 3);
