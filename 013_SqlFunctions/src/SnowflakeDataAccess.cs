@@ -788,7 +788,7 @@ namespace SqlFunctions {
             ColumnInfoCollection columns = new ColumnInfoCollection();
             // Failures in either branch are only logged; the empty collection created above is
             // then used, so the query returns no rows instead of failing.
-            if (mode >= 2) {
+            if (mode == 2 || mode == 4) {
                 try {
                     columns = connection.GetForeignKeyColumns(catalog, schema, table);
                 }
