@@ -315,7 +315,7 @@ namespace SqlFunctions  {
 				if (_serverFunc.ContainsKey(funcName)) {
 					return _serverFunc.GetItem(funcName);
 				} else if (Utilities.EqualsIgnoreCase("FullFunction", _withQualifier)) {
-					return ResolveSqlFunction(name);
+					return ResolveSqlFunction(funcName);
 				}
 			} else if (mode == 0) {
 				if (_withQualifier.Equals("WithoutPrecedence")) {
