@@ -160,11 +160,6 @@ namespace SqlFunctions
       BatchGroup group = template.GetGroup();
       BatchItem item = new BatchItem(null, parameters);
 
-      // The item goes into both the group and the overall list. Group order drives result mapping,
-      // and overall order drives the returned array.
-      group.AddItem(item);
-      items.Add(item);
-
       // This creates the staging table on first use. BuildSql depends on it being created here
       // before execution.
       CachedTable command = group.GetCommand(dataAccess);
@@ -180,6 +175,11 @@ namespace SqlFunctions
       {
         dataAccess.PopulateRows(command, template.GetColumns(), values, 0);
       }
+
+      // The item goes into both the group and the overall list once its row is staged. Group order
+      // drives result mapping, and overall order drives the returned array.
+      group.AddItem(item);
+      items.Add(item);
     }
 
     /// <summary>
