@@ -721,18 +721,18 @@ namespace SqlFunctions
         /// </summary>
         private void DestroyKey()
         {
-            // The key object memory backs the key handle, and both are released together. Each
-            // pointer is set to zero so the method can run more than once.
-            if (this.keyObject != IntPtr.Zero)
-            {
-                Marshal.FreeHGlobal(this.keyObject);
-                this.keyObject = IntPtr.Zero;
-            }
-
+            // The key object memory backs the key handle, so the handle is destroyed before the
+            // memory is freed. Each pointer is set to zero so the method can run more than once.
             if (this.hKey != IntPtr.Zero)
             {
                 BCryptNative.DestroyKey(this.hKey);
                 this.hKey = IntPtr.Zero;
+            }
+
+            if (this.keyObject != IntPtr.Zero)
+            {
+                Marshal.FreeHGlobal(this.keyObject);
+                this.keyObject = IntPtr.Zero;
             }
         }
 
