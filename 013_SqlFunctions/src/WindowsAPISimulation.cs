@@ -593,17 +593,17 @@ namespace SqlFunctions
 
         private void ReleaseKey()
         {
-            bool flag = this.keyObject != IntPtr.Zero;
-            if (flag)
-            {
-                Marshal.FreeHGlobal(this.keyObject);
-                this.keyObject = IntPtr.Zero;
-            }
-            flag = (this.keyHandle != IntPtr.Zero);
+            bool flag = (this.keyHandle != IntPtr.Zero);
             if (flag)
             {
                 BCryptNative.DestroyKey(this.keyHandle);
                 this.keyHandle = IntPtr.Zero;
+            }
+            flag = this.keyObject != IntPtr.Zero;
+            if (flag)
+            {
+                Marshal.FreeHGlobal(this.keyObject);
+                this.keyObject = IntPtr.Zero;
             }
         }
 
