@@ -1964,10 +1964,7 @@ namespace SqlFunctions
 
             WriteBytesRange(sc, 0, bytesToCopy);
 
-            // A terminator is written only when no zero byte was found; if the string held one,
-            // nothing more is written and the packet has no terminator.
-            if (bytesToCopy == sc.Length)
-                this.WriteByteFromInt(0);
+            this.WriteByteFromInt(0);
         }
 
         #region Add/Get, WRITE mode ONLY
