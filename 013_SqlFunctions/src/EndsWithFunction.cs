@@ -13,7 +13,7 @@ namespace SqlFunctions
 			ValidateArgs(args);
 			if (IsNullValue(args[0]))
 			{
-				return false;
+				return 0;
 			}
 			if(IsNullValue(args[1]))
             {
