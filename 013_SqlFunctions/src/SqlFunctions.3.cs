@@ -530,7 +530,7 @@ namespace SqlFunctions
         /// Checks whether the first argument contains the second one.
         /// </summary>
         /// <param name="args"> function arguments </param>
-        /// <returns> 1 if found, 0 if not, false for a null first argument </returns>
+        /// <returns> 1 if found, 0 if not or for a null first argument </returns>
         public override object Evaluate(object[] args)
         {
             ValidateArgs(args);
@@ -539,9 +539,8 @@ namespace SqlFunctions
             b = !IsNullValue(args[0]);
             if (!b)
             {
-                // A null first argument gives the boolean false, whereas the other results are the
-                // ints 0 and 1.
-                obj = false;
+                // A null first argument gives the int 0, as when the text is not found.
+                obj = 0;
             }
             else
             {
