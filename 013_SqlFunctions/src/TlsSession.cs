@@ -1889,7 +1889,7 @@ namespace SqlFunctions {
 								break;
 							}
 						}
-						if (ac == 0) {
+						if (ac < 0) {
 							FatalAlert(47, bn);
 						}
 					}
