@@ -3157,6 +3157,8 @@ namespace SqlFunctions {
 					w = "A certification chain processed correctly but terminated in a root certificate not trusted by the trust provider.";
 				}
 			} catch (Exception ap) {
+				v = TlsConstants.i;
+				w = "Error verifying certificate chain: " + ap.Message;
 				ReportError(280, "Error verifying certificate chain: " + ap);
 			}
 			if (isClient) {
