@@ -96,8 +96,7 @@ namespace SqlFunctions {
 		}
 
 		/// <summary>
-		/// A null argument gives 0, not null. An empty string has no first character, so indexing
-		/// it throws.
+		/// A null argument or an empty string gives 0, not null.
 		/// </summary>
 		public override object Evaluate(FunctionEvaluationContext context, object[] args) {
 
@@ -108,7 +107,10 @@ namespace SqlFunctions {
 				return 0;
 
 			// returns unicode value
-			return (int) Converter.GetValueAsString(args[0], null)[0];
+			string text = Converter.GetValueAsString(args[0], null);
+			if (string.IsNullOrEmpty(text))
+				return 0;
+			return (int) text[0];
 		}
 
 	}
