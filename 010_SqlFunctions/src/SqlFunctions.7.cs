@@ -112,8 +112,8 @@ namespace SqlFunctions {
                     joinCondition = joinCriteria.GetAt(0);
                     for (i = 1; i < joinCriteria.CountItems(); ++i) {
                         // Criteria are chained left to right: with three criteria a, b, c the
-                        // condition becomes ((a, b), c).
-                        joinCondition = new SqlCriteria(joinCondition, ComparisonType.EQUAL, joinCriteria.GetAt(i));
+                        // condition becomes ((a AND b) AND c).
+                        joinCondition = new SqlCondition(joinCondition, SqlLogicalOperator.And, joinCriteria.GetAt(i));
                     }
                 }
                 partitionTables.Add(partitionTable);
