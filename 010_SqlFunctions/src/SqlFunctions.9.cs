@@ -77,7 +77,7 @@ namespace SqlFunctions
 		
 		/// <summary>
 		/// Works out the general-purpose flag bits. A value set on the entry is used as is; -1
-		/// means derive them: 1 for encryption, 8 for a data descriptor on seekable output, 2048
+		/// means derive them: 1 for encryption, 8 when a data descriptor trails the data, 2048
 		/// for a UTF-8 name, and speed bits for methods 8 and 9.
 		/// </summary>
 		private int GetFlags(EntryHeader entry)
@@ -96,7 +96,7 @@ namespace SqlFunctions
 				{
 					flags |= 1;
 				}
-				check = !output.CanSeek();
+				check = !entry.M() && !output.CanSeek();
 				if (!check)
 				{
 					flags |= 8;
@@ -836,7 +836,8 @@ namespace SqlFunctions
             sink.a(savedPosition);
         }
         /// <summary>
-        /// Always false, so GetFlags never sets bit 8 for this sink.
+        /// Always false, so for this sink GetFlags sets bit 8 only for an entry that always writes a
+        /// trailing descriptor.
         /// </summary>
         public bool CanSeek()
         {
@@ -1078,8 +1079,8 @@ namespace SqlFunctions
         public bool CanSeek()
         {
             bool result;
-            // True when there is no way to seek back, which is when GetFlags sets the data
-            // descriptor bit.
+            // True when there is no way to seek back; GetFlags then sets the data descriptor
+            // bit.
             bool check = this.byteSink != null || stream == null || !stream.J.CanSeek;
             if (!check)
             {
