@@ -12,6 +12,10 @@ namespace MongoDbProvider
 			bool result = WildcardMatcher.MatchChars(input.ToCharArray(), 0, pattern.ToCharArray(), 0, ignoreCase);
 			return result;
 		}
+		private static bool InRange(char start, char end, char c)
+		{
+			return (start <= c && c <= end) || (start >= c && end <= c);
+		}
 		public static bool MatchChars(char[] input, int inputIndex, char[] pattern, int patternIndex, bool ignoreCase)
 		{
 			bool result;
@@ -68,7 +72,8 @@ namespace MongoDbProvider
 								{
 									return false;
 								}
-								if (pattern[patternIndex] == input[inputIndex])
+								if (pattern[patternIndex] == input[inputIndex]
+									|| (ignoreCase && char.ToUpper(pattern[patternIndex]) == char.ToUpper(input[inputIndex])))
 								{
 									break;
 								}
@@ -86,6 +91,12 @@ namespace MongoDbProvider
 										break;
 									}
 									if (pattern[patternIndex] >= input[inputIndex] && rangeEnd <= input[inputIndex])
+									{
+										break;
+									}
+									// With ignoreCase, the upper- and lower-case forms of the char are tried too.
+									if (ignoreCase && (WildcardMatcher.InRange(pattern[patternIndex], rangeEnd, char.ToUpper(input[inputIndex]))
+										|| WildcardMatcher.InRange(pattern[patternIndex], rangeEnd, char.ToLower(input[inputIndex]))))
 									{
 										break;
 									}
@@ -121,7 +132,6 @@ namespace MongoDbProvider
 							char patternChar = pattern[patternIndex];
 							char inputChar = input[inputIndex];
 							// Case folding uses char.ToUpper, so it follows the current culture.
-							// It is not applied inside '[..]' sets.
 							if (ignoreCase)
 							{
 								patternChar = char.ToUpper(patternChar);
