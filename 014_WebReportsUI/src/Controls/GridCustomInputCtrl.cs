@@ -11,6 +11,7 @@ namespace WebReports.UI.Controls {
 			// The textbox is built during init so it exists before postback data loads, which
 			// means Value set later does not reach it unless RenderControl runs again.
 			RenderControl(false);
+			base.OnInit(e);
 		}
 
 		public override string Value {
