@@ -23,6 +23,7 @@ namespace WebReports.UI.Controls
         protected override void OnInit(EventArgs e)
         {
             RenderControl(false);
+            base.OnInit(e);
         }
 
         public void SetWrapperAttribute(string name, string value) {      
