@@ -17,12 +17,12 @@ namespace WebReports.Api.Programmability
     public static class AssemblyServerCode
     {
         private static readonly Dictionary<string, AssemblyInterfaceWorker> workers = new Dictionary<string, AssemblyInterfaceWorker>();
+        private static readonly Dictionary<string, Assembly> resolvedAssemblies = new Dictionary<string, Assembly>();
 
         /// <summary>
         /// Each worker's Initialize subscribes its own AssemblyResolve to this AppDomain, which reads the dependency from its
-        /// assembly's folder and throws where that folder lacks it; the first such throw would end the resolve before the
-        /// worker whose folder holds the file. This resolver, subscribed before any worker, answers first (the first assembly
-        /// a handler gives ends the resolve) from every worker's folder, loading the file as the workers do.
+        /// assembly's folder only. This resolver, subscribed before any worker, answers first (the first assembly a handler
+        /// gives ends the resolve) from every worker's folder, loading each file once as the workers do.
         /// </summary>
         static AssemblyServerCode()
         {
@@ -37,7 +37,20 @@ namespace WebReports.Api.Programmability
                 paths = workers.Keys.ToArray();
             }
             string file = paths.Select(p => Path.Combine(Path.GetDirectoryName(p), args.Name.Split(',')[0] + ".dll")).FirstOrDefault(File.Exists);
-            return file == null ? null : Assembly.Load(File.ReadAllBytes(file));
+            if (file == null)
+            {
+                return null;
+            }
+            lock (resolvedAssemblies)
+            {
+                Assembly loaded;
+                if (!resolvedAssemblies.TryGetValue(file, out loaded))
+                {
+                    loaded = Assembly.Load(File.ReadAllBytes(file));
+                    resolvedAssemblies.Add(file, loaded);
+                }
+                return loaded;
+            }
         }
 
         public static object Invoke(SessionInfo sessionInfo, ServerCode serverCode, object[] args)
