@@ -286,9 +286,9 @@ namespace WebReports.Rest.Services
 
         [ActionName("EntitiesHandlerIDFieldsFID_Batch")]
         [HttpPut]
-        public System.Net.HttpStatusCode UpdateEntityField(Api api, string id, string fid, EntityFieldResource restEntityField)
+        public System.Net.HttpStatusCode UpdateEntityField(Api api, string cid, string fid, EntityFieldResource restEntityField)
         {
-            efAccessor.AuthSaveResource(api, id, fid, restEntityField);
+            efAccessor.AuthSaveResource(api, cid, fid, restEntityField);
 
             return System.Net.HttpStatusCode.NoContent;
         }
