@@ -1713,6 +1713,11 @@ namespace WebReports.Rest.Services.V1
                         HtmTable GroupFilterGridHtmlTable = new HtmTable(GroupFilterGridHtml);
                         foreach (HtmTableRow tableRow in GroupFilterGridHtmlTable.Rows)
                         {
+                            GroupFilter groupFilter = GetGroupFilterFromGridRow(pageInfo, tableRow);
+                            if (groupFilter != null)
+                            {
+                                pageInfo.Report.GroupFilters.Add(groupFilter);
+                            }
                         }
                     }
                 }
