@@ -57,6 +57,7 @@ namespace WebReports.UI.Controls
                 logger.ErrorFormat("LoadData: Connection Failed: {0} {1}: {2}", dataSource.DbType, sourceName, x.Message);
                 dataSourceNode.Attributes["data-error"] = "1";
                 dataSourceNode.Html += ": Object load error (see log for details).";
+                return;
             }
             logger.DebugFormat("LoadData: Connection Succeeded: {0} {1}", dataSource.DbType, sourceName);
             switch (sourceType)
