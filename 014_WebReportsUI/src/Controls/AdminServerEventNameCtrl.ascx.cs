@@ -46,14 +46,14 @@ namespace WebReports.UI.Controls {
             TreeNode dataSourceNode = ServerEventNameTree.Nodes.Add(sourceName, TreeNode.NodeType.Any);
             dataSourceNode.Expanded = true;
 
-            // An empty type or connection string is flagged, but loading still goes on.
+            // An empty type or connection string is flagged.
             if (dbType == "" || dataConnStr == "") {
                 dataSourceNode.Attributes["data-error"] = "1";
                 dataSourceNode.Nodes.Add(pageInfo.LanguageDict.GetInfo("AdminObjectsNoInfo").Html);
             }
 
             // A failed connection test is logged and marked on the node rather than thrown, so the
-            // tree still renders. The "Succeeded" debug line below is written in both cases.
+            // tree still renders, without the methods.
             try {
                 DataObjectBase objectBase = DataObjectBase.GetDataObject(pageInfo, source.DbType, dataConnStr);
                 objectBase.TestDataSourceConnection(source.DbType, dataConnStr);
@@ -66,6 +66,7 @@ namespace WebReports.UI.Controls {
                 logger.ErrorFormat("LoadData: Connection Failed: {0}: {1}", source.DbType, e.Message);
                 dataSourceNode.Attributes["data-error"] = "1";
                 dataSourceNode.Html += ": Object load error (see log for details).";
+                return;
             }
             logger.DebugFormat("LoadData: Connection Succeeded: {0}", source.DbType);
 
