@@ -64,6 +64,7 @@ namespace WebReports.UI.Controls
 
                 node.Attributes["data-error"] = "1";
                 node.Html = node.Html + ": Object load error (see log for details).";
+                return;
             }
             logger.DebugFormat("LoadData: Connection Succeeded: {0}", ds.DbType);
 
