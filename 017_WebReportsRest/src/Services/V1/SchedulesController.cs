@@ -1526,7 +1526,7 @@ namespace WebReports.Rest.Services.V1
 				string filterTitle = HttpUtility.HtmlDecode( tableRow.Attributes [ "data-title" ] );
 
 				// A leading '=' marks the filter text as a formula.
-				bool isFormula = filterText.Length > 0 && filterText [ 0 ] == '=';
+				bool isFormula = !string.IsNullOrEmpty( filterText ) && filterText [ 0 ] == '=';
 				
 
 				if ( string.IsNullOrWhiteSpace( filterText ) && (!isFormula) )
