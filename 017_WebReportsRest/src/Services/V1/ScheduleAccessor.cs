@@ -1730,7 +1730,7 @@ namespace WebReports.Rest.Services.V1
                 string value = tableRow.Cells[2].DecodeText();
                 string title = System.Web.HttpUtility.HtmlDecode(tableRow.Attributes["data-title"]);
 
-                bool isFormula = name.Length > 0 && name[0] == '=';
+                bool isFormula = !string.IsNullOrEmpty(name) && name[0] == '=';
 
                 if (string.IsNullOrWhiteSpace(name) && !isFormula)
                 {
