@@ -6,7 +6,6 @@ using System.Web.UI.HtmlControls;
 using WebReports.Api.Common;
 using System.Web.UI.WebControls;
 using WebReports.Ajax;
-using System.Web;
 
 namespace WebReports.UI.Controls
 {
@@ -162,14 +161,13 @@ namespace WebReports.UI.Controls
                 if (SearchMode.HasFlag(SearchModes.Callback))
                     SearchBoxSearchButton.Visible = true;
 
-                // Both placeholders are sent as encoded JSON keyed by enum name ("FilterTree",
-                // "Callback") so the client can swap the text when the mode changes without a
-                // round trip.
-                TreeContainer.Attributes["data-searchplaceholdertext"] = HttpUtility.HtmlAttributeEncode(Json.Serialize(new Dictionary<string, string>
+                // Both placeholders are sent as JSON keyed by enum name ("FilterTree", "Callback")
+                // so the client can swap the text when the mode changes without a round trip.
+                TreeContainer.Attributes["data-searchplaceholdertext"] = Json.Serialize(new Dictionary<string, string>
                 {
                     { SearchModes.FilterTree.ToString(), PageInfo.LanguageDict.GetInfo(SearchBoxFilterModePlaceholderId, false).Html },
                     { SearchModes.Callback.ToString(), PageInfo.LanguageDict.GetInfo(SearchBoxCallbackModePlaceholderId, false).Html }
-                }));
+                });
 
                 wrTreeSearchModeSelect.PageInfo = PageInfo;
 
