@@ -5,8 +5,8 @@ namespace SqlFunctions {
 		private ResultDataType resultType;
 		
 		public override object Evaluate(FormulaEvaluationContext ctx, IResultSet rs) {
-			// Missing or unparsable values become -1.
-			int scale = StringUtil.sv((string) SchemaDefinitions.GetValueByName(rs, "NumericScale", 16), -1);
+			// Missing or unparsable values become -1. sys_procedureparameters spells the column NumbericScale.
+			int scale = StringUtil.sv((string) SchemaDefinitions.GetValueByName(rs, "NumbericScale", 16), -1);
 			int dataType = StringUtil.sv((string) SchemaDefinitions.GetValueByName(rs, "DataType", 16), -1);
 			
 			// A negative scale yields null whatever the data type.
