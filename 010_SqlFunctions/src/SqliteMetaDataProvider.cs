@@ -127,9 +127,9 @@ namespace SqlFunctions {
 				string sqlTable3 = StringUtil.KM("DROP TABLE IF EXISTS {0};\n", new string[]{ sqlTable });
 				this.ExecuteAndClose(new SQLQuery(new SqlParser(sqlTable3, null, StatementType.UNKNOWN), 1), null, 0);
 			}
-			// CREATE TABLE AS SELECT copies the rows and column names, so an existing destination
-			// makes this fail when overWrite is false.
-			string sqlTable4 = StringUtil.KM("CREATE TABLE {0} AS SELECT * FROM {1};", new string[]{ sqlTable, sqlTable2 });
+			// CREATE TABLE AS SELECT copies the column names, and WHERE 0 keeps every row out (callers
+			// copy the rows they want). An existing destination makes this fail when overWrite is false.
+			string sqlTable4 = StringUtil.KM("CREATE TABLE {0} AS SELECT * FROM {1} WHERE 0;", new string[]{ sqlTable, sqlTable2 });
 			this.ExecuteAndClose(new SQLQuery(new SqlParser(sqlTable4, null, StatementType.UNKNOWN), 1), null, 0);
 			return newTable;
 		}
