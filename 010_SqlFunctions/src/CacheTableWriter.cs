@@ -478,7 +478,7 @@ namespace SqlFunctions
     /// Applies the differences between the cache and the source to the table: add missing columns,
     /// then rename, retype or resize changed ones, then drop cache-only columns. Each step runs
     /// only if its match flag is set. A failed step is logged and rethrown. Returns true if
-    /// anything changed, although column drops do not set this flag.
+    /// anything changed, column drops included.
     /// </summary>
     protected internal virtual bool AlterColumns(SqlTable table, ColumnInfo[] sourceColumns, ColumnInfo[] cachedColumns, ImportOptions options)
     {
@@ -650,6 +650,7 @@ namespace SqlFunctions
             {
               this.Logger.Log(DataAccessBase2.debugLogLevel, "", "[ |Q-Id]\t[{1}|{2}] The column [{0}] has been drop from the schema.", new string[]{column.GetColumnAlias(), "META", "Schema"}, "META", "Schema");
             }
+            altered = true;
           }
           catch (Exception ex)
           {
