@@ -131,6 +131,10 @@ internal sealed class CaseKeyWord : IDocumentVisitor
 					{
 						throw new ScriptException(this.GetName(), e.GetBaseMessage(), element);
 					}
+					catch (ArgumentException e)
+					{
+						throw new ScriptException(this.GetName(), e.Message, element);
+					}
 				}
 			}
 
