@@ -92,6 +92,13 @@ namespace WebReports.UI.Controls
                     UIUtilities.RegisterPageError(this, "GeneralErrorMsg", ex);
                     return;
                 }
+
+                if (execution == null)
+                {
+                    Settings.SetDefaultLanguage();
+                    UIUtilities.RegisterPageError(this, "UnauthorizedMsg", null);
+                    return;
+                }
             }
 
             Settings.SetValue("Language", language);
