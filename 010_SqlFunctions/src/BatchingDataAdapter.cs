@@ -16,7 +16,6 @@ namespace SqlFunctions {
         private int batchSize;
         private IBatchOperationMgr batchManager;
         private int batchCount = 0;
-        private IDbCommand lastCommand;
         private System.Collections.Generic.List<IDataParameter[]> rowParameters = new System.Collections.Generic.List<IDataParameter[]>();
         /// <summary>
         /// Create a new connection from type object.
@@ -40,7 +39,6 @@ namespace SqlFunctions {
         }
         protected override void InitializeBatching() {
             this.batchCount = 0;
-            this.lastCommand = null;
             this.rowParameters.Clear();
         }
         /// <summary>
@@ -48,7 +46,6 @@ namespace SqlFunctions {
         /// GetBatchedParameter, which reads the copy of the given identifier.
         /// </summary>
         protected override int AddToBatch(IDbCommand command) {
-            this.lastCommand = command;
 // The cast throws if the command is not a SqlCommandBase from this provider.
 SqlCommandBase elasticsearchCommand = ((SqlCommandBase)(command));
 SqlParser statement = elasticsearchCommand.GetSqlParser(command.CommandText);
@@ -69,7 +66,6 @@ SqlParser statement = elasticsearchCommand.GetSqlParser(command.CommandText);
         }
         protected override void ClearBatch() {
             this.batchCount = 0;
-            this.lastCommand = null;
             this.rowParameters.Clear();
             if ((this.batchManager != null)) {
                 this.batchManager.ClearBatch();
@@ -109,7 +105,6 @@ Exception ex = this.batchManager.GetBatchError(commandCount);
                 this.batchManager = null;
             }
             this.batchCount = 0;
-            this.lastCommand = null;
             this.rowParameters.Clear();
         }
         protected override IDataParameter GetBatchedParameter(int commandIdentifier, int parameterIndex) {
