@@ -829,7 +829,6 @@ namespace SqlFunctions
 				FeedName = "feed";
 			}
 			state.Operation = OperationName.Evaluate(context);
-			savedAuthToken = context.Session.AuthToken;
 			if (User != null)
 			{
 				state.User = User.Evaluate(context);
