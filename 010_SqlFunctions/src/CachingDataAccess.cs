@@ -583,16 +583,6 @@ namespace SqlFunctions {
               insertStatement.Close();
             }
           }
-          bool excluded = true;
-          if ((StringUtil.Xh(catalog) || StringUtil.sx(catalog, column.GetCatalogName()))
-              && (StringUtil.Xh(schema) || StringUtil.sx(schema, column.GetSchemaName()))) {
-            // Catalog and schema must match before the table name is checked. A blank table name
-            // then keeps the column.
-            excluded = !StringUtil.Xh(table) && !StringUtil.sx(table, column.GetTableName());
-          }
-          if (!excluded) {
-            matches.b(column);
-          }
         }
       }
       catch (Exception) {
@@ -611,13 +601,17 @@ namespace SqlFunctions {
             }
           }
         }
-        matches = new ColumnInfoCollection();
-        foreach (ColumnInfo column in columns) {
-          if ((StringUtil.Xh(catalog) || StringUtil.sx(catalog, column.GetCatalogName()))
-              && (StringUtil.Xh(schema) || StringUtil.sx(schema, column.GetSchemaName()))
-              && (StringUtil.Xh(table) || StringUtil.sx(table, column.GetTableName()))) {
-            matches.b(column);
-          }
+      }
+      foreach (ColumnInfo column in columns) {
+        bool excluded = true;
+        if ((StringUtil.Xh(catalog) || StringUtil.sx(catalog, column.GetCatalogName()))
+            && (StringUtil.Xh(schema) || StringUtil.sx(schema, column.GetSchemaName()))) {
+          // Catalog and schema must match before the table name is checked. A blank table name
+          // then keeps the column.
+          excluded = !StringUtil.Xh(table) && !StringUtil.sx(table, column.GetTableName());
+        }
+        if (!excluded) {
+          matches.b(column);
         }
       }
       return matches.ToArray();
