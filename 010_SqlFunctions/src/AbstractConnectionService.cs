@@ -75,10 +75,6 @@ namespace SqlFunctions {
             // Monitor.Wait needs the caller to own the monitor of notifier. It releases that
             // monitor while waiting and returns on timeout without throwing.
             lock (notifier) {
-				if (notifier.Signalled) {
-					notifier.Signalled = false;
-					return;
-				}
 				try {
 					int start = Environment.TickCount;
 					while (!notifier.Signalled) {
