@@ -59,19 +59,10 @@ namespace SqlFunctions
 
 				// Raises releasedCount to pages minus cache size, e.g. 7 pages with size 5 gives
 				// 2; the count never goes down until Reset.
-				int released = releasedCount;
 				for (var c = releasedCount; c < GetPageCount() - cacheSize; c++)
 				{
+					pages.SetAt(c, null);
 					releasedCount++;
-				}
-				if (releasedCount > released)
-				{
-					RecordList<object> kept = new RecordList<object>();
-					for (int i = 0; i < pages.CountItems(); i++)
-					{
-						kept.Add(i < releasedCount ? null : pages.GetAt(i));
-					}
-					pages = kept;
 				}
 
 			}
