@@ -444,14 +444,7 @@ namespace SqlFunctions
 		
 		public void  Write(byte[] buffer, int offset, int count)
 		{
-			try
-			{
-				ApplyFilter(buffer, count);
-			}
-			catch (System.Exception)
-			{
-				throw;
-			}
+			ApplyFilter(buffer, count);
 		}
 		
 		private byte[] EncodeString(System.String value)
