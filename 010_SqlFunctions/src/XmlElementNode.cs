@@ -179,12 +179,7 @@ namespace SqlFunctions
 				else
 				{
 					// A name already present has its value replaced, so no attribute is written twice.
-					ValueList values = new ValueList();
-					for (int index = 0; index < attributeValues.T(); index++)
-					{
-						values.Add(index == existing ? (object)value : attributeValues.S(index));
-					}
-					attributeValues = values;
+					attributeValues.SetAt(existing, (object)value);
 				}
 			}
 		}
