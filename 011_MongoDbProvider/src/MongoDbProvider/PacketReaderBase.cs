@@ -148,16 +148,17 @@ namespace MongoDbProvider
 
 		public float ReadSingleBE()
 		{
-			byte[] bytes = Fetch(4);
-			float value = GetSingleBE(new byte[] { bytes[0], bytes[1], bytes[2], bytes[3] }, 0);
+			// ReadBytes gives an array of exactly the bytes read, which GetSingleBE reverses whole.
+			byte[] bytes = ReadBytes(4);
+			float value = GetSingleBE(bytes, 0);
 
 			return value;
 		}
 
 		public double ReadDoubleBE()
 		{
-			byte[] bytes = Fetch(8);
-			double value = GetDoubleBE(new byte[] { bytes[0], bytes[1], bytes[2], bytes[3], bytes[4], bytes[5], bytes[6], bytes[7] }, 0);
+			byte[] bytes = ReadBytes(8);
+			double value = GetDoubleBE(bytes, 0);
 
 			return value;
 		}
