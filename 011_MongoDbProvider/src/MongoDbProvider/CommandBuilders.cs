@@ -288,15 +288,8 @@ namespace MongoDbProvider
 			{
 				for (int i = 0; i < Rows.Length; i++)
 				{
-					string delVal = "";
-					try
-					{
-						// A failed read is passed on to the caller.
-						delVal = Rows[i].GetString("_id");
-					}
-					catch (Exception ex) {
-						throw;
-					}
+					// A failed read is passed on to the caller.
+					string delVal = Rows[i].GetString("_id");
 					bsonBuilder.WriteStartElement(i.ToString(), 3);
 					bsonBuilder.WriteStartElement("q", 3);
 					EvdeFen.Sql.SqlCriteria crit = new EvdeFen.Sql.SqlCriteria((EvdeFen.Sql.SqlExpression) new EvdeFen.Sql.SqlGeneralColumn("_id"), EvdeFen.Sql.ComparisonType.EQUAL, (EvdeFen.Sql.SqlExpression) new EvdeFen.Sql.SqlValueExpression(new EvdeFen.Sql.SqlValue(EvdeFen.Sql.SqlValueType.STRING, delVal)));
@@ -369,14 +362,9 @@ namespace MongoDbProvider
 					foreach (EvdeFen.Sql.SqlColumn sCol in this.Columns)
 					{
 						var ColumnName = sCol.GetColumnName();
-						var upVal = "";
-						try {
-							// Row values are read by column name, not alias; a failed read is
-							// passed on to the caller.
-							upVal = Rows[i].GetString(ColumnName);
-						} catch (Exception ex) {
-							throw;
-						}
+						// Row values are read by column name, not alias; a failed read is
+						// passed on to the caller.
+						var upVal = Rows[i].GetString(ColumnName);
 						var SetExpr = new EvdeFen.Sql.SqlValueExpression(new EvdeFen.Sql.SqlValue(SqlValueType.STRING, upVal));
 						if (StringUtil.EqualsIgnoreCase("_id", sCol.GetColumnName())) {
 							sCrit = new EvdeFen.Sql.SqlCriteria((EvdeFen.Sql.SqlExpression) new EvdeFen.Sql.SqlGeneralColumn("_id"), EvdeFen.Sql.ComparisonType.EQUAL, SetExpr);
@@ -473,15 +461,7 @@ namespace MongoDbProvider
 					// Values are read by the normalized column name, while the "P_id" check and
 					// $set names use the raw name.
 					var ColumnName = StringUtil.NormalizeName(sCol.GetColumnName());
-					var upVal = "";
-					try
-					{
-						upVal = this.Rows[i].GetString(ColumnName);
-					}
-					catch (Exception ex)
-					{
-						throw;
-					}
+					var upVal = this.Rows[i].GetString(ColumnName);
 					// The "P_id" column is matched to the document key "_id". Its type comes from
 					// the table metadata when that lookup works, otherwise it defaults to 16.
 					if (StringUtil.EqualsIgnoreCase("P_id", sCol.GetColumnName()))
@@ -589,13 +569,8 @@ namespace MongoDbProvider
 			bsonBuilder.WriteStartElement("documents", 4);
 			bsonBuilder.WriteStartElement("0", 3);
 			EvdeFen.Sql.SqlValueExpression ve2 = Statement.GetParameterList().Get(1);
-			ElementNode document = null;
-			try {
-				// If the text does not parse, the parse error is passed on to the caller.
-				document = ElementNode.Parse(ve2.Evaluate().GetValueAsString(""));
-			} catch (Exception ex) {
-				throw;
-			}
+			// If the text does not parse, the parse error is passed on to the caller.
+			ElementNode document = ElementNode.Parse(ve2.Evaluate().GetValueAsString(""));
 			BsonDocumentWriter jsonBuilder = new BsonDocumentWriter(bsonBuilder);
 			jsonBuilder.Serialize(document);
 			bsonBuilder.CloseElement();
