@@ -110,15 +110,15 @@ namespace RedshiftProvider
 		
 		public float ReadBigEndianFloat()
 		{
-			byte[] bytes = EnsureBuffer(4);
-			float value = ToBigEndianFloat(new byte[] { bytes[0], bytes[1], bytes[2], bytes[3] }, 0);
+			byte[] bytes = ReadByteArray(4);
+			float value = ToBigEndianFloat(bytes, 0);
 			return value;
 		}
 		
 		public double ReadBigEndianDouble()
 		{
-			byte[] bytes = EnsureBuffer(8);
-			double value = ToBigEndianDouble(new byte[] { bytes[0], bytes[1], bytes[2], bytes[3], bytes[4], bytes[5], bytes[6], bytes[7] }, 0);
+			byte[] bytes = ReadByteArray(8);
+			double value = ToBigEndianDouble(bytes, 0);
 			return value;
 		}
 		
