@@ -66,11 +66,7 @@ namespace SqlFunctions {
 
         public void ForwardWrite(byte[] data, int offset, int count) {
             if(listener != null) {
-				try {
-					listener.ForwardWrite(data, offset, count);
-				} catch (Exception) {
-					throw;
-				}
+				listener.ForwardWrite(data, offset, count);
 			}
 			this.Position += count;
 		}
