@@ -106,10 +106,6 @@ namespace SqlFunctions
 		public override ObjectList ResolveAllValues(String pattern, bool resolve)
 		{
 		    bool matchAll = pattern == null;
-		    if (pattern == null)
-		    {
-		        pattern = "*";
-		    }
 		    String[] names = this.Source.GetAll();
 		    ObjectList matches = new ObjectList();
 		    for (int i = 0; i < names.Length; i++)
