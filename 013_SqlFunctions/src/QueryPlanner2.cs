@@ -48,10 +48,7 @@ namespace SqlFunctions
         {
             SqlBuilder builder = SqlBuilder.CreateBuilder();
             ItemList<ITreeNode> workingNodes = new ItemList<ITreeNode>();
-            for (int copyIndex = 0; copyIndex < nodes.CountItems(); copyIndex++)
-            {
-                workingNodes.Add(nodes.GetItem(copyIndex));
-            }
+            workingNodes.AddRange(nodes);
             nodes = workingNodes;
             // Limit is kept only for a partial result over exactly one table. With more tables it
             // would cut rows before the join.
