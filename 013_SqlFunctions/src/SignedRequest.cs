@@ -1050,7 +1050,7 @@ namespace SqlFunctions
 		    private void HexEncode(LogBuilder data, LogBuilder result)
 		    {
 			      byte[] bytes = StringUtil.fR(data.J());
-			      result.W(BitConverter.ToString(bytes).Replace("-", "").ToLowerInvariant());
+			      result.W(Utilities.GetEncodedString(Utilities.EncodeHex(bytes, false), "ISO8859-1"));
 		    }
 		    protected internal void Hash(LogBuilder data, string algorithm, int format, LogBuilder result)
 		    {
