@@ -639,35 +639,11 @@ namespace SqlFunctions {
 		}
 
 		/// <summary>
-		/// Escapes double quotes, backslashes and control characters, except CR and LF, which become
-		/// spaces, so raw SQL can sit inside a JSON string on a single line.
+		/// Turns CR and LF into spaces and JSON-escapes the rest (quotes, backslashes, control
+		/// characters), so raw SQL can sit inside a JSON string on a single line.
 		/// </summary>
 		protected internal static String EscapeString(String a) {
-			TextBuilder f = new TextBuilder();
-
-			for (int b = 0; b < a.Length; b++) {
-				char c = a[b];
-
-				if (c == '\"') {
-					f.uS("\\\"");
-				}
-				else if (c == '\\') {
-					f.uS("\\\\");
-				}
-				else if (c == '\r' || c == '\n') {
-					f.uS(" ");
-				}
-				else if (c < ' ') {
-					f.uS("\\u" + ((int) c).ToString("x4"));
-				}
-				else {
-					f.uS(c);
-				}
-			}
-
-			String str = f.ToString();
-
-			return str;
+			return Utilities.EscapeJson(a.Replace('\r', ' ').Replace('\n', ' '), false);
 		}
 
 		/// <summary>
