@@ -354,9 +354,9 @@ namespace WebReports.UI.Controls {
 		}
 		/// <summary>
 		/// fullName is either "entity" or "category path|*{*}*|entity", split at the last
-		/// separator. Returns an empty list when the entity is not found, a single message node
-		/// when no columns are visible, and null on metadata, connection or scheduler errors;
-		/// callers treat null as a reason to skip the entity.
+		/// separator. Returns an empty list when the entity is not found or the active role may not
+		/// use it, a single message node when no columns are visible, and null on metadata,
+		/// connection or scheduler errors; callers treat null as a reason to skip the entity.
 		/// </summary>
 		public static List<TreeNode> GetEntityColumnTreeNodes(PageInfo pageInfo, string fullName) {
 			var splitResult = fullName.LastIndexOf("|*{*}*|");
@@ -372,6 +372,15 @@ namespace WebReports.UI.Controls {
 			}
 			if (entity == null) {
 				logger.Error("Entity '" + fullName + "' could not be found in collection.");
+				return nodes;
+			}
+			// A data object the active role may not use lists no columns, by the same rule as the tree.
+			string dataObjectId = (!String.IsNullOrEmpty(entity.ClonedFrom) && entity.Affinity == ObjectAffinity.Custom) ? entity.ClonedFrom : entity.Id;
+			bool isCustomSQLObject = entity.Affinity == ObjectAffinity.Custom && entity.ObjectType == "sql";
+			bool allowed = isCustomSQLObject
+				? (pageInfo.SetupData.Roles.ActiveRole.Security.IncludeReportCustomSQLObjects || pageInfo.SetupData.General.IsAllowReportCustomSQLObjects)
+				: pageInfo.SetupData.Roles.ActiveRole.Security.DataObjects.IsAllowed(dataObjectId);
+			if (!allowed) {
 				return nodes;
 			}
 
@@ -460,19 +469,6 @@ namespace WebReports.UI.Controls {
 			PageInfo pageInfo = SessionVar.GetPageInfo(true);
 			if (reportName != null) { // Support for loading the nodes of embedded dashboards...tree is loaded or searched but there is no report object initialized at the time, but we still want to support viewing columns
 				pageInfo.ReportObjectFactory.LoadFromRepository(reportName, false);
-			}
-			int sep = fullName.LastIndexOf("|*{*}*|");
-			string lookupName = sep != -1 ? fullName.Substring(sep + "|*{*}*|".Length) : fullName;
-			Entity lookupEntity = pageInfo.SetupData.Entities.GetEntity(pageInfo, sep != -1 ? fullName.Substring(0, sep) : "", lookupName)
-				?? pageInfo.SetupData.Entities.GetEntity(pageInfo, string.Empty, lookupName);
-			if (lookupEntity != null) {
-				string dataObjectId = (!String.IsNullOrEmpty(lookupEntity.ClonedFrom) && lookupEntity.Affinity == ObjectAffinity.Custom)
-					? lookupEntity.ClonedFrom : lookupEntity.Id;
-				bool isCustomSQLObject = lookupEntity.Affinity == ObjectAffinity.Custom && lookupEntity.ObjectType == "sql";
-				bool allowed = isCustomSQLObject
-					? (pageInfo.SetupData.Roles.ActiveRole.Security.IncludeReportCustomSQLObjects || pageInfo.SetupData.General.IsAllowReportCustomSQLObjects)
-					: pageInfo.SetupData.Roles.ActiveRole.Security.DataObjects.IsAllowed(dataObjectId);
-				if (!allowed) { return new List<ClientTreeNode>(); }
 			}
 			List<TreeNode> nodes = GetEntityColumnTreeNodes(pageInfo, fullName);
 			// A null result means a load error and is shown as a user message. An empty list, for
