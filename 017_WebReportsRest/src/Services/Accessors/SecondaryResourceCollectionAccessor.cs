@@ -61,21 +61,8 @@ namespace WebReports.Rest.Services.Accessors
 
         public TClientResource AuthCreateResource(string sid, string bid, TClientResource clientResource)
         {
-            var api = AuthCreateApi(sid);
-            // The base resource comes from the same Api instance that is saved below.
-            var baseApiResource = GetBaseApiResource(api, bid);
-            if (baseApiResource == null)
-            {
-                throw new LanvalinRestException(LanvalinRestExceptionId.ResourceNotFound);
-            }
-
-            var result = CreateResource(baseApiResource, clientResource, true);
-            if (api == null || !api.DeferRestSaveData)
-            {
-                api.SaveData(false);
-            }
-
-            return result;
+            // The base resource comes from the same Api instance that is saved.
+            return AuthCreateResource(AuthCreateApi(sid), bid, clientResource);
         }
 
         public TClientResource AuthCreateResource(Api.Api api, string bid, TClientResource clientResource)
