@@ -157,7 +157,7 @@ namespace WebReports.UI.Client
             }
 
             // A cross-tab anchored at the target cell is replaced, so its whole block is cleared too.
-            Cell anchorCell = report.Cells.FirstOrDefault(c => c.Row == rowIdx && c.Col == colIdx);
+            Cell anchorCell = report.Cells.GetCell(rowIdx, colIdx);
             Cell[] replacedCells = anchorCell == null ? new Cell[0] : report.Cells.GetCellsByCrossTabId(anchorCell.CrossTabId);
             int clearRows = replacedCells.Select(c => c.Row + c.RowSpan - rowIdx).Concat(new[] { numRows }).Max();
             int clearCols = replacedCells.Select(c => c.Col + c.ColSpan - colIdx).Concat(new[] { numCols }).Max();
