@@ -32,7 +32,7 @@ namespace WebReports.Api.Reports
     {
         /// <summary>
         /// The column's data type as the filters and formats number it; a whole number's is Integer: its DataType Int64 is 10, the
-        /// number the first-commit screens take for an image's (DataFieldsCtrl.ExcludeImages, an ExpressView column neither filterable nor sortable).
+        /// number the screens take for an image's (DataFieldsCtrl.ExcludeImages, an ExpressView column neither filterable nor sortable).
         /// </summary>
         public int FormatDataType { get { return DataTypeEnum == DataType.Int64 ? (int)DataType.Integer : (int)DataTypeEnum; } }
     }
