@@ -62,10 +62,10 @@ namespace WebReports.Api.Reports
         public Cell GetLabelStyle(ReportCrossTabHeader header)
         {
             Cell cell;
-            return labelStyles.TryGetValue((object)header ?? plain, out cell) ? cell : null;
+            return labelStyles.TryGetValue(header ?? plain, out cell) ? cell : null;
         }
 
-        public void CreateLabelStyle(ReportCrossTabHeader header, Cell style) { labelStyles[(object)header ?? plain] = style; }
+        public void CreateLabelStyle(ReportCrossTabHeader header, Cell style) { labelStyles[header ?? plain] = style; }
 
         internal ReportCrossTabTabulation CloneFor(ReportCrossTab crossTab)
         {
