@@ -40,7 +40,7 @@ namespace WebReports.Api.Composite
                 {
                     if (!value.AddFilterWhenMissing) continue;
                     var column = value.DisplayName.StartsWith("=") ? null : pageInfo.SetupData.Entities.GetColumn(value.DisplayName, false);
-                    filter = new Filter(pageInfo, value.DisplayName) { DataType = column == null ? 0 : (int)FilterDataType(column.DataTypeEnum) };
+                    filter = new Filter(pageInfo, value.DisplayName) { DataType = column == null ? (int)wrDataType.String : (int)FilterDataType(column.DataTypeEnum) };
                     report.Filters.AddAnded(filter);
                 }
                 filter.Operator = value.Operator;

@@ -23,7 +23,7 @@ namespace WebReports.Api.Execute
                 if (filter == null)
                 {
                     var column = d.Text.StartsWith("=") ? null : pageInfo.SetupData.Entities.GetColumn(d.Text, false);
-                    filter = new Filter(pageInfo, d.Text) { DataType = column == null ? 0 : (int)Composite.CompositeReportUtils.FilterDataType(column.DataTypeEnum) };
+                    filter = new Filter(pageInfo, d.Text) { DataType = column == null ? (int)Common.wrDataType.String : (int)Composite.CompositeReportUtils.FilterDataType(column.DataTypeEnum) };
                     filters.AddAnded(filter);
                 }
                 filter.Operator = d.FilterType == wrFilterType.RangeSlider && d.Values.Count == 2 ? wrFilterOperator.Between
