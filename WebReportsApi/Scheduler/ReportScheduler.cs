@@ -54,7 +54,7 @@ namespace WebReports.Api.Scheduler
 
         public void AddReport(ReportSchedule schedule)
         {
-            AddReport(schedule, out string jobId, out int hostIdx);
+            AddReport(schedule, out _, out _);
         }
 
         /// <summary>Sends the job to the first host that takes it.</summary>
