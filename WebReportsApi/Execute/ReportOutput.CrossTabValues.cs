@@ -37,7 +37,7 @@ namespace WebReports.Api.Execute
                 var v = of(rs, cs);
                 if (t.Value == ReportCrossTabTabulation.TabulationValue.Aggregate || v == null) return v;
                 var whole = t.Value == ReportCrossTabTabulation.TabulationValue.TabulationPercentOfRow ? of(rs, null) : of(null, cs);
-                return whole == null || Convert.ToDecimal(whole) == 0 ? null : (object)Math.Round(Convert.ToDecimal(v) * 100 / Convert.ToDecimal(whole), 2);
+                return whole == null || Convert.ToDecimal(whole) == 0 ? null : Math.Round(Convert.ToDecimal(v) * 100 / Convert.ToDecimal(whole), 2);
             };
             Func<ReportCrossTabHeader, object> totalText = h => h.TotalCell == null ? "Total" : h.TotalCell.Text ?? "Total";
             Func<CrossTabSlot, List<ReportCrossTabHeader>, int, object> headerValue = (s, hs, i) => i < s.Depth ? s.Key[i] : i == s.Depth ? totalText(hs[(s.Depth + hs.Count - 1) % hs.Count]) : null;

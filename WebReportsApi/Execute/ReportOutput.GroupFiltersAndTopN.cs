@@ -114,8 +114,8 @@ namespace WebReports.Api.Execute
                 case ReportCrossTabTabulation.TabulationMethod.Count: return list.Count;
                 case ReportCrossTabTabulation.TabulationMethod.Min: return list.Count == 0 ? null : list.Aggregate((a, b) => CellFormula.Compare(b, a) < 0 ? b : a);
                 case ReportCrossTabTabulation.TabulationMethod.Max: return list.Count == 0 ? null : list.Aggregate((a, b) => CellFormula.Compare(b, a) > 0 ? b : a);
-                case ReportCrossTabTabulation.TabulationMethod.Average: return list.Count == 0 ? null : (object)(list.Sum(v => Convert.ToDecimal(v)) / list.Count);
-                default: return list.Count == 0 ? null : (object)list.Sum(v => Convert.ToDecimal(v));
+                case ReportCrossTabTabulation.TabulationMethod.Average: return list.Count == 0 ? null : list.Sum(v => Convert.ToDecimal(v)) / list.Count;
+                default: return list.Count == 0 ? null : list.Sum(v => Convert.ToDecimal(v));
             }
         }
     }

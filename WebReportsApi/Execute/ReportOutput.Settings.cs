@@ -42,7 +42,7 @@ namespace WebReports.Api.Execute
                 formats.GeneralDecimalSymbol = general.DecimalSymbol;
             });
             formats.AsDate = general.DateTimeTreatedAs == wrDateTimeTreatedAs.AsDate;
-            formats.DecimalPlaces = general.ApplyGeneralFormatDecimalPlaces ? Math.Max(0, general.DecimalPlaces) : (int?)null;
+            formats.DecimalPlaces = general.ApplyGeneralFormatDecimalPlaces ? Math.Max(0, general.DecimalPlaces) : null;
             return formats;
         }
 

@@ -45,7 +45,7 @@ namespace WebReports.Api.Execute
                 {
                     decimal d;
                     object v = value is DateTime ? DateTime.Parse(vals[i], inv) : value is bool ? vals[i] == "1" || Eq(vals[i], "true")
-                        : !(value is string) && decimal.TryParse(vals[i], NumberStyles.Float, inv, out d) ? d : (object)vals[i];
+                        : !(value is string) && decimal.TryParse(vals[i], NumberStyles.Float, inv, out d) ? d : vals[i];
                     return CellFormula.Compare(value, v);
                 };
                 switch (f.Operator)
