@@ -101,7 +101,7 @@ namespace WebReports.Api.Reports
             {
                 var l = left;
                 if (Take("*")) { var r = ParseUnary(); left = s => Num(l(s)) * Num(r(s)); }
-                else if (Take("/")) { var r = ParseUnary(); left = s => { var d = Num(r(s)); return d == 0 ? (object)null : Num(l(s)) / d; }; }
+                else if (Take("/")) { var r = ParseUnary(); left = s => { var d = Num(r(s)); return d == 0 ? null : Num(l(s)) / d; }; }
                 else return left;
             }
         }
@@ -173,7 +173,7 @@ namespace WebReports.Api.Reports
                 case "SUM": return s => over(s).Sum(v => Num(v));
                 case "COUNT": return s => (decimal)over(s).Count();
                 case "DISTINCTCOUNT": return s => (decimal)over(s).Distinct().Count();
-                case "AVG": return s => { var v = over(s).ToList(); return v.Count == 0 ? (object)null : v.Average(x => Num(x)); };
+                case "AVG": return s => { var v = over(s).ToList(); return v.Count == 0 ? null : v.Average(x => Num(x)); };
                 case "MIN": return s => over(s).OrderBy(v => v, Comparer<object>.Create(Compare)).FirstOrDefault();
                 case "MAX": return s => over(s).OrderByDescending(v => v, Comparer<object>.Create(Compare)).FirstOrDefault();
                 case "IF": return s => Bool(a[0](s)) ? a[1](s) : a[2](s);

@@ -270,7 +270,7 @@ namespace WebReports.Api.Reports
         public ReportObject Create(wrReportType type, bool isDesign = true)
         {
             ReportObject report = type == wrReportType.Chained ? new Composite.Chained.ChainedReport(pageInfo) : type == wrReportType.Dashboard ? new Composite.Dashboard.DashboardReport(pageInfo)
-                : type == wrReportType.ExpressView ? new ExpressView.ExpressView(pageInfo) : (ReportObject)new Report(pageInfo) { ReportType = type };
+                : type == wrReportType.ExpressView ? new ExpressView.ExpressView(pageInfo) : new Report(pageInfo) { ReportType = type };
             report.Id = Guid.NewGuid().ToString();
             if (Active != null)
                 report.Name = Active.Name;

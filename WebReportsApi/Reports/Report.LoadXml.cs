@@ -29,7 +29,7 @@ namespace WebReports.Api.Reports
     public partial class ReportObject
     {
         /// <summary>The report's id as a Guid (null when it is not one).</summary>
-        public Guid? ReportId { get { Guid g; return Guid.TryParse(Id, out g) ? g : (Guid?)null; } }
+        public Guid? ReportId { get { Guid g; return Guid.TryParse(Id, out g) ? g : null; } }
 
         /// <summary>Checks the report; with throwOnError a report with validation errors throws.</summary>
         public void Validate(bool throwOnError)
