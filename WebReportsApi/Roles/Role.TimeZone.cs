@@ -11,7 +11,7 @@ namespace WebReports.Api.Roles
         [XmlIgnore] public string ServerTimeZoneOffsetStr
         {
             get { return ServerTimeZoneOffset.HasValue ? ServerTimeZoneOffset.Value.ToString(CultureInfo.InvariantCulture) : ""; }
-            set { ServerTimeZoneOffset = string.IsNullOrWhiteSpace(value) ? (decimal?)null : decimal.Parse(value, CultureInfo.InvariantCulture); }
+            set { ServerTimeZoneOffset = string.IsNullOrWhiteSpace(value) ? null : decimal.Parse(value, CultureInfo.InvariantCulture); }
         }
     }
 

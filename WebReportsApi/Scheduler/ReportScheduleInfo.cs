@@ -156,7 +156,7 @@ namespace WebReports.Api.Scheduler
         public virtual Instant? GetNextRun(Instant after, int executeCount)
         {
             if (RecurrenceRange == RecurrenceRangeType.NOccurances && executeCount >= RangeNOccurences) return null;
-            if (IsImmediate) return executeCount == 0 ? after : (Instant?)null;
+            if (IsImmediate) return executeCount == 0 ? after : null;
             var zone = GetZone();
             var local = after.InZone(zone).LocalDateTime;
             var day = RangeStartDate > local.Date ? RangeStartDate : local.Date;

@@ -153,7 +153,7 @@ namespace WebReports.Api.Widgets
         public override object GetData(PageInfo pageInfo, Report report)
         {
             var v = Aggregate(pageInfo, report, new string[0], new[] { Value }).Select(r => r[0]).FirstOrDefault();
-            return new GaugeWidgetDataParcel { value = v == null ? (decimal?)null : Convert.ToDecimal(v), min = Min, max = Max, target = Target };
+            return new GaugeWidgetDataParcel { value = v == null ? null : Convert.ToDecimal(v), min = Min, max = Max, target = Target };
         }
     }
 
@@ -182,7 +182,7 @@ namespace WebReports.Api.Widgets
             {
                 map = Map,
                 locations = Aggregate(pageInfo, report, new[] { LocationField }, new[] { Value })
-                    .Select(r => new MapLocationValue { name = Convert.ToString(r[0]), value = r[1] == null ? (decimal?)null : Convert.ToDecimal(r[1]) }).ToList()
+                    .Select(r => new MapLocationValue { name = Convert.ToString(r[0]), value = r[1] == null ? null : Convert.ToDecimal(r[1]) }).ToList()
             };
         }
     }
