@@ -2,7 +2,7 @@ using System.Data.Common;
 
 namespace WebReports.Api.Data
 {
-    // Plug-in's share of the data model until the owner's files land.
+    // What plug-ins read of the data model: a DbConnect's connection string and a SqlObject's DbConnect.
     public partial class DbConnect
     {
         public string ConnectionString { get; set; }
