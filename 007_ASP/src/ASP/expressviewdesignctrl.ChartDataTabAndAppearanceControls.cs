@@ -72,8 +72,8 @@ namespace ASP
 			// Changing any of them can break code that looks the tab up by these values.
 			__ctrl = new TabItem("TabItem");
 			__ctrl.ID = "ExpressViewChartDataTab";
-			((TabItem)__ctrl).Key = "expressViewChartData";
-			((TabItem)__ctrl).Name = "ChartData";
+			__ctrl.Key = "expressViewChartData";
+			__ctrl.Name = "ChartData";
 			((System.Web.UI.IAttributeAccessor)(__ctrl)).SetAttribute("data-tabtitle", "ExpressViewChartDataTab");
 			
 			System.Web.UI.IParserAccessor __parser = ((System.Web.UI.IParserAccessor)(__ctrl));
