@@ -70,8 +70,8 @@ namespace Monitoring
                     // now. Runs never overlap, but they drift by the collection time: a 60-minute
                     // interval with a 2-minute run starts every 62 minutes.
                     int dueTime = calcDueTime(ConfigurationManager.AppSettings["ExtractionIntervalMinutes"]);
-                    TimeSpan today = TimeSpan.FromMilliseconds(dueTime);
-                    log.DebugFormat("Monitoring Full Extraction Service to run again after: {0:D2}h:{1:D2}m:{2:D2}s:{3:D3}ms", today.Hours, today.Minutes, today.Seconds, today.Milliseconds);
+                    TimeSpan delay = TimeSpan.FromMilliseconds(dueTime);
+                    log.DebugFormat("Monitoring Full Extraction Service to run again after: {0:D2}h:{1:D2}m:{2:D2}s:{3:D3}ms", delay.Hours, delay.Minutes, delay.Seconds, delay.Milliseconds);
                     // Start the infinite loop for the full statistics, scheduler details and web app details, false it's not a stats-only run
                     ExtractionTimer = new Timer(new TimerCallback(MonitoringTimerCallback), false, dueTime, System.Threading.Timeout.Infinite);
                 }
@@ -79,8 +79,8 @@ namespace Monitoring
                 if (monitorDetails == null || monitorDetails == "statisticsOnly")
                 {
                     int dueTime = calcDueTime(ConfigurationManager.AppSettings["StatisticsIntervalMinutes"]);
-                    TimeSpan today = TimeSpan.FromMilliseconds(dueTime);
-                    log.DebugFormat("Monitoring Stats Only Service to run again after: {0:D2}h:{1:D2}m:{2:D2}s:{3:D3}ms", today.Hours, today.Minutes, today.Seconds, today.Milliseconds);
+                    TimeSpan delay = TimeSpan.FromMilliseconds(dueTime);
+                    log.DebugFormat("Monitoring Stats Only Service to run again after: {0:D2}h:{1:D2}m:{2:D2}s:{3:D3}ms", delay.Hours, delay.Minutes, delay.Seconds, delay.Milliseconds);
                     // A state of true marks a stats-only run. The callback unboxes it to decide
                     // whether web apps are polled.
                     StatisticsTimer = new Timer(new TimerCallback(MonitoringTimerCallback), true, dueTime, System.Threading.Timeout.Infinite);
@@ -96,10 +96,10 @@ namespace Monitoring
             }
         }
 
-        private void MonitoringTimerCallback(object e)
+        private void MonitoringTimerCallback(object state)
         {
             // Retrieve Monitoring info from Scheduler and Web App hosts.
-            bool statsOnly = (bool)e;
+            bool statsOnly = (bool)state;
             try
             {
                 MonitoringUtilities.GetSchedulerDetails( statsOnly );
@@ -133,19 +133,19 @@ namespace Monitoring
             int pollingInterval = Convert.ToInt32(intervalMinutes);
 
             // Now calculate a due time for when the next polling activity will occur (should be in the future).
-            DateTime today = DateTime.Now.AddMinutes(pollingInterval);
+            DateTime nextRun = DateTime.Now.AddMinutes(pollingInterval);
 
             // Make sure the polling interval isn't in the past.  If it is, add the polling interval again.  This is
             // to compensate for when the app is started at the same time as it is supposed to run (it grabs info from
             // a remote resource, so it won't be ready to use yet and it will think it's too late).
-            if (DateTime.Now > today)
+            if (DateTime.Now > nextRun)
             {
-                today = today.AddMinutes(pollingInterval);
+                nextRun = nextRun.AddMinutes(pollingInterval);
             }
 
             // Finally subtract the current time from the whenever the next polling activity is scheduled in order to 
             // determine the number of milliseconds that the timer has to delay before running. 
-            TimeSpan ts = today.Subtract(DateTime.Now);
+            TimeSpan ts = nextRun.Subtract(DateTime.Now);
             return Convert.ToInt32(ts.TotalMilliseconds);
         }
     }
