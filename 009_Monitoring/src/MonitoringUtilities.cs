@@ -204,7 +204,7 @@ namespace Monitoring
                 }
 
                 // Pass off what we've got to be written to the sqlite db
-                WriteToDb(paramSet, url.Scheme + "://" + url.Host + (url.Port == 80 ? "" : ":" + url.Port.ToString()));
+                WriteToDb(paramSet, url.Scheme + "://" + url.Host + (url.Port == 80 ? "" : ":" + url.Port));
             }
             catch(Exception ex) 
             {
