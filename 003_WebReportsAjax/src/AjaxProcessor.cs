@@ -122,8 +122,7 @@ namespace WebReports.Ajax
           Value = methodArgs[i]
         };
       }
-      var jsonArgs = Json.Serialize(jsonMA);
-      return jsonArgs;
+      return Json.Serialize(jsonMA);
     }
 
     #region "Server Calls"
