@@ -19,8 +19,7 @@ namespace WebReports.Ajax
         public IAsyncResult BeginProcessRequest(HttpContext context, AsyncCallback cb, object extraData)
         {
             AjaxAsyncProcDelegate proc = new AjaxAsyncProcDelegate(this.ProcessAsyncRequest);
-            IAsyncResult async = proc.BeginInvoke(context, cb, proc);
-            return async;
+            return proc.BeginInvoke(context, cb, proc);
         }
 
         public void ProcessAsyncRequest(HttpContext context)
