@@ -72,7 +72,7 @@ namespace WebReports.HttpResource
                 }
                 else
                 {
-                    if (logger.IsDebugEnabled) logger.Debug("Client does not have a current version of " + language + ". Browser:" + context.Request.Headers["If-None-Match"] + " Latest:" + languageDictionary.LanguageGuid.ToString());
+                    if (logger.IsDebugEnabled) logger.Debug("Client does not have a current version of " + language + ". Browser:" + context.Request.Headers["If-None-Match"] + " Latest:" + languageDictionary.LanguageGuid);
 
                     response.AppendHeader("ETag", languageDictionary.LanguageGuid.ToString());
 
