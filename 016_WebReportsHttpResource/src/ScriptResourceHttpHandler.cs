@@ -46,8 +46,8 @@ namespace WebReports.HttpResource
 
                 // The pattern matches any IE version or Trident 7 with an rv token, not only IE
                 // 11; every match is served ES5.
-                bool isIE11 = new Regex(@"(?:\b(MS)?IE\s+|\bTrident\/7\.0;.*\s+rv:)(\d+)").IsMatch(context.Request.UserAgent);
-                string cacheKey = ((isIE11) ? "es5" : "es6") + "~" + context.Request.QueryString["s"];
+                bool isIE = new Regex(@"(?:\b(MS)?IE\s+|\bTrident\/7\.0;.*\s+rv:)(\d+)").IsMatch(context.Request.UserAgent);
+                string cacheKey = ((isIE) ? "es5" : "es6") + "~" + context.Request.QueryString["s"];
 
                 string eTagHeader = null;
                 foreach (string scriptToLoad in scriptsToLoad)
@@ -56,14 +56,14 @@ namespace WebReports.HttpResource
                     Stream fd = null;
                     try
                     {
-                        LoadScript(scriptToLoad, jsScripts, fd, isIE11);
+                        LoadScript(scriptToLoad, jsScripts, fd, isIE);
 
                         //  Script load ordering is not guaranteed, but will result in application errors
                         //  if the LanvalinApi.js is loaded before the settings.
                         //  As such, the JS API scripts are loaded together with the API script.
                         if (scriptToLoad == "LanvalinApi")
                         {   
-                            LoadJsApiScripts(jsScripts, fd, isIE11);
+                            LoadJsApiScripts(jsScripts, fd, isIE);
                         }
                     }
                     finally
@@ -194,15 +194,15 @@ namespace WebReports.HttpResource
 			}
 		}
 
-        private void LoadScript(string scriptName, StringBuilder allScripts, Stream srcStream, bool isIE11)
+        private void LoadScript(string scriptName, StringBuilder allScripts, Stream srcStream, bool isIE)
         {
-            string script = Utilities.GetClientScript(scriptName + ".js", ((isIE11) ? SupportedECMAScriptVersion.ES5 : SupportedECMAScriptVersion.ES6));
+            string script = Utilities.GetClientScript(scriptName + ".js", ((isIE) ? SupportedECMAScriptVersion.ES5 : SupportedECMAScriptVersion.ES6));
 
             // Append the scripts in the matching order
             allScripts.AppendLine(script);
         }
 
-        private void LoadJsApiScripts(StringBuilder allScripts, Stream srcStream, bool isIE11)
+        private void LoadJsApiScripts(StringBuilder allScripts, Stream srcStream, bool isIE)
         {
             string[] jsApiScriptsToLoad = 
             {
@@ -214,7 +214,7 @@ namespace WebReports.HttpResource
             };
             foreach (string scriptToLoad in jsApiScriptsToLoad)
             {
-                LoadScript(scriptToLoad, allScripts, srcStream, isIE11);
+                LoadScript(scriptToLoad, allScripts, srcStream, isIE);
             }
         }
 
