@@ -379,11 +379,11 @@ namespace Tordarix.ReportFolderManagement
             }
         }
 
-        public static string RenameReport(SessionInfo sessionInfo, string olRreportName, string newReportName)
+        public static string RenameReport(SessionInfo sessionInfo, string oldReportName, string newReportName)
         {
             var postData = new ReportInDto();
             postData.Name = newReportName;
-            postData.OldName = olRreportName;
+            postData.OldName = oldReportName;
             AjaxResponse<object> retobj = ExecuteMethod(sessionInfo, postData, "ReportManagement/RenameReport");
 
 
@@ -496,19 +496,19 @@ namespace Tordarix.ReportFolderManagement
 
                 if (retobj.Success && retobj.Result != null)
                 {
-                    JArray templateList = retobj.Result as JArray;
+                    JArray themes = retobj.Result as JArray;
 
-                    List<string> templateNameList = new List<string>();
+                    List<string> themeNames = new List<string>();
 
-                    if (templateList != null)
+                    if (themes != null)
                     {
-                        foreach (var item in templateList)
+                        foreach (var item in themes)
                         {
-                            templateNameList.Add(item.ToString());
+                            themeNames.Add(item.ToString());
                         }
                     }
 
-                    return templateNameList;
+                    return themeNames;
                 }
                 else
                 {
