@@ -346,9 +346,9 @@ namespace Tordarix.ReportFolderManagement
                             break;
                         }
                     }
-                    string executionSql = exectuionSql.Substring(0, index);
-                    executionSql = executionSql + " , " + requestIdSql + " as REQUESTID ";
-                    exectuionSql = executionSql + exectuionSql.Substring(index);
+                    string selectPart = exectuionSql.Substring(0, index);
+                    selectPart = selectPart + " , " + requestIdSql + " as REQUESTID ";
+                    exectuionSql = selectPart + exectuionSql.Substring(index);
                     // The request id is quoted with single quotes doubled, so an id containing an
                     // apostrophe still yields a valid string literal. The outer SELECT wraps the
                     // whole report query so the REQUESTID filter applies after any grouping or
@@ -373,7 +373,7 @@ namespace Tordarix.ReportFolderManagement
         /// <returns>Updated reference to the Report Excecution SQL string</returns>
         public static string OnFilterSqlStatmentConstructed(SessionInfo sessionInfo, string exectuionSql, SqlObject sqlObject)
         {
-            bool isFicatble = false;
+            bool containsEntityName = false;
             foreach (Entity entity in sessionInfo.Report.Entities)
             {
                 // If the SQL already contains an entity name as written, it is left alone.
@@ -382,11 +382,11 @@ namespace Tordarix.ReportFolderManagement
                 // letters never matches here.
                 if (exectuionSql.ToLower().Contains(entity.DbName))
                 {
-                    isFicatble = true;
+                    containsEntityName = true;
                 }
             }
 
-            if (!isFicatble)
+            if (!containsEntityName)
             {
                 foreach (Entity entity in sessionInfo.Report.Entities)
                 {
