@@ -90,10 +90,9 @@ namespace WebReports.Rest.Schedules
 				throw new LanvalinRestException(LanvalinRestExceptionId.InvalidRequest, "Error - Please include a Recurrence.RecurrenceRange. Valid values are NoEndDate, EndByDate, and EndAfterNOccurences.");
 			}
 			flag = recurrence.RepeatEvery;
-			bool flag2 = true;
 			// When RepeatEvery is true, supplying any one of hours, minutes or end time passes
 			// this check.
-			if ((flag.GetValueOrDefault() == flag2) & flag.HasValue)
+			if ((flag.GetValueOrDefault() == true) & flag.HasValue)
 			{
 				if (!recurrence.RepeatEveryHours.HasValue)
 				{
@@ -168,9 +167,8 @@ namespace WebReports.Rest.Schedules
 				throw new LanvalinRestException(LanvalinRestExceptionId.InvalidRequest, "Error - Weekly Recurrence Pattern missing from Weekly schedule request");
 			}
 			int? weeklyNumberOfWeeksInterval = weekly.WeeklyNumberOfWeeksInterval;
-			int num = 1;
 			// A missing interval is allowed. A present interval must be 1 or greater.
-			if (weeklyNumberOfWeeksInterval.GetValueOrDefault() < num && weeklyNumberOfWeeksInterval.HasValue)
+			if (weeklyNumberOfWeeksInterval.GetValueOrDefault() < 1 && weeklyNumberOfWeeksInterval.HasValue)
 			{
 				throw new LanvalinRestException(LanvalinRestExceptionId.InvalidRequest, "Error - The Recurrence.RecurrencePattern.Weekly.WeeklyNumberOfWeeksBetween must be 1 or greater.");
 			}
