@@ -61,11 +61,11 @@ namespace WebReports.Rest.Schedules
 			var recurrenceType = other.Recurrence.RecurrenceType;
 			if (recurrenceType != null)
 			{
-				var recurrenceType2 = this.Recurrence.RecurrenceType;
+				var currentRecurrenceType = this.Recurrence.RecurrenceType;
 				recurrenceType = other.Recurrence.RecurrenceType;
 				// Compares both the values and whether each is null, so a type present on only one
 				// side counts as a change.
-				if ((recurrenceType2.GetValueOrDefault() != recurrenceType.GetValueOrDefault()) | (recurrenceType2 == null != (recurrenceType == null)))
+				if ((currentRecurrenceType.GetValueOrDefault() != recurrenceType.GetValueOrDefault()) | (currentRecurrenceType == null != (recurrenceType == null)))
 				{
 					throw new Exception( "This method cannot change the recurrence type");
 				}
