@@ -660,7 +660,7 @@ namespace WebReports.Rest.Services.V1
 			// report no parameters below.
 			if ( reportType == wrReportType.ExpressView )
 			{
-				ExpressView xr2 = ExpressView.Deserialize( reportXml );
+				ExpressView expressView = ExpressView.Deserialize( reportXml );
 				ExpressViewConverterOptions exOptions = new ExpressViewConverterOptions() {
 					IncludeAllAggTypes = false,
 					IncludePageHeader = true,
@@ -671,7 +671,7 @@ namespace WebReports.Rest.Services.V1
 					UseGroupColors = false
 				};
 
-				ExpressViewConverter.ConvertToAdvancedReport( pageInfo, xr2, exOptions, true );
+				ExpressViewConverter.ConvertToAdvancedReport( pageInfo, expressView, exOptions, true );
 				pageInfo.ReportObjectFactory.LoadFromXml( reportXml, reportType, scheduleJob.ScheduleInfo.ReportName, false, false );
 			}
 			// A null reportXml or an express report gives an empty parameter list.
