@@ -42,19 +42,19 @@ namespace WebReports.Rest.Services
 
             // The config must have a webreportsapi table with at least one row; only the first row
             // is read.
-            var row1 = config_dataset.Tables["webreportsapi"].Rows[0];
+            var configRow = config_dataset.Tables["webreportsapi"].Rows[0];
 
-            var path_r = row1["apppath"].ToString();
+            var appPath = configRow["apppath"].ToString();
 
-            if (string.IsNullOrEmpty(path_r))
+            if (string.IsNullOrEmpty(appPath))
             {
                 throw new System.Exception("AppPath has not been set.  Please check value in " + apiConfigFileName);
             }
 
-            var csStr_r = config_dataset.Tables["webreportsapi"].Columns.Contains("configstorageconnstr") ? row1["configstorageconnstr"].ToString() : null;
+            var configStorageConnStr = config_dataset.Tables["webreportsapi"].Columns.Contains("configstorageconnstr") ? configRow["configstorageconnstr"].ToString() : null;
             // An empty connection string is normalised to null so the Api constructor sees one
             // "not set" value.
-            csStr_r = string.IsNullOrEmpty(csStr_r) ? null : csStr_r;
+            configStorageConnStr = string.IsNullOrEmpty(configStorageConnStr) ? null : configStorageConnStr;
 
             // if sid provided we don't need to submit a payload.
 
@@ -103,12 +103,12 @@ namespace WebReports.Rest.Services
                     {
                         throw new System.Exception("Invalid config name.");
                     }
-                    apiSession = new Api.Api(path_r, string.IsNullOrWhiteSpace(config) ? null : (config + ".xml"), csStr_r, true);
+                    apiSession = new Api.Api(appPath, string.IsNullOrWhiteSpace(config) ? null : (config + ".xml"), configStorageConnStr, true);
                     apiSession.DeferRestSaveData = true;
 
                     if (config_dataset.Tables["webreportsapi"].Columns.Contains("webreportsbaseurl"))
                     {
-                        apiSession.WebReportsBaseUrl = row1["webreportsbaseurl"].ToString();
+                        apiSession.WebReportsBaseUrl = configRow["webreportsbaseurl"].ToString();
                     }
                     createsSession = true;
                 }
