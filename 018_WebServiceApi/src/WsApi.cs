@@ -103,9 +103,9 @@ namespace WebServiceApi
         {
             if (AppPath == null)
             { // if first time user, get initial values from config file
-                string configFn2 = Path.Combine(System.Web.HttpContext.Current.Server.MapPath("~/Config"), "WebReportsApi.xml");
+                string apiConfigFile = Path.Combine(System.Web.HttpContext.Current.Server.MapPath("~/Config"), "WebReportsApi.xml");
                 System.Data.DataSet ds = new System.Data.DataSet();
-                ds.ReadXml(configFn2);
+                ds.ReadXml(apiConfigFile);
                 System.Data.DataRow dr = ds.Tables["webreportsapi"].Rows[0];
                 AppPath = dr["apppath"].ToString();
                 IsWriteLog = Convert.ToBoolean(dr["writelog"]);
