@@ -255,8 +255,7 @@ namespace WebReports.Rest
             TextWriter tw = new StringWriter();
             serializer.Serialize(tw, dict);
             TextReader tr = new StringReader(tw.ToString());
-            object obj = serializer.Deserialize(tr, T);
-            return obj;
+            return serializer.Deserialize(tr, T);
         }
 
         public static bool ExtractRouteInformation(string serviceName, string url, out string actionName, Dictionary<string, object> parameters)

@@ -57,8 +57,7 @@ namespace WebReports.Rest.Services
         // Returns an Api Entity resource
         protected override Entity GetApiResource(Api api, string id, bool isAuthorized)
         {
-            Entity entity = api.Entities.GetById(id);
-            return entity;
+            return api.Entities.GetById(id);
         }
 
         // Deletes an api resource

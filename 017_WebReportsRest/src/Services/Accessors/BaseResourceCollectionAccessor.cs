@@ -62,8 +62,7 @@ namespace WebReports.Rest.Services.Accessors
 
             // The created resource is converted back to client form, so values it set are
             // returned.
-            var returnResource = CreateClientResource(apiResource, isAuthorized);
-            return returnResource;
+            return CreateClientResource(apiResource, isAuthorized);
         }
 
         protected TClientResource GetResource(TApiBase apiBase, string id, bool isAuthorized)

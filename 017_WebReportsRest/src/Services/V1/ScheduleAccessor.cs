@@ -1795,8 +1795,7 @@ namespace WebReports.Rest.Services.V1
             // Do not use any Api.Common.PageInfo from asp application request as it's not thread safe.
             public static ClientReportFilters Load(PageInfo pageInfo)
             {
-                ClientReportFilters ReportFilters = new ClientReportFilters();
-                return ReportFilters;
+                return new ClientReportFilters();
             }
         }
 
