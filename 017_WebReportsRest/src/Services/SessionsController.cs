@@ -726,29 +726,29 @@ namespace WebReports.Rest.Services
         private int GetDataTypeFromName(string name)
         {
 
-            if (string.IsNullOrEmpty(name)) return 0;
+            if (string.IsNullOrEmpty(name)) return (int)DataType.String;
             switch (name.ToLower())
             {
                 case "string":
-                    return 0;
+                    return (int)DataType.String;
                 case "date":
-                    return 1;
+                    return (int)DataType.Date;
                 case "integer":
-                    return 2;
+                    return (int)DataType.Integer;
                 case "boolean":
-                    return 13;
+                    return (int)DataType.Boolean;
                 case "numeric":
-                    return 4;
+                    return (int)DataType.Numeric;
                 case "float":
-                    return 5;
+                    return (int)DataType.Float;
                 case "decimal":
-                    return 6;
+                    return (int)DataType.Decimal;
                 case "guid":
-                    return 7;
+                    return (int)DataType.Uuid;
                 case "datetime":
-                    return 8;
+                    return (int)DataType.DateTime;
                 default:
-                    return 0;
+                    return (int)DataType.String;
             }
         }
 
@@ -759,23 +759,23 @@ namespace WebReports.Rest.Services
         {
             switch (dataType)
             {
-                case 0:
+                case (int)DataType.String:
                     return "string";
-                case 1:
+                case (int)DataType.Date:
                     return "date";
-                case 2:
+                case (int)DataType.Integer:
                     return "integer";
-                case 13:
+                case (int)DataType.Boolean:
                     return "boolean";
-                case 4:
+                case (int)DataType.Numeric:
                     return "numeric";
-                case 5:
+                case (int)DataType.Float:
                     return "float";
-                case 6:
+                case (int)DataType.Decimal:
                     return "decimal";
-                case 7:
+                case (int)DataType.Uuid:
                     return "guid";
-                case 8:
+                case (int)DataType.DateTime:
                     return "datetime";
                 default:
                     return "string";
