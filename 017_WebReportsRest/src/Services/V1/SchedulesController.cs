@@ -62,8 +62,8 @@ namespace WebReports.Rest.Services.V1
 			// The job is located by its host index before its XML is read. Guid.Parse throws if id
 			// is not a GUID.
 			curJobHostIdx = reportScheduler.GetHostIdxForJob(Guid.Parse(id), false);
-			var hostfileJob5 = reportScheduler.GetJobInfoXml(curJobHostIdx, id);
-			scheduleJob.LoadXml(hostfileJob5, true, false);
+			var jobXml = reportScheduler.GetJobInfoXml(curJobHostIdx, id);
+			scheduleJob.LoadXml(jobXml, true, false);
 
 			//--------------load specific values present in clientResource
 
