@@ -71,15 +71,15 @@ namespace WebReports.Rest
                         groupLevel++;
                         for (int i = 0; i < subJsonFilters.Length; i++)
                         {
-                            var subsub = subJsonFilters[i];
-                            subsub.GroupWithNext = groupLevel > 0;
+                            var subFilter = subJsonFilters[i];
+                            subFilter.GroupWithNext = groupLevel > 0;
                             // For three filters at level 1 the marks are start 1,0,0 and end
                             // 0,0,1; a one-filter group gets start and end both set on the same
                             // item.
-                            subsub.GroupStartCnt = i == 0 ? groupLevel : 0;
-                            subsub.GroupEndCnt = i == (subJsonFilters.Length - 1) ? groupLevel : 0;
+                            subFilter.GroupStartCnt = i == 0 ? groupLevel : 0;
+                            subFilter.GroupEndCnt = i == (subJsonFilters.Length - 1) ? groupLevel : 0;
 
-                            completeList.Add(subsub);
+                            completeList.Add(subFilter);
                         }
                     }
                     catch (Exception e)
