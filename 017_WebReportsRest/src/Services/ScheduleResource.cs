@@ -939,19 +939,19 @@ namespace WebReports.Rest.Services {
         private List<ScheduleFilterValue> GetChainedReportFilters() {
             var chainedReport = (ChainedReport)this.pageInfo.ReportObjectFactory.Active;
             var parameters = new List<ScheduleFilterValue>();
-            var grandiParentParameterGroup = new List<ScheduleFilterValue>();
+            var filters = new List<ScheduleFilterValue>();
 
             for (var reportIndex = 0; reportIndex < chainedReport.ReportItems.Count; reportIndex++) {
                 var reportItem = chainedReport.ReportItems[reportIndex];
                 if (this.pageInfo.ReportObjectFactory.LoadFromRepository(reportItem.Report, reportItem.UdfData, true) is Report report && report.IsExecuteAllowed) {
-                    LoadFilters(grandiParentParameterGroup, parameters, report, true, chainedReport, reportIndex);
+                    LoadFilters(filters, parameters, report, true, chainedReport, reportIndex);
                 }
             }
 
             // Active is set back to the chained report after the item reports were loaded.
             this.pageInfo.ReportObjectFactory.Active = chainedReport;
-            grandiParentParameterGroup.AddRange(parameters);
-            return grandiParentParameterGroup;
+            filters.AddRange(parameters);
+            return filters;
         }
 
         /// <summary>
