@@ -218,13 +218,13 @@ namespace WebReports.Rest
                 if (actionNameDictionary.ContainsKey(selectKey))
                 {
                     ActionInfo actionInfo = actionNameDictionary[selectKey];
-                    object aci = actionInfo.ActionConstructor.Invoke(new object[] { });
+                    object controller = actionInfo.ActionConstructor.Invoke(new object[] { });
 
                     object retval = null;
                     try
                     {
                         object[] argsArray = actionInfo.GetArgsArray(namedParameters, selectKey);
-                        retval = actionInfo.ActionMethod.Invoke(aci, argsArray);
+                        retval = actionInfo.ActionMethod.Invoke(controller, argsArray);
                     }
                     catch (TargetInvocationException tie)
                     {
