@@ -365,8 +365,8 @@ namespace WebReports.Rest.Services
             SessionReportExportType exportType = clientResource.ExportType == null ? SessionReportExportType.Default : (SessionReportExportType)Enum.Parse(typeof(SessionReportExportType), clientResource.ExportType, true);
 
             // Verify that the specified export type is viable.
-            string objectReportErrorMessage = "Report '" + reportObject.Name + "' does not support export to '" + exportType.ToString() + "'.";
-            string apiReportErrorMessage = "The specified export type '" + exportType.ToString() + "' has been disallowed globally.";
+            string objectReportErrorMessage = "Report '" + reportObject.Name + "' does not support export to '" + exportType + "'.";
+            string apiReportErrorMessage = "The specified export type '" + exportType + "' has been disallowed globally.";
             // Html, Pdf, Rtf, Excel and Csv must be allowed both by the report and globally.
             // Default, Word and Json are set with no permission check.
             switch (exportType)

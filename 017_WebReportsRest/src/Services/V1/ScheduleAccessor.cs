@@ -792,8 +792,8 @@ namespace WebReports.Rest.Services.V1
             filterGridInfo += "|^|";
             filterGridInfo = filterGridInfo + filter.AndFlag.ToString().ToLower() + "|^|";
             filterGridInfo = filterGridInfo + filter.GroupWithNext.ToString().ToLower() + "|^|";
-            filterGridInfo = filterGridInfo + filter.GroupStartCnt.ToString() + "|^|";
-            filterGridInfo = filterGridInfo + filter.GroupEndCnt.ToString() + "|^|";
+            filterGridInfo = filterGridInfo + filter.GroupStartCnt + "|^|";
+            filterGridInfo = filterGridInfo + filter.GroupEndCnt + "|^|";
             filterGridInfo += "-1";
             filters.Values.Add(filterJson);
             return filterGridInfo;
