@@ -80,7 +80,7 @@ namespace WebServiceApi
                     case 8:
                         oEntity.ObjectType = "mdx"; break;      // DATA_TYPE_MDX
                     default:
-                        throw new Exception("WdEntity.Add: Invalid objectType: " + objectType.ToString());
+                        throw new Exception("WdEntity.Add: Invalid objectType: " + objectType);
                 }
 
                 // set object name and SQL statement
