@@ -1,6 +1,6 @@
 namespace ASP
 {
-    /// <summary>The admin login dialog (Controls/Login.ascx.cs): its markup is not in the parts; its controls are built from its fields.</summary>
+    /// <summary>The admin login dialog (Controls/AdminLoginCtrl.ascx.cs): its markup is not in the parts; its controls are built from its fields.</summary>
     public class adminloginctrl_ascx : global::WebReports.UI.Controls.AdminLoginCtrl
     {
         public adminloginctrl_ascx() { this.AppRelativeVirtualPath = "~/AdminLoginCtrl.ascx"; }
