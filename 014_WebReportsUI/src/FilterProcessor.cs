@@ -39,7 +39,7 @@ public class FilterProcessor
                         pm => pm.ReportTiles.Contains(dashboardReport.Layout.GetAllTileModels()[filters.Reports[i].Id].Id));
                     foreach (DashboardParameterModel parameterModel in tileParameters)
                     {
-                        reportParameters.Add(parameterModel.Name, parameterModel.Value, (string)null);
+                        reportParameters.Add(parameterModel.Name, parameterModel.Value, null);
                     }
                 }
             }
@@ -130,7 +130,7 @@ public class FilterProcessor
                     pageInfo.ReportObjectFactory.LoadFromRepository(reportItem.ReportName, reportItem.UdfData, true);
                     foreach (ParameterValue parameterValue in reportItem.ParameterValues.Save(pageInfo))
                     {
-                        reportParameters.Add(parameterValue.Name, parameterValue.Value, (string)null);
+                        reportParameters.Add(parameterValue.Name, parameterValue.Value, null);
                     }
                 }
             }

@@ -141,7 +141,7 @@ namespace WebReports.UI.Callbacks
                     if (entity == null)
                     {
                         // Load original report here to reset, security or met changed saving this visualization
-                        pageInfo.ReportObjectFactory.LoadFromRepository(reportItem.ReportName, (string)null);
+                        pageInfo.ReportObjectFactory.LoadFromRepository(reportItem.ReportName, null);
                         break;
                     }
                 }

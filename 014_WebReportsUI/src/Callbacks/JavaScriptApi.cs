@@ -14,7 +14,7 @@ namespace WebReports.UI.Callbacks
         [AjaxMethod(AjaxSessionStateRequirement.Read, false, false)]
         public static string GetReportTreeJson()
         {
-            ReportMgmtBase reportMgmt = ReportMgmtBase.GetObject(SessionVar.GetPageInfo(true), (string)null);
+            ReportMgmtBase reportMgmt = ReportMgmtBase.GetObject(SessionVar.GetPageInfo(true), null);
             reportMgmt.GetReportListXml();
 
             ReportTree reportTree = new ReportTree();

@@ -202,7 +202,7 @@ public abstract class BaseDesignCtrl: BaseCtrl
 				DashboardReport dashReport = reportObj as DashboardReport;
 				control = (BaseDesignCtrl)controlLoader.LoadControl("DashboardDesignCtrl");
 				control.Initialize(pageInfo);
-				((BaseDesignCtrl)control).IsApi  = isApi;
+				control.IsApi  = isApi;
 				// Render must run after Initialize and IsApi are set, because the markup is
 				// produced from the control's state at that moment.
 				response = controlLoader.Render();
@@ -227,7 +227,7 @@ public abstract class BaseDesignCtrl: BaseCtrl
 				ChainedReport chainReport = reportObj as ChainedReport;
 				control = (BaseDesignCtrl)controlLoader.LoadControl("ChainedDesignCtrl");
 				control.Initialize(pageInfo);
-				((BaseDesignCtrl)control).IsApi = isApi;
+				control.IsApi = isApi;
 				response = controlLoader.Render();
 				callbackData = new DesignLoadCallbackData(pageInfo, chainReport, udfData);
 				response.Data = callbackData;
@@ -249,7 +249,7 @@ public abstract class BaseDesignCtrl: BaseCtrl
 				control = (BaseDesignCtrl)controlLoader.LoadControl("ExpressViewDesignCtrl");
                 ((ExpressViewDesignCtrl)control).ReadOnlyMode = designerReadOnlyMode;
 				control.Initialize(pageInfo);
-				((BaseDesignCtrl)control).IsApi = isApi;
+				control.IsApi = isApi;
 				response = controlLoader.Render();
 				callbackData = new DesignLoadCallbackData(pageInfo, expView, udfData);
 				response.Data = callbackData;
@@ -282,8 +282,8 @@ public abstract class BaseDesignCtrl: BaseCtrl
 			}
 
 			control.Initialize(pageInfo);
-			((BaseDesignCtrl)control).ReportObj = reportObj;
-			((BaseDesignCtrl)control).IsApi = isApi;
+			control.ReportObj = reportObj;
+			control.IsApi = isApi;
 			response = controlLoader.Render();
 			// Validation errors are added before Data is assigned. This is harmless, since the
 			// same object is assigned afterwards.

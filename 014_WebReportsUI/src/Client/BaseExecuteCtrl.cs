@@ -89,7 +89,7 @@ namespace WebReports.UI.Client {
                 expressReport.Save(pageInfo);
                 reportObj = pageInfo.Report;
                 ((Report)reportObj).CreateJoins();
-                ((ReportObject)pageInfo.Report).ReportType = WebReports.Api.Common.wrReportType.Express;
+                pageInfo.Report.ReportType = WebReports.Api.Common.wrReportType.Express;
             } else {
                 // This path does not pass udfData to GetReportObject, unlike the chained and
                 // dashboard callbacks.

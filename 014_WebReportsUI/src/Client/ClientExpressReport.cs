@@ -33,7 +33,7 @@ namespace WebReports.UI.Client
 				Theme = pageInfo.Report.ReportTheme,
 			};
 
-			ClientAdvancedReport.Load((ClientAdvancedReport)clientReport, pageInfo);
+			ClientAdvancedReport.Load(clientReport, pageInfo);
 			clientReport.Options = ClientSimpleOptions.Load( pageInfo );
 
 			return clientReport;

@@ -115,7 +115,7 @@ namespace WebReports.UI.Controls
             // Selection is by index, so the dropdown items must stay in the same order as the
             // JoinType and relation enum values.
             JoinTypeDD.SelectedIndex = (int) join.Type;
-            RelationTypeDD.SelectedIndex = (int) join.RelationType;
+            RelationTypeDD.SelectedIndex = join.RelationType;
             JoinWeight.Value = join.Weight;
 
             var ds1 = pageInfo.SetupData.DataSources.GetItem(entityFrom.DataSourceId);

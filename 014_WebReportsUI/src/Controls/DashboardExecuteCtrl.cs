@@ -204,7 +204,7 @@ namespace WebReports.UI.Controls {
                 if(expressViewItem.ReportName == null || expressViewItem.ReportName == string.Empty)
                     continue;
 
-                var report = pageInfo.ReportObjectFactory.LoadFromRepository(expressViewItem.ReportName, expressViewItem.UdfData, true) as Api.Reports.ReportObject;
+                var report = pageInfo.ReportObjectFactory.LoadFromRepository(expressViewItem.ReportName, expressViewItem.UdfData, true);
 
                 if(report == null || !report.IsExecuteAllowed) {
                     ret.ReportIds.Add(null);

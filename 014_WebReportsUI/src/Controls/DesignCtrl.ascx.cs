@@ -126,9 +126,9 @@ namespace WebReports.UI.Controls
       CellEditPopupMenu.AddItem(new PopupMenuItem("DesignCellContextMenuFormatCells", "cellformat", "Images/FormatCellsSmall.png", false, false, false, true, false, false, false), null);
       // An item built with no arguments is added as a separator.
       CellEditPopupMenu.AddItem(new PopupMenuItem(), null);
-      CellEditPopupMenu.AddItem(new PopupMenuItem("DesignCellContextMenuRemoveLink", "removelinkvalue", (string)null, false, false, false, true, false, false, false), null);
-      CellEditPopupMenu.AddItem(new PopupMenuItem("DesignCellContextMenuRemoveFormatCondition", "removeformatcondition", (string)null, false, false, false, true, false, false, false), null);
-      PopupMenuItem insertMenuItem = new PopupMenuItem("DesignCellContextMenuEditInsert", "insert", (string)null, false, false, false, true, false, false, false);
+      CellEditPopupMenu.AddItem(new PopupMenuItem("DesignCellContextMenuRemoveLink", "removelinkvalue", null, false, false, false, true, false, false, false), null);
+      CellEditPopupMenu.AddItem(new PopupMenuItem("DesignCellContextMenuRemoveFormatCondition", "removeformatcondition", null, false, false, false, true, false, false, false), null);
+      PopupMenuItem insertMenuItem = new PopupMenuItem("DesignCellContextMenuEditInsert", "insert", null, false, false, false, true, false, false, false);
       CellEditPopupMenu.AddItem(insertMenuItem, null);
 
       if (PageInfo.SetupData.General.IsShowInsertImage)

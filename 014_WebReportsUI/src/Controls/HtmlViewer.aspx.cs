@@ -255,7 +255,7 @@ namespace WebReports.UI.Controls
 
             // The posted report data becomes the active report before the viewer renders, so the
             // caption fields below read that report.
-            pageInfo.ReportObjectFactory.Active = (ReportObject)pageInfo.ReportObjectFactory.LoadFromData(reportData);
+            pageInfo.ReportObjectFactory.Active = pageInfo.ReportObjectFactory.LoadFromData(reportData);
             v.PageInfo = pageInfo;
 
             ResponseContent content = cc.Render();

@@ -65,7 +65,7 @@ namespace WebReports.UI.Controls
 		public static ResponseContent LoadCallback(string reportData)
 		{
 			PageInfo pageInfo = SessionVar.GetPageInfo();
-			Report report = (Report)pageInfo.ReportObjectFactory.LoadFromData(reportData);
+			Report report = pageInfo.ReportObjectFactory.LoadFromData(reportData);
 
 			//  Set up our page content and return it
 			ControlLoader controlLoader = new ControlLoader(pageInfo);
@@ -121,7 +121,7 @@ namespace WebReports.UI.Controls
 		public static ChangeReportNameResponse OkCallback(ClientReportName reportName, string reportData)
 		{
 			PageInfo pageInfo = SessionVar.GetPageInfo();
-			Report report = (Report)pageInfo.ReportObjectFactory.LoadFromData(reportData);
+			Report report = pageInfo.ReportObjectFactory.LoadFromData(reportData);
 
 			// Only the last path segment is checked. Folder parts are accepted as given. For
 			// example, "A\B\Sales" checks "Sales".
