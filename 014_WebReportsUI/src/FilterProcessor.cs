@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using WebReports.Api;
 using WebReports.Api.Common;
 using WebReports.Api.Composite;
 using WebReports.Api.Composite.Dashboard;
@@ -191,7 +192,7 @@ public class FilterProcessor
             {
                 string token = "@" + parameterName + "@";
                 string value = parameter.Prompt ? parameter.DisplayValue : parameter.Value;
-                if ((int)parameter.DataType == 0 || (int)parameter.DataType == 1)
+                if (parameter.DataType == DataType.String || parameter.DataType == DataType.Date)
                 {
                     value = "'" + value + "'";
                 }
@@ -236,7 +237,7 @@ public class FilterProcessor
             Parameter parameter = report.Parameters.Find(p => p.Id == paramMatch.Value);
             if (parameter != null)
             {
-                target = target.Replace("@" + parameter.Id + "@", (int)parameter.DataType == 13 ? parameter.SaveValue : parameter.DisplayValue);
+                target = target.Replace("@" + parameter.Id + "@", parameter.DataType == DataType.Boolean ? parameter.SaveValue : parameter.DisplayValue);
             }
         }
         return target;

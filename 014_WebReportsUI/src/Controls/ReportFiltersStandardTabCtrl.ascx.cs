@@ -4,6 +4,7 @@ using System.Web.UI;
 using WebReports.Api.Data;
 using WebReports.UI.Client;
 using WebReports.Api.Common;
+using WebReports.Api;
 using WebReports.Api.Reports;
 using ListItem = System.Web.UI.WebControls.ListItem;
 using WebReports.Ajax;
@@ -126,7 +127,7 @@ namespace WebReports.UI.Controls
                             {
                                 var matchString = "@" + match.ToString() + "@";
                                 var value = param.Prompt ? param.DisplayValue : param.Value;
-                                if ((int)param.DataType == 0 || (int)param.DataType == 1) // String Or Date
+                                if (param.DataType == DataType.String || param.DataType == DataType.Date) // String Or Date
                                     value = "'" + value + "'";
                                 filterFormula = filterFormula.Replace(matchString, value);
                             }
