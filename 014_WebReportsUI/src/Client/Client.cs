@@ -873,9 +873,7 @@ namespace WebReports.UI.Client
 
 		public static ClientReportFilters Load (PageInfo pageInfo)
 		{
-			ClientReportFilters clientFilters = new ClientReportFilters();
-
-			return clientFilters;
+			return new ClientReportFilters();
 		}
 	}
 

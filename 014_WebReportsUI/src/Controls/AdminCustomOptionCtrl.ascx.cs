@@ -82,9 +82,7 @@ namespace WebReports.UI.Controls
 			ctrl.PageInfo = pageInfo;
 			ctrl.Id = id;
 
-			ResponseContent result = loader.Render("AdminParametersNode");
-
-			return result;
+			return loader.Render("AdminParametersNode");
 		}
 
 	}

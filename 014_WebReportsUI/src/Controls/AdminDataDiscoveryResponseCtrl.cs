@@ -69,8 +69,7 @@ namespace WebReports.UI.Controls
         /// </summary>
         protected string GetComposedEntityId(string simpleName, string prepend,  string schemaName = "")
         {
-            string id = schemaName + "_" + simpleName + "_" + prepend;
-            return id;
+            return schemaName + "_" + simpleName + "_" + prepend;
         }
 
         protected void BuildResponseParcel()

@@ -83,9 +83,7 @@ namespace WebReports.UI.Controls
             ctrl.LoadData(parcel);
 
             // build the response
-            ResponseContent content = control.Render();
-
-            return content;
+            return control.Render();
         }
         #endregion
 

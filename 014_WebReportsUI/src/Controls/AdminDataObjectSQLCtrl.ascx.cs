@@ -150,9 +150,7 @@ namespace WebReports.UI.Controls
             ctrl.IsFilter = false;
 
             // build the response
-            ResponseContent content = control.Render("AdminCustomSQLNode");
-
-            return content;
+            return control.Render("AdminCustomSQLNode");
         }
 
             /// <summary>
@@ -182,9 +180,7 @@ namespace WebReports.UI.Controls
             ctrl.IsParameter = isParameter;
 
             // build the response
-            ResponseContent content = control.Render("AdminCustomSQLNode");
-
-            return content;
+            return control.Render("AdminCustomSQLNode");
         }
 
         /// <summary>

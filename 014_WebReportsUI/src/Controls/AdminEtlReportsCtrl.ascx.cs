@@ -49,8 +49,7 @@ namespace WebReports.UI.Controls
       ctrl.PageInfo = pi;
       ctrl.ReportName = reportName;
 
-      ResponseContent rc = loader.Render();
-      return rc;
+      return loader.Render();
     }
 
   }

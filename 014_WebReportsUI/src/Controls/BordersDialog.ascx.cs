@@ -63,9 +63,7 @@ namespace WebReports.UI.Controls
             ctrl.PageInfo = pageInfo;
 
             // build the response
-            ResponseContent content = control.Render("BordersTitleLbl");
-
-            return content;
+            return control.Render("BordersTitleLbl");
         }
 
         #endregion

@@ -121,9 +121,7 @@ namespace WebReports.UI.Controls
             ctrl.PageInfo = pageInfo;
 
             // build the response
-            ResponseContent content = control.Render("ChartConditionalChartFormatDialogTitleLbl");
-
-            return content;
+            return control.Render("ChartConditionalChartFormatDialogTitleLbl");
         }
 
         #endregion

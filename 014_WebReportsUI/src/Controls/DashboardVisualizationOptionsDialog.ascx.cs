@@ -100,9 +100,7 @@ namespace WebReports.UI.Controls
             }
 
             // build the response
-            ResponseContent content = control.Render("DashboardVisualizationOptionsTitleLbl");
-
-            return content;
+            return control.Render("DashboardVisualizationOptionsTitleLbl");
         }
 
         static Report BuildReportFromVisualization(PageInfo pageInfo, Visualization visualization)

@@ -177,8 +177,7 @@ namespace WebReports.UI.Controls
             if (string.IsNullOrWhiteSpace(defaultExportType))
                 defaultExportType = tagName.ToLower();
 
-            var item = new PopupMenuItem("ExportTypeMenu" + tagName, tagName.ToLower());
-            return item;
+            return new PopupMenuItem("ExportTypeMenu" + tagName, tagName.ToLower());
         }
 
         public bool RenderButtons { get; set; } = true;

@@ -42,9 +42,7 @@ namespace WebReports.UI.Controls
             loader.LoadControl("ShowSQLCtrl");
             ((ShowSQLCtrl)loader.UserControl).PageInfo = pageInfo;
 
-            ResponseContent response = loader.Render("ShowSQLTitleLbl");
-
-            return response;
+            return loader.Render("ShowSQLTitleLbl");
         }
         #endregion
     }
