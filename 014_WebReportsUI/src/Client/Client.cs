@@ -914,7 +914,7 @@ namespace WebReports.UI.Client
 		{
 			ClientSerializableFilter newFilter = new ClientSerializableFilter();
 
-			//This is to fix a problem with ticket #3538
+			//This is to fix a problem with filters that have a Name but no FilterText
 			if (string.IsNullOrEmpty(filter.FilterText) && !string.IsNullOrEmpty(filter.Name))
 			{
 				filter.FilterText = filter.Name;

@@ -359,7 +359,7 @@ namespace WebReports.UI.Controls
                         response.ResourceScripts.Add(HttpUtility.HtmlDecode(srcMatch));  // Deal with dynamic web resource URL's, like WebResource.axd
                     }
                 }
-                else if (!String.IsNullOrEmpty(bodyMatch) && bodyMatch.IndexOf(" theForm.") == -1)  // Doesn't work with shuffling #326
+                else if (!String.IsNullOrEmpty(bodyMatch) && bodyMatch.IndexOf(" theForm.") == -1)  // Doesn't work with shuffling
                 {
                     response.InlineScripts.Add(scriptMatch.Groups["body"].Value);
                 }
