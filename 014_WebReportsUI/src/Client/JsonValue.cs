@@ -1,10 +1,10 @@
 namespace types
 {
     /// <summary>A single value sent to the client as a callback's data ({"v": value}).</summary>
-    public class j<T>
+    public class JsonValue<T>
     {
         public T v;
 
-        public j(T value) { v = value; }
+        public JsonValue(T value) { v = value; }
     }
 }

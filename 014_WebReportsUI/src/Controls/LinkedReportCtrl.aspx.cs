@@ -150,7 +150,7 @@ namespace WebReports.UI.Controls
       c.LinkedFields = linkedFlds;
 
       ResponseContent content = cc.Render("LinkedReportTitleLbl");
-      content.Data = new j<bool>(reportFound);
+      content.Data = new JsonValue<bool>(reportFound);
 
       return content;
     }
