@@ -10,7 +10,7 @@ using WebReports.Api.Programmability;
 
 namespace WebReports.UI.Controls
 {
-    #region AdminActionEventParcyard
+    #region AdminActionEventParcel
     public class AdminActionEventParcel
     {
         public string Name;
