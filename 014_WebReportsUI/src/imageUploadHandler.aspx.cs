@@ -162,11 +162,11 @@ public class ImageUploadHandler : Page
 
         if (oReport.GetType() == typeof(ExpressView))
         {
-          ExpressView mergy = (ExpressView)oReport;
+          ExpressView expressView = (ExpressView)oReport;
           oReportMgmt.SaveReportXml(
             wrReportType.ExpressView,
             folder,
-            mergy.GetXml());
+            expressView.GetXml());
         }
         else
         {
