@@ -44,8 +44,8 @@ namespace WebReports.HttpResource
                 string[] scriptsToLoad = context.Request.QueryString["s"].Split(',');
 
 
-                // The pattern matches any IE version or Trident 7 with an rv token, not only IE
-                // 11; every match is served ES5.
+                // The pattern matches any IE version (an IE or MSIE token, or Trident 7 with an rv
+                // token, as IE 11 sends); every match is served ES5.
                 bool isIE = new Regex(@"(?:\b(MS)?IE\s+|\bTrident\/7\.0;.*\s+rv:)(\d+)").IsMatch(context.Request.UserAgent);
                 string cacheKey = ((isIE) ? "es5" : "es6") + "~" + context.Request.QueryString["s"];
 
