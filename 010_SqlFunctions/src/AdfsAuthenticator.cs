@@ -25,8 +25,7 @@ namespace SqlFunctions
 			SqlTextBuilder text = new SqlTextBuilder();
 			text.Append(serverUrl);
 			// A trailing slash is stripped so the appended path does not end up as "//adfs/ls".
-			bool flag = serverUrl.EndsWith("/");
-			if (flag)
+			if (serverUrl.EndsWith("/"))
 			{
 				text.Remove(text.GetLength() - 1, text.GetLength());
 			}
@@ -219,8 +218,7 @@ namespace SqlFunctions
 			int count = page.GetIndexCount();
 			for (int i = 0; i < count; i++)
 			{
-				bool flag = StringUtil.TextEquals(tagName, page.GetIndexNameAt(i));
-				if (flag)
+				if (StringUtil.TextEquals(tagName, page.GetIndexNameAt(i)))
 				{
 					find = true;
 					strOutForm.SetLength(0);
@@ -266,8 +264,7 @@ namespace SqlFunctions
 			int count = page.GetColumnCount();
 			for (int i = 0; i < count; i++)
 			{
-				bool flag = StringUtil.TextEquals(attributeName, page.GetColumnLabelAt(i));
-				if (flag)
+				if (StringUtil.TextEquals(attributeName, page.GetColumnLabelAt(i)))
 				{
 					// The attribute value is read through GetColumnTypeName, matched by its
 					// position against the label.
@@ -286,8 +283,7 @@ namespace SqlFunctions
 			{
 				// Options are matched on GetIndexSort(i) against the relying-party name, and the
 				// option's value attribute is returned. Null means no match.
-				bool flag = StringUtil.TextEquals(idaValue, page.GetIndexSort(i));
-				if (flag)
+				if (StringUtil.TextEquals(idaValue, page.GetIndexSort(i)))
 				{
 					string strInputTag = GetAttribute(page, parentTagPath + "/[" + (i + 1) + "]", "value");
 					return strInputTag;
@@ -417,8 +413,7 @@ namespace SqlFunctions
 				}
 				string inputTag = StringUtil2.Slice(htmlContent, 0, endPos + 2);
 				int pos = inputTag.IndexOf("name=\"SAMLResponse\"");
-				bool flag2 = pos != -1;
-				if (flag2)
+				if (pos != -1)
 				{
 					// If value=" is missing, IndexOf returns -1 and +7 gives 6, so the slice
 					// starts at a wrong offset.
@@ -556,8 +551,7 @@ namespace SqlFunctions
 			parser.ParseText(respStr);
 			RecordList<IValueNode> recordset = parser.TakeItems();
 			string strSessionToken = "";
-			bool flag = recordset != null && recordset.CountItems() > 0;
-			if (flag)
+			if (recordset != null && recordset.CountItems() > 0)
 			{
 				strSessionToken = StringUtil.DefaultIfNull(recordset.GetAt(0).GetValue("sessionToken"), "");
 			}
@@ -646,8 +640,7 @@ namespace SqlFunctions
 				{
 					string v = enumerator.Current;
 					int pos = v.IndexOf("name=\"SAMLResponse\"");
-					bool flag2 = pos != -1;
-					if (flag2)
+					if (pos != -1)
 					{
 						int posValue = v.IndexOf("value=\"");
 						// This assumes the tag ends with `" />` or `"/>` and cuts off its last 3
@@ -659,8 +652,7 @@ namespace SqlFunctions
 			finally
 			{
 				IDisposable disposable = enumerator as IDisposable;
-				bool flag3 = disposable != null;
-				if (flag3)
+				if (disposable != null)
 				{
 					disposable.Dispose();
 				}
@@ -727,8 +719,7 @@ namespace SqlFunctions
 				parser.Configure(sessionIds, new RecordList<string>(), false);
 				parser.ParseText(respStr);
 				RecordList<IValueNode> recordset = parser.TakeItems();
-				bool flag2 = recordset != null && recordset.CountItems() > 0;
-				if (flag2)
+				if (recordset != null && recordset.CountItems() > 0)
 				{
 					strSamlResponse = StringUtil.DefaultIfNull(recordset.GetAt(0).GetValue("samlResponse"), "");
 				}
@@ -1066,8 +1057,7 @@ namespace SqlFunctions
 			this.feedbackByteSize = feedbackSize;
 			this.cipherMode = cipherMode;
 			this.paddingMode = paddingMode;
-			bool flag = key != null;
-			if (flag)
+			if (key != null)
 			{
 				// The first array argument is cloned into iv, so the caller can change its own
 				// array afterwards without touching this transform.
@@ -1297,8 +1287,7 @@ namespace SqlFunctions
 			for (nOutputSize = 0; this.carryLength + inputCount - nOutputSize > 2 * this.inputBlockSize; nOutputSize += this.inputBlockSize)
 			{
 			}
-			bool flag = nOutputSize > 0;
-			if (flag)
+			if (nOutputSize > 0)
 			{
 				// Carried bytes come before the new input so CBC sees the stream in order across
 				// calls.
@@ -1328,8 +1317,7 @@ namespace SqlFunctions
 			for (int i = array.Length - 1; i >= 0; i--)
 			{
 				array[i] = (byte)((array[i] + 1) & 255);
-				bool flag = array[i] != 0;
-				if (flag)
+				if (array[i] != 0)
 				{
 					break;
 				}

@@ -15,8 +15,7 @@ namespace SqlFunctions
 			Asn1Node asn1Node = new Asn1Node();
 			for (int i = 0; i < this.Children.Count(); i++)
 			{
-				bool flag = !(this.Children.ItemAt(i) is AttributeSequence);
-				if (flag)
+				if (!(this.Children.ItemAt(i) is AttributeSequence))
 				{
 					throw new CryptoException(222, "Type validation error in SetOfAttributeValues.");
 				}

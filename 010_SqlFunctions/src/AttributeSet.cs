@@ -16,8 +16,7 @@ namespace SqlFunctions
 			for (int i = 0; i < this.Children.Count(); i++)
 			{
 				// A plain AttributeSequence is rejected here; only AttributeItem2 encodes.
-				bool flag = !(this.Children.ItemAt(i) is AttributeItem2);
-				if (flag)
+				if (!(this.Children.ItemAt(i) is AttributeItem2))
 				{
 					throw new CryptoException(222, "Type validation error in PKCS12AttrSet.");
 				}

@@ -17,8 +17,7 @@ namespace SqlFunctions
 			{
 				// Every child is an AsnElement here, so this check does not fail for elements
 				// built by CreateChild.
-				bool flag = !(this.Children.ItemAt(i) is AsnElement);
-				if (flag)
+				if (!(this.Children.ItemAt(i) is AsnElement))
 				{
 					throw new CryptoException(222, "Type validation error in SetOfAttributeValues.");
 				}

@@ -19,8 +19,7 @@ namespace SqlFunctions
 			Asn1Node asn1Node = new Asn1Node();
 			this.header.EncodeTo(asn1Node);
 			this.body.EncodeTo(asn1Node);
-			bool flag = this.trailer.IsPresent();
-			if (flag)
+			if (this.trailer.IsPresent())
 			{
 				this.trailer.EncodeTo(asn1Node);
 			}
@@ -68,8 +67,7 @@ namespace SqlFunctions
 		private void DetectTrailer(byte[] a, int d)
 		{
 			// Only a SEQUENCE tag (48) marks the trailer as present.
-			bool flag = PeekTag(a, d) == 48;
-			if (flag)
+			if (PeekTag(a, d) == 48)
 			{
 				this.trailer.SetPresent(true);
 			}

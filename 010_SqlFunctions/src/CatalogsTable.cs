@@ -35,8 +35,7 @@ namespace SqlFunctions
 				throw new LogException(this.SystemName, StringUtil.qD(q), q);
 			}
 			RecordList<IValueNode> data = new RecordList<IValueNode>();
-			bool flag = catalogs != null;
-			if (flag)
+			if (catalogs != null)
 			{
 				foreach (CatalogInfo catalog in catalogs)
 				{

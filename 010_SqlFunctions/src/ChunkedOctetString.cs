@@ -10,8 +10,7 @@ namespace SqlFunctions
 		internal NameSequenceList chunk = new NameSequenceList();
 		public override void EncodeTo(Asn1Node d)
 		{
-			bool flag = this.buffer != null;
-			if (flag)
+			if (this.buffer != null)
 			{
 				d.AppendRaw(this.buffer);
 			}

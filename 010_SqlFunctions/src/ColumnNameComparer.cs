@@ -30,8 +30,7 @@ namespace SqlFunctions
           string text = x.GetValue(array[i]);
           string text2 = y.GetValue(array[i]);
           int num = text.CompareTo(text2);
-          bool flag = num != 0;
-          if (flag)
+          if (num != 0)
           {
             result = num;
             return result;

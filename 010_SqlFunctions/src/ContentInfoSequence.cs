@@ -16,8 +16,7 @@ namespace SqlFunctions
 			for (int i = 0; i < this.Children.Count(); i++)
 			{
 				// Encoding rejects any other child type with error 222.
-				bool flag = !(this.Children.ItemAt(i) is CmsDecoder);
-				if (flag)
+				if (!(this.Children.ItemAt(i) is CmsDecoder))
 				{
 					throw new CryptoException(222, "Type validation error in ContentInfos.");
 				}

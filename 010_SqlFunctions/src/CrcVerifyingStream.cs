@@ -14,8 +14,7 @@ namespace SqlFunctions
       // Both fields are read big-endian and masked to unsigned 32-bit. Only the CRC is compared.
       long num = ReadBigEndian(array, 0, 4) & 4294967295L;
       long num2 = ReadBigEndian(array, 4, 4) & 4294967295L;
-      bool flag = num != this.checksum.js();
-      if (flag)
+      if (num != this.checksum.js())
       {
         string message = "The CRC-32 checksum is incorrect.";
         throw new CryptoException(127, message);

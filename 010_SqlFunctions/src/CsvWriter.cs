@@ -131,8 +131,7 @@ namespace SqlFunctions
 		{
 			// The stream is closed only when this writer owns it; both stream references are
 			// dropped either way.
-			bool flag = this.ownsStream && this.outputStream != null;
-			if (flag)
+			if (this.ownsStream && this.outputStream != null)
 			{
 				try
 				{
@@ -147,8 +146,7 @@ namespace SqlFunctions
 		}
 		public override void Notify(int k, string w)
 		{
-			bool flag = this.logger != null;
-			if (flag)
+			if (this.logger != null)
 			{
 				this.logger.Notify(k, w);
 			}

@@ -301,8 +301,7 @@ namespace SqlFunctions
       {
         // Retries only for an expired OAuth token and only when the initiate mode is not zero;
         // every other LogException is rethrown as is.
-        bool flag = StringUtil.OJ(condition, typeof(OAuthExpiredException)) && this.GetInitiateMode() != 0;
-        if (flag)
+        if (StringUtil.OJ(condition, typeof(OAuthExpiredException)) && this.GetInitiateMode() != 0)
         {
           // Sets "oauthexpiresin" to "1" so the next authentication treats the token as nearly
           // expired and gets a new one. The retry is made once; a second failure reaches the

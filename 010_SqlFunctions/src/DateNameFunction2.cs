@@ -12,99 +12,85 @@ namespace SqlFunctions
 			{
 				string text;
 				text = datePart.ToLower();
-				bool flag = text.Equals("yy") || text.Equals("yyyy");
-				if (flag)
+				if (text.Equals("yy") || text.Equals("yyyy"))
 				{
 					result = new YearFunction2().EvaluateScript(language, field);
 				}
 				else
 				{
-					bool flag2 = text.Equals("qq") || text.Equals("q");
-					if (flag2)
+					if (text.Equals("qq") || text.Equals("q"))
 					{
 						result = new QuarterFunction().EvaluateScript(language, field);
 					}
 					else
 					{
-						bool flag3 = text.Equals("mm") || text.Equals("m");
-						if (flag3)
+						if (text.Equals("mm") || text.Equals("m"))
 						{
 							result = new MonthFunction().EvaluateScript(language, field);
 						}
 						else
 						{
-							bool flag4 = text.Equals("dy") || text.Equals("y");
-							if (flag4)
+							if (text.Equals("dy") || text.Equals("y"))
 							{
 								result = new DayOfYearFunction2().EvaluateScript(language, field);
 							}
 							else
 							{
-								bool flag5 = text.Equals("dd") || text.Equals("d");
-								if (flag5)
+								if (text.Equals("dd") || text.Equals("d"))
 								{
 									result = new DayFunction2().EvaluateScript(language, field);
 								}
 								else
 								{
-									bool flag6 = text.Equals("wk") || text.Equals("ww");
-									if (flag6)
+									if (text.Equals("wk") || text.Equals("ww"))
 									{
 										result = new WeekFunction2().EvaluateScript(language, field);
 									}
 									else
 									{
-										bool flag7 = text.Equals("dw");
-										if (flag7)
+										if (text.Equals("dw"))
 										{
 											result = new DayOfWeekFunction2().EvaluateScript(language, field);
 										}
 										else
 										{
-											bool flag8 = text.Equals("hh");
-											if (flag8)
+											if (text.Equals("hh"))
 											{
 												result = new HourFunction2().EvaluateScript(language, field);
 											}
 											else
 											{
-												bool flag9 = text.Equals("mi") || text.Equals("n");
-												if (flag9)
+												if (text.Equals("mi") || text.Equals("n"))
 												{
 													result = new MinuteFunction().EvaluateScript(language, field);
 												}
 												else
 												{
-													bool flag10 = text.Equals("ss") || text.Equals("s");
-													if (flag10)
+													if (text.Equals("ss") || text.Equals("s"))
 													{
 														result = new SecondFunction2().EvaluateScript(language, field);
 													}
 													else
 													{
-														bool flag11 = text.Equals("ms");
-														if (flag11)
+														if (text.Equals("ms"))
 														{
 															result = new MillisecondFunction().EvaluateScript(language, field);
 														}
 														else
 														{
-															bool flag12 = text.Equals("mcs");
-															if (flag12)
+															if (text.Equals("mcs"))
 															{
 																result = new MicrosecondFunction().EvaluateScript(language, field);
 															}
 															else
 															{
-																bool flag13 = text.Equals("ns");
-																if (flag13)
+																if (text.Equals("ns"))
 																{
 																	result = new NanoSecondFunction().EvaluateScript(language, field);
 																}
 																else
 																{
-																	bool flag14 = text.Equals("tz");
-																	if (flag14)
+																	if (text.Equals("tz"))
 																	{
 																		result = new TimezoneFunction().EvaluateScript(language, field);
 																	}

@@ -8,8 +8,7 @@ namespace SqlFunctions
 		internal byte[] payload = null;
 		public override void WritePlainInteger(Asn1Node a)
 		{
-			bool flag = this.payload != null;
-			if (flag)
+			if (this.payload != null)
 			{
 				a.WriteTagged(this.payload, this.Tag);
 			}
@@ -21,8 +20,7 @@ namespace SqlFunctions
 		protected internal override int DecodeFrom(byte[] a, int d)
 		{
 			// Zero-length content leaves payload null, and encoding falls back to the base class.
-			bool flag = this.ContentLength > 0;
-			if (flag)
+			if (this.ContentLength > 0)
 			{
 				this.payload = StringHelper.SubArray(a, d, this.ContentLength);
 			}

@@ -21,8 +21,7 @@ namespace SqlFunctions
 			else
 			{
 				a = a.ToUpper();
-				bool flag = CryptoSettingsBase.FipsMode && a.StartsWith("MD");
-				if (flag)
+				if (CryptoSettingsBase.FipsMode && a.StartsWith("MD"))
 				{
 					throw new CryptographicException("Hash algorithm \"" + a + "\" is not supported in FIPS compliance mode.");
 				}

@@ -27,8 +27,7 @@ namespace SqlFunctions
     {
       // A non-zero offset means existing data must be cut back to it once before new entries. It
       // is reset to 0 so this happens only once.
-      bool flag = this.CentralDirectoryOffset != 0L;
-      if (flag)
+      if (this.CentralDirectoryOffset != 0L)
       {
         this.Reader.a(this.CentralDirectoryOffset);
         this.t.C(this.CentralDirectoryOffset);

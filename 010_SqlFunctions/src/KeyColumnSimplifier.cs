@@ -488,8 +488,7 @@ namespace SqlFunctions
 				SqlTable table = tables.Get(i);
 				// Only FROM entries that contain a RIGHT join are flattened and rebuilt; the rest
 				// keep their original objects.
-				bool flag2 = RightJoinRewriter.HasRightJoin(table);
-				if (flag2)
+				if (RightJoinRewriter.HasRightJoin(table))
 				{
 					flag = true;
 					SqlTable flattened = RightJoinRewriter.FlattenJoins(table);

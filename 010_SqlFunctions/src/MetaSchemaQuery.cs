@@ -169,8 +169,7 @@ namespace SqlFunctions
 			IResultSet result;
 			try
 			{
-				bool flag = session != null;
-				if (flag)
+				if (session != null)
 				{
 					this.EnsureCache(session);
 					base.statement = session.CreateStatement(new SQLQuery(new SqlParser(this.rewrittenQuery, null, StatementType.SELECT), 1, null));
@@ -199,13 +198,11 @@ namespace SqlFunctions
 					}
 					finally
 					{
-						bool flag = resultSet != null;
-						if (flag)
+						if (resultSet != null)
 						{
 							resultSet.Close();
 						}
-						bool flag2 = dataStatement != null;
-						if (flag2)
+						if (dataStatement != null)
 						{
 							dataStatement.Close();
 						}
@@ -310,8 +307,7 @@ namespace SqlFunctions
 		/// </summary>
 		private void CreateTable(ISqlDataSession session, SqlTable sqlTable, SqlColumnDefinition[] columnDefinitions)
 		{
-			bool flag = TableHelper.TableExists(session, sqlTable);
-			if (flag)
+			if (TableHelper.TableExists(session, sqlTable))
 			{
 				this.Execute(session, "DROP TABLE " + MetaSchemaQuery.BuildTableName(sqlTable), null);
 			}
@@ -346,8 +342,7 @@ namespace SqlFunctions
 			SqlTextBuilder builder = new SqlTextBuilder();
 			for (int i = 0; i < columns.Count(); i++)
 			{
-				bool flag = columns.IsKeyAt(i);
-				if (flag)
+				if (columns.IsKeyAt(i))
 				{
 					string commandText = MetaSchemaQuery.BuildInsert(this.GetTable(MetaSchemaQuery.constraintsTable), MetaSchemaQuery.CreateInsertColumns(MetaSchemaQuery.constraintsDefinition));
 					QueryParameterCollection queryParameterCollection = new QueryParameterCollection();
@@ -441,8 +436,7 @@ namespace SqlFunctions
 			for (int i = 0; i < parameterList.T(); i++)
 			{
 				string key = parameterList.RemoveItem(i).ToUpper();
-				bool flag = !dictionary.ContainsKey(key);
-				if (flag)
+				if (!dictionary.ContainsKey(key))
 				{
 					dictionary.Add(key, i);
 				}
@@ -590,56 +584,47 @@ namespace SqlFunctions
 					for (int i = 0; i < metadata.Length; i++)
 					{
 						ColumnInfo columnInfo = metadata[i];
-						bool flag2 = StringUtil.sx("CatalogName", columnInfo.GetColumnName());
-						if (flag2)
+						if (StringUtil.sx("CatalogName", columnInfo.GetColumnName()))
 						{
 							catalogIndex = i;
 							continue;
 						}
-						bool flag3 = StringUtil.sx("SchemaName", columnInfo.GetColumnName());
-						if (flag3)
+						if (StringUtil.sx("SchemaName", columnInfo.GetColumnName()))
 						{
 							schemaIndex = i;
 							continue;
 						}
-						bool flag4 = StringUtil.sx("TableName", columnInfo.GetColumnName());
-						if (flag4)
+						if (StringUtil.sx("TableName", columnInfo.GetColumnName()))
 						{
 							tableIndex = i;
 							continue;
 						}
-						bool flag5 = StringUtil.sx("ColumnName", columnInfo.GetColumnName());
-						if (flag5)
+						if (StringUtil.sx("ColumnName", columnInfo.GetColumnName()))
 						{
 							columnIndex = i;
 							continue;
 						}
-						bool flag6 = StringUtil.sx("ReferencedCatalogName", columnInfo.GetColumnName());
-						if (flag6)
+						if (StringUtil.sx("ReferencedCatalogName", columnInfo.GetColumnName()))
 						{
 							referencedCatalogIndex = i;
 							continue;
 						}
-						bool flag7 = StringUtil.sx("ReferencedSchemaName", columnInfo.GetColumnName());
-						if (flag7)
+						if (StringUtil.sx("ReferencedSchemaName", columnInfo.GetColumnName()))
 						{
 							referencedSchemaIndex = i;
 							continue;
 						}
-						bool flag8 = StringUtil.sx("ReferencedTableName", columnInfo.GetColumnName());
-						if (flag8)
+						if (StringUtil.sx("ReferencedTableName", columnInfo.GetColumnName()))
 						{
 							referencedTableIndex = i;
 							continue;
 						}
-						bool flag9 = StringUtil.sx("ReferencedColumnName", columnInfo.GetColumnName());
-						if (flag9)
+						if (StringUtil.sx("ReferencedColumnName", columnInfo.GetColumnName()))
 						{
 							referencedColumnIndex = i;
 							continue;
 						}
-						bool flag10 = StringUtil.sx("ForeignKeyName", columnInfo.GetColumnName());
-						if (flag10)
+						if (StringUtil.sx("ForeignKeyName", columnInfo.GetColumnName()))
 						{
 							foreignKeyNameIndex = i;
 							continue;
@@ -659,48 +644,39 @@ namespace SqlFunctions
 					string referencedSchemaName = null;
 					string referencedTableName = null;
 					string referencedColumnName = null;
-					bool flag = foreignKeyNameIndex != -1;
-					if (flag)
+					if (foreignKeyNameIndex != -1)
 					{
 						foreignKeyName = (resultSet.GetValue(foreignKeyNameIndex) as string);
 					}
-					bool flag2 = catalogIndex != -1;
-					if (flag2)
+					if (catalogIndex != -1)
 					{
 						catalogName = (resultSet.GetValue(catalogIndex) as string);
 					}
-					bool flag3 = schemaIndex != -1;
-					if (flag3)
+					if (schemaIndex != -1)
 					{
 						schemaName = (resultSet.GetValue(schemaIndex) as string);
 					}
-					bool flag4 = tableIndex != -1;
-					if (flag4)
+					if (tableIndex != -1)
 					{
 						tableName = (resultSet.GetValue(tableIndex) as string);
 					}
-					bool flag5 = columnIndex != -1;
-					if (flag5)
+					if (columnIndex != -1)
 					{
 						columnName = (resultSet.GetValue(columnIndex) as string);
 					}
-					bool flag6 = referencedCatalogIndex != -1;
-					if (flag6)
+					if (referencedCatalogIndex != -1)
 					{
 						referencedCatalogName = (resultSet.GetValue(referencedCatalogIndex) as string);
 					}
-					bool flag7 = referencedSchemaIndex != -1;
-					if (flag7)
+					if (referencedSchemaIndex != -1)
 					{
 						referencedSchemaName = (resultSet.GetValue(referencedSchemaIndex) as string);
 					}
-					bool flag8 = referencedTableIndex != -1;
-					if (flag8)
+					if (referencedTableIndex != -1)
 					{
 						referencedTableName = (resultSet.GetValue(referencedTableIndex) as string);
 					}
-					bool flag9 = referencedColumnIndex != -1;
-					if (flag9)
+					if (referencedColumnIndex != -1)
 					{
 						referencedColumnName = (resultSet.GetValue(referencedColumnIndex) as string);
 					}
@@ -709,8 +685,7 @@ namespace SqlFunctions
 			}
 			finally
 			{
-				bool flag10 = resultSet != null;
-				if (flag10)
+				if (resultSet != null)
 				{
 					resultSet.Close();
 				}
@@ -731,13 +706,11 @@ namespace SqlFunctions
 			}
 			finally
 			{
-				bool flag = resultSet != null;
-				if (flag)
+				if (resultSet != null)
 				{
 					resultSet.Close();
 				}
-				bool flag2 = dataStatement != null;
-				if (flag2)
+				if (dataStatement != null)
 				{
 					dataStatement.Close();
 				}
@@ -802,8 +775,7 @@ namespace SqlFunctions
 		/// </summary>
 		private static string BuildTableName(SqlTable sqlTable)
 		{
-			bool flag = MetaSchemaQuery.sharedBuilder == null;
-			if (flag)
+			if (MetaSchemaQuery.sharedBuilder == null)
 			{
 				MetaSchemaQuery.sharedBuilder = SqlBuilder.CreateBuilder();
 			}
@@ -818,8 +790,7 @@ namespace SqlFunctions
 			sqlColumnDefinition.IsKey = isKey;
 			// A size of 0 leaves ColumnSize unset, which the INTEGER columns of the table-columns
 			// table use.
-			bool flag = columnSize != 0;
-			if (flag)
+			if (columnSize != 0)
 			{
 				sqlColumnDefinition.ColumnSize = string.Concat(columnSize);
 			}

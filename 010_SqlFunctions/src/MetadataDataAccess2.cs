@@ -16,8 +16,7 @@ namespace SqlFunctions
 		/// </summary>
 		public MetadataDataAccess2(IDataConnection con) : base(con, null)
 		{
-			bool flag = con is DataConnection;
-			if (flag)
+			if (con is DataConnection)
 			{
 				this.connection = (DataConnection)con;
 			}
@@ -29,8 +28,7 @@ namespace SqlFunctions
 		/// </summary>
 		public void SetConnection(IDataConnection con)
 		{
-			bool flag = con is DataConnection;
-			if (flag)
+			if (con is DataConnection)
 			{
 				this.connection = (DataConnection)con;
 			}
@@ -82,12 +80,10 @@ namespace SqlFunctions
 			TypedHashtable<string, ColumnInfoCollection> columnsByTable = new TypedHashtable<string, ColumnInfoCollection>();
 			// Columns are registered under the lower-cased table name only when both the table and
 			// its name are present; otherwise the result set gets an empty map.
-			bool flag2 = table != null && !StringUtil.Xh(table.GetName());
-			if (flag2)
+			if (table != null && !StringUtil.Xh(table.GetName()))
 			{
 				ColumnInfo[] columns = this.GetColumns(table.GetCatalog(), table.GetSchema(), table.GetName());
-				bool flag3 = !StringUtil.Xh(sqlstatement.GetTableName());
-				if (flag3)
+				if (!StringUtil.Xh(sqlstatement.GetTableName()))
 				{
 					columnsByTable.Put(sqlstatement.GetTableName().ToLower(), new ColumnInfoCollection(columns));
 				}
@@ -119,13 +115,11 @@ namespace SqlFunctions
 			IDataStatement st = null;
 			// A chained access gets the first chance to create the statement; a null from it falls
 			// back to a local DataStatement.
-			bool flag = base._next != null;
-			if (flag)
+			if (base._next != null)
 			{
 				st = base._next.CreateStatement(query);
 			}
-			bool flag2 = st == null;
-			if (flag2)
+			if (st == null)
 			{
 				st = new DataStatement(this.connection, query);
 			}
@@ -150,8 +144,7 @@ namespace SqlFunctions
 				Monitor.Enter(obj = MetadataDataAccess2.syncRoot);
 				try
 				{
-					bool flag2 = MetadataDataAccess2.factory == null;
-					if (flag2)
+					if (MetadataDataAccess2.factory == null)
 					{
 						MetadataDataAccess2.factory = new SystemTableFactory();
 					}
@@ -176,16 +169,14 @@ namespace SqlFunctions
 			while (i < MetadataDataAccess2.systemTables.CountItems())
 			{
 				SystemTable tSys = MetadataDataAccess2.systemTables.GetAt(i);
-				bool flag = StringUtil.sx(tSys.SystemName, table);
-				if (flag)
+				if (StringUtil.sx(tSys.SystemName, table))
 				{
 					sysobj = tSys;
 					break;
 				}
 				i++;
 			}
-			bool flag2 = sysobj == null;
-			if (flag2)
+			if (sysobj == null)
 			{
 				// The cache list is added to without the lock, so concurrent first lookups of one
 				// name can both create and store a table.

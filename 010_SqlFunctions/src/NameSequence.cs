@@ -16,8 +16,7 @@ namespace SqlFunctions
 			for (int i = 0; i < this.Children.Count(); i++)
 			{
 				// Every child must be a NameAttribute; encoding fails with error 222 otherwise.
-				bool flag = !(this.Children.ItemAt(i) is NameAttribute);
-				if (flag)
+				if (!(this.Children.ItemAt(i) is NameAttribute))
 				{
 					throw new CryptoException(222, "Type validation error in RDNSequence.");
 				}

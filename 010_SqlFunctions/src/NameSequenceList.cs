@@ -16,8 +16,7 @@ namespace SqlFunctions
 			for (int i = 0; i < this.Children.Count(); i++)
 			{
 				// Encoding fails with error 222 on any child that is not a NameSequence.
-				bool flag = !(this.Children.ItemAt(i) is NameSequence);
-				if (flag)
+				if (!(this.Children.ItemAt(i) is NameSequence))
 				{
 					throw new CryptoException(222, "Type validation error in RDNSequence.");
 				}

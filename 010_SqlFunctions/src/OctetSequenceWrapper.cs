@@ -18,8 +18,7 @@ namespace SqlFunctions
 			Asn1Node asn1Node = new Asn1Node();
 			this.prefix.Encode(asn1Node);
 			this.payload.WriteBytes(asn1Node);
-			bool flag = this.suffix.IsPresent();
-			if (flag)
+			if (this.suffix.IsPresent())
 			{
 				this.suffix.WriteInteger(asn1Node);
 			}

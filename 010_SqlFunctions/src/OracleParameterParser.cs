@@ -30,8 +30,7 @@ namespace SqlFunctions
 			{
 				this.Expect(tokenizer, "=");
 				object value = this.ParseValue(tokenizer);
-				bool flag = name == null || name.Length <= 0 || value == null;
-				if (flag)
+				if (name == null || name.Length <= 0 || value == null)
 				{
 					break;
 				}
@@ -63,8 +62,7 @@ namespace SqlFunctions
 				Parameter parameter = new Parameter(name.ToUpper(), value);
 				list.Add((object)parameter);
 				next = a.PeekToken();
-				bool flag = next == null || !next.Equals("(");
-				if (flag)
+				if (next == null || !next.Equals("("))
 				{
 					break;
 				}

@@ -58,8 +58,7 @@ namespace SqlFunctions
 					ValueList row = new ValueList(this.columns.Length);
 					row.y(this.columns.Length);
 					// Type filtering ignores case; procedures of another type are skipped.
-					bool flag2 = spTypeRestriction != null && !StringUtil.sx(spTypeRestriction, sp.GetProcedureType());
-					if (flag2)
+					if (spTypeRestriction != null && !StringUtil.sx(spTypeRestriction, sp.GetProcedureType()))
 					{
 						continue;
 					}

@@ -9,8 +9,7 @@ namespace SqlFunctions
 		internal static char[] scratch;
 		public static byte[] EncryptRc2(byte[] a, byte[] b, byte[] c, int d)
 		{
-			bool flag = CryptoSettingsBase.FipsMode;
-			if (flag)
+			if (CryptoSettingsBase.FipsMode)
 			{
 				throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
 			}

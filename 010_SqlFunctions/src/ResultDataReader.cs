@@ -578,8 +578,7 @@ return this.GetTypedValue<System.TimeSpan>(i, 17);
                 this.hasRows = false;
             }
 // A previous query result resets the count, so query counts are not added across results.
-bool flag = this.isQueryResult;
-            if (flag) {
+            if (this.isQueryResult) {
                 this.rowsAffected = 0;
             }
             int b = 0;

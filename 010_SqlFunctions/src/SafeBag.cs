@@ -20,8 +20,7 @@ namespace SqlFunctions
 			Asn1Node asn1Node = new Asn1Node();
 			this.bagType.WriteOid(asn1Node);
 			this.payload.EncodeTo(asn1Node);
-			bool flag = this.attributes.IsPresent();
-			if (flag)
+			if (this.attributes.IsPresent())
 			{
 				// Forces the SET tag in case it was changed elsewhere.
 				this.attributes.SetTag(49);
@@ -98,8 +97,7 @@ namespace SqlFunctions
 		}
 		private void DetectAttributes(byte[] d, int f)
 		{
-			bool flag = PeekTag(d, f) == 49;
-			if (flag)
+			if (PeekTag(d, f) == 49)
 			{
 				this.attributes.SetPresent(true);
 			}

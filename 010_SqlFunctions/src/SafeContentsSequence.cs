@@ -16,8 +16,7 @@ namespace SqlFunctions
 			for (int i = 0; i < this.Children.Count(); i++)
 			{
 				// Encoding fails with error 222 on the first child that is not a SafeBag.
-				bool flag = !(this.Children.ItemAt(i) is SafeBag);
-				if (flag)
+				if (!(this.Children.ItemAt(i) is SafeBag))
 				{
 					throw new CryptoException(222, "Type validation error in SafeContents.");
 				}

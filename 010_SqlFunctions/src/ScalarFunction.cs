@@ -19,8 +19,7 @@ namespace SqlFunctions
 			// leading arguments; for example, preset {"a"} with parameters {"b"} evaluates
 			// {"a","b"}.
 			RecordList<string> list = new RecordList<string>();
-			bool flag = presets != null && presets.Length > 0;
-			if (flag)
+			if (presets != null && presets.Length > 0)
 			{
 				string[] array = presets;
 				for (int i = 0; i < array.Length; i++)
@@ -30,8 +29,7 @@ namespace SqlFunctions
 				}
 			}
 			// The parameters array must not be null, although presets may be.
-			bool flag2 = parameters.Length > 0;
-			if (flag2)
+			if (parameters.Length > 0)
 			{
 				string[] array2 = parameters;
 				for (int i = 0; i < array2.Length; i++)

@@ -36,8 +36,7 @@ namespace SqlFunctions
 				throw new LogException(this.SystemName, StringUtil.qD(q), q);
 			}
 			RecordList<IValueNode> data = new RecordList<IValueNode>();
-			bool flag = schemas != null;
-			if (flag)
+			if (schemas != null)
 			{
 				foreach (SchemaInfo schema in schemas)
 				{

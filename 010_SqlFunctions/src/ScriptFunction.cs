@@ -6,8 +6,7 @@ namespace SqlFunctions
 	{
 		public virtual string EvaluateScript(string language, string field)
 		{
-			bool flag = language.Equals("painless");
-			if (flag)
+			if (language.Equals("painless"))
 			{
 				ScriptFunction.WrapSource(ScriptFunction.WrapNullCheck(field, ScriptFunction.GetFieldValue(field)));
 			}
@@ -17,8 +16,7 @@ namespace SqlFunctions
 
 		public virtual string EvaluateWithArg(string language, string field, string argument)
 		{
-			bool flag = language.Equals("painless");
-			if (flag)
+			if (language.Equals("painless"))
 			{
 				ScriptFunction.WrapSource(ScriptFunction.WrapNullCheck(field, ScriptFunction.GetFieldValue(field)));
 			}

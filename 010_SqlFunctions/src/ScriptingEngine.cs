@@ -57,15 +57,13 @@ namespace SqlFunctions
 
 		public void SetLanguage(string c)
 		{
-			bool flag = StringUtil.sx(c, "painless");
-			if (flag)
+			if (StringUtil.sx(c, "painless"))
 			{
 				this.scriptLanguage = "painless";
 			}
 			else
 			{
-				bool flag2 = StringUtil.sx(c, "off");
-				if (flag2)
+				if (StringUtil.sx(c, "off"))
 				{
 					this.scriptLanguage = null;
 				}
@@ -85,8 +83,7 @@ namespace SqlFunctions
 		public bool IsFunctionSupported(string c)
 		{
 			bool result;
-			bool flag = !this.IsScriptingEnabled();
-			if (flag)
+			if (!this.IsScriptingEnabled())
 			{
 				result = false;
 			}
@@ -101,8 +98,7 @@ namespace SqlFunctions
 		public string Evaluate(string c, string d)
 		{
 			string result;
-			bool flag = !this.IsScriptingEnabled() && !this.IsFunctionSupported(c);
-			if (flag)
+			if (!this.IsScriptingEnabled() && !this.IsFunctionSupported(c))
 			{
 				throw new LogException("", "Function [" + c + "] is not available using scripting");
 			}
@@ -113,8 +109,7 @@ namespace SqlFunctions
 
 		public string EvaluateWithArgs(string c, string d, RecordList<string> u)
 		{
-			bool flag = !this.IsScriptingEnabled() && !this.IsFunctionSupported(c);
-			if (flag)
+			if (!this.IsScriptingEnabled() && !this.IsFunctionSupported(c))
 			{
 				throw new LogException("", "Function [" + c + "] is not available using scripting");
 			}
@@ -136,8 +131,7 @@ namespace SqlFunctions
 
 		public int GetFunctionLength(string c)
 		{
-			bool flag = !this.IsScriptingEnabled() && !this.IsFunctionSupported(c);
-			if (flag)
+			if (!this.IsScriptingEnabled() && !this.IsFunctionSupported(c))
 			{
 				throw new LogException("", "Function [" + c + "] is not available using scripting");
 			}

@@ -89,8 +89,7 @@ namespace SqlFunctions
     /// </summary>
     public override void AX(string value1, string value2, string value3, string value4)
     {
-      bool flag = this.g != null;
-      if (flag)
+      if (this.g != null)
       {
         this.g.DA(value1, value2, value3, value4);
       }
@@ -98,8 +97,7 @@ namespace SqlFunctions
 
     public override void wj(int start, int count, bool[] flags)
     {
-      bool flag = this.g != null;
-      if (flag)
+      if (this.g != null)
       {
         this.g.wR(start, count, flags);
       }
@@ -107,8 +105,7 @@ namespace SqlFunctions
 
     public override void kO(string name, string value)
     {
-      bool flag = this.g != null;
-      if (flag)
+      if (this.g != null)
       {
         this.g.kQ(name, value);
       }
@@ -116,8 +113,7 @@ namespace SqlFunctions
 
     public override void D(string text1, string text2, string text3, long number, string text4, string text5, string text6, string text7, string text8, bool option1, bool option2)
     {
-      bool flag = this.g != null;
-      if (flag)
+      if (this.g != null)
       {
         this.g.w(text1, text2, text3, number, text4, text5, text6, text7, text8, option1, option2);
       }
@@ -125,8 +121,7 @@ namespace SqlFunctions
 
     public override void A(int index, string text1, string text2, long number, string text3, string text4, string text5)
     {
-      bool flag = this.g != null;
-      if (flag)
+      if (this.g != null)
       {
         this.g.D(index, text1, text2, number, text3, text4, text5);
       }
@@ -134,8 +129,7 @@ namespace SqlFunctions
 
     public override void kk(string name, string value)
     {
-      bool flag = this.g != null;
-      if (flag)
+      if (this.g != null)
       {
         this.g.kE(name, value);
       }

@@ -83,8 +83,7 @@ namespace SqlFunctions
     /// </summary>
     private byte[] ReadHeaders(byte[] data, int offset, int count, bool isLast)
     {
-      bool flag = this.edk == null;
-      if (flag)
+      if (this.edk == null)
       {
         this.edk = new ByteBuffer5();
       }
@@ -276,8 +275,7 @@ namespace SqlFunctions
 
     private void UpdateDigest(byte[] data)
     {
-      bool flag = this.edm != null;
-      if (flag)
+      if (this.edm != null)
       {
         this.edm.Append(data);
       }
@@ -285,8 +283,7 @@ namespace SqlFunctions
 
     private void UpdateDigest(byte[] data, int offset, int count)
     {
-      bool flag = this.edm != null;
-      if (flag)
+      if (this.edm != null)
       {
         this.edm.Append(data, offset, count);
       }
@@ -458,8 +455,7 @@ namespace SqlFunctions
       int i;
       for (i = 0; i < data.Length; i++)
       {
-        bool flag2 = ((int)data[i] & 128) != 0;
-        if (flag2)
+        if (((int)data[i] & 128) != 0)
         {
           flag = false;
           break;
@@ -475,8 +471,7 @@ namespace SqlFunctions
       {
         string text = StringHelper.ty(data);
         byte[] y = StringHelper.tG(text);
-        bool flag4 = StringHelper.F(data, y);
-        if (flag4)
+        if (StringHelper.F(data, y))
         {
           result = text;
         }
@@ -490,12 +485,10 @@ namespace SqlFunctions
     public static bool IsValidHeader(byte[] data, bool complete)
     {
       // A partial header is cut at the first separator, and is invalid if there is none yet.
-      bool flag = !complete;
-      if (flag)
+      if (!complete)
       {
         int num = ByteBuffer5.n(data, CryptoSettingsBase.f);
-        bool flag2 = num < 0;
-        if (flag2)
+        if (num < 0)
         {
           return false;
         }
@@ -506,15 +499,13 @@ namespace SqlFunctions
       int i;
       for (i = 0; i < data.Length; i++)
       {
-        bool flag2 = ((int)data[i] & 128) != 0;
-        if (flag2)
+        if (((int)data[i] & 128) != 0)
         {
           flag3 = false;
           break;
         }
       }
-      bool flag4 = flag3;
-      if (flag4)
+      if (flag3)
       {
         str = StringHelper.tU(data);
       }
@@ -522,8 +513,7 @@ namespace SqlFunctions
       {
         string text = StringHelper.ty(data);
         byte[] bytes = StringHelper.tG(text);
-        bool flag5 = StringHelper.F(data, bytes);
-        if (flag5)
+        if (StringHelper.F(data, bytes))
         {
           str = text;
         }
@@ -549,8 +539,7 @@ namespace SqlFunctions
             char c = text2[k];
             // Control characters and Latin-1 high characters make a header invalid; CR, LF and tab
             // are allowed.
-            bool flag7 = ((c < ' ' || (c > '~' && c <= 'ÿ')) && c != '\r' && c != '\n' && c != '\t');
-            if (flag7)
+            if (((c < ' ' || (c > '~' && c <= 'ÿ')) && c != '\r' && c != '\n' && c != '\t'))
             {
               result = false;
               return result;
@@ -576,8 +565,7 @@ namespace SqlFunctions
 
     private void DumpData(string label, byte[] data, int offset, int count)
     {
-      bool flag = this.edt != null && this.edt.W();
-      if (flag)
+      if (this.edt != null && this.edt.W())
       {
         this.edt.c(label, data, offset, count);
       }
@@ -588,8 +576,7 @@ namespace SqlFunctions
     public static bool IsTextContent(byte[] data, int offset, int count)
     {
       int num = 5000;
-      bool flag = count < 5000;
-      if (flag)
+      if (count < 5000)
       {
         num = count;
       }

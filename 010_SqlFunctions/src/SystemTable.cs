@@ -60,8 +60,7 @@ namespace SqlFunctions
 				{
 					string kv = strs[i];
 					int index_ = kv.IndexOf('=');
-					bool flag3 = index_ > -1;
-					if (flag3)
+					if (index_ > -1)
 					{
 						string k = StringUtil2.U(kv, 0, index_).Trim();
 						string v = StringUtil2.d(kv, index_ + 1).Trim();
@@ -84,15 +83,13 @@ namespace SqlFunctions
 		/// </summary>
 		protected internal void WriteExtraInfo(ValueList row, IExtraInfo extra)
 		{
-			bool flag = this.customColumns != null;
-			if (flag)
+			if (this.customColumns != null)
 			{
 				int offset = this.fixedColumnCount;
 				for (int i = 0; i < this.customColumns.Length; i++)
 				{
 					ColumnDefinition kv = this.customColumns[i];
-					bool flag2 = extra != null;
-					if (flag2)
+					if (extra != null)
 					{
 						row.Ow(offset + i, extra.GetExtraInfo(kv.TableName));
 					}
@@ -136,8 +133,7 @@ namespace SqlFunctions
 		protected internal ColumnInfo CreatePseudoColumn(int n, string label, bool pseudo)
 		{
 			RecordList<string> extras = null;
-			bool flag = pseudo;
-			if (flag)
+			if (pseudo)
 			{
 				extras = new RecordList<string>();
 				extras.Add("IsPseudoColumn");
@@ -171,8 +167,7 @@ namespace SqlFunctions
 			SystemTable.QueryParts combined = new SystemTable.QueryParts();
 			combined.ColumnName = this.ResolveColumnName(stmt, name, par, true);
 			SqlTextBuilder escapes = new SqlTextBuilder();
-			bool flag = combined.ColumnName == null;
-			if (flag)
+			if (combined.ColumnName == null)
 			{
 				combined.Value = this.GetFilterValue(stmt, name, par);
 			}
@@ -204,8 +199,7 @@ namespace SqlFunctions
 				while (enumer.MoveNext())
 				{
 					SqlColumn col = enumer.Current;
-					bool flag4 = StringUtil2.J(name, col.GetAlias()) || StringUtil2.J(name, col.GetColumnName());
-					if (flag4)
+					if (StringUtil2.J(name, col.GetAlias()) || StringUtil2.J(name, col.GetColumnName()))
 					{
 						src = col.GetColumnName();
 						alias = col.GetAlias();
@@ -247,12 +241,10 @@ namespace SqlFunctions
 				string[] matchs = new string[criteria.Length];
 				for (int i = 0; i < criteria.Length; i++)
 				{
-					bool flag2 = SqlTokenizerHelper.r(criteria[i]);
-					if (flag2)
+					if (SqlTokenizerHelper.r(criteria[i]))
 					{
 						QueryParameter qp = DataConnectionHelper.FindParameterByName(par, ((SqlValueExpression)criteria[i]).GetParameterName());
-						bool flag3 = qp == null;
-						if (flag3)
+						if (qp == null)
 						{
 							// A placeholder absent from the parameters is a 400 error, not an
 							// empty filter.
@@ -266,8 +258,7 @@ namespace SqlFunctions
 					else
 					{
 						SqlValue value = criteria[i].Evaluate();
-						bool flag4 = value.GetValueType() == SqlValueType.NULL;
-						if (flag4)
+						if (value.GetValueType() == SqlValueType.NULL)
 						{
 							matchs[i] = null;
 						}
@@ -297,12 +288,10 @@ namespace SqlFunctions
 			}
 			else
 			{
-				bool flag2 = SqlTokenizerHelper.r(criteria);
-				if (flag2)
+				if (SqlTokenizerHelper.r(criteria))
 				{
 					QueryParameter qp = DataConnectionHelper.FindParameterByName(par, ((SqlValueExpression)criteria).GetParameterName());
-					bool flag3 = qp == null;
-					if (flag3)
+					if (qp == null)
 					{
 						throw ErrorMessages3.CreateExceptionWithDetail(400, ErrorFactory.W("Parameter {0} was not found in the parameter collection.", new object[]
 						{
@@ -314,8 +303,7 @@ namespace SqlFunctions
 				else
 				{
 					SqlValue value = criteria.Evaluate();
-					bool flag4 = value.GetValueType() == SqlValueType.NULL;
-					if (flag4)
+					if (value.GetValueType() == SqlValueType.NULL)
 					{
 						result = null;
 					}

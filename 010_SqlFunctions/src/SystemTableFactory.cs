@@ -15,57 +15,49 @@ namespace SqlFunctions
 			}
 			else
 			{
-				bool flag2 = StringUtil.sx("sys_schemas", table);
-				if (flag2)
+				if (StringUtil.sx("sys_schemas", table))
 				{
 					result = new SchemasTable();
 				}
 				else
 				{
-					bool flag3 = StringUtil.sx("sys_tables", table);
-					if (flag3)
+					if (StringUtil.sx("sys_tables", table))
 					{
 						result = new TablesTable();
 					}
 					else
 					{
-						bool flag4 = StringUtil.sx("sys_procedures", table);
-						if (flag4)
+						if (StringUtil.sx("sys_procedures", table))
 						{
 							result = new ProceduresTable();
 						}
 						else
 						{
-							bool flag5 = StringUtil.sx("sys_tablecolumns", table);
-							if (flag5)
+							if (StringUtil.sx("sys_tablecolumns", table))
 							{
 								result = new TableColumnsView();
 							}
 							else
 							{
-								bool flag6 = StringUtil.sx("sys_keycolumns", table);
-								if (flag6)
+								if (StringUtil.sx("sys_keycolumns", table))
 								{
 									result = new KeyColumnsView();
 								}
 								else
 								{
-									bool flag7 = StringUtil.sx("sys_foreignkeys", table);
-									if (flag7)
+									if (StringUtil.sx("sys_foreignkeys", table))
 									{
 										result = new ForeignKeysView();
 									}
 									else
 									{
-										bool flag8 = StringUtil.sx("sys_procedureparameters", table);
-										if (flag8)
+										if (StringUtil.sx("sys_procedureparameters", table))
 										{
 											result = new ProcedureParametersView();
 										}
 										else
 										{
-											bool flag9 = StringUtil.sx("sys_indexes", table);
-											if (flag9)
+											if (StringUtil.sx("sys_indexes", table))
 											{
 												result = new IndexesView();
 											}
@@ -73,57 +65,49 @@ namespace SqlFunctions
 											{
 												// Two names lead to the same connection properties
 												// view.
-												bool flag10 = StringUtil.sx("sys_connection_properties", table) || StringUtil.sx("sys_connection_props", table);
-												if (flag10)
+												if (StringUtil.sx("sys_connection_properties", table) || StringUtil.sx("sys_connection_props", table))
 												{
 													result = new ConnectionPropsView();
 												}
 												else
 												{
-													bool flag11 = StringUtil.sx("sys_tableTypes", table);
-													if (flag11)
+													if (StringUtil.sx("sys_tableTypes", table))
 													{
 														result = new TableTypesView();
 													}
 													else
 													{
-														bool flag12 = StringUtil.sx("sys_sqlinfo", table);
-														if (flag12)
+														if (StringUtil.sx("sys_sqlinfo", table))
 														{
 															result = new SqlInfoTable();
 														}
 														else
 														{
-															bool flag13 = StringUtil.sx("sys_querystats", table);
-															if (flag13)
+															if (StringUtil.sx("sys_querystats", table))
 															{
 																result = new QueryStatsTable();
 															}
 															else
 															{
-																bool flag14 = StringUtil.sx("sys_syncstatus", table);
-																if (flag14)
+																if (StringUtil.sx("sys_syncstatus", table))
 																{
 																	result = new SyncStatusTable();
 																}
 																else
 																{
-																	bool flag15 = StringUtil.sx("sys_identity", table);
-																	if (flag15)
+																	if (StringUtil.sx("sys_identity", table))
 																	{
 																		result = new IdentityTable();
 																	}
 																	else
 																	{
-																		bool flag16 = StringUtil.sx("sys_options", table);
-																		if (flag16)
+																		if (StringUtil.sx("sys_options", table))
 																		{
 																			result = new OptionsTable();
 																		}
 																		else
 																		{
-																			bool flag17 = StringUtil.sx("sys_information", table);
-																			if (flag17)
+																			if (StringUtil.sx("sys_information", table))
 																			{
 																				result = new InformationTable();
 																			}

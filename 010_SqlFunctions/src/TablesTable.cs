@@ -81,8 +81,7 @@ namespace SqlFunctions
 		/// </summary>
 		private static string GetUpdateableText(TableInfo info, string ty)
 		{
-			bool flag = StringUtil.Xh(ty);
-			if (flag)
+			if (StringUtil.Xh(ty))
 			{
 				ty = info.GetTableType();
 			}

@@ -106,8 +106,7 @@ namespace SqlFunctions
 		}
 		private void DetectAttributes(byte[] a, int d)
 		{
-			bool flag = PeekTag(a, d) == 160;
-			if (flag)
+			if (PeekTag(a, d) == 160)
 			{
 				this.attributes.SetPresent(true);
 			}

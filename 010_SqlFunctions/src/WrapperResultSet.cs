@@ -984,8 +984,7 @@ namespace SqlFunctions {
 			}
 			// Recorded errors are kept only when every attempt failed, so callers can read them
 			// through GetErrors after the limit is reached.
-			bool flag4 = flag;
-			if (flag4) {
+			if (flag) {
 				this.errors.Clear ();
 			}
 		}
@@ -1036,8 +1035,7 @@ namespace SqlFunctions {
 					this.RunInner ();
 				}
 			}
-			bool flag4 = flag;
-			if (flag4) {
+			if (flag) {
 				this.errors.Clear ();
 			}
 			return result;
@@ -1063,8 +1061,7 @@ namespace SqlFunctions {
 				this.waitTime *= 2;
 			}
 			this.errors.Add (pRe);
-			bool flag2 = this.connection is DataConnection;
-			if (flag2) {
+			if (this.connection is DataConnection) {
 				((DataConnection)this.connection).WriteLog (LogMessages.Format ("Retrying the request attempt number [{0}] after finding error: {1}", new object[] {
 					this.attempt, 
 					StringUtil.qD (pRe)
@@ -1120,8 +1117,7 @@ namespace SqlFunctions {
 			}
 			// A configured or default value of zero or less is raised to 1, so the retry loops
 			// always make at least one attempt and never return without trying.
-			bool flag2 = result <= 0;
-			if (flag2) {
+			if (result <= 0) {
 				result = 1;
 			}
 			return result;
@@ -1133,8 +1129,7 @@ namespace SqlFunctions {
 			Exception exception = pEx.InnerException;
 			FilterCondition2 result;
 			while (exception != null) {
-				bool flag = exception is FilterCondition2;
-				if (flag) {
+				if (exception is FilterCondition2) {
 					result = (FilterCondition2)exception;
 					return result;
 				}

@@ -168,8 +168,7 @@ namespace SqlFunctions
             }
             catch (Exception ex)
             {
-                bool flag = StringUtil.qD(ex).Contains("Invalid XML");
-                if (flag)
+                if (StringUtil.qD(ex).Contains("Invalid XML"))
                 {
                     throw NameResolver.CreateError("500", "{0} Expected xml, but could not parse the response.", new object[] {
 						StringUtil.qD(ex)
@@ -185,8 +184,7 @@ namespace SqlFunctions
         /// </summary>
         public virtual void Close()
         {
-            bool flag = this.Writer.HasCurrentNode() || this.Writer.HasRows();
-            if (flag)
+            if (this.Writer.HasCurrentNode() || this.Writer.HasRows())
             {
                 this.Writer.ExitGroup();
                 this.FlushPending();
@@ -280,8 +278,7 @@ namespace SqlFunctions
             {
                 // Text seen before a child element belongs to the parent. It is saved and cleared
                 // here, then restored when the child closes.
-                bool flag2 = this.CurrentText.U() > 0;
-                if (flag2)
+                if (this.CurrentText.U() > 0)
                 {
                     this.SavedPath = this.CurrentText.ToString();
                     this.CurrentText.C(0);
@@ -353,8 +350,7 @@ namespace SqlFunctions
                         flag3 = !StringUtil.Xh(repeatedPath);
                         if (flag3)
                         {
-                            bool flag4 = !this.Writer.GetCurrentPath().Equals(repeatedPath);
-                            if (flag4)
+                            if (!this.Writer.GetCurrentPath().Equals(repeatedPath))
                             {
                                 this.FlushPending();
                                 this.Writer.EnterGroup(repeatedPath);
@@ -466,8 +462,7 @@ namespace SqlFunctions
                 {
                     try
                     {
-                        bool flag3 = this.HasRootOnly && this.Writer.HasCurrentNode();
-                        if (flag3)
+                        if (this.HasRootOnly && this.Writer.HasCurrentNode())
                         {
                             this.WriteValue(this.ElementName);
                         }
@@ -493,8 +488,7 @@ namespace SqlFunctions
                     {
                         // A wildcard child whose concrete path was recorded as a parent is popped
                         // without writing a value.
-                        bool flag3 = this.SeenPaths.ContainsKey(path.Substring(0, path.Length - 1) + this.ElementName);
-                        if (flag3)
+                        if (this.SeenPaths.ContainsKey(path.Substring(0, path.Length - 1) + this.ElementName))
                         {
                             this.PathNames.Pop();
                             this.PopPath();
@@ -550,8 +544,7 @@ namespace SqlFunctions
         }
         public void WriteAttributeValue(string namespaceUri, string prefix)
         {
-            bool flag = base.LastError != null;
-            if (flag)
+            if (base.LastError != null)
             {
                 return;
             }
@@ -597,8 +590,7 @@ namespace SqlFunctions
 
         protected internal virtual void EmitIndexedAttributes(string parentpath, int i)
         {
-            bool flag = this.HasIndexedKeys && this.IndexedKeys.ContainsKey(parentpath);
-            if (flag)
+            if (this.HasIndexedKeys && this.IndexedKeys.ContainsKey(parentpath))
             {
                 for (int j = 0; j < this.Parser.GetColumnCount(); j++)
                 {
@@ -715,8 +707,7 @@ namespace SqlFunctions
                 item.SetFlag(true);
                 item.SetValueRows(this.Writer.TakeRow());
                 item.SetHashtable(this.Writer.GetColumnMap());
-                bool flag = this.ResponseHandler == null;
-                if (flag)
+                if (this.ResponseHandler == null)
                 {
                     this.ContextFactory.PushResult();
                 }
@@ -787,16 +778,14 @@ namespace SqlFunctions
             int num2 = -1;
             for (int i = 0; i < qx.Length; i++)
             {
-                bool flag = qx[i] == '/';
-                if (flag)
+                if (qx[i] == '/')
                 {
                     num++;
                 }
             }
             for (int i = 0; i < px.Length; i++)
             {
-                bool flag = px[i] == '/';
-                if (flag)
+                if (px[i] == '/')
                 {
                     num2++;
                 }

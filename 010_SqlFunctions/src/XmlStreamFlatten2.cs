@@ -97,8 +97,7 @@ namespace SqlFunctions
 					{
 						// When the parent's sibling index is above 0, it is written into the index
 						// path, giving "[1]/name". Index 0 adds nothing.
-						bool flag2 = this.PathNames.ValueAt(this.PathNames.Count() - 2) > 0 && this.CurrentElement.Length > this.Writer.GetCurrentPath().Length && (this.SavedPath != null || this.SeenPaths.ContainsKey(this.CurrentElement));
-						if (flag2)
+						if (this.PathNames.ValueAt(this.PathNames.Count() - 2) > 0 && this.CurrentElement.Length > this.Writer.GetCurrentPath().Length && (this.SavedPath != null || this.SeenPaths.ContainsKey(this.CurrentElement)))
 						{
 							this.PushIndexPath("[" + this.PathNames.ValueAt(this.PathNames.Count() - 2) + "]/" + this.ElementName);
 						}
