@@ -15,8 +15,7 @@ namespace MongoDbProvider
 
         public override int Next(int maxValue)
         {
-            bool flag = maxValue < 0;
-            if (flag)
+            if (maxValue < 0)
             {
                 throw new ArgumentOutOfRangeException("maxValue");
             }
@@ -27,8 +26,7 @@ namespace MongoDbProvider
 
         public override int Next(int minValue, int maxValue)
         {
-            bool flag = minValue > maxValue;
-            if (flag)
+            if (minValue > maxValue)
             {
                 throw new ArgumentOutOfRangeException("minValue is greater than maxValue.");
             }
@@ -42,8 +40,7 @@ namespace MongoDbProvider
 
         public override void NextBytes(byte[] buffer)
         {
-            bool flag = buffer == null;
-            if (flag)
+            if (buffer == null)
             {
                 throw new ArgumentOutOfRangeException("buffer");
             }
@@ -79,8 +76,7 @@ namespace MongoDbProvider
 
         internal void MultiplyWith(ScaledTerm px)
         {
-            bool flag = this.Scale == px.Scale;
-            if (flag)
+            if (this.Scale == px.Scale)
             {
                 base.D(px);
             }
@@ -91,8 +87,7 @@ namespace MongoDbProvider
         }
         internal void MultiplyByTerm(TermBase px)
         {
-            bool flag = this.Scale == 1;
-            if (flag)
+            if (this.Scale == 1)
             {
                 base.D(px);
             }
@@ -107,8 +102,7 @@ namespace MongoDbProvider
         /// </summary>
         internal void MultiplyAlternate(ScaledTerm px)
         {
-            bool flag = this.Scale == px.Scale;
-            if (flag)
+            if (this.Scale == px.Scale)
             {
                 this.Scale *= base.T((TermBase)px);
             }

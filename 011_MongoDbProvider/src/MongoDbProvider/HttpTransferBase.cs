@@ -855,8 +855,7 @@ namespace MongoDbProvider
 			}
 
 			SetResumeOffset(true);
-			bool flag = ab && HasResumeState();
-			if (flag)
+			if (ab && HasResumeState())
 			{
 				if (DownloadStream != null)
 				{

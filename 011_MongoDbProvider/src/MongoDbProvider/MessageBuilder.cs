@@ -10,8 +10,7 @@ internal sealed class MessageBuilder {
 		public static byte[] BuildQueryMessage(int a, string b, string d, byte[] e, byte[] g, int h, int l, bool o) {
 			CommandMessageWriter writer = new CommandMessageWriter();
 			int num = 0;
-			bool flag = o;
-			if (flag)
+			if (o)
 			{
 				num |= 4;
 			}
@@ -182,8 +181,7 @@ internal sealed class MessageBuilder {
 			bson.WriteStartElement("listCollections", 1);
 			bson.SetValue("1");
 			bson.CloseElement();
-			bool flag = a >= 4;
-			if (flag)
+			if (a >= 4)
 			{
 				bson.WriteStartElement("nameOnly", 8);
 				bson.SetValue(true);
@@ -240,8 +238,7 @@ internal sealed class MessageBuilder {
 			bson.WriteStartElement("collection", 2);
 			bson.SetValue(d);
 			bson.CloseElement();
-			bool flag = h > 0;
-			if (flag)
+			if (h > 0)
 			{
 				bson.WriteStartElement("batchSize", 16);
 				bson.SetValue(h);

@@ -153,8 +153,7 @@ internal abstract class MessageWriter : IBinaryWriter {
 		}
 
 		protected void ThrowWriteFailure(System.Exception b) {
-			bool flag = b != null;
-			if (flag)
+			if (b != null)
 			{
 				string text = "";
 				text = b.Message;

@@ -121,8 +121,7 @@ namespace MongoDbProvider
 		/// </summary>
 		public void InitializeBuffer(int size)
 		{
-			bool flag = size > 0;
-			if (flag)
+			if (size > 0)
 			{
 				this.pageBuffer = new PagedResultSet2.PageBuffer(size);
 				this.pageBuffer.AddPage(((ResultSetBase3)this._innerRS).SaveState());
@@ -132,8 +131,7 @@ namespace MongoDbProvider
 		public override bool Next()
 		{
 			bool result;
-			bool flag = this._innerRS.Next();
-			if (flag)
+			if (this._innerRS.Next())
 			{
 				result = true;
 			}
@@ -191,8 +189,7 @@ namespace MongoDbProvider
 
 		public override void AddNextPageWatcher(INextPageWatcher watcher)
 		{
-			bool flag = watcher != null && !this.pageWatchers.Contains(watcher);
-			if (flag)
+			if (watcher != null && !this.pageWatchers.Contains(watcher))
 			{
 				this.pageWatchers.Add(watcher);
 			}
@@ -248,8 +245,7 @@ namespace MongoDbProvider
 		public override bool SetIndexWithinPage(int index)
 		{
 			bool result;
-			bool flag = index >= -1 && index < this.GetRowsInPage();
-			if (flag)
+			if (index >= -1 && index < this.GetRowsInPage())
 			{
 				this._innerRS.Absolute(index);
 				result = true;
@@ -269,8 +265,7 @@ namespace MongoDbProvider
 
 		public override void SetCacheSize(int size)
 		{
-			bool flag = this.pageBuffer != null;
-			if (flag)
+			if (this.pageBuffer != null)
 			{
 				this.pageBuffer.SetCacheSize2(size);
 			}
@@ -279,8 +274,7 @@ namespace MongoDbProvider
 		public override int GetCacheSize()
 		{
 			int result;
-			bool flag = this.pageBuffer != null;
-			if (flag)
+			if (this.pageBuffer != null)
 			{
 				result = this.pageBuffer.GetCacheSize2();
 			}
@@ -296,8 +290,7 @@ namespace MongoDbProvider
 			bool result;
 			// If startIndex is not 0, the first page has been trimmed from the cache and cannot be
 			// restored.
-			bool flag = this.pageBuffer == null || this.pageBuffer.GetStartIndex() != 0;
-			if (flag)
+			if (this.pageBuffer == null || this.pageBuffer.GetStartIndex() != 0)
 			{
 				result = false;
 			}

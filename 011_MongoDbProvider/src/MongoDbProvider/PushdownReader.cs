@@ -29,8 +29,7 @@ namespace MongoDbProvider
 
 		protected override void CloseResult(IResultSet resultSet)
 		{
-			bool flag = resultSet != null;
-			if (flag)
+			if (resultSet != null)
 			{
 				resultSet.Close();
 			}
@@ -41,15 +40,13 @@ namespace MongoDbProvider
 			string tail = Diagnostics2.IsEnabled ? ("Executing query pushed into " + dataAccess) : "";
 			bool pushJoin = false;
 			SqlQueryStatement pushedQueryStatement = null;
-			bool flag = table.GetNestedJoin() != null;
-			if (flag)
+			if (table.GetNestedJoin() != null)
 			{
 				string tableName = table.GetName();
 				// Nested tables whose name begins with this prefix are pushed down as a join
 				// through ExecuteTable. Others are rebuilt as a single select and run as a
 				// statement.
-				bool flag2 = NameComparer.IsNullOrEmpty(tableName) || !tableName.StartsWith("mj1234567890");
-				if (flag2)
+				if (NameComparer.IsNullOrEmpty(tableName) || !tableName.StartsWith("mj1234567890"))
 				{
 					pushedQueryStatement = rt.BuildParsers(isSemiJoin, table, true, session.GetDbSession())[0].GetSelect();
 				}
@@ -57,8 +54,7 @@ namespace MongoDbProvider
 				{
 					pushJoin = true;
 				}
-				bool flag3 = Diagnostics2.IsEnabled;
-				if (flag3)
+				if (Diagnostics2.IsEnabled)
 				{
 					tail = (pushJoin ? "*** Pushing join ***" : "*** Executing nested join ***");
 				}
@@ -66,8 +62,7 @@ namespace MongoDbProvider
 			else
 			{
 				pushedQueryStatement = table.GetQuery();
-				bool flag4 = pushedQueryStatement != null && Diagnostics2.IsEnabled;
-				if (flag4)
+				if (pushedQueryStatement != null && Diagnostics2.IsEnabled)
 				{
 					tail = "*** Executing sub-query ***";
 				}
@@ -108,8 +103,7 @@ namespace MongoDbProvider
 			if (emptyExpected)
 			{
 				ColumnInfo[] metadata = parser.GetColumns(table.GetCatalog(), table.GetSchema(), table.GetName());
-				bool flag = Diagnostics2.IsEnabled;
-				if (flag)
+				if (Diagnostics2.IsEnabled)
 				{
 					Console.Out.WriteLine("!!! Pushed query suppressed because empty resultset is expected. Metadata request only !!!");
 				}
@@ -119,20 +113,17 @@ namespace MongoDbProvider
 			{
 				QueryParameterCollection join_params = rt.GetJoinParameters(table);
 				bool serial_query = rt.IsSerialQuery(table);
-				bool flag2 = parsers.Length > 1;
-				if (flag2)
+				if (parsers.Length > 1)
 				{
 					UnionSelectBuilder statement = new UnionSelectBuilder();
-					bool flag3 = Diagnostics2.IsEnabled;
-					if (flag3)
+					if (Diagnostics2.IsEnabled)
 					{
 						Console.Out.WriteLine("*** Sliced! Composing united resultset with ");
 					}
 					for (int i = 0; i < parsers.Length; i++)
 					{
 						SqlParser parser2 = parsers[i];
-						bool flag4 = Diagnostics2.IsEnabled;
-						if (flag4)
+						if (Diagnostics2.IsEnabled)
 						{
 							Console.Out.WriteLine(string.Concat(new object[]
 							{
@@ -148,8 +139,7 @@ namespace MongoDbProvider
 				}
 				else
 				{
-					bool flag5 = Diagnostics2.IsEnabled;
-					if (flag5)
+					if (Diagnostics2.IsEnabled)
 					{
 						Console.Out.WriteLine(string.Concat(new object[]
 						{
@@ -161,8 +151,7 @@ namespace MongoDbProvider
 					}
 					IDataStatement query = session.CreateStatement(rt.GetQueryContext().GetOptions(), parsers[0]);
 					this.session.RegisterStatement(query);
-					bool flag6 = serial_query;
-					if (flag6)
+					if (serial_query)
 					{
 						result = this.session.ExecuteQuery(query, join_params, metadataQuery);
 					}
@@ -208,8 +197,7 @@ namespace MongoDbProvider
 			IResultSet result;
 			if (flag)
 			{
-				bool flag2 = ((PageableStatement)statement).IsPageable();
-				if (flag2)
+				if (((PageableStatement)statement).IsPageable())
 				{
 					push_down_paging = true;
 					result = this.session.ExecutePagedQuery(pushed_query, query_paramters, metadataQuery, push_down_paging, rt.GetProgress(), null);
@@ -308,8 +296,7 @@ namespace MongoDbProvider
 			public MetadataOnlyResultSet(ColumnInfo[] meta)
 			{
 				this.columns = meta;
-				bool flag = meta == null;
-				if (flag)
+				if (meta == null)
 				{
 					this.columns = new ColumnInfo[0];
 				}
@@ -327,8 +314,7 @@ namespace MongoDbProvider
 							visible.Add(columnInfo);
 						}
 					}
-					bool flag3 = visible.GetCount() < this.columns.Length;
-					if (flag3)
+					if (visible.GetCount() < this.columns.Length)
 					{
 						this.columns = (ColumnInfo[])visible.ToArray(typeof(ColumnInfo));
 					}
@@ -413,8 +399,7 @@ namespace MongoDbProvider
 					// When the current node is full, a new node is chained after it and receives
 					// the statement. The statement is never lost, because an empty node always
 					// accepts at least one unless MaxQueriesPerSlice is zero.
-					bool flag = !node.TryAddStatement(statement);
-					if (flag)
+					if (!node.TryAddStatement(statement))
 					{
 						node = node.SetNextNode(new SlicedResultSet.SliceNode(dataAccess, join, join_params, metadataQuery, rt, serial_query));
 						node.TryAddStatement(statement);
@@ -552,8 +537,7 @@ namespace MongoDbProvider
 
 		public bool MoveToNextSlice()
 		{
-			bool flag = this.current != null;
-			if (flag)
+			if (this.current != null)
 			{
 				// The finished node's rows are dropped before moving on, so memory holds one slice
 				// at a time. Going back to a cleared node through Absolute(-1) reloads it.
@@ -618,12 +602,10 @@ namespace MongoDbProvider
 								// Column metadata is taken from the first statement's result only.
 								// Later statements in the node are assumed to return the same
 								// column layout, because values are read by the same indexes.
-								bool flag2 = this.columns == null;
-								if (flag2)
+								if (this.columns == null)
 								{
 									this.columns = resultSet.GetMetadata();
-									bool flag3 = Diagnostics2.IsEnabled;
-									if (flag3)
+									if (Diagnostics2.IsEnabled)
 									{
 										TextBuffer keys = new TextBuffer();
 										for (int j = 0; j < this.columns.Length; j++)
@@ -631,16 +613,14 @@ namespace MongoDbProvider
 											bool isKey = this.columns[j].GetIsKey();
 											if (isKey)
 											{
-												bool flag4 = keys.GetLength() > 0;
-												if (flag4)
+												if (keys.GetLength() > 0)
 												{
 													keys.Append("|");
 												}
 												keys.Append(this.columns[j].GetColumnName());
 											}
 										}
-										bool flag5 = keys.GetLength() > 0;
-										if (flag5)
+										if (keys.GetLength() > 0)
 										{
 											Console.Out.WriteLine("*** Sliced resultset will be combined by key: " + keys + " ***");
 										}
@@ -673,8 +653,7 @@ namespace MongoDbProvider
 									// A combined value of exactly 1 is read as "no key columns",
 									// and such rows are always kept. A row whose key hashes happen
 									// to fold to 1 is also kept without any duplicate check.
-									bool flag6 = num == 1;
-									if (flag6)
+									if (num == 1)
 									{
 										this.rows.Add(array);
 									}
@@ -684,8 +663,7 @@ namespace MongoDbProvider
 										// SlicedResultSet, so a key already returned by an earlier
 										// slice suppresses the same key in later slices. It is
 										// cleared only in Close.
-										bool flag7 = !seenKeys.Contains(num);
-										if (flag7)
+										if (!seenKeys.Contains(num))
 										{
 											this.rows.Add(array);
 											seenKeys.Add(num);
@@ -711,8 +689,7 @@ namespace MongoDbProvider
 
 			private IResultSet ExecuteSlice(IDataStatement SQL, int sqi)
 			{
-				bool flag = Diagnostics2.IsEnabled;
-				if (flag)
+				if (Diagnostics2.IsEnabled)
 				{
 					Console.Out.WriteLine(string.Concat(new object[]
 					{
@@ -897,8 +874,7 @@ namespace MongoDbProvider
 			}
 			else
 			{
-				bool flag2 = this.child != null;
-				if (flag2)
+				if (this.child != null)
 				{
 					this.children = new ItemList<IJoinNode>();
 					this.children.Add(this.child);
@@ -953,12 +929,10 @@ namespace MongoDbProvider
 
 		public override void SetChild(IJoinNode the_ignored_instance, IJoinNode whatever)
 		{
-			bool flag = whatever != null && whatever is ISqlColumnNode;
-			if (flag)
+			if (whatever != null && whatever is ISqlColumnNode)
 			{
 				// DISTINCT over the * column is rejected before the child is stored.
-				bool flag2 = NameComparer.EqualsIgnoreCase(((ISqlColumnNode)whatever).GetColumnName(), "*");
-				if (flag2)
+				if (NameComparer.EqualsIgnoreCase(((ISqlColumnNode)whatever).GetColumnName(), "*"))
 				{
 					throw new Exception("Incorrect syntax near '*': " + this.GetText());
 				}
@@ -979,8 +953,7 @@ namespace MongoDbProvider
 
 		public override void PropagateDepth(int position)
 		{
-			bool flag = this.GetFormula() != null;
-			if (flag)
+			if (this.GetFormula() != null)
 			{
 				this.GetFormula().PropagateDepth(position);
 			}
@@ -1002,14 +975,12 @@ namespace MongoDbProvider
 				// restarts for each joined row. Otherwise every value shares the single default
 				// row.
 				IRowList row = (this.GetFormula() != null && this.GetFormula().IsJoinBound()) ? ((IJoinContext)this.GetFormula()).GetCurrentRow() : DistinctExpression.defaultRow;
-				bool flag2 = !this.seenValues.ContainsKey(row.GetRowId());
-				if (flag2)
+				if (!this.seenValues.ContainsKey(row.GetRowId()))
 				{
 					this.seenValues.Replace(row.GetRowId(), new TypedHashtable<object, object>());
 				}
 				TypedHashtable<object, object> seen = this.seenValues.Get(row.GetRowId());
-				bool flag3 = seen.ContainsKey(v.GetKey());
-				if (flag3)
+				if (seen.ContainsKey(v.GetKey()))
 				{
 					result = DistinctExpression.skipped;
 				}
@@ -1086,8 +1057,7 @@ namespace MongoDbProvider
 		public override IFunctionArg Prepare(IFunctionArg[] inArgs)
 		{
 			// Aggregates take exactly one argument. Any other count throws.
-			bool flag = inArgs.Length != 1;
-			if (flag)
+			if (inArgs.Length != 1)
 			{
 				throw new Exception("Wrong list of parameters in the aggregate function " + this.GetName());
 			}
@@ -1103,8 +1073,7 @@ namespace MongoDbProvider
 			else
 			{
 				SqlValue constantArg = inArgs[0].GetStaticBinding();
-				bool flag3 = constantArg == null;
-				if (flag3)
+				if (constantArg == null)
 				{
 					constantArg = SqlValue.GetNullValueInstance();
 				}
@@ -1284,8 +1253,7 @@ namespace MongoDbProvider
 			try
 			{
 				// A null mapper is ignored without an error.
-				bool flag = mapper != null;
-				if (flag)
+				if (mapper != null)
 				{
 					this.VisitCore<TSource>(mapper);
 				}

@@ -194,8 +194,7 @@ internal sealed class QueryExecutor3 : IQueryProvider {
 		}
 
 		public bool HasNextDocument() {
-			bool flag = null == this.cursor;
-			if (flag)
+			if (null == this.cursor)
 			{
 				this.cursor = new ResultCursor(this.ExecuteQuery());
 			}

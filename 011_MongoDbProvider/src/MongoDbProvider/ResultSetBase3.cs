@@ -44,8 +44,7 @@ namespace MongoDbProvider
 		protected internal ResultSetBase3(IDbSession session, SqlStatement statement): base(session, null)
 		{
 			this.Statement = statement;
-			bool flag = statement != null;
-			if (flag)
+			if (statement != null)
 			{
 				this.Table = statement.GetTable();
 				this.Columns = statement.GetColumns();
@@ -71,8 +70,7 @@ namespace MongoDbProvider
 		/// </summary>
 		public virtual void Initialize(TypedHashtable<string, TableMetadata> tables)
 		{
-			bool flag = this.Resolver == null;
-			if (flag)
+			if (this.Resolver == null)
 			{
 				this.Resolver = new ExpressionColumnResolver(this.Session, this.Statement, tables, this.Session.GetBoolOptionOrDefault(DbOptions.FlexibleSchema, false));
 			}
@@ -97,8 +95,7 @@ namespace MongoDbProvider
 		public void SetValueSource(ResultRow source)
 		{
 			this.valueSource = source;
-			bool flag = this.ColumnNames == null;
-			if (flag)
+			if (this.ColumnNames == null)
 			{
 				this.BuildColumnNames();
 			}
@@ -126,8 +123,7 @@ namespace MongoDbProvider
 		public override bool Previous()
 		{
 			bool result;
-			bool flag = this.RowIndex > 0;
-			if (flag)
+			if (this.RowIndex > 0)
 			{
 				this.RowIndex--;
 				result = true;
@@ -174,8 +170,7 @@ namespace MongoDbProvider
 		{
 			int num = this.RowCount();
 			bool result;
-			bool flag = i >= -1 && i < num;
-			if (flag)
+			if (i >= -1 && i < num)
 			{
 				this.RowIndex = i;
 				result = true;
@@ -527,8 +522,7 @@ namespace MongoDbProvider
 
 		private void ReleaseBinaryCache()
 		{
-			bool flag = this.binaryValue != null;
-			if (flag)
+			if (this.binaryValue != null)
 			{
 				try
 				{
@@ -624,8 +618,7 @@ namespace MongoDbProvider
 		public override int RowCount()
 		{
 			int result;
-			bool flag = this.rows == null;
-			if (flag)
+			if (this.rows == null)
 			{
 				result = 0;
 			}
@@ -655,8 +648,7 @@ namespace MongoDbProvider
 		public override bool Previous()
 		{
 			bool result;
-			bool flag = this.rows == null;
-			if (flag)
+			if (this.rows == null)
 			{
 				result = false;
 			}
@@ -670,8 +662,7 @@ namespace MongoDbProvider
 		public override bool Next()
 		{
 			bool result;
-			bool flag = this.rows == null;
-			if (flag)
+			if (this.rows == null)
 			{
 				result = false;
 			}
@@ -684,8 +675,7 @@ namespace MongoDbProvider
 
 		public override void Close()
 		{
-			bool flag = !this.IsClosed;
-			if (flag)
+			if (!this.IsClosed)
 			{
 				this.bindings = null;
 				this.rows = null;
@@ -900,8 +890,7 @@ namespace MongoDbProvider
 		public override int RowCount()
 		{
 			int result;
-			bool flag = this.accessor == null;
-			if (flag)
+			if (this.accessor == null)
 			{
 				result = 0;
 			}

@@ -72,12 +72,10 @@ namespace MongoDbProvider
 					}
 				}
 				
-				bool flag2 = value != null;
-				if (flag2)
+				if (value != null)
 				{
 					// A positive wait taken from the error replaces the current wait time.
-					bool flag3 = value.R() > 0;
-					if (flag3)
+					if (value.R() > 0)
 					{
 						this.waitTime = value.R();
 					}
@@ -85,8 +83,7 @@ namespace MongoDbProvider
 					this.RecordRetry(value);
 				}
 			}
-			bool flag4 = b;
-			if (flag4)
+			if (b)
 			{
 				this.errors.Clear();
 			}
@@ -137,11 +134,9 @@ namespace MongoDbProvider
 					}
 				}
 				
-				bool flag2 = value != null;
-				if (flag2)
+				if (value != null)
 				{
-					bool flag3 = value.R() > 0;
-					if (flag3)
+					if (value.R() > 0)
 					{
 						this.waitTime = value.R();
 					}
@@ -151,8 +146,7 @@ namespace MongoDbProvider
 					this.ExecuteInner();
 				}
 			}
-			bool flag4 = b;
-			if (flag4)
+			if (b)
 			{
 				this.errors.Clear();
 			}
@@ -271,8 +265,7 @@ namespace MongoDbProvider
 			FilterEntry result;
 			while (innerException != null)
 			{
-				bool flag = innerException is FilterEntry;
-				if (flag)
+				if (innerException is FilterEntry)
 				{
 					result = (FilterEntry)innerException;
 					return result;

@@ -609,8 +609,7 @@ namespace MongoDbProvider {
 		protected internal override TypedHashtable<string, TableMetadata> BuildTableMap(string catalog, string schema, string tableName, ItemList<SqlJoin> joins) {
 			ColumnInfo[] columns = this.GetMetadataAccess().GetColumns(catalog, schema, tableName);
 			TypedHashtable<string, TableMetadata> tableMap = new TypedHashtable<string, TableMetadata>();
-			bool flag = !StringUtil.IsEmpty(tableName);
-			if (flag) {
+			if (!StringUtil.IsEmpty(tableName)) {
 				tableMap.Replace(tableName.ToLower(), new TableMetadata(columns));
 			}
 			return tableMap;
@@ -645,8 +644,7 @@ namespace MongoDbProvider {
 		private IDataAccess CreateMetadataAccess(bool connect) {
 			ProviderMetadataQuery.MetadataSession session = new ProviderMetadataQuery.MetadataSession(this.Context);
 			IDataAccess dataAccess;
-			bool flag = connect;
-			if (flag) {
+			if (connect) {
 				dataAccess = new Diagnostics2(session, new MetadataDataAccess(this.Context));
 				dataAccess = new ConnectingAccess(session, dataAccess);
 				try {
@@ -686,8 +684,7 @@ namespace MongoDbProvider {
 
 			public IDataAccess GetDataAccess() {
 				IDataAccess result;
-				bool flag = this.dataAccess != null;
-				if (flag) {
+				if (this.dataAccess != null) {
 					result = this.dataAccess;
 				}
 				else {
@@ -714,8 +711,7 @@ namespace MongoDbProvider {
 
 			public string GetConnectionProperty(string name) {
 				string result;
-				bool flag = StringUtil.eq("", name);
-				if (flag) {
+				if (StringUtil.eq("", name)) {
 					result = "false";
 				}
 				else {
@@ -757,8 +753,7 @@ namespace MongoDbProvider {
 			public string[] GetStringArrayOptionOrDefault(DbOptions option, string[] defaultValue) {
 				object dbOption = this.GetDbOption(option);
 				string[] result;
-				bool flag = dbOption is string[];
-				if (flag) {
+				if (dbOption is string[]) {
 					result = (string[])dbOption;
 				}
 				else {
@@ -770,8 +765,7 @@ namespace MongoDbProvider {
 			public bool GetBoolOptionOrDefault(DbOptions option, bool defaultValue) {
 				object dbOption = this.GetDbOption(option);
 				bool result;
-				bool flag = dbOption is bool;
-				if (flag) {
+				if (dbOption is bool) {
 					result = (bool)dbOption;
 				}
 				else {
@@ -783,8 +777,7 @@ namespace MongoDbProvider {
 			public int GetIntOptionOrDefault(DbOptions option, int defaultValue) {
 				object dbOption = this.GetDbOption(option);
 				int result;
-				bool flag = dbOption is int;
-				if (flag) {
+				if (dbOption is int) {
 					result = (int)dbOption;
 				}
 				else {
@@ -851,8 +844,7 @@ namespace MongoDbProvider {
 
 			public IFunctionResolver GetFunctionResolver(SqlStatement statement) {
 				IFunctionResolver result;
-				bool flag = statement == null;
-				if (flag) {
+				if (statement == null) {
 					result = this.functionResolver;
 				}
 				else {
