@@ -423,8 +423,7 @@ namespace RedshiftProvider
 				}
 				finally
 				{
-					bool flag2 = graphics != null;
-					if (flag2)
+					if (graphics != null)
 					{
 						((System.IDisposable)graphics).Dispose();
 					}
@@ -534,15 +533,13 @@ namespace RedshiftProvider
 					{
 						continue;
 					}
-					bool flag5 = current is System.Windows.Forms.TextBox;
-					if (flag5)
+					if (current is System.Windows.Forms.TextBox)
 					{
 						text = (current as System.Windows.Forms.TextBox).Text;
 					}
 					else
 					{
-						bool flag6 = current is System.Windows.Forms.ComboBox;
-						if (flag6)
+						if (current is System.Windows.Forms.ComboBox)
 						{
 							// A combo box with no selection yields null, which counts as empty for
 							// required parameters.
@@ -670,8 +667,7 @@ namespace RedshiftProvider
 
 			protected override void OnMouseEnter(System.EventArgs b)
 			{
-				bool flag = !string.IsNullOrEmpty(this.tooltipText);
-				if (flag)
+				if (!string.IsNullOrEmpty(this.tooltipText))
 				{
 					this.toolTip.Show(this.tooltipText, this);
 				}
@@ -680,8 +676,7 @@ namespace RedshiftProvider
 
 			protected override void OnMouseLeave(System.EventArgs b)
 			{
-				bool flag = !string.IsNullOrEmpty(this.tooltipText);
-				if (flag)
+				if (!string.IsNullOrEmpty(this.tooltipText))
 				{
 					this.toolTip.Hide(this);
 				}
@@ -712,8 +707,7 @@ namespace RedshiftProvider
 
 			protected override void OnMouseEnter(System.EventArgs b)
 			{
-				bool flag = !string.IsNullOrEmpty(this.tooltipText);
-				if (flag)
+				if (!string.IsNullOrEmpty(this.tooltipText))
 				{
 					this.toolTip.Show(this.tooltipText, this);
 				}
@@ -722,8 +716,7 @@ namespace RedshiftProvider
 
 			protected override void OnMouseLeave(System.EventArgs b)
 			{
-				bool flag = !string.IsNullOrEmpty(this.tooltipText);
-				if (flag)
+				if (!string.IsNullOrEmpty(this.tooltipText))
 				{
 					this.toolTip.Hide(this);
 				}
@@ -832,8 +825,7 @@ namespace RedshiftProvider
 					try
 					{
 						this.state = 2;
-						bool flag2 = this.workerThread != null;
-						if (flag2)
+						if (this.workerThread != null)
 						{
 							this.workerThread.Abort();
 							this.UpdateState();
@@ -845,8 +837,7 @@ namespace RedshiftProvider
 				}
 				finally
 				{
-					bool flag2 = flag;
-					if (flag2)
+					if (flag)
 					{
 						Monitor.Exit(obj);
 					}
@@ -896,8 +887,7 @@ namespace RedshiftProvider
 				}
 				finally
 				{
-					bool flag2 = flag;
-					if (flag2)
+					if (flag)
 					{
 						Monitor.Exit(obj);
 					}
@@ -915,8 +905,7 @@ namespace RedshiftProvider
 				try
 				{
 					Monitor.Enter(obj = this.syncRoot, ref flag3);
-					bool flag4 = args.IsSuccessful();
-					if (flag4)
+					if (args.IsSuccessful())
 					{
 						this.SetSucceeded();
 					}
@@ -930,8 +919,7 @@ namespace RedshiftProvider
 				}
 				finally
 				{
-					bool flag4 = flag3;
-					if (flag4)
+					if (flag3)
 					{
 						Monitor.Exit(obj);
 					}
@@ -1000,8 +988,7 @@ namespace RedshiftProvider
 				// The form and split container grow by the extra wrapped height plus 10 px. They
 				// never shrink.
 				int num = height - this.messageLabel.Height + 10;
-				bool flag = num > 0;
-				if (flag)
+				if (num > 0)
 				{
 					this.Height += num;
 					this.splitContainer.Height += num;

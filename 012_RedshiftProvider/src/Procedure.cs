@@ -44,8 +44,7 @@ namespace RedshiftProvider
 				for (int i = 0; i < text.Length; i++)
 				{
 					char c = text[i];
-					bool flag2 = char.IsUpper(c);
-					if (flag2)
+					if (char.IsUpper(c))
 					{
 						stringBuilder.Append(" ");
 					}
@@ -79,8 +78,7 @@ namespace RedshiftProvider
 		public string GetParameterName(int b)
 		{
 			string result;
-			bool flag = b > -1 && b < this.parameters.Count;
-			if (flag)
+			if (b > -1 && b < this.parameters.Count)
 			{
 				result = this.parameters[b].Name;
 			}

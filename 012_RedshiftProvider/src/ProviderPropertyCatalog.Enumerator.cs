@@ -99,8 +99,7 @@ namespace RedshiftProvider
 				for (int i = this.currentIndex + 12; i < this.values.Length; i += 12)
 				{
 					result = this.includeAll;
-					bool flag = result;
-					if (flag)
+					if (result)
 					{
 						this.nextIndex = i;
 						result2 = true;
@@ -109,8 +108,7 @@ namespace RedshiftProvider
 					// Offset 8 is the ninth field; only the exact, case-sensitive string "true"
 					// counts.
 					result = "true".Equals(this.values[i + 8]);
-					bool flag2 = result;
-					if (flag2)
+					if (result)
 					{
 						this.nextIndex = i;
 						result2 = true;

@@ -9,16 +9,14 @@ namespace RedshiftProvider
 		public static void ApplySocketQos(Socket socket, Socket connectedSocket, ref nint qosHandle, short trafficType, ref int flowId, int priority)
 		{
 			// Both zero means no QoS was requested, so the socket is left untouched.
-			bool flag = trafficType != 0 || priority != 0;
-			if (flag)
+			if (trafficType != 0 || priority != 0)
 			{
 				nsoftware.Sys.Internal.Public.NSSystem.UpdateQOS(socket, connectedSocket, null, ref qosHandle, trafficType, ref flowId, priority);
 			}
 		}
 		public static void ReleaseQosHandle(ref nint qosHandle)
 		{
-			bool flag = qosHandle != System.IntPtr.Zero;
-			if (flag)
+			if (qosHandle != System.IntPtr.Zero)
 			{
 				nsoftware.Sys.Internal.Public.NSSystem.QOSCloseHandle(qosHandle);
 				// Zeroing the handle after closing makes a repeated release a no-op instead of
