@@ -18,8 +18,7 @@ namespace SqlFunctions {
 		{
 			Asn1Encoder obj = new Asn1Encoder();
 			this.oid.ko(obj);
-			bool flag = this.parameters.y();
-			if (flag)
+			if (this.parameters.y())
 			{
 				this.parameters.ko(obj);
 			}

@@ -463,8 +463,7 @@ namespace SqlFunctions
 		{
 			// Each column of rowtype is also published as a schema row, before the column itself
 			// is recorded.
-			bool flag = schemaMap == null;
-			if (flag)
+			if (schemaMap == null)
 			{
 				schemaMap = CreateSchemaMap();
 			}

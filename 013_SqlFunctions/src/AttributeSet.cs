@@ -15,8 +15,7 @@ namespace SqlFunctions {
 			Asn1Encoder obj = new Asn1Encoder();
 			for (int i = 0; i < this.S.p(); i++)
 			{
-				bool flag = !(this.S.L(i) is Attribute2);
-				if (flag)
+				if (!(this.S.L(i) is Attribute2))
 				{
 					throw new TlsException(222, "Type validation error in SetOfAttributeValues.");
 				}

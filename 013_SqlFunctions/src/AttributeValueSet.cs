@@ -16,8 +16,7 @@ namespace SqlFunctions {
 			for (int i = 0; i < this.S.p(); i++)
 			{
 				// Encoding throws if any item is not an hkB.
-				bool flag = !(this.S.L(i) is hkB);
-				if (flag)
+				if (!(this.S.L(i) is hkB))
 				{
 					throw new TlsException(222, "Type validation error in SetOfAttributeValues.");
 				}

@@ -17,8 +17,7 @@ namespace SqlFunctions {
 			Asn1Encoder obj = new Asn1Encoder();
 			this.version.ko(obj);
 			this.contentInfo.ko(obj);
-			bool flag = this.encryptedData.y();
-			if (flag)
+			if (this.encryptedData.y())
 			{
 				this.encryptedData.ko(obj);
 			}
@@ -72,8 +71,7 @@ namespace SqlFunctions {
 		private void DetectEncryptedData(byte[] a, int b)
 		{
 			// Only a SEQUENCE tag (48) at this position marks the encrypted-data part as present.
-			bool flag = this.I(a, b) == 48;
-			if (flag)
+			if (this.I(a, b) == 48)
 			{
 				this.encryptedData.c(true);
 			}

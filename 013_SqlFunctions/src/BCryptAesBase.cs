@@ -255,15 +255,13 @@ namespace SqlFunctions
         {
             int num = 0;
             uint num2 = BCryptNative.GetProperty(handle, property, null, 0, ref num, 0U);
-            bool flag = num2 != 0U;
-            if (flag)
+            if (num2 != 0U)
             {
                 throw new TlsException(string.Format("Can not get size, ret_code code:{0}", num2));
             }
             byte[] array = new byte[num];
             num2 = BCryptNative.GetProperty(handle, property, array, array.Length, ref num, 0U);
-            bool flag2 = num2 != 0U;
-            if (flag2)
+            if (num2 != 0U)
             {
                 throw new TlsException(string.Format("Can not get property:{0}, ret_code code:{1}", property, num2));
             }
@@ -282,8 +280,7 @@ namespace SqlFunctions
         public static void SetPropertyOrThrow(IntPtr handle, string property, byte[] value)
         {
             int num = BCryptNative.SetPropertyValue(handle, property, value, 0);
-            bool flag = num != 0;
-            if (flag)
+            if (num != 0)
             {
                 throw new TlsException("Cannot set property:" + property);
             }
@@ -553,8 +550,7 @@ namespace SqlFunctions
             // No key is imported here. SetKey or GenerateKey must run before any transform is
             // used.
             int num = BCryptNative.OpenAlgorithmProvider(out this.algorithmHandle, "AES", BCryptAesBase.ProviderName, 0);
-            bool flag = num != 0;
-            if (flag)
+            if (num != 0)
             {
                 throw new TlsException("Cannot open AES algorithm provider.");
             }
@@ -614,8 +610,7 @@ namespace SqlFunctions
         protected override void Dispose(bool disposing)
         {
             this.ReleaseKey();
-            bool flag = this.algorithmHandle != IntPtr.Zero;
-            if (flag)
+            if (this.algorithmHandle != IntPtr.Zero)
             {
                 BCryptNative.CloseAlgorithmProvider(this.algorithmHandle, 0);
                 this.algorithmHandle = IntPtr.Zero;
@@ -649,8 +644,7 @@ namespace SqlFunctions
             num4 += num3;
             LockSignal.g(this.Key, 0, array2, num4, this.Key.Length);
             uint num5 = BCryptNative.ImportKey(this.algorithmHandle, IntPtr.Zero, BCryptNative.KeyDataBlobType, out this.keyHandle, this.keyObject, num, array2, array2.Length, 0U);
-            bool flag = num5 != 0U;
-            if (flag)
+            if (num5 != 0U)
             {
                 throw new TlsException(string.Format("Can not import key, status code:{0}", num5));
             }
@@ -675,8 +669,7 @@ namespace SqlFunctions
             {
                 this.owner = owner;
                 this.encrypting = encrypting;
-                bool flag = encrypting;
-                if (flag)
+                if (encrypting)
                 {
                     this.Initialize(owner.IV, owner.GetAssociatedData(), SynchronizedComponent.EmptyBytes, owner.GetTagSize());
                 }

@@ -518,8 +518,7 @@ namespace SqlFunctions
 				}
 				finally
 				{
-					bool flag = resultSet != null;
-					if (flag)
+					if (resultSet != null)
 					{
 						resultSet.Close();
 					}
@@ -533,8 +532,7 @@ namespace SqlFunctions
 					}
 					finally
 					{
-						bool flag = resultSet != null;
-						if (flag)
+						if (resultSet != null)
 						{
 							resultSet.Close();
 						}
@@ -575,8 +573,7 @@ namespace SqlFunctions
 				string str2 = "";
 				for (int i = 0; i < columns.Size(); i++)
 				{
-					bool flag2 = str.Length > 0;
-					if (flag2)
+					if (str.Length > 0)
 					{
 						str += ",";
 						str2 += ",";

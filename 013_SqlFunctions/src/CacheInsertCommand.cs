@@ -14,8 +14,7 @@ namespace SqlFunctions
                 this.parameters = new QueryParameterCollection();
             }
             ParameterizingModifier modifier = new ParameterizingModifier(this.connection, this.parameters);
-            bool flag = modifier.Modify(this.query);
-            if (flag)
+            if (modifier.Modify(this.query))
             {
                 SqlBuilder sqlBuilder = SqlBuilder.CreateBuilder("Sqlite");
                 this.query = SqlParser.Parse(sqlBuilder.Build(this.query.GetStatement()));
@@ -26,8 +25,7 @@ namespace SqlFunctions
         protected internal override IResultSet CreateResultSet()
         {
             IDataAccess dataAccess = this.connection.y(false);
-            bool flag = this.query.GetInsert() != null;
-            if (flag)
+            if (this.query.GetInsert() != null)
             {
                 this.EnsureCacheTable(dataAccess, this.sourceTable);
             }
@@ -46,8 +44,7 @@ namespace SqlFunctions
         }
         private void EnsureCacheTable(IDataAccess dataAccess, SqlTable table)
         {
-            bool flag = !TableHelper.TableExists(dataAccess, table);
-            if (flag)
+            if (!TableHelper.TableExists(dataAccess, table))
             {
                 string text = "CACHE SCHEMA ONLY SELECT * FROM [" + table.GetName() + "]";
                 IResultSet resultSet = null;
@@ -59,13 +56,11 @@ namespace SqlFunctions
                 }
                 finally
                 {
-                    bool flag2 = resultSet != null;
-                    if (flag2)
+                    if (resultSet != null)
                     {
                         resultSet.Close();
                     }
-                    bool flag3 = statement != null;
-                    if (flag3)
+                    if (statement != null)
                     {
                         statement.CloseResources();
                     }

@@ -24,18 +24,15 @@ namespace SqlFunctions {
                 int num = CastFunction.ResolveTypeName(args);
                 int num2 = CastFunction.ResolveScale(args);
                 object obj = args[0];
-                bool flag2 = obj == null;
-                if (flag2)
+                if (obj == null)
                 {
                     result = null;
                 }
                 else
                 {
-                    bool flag3 = num == 5;
-                    if (flag3)
+                    if (num == 5)
                     {
-                        bool flag4 = !(obj is FlexibleDateTime);
-                        if (flag4)
+                        if (!(obj is FlexibleDateTime))
                         {
                             string str = SqlFunctions.ValueConverter.Default.FormatValue(obj);
                             obj = SqlFunctions.ValueConverter.Default.ConvertValue(str, 6, 0);
@@ -45,11 +42,9 @@ namespace SqlFunctions {
                     }
                     else
                     {
-                        bool flag5 = num == 17;
-                        if (flag5)
+                        if (num == 17)
                         {
-                            bool flag6 = !(obj is FlexibleDateTime);
-                            if (flag6)
+                            if (!(obj is FlexibleDateTime))
                             {
                                 string str = SqlFunctions.ValueConverter.Default.FormatValue(obj);
                                 obj = SqlFunctions.ValueConverter.Default.ConvertValue(str, 6, 0);
@@ -59,8 +54,7 @@ namespace SqlFunctions {
                         }
                         else
                         {
-                            bool flag7 = num == 12;
-                            if (flag7)
+                            if (num == 12)
                             {
                                 string str2 = SqlFunctions.ValueConverter.Default.FormatValue(obj);
                                 double value = Convert.ToDouble(obj);
@@ -68,8 +62,7 @@ namespace SqlFunctions {
                             }
                             else
                             {
-                                bool flag8 = num == 11;
-                                if (flag8)
+                                if (num == 11)
                                 {
                                     string str3 = SqlFunctions.ValueConverter.Default.FormatValue(obj);
                                     double value2 = Convert.ToDouble(obj);
@@ -77,8 +70,7 @@ namespace SqlFunctions {
                                 }
                                 else
                                 {
-                                    bool flag9 = num == 10;
-                                    if (flag9)
+                                    if (num == 10)
                                     {
                                         string str4 = SqlFunctions.ValueConverter.Default.FormatValue(obj);
                                         double value3 = Convert.ToDouble(obj);
@@ -86,21 +78,17 @@ namespace SqlFunctions {
                                     }
                                     else
                                     {
-                                        bool flag10 = num == 16 && obj is FlexibleDateTime;
-                                        if (flag10)
+                                        if (num == 16 && obj is FlexibleDateTime)
                                         {
                                             FlexibleDateTime date2 = (FlexibleDateTime)obj;
-                                            bool flag11 = date2.GetTag() == 1;
-                                            if (flag11)
+                                            if (date2.GetTag() == 1)
                                             {
                                                 result = date2.Format("yyyy-MM-dd");
                                                 return result;
                                             }
-                                            bool flag12 = date2.GetTag() == 2;
-                                            if (flag12)
+                                            if (date2.GetTag() == 2)
                                             {
-                                                bool flag13 = date2.Millisecond() != 0;
-                                                if (flag13)
+                                                if (date2.Millisecond() != 0)
                                                 {
                                                     result = date2.Format("HH:mm:ss.fff");
                                                     return result;
@@ -116,12 +104,10 @@ namespace SqlFunctions {
                                         }
                                         else
                                         {
-                                            bool flag14 = num == 9;
-                                            if (flag14)
+                                            if (num == 9)
                                             {
                                                 string text = SqlFunctions.ValueConverter.Default.FormatValue(obj).Trim();
-                                                bool flag15 = text.Length == 32;
-                                                if (flag15)
+                                                if (text.Length == 32)
                                                 {
                                                     string str5 = StringSlicer.g(text, 0, 8);
                                                     string str6 = StringSlicer.g(text, 8, 12);
@@ -166,36 +152,30 @@ namespace SqlFunctions {
             int num = args.Length;
             object[] array = new object[args.Length];
             bool flag = false;
-            bool flag2 = num >= 1 && args[0].GetDynamicBinding() != null;
-            if (flag2)
+            if (num >= 1 && args[0].GetDynamicBinding() != null)
             {
                 flag = args[0].GetDynamicBinding().GetIsKey();
             }
-            bool flag3 = num >= 2 && args[1].GetStaticBinding() != null;
-            if (flag3)
+            if (num >= 2 && args[1].GetStaticBinding() != null)
             {
                 array[1] = args[1].GetStaticBinding().GetOriginalValue();
             }
-            bool flag4 = num >= 3 && args[2].GetStaticBinding() != null;
-            if (flag4)
+            if (num >= 3 && args[2].GetStaticBinding() != null)
             {
                 array[2] = args[2].GetStaticBinding().GetOriginalValue();
             }
-            bool flag5 = num >= 4 && args[3].GetStaticBinding() != null;
-            if (flag5)
+            if (num >= 4 && args[3].GetStaticBinding() != null)
             {
                 array[3] = args[3].GetStaticBinding().GetOriginalValue();
             }
             int num2 = CastFunction.ResolveTypeName(array);
             int num3 = CastFunction.ResolveLength(array);
-            bool flag6 = num3 < 0;
-            if (flag6)
+            if (num3 < 0)
             {
                 num3 = SchemaDefinitions.DefaultSize(num2);
             }
             int num4 = CastFunction.ResolveScale(array);
-            bool flag7 = num4 < 0;
-            if (flag7)
+            if (num4 < 0)
             {
                 num4 = SchemaDefinitions.DefaultScale(num2);
             }
@@ -217,18 +197,15 @@ namespace SqlFunctions {
         {
             SqlCollection<SqlExpression> parameters = column.GetParameters();
             object[] array = new object[parameters.Size()];
-            bool flag = parameters.Size() >= 2;
-            if (flag)
+            if (parameters.Size() >= 2)
             {
                 array[1] = parameters.Get(1).Evaluate().GetValueAsString(null);
             }
-            bool flag2 = parameters.Size() >= 3;
-            if (flag2)
+            if (parameters.Size() >= 3)
             {
                 array[2] = parameters.Get(2).Evaluate().GetValueAsInt(-1);
             }
-            bool flag3 = parameters.Size() >= 4;
-            if (flag3)
+            if (parameters.Size() >= 4)
             {
                 array[3] = parameters.Get(3).Evaluate().GetValueAsInt(-1);
             }
@@ -242,99 +219,85 @@ namespace SqlFunctions {
         {
             string text = ((string)args[1]).ToLower();
             string s;
-            bool flag = text.Equals("varchar") || text.Equals("string") || text.Equals("nvarchar") || text.Equals("nchar") || text.Equals("char");
-            if (flag)
+            if (text.Equals("varchar") || text.Equals("string") || text.Equals("nvarchar") || text.Equals("nchar") || text.Equals("char"))
             {
                 s = "string";
             }
             else
             {
-                bool flag2 = text.Equals("tinyint");
-                if (flag2)
+                if (text.Equals("tinyint"))
                 {
                     s = "tinyint";
                 }
                 else
                 {
-                    bool flag3 = text.StartsWith("short") || text.Equals("smallint");
-                    if (flag3)
+                    if (text.StartsWith("short") || text.Equals("smallint"))
                     {
                         s = "short";
                     }
                     else
                     {
-                        bool flag4 = text.StartsWith("int");
-                        if (flag4)
+                        if (text.StartsWith("int"))
                         {
                             s = "int";
                         }
                         else
                         {
-                            bool flag5 = text.Equals("long") || text.Equals("bigint");
-                            if (flag5)
+                            if (text.Equals("long") || text.Equals("bigint"))
                             {
                                 s = "long";
                             }
                             else
                             {
-                                bool flag6 = text.Equals("float");
-                                if (flag6)
+                                if (text.Equals("float"))
                                 {
                                     s = "float";
                                 }
                                 else
                                 {
-                                    bool flag7 = text.Equals("double") || text.Equals("real");
-                                    if (flag7)
+                                    if (text.Equals("double") || text.Equals("real"))
                                     {
                                         s = "double";
                                     }
                                     else
                                     {
-                                        bool flag8 = text.Equals("decimal") || text.Equals("numeric");
-                                        if (flag8)
+                                        if (text.Equals("decimal") || text.Equals("numeric"))
                                         {
                                             s = "decimal";
                                         }
                                         else
                                         {
-                                            bool flag9 = text.Equals("bool") || text.Equals("boolean");
-                                            if (flag9)
+                                            if (text.Equals("bool") || text.Equals("boolean"))
                                             {
                                                 s = "boolean";
                                             }
                                             else
                                             {
-                                                bool flag10 = text.StartsWith("datetime") || text.Equals("timestamp");
-                                                if (flag10)
+                                                if (text.StartsWith("datetime") || text.Equals("timestamp"))
                                                 {
                                                     s = "datetime";
                                                 }
                                                 else
                                                 {
-                                                    bool flag11 = text.StartsWith("date");
-                                                    if (flag11)
+                                                    if (text.StartsWith("date"))
                                                     {
                                                         s = "date";
                                                     }
                                                     else
                                                     {
-                                                        bool flag12 = text.Equals("time");
-                                                        if (flag12)
+                                                        if (text.Equals("time"))
                                                         {
                                                             s = "time";
                                                         }
                                                         else
                                                         {
-                                                            bool flag13 = text.Equals("guid") || text.Equals("uuid");
-                                                            if (flag13)
+                                                            if (text.Equals("guid") || text.Equals("uuid"))
                                                             {
                                                                 s = "uuid";
                                                             }
                                                             else
                                                             {
-                                                                bool flag14 = text.Equals("binary") || text.Equals("varbinary") || text.Equals("longvarbinary");
-                                                                if (flag14)
+                                                                if (text.Equals("binary") || text.Equals("varbinary") || text.Equals("longvarbinary"))
                                                                 {
                                                                     throw ErrorFactory.O("sql:function", "{0} is not supported as a target type for CAST.", new object[]
                                                                     {
@@ -366,8 +329,7 @@ namespace SqlFunctions {
             int d;
             try
             {
-                bool flag = args.Length >= 3;
-                if (flag)
+                if (args.Length >= 3)
                 {
                     d = ArgumentCheckedFunctionBase.ValueConverter.K(args[2], -1);
                 }
@@ -387,8 +349,7 @@ namespace SqlFunctions {
             int d;
             try
             {
-                bool flag = args.Length >= 4;
-                if (flag)
+                if (args.Length >= 4)
                 {
                     d = ArgumentCheckedFunctionBase.ValueConverter.K(args[3], -1);
                 }

@@ -21,8 +21,7 @@ namespace SqlFunctions {
                     num++;
                     c = pattern[num];
                     bool flag = false;
-                    bool flag2 = c == '^';
-                    if (flag2)
+                    if (c == '^')
                     {
                         flag = true;
                         num++;
@@ -37,18 +36,15 @@ namespace SqlFunctions {
                         {
                             break;
                         }
-                        bool flag4 = c == '-';
-                        if (flag4)
+                        if (c == '-')
                         {
                             flag3 = true;
                         }
                         else
                         {
-                            bool flag5 = flag3;
-                            if (flag5)
+                            if (flag3)
                             {
-                                bool flag6 = range != null;
-                                if (flag6)
+                                if (range != null)
                                 {
                                     range.Last = c;
                                     range = null;
@@ -66,19 +62,15 @@ namespace SqlFunctions {
                 }
                 else
                 {
-                    bool flag7 = c == '{';
-                    if (flag7)
+                    if (c == '{')
                     {
                         int num2 = pattern.IndexOf('}', num + 1);
-                        bool flag8 = num2 > num;
-                        if (flag8)
+                        if (num2 > num)
                         {
                             string[] array = Utilities.SplitByCharOptions(StringSlicer.g(pattern, num + 1, num2), false, ',');
-                            bool flag9 = array.Length == 1;
-                            if (flag9)
+                            if (array.Length == 1)
                             {
-                                bool flag10 = !Utilities.IsNullOrEmpty(array[0]);
-                                if (flag10)
+                                if (!Utilities.IsNullOrEmpty(array[0]))
                                 {
                                     this.minLength = Utilities.ParseIntOrDefault(array[0], -1);
                                     this.maxLength = this.minLength;
@@ -86,16 +78,13 @@ namespace SqlFunctions {
                             }
                             else
                             {
-                                bool flag11 = array.Length == 2;
-                                if (flag11)
+                                if (array.Length == 2)
                                 {
-                                    bool flag12 = !Utilities.IsNullOrEmpty(array[0]);
-                                    if (flag12)
+                                    if (!Utilities.IsNullOrEmpty(array[0]))
                                     {
                                         this.minLength = Utilities.ParseIntOrDefault(array[0], -1);
                                     }
-                                    bool flag13 = !Utilities.IsNullOrEmpty(array[1]);
-                                    if (flag13)
+                                    if (!Utilities.IsNullOrEmpty(array[1]))
                                     {
                                         this.maxLength = Utilities.ParseIntOrDefault(array[1], -1);
                                     }
@@ -111,8 +100,7 @@ namespace SqlFunctions {
         {
             TextBuilder str = new TextBuilder();
             char c = default(char);
-            bool flag = this.IsAllowed('_');
-            if (flag)
+            if (this.IsAllowed('_'))
             {
                 c = '_';
             }
@@ -128,14 +116,12 @@ namespace SqlFunctions {
                 }
                 else
                 {
-                    bool flag3 = c != '\0';
-                    if (flag3)
+                    if (c != '\0')
                     {
                         str.uS(c);
                     }
                 }
-                bool flag4 = this.maxLength >= 0 && str.B() >= this.maxLength;
-                if (flag4)
+                if (this.maxLength >= 0 && str.B() >= this.maxLength)
                 {
                     break;
                 }
@@ -156,8 +142,7 @@ namespace SqlFunctions {
             {
                 flag2 = false;
             }
-            bool flag3 = this.excludedRanges != null;
-            if (flag3)
+            if (this.excludedRanges != null)
             {
                 SourceEnumerator<CharPattern.CharRange> enumerator = this.excludedRanges.GetTypedEnumerator();
                 try
@@ -165,8 +150,7 @@ namespace SqlFunctions {
                     while (enumerator.MoveNext())
                     {
                         CharPattern.CharRange range = enumerator.get_Current();
-                        bool flag4 = range.Contains(value);
-                        if (flag4)
+                        if (range.Contains(value))
                         {
                             bool result = false;
                             return result;
@@ -175,15 +159,13 @@ namespace SqlFunctions {
                 }
                 finally
                 {
-                    bool flag5 = enumerator != null;
-                    if (flag5)
+                    if (enumerator != null)
                     {
                         ((IDisposable)enumerator).Dispose();
                     }
                 }
             }
-            bool flag6 = this.includedRanges != null;
-            if (flag6)
+            if (this.includedRanges != null)
             {
                 SourceEnumerator<CharPattern.CharRange> enumerator = this.includedRanges.GetTypedEnumerator();
                 try
@@ -191,8 +173,7 @@ namespace SqlFunctions {
                     while (enumerator.MoveNext())
                     {
                         CharPattern.CharRange range = enumerator.get_Current();
-                        bool flag4 = range.Contains(value);
-                        if (flag4)
+                        if (range.Contains(value))
                         {
                             bool result = true;
                             return result;
@@ -201,8 +182,7 @@ namespace SqlFunctions {
                 }
                 finally
                 {
-                    bool flag7 = enumerator != null;
-                    if (flag7)
+                    if (enumerator != null)
                     {
                         ((IDisposable)enumerator).Dispose();
                     }
@@ -213,11 +193,9 @@ namespace SqlFunctions {
         private CharPattern.CharRange AddRange(bool exclude)
         {
             CharPattern.CharRange range = new CharPattern.CharRange();
-            bool flag = exclude;
-            if (flag)
+            if (exclude)
             {
-                bool flag2 = this.excludedRanges == null;
-                if (flag2)
+                if (this.excludedRanges == null)
                 {
                     this.excludedRanges = new ItemList<CharPattern.CharRange>();
                 }
@@ -225,8 +203,7 @@ namespace SqlFunctions {
             }
             else
             {
-                bool flag3 = this.includedRanges == null;
-                if (flag3)
+                if (this.includedRanges == null)
                 {
                     this.includedRanges = new ItemList<CharPattern.CharRange>();
                 }

@@ -16,8 +16,7 @@ namespace SqlFunctions {
 			for (int i = 0; i < this.S.p(); i++)
 			{
 				// Encoding throws if any item is not a CmsDecoder.
-				bool flag = !(this.S.L(i) is CmsDecoder);
-				if (flag)
+				if (!(this.S.L(i) is CmsDecoder))
 				{
 					throw new TlsException(222, "Type validation error in ContentInfos.");
 				}

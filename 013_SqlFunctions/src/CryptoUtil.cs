@@ -36,8 +36,7 @@ namespace SqlFunctions
 		/// </summary>
 		public static void SetIV(SymmetricAlgorithm algorithm, byte[] iv)
 		{
-			bool flag = !(algorithm is AeadBase);
-			if (flag)
+			if (!(algorithm is AeadBase))
 			{
 				algorithm.IV = iv;
 			}
@@ -49,8 +48,7 @@ namespace SqlFunctions
 
 		public static void SetKey(SymmetricAlgorithm algorithm, byte[] key)
 		{
-			bool flag = !(algorithm is AeadBase);
-			if (flag)
+			if (!(algorithm is AeadBase))
 			{
 				algorithm.Key = key;
 			}
@@ -715,12 +713,10 @@ namespace SqlFunctions
 			for (int i = 0; i < legalSizes.Length; i++)
 			{
 				KeySizes keySizes = legalSizes[i];
-				bool flag = size >= CryptoUtil.GetMinSize(keySizes) && size <= CryptoUtil.GetMaxSize(keySizes);
-				if (flag)
+				if (size >= CryptoUtil.GetMinSize(keySizes) && size <= CryptoUtil.GetMaxSize(keySizes))
 				{
 					int num = size - CryptoUtil.GetMinSize(keySizes);
-					bool flag2 = (CryptoUtil.GetSkipSize(keySizes) == 0) ? (num == 0) : (num % CryptoUtil.GetSkipSize(keySizes) == 0);
-					if (flag2)
+					if ((CryptoUtil.GetSkipSize(keySizes) == 0) ? (num == 0) : (num % CryptoUtil.GetSkipSize(keySizes) == 0))
 					{
 						return true;
 					}
@@ -903,8 +899,7 @@ namespace SqlFunctions
 				{
 					int num3 = (int)data[num2++] & 255;
 					int num4 = 0;
-					bool flag2 = (num3 & 128) > 0;
-					if (flag2)
+					if ((num3 & 128) > 0)
 					{
 						// -129 is ~0x80, which clears the long-form bit and leaves the count of
 						// length bytes.
@@ -1034,8 +1029,7 @@ namespace SqlFunctions
 			byte[] array;
 			// At 128 or more the length takes the long form 0x81 nn. This assumes the total stays
 			// under 256.
-			bool flag = (num2 & 128) > 0;
-			if (flag)
+			if ((num2 & 128) > 0)
 			{
 				array = new byte[num2 + 3];
 				array[num++] = 48;

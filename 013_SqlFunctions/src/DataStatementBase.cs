@@ -13,8 +13,7 @@ namespace SqlFunctions
         public void Start()
         {
             // Calling Start twice does not create a second timer.
-            bool flag = this.timer == null;
-            if (flag)
+            if (this.timer == null)
             {
                 this.timer = new System.Threading.Timer(new System.Threading.TimerCallback(this.OnTimer), null, 0, 15000);
             }
@@ -28,8 +27,7 @@ namespace SqlFunctions
             foreach (string text in this.cache.GetCachedTableNames())
             {
                 TimedEntry entry = this.cache.GetEntry(text);
-                bool flag = entry != null && entry.IsExpired();
-                if (flag)
+                if (entry != null && entry.IsExpired())
                 {
                     this.cache.InvalidateTable(text);
                 }
@@ -37,8 +35,7 @@ namespace SqlFunctions
         }
         public void Stop()
         {
-            bool flag = this.timer != null;
-            if (flag)
+            if (this.timer != null)
             {
                 this.timer.Dispose();
             }
@@ -139,8 +136,7 @@ namespace SqlFunctions
                     TextBuilder textBuilder = new TextBuilder();
                     for (int i = 0; i < this.parameters.Size(); i++)
                     {
-                        bool flag2 = i != 0;
-                        if (flag2)
+                        if (i != 0)
                         {
                             textBuilder.Append(", ");
                         }
@@ -204,11 +200,9 @@ namespace SqlFunctions
                 }
                 // Paged result sets are left out of the "query executed" log, which is written
                 // only for non-paging results.
-                bool flag3 = !(results is EvdeFen.Sql.IPageResult && ((EvdeFen.Sql.IPageResult)results).IsPagingSupport());
-                if (flag3)
+                if (!(results is EvdeFen.Sql.IPageResult && ((EvdeFen.Sql.IPageResult)results).IsPagingSupport()))
                 {
-                    bool flag4 = this.connection.GetVerbosity() >= 2;
-                    if (flag4)
+                    if (this.connection.GetVerbosity() >= 2)
                     {
                         DataHelper.LogQueryExecuted(this.connection, this.query, this.behavior, -1L, num);
                     }
@@ -222,8 +216,7 @@ namespace SqlFunctions
                 this.connection.LogMessage(ex3, 0);
                 // DetailedException passes through unchanged. Any other exception is wrapped once,
                 // so callers see a single exception type.
-                bool flag5 = ex3 is DetailedException;
-                if (flag5)
+                if (ex3 is DetailedException)
                 {
                     throw;
                 }
@@ -246,16 +239,14 @@ namespace SqlFunctions
                 this.preparedQuery = null;
                 // Preparing is attempted only when the AllowPreparedStatement connection property
                 // parses as true. Otherwise null is returned.
-                bool flag = Utilities.ParseBoolStrict(this.connection.GetConnectionProperty("AllowPreparedStatement"), false);
-                if (flag)
+                if (Utilities.ParseBoolStrict(this.connection.GetConnectionProperty("AllowPreparedStatement"), false))
                 {
                     this.ValidateQuery();
                     this.OnBeforeValidate();
                     this.PrepareStatement();
                     EvdeFen.Sql.SQLQuery sqlquery = new EvdeFen.Sql.SQLQuery(this.query, this.commandType, null, null);
                     results = dataAccess.PrepareQuery(sqlquery);
-                    bool flag2 = results != null;
-                    if (flag2)
+                    if (results != null)
                     {
                         this.preparedQuery = sqlquery;
                         this.preparedQuery.SetPrepared(results);
@@ -307,8 +298,7 @@ namespace SqlFunctions
         }
         public void SetParameters(EvdeFen.Sql.QueryParameterCollection a)
         {
-            bool flag = a != null;
-            if (flag)
+            if (a != null)
             {
                 EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.QueryParameter> sqlCollectionEnum = a.GetEnumerator();
                 try
@@ -319,15 +309,13 @@ namespace SqlFunctions
                         // Only DateTime values on data types 5 and 6 are rewritten, and they
                         // become strings. A UTC value is converted to local time first, then
                         // formatted with the current culture.
-                        bool flag2 = (current.GetDataType() == 6 || current.GetDataType() == 5) && current.GetOriginalValue() is System.DateTime;
-                        if (flag2)
+                        if ((current.GetDataType() == 6 || current.GetDataType() == 5) && current.GetOriginalValue() is System.DateTime)
                         {
                             try
                             {
                                 System.DateTime dateTime = (System.DateTime)current.GetOriginalValue();
                                 string text = "";
-                                bool flag3 = dateTime.Kind == System.DateTimeKind.Utc;
-                                if (flag3)
+                                if (dateTime.Kind == System.DateTimeKind.Utc)
                                 {
                                     text = dateTime.ToLocalTime().ToString();
                                 }
@@ -351,8 +339,7 @@ namespace SqlFunctions
                 }
                 finally
                 {
-                    bool flag4 = sqlCollectionEnum != null;
-                    if (flag4)
+                    if (sqlCollectionEnum != null)
                     {
                         ((System.IDisposable)sqlCollectionEnum).Dispose();
                     }
@@ -368,18 +355,15 @@ namespace SqlFunctions
         }
         public virtual void CloseResources()
         {
-            bool flag = this.resultSet != null;
-            if (flag)
+            if (this.resultSet != null)
             {
                 this.resultSet.Close();
                 this.resultSet = null;
             }
-            bool flag2 = this.preparedQuery != null;
-            if (flag2)
+            if (this.preparedQuery != null)
             {
                 EvdeFen.Sql.IResultSet preparedResult = this.preparedQuery.GetPreparedResult();
-                bool flag3 = preparedResult != null;
-                if (flag3)
+                if (preparedResult != null)
                 {
                     // Close errors on the prepared result are ignored so that cleanup of the
                     // remaining state still happens.
@@ -395,8 +379,7 @@ namespace SqlFunctions
             // After resources are closed, the statement holds no prepared query, so the next
             // Execute validates and prepares the query again.
             this.preparedQuery = null;
-            bool flag4 = this.context != null;
-            if (flag4)
+            if (this.context != null)
             {
                 this.context = null;
             }
@@ -418,8 +401,7 @@ namespace SqlFunctions
                 // Context keys are looked up in lower case, so the lookup is case-insensitive only
                 // if the keys were stored in lower case.
                 string key = a.ToLower();
-                bool flag2 = this.context.ContainsKey(key);
-                if (flag2)
+                if (this.context.ContainsKey(key))
                 {
                     result = this.context.GetItem(key);
                 }
@@ -448,12 +430,10 @@ namespace SqlFunctions
         }
         internal IValueFactory GetBinaryOperation()
         {
-            bool flag = this.valueFactory == null;
-            if (flag)
+            if (this.valueFactory == null)
             {
                 object binaryDataOperation = this.connection.GetDbOptionObject(EvdeFen.Sql.DbOptions.BinaryDataOperation);
-                bool flag2 = binaryDataOperation != null;
-                if (flag2)
+                if (binaryDataOperation != null)
                 {
                     // The option holds a System.Type that is created once and then cached. The
                     // result stays null if the option is absent.
@@ -464,8 +444,7 @@ namespace SqlFunctions
         }
         internal EvdeFen.Sql.IDataMetadata GetMetadata2()
         {
-            bool flag = this.metadata == null;
-            if (flag)
+            if (this.metadata == null)
             {
                 this.metadata = new DataMetadataAdapter(this.connection);
             }
@@ -483,11 +462,9 @@ namespace SqlFunctions
             }
             else
             {
-                bool flag2 = a.IsOffline();
-                if (flag2)
+                if (a.IsOffline())
                 {
-                    bool flag3 = b.GetStatement() != null;
-                    if (flag3)
+                    if (b.GetStatement() != null)
                     {
                         result = b.GetStatement().GetTable();
                     }
@@ -501,12 +478,10 @@ namespace SqlFunctions
                     // Command type 1, or a query with an EXEC part, takes the statement table and
                     // resolves it. A callable takes the table as is. Anything else gets an
                     // empty-named table.
-                    bool flag4 = c == 1 || b.GetExec() != null;
-                    if (flag4)
+                    if (c == 1 || b.GetExec() != null)
                     {
                         EvdeFen.Sql.SqlTable sqlTable = b.GetStatement().GetTable();
-                        bool flag5 = sqlTable != null;
-                        if (flag5)
+                        if (sqlTable != null)
                         {
                             sqlTable = sqlTable.Resolve();
                         }
@@ -514,8 +489,7 @@ namespace SqlFunctions
                     }
                     else
                     {
-                        bool flag6 = b.GetCallable() != null;
-                        if (flag6)
+                        if (b.GetCallable() != null)
                         {
                             result = b.GetStatement().GetTable();
                         }
@@ -536,15 +510,13 @@ namespace SqlFunctions
                 // If no dialect is configured, the builder defaults to "Sqlite". A configured
                 // value is either a Dialect object or a dialect name string.
                 object configAsObject = ProviderConfiguration.OptionBuilder.GetConfigAsObject(EvdeFen.Sql.DbOptions.Dialect);
-                bool flag = null == configAsObject;
-                if (flag)
+                if (null == configAsObject)
                 {
                     result = EvdeFen.Sql.SqlBuilder.CreateBuilder("Sqlite");
                 }
                 else
                 {
-                    bool flag2 = configAsObject is EvdeFen.Sql.Dialect;
-                    if (flag2)
+                    if (configAsObject is EvdeFen.Sql.Dialect)
                     {
                         result = EvdeFen.Sql.SqlBuilder.CreateBuilder((EvdeFen.Sql.Dialect)configAsObject);
                     }
@@ -565,12 +537,10 @@ namespace SqlFunctions
             this.startTicks = SystemUtil.GetUnixTimeMilliseconds();
             // Telemetry runs unless disableTelemetry is explicitly true, so an unset value counts
             // as enabled.
-            bool flag = this.settings.disableTelemetry == null || !this.settings.disableTelemetry.Value;
-            if (flag)
+            if (this.settings.disableTelemetry == null || !this.settings.disableTelemetry.Value)
             {
                 ConnectionCheckReporter reporter = ProviderMetadata.GetConfiguration();
-                bool flag2 = reporter != null;
-                if (flag2)
+                if (reporter != null)
                 {
                     reporter.StartCheckIfDue(this.connection);
                 }
@@ -585,8 +555,7 @@ namespace SqlFunctions
             // Parameters are bound before rewriting so the modifiers see the bound values. The
             // source table is resolved again only if a rewrite changed the query.
             this.ApplyDateFormat();
-            bool flag = this.RewriteQuery();
-            if (flag)
+            if (this.RewriteQuery())
             {
                 this.sourceTable = this.GetSourceTable();
             }
@@ -600,27 +569,23 @@ namespace SqlFunctions
         public virtual bool RewriteQuery()
         {
             bool flag = false;
-            bool flag2 = !this.connection.IsOffline() && this.query.GetStatement() != null;
-            if (flag2)
+            if (!this.connection.IsOffline() && this.query.GetStatement() != null)
             {
                 // The configured filter is cloned so that SetConnection and Modify do not change
                 // the shared instance held in the connection options.
                 DateLiteralModifier customizedProviderFunctionFilter = DateLiteralModifier.CreateClone((DateLiteralModifier)this.connection.GetDbOptionObject(EvdeFen.Sql.DbOptions.CustomizedProviderFunctionFilter));
-                bool flag3 = customizedProviderFunctionFilter == null;
-                if (flag3)
+                if (customizedProviderFunctionFilter == null)
                 {
                     customizedProviderFunctionFilter = new DateLiteralModifier();
                 }
                 customizedProviderFunctionFilter.SetConnection(this.connection);
                 flag |= customizedProviderFunctionFilter.Modify(this.query);
-                bool flag4 = this.connection.GetOptionFlag(EvdeFen.Sql.DbOptions.CriteriaDateFilter, false);
-                if (flag4)
+                if (this.connection.GetOptionFlag(EvdeFen.Sql.DbOptions.CriteriaDateFilter, false))
                 {
                     ExclusiveBoundModifier boundModifier = new ExclusiveBoundModifier(this.connection);
                     flag |= boundModifier.Modify(this.query);
                 }
-                bool flag5 = this.connection.GetOptionFlag(EvdeFen.Sql.DbOptions.AllowNormalizeSQL, false);
-                if (flag5)
+                if (this.connection.GetOptionFlag(EvdeFen.Sql.DbOptions.AllowNormalizeSQL, false))
                 {
                     // Normalization rebuilds the SQL text and parses it again. SetQueryAndRefresh
                     // then binds the parameters again, because the parser object is replaced and
@@ -631,8 +596,7 @@ namespace SqlFunctions
                 }
                 // Normalization can replace the statement, so it is checked again before
                 // pre-evaluation.
-                bool flag6 = this.query.GetStatement() != null;
-                if (flag6)
+                if (this.query.GetStatement() != null)
                 {
                     flag |= this.PreEvaluate();
                 }
@@ -651,8 +615,7 @@ namespace SqlFunctions
             {
                 EvdeFen.Sql.SqlQueryStatement sqlQueryStatement = this.query.GetSelect();
                 // A limit the query already carries always wins over MaxRows.
-                bool flag8 = sqlQueryStatement.GetLimit() > 0;
-                if (flag8)
+                if (sqlQueryStatement.GetLimit() > 0)
                 {
                     result = flag;
                 }
@@ -660,8 +623,7 @@ namespace SqlFunctions
                 {
                     CacheTableVisitor cacheTableVisitor = new CacheTableVisitor();
                     cacheTableVisitor.Modify(this.query);
-                    bool flag9 = !cacheTableVisitor.IsCacheable();
-                    if (flag9)
+                    if (!cacheTableVisitor.IsCacheable())
                     {
                         result = flag;
                     }
@@ -699,8 +661,7 @@ namespace SqlFunctions
         }
         protected internal virtual TypedHashtable<string, ColumnInfoCollection> GetColumnMap()
         {
-            bool flag = this.columnMap == null && this.sourceTable != null;
-            if (flag)
+            if (this.columnMap == null && this.sourceTable != null)
             {
                 this.columnMap = this.connection.GetStatementTables(this.query.GetStatement());
             }
@@ -746,8 +707,7 @@ namespace SqlFunctions
         protected internal bool IsBatchStatement(string a)
         {
             // The batch option list is read once and cached for the lifetime of the statement.
-            bool flag = this.batchStatements == null;
-            if (flag)
+            if (this.batchStatements == null)
             {
                 this.batchStatements = this.connection.GetDbOptionStrings(EvdeFen.Sql.DbOptions.UseNewBatch);
             }
@@ -757,8 +717,7 @@ namespace SqlFunctions
             bool result;
             if (flag2)
             {
-                bool flag3 = Utilities.EqualsIgnoreCase("DROP_MEMORY_TABLE", a);
-                if (flag3)
+                if (Utilities.EqualsIgnoreCase("DROP_MEMORY_TABLE", a))
                 {
                     result = true;
                     return result;
@@ -812,8 +771,7 @@ namespace SqlFunctions
         /// </summary>
         public override void CloseResources()
         {
-            bool flag = this.cacheAccess != null;
-            if (flag)
+            if (this.cacheAccess != null)
             {
                 this.cacheAccess.Disconnect();
             }
@@ -822,8 +780,7 @@ namespace SqlFunctions
         }
         protected internal override TypedHashtable<string, ColumnInfoCollection> GetColumnMap()
         {
-            bool flag = this.tableColumns == null;
-            if (flag)
+            if (this.tableColumns == null)
             {
                 TypedHashtable<string, ColumnInfoCollection> map = new TypedHashtable<string, ColumnInfoCollection>();
                 EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable> sourceTables = EvdeFen.Sql.SqlUtilities.GetSourceTables(this.query.GetStatement());
@@ -835,21 +792,18 @@ namespace SqlFunctions
                         string text = current.GetCatalog();
                         string text2 = current.GetSchema();
                         string name = current.GetName();
-                        bool flag2 = text == null;
-                        if (flag2)
+                        if (text == null)
                         {
                             // A table without a catalog or schema is looked up under the cache's
                             // own catalog and schema.
                             text = this.connection.GetCacheCatalog();
                         }
-                        bool flag3 = text2 == null;
-                        if (flag3)
+                        if (text2 == null)
                         {
                             text2 = this.connection.GetCacheSchema();
                         }
                         EvdeFen.Sql.ColumnInfo[] columns = this.GetAccess().GetColumns(text, text2, name);
-                        bool flag4 = columns != null && columns.Length != 0;
-                        if (flag4)
+                        if (columns != null && columns.Length != 0)
                         {
                             // Keys are lower-case table names. Tables that report no columns are
                             // left out, which can leave the map empty and make ExecuteSelect fail.
@@ -863,8 +817,7 @@ namespace SqlFunctions
         }
         protected internal override void ValidateQuery()
         {
-            bool flag = this.query == null;
-            if (flag)
+            if (this.query == null)
             {
                 string[] array = new string[]
                 {
@@ -872,8 +825,7 @@ namespace SqlFunctions
                 };
                 throw ErrorFactory.Create("ExecutionException", "Invalid query [{0}].", array);
             }
-            bool flag2 = this.query.GetStatementType() == EvdeFen.Sql.StatementType.SELECT && this.query.GetStatement() == null;
-            if (flag2)
+            if (this.query.GetStatementType() == EvdeFen.Sql.StatementType.SELECT && this.query.GetStatement() == null)
             {
                 string[] array2 = new string[]
                 {
@@ -887,8 +839,7 @@ namespace SqlFunctions
             this.cacheSettings = this.connection.GetConnectionInfo();
             // A cache connection is opened only when there is no external access and none is
             // already open. It is closed in CloseResources.
-            bool flag = this.externalAccess == null && this.cacheAccess == null;
-            if (flag)
+            if (this.externalAccess == null && this.cacheAccess == null)
             {
                 this.cacheAccess = this.connection.CreateCacheAccess(true);
                 this.cacheAccess.Connect();
@@ -925,8 +876,7 @@ namespace SqlFunctions
         {
             this.GetColumnMap();
             // Without column metadata, "*" cannot be expanded, so an empty schema is an error.
-            bool flag = this.tableColumns == null || this.tableColumns.GetCount2() == 0;
-            if (flag)
+            if (this.tableColumns == null || this.tableColumns.GetCount2() == 0)
             {
                 throw ErrorFactory.Create("ExecutionException", "Unable to get schema.", new object[0]);
             }
@@ -946,8 +896,7 @@ namespace SqlFunctions
         {
             // The cache must return exactly one column per select-list column, because the loops
             // below match them by index.
-            bool flag = b != null && a != null && a.GetColumns() != null && b.Length != a.GetColumns().Size();
-            if (flag)
+            if (b != null && a != null && a.GetColumns() != null && b.Length != a.GetColumns().Size())
             {
                 string[] array = new string[]
                 {
@@ -966,13 +915,11 @@ namespace SqlFunctions
             {
                 EvdeFen.Sql.ColumnInfo columnInfo = b[i];
                 EvdeFen.Sql.SqlColumn sqlColumn = sqlCollection.Get(i);
-                bool flag2 = sqlColumn is EvdeFen.Sql.SqlGeneralColumn;
-                if (flag2)
+                if (sqlColumn is EvdeFen.Sql.SqlGeneralColumn)
                 {
                     EvdeFen.Sql.SqlTable table = sqlColumn.GetTable();
                     EvdeFen.Sql.SqlTable sqlTable = table;
-                    bool flag3 = table != null;
-                    if (flag3)
+                    if (table != null)
                     {
                         string resolvedTableName = a.GetResolvedTableName(table.GetName());
                         sqlTable = new EvdeFen.Sql.SqlTable(table.GetCatalog(), table.GetSchema(), resolvedTableName, resolvedTableName);
@@ -983,33 +930,28 @@ namespace SqlFunctions
                 {
                     // Constants, operations and server-side functions are already computed by the
                     // cache query, so the result reads them as plain columns.
-                    bool flag4 = sqlColumn is EvdeFen.Sql.SqlConstantColumn || sqlColumn is EvdeFen.Sql.SqlOperationColumn;
-                    if (flag4)
+                    if (sqlColumn is EvdeFen.Sql.SqlConstantColumn || sqlColumn is EvdeFen.Sql.SqlOperationColumn)
                     {
                         sqlColumn = new EvdeFen.Sql.SqlGeneralColumn((EvdeFen.Sql.SqlTable)null, columnInfo.GetColumnName(), columnInfo.GetColumnAlias());
                     }
                     else
                     {
-                        bool flag5 = sqlColumn is EvdeFen.Sql.SqlSubQueryColumn;
-                        if (flag5)
+                        if (sqlColumn is EvdeFen.Sql.SqlSubQueryColumn)
                         {
                             sqlColumn = new EvdeFen.Sql.SqlGeneralColumn(columnInfo.GetColumnAlias());
                         }
                         else
                         {
-                            bool flag6 = sqlColumn is EvdeFen.Sql.SqlFormulaColumn;
-                            if (flag6)
+                            if (sqlColumn is EvdeFen.Sql.SqlFormulaColumn)
                             {
-                                bool flag7 = JsonStatement.FunctionResolver.IsServerSideFunction(null, (EvdeFen.Sql.SqlFormulaColumn)sqlColumn);
-                                if (flag7)
+                                if (JsonStatement.FunctionResolver.IsServerSideFunction(null, (EvdeFen.Sql.SqlFormulaColumn)sqlColumn))
                                 {
                                     sqlColumn = new EvdeFen.Sql.SqlGeneralColumn((EvdeFen.Sql.SqlTable)null, columnInfo.GetColumnName(), columnInfo.GetColumnAlias());
                                 }
                                 else
                                 {
                                     EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlExpression> parameterList = ((EvdeFen.Sql.SqlFormulaColumn)sqlColumn).GetParameters();
-                                    bool flag8 = parameterList.Size() > 0;
-                                    if (flag8)
+                                    if (parameterList.Size() > 0)
                                     {
                                         // The first argument of a JSON function has to be a
                                         // general column. Its table name is replaced with the
@@ -1019,8 +961,7 @@ namespace SqlFunctions
                                         string schema = null;
                                         string text = null;
                                         EvdeFen.Sql.SqlTable table2 = sqlGeneralColumn.GetTable();
-                                        bool flag9 = table2 != null;
-                                        if (flag9)
+                                        if (table2 != null)
                                         {
                                             catalog = table2.GetCatalog();
                                             schema = table2.GetSchema();
@@ -1043,13 +984,11 @@ namespace SqlFunctions
             {
                 EvdeFen.Sql.ColumnInfo columnInfo = b[j];
                 EvdeFen.Sql.SqlColumn sqlColumn2 = columns.Get(j);
-                bool flag10 = sqlColumn2 is EvdeFen.Sql.SqlFormulaColumn;
-                if (flag10)
+                if (sqlColumn2 is EvdeFen.Sql.SqlFormulaColumn)
                 {
                     // The collector and binder are built lazily, once per statement, and only if
                     // at least one formula column remains.
-                    bool flag11 = binder == null;
-                    if (flag11)
+                    if (binder == null)
                     {
                         JsonStatement.FormulaCollector collector = new JsonStatement.FormulaCollector(this.connection);
                         collector.CollectFormulas(sqlSelectStatement);
@@ -1085,8 +1024,7 @@ namespace SqlFunctions
         {
             // Normalization happens only when a length limit is set or vowels are excluded.
             // Otherwise the parser is returned as is, without cloning.
-            bool flag = b > 0 || !c;
-            if (flag)
+            if (b > 0 || !c)
             {
                 a = (EvdeFen.Sql.SqlParser)a.Clone();
                 ColumnNameNormalizer normalizer = new ColumnNameNormalizer();
@@ -1158,8 +1096,7 @@ namespace SqlFunctions
             {
                 for (int i = 0; i < JsonStatement.JsonFunctions.Length; i++)
                 {
-                    bool flag = Utilities.EqualsIgnoreCase(b.GetColumnName(), JsonStatement.JsonFunctions[i]);
-                    if (flag)
+                    if (Utilities.EqualsIgnoreCase(b.GetColumnName(), JsonStatement.JsonFunctions[i]))
                     {
                         return false;
                     }
@@ -1185,15 +1122,13 @@ namespace SqlFunctions
                 EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> columns = a.GetColumns();
                 for (int i = 0; i < columns.Size(); i++)
                 {
-                    bool flag = columns.Get(i) as EvdeFen.Sql.SqlFormulaColumn != null;
-                    if (flag)
+                    if (columns.Get(i) as EvdeFen.Sql.SqlFormulaColumn != null)
                     {
                         EvdeFen.Sql.SqlFormulaColumn sqlFormulaColumn = (EvdeFen.Sql.SqlFormulaColumn)columns.Get(i);
                         string columnName = sqlFormulaColumn.GetColumnName();
                         for (int j = 0; j < JsonStatement.JsonFunctions.Length; j++)
                         {
-                            bool flag2 = Utilities.EqualsIgnoreCase(columnName, JsonStatement.JsonFunctions[j]);
-                            if (flag2)
+                            if (Utilities.EqualsIgnoreCase(columnName, JsonStatement.JsonFunctions[j]))
                             {
                                 // The key is the column alias, so two JSON columns with the same
                                 // alias overwrite each other.

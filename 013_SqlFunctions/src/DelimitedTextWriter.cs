@@ -71,11 +71,9 @@ namespace SqlFunctions {
 			string result;
             // The "CloseStream" key reads and writes the header flag, not closeStream. A query
             // returns the current value as text.
-            bool flag = a.c("CloseStream");
-			if (flag)
+			if (a.c("CloseStream"))
 			{
-                bool flag2 = a.Q();
-				if (flag2)
+				if (a.Q())
 				{
 					result = "" + this.IsWindowsPlatform();
 					return result;
@@ -84,11 +82,9 @@ namespace SqlFunctions {
 			}
             else
 			{
-                bool flag3 = a.c("QuoteChar");
-				if (flag3)
+				if (a.c("QuoteChar"))
 				{
-                    bool flag4 = a.Q();
-					if (flag4)
+					if (a.Q())
 					{
 						result = "" + this.HasPendingWork();
 						return result;
@@ -127,8 +123,7 @@ namespace SqlFunctions {
 		}
 		private void CloseOutput()
 		{
-            bool flag = this.closeStream && this.currentStream != null;
-			if (flag)
+			if (this.closeStream && this.currentStream != null)
 			{
 				try
 				{
@@ -144,8 +139,7 @@ namespace SqlFunctions {
 		}
 		public override void Report(int a, string d)
 		{
-            bool flag = this.sink != null;
-			if (flag)
+			if (this.sink != null)
 			{
 				this.sink.Report(a, d);
 			}

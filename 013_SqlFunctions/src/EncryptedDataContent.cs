@@ -17,8 +17,7 @@ namespace SqlFunctions {
 			Asn1Encoder obj = new Asn1Encoder();
 			this.algorithm.ko(obj);
 			this.parameters.ko(obj);
-			bool flag = this.salt.y();
-			if (flag)
+			if (this.salt.y())
 			{
 				this.salt.ko(obj);
 			}
@@ -71,8 +70,7 @@ namespace SqlFunctions {
 		{
 			// The salt counts as present only when the next tag is INTEGER (2); any other tag
 			// marks it absent.
-			bool flag = this.I(a, b) == 2;
-			if (flag)
+			if (this.I(a, b) == 2)
 			{
 				this.salt.c(true);
 			}

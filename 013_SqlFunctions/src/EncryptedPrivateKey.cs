@@ -22,8 +22,7 @@ namespace SqlFunctions {
 			this.version.ko(obj);
 			this.algorithm.ko(obj);
 			this.data.ko(obj);
-			bool flag = this.attributes.y();
-			if (flag)
+			if (this.attributes.y())
 			{
 				this.attributes.U(160);
 				this.attributes.ko(obj);
@@ -105,8 +104,7 @@ namespace SqlFunctions {
 		{
 			// Only a [0] tag (160) marks the attributes as present. Otherwise they keep their
 			// default of absent.
-			bool flag = this.I(a, b) == 160;
-			if (flag)
+			if (this.I(a, b) == 160)
 			{
 				this.attributes.c(true);
 			}

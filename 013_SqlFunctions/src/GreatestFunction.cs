@@ -29,14 +29,12 @@ namespace SqlFunctions
 				object obj = null;
 				for (int i = 0; i < a.Length; i++)
 				{
-					bool flag = IsNullValue(a[i]);
-					if (flag)
+					if (IsNullValue(a[i]))
 					{
 						result = null;
 						return result;
 					}
-					bool flag2 = i == 0;
-					if (flag2)
+					if (i == 0)
 					{
 						obj = a[0];
 					}
@@ -62,15 +60,13 @@ namespace SqlFunctions
 			int[] array = new int[a.Length];
 			for (int i = 0; i < a.Length; i++)
 			{
-				bool flag = a[i].GetDynamicBinding() != null;
-				if (flag)
+				if (a[i].GetDynamicBinding() != null)
 				{
 					array[i] = a[i].GetDynamicBinding().GetDataType();
 				}
 				else
 				{
-					bool flag2 = a[i].GetStaticBinding() != null;
-					if (flag2)
+					if (a[i].GetStaticBinding() != null)
 					{
 						array[i] = a[i].GetStaticBinding().GetDataType();
 					}
@@ -89,15 +85,13 @@ namespace SqlFunctions
 		private static int ResolveResultType(int[] types)
 		{
 			int result = 16;
-			bool flag = GreatestFunction.AllNumericTypes(types);
-			if (flag)
+			if (GreatestFunction.AllNumericTypes(types))
 			{
 				int[] array = types;
 				for (int i = 0; i < array.Length; i++)
 				{
 					int num = array[i];
-					bool flag2 = num == 7;
-					if (flag2)
+					if (num == 7)
 					{
 						result = 7;
 						return result;
@@ -107,8 +101,7 @@ namespace SqlFunctions
 				for (int i = 0; i < array.Length; i++)
 				{
 					int num2 = array[i];
-					bool flag3 = num2 == 8;
-					if (flag3)
+					if (num2 == 8)
 					{
 						result = 8;
 						return result;
@@ -118,8 +111,7 @@ namespace SqlFunctions
 				for (int i = 0; i < array.Length; i++)
 				{
 					int num3 = array[i];
-					bool flag4 = num3 == 15;
-					if (flag4)
+					if (num3 == 15)
 					{
 						result = 15;
 						return result;
@@ -129,8 +121,7 @@ namespace SqlFunctions
 				for (int i = 0; i < array.Length; i++)
 				{
 					int num4 = array[i];
-					bool flag5 = num4 == 12;
-					if (flag5)
+					if (num4 == 12)
 					{
 						result = 12;
 						return result;
@@ -140,8 +131,7 @@ namespace SqlFunctions
 				for (int i = 0; i < array.Length; i++)
 				{
 					int num5 = array[i];
-					bool flag6 = num5 == 11;
-					if (flag6)
+					if (num5 == 11)
 					{
 						result = 11;
 						return result;
@@ -152,22 +142,19 @@ namespace SqlFunctions
 			{
 				// Non-numeric inputs keep a specific type only when every argument has it. Any mix
 				// falls back to 16.
-				bool flag7 = GreatestFunction.AllOfType(types, 6);
-				if (flag7)
+				if (GreatestFunction.AllOfType(types, 6))
 				{
 					result = 6;
 				}
 				else
 				{
-					bool flag8 = GreatestFunction.AllOfType(types, 5);
-					if (flag8)
+					if (GreatestFunction.AllOfType(types, 5))
 					{
 						result = 5;
 					}
 					else
 					{
-						bool flag9 = GreatestFunction.AllOfType(types, 17);
-						if (flag9)
+						if (GreatestFunction.AllOfType(types, 17))
 						{
 							result = 17;
 						}
@@ -177,8 +164,7 @@ namespace SqlFunctions
 							for (int i = 0; i < array.Length; i++)
 							{
 								int num6 = array[i];
-								bool flag10 = num6 == 16;
-								if (flag10)
+								if (num6 == 16)
 								{
 									result = 16;
 									return result;
@@ -200,15 +186,13 @@ namespace SqlFunctions
 		private static int ResolveValueType(object[] values)
 		{
 			int result = 16;
-			bool flag = GreatestFunction.AllNumericValues(values);
-			if (flag)
+			if (GreatestFunction.AllNumericValues(values))
 			{
 				object[] array = values;
 				for (int i = 0; i < array.Length; i++)
 				{
 					object obj = array[i];
-					bool flag2 = obj is decimal;
-					if (flag2)
+					if (obj is decimal)
 					{
 						result = 7;
 						return result;
@@ -218,8 +202,7 @@ namespace SqlFunctions
 				for (int i = 0; i < array.Length; i++)
 				{
 					object obj2 = array[i];
-					bool flag3 = obj2 is double;
-					if (flag3)
+					if (obj2 is double)
 					{
 						result = 8;
 						return result;
@@ -229,8 +212,7 @@ namespace SqlFunctions
 				for (int i = 0; i < array.Length; i++)
 				{
 					object obj3 = array[i];
-					bool flag4 = obj3 is float;
-					if (flag4)
+					if (obj3 is float)
 					{
 						result = 15;
 						return result;
@@ -240,8 +222,7 @@ namespace SqlFunctions
 				for (int i = 0; i < array.Length; i++)
 				{
 					object obj4 = array[i];
-					bool flag5 = obj4 is long;
-					if (flag5)
+					if (obj4 is long)
 					{
 						result = 12;
 						return result;
@@ -251,8 +232,7 @@ namespace SqlFunctions
 				for (int i = 0; i < array.Length; i++)
 				{
 					object obj5 = array[i];
-					bool flag6 = obj5 is int;
-					if (flag6)
+					if (obj5 is int)
 					{
 						result = 11;
 						return result;
@@ -262,8 +242,7 @@ namespace SqlFunctions
 				for (int i = 0; i < array.Length; i++)
 				{
 					object obj6 = array[i];
-					bool flag7 = obj6 is short;
-					if (flag7)
+					if (obj6 is short)
 					{
 						result = 10;
 						return result;
@@ -274,8 +253,7 @@ namespace SqlFunctions
 			{
 				// An empty string check loop and the fallback both give 16, so mixed non-numeric
 				// values are compared as strings.
-				bool flag8 = GreatestFunction.AllDateTimes(values);
-				if (flag8)
+				if (GreatestFunction.AllDateTimes(values))
 				{
 					result = 6;
 				}
@@ -285,8 +263,7 @@ namespace SqlFunctions
 					for (int i = 0; i < array.Length; i++)
 					{
 						object obj7 = array[i];
-						bool flag9 = obj7 is string;
-						if (flag9)
+						if (obj7 is string)
 						{
 							result = 16;
 							return result;
@@ -305,8 +282,7 @@ namespace SqlFunctions
 			for (int i = 0; i < array.Length; i++)
 			{
 				num = array[i];
-				bool flag = !(num == 12 || num == 7 || num == 15 || num == 8 || num == 11 || num == 10);
-				if (flag)
+				if (!(num == 12 || num == 7 || num == 15 || num == 8 || num == 11 || num == 10))
 				{
 					return false;
 				}
@@ -318,8 +294,7 @@ namespace SqlFunctions
 		{
 			foreach (object obj in values)
 			{
-				bool flag = !(obj is decimal || obj is double || obj is float || obj is long || obj is int || obj is short);
-				if (flag)
+				if (!(obj is decimal || obj is double || obj is float || obj is long || obj is int || obj is short))
 				{
 					return false;
 				}
@@ -334,8 +309,7 @@ namespace SqlFunctions
 			for (int i = 0; i < array.Length; i++)
 			{
 				num = array[i];
-				bool flag = num != type;
-				if (flag)
+				if (num != type)
 				{
 					return false;
 				}
@@ -349,8 +323,7 @@ namespace SqlFunctions
 			for (int i = 0; i < array.Length; i++)
 			{
 				object obj = array[i];
-				bool flag = !(obj is FlexibleDateTime);
-				if (flag)
+				if (!(obj is FlexibleDateTime))
 				{
 					return false;
 				}

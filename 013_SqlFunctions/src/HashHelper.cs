@@ -11,8 +11,7 @@ namespace SqlFunctions {
 		public static byte[] ComputeHash(string a, byte[] b)
 		{
 			byte[] result;
-            bool flag = a == null || a.Length <= 0;
-			if (flag)
+			if (a == null || a.Length <= 0)
 			{
 				result = null;
 			}
@@ -20,8 +19,7 @@ namespace SqlFunctions {
 			{
 				a = a.ToUpper();
 				// In FIPS mode, any name starting with "MD" is refused before hashing.
-				bool flag2 = SynchronizedComponent.FipsCompliant && a.StartsWith("MD");
-				if (flag2)
+				if (SynchronizedComponent.FipsCompliant && a.StartsWith("MD"))
 				{
 					throw new CryptographicException("Hash algorithm \"" + a + "\" is not supported in FIPS compliance mode.");
 				}

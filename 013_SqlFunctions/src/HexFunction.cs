@@ -15,8 +15,7 @@ namespace SqlFunctions
 		{
 			this.ValidateArgs(a);
 			string text = "";
-			bool flag = IsNullValue(a[0]);
-			if (flag)
+			if (IsNullValue(a[0]))
 			{
 				text = "null";
 			}
@@ -24,8 +23,7 @@ namespace SqlFunctions
 			{
 				// Strings are encoded character by character. Integers and doubles go through a
 				// long conversion, so a double loses its fraction.
-				bool flag2 = !(a[0] is long) && !(a[0] is int) && !(a[0] is double);
-				if (flag2)
+				if (!(a[0] is long) && !(a[0] is int) && !(a[0] is double))
 				{
 					bool flag3 = a[0] is string;
 					if (!flag3)

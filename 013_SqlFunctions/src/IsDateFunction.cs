@@ -25,13 +25,11 @@ namespace SqlFunctions
 			{
 				string text = ArgumentCheckedFunctionBase.ValueConverter.ll(a[0], null);
 				string text2 = "";
-				bool flag2 = a.Length > 1;
-				if (flag2)
+				if (a.Length > 1)
 				{
 					text2 = ArgumentCheckedFunctionBase.ValueConverter.ll(a[1], null);
 				}
-				bool flag3 = text == null || text.Length <= 0;
-				if (flag3)
+				if (text == null || text.Length <= 0)
 				{
 					result = "0";
 				}
@@ -42,8 +40,7 @@ namespace SqlFunctions
 					{
 						// A non-empty second argument is used as an exact format. Otherwise
 						// free-form parsing applies.
-						bool flag4 = text2 != null && text2.Length > 0;
-						if (flag4)
+						if (text2 != null && text2.Length > 0)
 						{
 							FlexibleDateTime.ParseExact(text, text2);
 						}

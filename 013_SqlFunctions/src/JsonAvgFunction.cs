@@ -31,8 +31,7 @@ namespace SqlFunctions
 				while (enumerator.MoveNext())
 				{
 					object value = enumerator.Current;
-					bool flag = value != null;
-					if (flag)
+					if (value != null)
 					{
 						num2++;
 						string text = (string)value;
@@ -55,8 +54,7 @@ namespace SqlFunctions
 			finally
 			{
 				IDisposable disposable = enumerator as IDisposable;
-				bool flag2 = disposable != null;
-				if (flag2)
+				if (disposable != null)
 				{
 					disposable.Dispose();
 				}

@@ -32,8 +32,7 @@ namespace SqlFunctions
 			}
 			else
 			{
-				bool flag2 = array[0] == null;
-				if (flag2)
+				if (array[0] == null)
 				{
 					result = null;
 				}
@@ -47,8 +46,7 @@ namespace SqlFunctions
 						while (enumerator.MoveNext())
 						{
 							object value = enumerator.Current;
-							bool flag3 = value != null;
-							if (flag3)
+							if (value != null)
 							{
 								num++;
 							}
@@ -57,8 +55,7 @@ namespace SqlFunctions
 					finally
 					{
 						IDisposable disposable = enumerator as IDisposable;
-						bool flag4 = disposable != null;
-						if (flag4)
+						if (disposable != null)
 						{
 							disposable.Dispose();
 						}

@@ -22,8 +22,7 @@ namespace SqlFunctions
 				object obj = a[i];
 				array[i] = ArgumentCheckedFunctionBase.ValueConverter.ll(obj, null);
 			}
-			bool flag = array.Length < 2;
-			if (flag)
+			if (array.Length < 2)
 			{
 				throw ErrorMessages.CreateException("Function", ErrorMessages.FormatMessage("You must set at least two parameters.", new object[0]), new object[0]);
 			}
@@ -40,8 +39,7 @@ namespace SqlFunctions
 			{
 				// Checked once without the lock, then rechecked under it, so each path is
 				// normalized a single time.
-				bool flag3 = !JsonExtractFunction.pathCache.ContainsKey(this.path);
-				if (flag3)
+				if (!JsonExtractFunction.pathCache.ContainsKey(this.path))
 				{
 					string text = "";
 					bool flag4 = false;
@@ -49,35 +47,30 @@ namespace SqlFunctions
 					{
 						// The lock object is an interned literal, so all instances share one lock.
 						Monitor.Enter(text, ref flag4);
-						bool flag5 = !JsonExtractFunction.pathCache.Contains(this.path);
-						if (flag5)
+						if (!JsonExtractFunction.pathCache.Contains(this.path))
 						{
 							string text2 = this.path;
 							// "$" and "x." prefixes both drop one character, leaving a leading "."
 							// or "/" for the loop to handle. "/json" drops five characters.
-							bool flag6 = text2.StartsWith("$");
-							if (flag6)
+							if (text2.StartsWith("$"))
 							{
 								text2 = StringSlicer.c(this.path, 1);
 							}
 							else
 							{
-								bool flag7 = text2.StartsWith("x.");
-								if (flag7)
+								if (text2.StartsWith("x."))
 								{
 									text2 = StringSlicer.c(this.path, 1);
 								}
 								else
 								{
-									bool flag8 = text2.StartsWith("/json");
-									if (flag8)
+									if (text2.StartsWith("/json"))
 									{
 										text2 = StringSlicer.c(this.path, 5);
 									}
 								}
 							}
-							bool flag9 = text2.StartsWith("/");
-							if (flag9)
+							if (text2.StartsWith("/"))
 							{
 								text2 = StringSlicer.c(text2, 1);
 							}
@@ -90,19 +83,16 @@ namespace SqlFunctions
 							char c = '/';
 							for (int j = 0; j < text2.Length; j++)
 							{
-								bool flag11 = text2[j] == '.';
-								if (flag11)
+								if (text2[j] == '.')
 								{
-									bool flag12 = flag10;
-									if (flag12)
+									if (flag10)
 									{
 										indexBuilder.uS(".");
 									}
 									else
 									{
 										char c2 = pathBuilder.B(pathBuilder.B() - 1);
-										bool flag13 = c2 != '/';
-										if (flag13)
+										if (c2 != '/')
 										{
 											pathBuilder.uS("/");
 										}
@@ -110,8 +100,7 @@ namespace SqlFunctions
 								}
 								else
 								{
-									bool flag14 = text2[j] == '[';
-									if (flag14)
+									if (text2[j] == '[')
 									{
 										flag10 = true;
 										indexBuilder.U(0);
@@ -121,16 +110,14 @@ namespace SqlFunctions
 										bool flag15 = flag10 && text2[j] == '\'';
 										if (!flag15)
 										{
-											bool flag16 = text2[j] == ']';
-											if (flag16)
+											if (text2[j] == ']')
 											{
 												flag10 = false;
 												string text3 = indexBuilder.ToString();
 												// Content that closed on a quote, such as ['k'], is
 												// treated as a key name. Digits, last(), @ or * stay
 												// as an index on the segment.
-												bool flag17 = c == '\'';
-												if (flag17)
+												if (c == '\'')
 												{
 													if (pathBuilder.B(pathBuilder.B() - 1) != '/')
 													{
@@ -140,8 +127,7 @@ namespace SqlFunctions
 												}
 												else
 												{
-													bool flag18 = Utilities.IsAllDigits(text3) || text3.StartsWith("last()") || text3.StartsWith("@") || text3.Equals("*");
-													if (flag18)
+													if (Utilities.IsAllDigits(text3) || text3.StartsWith("last()") || text3.StartsWith("@") || text3.Equals("*"))
 													{
 														pathBuilder.uS("[").uS(indexBuilder).uS("]");
 													}
@@ -153,8 +139,7 @@ namespace SqlFunctions
 											}
 											else
 											{
-												bool flag19 = flag10;
-												if (flag19)
+												if (flag10)
 												{
 													indexBuilder.uS(text2[j]);
 												}
@@ -168,8 +153,7 @@ namespace SqlFunctions
 								}
 								c = text2[j];
 							}
-							bool flag20 = pathBuilder.ToString().Equals("/");
-							if (flag20)
+							if (pathBuilder.ToString().Equals("/"))
 							{
 								pathBuilder.U(0);
 								pathBuilder.uS("/*");
@@ -179,8 +163,7 @@ namespace SqlFunctions
 					}
 					finally
 					{
-						bool flag21 = flag4;
-						if (flag21)
+						if (flag4)
 						{
 							Monitor.Exit(text);
 						}
@@ -195,8 +178,7 @@ namespace SqlFunctions
 				this.parser.u("CacheContent=False");
 				this.parser.u("FireEventsOnBrackets=True");
 				this.parser.v(json);
-				bool flag22 = this.root != null;
-				if (flag22)
+				if (this.root != null)
 				{
 					// Keys are lowercased by ProcessToken, so the path is lowercased to match.
 					// Empty segments are dropped by the split.
@@ -211,8 +193,7 @@ namespace SqlFunctions
 						result = null;
 						return result;
 					}
-					bool flag23 = text4 != null;
-					if (flag23)
+					if (text4 != null)
 					{
 						result = text4;
 						return result;
@@ -240,20 +221,17 @@ namespace SqlFunctions
 				string text = null;
 				string text2 = segments[index];
 				string text3 = "";
-				bool flag2 = text2.IndexOf('[') >= 0;
-				if (flag2)
+				if (text2.IndexOf('[') >= 0)
 				{
 					try
 					{
 						text3 = StringSlicer.g(text2, text2.IndexOf('[') + 1, text2.IndexOf(']')).ToLower().Trim();
-						bool flag3 = text3.StartsWith("last()");
-						if (flag3)
+						if (text3.StartsWith("last()"))
 						{
 							text3 = Utilities.ReplaceIfNotEmpty(text3, " ", "");
 							// Only last() alone or last()-N is accepted. Spaces are removed first,
 							// so "last() - 1" works.
-							bool flag4 = text3.Length > 6 && text3[6] != '-';
-							if (flag4)
+							if (text3.Length > 6 && text3[6] != '-')
 							{
 								throw new DetailedException("JSON_EXTRACT", "Invalid index value specified.");
 							}
@@ -267,22 +245,18 @@ namespace SqlFunctions
 				}
 				// A leading "*" on an array, or a bare "[n]" segment, indexes the root node itself
 				// instead of a named child.
-				bool flag5 = index == 0 && ((text2.Equals("*") && node.GetNodeKind() == JsonNodeBase<JsonNode>.NodeArray) || (text2.Length == 0 && text3.Length > 0));
-				if (flag5)
+				if (index == 0 && ((text2.Equals("*") && node.GetNodeKind() == JsonNodeBase<JsonNode>.NodeArray) || (text2.Length == 0 && text3.Length > 0)))
 				{
 					node = this.SelectIndex(node, text3);
-					bool flag6 = segments.Length == 1;
-					if (flag6)
+					if (segments.Length == 1)
 					{
 						result = this.NodeToString(node);
 						return result;
 					}
 					string text4 = this.FindValue(node, segments, index + 1);
-					bool flag7 = text4 != null;
-					if (flag7)
+					if (text4 != null)
 					{
-						bool flag8 = text == null;
-						if (flag8)
+						if (text == null)
 						{
 							text = text4;
 						}
@@ -300,20 +274,16 @@ namespace SqlFunctions
 						// An array of objects keeps the same segment and searches each element. A
 						// comma goes before each element after the first output, even when that
 						// element has no match.
-						bool flag10 = node.GetNodeKind() == JsonNodeBase<JsonNode>.NodeArray && node.GetChildren().x(i).GetNodeKind() == JsonNodeBase<JsonNode>.NodeObject;
-						if (flag10)
+						if (node.GetNodeKind() == JsonNodeBase<JsonNode>.NodeArray && node.GetChildren().x(i).GetNodeKind() == JsonNodeBase<JsonNode>.NodeObject)
 						{
-							bool flag11 = text != null && text.Length > 0;
-							if (flag11)
+							if (text != null && text.Length > 0)
 							{
 								text += ",";
 							}
 							string text4 = this.FindValue(node.GetChildren().x(i), segments, index);
-							bool flag12 = text4 != null;
-							if (flag12)
+							if (text4 != null)
 							{
-								bool flag13 = text == null;
-								if (flag13)
+								if (text == null)
 								{
 									text = text4;
 								}
@@ -325,24 +295,20 @@ namespace SqlFunctions
 						}
 						else
 						{
-							bool flag14 = text2.Equals(node.GetChildren().x(i).GetName()) || text2.Equals("*");
-							if (flag14)
+							if (text2.Equals(node.GetChildren().x(i).GetName()) || text2.Equals("*"))
 							{
 								flag9 = true;
 								node = node.GetChildren().x(i);
 								node = this.SelectIndex(node, text3);
-								bool flag15 = index == segments.Length - 1;
-								if (flag15)
+								if (index == segments.Length - 1)
 								{
 									result = this.NodeToString(node);
 									return result;
 								}
 								string text4 = this.FindValue(node, segments, index + 1);
-								bool flag16 = text4 != null;
-								if (flag16)
+								if (text4 != null)
 								{
-									bool flag17 = text == null;
-									if (flag17)
+									if (text == null)
 									{
 										text = text4;
 									}
@@ -355,8 +321,7 @@ namespace SqlFunctions
 						}
 						// Only the first child with a matching name is used, and "*" matches just
 						// the first child.
-						bool flag18 = flag9;
-						if (flag18)
+						if (flag9)
 						{
 							break;
 						}
@@ -382,14 +347,12 @@ namespace SqlFunctions
 			else
 			{
 				int num = -1;
-				bool flag2 = indexText.StartsWith("last()");
-				if (flag2)
+				if (indexText.StartsWith("last()"))
 				{
 					// The fixed offset 7 skips "last()" and the minus sign, so a missing number
 					// makes the parse throw.
 					num = node.GetChildren().m() - 1;
-					bool flag3 = indexText.Length > 6;
-					if (flag3)
+					if (indexText.Length > 6)
 					{
 						bool flag4 = false;
 						try
@@ -424,8 +387,7 @@ namespace SqlFunctions
 						throw new DetailedException("JSON_EXTRACT", "Invalid index value specified.");
 					}
 				}
-				bool flag8 = num < 0 || num >= node.GetChildren().m();
-				if (flag8)
+				if (num < 0 || num >= node.GetChildren().m())
 				{
 					throw new DetailedException("JSON_EXTRACT", "Invalid index value specified.");
 				}
@@ -445,8 +407,7 @@ namespace SqlFunctions
 			string result;
 			if (flag)
 			{
-				bool flag2 = text == null;
-				if (flag2)
+				if (text == null)
 				{
 					text = "";
 				}
@@ -455,11 +416,9 @@ namespace SqlFunctions
 			}
 			else
 			{
-				bool flag3 = node.GetNodeKind() == JsonNodeBase<JsonNode>.NodeObject;
-				if (flag3)
+				if (node.GetNodeKind() == JsonNodeBase<JsonNode>.NodeObject)
 				{
-					bool flag4 = text == null;
-					if (flag4)
+					if (text == null)
 					{
 						text = "";
 					}
@@ -470,24 +429,19 @@ namespace SqlFunctions
 				}
 				else
 				{
-					bool flag5 = node.GetNodeKind() == JsonNodeBase<JsonNode>.NodeArray;
-					if (flag5)
+					if (node.GetNodeKind() == JsonNodeBase<JsonNode>.NodeArray)
 					{
-						bool flag6 = text == null;
-						if (flag6)
+						if (text == null)
 						{
 							text = "";
 						}
-						bool flag7 = node.GetChildren().m() > 0;
-						if (flag7)
+						if (node.GetChildren().m() > 0)
 						{
-							bool flag8 = node.GetChild(0).GetNodeKind() == JsonNodeBase<JsonNode>.NodeNone;
-							if (flag8)
+							if (node.GetChild(0).GetNodeKind() == JsonNodeBase<JsonNode>.NodeNone)
 							{
 								foreach (JsonNode child in node.GetChildren())
 								{
-									bool flag9 = text.Length > 0;
-									if (flag9)
+									if (text.Length > 0)
 									{
 										text += ",";
 									}
@@ -518,8 +472,7 @@ namespace SqlFunctions
 		/// </summary>
 		public void LogInfo(string a)
 		{
-			bool flag = a[0] == '"' && a[a.Length - 1] == '"';
-			if (flag)
+			if (a[0] == '"' && a[a.Length - 1] == '"')
 			{
 				this.valueKind = JsonNodeBase<JsonNode>.ValueStringKind;
 				a = StringSlicer.g(a, 1, a.Length - 1);
@@ -540,26 +493,22 @@ namespace SqlFunctions
 		{
 			try
 			{
-				bool flag = Utilities.IsNullOrEmpty(a);
-				if (flag)
+				if (Utilities.IsNullOrEmpty(a))
 				{
 					this.current.AddChild(new JsonNode(JsonNodeBase<JsonNode>.NodeNone, "", this.currentValue, this.valueKind));
 				}
 				else
 				{
-					bool flag2 = a.Equals("}");
-					if (flag2)
+					if (a.Equals("}"))
 					{
-						bool flag3 = this.current.GetPayload() != null && this.current.GetPayload().GetNodeKind() == JsonNodeBase<JsonNode>.NodeArray;
-						if (flag3)
+						if (this.current.GetPayload() != null && this.current.GetPayload().GetNodeKind() == JsonNodeBase<JsonNode>.NodeArray)
 						{
 							this.current = this.current.GetPayload();
 						}
 					}
 					else
 					{
-						bool flag4 = !a.Equals("}") && !a.Equals("]");
-						if (flag4)
+						if (!a.Equals("}") && !a.Equals("]"))
 						{
 							this.current.SetValueKind(this.valueKind);
 							this.current.SetValue(this.currentValue);
@@ -581,28 +530,24 @@ namespace SqlFunctions
 		{
 			try
 			{
-				bool flag = this.current == null;
-				if (flag)
+				if (this.current == null)
 				{
 					this.root = new JsonNode(JsonNodeBase<JsonNode>.NodeObject, "json", "");
 					this.current = this.root;
 				}
 				else
 				{
-					bool flag2 = a.Equals("[");
-					if (flag2)
+					if (a.Equals("["))
 					{
 						this.current.SetNodeKind(JsonNodeBase<JsonNode>.NodeArray);
 					}
 					else
 					{
-						bool flag3 = a.Equals("{");
-						if (flag3)
+						if (a.Equals("{"))
 						{
 							// An object inside an array has no key token, so an unnamed object
 							// node is added for it.
-							bool flag4 = this.current.GetNodeKind() == JsonNodeBase<JsonNode>.NodeArray;
-							if (flag4)
+							if (this.current.GetNodeKind() == JsonNodeBase<JsonNode>.NodeArray)
 							{
 								JsonNode node = new JsonNode(JsonNodeBase<JsonNode>.NodeObject);
 								node.SetPayload(this.current);

@@ -37,16 +37,14 @@ namespace SqlFunctions
 							// Each value converts with a 0.0 default, so non-numeric text may
 							// count as 0 unless the converter throws.
 							double s = ArgumentCheckedFunctionBase.ValueConverter.s(value, 0.0);
-							bool flag3 = num == null;
-							if (flag3)
+							if (num == null)
 							{
 								num = new double?(s);
 							}
 							else
 							{
 								// A strict comparison keeps the first of equal minima.
-								bool flag4 = s < num.Value;
-								if (flag4)
+								if (s < num.Value)
 								{
 									num = new double?(s);
 								}
@@ -65,8 +63,7 @@ namespace SqlFunctions
 			finally
 			{
 				IDisposable disposable = enumerator as IDisposable;
-				bool flag5 = disposable != null;
-				if (flag5)
+				if (disposable != null)
 				{
 					disposable.Dispose();
 				}

@@ -7,8 +7,7 @@ namespace SqlFunctions {
         protected internal override IResultSet CreateResultSet()
         {
             IResultSet result;
-            bool flag = this.connection.Lp();
-            if (flag)
+            if (this.connection.Lp())
             {
                 result = new EmptyResultSet2();
             }

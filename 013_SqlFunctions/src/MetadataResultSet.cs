@@ -42,11 +42,9 @@ namespace SqlFunctions {
 
         public ColumnInfo[] GetMetadata()
         {
-            bool flag = this.metadata == null;
-            if (flag)
+            if (this.metadata == null)
             {
-                bool flag2 = this.columnInfos != null || this.columnDefinitions != null;
-                if (flag2)
+                if (this.columnInfos != null || this.columnDefinitions != null)
                 {
                     ItemList<ColumnInfo> mkW = new ItemList<ColumnInfo>();
                     ColumnInfo[] array = this.inner.GetMetadata();
@@ -56,43 +54,36 @@ namespace SqlFunctions {
                         ColumnInfo columnInfo = array[i];
                         SqlColumnDefinition sqlColumnDefinition = this.FindColumnDefinition(columnInfo.GetColumnName());
                         ColumnInfo columnInfo2 = null;
-                        bool flag3 = this.columnInfos != null;
-                        if (flag3)
+                        if (this.columnInfos != null)
                         {
                             columnInfo2 = (this.columnInfos.ContainsName(columnInfo.GetColumnName()) ? this.columnInfos.GetByName(columnInfo.GetColumnName()) : null);
                         }
-                        bool flag4 = sqlColumnDefinition != null || (columnInfo2 != null && columnInfo.GetIsKey() != columnInfo2.GetIsKey());
-                        if (flag4)
+                        if (sqlColumnDefinition != null || (columnInfo2 != null && columnInfo.GetIsKey() != columnInfo2.GetIsKey()))
                         {
                             bool flag5 = columnInfo.GetIsKey();
-                            bool flag6 = sqlColumnDefinition != null;
-                            if (flag6)
+                            if (sqlColumnDefinition != null)
                             {
                                 flag5 = sqlColumnDefinition.IsKey;
                             }
                             else
                             {
-                                bool flag7 = columnInfo2 != null;
-                                if (flag7)
+                                if (columnInfo2 != null)
                                 {
                                     flag5 = columnInfo2.GetIsKey();
                                 }
                             }
                             int num = columnInfo.GetDataType();
-                            bool flag8 = sqlColumnDefinition != null && !Utilities.IsNullOrEmpty(sqlColumnDefinition.DataType);
-                            if (flag8)
+                            if (sqlColumnDefinition != null && !Utilities.IsNullOrEmpty(sqlColumnDefinition.DataType))
                             {
                                 num = SqlMetadataHelper.MapSqlTypeToCode(sqlColumnDefinition.DataType);
                             }
                             int num2 = columnInfo.GetColumnSize();
-                            bool flag9 = sqlColumnDefinition != null && !Utilities.IsNullOrEmpty(sqlColumnDefinition.ColumnSize);
-                            if (flag9)
+                            if (sqlColumnDefinition != null && !Utilities.IsNullOrEmpty(sqlColumnDefinition.ColumnSize))
                             {
                                 num2 = Utilities.ParseIntOrDefault(sqlColumnDefinition.ColumnSize, 255);
                             }
                             int num3 = columnInfo.GetScale();
-                            bool flag10 = sqlColumnDefinition != null && !Utilities.IsNullOrEmpty(sqlColumnDefinition.Scale);
-                            if (flag10)
+                            if (sqlColumnDefinition != null && !Utilities.IsNullOrEmpty(sqlColumnDefinition.Scale))
                             {
                                 num3 = Utilities.ParseIntOrDefault(sqlColumnDefinition.Scale, 0);
                             }
@@ -162,8 +153,7 @@ namespace SqlFunctions {
         }
         private SqlColumnDefinition FindColumnDefinition(string columnName)
         {
-            bool flag = this.columnDefinitions != null;
-            if (flag)
+            if (this.columnDefinitions != null)
             {
                 SqlCollectionEnum<SqlColumnDefinition> enumerator = this.columnDefinitions.GetEnumerator();
                 try
@@ -171,8 +161,7 @@ namespace SqlFunctions {
                     while (enumerator.MoveNext())
                     {
                         SqlColumnDefinition current = enumerator.Current;
-                        bool flag2 = Utilities.EqualsIgnoreCase(columnName, current.ColumnName);
-                        if (flag2)
+                        if (Utilities.EqualsIgnoreCase(columnName, current.ColumnName))
                         {
                             SqlColumnDefinition result = current;
                             return result;
@@ -181,8 +170,7 @@ namespace SqlFunctions {
                 }
                 finally
                 {
-                    bool flag3 = enumerator != null;
-                    if (flag3)
+                    if (enumerator != null)
                     {
                         ((IDisposable)enumerator).Dispose();
                     }

@@ -332,8 +332,7 @@ namespace SqlFunctions
 		{
 			ObjectList l = null;
 			bool n = d == null || d.Equals("*") || d.Equals("*:*");
-			bool flag = !n;
-			if (flag)
+			if (!n)
 			{
 				l = this.ResolveAllValues(d, false);
 			}

@@ -11,8 +11,7 @@ namespace SqlFunctions {
 		}
 		public override void ko(Asn1Encoder a)
 		{
-			bool flag = this.octets != null;
-			if (flag)
+			if (this.octets != null)
 			{
 				a.K(this.octets);
 			}
@@ -24,8 +23,7 @@ namespace SqlFunctions {
 		public override int FR(byte[] a, int b)
 		{
 			int result;
-			bool flag = !this.drk;
-			if (flag)
+			if (!this.drk)
 			{
 				result = b;
 			}

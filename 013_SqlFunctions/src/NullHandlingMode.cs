@@ -81,43 +81,37 @@ namespace SqlFunctions
             NullHandlingMode mode = new NullHandlingMode(0);
             mode.AddModes(modes);
             int num = mode.ReadBits();
-            bool flag = num == 0;
-            if (flag)
+            if (num == 0)
             {
                 mode.modeBits |= defaults[0];
             }
             else
             {
-                bool flag2 = NullHandlingMode.CountBits(num) > 1;
-                if (flag2)
+                if (NullHandlingMode.CountBits(num) > 1)
                 {
                     throw ErrorFactory.O("ConnectionException", "Only one value can be specified. Possible values are ReadAsNull and ReadAsEmpty.", new object[0]);
                 }
             }
             int num2 = mode.UpdateBits();
-            bool flag3 = num2 == 0;
-            if (flag3)
+            if (num2 == 0)
             {
                 mode.modeBits |= defaults[1];
             }
             else
             {
-                bool flag4 = NullHandlingMode.CountBits(num2) > 1;
-                if (flag4)
+                if (NullHandlingMode.CountBits(num2) > 1)
                 {
                     throw ErrorFactory.O("ConnectionException", "Only one value can be specified. Possible values are UpdateToNull, UpdateToEmpty, and IgnoreInUpdate.", new object[0]);
                 }
             }
             int num3 = mode.InsertBits();
-            bool flag5 = num3 == 0;
-            if (flag5)
+            if (num3 == 0)
             {
                 mode.modeBits |= defaults[2];
             }
             else
             {
-                bool flag6 = NullHandlingMode.CountBits(num3) > 1;
-                if (flag6)
+                if (NullHandlingMode.CountBits(num3) > 1)
                 {
                     throw ErrorFactory.O("ConnectionException", "Only one value can be specified. Possible values are InsertAsNull, InsertAsEmpty, and IgnoreInInsert.", new object[0]);
                 }
@@ -149,8 +143,7 @@ namespace SqlFunctions
         private void AddMode(string name)
         {
             string text = name.ToUpper();
-            bool flag = !NullHandlingMode.bitsByName.ContainsKey(text);
-            if (flag)
+            if (!NullHandlingMode.bitsByName.ContainsKey(text))
             {
                 throw ErrorFactory.O("ConnectionException", "Unknown mode encountered: [{0}]", new object[]
                 {

@@ -62,8 +62,7 @@ namespace SqlFunctions {
         public static string GetSignatureAlgorithmName(string a)
 		{
 			string result;
-			bool flag = !(a == "1.2.840.113549.1.1.10");
-			if (flag)
+			if (!(a == "1.2.840.113549.1.1.10"))
 			{
 				result = "RSASSA-PKCS1-v1_5";
 			}

@@ -16,8 +16,7 @@ namespace SqlFunctions {
 			for (int i = 0; i < this.S.p(); i++)
 			{
 				// Encoding rejects any item that is not a Pkcs12Attribute.
-				bool flag = !(this.S.L(i) is Pkcs12Attribute);
-				if (flag)
+				if (!(this.S.L(i) is Pkcs12Attribute))
 				{
 					throw new TlsException(222, "Type validation error in PKCS12AttrSet.");
 				}

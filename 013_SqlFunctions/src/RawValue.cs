@@ -7,8 +7,7 @@ namespace SqlFunctions {
 		internal byte[] rawValue = null;
 		public override void ko(Asn1Encoder a)
 		{
-			bool flag = this.rawValue != null;
-			if (flag)
+			if (this.rawValue != null)
 			{
 				a.U(this.rawValue, this.o);
 			}
@@ -20,8 +19,7 @@ namespace SqlFunctions {
 		protected internal override int Fi(byte[] a, int b)
 		{
 			// An empty body keeps rawValue null, so encoding falls back to the base class.
-			bool flag = this.drj > 0;
-			if (flag)
+			if (this.drj > 0)
 			{
 				this.rawValue = StringUtil.L(a, b, this.drj);
 			}

@@ -10,8 +10,7 @@ namespace SqlFunctions {
 		{
 			ICryptoTransform cryptoTransform = null;
 			// RC2 is never allowed in FIPS mode.
-			bool flag = SynchronizedComponent.FipsCompliant;
-			if (flag)
+			if (SynchronizedComponent.FipsCompliant)
 			{
 				throw new CryptographicException("Symmetric algorithm \"RC2\" is not supported in FIPS compliance mode.");
 			}

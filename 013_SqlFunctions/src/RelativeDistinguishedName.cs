@@ -16,8 +16,7 @@ namespace SqlFunctions {
 			for (int i = 0; i < this.S.p(); i++)
 			{
 				// Encoding throws on any item of another type.
-				bool flag = !(this.S.L(i) is AttributeTypeAndValue);
-				if (flag)
+				if (!(this.S.L(i) is AttributeTypeAndValue))
 				{
 					throw new TlsException(222, "Type validation error in RDNSequence.");
 				}

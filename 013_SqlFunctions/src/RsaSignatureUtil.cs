@@ -13,8 +13,7 @@ namespace SqlFunctions
 		{
 			int num = (modulus.GetBitLength() + 7) / 8;
 			FactorFormatter value = new FactorFormatter(1, b);
-			bool flag = value.CompareTo(modulus) != -1;
-			if (flag)
+			if (value.CompareTo(modulus) != -1)
 			{
 				throw new TlsException(220, "RSA Error: Encrypted data is greater than modulus.");
 			}
@@ -23,8 +22,7 @@ namespace SqlFunctions
 			byte[] result;
 			if (flag2)
 			{
-				bool flag3 = array[0] != 1;
-				if (flag3)
+				if (array[0] != 1)
 				{
 					throw new TlsException(220, "RSA Error: Incorrect encryption-block formatting.");
 				}
@@ -36,13 +34,11 @@ namespace SqlFunctions
 						throw new TlsException(220, "RSA Error: Incorrect encryption-block formatting.");
 					}
 				}
-				bool flag4 = num2 < 9;
-				if (flag4)
+				if (num2 < 9)
 				{
 					throw new TlsException(220, "RSA Error: Inadequate amount of padding in encrypted message.");
 				}
-				bool flag5 = num2 == array.Length;
-				if (flag5)
+				if (num2 == array.Length)
 				{
 					throw new TlsException(220, "RSA Error: No delimiter between padding and encrypted data found.");
 				}
@@ -52,12 +48,10 @@ namespace SqlFunctions
 			}
 			else
 			{
-				bool flag6 = array.Length > num - 11;
-				if (flag6)
+				if (array.Length > num - 11)
 				{
 					string text = "RSA Error: Inadequate amount of padding in encrypted message.";
-					bool flag7 = array[0] > 2;
-					if (flag7)
+					if (array[0] > 2)
 					{
 						text = "RSA Error: cipher text may not have been created using the public key corresponding to the specified private key data.";
 					}

@@ -93,8 +93,7 @@ namespace SqlFunctions {
 		private void DetectAttributes(byte[] a, int b)
 		{
 			// The attributes are present only when the next tag is SET (49).
-			bool flag = this.I(a, b) == 49;
-			if (flag)
+			if (this.I(a, b) == 49)
 			{
 				this.attributes.c(true);
 			}

@@ -16,8 +16,7 @@ namespace SqlFunctions {
 			for (int i = 0; i < this.S.p(); i++)
 			{
 				// Encoding throws on any item that is not a SafeBag.
-				bool flag = !(this.S.L(i) is SafeBag);
-				if (flag)
+				if (!(this.S.L(i) is SafeBag))
 				{
 					throw new TlsException(222, "Type validation error in SafeContents.");
 				}

@@ -103,8 +103,7 @@ namespace SqlFunctions
 			}
 			catch (Exception ex)
 			{
-				bool flag = !(ex is TlsException);
-				if (flag)
+				if (!(ex is TlsException))
 				{
 					throw new SmimeException(ex, 196, TlsException.GetMessage(ex));
 				}
@@ -115,24 +114,20 @@ namespace SqlFunctions
 
 		private VerificationResult Verify(CmsDecoder decoder, HashBase listener, byte[] md5Digest, byte[] sha1Digest, byte[] sha256Digest, byte[] sha384Digest, byte[] sha512Digest, byte[] sha224Digest)
 		{
-			bool flag = !decoder.HasData;
-			if (flag)
+			if (!decoder.HasData)
 			{
 				throw new SmimeException(447, "No more data.");
 			}
-			bool flag2 = !(decoder.ContentInfo.Content is SignedDataContent);
-			if (flag2)
+			if (!(decoder.ContentInfo.Content is SignedDataContent))
 			{
 				throw new SmimeException(196, "Signature is not a correct PKCS7 signature.");
 			}
 			SignedDataContent signedData = (SignedDataContent)decoder.ContentInfo.Content;
-			bool flag3 = signedData.SignerInfos.GetCount() <= 0;
-			if (flag3)
+			if (signedData.SignerInfos.GetCount() <= 0)
 			{
 				throw new SmimeException(196, "Message was signed by multiple signers, or none.");
 			}
-			bool flag4 = signedData.DigestAlgorithms.GetCount() != 1;
-			if (flag4)
+			if (signedData.DigestAlgorithms.GetCount() != 1)
 			{
 				throw new SmimeException(196, "Signed message contained multiple message digests, or else none.");
 			}
@@ -154,8 +149,7 @@ namespace SqlFunctions
 					}
 					catch (SmimeException ex)
 					{
-						bool flag6 = i == 0;
-						if (flag6)
+						if (i == 0)
 						{
 							firstError = ex;
 						}
@@ -174,8 +168,7 @@ namespace SqlFunctions
 				SignedDataContent signedData = (SignedDataContent)decoder.ContentInfo.Content;
 				AlgorithmIdentifier digestAlgorithm = (AlgorithmIdentifier)signedData.DigestAlgorithms.GetItem(0);
 				SignerInfo signerInfo = (SignerInfo)signedData.SignerInfos.GetItem(index);
-				bool flag = !signerInfo.DigestAlgorithm.Algorithm.Id.Equals(digestAlgorithm.Algorithm.Id);
-				if (flag)
+				if (!signerInfo.DigestAlgorithm.Algorithm.Id.Equals(digestAlgorithm.Algorithm.Id))
 				{
 					throw new SmimeException(220, "Mismatch in message digest algorithm information.");
 				}
@@ -189,8 +182,7 @@ namespace SqlFunctions
 				}
 				else
 				{
-					bool flag4 = this.requireRsaPss;
-					if (flag4)
+					if (this.requireRsaPss)
 					{
 						throw new TlsException(192, "S/MIME message was not signed with RSASSA-PSS.");
 					}
@@ -218,8 +210,7 @@ namespace SqlFunctions
 						AttributeTypeAndValue typeAndValue = (AttributeTypeAndValue)values.Get(m);
 						string text3 = typeAndValue.type.Id;
 						string text4 = "";
-						bool flag6 = typeAndValue.value.Tag == 30;
-						if (flag6)
+						if (typeAndValue.value.Tag == 30)
 						{
 							text4 = StringUtil.Decode(typeAndValue.value.Bytes, "UTF-16BE");
 						}
@@ -227,13 +218,11 @@ namespace SqlFunctions
 						{
 							text4 = StringUtil.GetString(typeAndValue.value.Bytes);
 						}
-						bool flag7 = text4.IndexOf(",") >= 0;
-						if (flag7)
+						if (text4.IndexOf(",") >= 0)
 						{
 							text4 = "\"" + text4 + "\"";
 						}
-						bool flag8 = KeyFormats.GetOidName(text3) != null;
-						if (flag8)
+						if (KeyFormats.GetOidName(text3) != null)
 						{
 							text3 = KeyFormats.GetOidName(text3);
 						}
@@ -247,20 +236,17 @@ namespace SqlFunctions
 						});
 					}
 				}
-				bool flag9 = listener != null;
-				if (flag9)
+				if (listener != null)
 				{
 					listener.OnPairEvent(text2, text);
 				}
 				Certificate certificate = null;
-				bool flag10 = this.certificates != null && this.certificates.Size() > 0;
-				if (flag10)
+				if (this.certificates != null && this.certificates.Size() > 0)
 				{
 					for (int i = 0; i < this.certificates.Size(); i++)
 					{
 						certificate = (Certificate)this.certificates.Get(i);
-						bool flag11 = this.debugLog != null && this.debugLog.IsComplete();
-						if (flag11)
+						if (this.debugLog != null && this.debugLog.IsComplete())
 						{
 							LogBuilder log = new LogBuilder();
 							log.AppendFormat("SignerCert issuer: %s, serialNumber: %s\r\n", new object[]
@@ -282,14 +268,12 @@ namespace SqlFunctions
 						}
 						certificate = null;
 					}
-					bool flag13 = certificate == null;
-					if (flag13)
+					if (certificate == null)
 					{
 						for (int i = 0; i < this.certificates.Size(); i++)
 						{
 							certificate = (Certificate)this.certificates.Get(i);
-							bool flag14 = certificate != null && certificate.GetAlias().Equals("*");
-							if (flag14)
+							if (certificate != null && certificate.GetAlias().Equals("*"))
 							{
 								try
 								{
@@ -306,29 +290,25 @@ namespace SqlFunctions
 							}
 						}
 					}
-					bool flag15 = certificate == null;
-					if (flag15)
+					if (certificate == null)
 					{
 						certificate = (Certificate)this.certificates.Get(0);
 					}
 				}
 				CertificateStructure signerCertificate = null;
 				byte[] array3 = (certificate == null) ? SynchronizedComponent.EmptyBytes : certificate.IsValid();
-				bool flag16 = array3 != null && array3.Length != 0;
-				if (flag16)
+				if (array3 != null && array3.Length != 0)
 				{
 					signerCertificate = new CertificateStructure();
 					signerCertificate.Load(array3);
-					bool flag17 = !KeyFormats.KeyValuesEqual(signerCertificate.TbsCertificate.SerialNumber.Bytes, serialNumber);
-					if (flag17)
+					if (!KeyFormats.KeyValuesEqual(signerCertificate.TbsCertificate.SerialNumber.Bytes, serialNumber))
 					{
 						throw new SmimeException(201, "The certificate specified does not match the signature. The expected certificate's serial number is: " + text + ".");
 					}
 				}
 				else
 				{
-					bool flag18 = signedData.Certificates.GetCount() == 0;
-					if (flag18)
+					if (signedData.Certificates.GetCount() == 0)
 					{
 						throw new SmimeException(198, "A certificate was not provided, and was not included in the signed message. The expected certificate's serial number is: " + text + ".");
 					}
@@ -336,8 +316,7 @@ namespace SqlFunctions
 					{
 						CertificateEntry2 entry = (CertificateEntry2)signedData.Certificates.GetItem(i);
 						CertificateStructure entryCertificate = null;
-						bool flag19 = entry.Certificate != null;
-						if (flag19)
+						if (entry.Certificate != null)
 						{
 							entryCertificate = entry.Certificate;
 						}
@@ -350,12 +329,10 @@ namespace SqlFunctions
 							}
 							entryCertificate = entry.OtherCertificate.Content.Certificate;
 						}
-						bool flag21 = signerCertificate == null;
-						if (flag21)
+						if (signerCertificate == null)
 						{
 							byte[] entrySerial = entryCertificate.TbsCertificate.SerialNumber.Bytes;
-							bool flag22 = KeyFormats.KeyValuesEqual(entrySerial, serialNumber);
-							if (flag22)
+							if (KeyFormats.KeyValuesEqual(entrySerial, serialNumber))
 							{
 								signerCertificate = entryCertificate;
 								array3 = signerCertificate.Encode();
@@ -366,54 +343,47 @@ namespace SqlFunctions
 							this.includedCertificates.Add(new Certificate(entryCertificate.Encode()));
 						}
 					}
-					bool flag23 = signerCertificate == null;
-					if (flag23)
+					if (signerCertificate == null)
 					{
 						throw new SmimeException(201, "Could not find a certificate matching the signature. The expected certificate's serial number is: " + text + ".");
 					}
 				}
 				Asn1Value publicKey = signerCertificate.TbsCertificate.SubjectPublicKeyInfo.PublicKey;
 				byte[] decrypted = null;
-				bool flag24 = this.rawRsaVerify && !isPss;
-				if (flag24)
+				if (this.rawRsaVerify && !isPss)
 				{
 					RsaPublicKeyStructure rsaKey = (RsaPublicKeyStructure)publicKey;
 					decrypted = RsaSignatureUtil.RsaPublicDecrypt(encryptedDigest, rsaKey.Modulus.Bytes, rsaKey.Exponent.Bytes);
 				}
-				bool flag25 = digestAlgorithm.Algorithm.Id.Equals("1.2.840.113549.2.5");
-				if (flag25)
+				if (digestAlgorithm.Algorithm.Id.Equals("1.2.840.113549.2.5"))
 				{
 					result.DigestAlgorithm = "md5";
 					result.DigestValue = md5Digest;
 				}
 				else
 				{
-					bool flag26 = digestAlgorithm.Algorithm.Id.Equals("1.3.14.3.2.26");
-					if (flag26)
+					if (digestAlgorithm.Algorithm.Id.Equals("1.3.14.3.2.26"))
 					{
 						result.DigestAlgorithm = "sha1";
 						result.DigestValue = sha1Digest;
 					}
 					else
 					{
-						bool flag27 = digestAlgorithm.Algorithm.Id.Equals("2.16.840.1.101.3.4.2.1");
-						if (flag27)
+						if (digestAlgorithm.Algorithm.Id.Equals("2.16.840.1.101.3.4.2.1"))
 						{
 							result.DigestAlgorithm = "sha-256";
 							result.DigestValue = sha256Digest;
 						}
 						else
 						{
-							bool flag28 = digestAlgorithm.Algorithm.Id.Equals("2.16.840.1.101.3.4.2.2");
-							if (flag28)
+							if (digestAlgorithm.Algorithm.Id.Equals("2.16.840.1.101.3.4.2.2"))
 							{
 								result.DigestAlgorithm = "sha-384";
 								result.DigestValue = sha384Digest;
 							}
 							else
 							{
-								bool flag29 = digestAlgorithm.Algorithm.Id.Equals("2.16.840.1.101.3.4.2.3");
-								if (flag29)
+								if (digestAlgorithm.Algorithm.Id.Equals("2.16.840.1.101.3.4.2.3"))
 								{
 									result.DigestAlgorithm = "sha-512";
 									result.DigestValue = sha512Digest;
@@ -446,20 +416,17 @@ namespace SqlFunctions
 					bool found = false;
 					for (int i = 0; i < signerInfo.AuthenticatedAttributes.GetCount(); i++)
 					{
-						bool flag32 = ((Attribute2)signerInfo.AuthenticatedAttributes.GetItem(i)).type.Id.Equals("1.2.840.113549.1.9.4");
-						if (flag32)
+						if (((Attribute2)signerInfo.AuthenticatedAttributes.GetItem(i)).type.Id.Equals("1.2.840.113549.1.9.4"))
 						{
 							AttributeValueSet values = ((Attribute2)signerInfo.AuthenticatedAttributes.GetItem(i)).values;
-							bool flag33 = values.GetCount() != 1;
-							if (flag33)
+							if (values.GetCount() != 1)
 							{
 								throw new SmimeException(196, "Could not find Message Digest in authenticatedAttributes.");
 							}
 							Asn1Value value = values.GetItem(0);
 							Asn1OctetString octetString = new Asn1OctetString();
 							octetString.Load(value.Encode());
-							bool flag34 = !SignedMessageVerifier.BytesEqual(octetString.Bytes, contentDigest);
-							if (flag34)
+							if (!SignedMessageVerifier.BytesEqual(octetString.Bytes, contentDigest))
 							{
 								throw new SmimeException(196, "Message digest mismatch in signature.");
 							}
@@ -467,12 +434,10 @@ namespace SqlFunctions
 						}
 						else
 						{
-							bool flag35 = ((Attribute2)signerInfo.AuthenticatedAttributes.GetItem(i)).type.Id.Equals("1.2.840.113549.1.9.15");
-							if (flag35)
+							if (((Attribute2)signerInfo.AuthenticatedAttributes.GetItem(i)).type.Id.Equals("1.2.840.113549.1.9.15"))
 							{
 								AttributeValueSet values = ((Attribute2)signerInfo.AuthenticatedAttributes.GetItem(i)).values;
-								bool flag36 = values.GetCount() >= 1;
-								if (flag36)
+								if (values.GetCount() >= 1)
 								{
 									Asn1Value value = values.GetItem(0);
 									result.SmimeCapabilities = SignedMessageVerifier.ParseCapabilities(value.Bytes);
@@ -480,12 +445,10 @@ namespace SqlFunctions
 							}
 							else
 							{
-								bool flag37 = ((Attribute2)signerInfo.AuthenticatedAttributes.GetItem(i)).type.Id.Equals("1.2.840.113549.1.9.5");
-								if (flag37)
+								if (((Attribute2)signerInfo.AuthenticatedAttributes.GetItem(i)).type.Id.Equals("1.2.840.113549.1.9.5"))
 								{
 									AttributeValueSet values = ((Attribute2)signerInfo.AuthenticatedAttributes.GetItem(i)).values;
-									bool flag38 = values.GetCount() >= 1;
-									if (flag38)
+									if (values.GetCount() >= 1)
 									{
 										Asn1Value value = values.GetItem(0);
 										Asn1Time time = new Asn1Time();
@@ -496,23 +459,19 @@ namespace SqlFunctions
 							}
 						}
 					}
-					bool flag39 = !found;
-					if (flag39)
+					if (!found)
 					{
 						throw new SmimeException(196, "Unable to find message digest in signature.");
 					}
 				}
-				bool flag40 = this.rawRsaVerify && !isPss;
-				if (flag40)
+				if (this.rawRsaVerify && !isPss)
 				{
-					bool flag41 = !SignedMessageVerifier.BytesEqual(digest, decrypted);
-					if (flag41)
+					if (!SignedMessageVerifier.BytesEqual(digest, decrypted))
 					{
 						DigestInfo digestInfo = new DigestInfo();
 						digestInfo.Load(decrypted);
 						byte[] innerDigest = digestInfo.Digest.Bytes;
-						bool flag42 = !SignedMessageVerifier.BytesEqual(digest, innerDigest) || !SignedMessageVerifier.EndsWithBytes(decrypted, digest);
-						if (flag42)
+						if (!SignedMessageVerifier.BytesEqual(digest, innerDigest) || !SignedMessageVerifier.EndsWithBytes(decrypted, digest))
 						{
 							throw new SmimeException(196, "Signature is not valid!");
 						}
@@ -521,8 +480,7 @@ namespace SqlFunctions
 				else
 				{
 					object publicKeyParameters = null;
-					bool flag43 = signerCertificate.TbsCertificate.SubjectPublicKeyInfo.Algorithm.Algorithm.Id.Equals("1.2.840.10045.2.1");
-					if (flag43)
+					if (signerCertificate.TbsCertificate.SubjectPublicKeyInfo.Algorithm.Algorithm.Id.Equals("1.2.840.10045.2.1"))
 					{
 						AsymmetricKey key = new AsymmetricKey();
 						key.Curve = EcCurveHelper.GetCurve(((EcParameters)signerCertificate.TbsCertificate.SubjectPublicKeyInfo.Algorithm.Parameters).NamedCurve);
@@ -544,8 +502,7 @@ namespace SqlFunctions
 					}
 					string hashName = OidMapper.GetHashAlgorithmName(digestAlgorithm.Algorithm.Id);
 					bool flag46 = CryptoUtil.VerifyCore(publicKeyParameters, encryptedDigest, digest, hashName, isPss, hashName, saltLength, this.strictVerify);
-					bool flag47 = !flag46;
-					if (flag47)
+					if (!flag46)
 					{
 						throw new SmimeException(196, "Signature is not valid!");
 					}
@@ -555,8 +512,7 @@ namespace SqlFunctions
 			}
 			catch (Exception ex)
 			{
-				bool flag = !(ex is TlsException);
-				if (flag)
+				if (!(ex is TlsException))
 				{
 					throw new SmimeException(ex, 196, TlsException.GetMessage(ex));
 				}
@@ -572,13 +528,11 @@ namespace SqlFunctions
 			{
 				Asn1Encoder encoder = new Asn1Encoder(b);
 				encoder.ReadHeader();
-				bool flag = (encoder.GetTag() & 16) != 16;
-				if (flag)
+				if ((encoder.GetTag() & 16) != 16)
 				{
 					break;
 				}
-				bool flag2 = encoder.GetContentLength() + encoder.HeaderLength > b.Length;
-				if (flag2)
+				if (encoder.GetContentLength() + encoder.HeaderLength > b.Length)
 				{
 					break;
 				}
@@ -601,8 +555,7 @@ namespace SqlFunctions
 						break;
 					}
 				}
-				bool flag5 = !flag3;
-				if (flag5)
+				if (!flag3)
 				{
 					list.Add(text2);
 				}
@@ -610,8 +563,7 @@ namespace SqlFunctions
 			string text3 = "";
 			for (int j = 0; j < list.Size(); j++)
 			{
-				bool flag6 = j == 0;
-				if (flag6)
+				if (j == 0)
 				{
 					text3 += list.Get(j);
 				}
@@ -625,8 +577,7 @@ namespace SqlFunctions
 
 		public void Copy(byte[] b, int offset, int count)
 		{
-			bool flag = this.bufferedCount + count < this.pending.Length;
-			if (flag)
+			if (this.bufferedCount + count < this.pending.Length)
 			{
 				Array.Copy(b, offset, this.pending, this.bufferedCount, count);
 				this.bufferedCount += count;
@@ -651,29 +602,24 @@ namespace SqlFunctions
 				bool flag = !header.HasName("Content-Type");
 				if (!flag)
 				{
-					bool flag2 = micalgs[0].Length <= 0 || boundaries[0].Length <= 0;
-					if (flag2)
+					if (micalgs[0].Length <= 0 || boundaries[0].Length <= 0)
 					{
 						string text = header.GetValue();
 						int num = text.IndexOf(';');
-						bool flag3 = num > 0;
-						if (flag3)
+						if (num > 0)
 						{
 							AttributeList parameters = HeaderParameter.ParseList(StringUtil.SubstringFrom(text, num + 1).Trim());
-							bool flag4 = micalgs[0].Length <= 0;
-							if (flag4)
+							if (micalgs[0].Length <= 0)
 							{
 								micalgs[0] = HeaderParameter.GetValue(parameters, "micalg");
 							}
-							bool flag5 = boundaries[0].Length <= 0;
-							if (flag5)
+							if (boundaries[0].Length <= 0)
 							{
 								boundaries[0] = HeaderParameter.GetValue(parameters, "boundary");
 							}
 						}
 					}
-					bool flag6 = micalgs[0].Length > 0 && boundaries[0].Length > 0;
-					if (flag6)
+					if (micalgs[0].Length > 0 && boundaries[0].Length > 0)
 					{
 						break;
 					}
@@ -684,22 +630,19 @@ namespace SqlFunctions
 		public static bool BytesEqual(byte[] b, byte[] bc)
 		{
 			bool result;
-			bool flag = b == null && bc == null;
-			if (flag)
+			if (b == null && bc == null)
 			{
 				result = true;
 			}
 			else
 			{
-				bool flag2 = b == null || bc == null;
-				if (flag2)
+				if (b == null || bc == null)
 				{
 					result = false;
 				}
 				else
 				{
-					bool flag3 = b.Length != bc.Length;
-					if (flag3)
+					if (b.Length != bc.Length)
 					{
 						result = false;
 					}
@@ -707,8 +650,7 @@ namespace SqlFunctions
 					{
 						for (int i = 0; i < b.Length; i++)
 						{
-							bool flag4 = b[i] != bc[i];
-							if (flag4)
+							if (b[i] != bc[i])
 							{
 								result = false;
 								return result;
@@ -756,33 +698,27 @@ namespace SqlFunctions
 		{
 			try
 			{
-				bool flag = this.md5 != null;
-				if (flag)
+				if (this.md5 != null)
 				{
 					this.md5.TransformBlock(b, offset, count, b, 0);
 				}
-				bool flag2 = this.sha1 != null;
-				if (flag2)
+				if (this.sha1 != null)
 				{
 					this.sha1.TransformBlock(b, offset, count, b, 0);
 				}
-				bool flag3 = this.sha256 != null;
-				if (flag3)
+				if (this.sha256 != null)
 				{
 					this.sha256.TransformBlock(b, offset, count, b, 0);
 				}
-				bool flag4 = this.sha384 != null;
-				if (flag4)
+				if (this.sha384 != null)
 				{
 					this.sha384.TransformBlock(b, offset, count, b, 0);
 				}
-				bool flag5 = this.sha512 != null;
-				if (flag5)
+				if (this.sha512 != null)
 				{
 					this.sha512.TransformBlock(b, offset, count, b, 0);
 				}
-				bool flag6 = this.sha224 != null;
-				if (flag6)
+				if (this.sha224 != null)
 				{
 					this.sha224.TransformBlock(b, offset, count, b, 0);
 				}

@@ -41,8 +41,7 @@ namespace SqlFunctions {
 			int e = c - b;
 			string result;
             // An empty or reversed range yields the empty string and adds nothing to the pool.
-            bool flag = e <= 0;
-			if (flag)
+			if (e <= 0)
 			{
 				result = "";
 			}
@@ -66,8 +65,7 @@ namespace SqlFunctions {
 				{
                     // The stored hash is compared first, so the character-by-character match only
                     // runs on a likely hit.
-                    bool flag2 = hi.Hash == num && StringInternPool.MatchesSlice(hi.Text, a, b, c);
-					if (flag2)
+					if (hi.Hash == num && StringInternPool.MatchesSlice(hi.Text, a, b, c))
 					{
                         result = hi.Text;
 						return result;
@@ -86,8 +84,7 @@ namespace SqlFunctions {
 			string result;
             // Grows once the entry count reaches the bucket count, keeping the average chain near
             // one entry; with 32 buckets the 32nd add triggers growth.
-            bool flag = this.count++ == this.mask;
-			if (flag)
+			if (this.count++ == this.mask)
 			{
 				this.Grow();
 			}
@@ -131,13 +128,11 @@ namespace SqlFunctions {
                 int num = 0;
                 while (true)
 				{
-                    bool flag2 = num >= e - c;
-					if (flag2)
+					if (num >= e - c)
 					{
 						break;
 					}
-                    bool flag3 = a[num] != b[c + num];
-					if (flag3)
+					if (a[num] != b[c + num])
 					{
 						result = false;
 						return result;

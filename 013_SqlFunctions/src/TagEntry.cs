@@ -81,8 +81,7 @@ namespace SqlFunctions
 
 		public void AddText(string text)
 		{
-			bool flag = this.current == null;
-			if (flag)
+			if (this.current == null)
 			{
 				this.current = new JsonNode(JsonTypeCodes.KindArray);
 				this.mode = TagEntry.ModeInline;
@@ -102,8 +101,7 @@ namespace SqlFunctions
 
 		public void MoveUp()
 		{
-			bool flag = this.current.GetPayload() != null;
-			if (flag)
+			if (this.current.GetPayload() != null)
 			{
 				this.current = this.current.GetPayload();
 			}
@@ -142,8 +140,7 @@ namespace SqlFunctions
 
 		public void StepUp()
 		{
-			bool flag = this.current.GetPayload() != null;
-			if (flag)
+			if (this.current.GetPayload() != null)
 			{
 				this.current = this.current.GetPayload();
 			}

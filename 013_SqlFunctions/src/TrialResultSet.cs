@@ -11,8 +11,7 @@ namespace SqlFunctions {
         }
         public override bool Next()
         {
-            bool flag = this.remainingRows > 0;
-            if (flag)
+            if (this.remainingRows > 0)
             {
                 this.remainingRows--;
             }
@@ -22,20 +21,16 @@ namespace SqlFunctions {
         public override object GetValue(int column)
         {
             object value = base.GetValue(column);
-            bool flag = this.remainingRows == 0 && value is string;
-            if (flag)
+            if (this.remainingRows == 0 && value is string)
             {
                 ColumnInfo[] metadata = base.GetMetadata();
-                bool flag2 = metadata != null && column < metadata.Length;
-                if (flag2)
+                if (metadata != null && column < metadata.Length)
                 {
                     ColumnInfo columnInfo = metadata[column];
-                    bool flag3 = !columnInfo.GetIsKey();
-                    if (flag3)
+                    if (!columnInfo.GetIsKey())
                     {
                         value = "N/A-Trial Version";
-                        bool flag4 = columnInfo.GetColumnSize() < "N/A-Trial Version".Length;
-                        if (flag4)
+                        if (columnInfo.GetColumnSize() < "N/A-Trial Version".Length)
                         {
                             value = "N/A-Trial Version".Substring(0, columnInfo.GetColumnSize());
                         }

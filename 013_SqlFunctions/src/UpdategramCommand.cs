@@ -34,8 +34,7 @@ namespace SqlFunctions
 				try {
 					// Blocks with more than one step take the temp-table path. A single step runs
 					// as one statement. A block with zero steps does nothing and adds no rows.
-					bool flag = block.GetCount() > 1;
-					if (flag) {
+					if (block.GetCount() > 1) {
 						ItemList<VU> units = VU.I(block);
 						for (int j = 0; j < units.CountItems(); j++) {
 							VU unit = units.GetItem(j);
@@ -103,8 +102,7 @@ namespace SqlFunctions
 							EvdeFen.Sql.IResultSet resultSet = this.ExecuteSql(sql, parameters);
 							// Zero or negative row counts are ignored, so only positive counts add
 							// to the total.
-							bool flag2 = resultSet.GetRowsAffected() > 0;
-							if (flag2) {
+							if (resultSet.GetRowsAffected() > 0) {
 								affectedRows += resultSet.GetRowsAffected();
 							}
 						}
@@ -112,8 +110,7 @@ namespace SqlFunctions
 				} catch (System.Exception ex) {
 					// Messages are separated by a newline, so the first one has no leading blank
 					// line.
-					bool flag2 = errors.B() > 0;
-					if (flag2) {
+					if (errors.B() > 0) {
 						errors.uS(System.Environment.NewLine);
 					}
 					TextBuilder obj = errors;
@@ -131,8 +128,7 @@ namespace SqlFunctions
 			}
 			// All collected errors are raised as one exception after every block has run. The row
 			// count reached so far is then discarded and not returned.
-			bool flag3 = errors.B() > 0;
-			if (flag3) {
+			if (errors.B() > 0) {
 				string errorType = "ExecutionException";
 				string message = "Updategrams error: {0}";
 				object[] args = new object[1];
@@ -163,30 +159,26 @@ namespace SqlFunctions
 			try {
 				statement = new StatementFactory ().CreateField (this.connection, 1, sql);
 				resultSet= this.ExecuteSql(sql, queryParameters);
-				bool flag = resultSet.GetRowsAffected() > 0;
-				if (flag) {
+				if (resultSet.GetRowsAffected() > 0) {
 					result = resultSet.GetRowsAffected();
 					return result;
 				}
 			} finally {
 				try {
-					bool flag = !Utilities.IsNullOrEmpty(tempTable);
-					if (flag) {
+					if (!Utilities.IsNullOrEmpty(tempTable)) {
 						// The drop reuses the caller's parameter collection. A failed drop is
 						// silently ignored.
 						this.ExecuteSql("DROP TABLE " + tempTable, queryParameters);
 					}
 				} catch (System.Exception) {
 				}
-				bool flag2 = resultSet != null;
-				if (flag2) {
+				if (resultSet != null) {
 					try {
 						resultSet.Close();
 					} catch (System.Exception) {
 					}
 				}
-				bool flag3 = statement != null;
-				if (flag3) {
+				if (statement != null) {
 					try {
 						statement.CloseResources();
 					} catch (System.Exception) {
@@ -203,8 +195,7 @@ namespace SqlFunctions
 			// non-empty value is parsed, and an unparsable value counts as false.
 			string connectionProperty = this.connection.GetConnectionProperty("enablemultiplesyncs");
 			bool result = true;
-			bool flag = connectionProperty != null && connectionProperty.Length > 0;
-			if (flag) {
+			if (connectionProperty != null && connectionProperty.Length > 0) {
 				result = Utilities.ParseBoolStrict(connectionProperty, false);
 			}
 			return result;
@@ -659,8 +650,7 @@ namespace SqlFunctions
 
 		public void AddRange (TItem[] items)
 		{
-			bool flag = items != null && items.Length > 0;
-			if (flag) {
+			if (items != null && items.Length > 0) {
 				TItem[] array = items;
 				for (int i = 0; i < array.Length; i++) {
 					TItem item = array[i];
@@ -746,8 +736,7 @@ namespace SqlFunctions
 
 		public void SetItem (int index, TItem item)
 		{
-			bool flag = index > -1 && index < this.Items.CountItems();
-			if (flag) {
+			if (index > -1 && index < this.Items.CountItems()) {
 				this.Items.SetItem(index, item);
 			} else {
 				this.ThrowIndexOutOfRange(index);
@@ -1245,8 +1234,7 @@ namespace SqlFunctions
 		protected internal override void ThrowIndexOutOfRange (int index)
 		{
 			// When the collection has columns, the message names the first column's table.
-			bool flag = this.GetCount() > 0;
-			if (flag) {
+			if (this.GetCount() > 0) {
 				throw new DetailedException("SqlException", ErrorFactory.Q("Invalid column index [{0}] for table '{1}'.", new object[]
 				{
 					index,

@@ -20,8 +20,7 @@ namespace SqlFunctions
 			{
 				object obj = a[0];
 				FlexibleDateTime dateTime = null;
-				bool flag = obj is string;
-				if (flag)
+				if (obj is string)
 				{
 					// A string that does not parse is swallowed here, so the call yields null
 					// instead of an error.
@@ -35,14 +34,12 @@ namespace SqlFunctions
 				}
 				else
 				{
-					bool flag2 = obj is FlexibleDateTime;
-					if (flag2)
+					if (obj is FlexibleDateTime)
 					{
 						dateTime = (FlexibleDateTime)obj;
 					}
 				}
-				bool flag3 = dateTime != null;
-				if (flag3)
+				if (dateTime != null)
 				{
 					result = dateTime.ToUniversal();
 					return result;

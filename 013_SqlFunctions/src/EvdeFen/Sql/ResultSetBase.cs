@@ -68,8 +68,7 @@ namespace EvdeFen.Sql
 
         public virtual void Close()
         {
-            bool flag = this._innerRS != null;
-            if (flag)
+            if (this._innerRS != null)
             {
                 this._innerRS.Close();
             }
@@ -174,8 +173,7 @@ namespace EvdeFen.Sql
 
         public virtual void AddNextPageWatcher(INextPageWatcher watcher)
         {
-            bool flag = this._innerRS != null;
-            if (flag)
+            if (this._innerRS != null)
             {
                 this._innerRS.AddNextPageWatcher(watcher);
             }
