@@ -276,11 +276,9 @@ namespace WebReports.Rest.Services
 
         [ActionName("EntitiesHandlerIDFieldsFID")]
         [HttpPut]
-        public ActionResult UpdateEntityField(string sid, [Bind(Prefix = "cid")] string id, string fid, EntityFieldResource restEntityField)
+        public ActionResult UpdateEntityField(string sid, string cid, string fid, EntityFieldResource restEntityField)
         {
-            // The entity id parameter is named id here but cid in the PATCH actions; it binds from
-            // the cid key, so the route supplies the same key for both.
-            efAccessor.AuthSaveResource(sid, id, fid, restEntityField);
+            efAccessor.AuthSaveResource(sid, cid, fid, restEntityField);
             return RESTResponse.IndicateNoContent();
         }
 
