@@ -764,7 +764,8 @@ namespace RedshiftProvider
 			{
 				string fieldName = cur.GetColumnName().ToLower();
 				// Each lower-cased column name is counted once. The match holds only when the
-				// number of distinct names equals the number stored in the constructor.
+				// number of distinct names equals the number stored in the constructor and the
+				// statement has as many columns as were stored.
 				if (columnNames.Contains(fieldName) && !tmp.Contains(fieldName)) 
 				{
 					tmp.Put(fieldName, fieldName);
