@@ -9,7 +9,7 @@ namespace WebReports.Api.Composite.Dashboard
     /// The run of a dashboard tile's report: html by default, with the filter and parameter values the tile and
     /// the dashboard give it (see CompositeReportUtils.ApplyValues).
     /// </summary>
-    public partial class ExecuteReportAsDashboard : ExecuteReport
+    public class ExecuteReportAsDashboard : ExecuteReport
     {
         readonly PageInfo pageInfo;
         readonly Report report;
