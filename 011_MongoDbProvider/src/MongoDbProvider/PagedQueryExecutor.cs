@@ -76,12 +76,6 @@ namespace MongoDbProvider {
         query = new SQLQuery(parser, (parser.GetStatement() == null ? 0x4 : 0x1));
       }
 
-      // A continuation whose symbol table has no "query" object has already returned above, so
-      // parser is set here.
-      if (parser == null) {
-        return;
-      }
-
       IDataAccess access = (IDataAccess) symbols.lb("dataaccess");
       IDataStatement statement = null;
       IResultSet result = null;
