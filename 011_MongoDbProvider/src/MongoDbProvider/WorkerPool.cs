@@ -111,7 +111,7 @@ namespace MongoDbProvider {
 					WaitSignal.WaitMonitor(queueLock);
 				}
 
-				// Checked again because the queue can still be empty after the wait returns.
+				// The queue is still empty here only once the pool has been shut down.
 				if (queue.MW() <= 0) {
 					return null;
 				}
