@@ -86,11 +86,7 @@ namespace MongoDbProvider
 										return false;
 									}
 									char rangeEnd = pattern[patternIndex + 2];
-									if (pattern[patternIndex] <= input[inputIndex] && rangeEnd >= input[inputIndex])
-									{
-										break;
-									}
-									if (pattern[patternIndex] >= input[inputIndex] && rangeEnd <= input[inputIndex])
+									if (WildcardMatcher.InRange(pattern[patternIndex], rangeEnd, input[inputIndex]))
 									{
 										break;
 									}
