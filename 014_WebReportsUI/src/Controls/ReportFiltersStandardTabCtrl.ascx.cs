@@ -177,7 +177,7 @@ namespace WebReports.UI.Controls
             string objectName = targetFilter.Name;
 
             // If this target filter is a formula, than we cannot do a dropdown 
-            if (targetFilter.DataType == (int)DataType.Boolean && targetFilter.IsFormula && !targetFilter.CanTranslateFormulaToSql)
+            if (targetFilter.DataType == (int)wrDataType.Boolean && targetFilter.IsFormula && !targetFilter.CanTranslateFormulaToSql)
             {
                 return new ReportFilterCollection.EditCtrlDropDownReturnValue(new List<ReportFilterCollection.EditCtrlValue>
                 {
@@ -305,7 +305,7 @@ namespace WebReports.UI.Controls
                     val.Title = row[0].ToString();
 
                     // Boolean
-                    if (targetFilter.DataType == (int)DataType.Boolean)
+                    if (targetFilter.DataType == (int)wrDataType.Boolean)
                     {
                         val.Title = val.Value == "0" || val.Value.Equals("false", StringComparison.CurrentCultureIgnoreCase) ?
                             LanguageDictionary.GetLanguageInfo("False").Html :
