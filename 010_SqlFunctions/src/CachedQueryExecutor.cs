@@ -225,7 +225,7 @@ namespace SqlFunctions {
             if (base.parser.GetSelect() != null) {
                 EvdeFen.Sql.SqlQueryStatement select = base.parser.GetSelect();
                 EvdeFen.Sql.SqlTable table = select.GetTable();
-                if ((table != null) && table.IsFunctionValueTable() && string.Equals("ExecSp", table.GetName(), System.StringComparison.OrdinalIgnoreCase)) {
+                if ((table != null) && table.IsFunctionValueTable() && StringUtil.EqualsIgnoreCase("ExecSp", table.GetName())) {
                     EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlExpression> arguments = table.GetTableValueFunction().GetParameters();
                     if ((arguments != null) && (arguments.Size() > 0)) {
                         tableInfo = ExecSpTableFunction.ParseProcedureTable(arguments.Get(0));

@@ -41,7 +41,7 @@ namespace SqlFunctions {
 					executor = null;
 					// The table named ExecSp is matched without regard to letter case. Any other
 					// function-value table uses the unvalidated executor.
-					if (string.Equals(name, "ExecSp", System.StringComparison.OrdinalIgnoreCase)) {
+					if (StringUtil.EqualsIgnoreCase(name, "ExecSp")) {
 						executor = new ExecSpTableFunction(_connObj);
 					} else {
 						executor = new ExecSpUnvalidatedFunction(_connObj);
