@@ -499,7 +499,6 @@ namespace SqlFunctions
 					{
 						this.inner.Disconnect();
 						this.inner.Connect();
-						throw;
 					}
 					throw;
 				}
