@@ -539,7 +539,7 @@ namespace SqlFunctions
             char c = text2[k];
             // Control characters and Latin-1 high characters make a header invalid; CR, LF and tab
             // are allowed.
-            if (((c < ' ' || (c > '~' && c <= 'ÿ')) && c != '\r' && c != '\n' && c != '\t'))
+            if ((c < ' ' || (c > '~' && c <= 'ÿ')) && c != '\r' && c != '\n' && c != '\t')
             {
               result = false;
               return result;
