@@ -235,11 +235,7 @@ namespace SqlFunctions {
                 builder.Ym("TruncateTableData").Ym(",");
             }
 
-            if (ContinueOnError) {
-                builder.Ym("ContinueOnError").Ym(",");
-            } else {
-                builder.Ym("ContinueOnError").Ym("=False").Ym(",");
-            }
+            builder.Ym("ContinueOnError").Ym(ContinueOnError ? "" : "=False").Ym(",");
 
             if (ReplaceInvalidDatesWithNull) {
                 builder.Ym("ReplaceInvalidDatesWithNull").Ym(",");
