@@ -245,7 +245,7 @@ namespace SqlFunctions
 						byte[] buf = new byte[10240];
 						int size;
 						System.Text.Decoder utf8 = System.Text.Encoding.UTF8.GetDecoder();
-						char[] chars = new char[System.Text.Encoding.UTF8.GetMaxCharCount(10240)];
+						char[] chars = new char[System.Text.Encoding.UTF8.GetMaxCharCount(buf.Length)];
 						// Copies in 10240-byte blocks, decoded as UTF-8 before writing; a character
 						// split across blocks is completed with the next block.
 						while ((size = sis.ReadBlock(buf, 0, 10240)) > 0) {
