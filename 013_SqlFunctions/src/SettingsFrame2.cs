@@ -80,7 +80,6 @@ namespace SqlFunctions {
         public int GetHeaderTableSize() { return this.headerTableSize; }
         public int GetEnablePush() { return this.enablePush; }
         public int GetMaxConcurrentStreams() { return this.maxConcurrentStreams; }
-        public new int GetPayloadLength() { return base.GetPayloadLength(); }
         public int GetMaxFrameSize() { return this.maxFrameSize; }
         public int GetMaxHeaderListSize() { return this.maxHeaderListSize; }
 
