@@ -286,7 +286,7 @@ loc15 = new RowCountResultSet(loc8);
 return loc15;
 }
 ColumnInfo[] MatchColumns(SqlCollection<SqlColumn> loc1, ColumnInfo[] loc2) {
-var loc3 = new System.Collections.Generic.List<ColumnInfo>();
+var loc3 = new ColumnInfoCollection();
 // Keeps the insert column order. A name matching several table columns, ignoring case, adds each
 // match, and an unmatched name adds nothing.
 foreach(SqlColumn loc7 in loc1) {
@@ -295,12 +295,12 @@ var loc9 = loc2;
 for(var loc10 = 0; loc10 < loc9.Length; loc10++) {
 var loc11 = loc9[loc10];
 if(Utilities.EqualsIgnoreCase(loc8.GetColumnName(), loc11.GetColumnName())) {
-loc3.Add(loc11);
+loc3.Append(loc11);
 }
 }
 }
 ColumnInfo[] loc14;
-loc14 = loc3.ToArray();
+loc14 = loc3.IsEmpty();
 return loc14;
 }
 ItemList<ResultRow> CollectResultRows(IResultSet loc1, Int32[] loc2) {
