@@ -878,21 +878,6 @@ namespace SqlFunctions
                 // A missing nullability defaults to not nullable for key columns and nullable
                 // otherwise.
                 bool isNullable = Utilities.ParseBoolStrict(nullable, !isKey);
-                string rowTableName;
-                // The row's own table name is used only when the source supports multiple schemas
-                // or catalogs. Otherwise, every column is attributed to the requested table.
-                if (multipleSchemas || multipleCatalogs)
-                {
-                    rowTableName = row.uT("TableName");
-                    if (Utilities.IsNullOrEmpty(rowTableName))
-                    {
-                        rowTableName = tableName;
-                    }
-                }
-                else
-                {
-                    rowTableName = tableName;
-                }
                 // When ownership is absent, a key column is owned by the database exactly when it
                 // is read-only; a non-key column is not.
                 bool isOwnedByDb = Utilities.ParseBoolStrict(row.uT("IsOwnedByDB"), isKey ? isReadOnly : false);
