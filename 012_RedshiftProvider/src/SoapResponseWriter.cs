@@ -135,7 +135,7 @@ internal sealed class SoapResponseWriter : IThreadHandler, IStatementHandler {
       IT(StringHelper2.e(ArchiveException.Q(error))).
       IT("").
       IT("<detail>").
-      IT(error.ToString()).
+      IT(StringHelper2.e(error.ToString())).
       IT("</detail>").
       IT("</soap:Fault>");
   }
