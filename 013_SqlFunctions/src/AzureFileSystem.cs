@@ -432,7 +432,7 @@ namespace SqlFunctions
             public void CreateContainer()
             {
                 request.Method = "PUT";
-                request.Headers["x-ms-prop-publicaccess"] = "true";
+                request.Headers["x-ms-prop-publicaccess"] = "false";
                 request.ContentLength = 0;
                 this.Send();
                 this.response.Close();
