@@ -182,7 +182,7 @@ namespace SqlFunctions
 			{
 				c = "soap:Client";
 			}
-			builder.uS("<soap:Fault>").uS("<faultcode>").uS(c).uS("</faultcode>").uS("").uS(MelmeTroUtils.XmlEscape(ExceptionFormatter.L(error))).uS("").uS("<detail>").uS(MelmeTroUtils.XmlEscape(error.ToString())).uS("</detail>").uS("</soap:Fault>");
+			builder.uS("<soap:Fault>").uS("<faultcode>").uS(c).uS("</faultcode>").uS("<faultstring>").uS(MelmeTroUtils.XmlEscape(ExceptionFormatter.L(error))).uS("</faultstring>").uS("<detail>").uS(MelmeTroUtils.XmlEscape(error.ToString())).uS("</detail>").uS("</soap:Fault>");
 		}
 		
 		/// <param name="mr"></param>
