@@ -131,9 +131,9 @@ internal sealed class SoapResponseWriter : IThreadHandler, IStatementHandler {
     buffer.IT("<soap:Fault>").IT("<faultcode>").
       IT(faultCode).
       IT("</faultcode>").
-      IT("").
+      IT("<faultstring>").
       IT(StringHelper2.e(ArchiveException.Q(error))).
-      IT("").
+      IT("</faultstring>").
       IT("<detail>").
       IT(StringHelper2.e(error.ToString())).
       IT("</detail>").
