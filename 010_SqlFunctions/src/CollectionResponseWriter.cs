@@ -7,7 +7,7 @@ namespace SqlFunctions {
             IsSingleEntry = false;
             FeedTitle = "Collection(" + this.x + "." + this.H + "Output)";
 
-            if (brp != null) {
+            if (brp != null && brp.bvn != null) {
                 propertyMap.Clear();
 
                 for (int index = 0; index < brp.bvn.T(); ++index) {
