@@ -11,7 +11,7 @@ namespace SqlFunctions
 			this.ResourceTitle = "Collection(" + this.SchemaNamespace + "." + this.ResourceName + "Output)";
 
 			// list of referenced complex entities
-			if (this.OutputSchema != null)
+			if (this.OutputSchema != null && this.OutputSchema.Columns != null)
 			{
 				// to store the complex type elements, if they exist
 				this.ColumnMappings.Clear();
