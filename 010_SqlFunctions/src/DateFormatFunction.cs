@@ -42,6 +42,9 @@ namespace SqlFunctions {
 				if(ch == '%' && !escaped) {
 					escaped = true;
 					continue;
+				} else if(!escaped) {
+					sb.Append(ch);
+					continue;
 				} else
 					escaped = false;
 
