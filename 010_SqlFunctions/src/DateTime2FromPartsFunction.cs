@@ -54,7 +54,7 @@ namespace SqlFunctions {
 
 			string ns = "" + fraction;
 			while(precision > ns.Length)
-				ns += "0";
+				ns = "0" + ns;
 			if(precision <= 0)
 				ns = "";
 			else
@@ -66,7 +66,8 @@ namespace SqlFunctions {
 				// Ignore it, treat it as 0
 			}
 
-			dt.AddMillisecondsLong(nsn);
+			// the fraction counts units of 10^-precision seconds
+			dt.AddMillisecondsLong((long)(nsn * 1000 / Math.Pow(10, precision)));
 
 			return dt;
 		}
