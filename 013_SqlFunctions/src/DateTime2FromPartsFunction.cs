@@ -110,7 +110,7 @@ namespace SqlFunctions
 	    if (precision > str.Length)
 	    {
 		  for (int len = precision - str.Length; len > 0; --len)
-	        str = str + "0";
+	        str = "0" + str;
 		}
 	    else if (precision <= 0)
         {
@@ -126,7 +126,8 @@ namespace SqlFunctions
 	    catch (Exception ex)
 	    {
 	    }
-	    date.AddMillisecondsLong(n);
+	    // the fraction counts units of 10^-precision seconds
+	    date.AddMillisecondsLong((long)(n * 1000 / Math.Pow(10, precision)));
 	    object result = date;
 	    return result;
 	  }
