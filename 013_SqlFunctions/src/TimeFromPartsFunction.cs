@@ -83,14 +83,14 @@ namespace SqlFunctions
             }
             string result = hour + ":" + minute + ":" + second;
             string fractionText = "" + fraction;
-            // The fraction digits are padded on the right or cut to the precision; fraction 5 with
-            // precision 3 gives ".500", 12345 with precision 2 gives ".12".
+            // The fraction digits are padded on the left or cut to the precision; fraction 5 with
+            // precision 3 gives ".005", 12345 with precision 2 gives ".12".
             if (precision > fractionText.Length)
             {
                 int padding = precision - fractionText.Length;
                 while (padding > 0)
                 {
-                    fractionText += "0";
+                    fractionText = "0" + fractionText;
                     padding--;
                 }
             }
