@@ -81,9 +81,9 @@ namespace SqlFunctions {
 				// Go to the nearest month
 				return new FlexibleDateTime(dateTime.GetYear(), dateTime.GetMonth(), 1, 0, 0, 0);
 			case 6:
-				// Move to the day of the week that Jan 1 of the year falls on and remove all times
+				// Move back to the day of the week that Jan 1 of the year falls on and remove all times
 				FlexibleDateTime tmpDay3 = new FlexibleDateTime(dateTime.GetYear(), 1, 1, 0, 0, 0);
-				int daysBetween3 = tmpDay3.GetDayOfWeek() - dateTime.GetDayOfWeek();
+				int daysBetween3 = -((dateTime.GetDayOfWeek() - tmpDay3.GetDayOfWeek() + 7) % 7);
 				dateTime.AddDays(daysBetween3);
 				return new FlexibleDateTime(dateTime.GetYear(), dateTime.GetMonth(), dateTime.GetDay(), 0, 0, 0);
 			case 7:
