@@ -87,9 +87,9 @@ namespace SqlFunctions {
 				dateTime.AddDays(daysBetween3);
 				return new FlexibleDateTime(dateTime.GetYear(), dateTime.GetMonth(), dateTime.GetDay(), 0, 0, 0);
 			case 7:
-				// Move to the day of the week that the 1st of the month falls on and remove all times
+				// Move back to the day of the week that the 1st of the month falls on and remove all times
 				FlexibleDateTime tmpDay = new FlexibleDateTime(dateTime.GetYear(), dateTime.GetMonth(), 1, 0, 0, 0);
-				int daysBetween = tmpDay.GetDayOfWeek() - dateTime.GetDayOfWeek();
+				int daysBetween = -((dateTime.GetDayOfWeek() - tmpDay.GetDayOfWeek() + 7) % 7);
 				dateTime.AddDays(daysBetween);
 				return new FlexibleDateTime(dateTime.GetYear(), dateTime.GetMonth(), dateTime.GetDay(), 0, 0, 0);
 			case 4:
