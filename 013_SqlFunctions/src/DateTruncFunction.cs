@@ -84,11 +84,11 @@ namespace SqlFunctions
 		    return new FlexibleDateTime(date.Year(), date.Month(), 1, 0, 0, 0);
 	      case 6:
 		    FlexibleDateTime rVal1 = new FlexibleDateTime(date.Year(), 1, 1, 0, 0, 0);
-		    date.AddDays(rVal1.DayOfWeekNumber() - date.DayOfWeekNumber());
+		    date.AddDays(-((date.DayOfWeekNumber() - rVal1.DayOfWeekNumber() + 7) % 7));
 		    return new FlexibleDateTime(date.Year(), date.Month(), date.Day(), 0, 0, 0);
 	      case 7:
 		    FlexibleDateTime rVal2 = new FlexibleDateTime(date.Year(), date.Month(), 1, 0, 0, 0);
-		    date.AddDays(rVal2.DayOfWeekNumber() - date.DayOfWeekNumber());
+		    date.AddDays(-((date.DayOfWeekNumber() - rVal2.DayOfWeekNumber() + 7) % 7));
 		    return new FlexibleDateTime(date.Year(), date.Month(), date.Day(), 0, 0, 0);
 	      case 4:
 		    return new FlexibleDateTime(date.Year(), date.Month(), date.Day(), 0, 0, 0);
