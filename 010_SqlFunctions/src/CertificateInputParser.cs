@@ -1039,6 +1039,19 @@ internal sealed partial class CertificateInputParser
         string privateLines = document.GetField(12);
         PacketBuffer privateBuffer = new PacketBuffer(DecryptPpkPrivateBlob(DecodeBase64(StringHelper.NormalizeLines(privateLines)), password, encryption));
         PacketBuffer publicBuffer = new PacketBuffer(DecodeBase64(StringHelper.NormalizeLines(publicLines)));
+        // Private-MAC: HMAC-SHA1 keyed by SHA1 of the label and, when encrypted, the password; a version 1 file covers only the private blob.
+        PacketBuffer macData = new PacketBuffer();
+        macData.WriteBytesWithLength(StringHelper.ToAsciiBytes(document.GetField(2)));
+        macData.WriteBytesWithLength(StringHelper.ToAsciiBytes(encryption));
+        macData.WriteBytesWithLength(StringHelper.ToAsciiBytes(document.GetField(8).TrimEnd('\r')));
+        macData.WriteBytesWithLength(publicBuffer.ToArray());
+        macData.WriteBytesWithLength(privateBuffer.ToArray());
+        byte[] macKey = new System.Security.Cryptography.SHA1Managed().ComputeHash(StringHelper.ToAsciiBytes("putty-private-key-file-mac-key" + (StringHelper.EqualsIgnoreCase(encryption, "none") ? "" : password)));
+        byte[] mac = new System.Security.Cryptography.HMACSHA1(macKey).ComputeHash(document.GetField(1) == "1" ? privateBuffer.ToArray() : macData.ToArray());
+        if (!StringHelper.EqualsIgnoreCase(System.BitConverter.ToString(mac).Replace("-", ""), document.GetField(13)))
+        {
+            throw new CryptoException(280, ExportErrorMessage);
+        }
         string algorithm = "";
         try
         {
