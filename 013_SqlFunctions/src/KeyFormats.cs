@@ -3426,6 +3426,20 @@ namespace SqlFunctions
 			string privateLines = match.GroupValue(12);
 			ByteBuffer4 privateData = new ByteBuffer4(KeyFormats.DecryptPkcs8Key(KeyFormats.EnsurePositiveInteger(StringUtil.fB(privateLines)), password, encryption));
 			ByteBuffer4 publicData = new ByteBuffer4(KeyFormats.EnsurePositiveInteger(StringUtil.fB(publicLines)));
+			// Private-MAC: HMAC-SHA1 keyed by SHA1 of the label and, when encrypted, the password; a version 1 file covers only the private blob.
+			ByteBuffer4 macData = new ByteBuffer4();
+			macData.WriteBytesWithLength(StringUtil.fB(match.GroupValue(2)));
+			macData.WriteBytesWithLength(StringUtil.fB(encryption));
+			macData.WriteBytesWithLength(StringUtil.fB(match.GroupValue(8).TrimEnd('\r')));
+			macData.WriteBytesWithLength(publicData.ToArray());
+			macData.WriteBytesWithLength(privateData.ToArray());
+			System.Security.Cryptography.KeyedHashAlgorithm hmac = CryptoUtil.CreateKeyedHashAlgorithm("hmacsha1");
+			CryptoUtil.SetHashKey(hmac, CryptoUtil.ComputeHashOf("SHA1", StringUtil.fB("putty-private-key-file-mac-key" + ((StringUtil.MF(encryption, "none")) ? "" : password))));
+			byte[] mac = hmac.ComputeHash((match.GroupValue(1) == "1") ? privateData.ToArray() : macData.ToArray());
+			if ((!StringUtil.MF(System.BitConverter.ToString(mac).Replace("-", ""), match.GroupValue(13))))
+			{
+				throw new TlsException(280, "Error decoding key: password was incorrect.");
+			}
 			string keyType = "";
 			try
 			{
