@@ -123,19 +123,19 @@ namespace SqlFunctions {
                                     if ((targetType == 12)) {
                                         string text = DataValueConverter.Instance.FormatValue(value);
                                         double number = Convert.ToDouble(value);
-                                        return Convert.ToInt64(Math.Floor(number));
+                                        return Convert.ToInt64(Math.Truncate(number));
                                     }
                                     else {
                                         if ((targetType == 11)) {
                                             string text = DataValueConverter.Instance.FormatValue(value);
                                             double number = Convert.ToDouble(value);
-                                            return Convert.ToInt32(Math.Floor(number));
+                                            return Convert.ToInt32(Math.Truncate(number));
                                         }
                                         else {
                                             if ((targetType == 10)) {
                                                 string text = DataValueConverter.Instance.FormatValue(value);
                                                 double number = Convert.ToDouble(value);
-                                                return Convert.ToInt16(Math.Floor(number));
+                                                return Convert.ToInt16(Math.Truncate(number));
                                             }
                                             else {
                                                 if ((targetType == 16)) {
