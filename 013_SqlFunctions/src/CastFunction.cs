@@ -58,7 +58,7 @@ namespace SqlFunctions {
                             {
                                 string str2 = SqlFunctions.ValueConverter.Default.FormatValue(obj);
                                 double value = Convert.ToDouble(obj);
-                                result = Convert.ToInt64(Math.Floor(value));
+                                result = Convert.ToInt64(Math.Truncate(value));
                             }
                             else
                             {
@@ -66,7 +66,7 @@ namespace SqlFunctions {
                                 {
                                     string str3 = SqlFunctions.ValueConverter.Default.FormatValue(obj);
                                     double value2 = Convert.ToDouble(obj);
-                                    result = Convert.ToInt32(Math.Floor(value2));
+                                    result = Convert.ToInt32(Math.Truncate(value2));
                                 }
                                 else
                                 {
@@ -74,7 +74,7 @@ namespace SqlFunctions {
                                     {
                                         string str4 = SqlFunctions.ValueConverter.Default.FormatValue(obj);
                                         double value3 = Convert.ToDouble(obj);
-                                        result = Convert.ToInt16(Math.Floor(value3));
+                                        result = Convert.ToInt16(Math.Truncate(value3));
                                     }
                                     else
                                     {
