@@ -312,7 +312,7 @@ namespace SqlFunctions
                 file1 = new FileEntry2(maybe);
                 if (!file1.Exists() && file1.TryCreateNewFile()) break;
                 cnt++;
-                if (!(cnt <= int.MaxValue))
+                if (!(cnt <= 1000))
                 {
                     break;
                 }
