@@ -32,23 +32,11 @@ namespace SqlFunctions
 			{
 				ArgumentParser.T("ATN2", parameters[0]);
 			}
-			// Negative coordinates are passed to a separate error call; with non-negative x and y
-			// the result stays within 0 to π/2.
-			flag = (array[0] < 0.0);
-			if (flag)
-			{
-				ArgumentParser.l("ATN2", parameters[0]);
-			}
 			double item = array[0];
 			flag = !ArgumentParser.o(parameters[1], array);
 			if (flag)
 			{
 				ArgumentParser.T("ATN2", parameters[1]);
-			}
-			flag = (array[0] < 0.0);
-			if (flag)
-			{
-				ArgumentParser.l("ATN2", parameters[1]);
 			}
 			double item2 = array[0];
 			// y is passed first and x second, as Math.Atan2 expects; for example, y=1 and x=1 give
