@@ -482,17 +482,11 @@ namespace SqlFunctions {
 			if (!MGA.U(args[0], values)) {
 				MGA.c("ATN2", args[0]);
 			}
-			// Any negative coordinate is passed to MGA.s. Both arguments are parsed into the same
-			// one-slot array, so y is copied out before the second parse overwrites it.
-			if (values[0] < 0.0) {
-				MGA.s("ATN2", args[0]);
-			}
+			// Both arguments are parsed into the same one-slot array, so y is copied out before the
+			// second parse overwrites it.
 			double y = values[0];
 			if (!MGA.U(args[1], values)) {
 				MGA.c("ATN2", args[1]);
-			}
-			if (values[0] < 0.0) {
-				MGA.s("ATN2", args[1]);
 			}
 			double x = values[0];
 			return "" + Math.Atan2(y, x);
