@@ -307,7 +307,13 @@ namespace SqlFunctions
                 ValueList atomKeys = this.atomValues.MatchValues(null, false);
                 for (int i = 0; i < atomKeys.T(); i++)
                 {
-                    string atomName = ((string)atomKeys.S(i)).Substring("atom:".Length);
+                    // The map also holds every source key, so only the atom keys name an element.
+                    string atomKey = (string)atomKeys.S(i);
+                    if (!atomKey.StartsWith("atom:"))
+                    {
+                        continue;
+                    }
+                    string atomName = atomKey.Substring("atom:".Length);
                     this.WriteAtomElement(atomName);
                 }
             }
