@@ -317,7 +317,13 @@ namespace SqlFunctions
                 ObjectList atomKeys = atomValues.ResolveAllValues(null, false);
                 for (int atomIndex = 0; atomIndex < atomKeys.GetCount(); atomIndex++)
                 {
-                    string atomName = ((string)atomKeys.GetItem(atomIndex)).Substring("atom:".Length);
+                    // The map also holds every source key, so only the atom keys name an element.
+                    string atomKey = (string)atomKeys.GetItem(atomIndex);
+                    if (!atomKey.StartsWith("atom:"))
+                    {
+                        continue;
+                    }
+                    string atomName = atomKey.Substring("atom:".Length);
                     WriteAtomElement(atomName);
                 }
             }
