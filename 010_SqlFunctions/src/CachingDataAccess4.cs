@@ -156,7 +156,7 @@ namespace SqlFunctions
 			} else if (var_SelectedParser.GetDrop() != null) {
 				DropTable(var_SelectedParser.GetDrop());
 			} else if (var_SelectedParser.GetDelete() != null) {
-				DeleteRows(var_SelectedParser.GetDelete());
+				DeleteRows(var_SelectedParser.GetDelete(), d);
 			}
 
 			return CreateResultSet(rowsAffected);
@@ -282,16 +282,26 @@ namespace SqlFunctions
 		}
 
 		// DeleteRows
-		public void DeleteRows(SqlDeleteStatement var_Delete) {
+		public void DeleteRows(SqlDeleteStatement var_Delete, QueryParameterCollection d) {
 			SqlTable var_SqlTable = var_Delete.GetTable();
 			lock(syncLock) {
 				ColumnMap var_Tce = null;
 				if (tableCache.ContainsTable(var_SqlTable)) {
 					var_Tce = tableCache.FindCachedTable(var_SqlTable);
 					if (var_Tce != null) {
-						// This removes every row of the table. The table itself and its columns
-						// stay cached.
+						// This removes the rows that pass the WHERE criteria, tested as SELECT
+						// tests them; with no criteria every row goes. The table itself and its
+						// columns stay cached.
+						RecordList<IValueNode> var_Kept = new RecordList<IValueNode>();
+						foreach (IValueNode var_Row in var_Tce.GetParts()) {
+							if (!Check(var_Row, var_Delete.GetCriteria(), d)) {
+								var_Kept.Add(var_Row);
+							}
+						}
 						var_Tce.Clear();
+						foreach (IValueNode var_Row in var_Kept) {
+							var_Tce.AddPart(var_Row);
+						}
 					}
 				}
 			}

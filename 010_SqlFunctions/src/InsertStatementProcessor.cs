@@ -117,7 +117,7 @@ namespace SqlFunctions
 			}
 			else if (sqlStatement is SqlDeleteStatement)
 			{
-				cache.DeleteRows((SqlDeleteStatement) sqlStatement);
+				cache.DeleteRows((SqlDeleteStatement) sqlStatement, parameters);
 				IResultSet result = new ResultSetChain(context, null).WithLimit(0).GetResultSet();
 				return result;
 			}
