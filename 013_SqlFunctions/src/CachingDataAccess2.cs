@@ -234,7 +234,7 @@ namespace SqlFunctions {
                 } else if (parser.GetDrop() != null) {
                     ExecDropStatement(parser.GetDrop());
                 } else if (parser.GetDelete() != null) {
-                    ExecDeleteStatement(parser.GetDelete());
+                    ExecDeleteStatement(parser.GetDelete(), paramCollection);
                 }
 
                 return GetUpdateCount(rows);
@@ -395,19 +395,31 @@ namespace SqlFunctions {
         }
 
         /// <summary>
-        /// Deletes all rows of a virtualized table if it exists.
+        /// Deletes the rows of a virtualized table, if it exists, that pass the WHERE clause.
         /// </summary>
-        /// <param name="deleteStatement">DELETE FROM Table</param>
-        private void ExecDeleteStatement(SqlDeleteStatement deleteStatement) {
+        /// <param name="deleteStatement">DELETE FROM Table [WHERE ...]</param>
+        /// <param name="paramCollection">Query Parameters (if any)</param>
+        private void ExecDeleteStatement(SqlDeleteStatement deleteStatement, QueryParameterCollection paramCollection) {
 
             SqlTable resource = deleteStatement.GetTable();
             lock (LOCK) {
-                // DELETE ignores any WHERE clause and clears every row; its count is reported as
-                // 0.
+                // The WHERE clause is tested as a SELECT tests it, and with none every row goes;
+                // the count is reported as 0.
                 if (resources.ContainsTable(resource)) {
                     CachedTable table = resources.FindTable(resource);
                     if (table != null) {
+                        ItemList<ResultRow> kept = new ItemList<ResultRow>();
+                        SourceEnumerator<ResultRow> enumerator = table.GetRows().GetTypedEnumerator();
+                        while (enumerator.MoveNext()) {
+                            if (!Evaluate(enumerator.Current, deleteStatement.GetCriteria(), paramCollection)) {
+                                kept.Add(enumerator.Current);
+                            }
+                        }
                         table.ClearRows();
+                        enumerator = kept.GetTypedEnumerator();
+                        while (enumerator.MoveNext()) {
+                            table.AddRow(enumerator.Current);
+                        }
                     }
                 }
             }
