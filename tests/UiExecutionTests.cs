@@ -211,6 +211,19 @@ public class UiExportDownloadTests : IClassFixture<ExecSite>
         Assert.Equal("application/" + ext, response.ContentType);
         Assert.Contains("You are not authorized to view this page.", ui.Send(url, null, null, out _)); // its info file went with the first load
     }
+
+    [Fact]
+    public void RestRunDownloadSendsOnlyTheFileBesideItsInfoFile()
+    {
+        string url = (string)ws.Rest("POST", "Reports/Execute/Csv?sid=" + ws.NewSession(), new { ReportPath = "Sales/Customers", DataType = "Url" }, HttpStatusCode.OK)["ExecuteData"];
+        string eid = url.Split('=', '&')[1], temp = Path.Combine(ws.Host.Root, "Temp");
+        // the info file copied into a folder of its own still names the run's file in the temp folder: refused there
+        string copy = Directory.CreateDirectory(Path.Combine(temp, "Copy")).FullName;
+        File.Copy(Path.Combine(temp, eid + ".syncexec"), Path.Combine(copy, eid + ".syncexec"));
+        string tp = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(copy)));
+        Assert.Contains("You are not authorized to view this page.", ui.Send("ExecuteExport.aspx?eid=" + eid + "&re=1&ii=1&tp=" + tp, null, null, out _));
+        Assert.StartsWith("Alder,North", ui.Send(url, null, null, out _));
+    }
 }
 
 /// <summary>The UI site with the web service site's PostgreSQL data source (tests/seed.sql) and two stored reports on it.</summary>

@@ -33,7 +33,7 @@ namespace WebReports.UI.Controls
 
             if (isRest)
             {
-                var filePath = Path.Combine(Encoding.UTF8.GetString(Convert.FromBase64String(UIUtilities.GetUrlParam("tp"))), executionId + ".syncexec");
+                var filePath = Path.Combine(Encoding.UTF8.GetString(Convert.FromBase64String(UIUtilities.GetUrlParam("tp"))), Path.GetFileName(executionId) + ".syncexec");
                 if (!File.Exists(filePath))
                 {
                     Settings.SetDefaultLanguage();
@@ -43,6 +43,14 @@ namespace WebReports.UI.Controls
 
                 var data = (ReportsAccessor.SynchronousExecutionData) JsonConvert.DeserializeObject(File.ReadAllText(filePath),
                     typeof(ReportsAccessor.SynchronousExecutionData));
+
+                // The run's file is written beside its info file, in the temp folder; no other file is sent.
+                if (Path.GetDirectoryName(Path.GetFullPath(data.fileName)) != Path.GetDirectoryName(Path.GetFullPath(filePath)))
+                {
+                    Settings.SetDefaultLanguage();
+                    UIUtilities.RegisterPageError(this, "UnauthorizedMsg", null);
+                    return;
+                }
 
                 // We want Chrome to auto-open files when viewing inline.
                 string restExtraHeader = type == BrowserType.Safari ? 
