@@ -61,7 +61,7 @@ public class AdvancedDesignerTests
             Assert.Equal("advanced", (string)opened["Data"]["reportType"]);
             Assert.Contains(">customers.name<", (string)opened["Html"]);
             string grid = Grid(new[] { 150, 80, 60 },
-                new object[] { "Page Header", "", "", new[] { "Customer", "Id", "Twice" } },
+                new object[] { "Page Header", "", "", new[] { "Customer", "Id", "&lt;span&gt;Twice" } },
                 new object[] { "Group Header", "customers.region", "", new[] { "customers.region", "", "" } },
                 new object[] { "Detail", "", "style=\"height:30px\"", new[] { "customers.name", "data-u-format=\"Number\" data-u-decpl=\"1\"|customers.id", "=[customers.id] * 2" }, "#eeeeee" },
                 new object[] { "Group Footer", "customers.region", "", new[] { "", "data-u-sum=\"1\"|customers.id", "" } });
@@ -73,6 +73,7 @@ public class AdvancedDesignerTests
             Assert.Contains("data-shading=\"#eeeeee\"", html);
             Assert.Contains("height:30px", html);
             Assert.Contains("data-u-format=\"Number\"", html);
+            Assert.Contains(" data-cellitem>&lt;span&gt;Twice</div>", html); // a title typed with a tag shows as typed
             // the grid as drawn, its body posted back with a title changed, keeps the layout
             Func<string, string> body = h => Regex.Replace(Regex.Match(h, "<table id=\"wrGridTbl\".*?</table>", RegexOptions.Singleline).Value, "<tr class=\"wrGridHeader\">.*?</tr>", "");
             Assert.True((bool)Save(site, body(html).Replace(">Customer<", ">Client<"), (string)saved["value"]["reportData"])["value"]["didSaveOccur"]);

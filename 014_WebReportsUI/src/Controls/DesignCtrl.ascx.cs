@@ -556,13 +556,14 @@ namespace WebReports.UI.Controls
             cell = tableRow.Cells[c.Col + HeaderColumns];
             ClientHelper.FillCell(PageInfo, cell, c);
 
-            // Cells whose rendered text starts with an element tag (an image, a div or a span) are
-            // taken to be controls. Their markup is kept as is instead of being escaped.
+            // Snapshot and midline rule cells whose rendered text starts with an element tag (an
+            // image, a div or a span) are taken to be controls. Their markup is kept as is instead
+            // of being escaped; the text of any other cell is escaped, as its author typed it.
             string[] controlStrings = new[] { "<img", "<div", "<span" };
             bool format = true;
             foreach (string controlString in controlStrings)
             {
-              if (cell.Text.StartsWith(controlString))
+              if ((c.Type == CellType.Snapshot || c.Type == CellType.MidlineRule) && cell.Text.StartsWith(controlString))
               {
                 format = false;
                 break;
