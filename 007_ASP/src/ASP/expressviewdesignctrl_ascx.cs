@@ -63,9 +63,8 @@ namespace ASP
             // time depends on splitterctrl_ascx.
             splitter.KeepFirstPaneWidth = true;
             splitter.SplitterPaneContent = __BuildControl__control2();
-            // Assigning SplitterPaneContent a second time replaces the pane built on the line
-            // above, so the top bar and design container pane is the one the splitter keeps. Both
-            // builders still run, and any side effects of the first one still happen.
+            // Each assignment of SplitterPaneContent adds a pane: the one built on the line above
+            // is the first pane, the top bar and design container pane below is the second.
             splitter.SplitterPaneContent = BuildSplitterContentPane();
             return splitter;
         }
