@@ -3436,7 +3436,7 @@ namespace SqlFunctions
 			System.Security.Cryptography.KeyedHashAlgorithm hmac = CryptoUtil.CreateKeyedHashAlgorithm("hmacsha1");
 			CryptoUtil.SetHashKey(hmac, CryptoUtil.ComputeHashOf("SHA1", StringUtil.fB("putty-private-key-file-mac-key" + ((StringUtil.MF(encryption, "none")) ? "" : password))));
 			byte[] mac = hmac.ComputeHash((match.GroupValue(1) == "1") ? privateData.ToArray() : macData.ToArray());
-			if ((!StringUtil.MF(System.BitConverter.ToString(mac).Replace("-", ""), match.GroupValue(13))))
+			if ((!StringUtil.MF(Utilities.GetEncodedString(Utilities.EncodeHex(mac, false), "ISO8859-1"), match.GroupValue(13))))
 			{
 				throw new TlsException(280, "Error decoding key: password was incorrect.");
 			}
