@@ -1618,11 +1618,11 @@ namespace SqlFunctions
 			}
 			if (OperationFlags.UpsertName.Equals(name))
 			{
-				return OperationFlags.DeleteFlag;
+				return OperationFlags.UpsertFlag;
 			}
 			if (OperationFlags.DeleteName.Equals(name))
 			{
-				return OperationFlags.UpsertFlag;
+				return OperationFlags.DeleteFlag;
 			}
 			if (OperationFlags.ExecuteName.Equals(name))
 			{

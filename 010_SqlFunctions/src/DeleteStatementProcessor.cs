@@ -14,7 +14,7 @@ namespace SqlFunctions
 			base.OnPrepared();
 			// The permission check runs only on the first run, so a prepared statement that is
 			// executed again is not rechecked.
-			if (isFirstRun && !context.IsOperationAllowed(OperationFlags.UpsertFlag) && parser.GetDelete() != null)
+			if (isFirstRun && !context.IsOperationAllowed(OperationFlags.DeleteFlag) && parser.GetDelete() != null)
 			{
 				throw ErrorFactory.CreateException("DeleteStatement", "The provider does not allow the \"{0}\" operation.", new object[] {"DELETE"});
 			}

@@ -23,7 +23,7 @@ namespace SqlFunctions
 		protected internal override void OnPrepared()
 		{
 			base.OnPrepared();
-			if (isFirstRun && !context.IsOperationAllowed(OperationFlags.DeleteFlag) && parser.GetUpsert() != null)
+			if (isFirstRun && !context.IsOperationAllowed(OperationFlags.UpsertFlag) && parser.GetUpsert() != null)
 			{
 				throw ErrorFactory.CreateException("UpsertStatement", "The provider does not allow the \"{0}\" operation.", new object[] {"UPSERT"});
 			}
