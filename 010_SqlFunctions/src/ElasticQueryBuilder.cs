@@ -1081,7 +1081,7 @@ namespace SqlFunctions {
 			var query = this.BuildCriteria(statement, criteria, parameters, columns, false, root, true);
 			if (evaluationResult != null && StringUtil.ToBool(evaluationResult.GetConnection().GetConnectionProperty("ClientSideEvaluation"), false)) {
 				var groupBy = ((SqlSelectStatement)statement).GetGroupBy();
-				for (var index = 0; index < groupBy.Size(); index++) {
+				for (var index = 0; groupBy != null && index < groupBy.Size(); index++) {
 					if (columns.ContainsName(((SqlColumn)groupBy.Get(index)).GetColumnName()) && StringUtil.ToBool(columns.GetExtraInfo2(((SqlColumn)groupBy.Get(index)).GetColumnName(), "other:flattenedarray"), false)) {
 						evaluationResult.Status = ResultInfo.Partial;
 						break;
