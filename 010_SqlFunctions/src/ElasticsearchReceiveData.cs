@@ -631,7 +631,7 @@ namespace SqlFunctions
             string esType = StringUtil.sR(Request.GetItemText("estype"), "");
             string docId = StringUtil.sR(Request.GetItemText("docid"), "");
             string apiCommand = StringUtil.sR(Request.GetItemText("apicommand"), "");
-            string method = StringUtil.sR(Request.GetItemText(""), "POST");
+            string method = StringUtil.sR(Request.GetItemText("httpmethod"), "POST");
             HttpRequestSettings settings = new HttpRequestSettings(Request.GetOutputItem());
             if (apiCommand.Equals("_bulk"))
             {
