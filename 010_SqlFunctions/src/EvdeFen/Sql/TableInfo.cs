@@ -104,7 +104,7 @@ namespace EvdeFen.Sql
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return _tableName == null ? 0 : System.StringComparer.OrdinalIgnoreCase.GetHashCode(_tableName);
 		}
 	
 	}
