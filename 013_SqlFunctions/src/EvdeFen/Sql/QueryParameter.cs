@@ -1157,6 +1157,11 @@ namespace EvdeFen.Sql
             return valueContext;
         }
 
+        public override int GetHashCode()
+        {
+            return _tableName == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(_tableName);
+        }
+
         /// <summary>
         /// Two nulls count as equal; a null and a non-null value never do.
         /// </summary>
