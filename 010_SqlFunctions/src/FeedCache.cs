@@ -218,7 +218,7 @@ namespace SqlFunctions
 						context.eY(saved);
 						context.ew(this);
 						string path = CacheFileName;
-						if (path.IndexOf("://") != -1)
+						if (path.IndexOf("://") == -1)
 							path = "file://" + path;
 						FileFeedSource reader = new FileFeedSource(path, true);
 						reader.ReadFeedFile(context, false);
