@@ -292,7 +292,8 @@ namespace SqlFunctions {
     }
     /// <summary>
     /// A stdout sink gets a console writer; any other queued type writes to a file. A new thread is
-    /// started whenever the previous one has exited, such as after its idle timeout.
+    /// started whenever the previous one has exited or is exiting after its idle timeout; an
+    /// exiting thread is joined first, as the new one shares its writer and output.
     /// </summary>
     private void EnsureWriter() {
       if (writer == null) {
@@ -303,7 +304,11 @@ namespace SqlFunctions {
           writer = new FileLogWriter(name, path, maxFileSize, maxFileCount, queue);
         }
       }
-      if (worker == null || !worker.IsAlive) {
+      if (worker == null || !worker.IsAlive || writer.Exiting) {
+        if (worker != null) {
+          worker.Join();
+        }
+        writer.Exiting = false;
         worker = new Thread(writer.Run);
         worker.Start();
       }

@@ -13,6 +13,11 @@ namespace SqlFunctions {
     private ValueList queue;
     private bool stopRequested;
     private string name;
+    /// <summary>
+    /// Set under the queue lock when the loop ends after its idle timeout, so an entry enqueued
+    /// before the thread has ended starts a new one.
+    /// </summary>
+    protected internal bool Exiting;
     protected internal static object SyncRoot = new object();
     protected internal abstract void OpenOutput();
     protected internal abstract void WriteEntry(int level, string text, bool isLast);
@@ -46,9 +51,10 @@ namespace SqlFunctions {
           lock (queue) {
             batch = (ValueList) queue.Clone();
             queue.Clear();
+            Exiting = CurrentMillis() > deadline && batch.T() == 0;
           }
           int count = batch.T();
-          if (CurrentMillis() > deadline && count == 0) {
+          if (Exiting) {
             break;
           }
           for (int index = 0; index < count; index ++) {
