@@ -11,6 +11,12 @@ namespace SqlFunctions {
 		private ObjectList LogList;
 		private bool breakWaiting;
 
+		/// <summary>
+		/// Set under the queue lock when the loop ends after its idle timeout, so a message added
+		/// before the thread has ended starts a new one.
+		/// </summary>
+		protected internal bool Exiting;
+
 		protected internal abstract void Open();
 		protected internal abstract void Write(string text, bool isLastMessage);
 		protected internal abstract void Close();
@@ -51,12 +57,13 @@ namespace SqlFunctions {
 						// Copy the LogList and clear it
 						logArray = (ObjectList)LogList.Clone();
 						LogList.Clear();
+						Exiting = GetCurrentTime() > lMaxWaitTime && logArray.GetCount() == 0;
 					}
 
 					count = logArray.GetCount();
 
 					// Nothing to write for longer than the wait time: the thread ends.
-					if (GetCurrentTime() > lMaxWaitTime && count == 0) {
+					if (Exiting) {
 						break;
 					}
 

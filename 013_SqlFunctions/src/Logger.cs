@@ -282,8 +282,12 @@ namespace SqlFunctions {
 			}
 
 			// The writer thread ends after about 2 s of idleness and is started again here on the
-			// next message.
-			if (thLogging == null || !thLogging.IsAlive) {
+			// next message; one still exiting is joined first, as the new one shares its writer.
+			if (thLogging == null || !thLogging.IsAlive || LogOutputObj.Exiting) {
+				if (thLogging != null) {
+					thLogging.Join();
+				}
+				LogOutputObj.Exiting = false;
 				thLogging = new Thread(new ThreadStart(LogOutputObj.Run));
 				thLogging.Start();
 			}
