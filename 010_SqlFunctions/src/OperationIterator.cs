@@ -528,7 +528,7 @@ namespace SqlFunctions{
 				throw new LogException("mirorel:item", "The item specified to copy the values from is not an MelmeTro item.");
 			}
 			AttributeItem sourceRecord                 = source.GetRecord();
-			if(!(sourceRecord.IsHashBased() ^ other.HasRecordData())){
+			if(this.record.IsHashBased() ^ sourceRecord.IsHashBased()){
 				throw new LogException("mirorel:item", "You can only copy from similar items.");
 			}
 			if(sourceRecord.IsHashBased()){
