@@ -127,7 +127,7 @@ namespace SqlFunctions {
             parameters.Add(new EvdeFen.Sql.QueryParameter("table", arg3));
             try {
                     resultSet = ExecuteDataReader(sql, parameters);
-
+                    return GetPrimaryKeysFromReader(resultSet, arg1, arg2, arg3);
             } catch (Exception ex) {
                throw new LogException("GetPrimaryKeysMetaData", ExceptionFormatter.GetMessage(ex));
             }
@@ -135,8 +135,6 @@ namespace SqlFunctions {
                 if (resultSet != null)
                     resultSet.Complete();
             }
-
-            return GetPrimaryKeysFromReader(resultSet, arg1, arg2, arg3);
 		  
 	  }
 
