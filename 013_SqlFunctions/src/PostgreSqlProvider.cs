@@ -138,6 +138,8 @@ namespace SqlFunctions
       try
       {
         dataReader = ExecuteMetaQuery(sqlQueryString, queryParams);
+        ItemList<System.String> retVal = ReadPrimaryKeyNames(dataReader, catalog, schema, table);
+        return retVal;
       }
       catch (System.Exception e)
       {
@@ -150,10 +152,6 @@ namespace SqlFunctions
           dataReader.Reset();
         }
       }
-
-      ItemList<System.String> retVal = ReadPrimaryKeyNames(dataReader, catalog, schema, table);
-
-      return retVal;
     }
 
     public override ResultAccumulator TransferData(EvdeFen.Sql.IResultSet schemaTable, EvdeFen.Sql.SqlTable table, ParseOptions p)
