@@ -55,8 +55,9 @@ namespace SqlFunctions
             {
                 try
                 {
-                    // The current table must be dropped before the backup can take its name. If
-                    // the drop fails, the backup is left untouched.
+                    // The current table must be dropped before the backup can take its name. A
+                    // failed drop, for example when the table was not recreated, is logged at
+                    // level 5 and the rename still runs.
                     TableSql.DropTable(this.dataAccess, table);
                 }
                 catch (Exception exception)
@@ -65,7 +66,6 @@ namespace SqlFunctions
                     {
                         this.logger.Log(5, "SQL " + "Transc", "[ |Q-Id]\t[{2}|{3}] Unable to drop the table '{0}' for restoration. Error: {1}", new string[] { table.GetFullName(), StringUtil.GetMessage(exception), "SQL ", "Transc" }, "SQL ", "Transc");
                     }
-                    throw;
                 }
                 SqlTable table2 = GetBackupTable(table);
                 try
