@@ -62,8 +62,9 @@ namespace SqlFunctions
 
       try
       {
-        // The current table must be dropped before the backup can be renamed into its name. If the
-        // drop fails, the method throws and the backup stays intact.
+        // The current table must be dropped before the backup can be renamed into its name. A
+        // failed drop, for example when the table was not recreated, is logged and the rename
+        // still runs.
         SqlTableOps.DropTable(Provider, table);
       }
       catch (Exception e)
@@ -71,8 +72,6 @@ namespace SqlFunctions
         if (Logger != null) Logger.Log(
           5, "",
           "Unable to drop the table '{0}' for restoration. Error: {1}", new string[] { table.GetFullName(), Utilities.GetExceptionMessage(e) });
-
-        throw;
       }
 
       var backup_table = BackupStrategyBase.BackupTableOf(table);
