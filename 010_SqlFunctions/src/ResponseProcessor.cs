@@ -239,7 +239,16 @@ namespace SqlFunctions {
                     }
                 }
             }
-            return match;
+            if (match == null) {
+                return null;
+            }
+            string resultCode = errorCode;
+            if (StringUtil.IsNullOrEmpty(resultCode)) {
+                resultCode = match.GetSource();
+            }
+            FilterCondition2 result = new FilterCondition2(resultCode, message.ToString());
+            result.CopyFrom(match);
+            return result;
         }
         private void ApplySettings(HttpRequestSettings settings) {
             primaryUrls = settings.ErrorCodePaths();
