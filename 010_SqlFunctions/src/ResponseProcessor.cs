@@ -133,7 +133,7 @@ namespace SqlFunctions {
             }
             string resultCode = errorCode;
             if (StringUtil.IsNullOrEmpty(resultCode)) {
-                resultCode = match.GetCode();
+                resultCode = match.GetSource();
             }
             FilterCondition2 result = new FilterCondition2(resultCode, message.ToString());
             result.CopyFrom(match);
