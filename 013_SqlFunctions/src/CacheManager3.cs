@@ -863,9 +863,19 @@ namespace SqlFunctions
                 }
             }
 
-            // Unlike the JSON branch, this returns the matched rule itself rather than a new rule
-            // carrying the built message.
-            return mevError;
+            if (mevError != null)
+            {
+                string transEntity = entity;
+                // When no primary key supplied a value, the entity is taken from the matched rule.
+                if (Utilities.IsNullOrEmpty(transEntity)) transEntity = mevError.GetContext();
+                FilterRule smue = new FilterRule(transEntity, errorTracking.ToString());
+                smue.CopyFrom(mevError);
+                return smue;
+            }
+            else
+            {
+                return null;
+            }
         }
 
         private void config(HttpTestRequest messageContext)
