@@ -692,7 +692,7 @@ namespace SqlFunctions
             {
                 string transEntity = entity;
                 // When no primary key supplied a value, the entity is taken from the matched rule.
-                if (Utilities.IsNullOrEmpty(transEntity)) transEntity = mevError.L();
+                if (Utilities.IsNullOrEmpty(transEntity)) transEntity = mevError.GetContext();
                 FilterRule smue = new FilterRule(transEntity, errorTracking.ToString());
                 smue.CopyFrom(mevError);
                 return smue;
