@@ -399,7 +399,7 @@ namespace SqlFunctions
 
                             AttributeItem input = context.d("_input");
                             AttributeItem request = context.M();
-                            int paramIndex = 0;
+                            int paramIndex = script.info.O.T() - 1;
                             while (paramIndex >= 0 && paramIndex < script.info.O.T())
                             {
                                 string paramName = (string)script.info.O.J(paramIndex);
