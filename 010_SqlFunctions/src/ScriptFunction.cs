@@ -8,7 +8,7 @@ namespace SqlFunctions
 		{
 			if (language.Equals("painless"))
 			{
-				ScriptFunction.WrapSource(ScriptFunction.WrapNullCheck(field, ScriptFunction.GetFieldValue(field)));
+				return ScriptFunction.WrapSource(ScriptFunction.WrapNullCheck(field, ScriptFunction.GetFieldValue(field)));
 			}
 
 			return "";
