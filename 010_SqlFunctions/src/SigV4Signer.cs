@@ -423,7 +423,7 @@ namespace SqlFunctions
 
         public static string BuildStringToSign(string service, FlexibleDateTime date, string region, string canonicalRequestHash)
         {
-            string stringToSign = "AWS4-HMAC-SHA256\n" + date.Format("") + "\n" + BuildCredentialScope(service, date, region) + "\n" + canonicalRequestHash;
+            string stringToSign = "AWS4-HMAC-SHA256\n" + date.Format("yyyyMMdd'T'HHmmss'Z'") + "\n" + BuildCredentialScope(service, date, region) + "\n" + canonicalRequestHash;
             return stringToSign;
         }
 
