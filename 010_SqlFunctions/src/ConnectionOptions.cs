@@ -934,7 +934,7 @@ namespace SqlFunctions
 			String url = "https://sts." + SigV4Signer.BuildEndpointHost(region) + "/?Action=AssumeRole&DurationSeconds=" + (!StringUtil.IsNullOrEmpty(cGIServer.GetItemText("Duration")) ? StringUtil.UrlEncode(cGIServer.GetItemText("Duration")) : "" + 3600) + (!StringUtil.IsNullOrEmpty(externalId) ? "&ExternalId=" + StringUtil.Escape(externalId, true) : "") + "&RoleArn=" + StringUtil.Escape(cGIServer.GetItemText("RoleArn"), true) + "&RoleSessionName=" + sessionName + (!StringUtil.IsNullOrEmpty(cGIServer.GetItemText("MfaSerial")) ? "&SerialNumber=" + StringUtil.Escape(cGIServer.GetItemText("MfaSerial"), true) : "") + (!StringUtil.IsNullOrEmpty(cGIServer.GetItemText("MfaToken")) ? "&TokenCode=" + StringUtil.Escape(cGIServer.GetItemText("MfaToken"), true) : "") + "&Version=2011-06-15";
 											
 			FlexibleDateTime now = FlexibleDateTime.UtcNow();
-			requestSettings.SetExtraParam("x-amz-date", now.Format(""));
+			requestSettings.SetExtraParam("x-amz-date", now.Format("yyyyMMdd'T'HHmmss'Z'"));
 
 			String authorization = SigV4Signer.BuildAuthorizationHeader("sts", cGIServer.GetItemText("AccessKey"), cGIServer.GetItemText("SecretKey"), now, region, "GET", url, "", requestSettings.ExtraParams());
 			requestSettings.AuthenticationType(authorization);

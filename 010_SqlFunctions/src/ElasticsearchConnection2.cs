@@ -58,7 +58,7 @@ namespace SqlFunctions {
       if (StringUtil.IsEmpty(accessKey) || StringUtil.IsEmpty(secretKey)) { return; }
       FlexibleDateTime timestamp = TimestampValue.CreateDefault();
       ColumnCollection headers = new ColumnCollection();
-      headers.Put("x-amz-date", timestamp.Format(""));
+      headers.Put("x-amz-date", timestamp.Format("yyyyMMdd'T'HHmmss'Z'"));
       string region = StringUtil.ValueOrDefault(connection.GetValue("region"), "NORTHERNVIRGINIA");
       string hostRegion = null;
       if (!StringUtil.IsEmpty(url) && region.ToUpper().Equals("NORTHERNVIRGINIA")) {

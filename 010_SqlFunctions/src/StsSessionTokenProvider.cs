@@ -39,7 +39,7 @@ namespace SqlFunctions
                         + (!StringUtil.IsNullOrEmpty(context.GetItemText("MfaToken")) ? "&TokenCode=" + StringUtil.UriEscape(context.GetItemText("MfaToken"), true) : "")
                         + "&Version=2011-06-15";
             FlexibleDateTime now = FlexibleDateTime.UtcNow();
-            settings.SetExtraParam("x-amz-date", now.Format(""));
+            settings.SetExtraParam("x-amz-date", now.Format("yyyyMMdd'T'HHmmss'Z'"));
 
             string authorization = SigV4Signer.BuildAuthorizationHeader("sts", context.GetItemText("AccessKey"), context.GetItemText("SecretKey"), now, region, "GET", url, "", settings.ExtraParams());
             settings.AuthenticationType(authorization);
