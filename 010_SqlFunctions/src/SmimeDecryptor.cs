@@ -530,7 +530,7 @@ namespace SqlFunctions
         private void DecryptBlocks(byte[] b, int off, int len)
         {
             m_bufBits.e();
-            m_bufBits.C(tmpBufArray, 0, ivLength);
+            m_bufBits.C(chainIv, 0, ivLength);
             m_bufBits.C(b, off, off + len);
 
             ivLength = (m_bufBits.J() % decryptor.InputBlockSize);
@@ -538,7 +538,7 @@ namespace SqlFunctions
 
             int processed = m_bufBits.J() - ivLength;
 
-            HelperUtilities.CopyIfNonEmpty(m_bufBits.K(), processed, tmpBufArray, 0, ivLength);
+            HelperUtilities.CopyIfNonEmpty(m_bufBits.K(), processed, chainIv, 0, ivLength);
 
             byte[] dump = new byte[processed];
 
