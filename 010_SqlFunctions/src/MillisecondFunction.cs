@@ -10,7 +10,7 @@ namespace SqlFunctions
 			string result;
 			if (flag)
 			{
-				result = ScriptFunction.WrapSource(ScriptFunction.WrapNullCheck(field, ScriptFunction.GetFieldValue(field) + ".getMillis()"));
+				result = ScriptFunction.WrapSource(ScriptFunction.WrapNullCheck(field, ScriptFunction.GetFieldValue(field) + ".getNano() / 1000000"));
 			}
 			else
 			{
