@@ -455,11 +455,11 @@ namespace MongoDbProvider {
                     if(!ready){
                         return false;
                     }
-                    // The two 32-bit halves are read in wire order.
-                    seconds = ((long)this.ReadInt32());
+                    // The two 32-bit halves are read in wire order: the increment, then the seconds.
                     increment = ((long)this.ReadInt32());
-                    // The halves are added, then scaled by 1000. For example, 10 and 5 give 15000.
-                    this.OnInt64Value((((long)(seconds) + increment) * 1000L));
+                    seconds = ((long)this.ReadInt32());
+                    // The seconds are scaled by 1000; the increment is no part of the time. For example, 10 gives 10000.
+                    this.OnInt64Value((((long)(seconds)) * 1000L));
                     this.OnFieldName(this.current.Name);
                     this.State = 5;
                     return true;
