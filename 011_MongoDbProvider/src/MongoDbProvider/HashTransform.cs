@@ -547,9 +547,9 @@ namespace MongoDbProvider {
 			bool flag=(!(hexEncode));
 			if (!(flag)) {
 				copy=new TextBuffer3();
-				copy.m(derivedKey.x(), derivedKey.a());
-				derivedKey.F();
-				HexUtilities.EncodeToBuffer(copy.x(), copy.a(), derivedKey);
+				HexUtilities.EncodeToBuffer(derivedKey.x(), derivedKey.a(), copy);
+				output=copy.x();
+				return output;
 			}
 			output=derivedKey.x();
 			return output;
