@@ -45,9 +45,17 @@ namespace MongoDbProvider
 
 			lock (syncLock)
 			{
+				long deadline = Clock.H() + StreamBuffer.DefaultWaitMs;
+				// Waits in 100 ms steps until the next chunk arrives or the default wait passes; a
+				// wait of zero or less waits forever.
+				while (this.readIndex + 1 >= chunkCount && (StreamBuffer.DefaultWaitMs <= 0 || Clock.H() <= deadline))
+				{
+					StreamBuffer.WaitForSignal(syncLock, 100);
+				}
+				// Still no chunk after the wait means the reply timed out.
 				if (this.readIndex + 1 >= chunkCount)
 				{
-					StreamBuffer.WaitForSignal(syncLock, StreamBuffer.DefaultWaitMs);
+					throw new System.Exception(MessageResources.Format("Receiving response packet has timed out.", new object[] { }));
 				}
 			}
 
