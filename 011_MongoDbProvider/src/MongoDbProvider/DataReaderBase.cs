@@ -100,8 +100,8 @@ namespace MongoDbProvider {
         }
         
         /// <summary>
-        /// Returns false only when the value is a genuine null reference. Any string, and the
-        /// NullMarker.ddb sentinel, return true. Before the first Read everything reports true.
+        /// Returns true for a genuine null reference and for the NullMarker.ddb sentinel; any other
+        /// string returns false. Before the first Read everything reports true.
         /// </summary>
         public override bool IsNull(int index) {
             if ((this.current != null)) {
@@ -110,10 +110,10 @@ namespace MongoDbProvider {
                     return true;
                 }
                 else if ((value == null)) {
-                    return false;
+                    return true;
                 }
                 else {
-                    return true;
+                    return false;
                 }
             }
             else {
