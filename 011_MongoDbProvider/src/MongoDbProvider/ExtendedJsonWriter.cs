@@ -72,7 +72,7 @@ namespace MongoDbProvider
 
 		public static void WriteTimestamp(TextBuffer b, int t, int inc)
 		{
-			b.Append("{ \"$timestamp\": { \"t\": ").Append((object)t).Append("").Append((object)inc).Append(" } }");
+			b.Append("{ \"$timestamp\": { \"t\": ").Append((object)t).Append(", \"i\": ").Append((object)inc).Append(" } }");
 		}
 
 		public static void WriteBinData(TextBuffer b, string base64, int binaryType)
