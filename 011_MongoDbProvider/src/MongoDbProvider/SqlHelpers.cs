@@ -91,10 +91,10 @@ namespace MongoDbProvider
 			int result;
 			lock (syncRoot) {
 				counter += 1;
+				// The read happens under the same lock as the increment, so each caller gets its own
+				// value.
+				result = counter;
 			}
-			// The read happens after the lock is released, so two callers can both see the same
-			// value.
-			result = counter;
 			return result;
 		}
 		static string GetHostName()
