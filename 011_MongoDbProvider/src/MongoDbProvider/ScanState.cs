@@ -23,8 +23,8 @@ namespace MongoDbProvider {
         }
 
         /// <summary>
-        /// Resets every field in place; buffers are cleared rather than replaced, so clones sharing
-        /// them are cleared too.
+        /// Resets every field in place; buffers are cleared rather than replaced. A clone has its
+        /// own buffers, so it is not cleared with them.
         /// </summary>
         public void Reset() {
             finished = false;
@@ -41,11 +41,27 @@ namespace MongoDbProvider {
         }
 
         /// <summary>
-        /// MemberwiseClone copies the flags and offset but shares the buffers, so a later Reset on
-        /// either copy clears both.
+        /// MemberwiseClone copies the flags and offset; each buffer is replaced by a new one holding
+        /// the source's text, so a later edit or Reset on either copy leaves the other as it was.
         /// </summary>
         public object Clone() {
-            object result = MemberwiseClone();
+            ScanState result = (ScanState)MemberwiseClone();
+            result.nameBuffer = new TextBuffer3();
+            result.nameBuffer.D(nameBuffer.n());
+            result.valueBuffer = new TextBuffer3();
+            result.valueBuffer.D(valueBuffer.n());
+            result.prefixBuffer = new TextBuffer3();
+            result.prefixBuffer.D(prefixBuffer.n());
+            result.suffixBuffer = new TextBuffer3();
+            result.suffixBuffer.D(suffixBuffer.n());
+            result.pathBuffer = new TextBuffer3();
+            result.pathBuffer.D(pathBuffer.n());
+            result.keyBuffer = new TextBuffer3();
+            result.keyBuffer.D(this.keyBuffer.n());
+            result.typeBuffer = new TextBuffer3();
+            result.typeBuffer.D(this.typeBuffer.n());
+            result.extraBuffer = new TextBuffer3();
+            result.extraBuffer.D(extraBuffer.n());
             return result;
         }
     }
