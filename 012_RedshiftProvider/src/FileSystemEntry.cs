@@ -108,6 +108,7 @@ internal class FileSystemEntry
 	    }
 	    else
 	    {
+			this.info.Refresh();
 			exists = ((this.info.Exists) || IsDirectory());
 	    }
 		return exists;
@@ -148,6 +149,10 @@ internal class FileSystemEntry
 	{
 		try
 		{
+			if(!System.Object.Equals(this.info, null))
+			{
+				this.info.Refresh();
+			}
 			return ((!System.Object.Equals(this.info, null)) && (this.info.Exists))?this.info.Length:0;
 		}
 		catch(System.Exception )
@@ -160,6 +165,10 @@ internal class FileSystemEntry
 	/// </returns>
 	internal long GetModifiedTime()
 	{
+		if(!System.Object.Equals(this.info, null))
+		{
+			this.info.Refresh();
+		}
 		long lastModified = !System.Object.Equals(this.info, null)?UnixTimeConverter.ToUnixMilliseconds(this.info.LastWriteTime.Ticks):0;
 		return lastModified;
 	}
