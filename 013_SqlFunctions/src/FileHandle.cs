@@ -91,6 +91,8 @@ namespace SqlFunctions
 		/// </returns>
 		internal bool IsPresent()
 		{
+			if (fileInfo != null)
+				fileInfo.Refresh();
 			return fileInfo != null && (fileInfo.Exists || this.DirectoryExists());
 		}
 		
@@ -131,6 +133,8 @@ namespace SqlFunctions
 		{
 			try
 			{
+				if (fileInfo != null)
+					fileInfo.Refresh();
 				return fileInfo != null && fileInfo.Exists ? fileInfo.Length : 0;
 			}
 			catch (System.Exception)
@@ -145,6 +149,8 @@ namespace SqlFunctions
 			* Returns the last time this file was modified as a portable
 			* timestamp
 			*/
+			if (fileInfo != null)
+				fileInfo.Refresh();
 			long rt = fileInfo != null ? EpochTime.ToUtcMillis(fileInfo.LastWriteTime.Ticks) : 0;
 			return rt;
 		}
