@@ -12,6 +12,8 @@ namespace RedshiftProvider {
 	
 		private IResult result;
 	
+		private bool workerStarted;
+	
 		internal static void LogFormatted(int level, RedshiftConnection2 connection, string format, object arg) {
 			// Skips formatting when neither console output nor the log level is enabled.
 			bool skip = !ProtocolRunner.consoleOutput && !connection.IsLogLevelEnabled(level);
@@ -142,8 +144,10 @@ namespace RedshiftProvider {
 	
 				lock (handler) {
 					// Waits up to 10 seconds for the worker's pulse that it has started and set
-					// the stop flag.
-					ProtocolRunner.WaitTimed(this.handler, 10);
+					// the stop flag, unless the worker already did so before this wait.
+					if (!this.workerStarted) {
+						ProtocolRunner.WaitTimed(this.handler, 10);
+					}
 				}
 	
 				CheckWorkerError();
@@ -171,6 +175,7 @@ namespace RedshiftProvider {
 				// Sets the stop flag before pulsing, so WaitForGate keeps waiting while Execute
 				// runs.
 				handler.Stop();
+				workerStarted = true;
 				ProtocolRunner.PulseWaiter(handler);
 			}
 	
