@@ -888,10 +888,11 @@ namespace RedshiftProvider {
 				}
 			
 				o();
+				dyv = null;
 				
 				Dns.BeginGetHostEntry(localHost, localHostCallback, lookupId);
 		
-				while (localAddress == null) {
+				while (localAddress == null && dyv == null) {
 					AJ(100); // Interruptible.
 				}
 			}
