@@ -1088,9 +1088,10 @@ namespace SqlFunctions
 					return;
 				}
 				tj();
+				j = null;
 				Dns.BeginGetHostEntry( localHost, localHostResolvedCallback, resolveRequestId );
 
-				while ( LocalAddress == null )
+				while ( LocalAddress == null && j == null )
 				{
 					tm( 100 );
 				}
