@@ -557,10 +557,10 @@ namespace RedshiftProvider
 			switch (compressionMethod)
 			{
 				case 0:
-					compressor = new StoreCompressor();
+					compressor = new DeflateCompressor();
 					break;
 				case 1:
-					compressor = new DeflateCompressor(GetMaximumModelOrder(), GetSubAllocSize());
+					compressor = new PpmdCompressor(GetMaximumModelOrder(), GetSubAllocSize());
 					break;
 				case 2:
 					compressor = new Bzip2Compressor(this.blockSize);
