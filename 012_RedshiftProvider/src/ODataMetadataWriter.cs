@@ -223,15 +223,15 @@ namespace RedshiftProvider {
                                     table, j3);
                         }
                     }
+
+                    if (relationships != null && bnh < ODataWriterBase.O) {
+                        for (int j2 = 0; j2 < relationships.GetCount(); ++j2) {
+                            associations = associations + BuildAssociation(relationships.GetItem(j2),
+                                            table, j2);
+                        }
+                    }
                 }
 
-            }
-
-            if (relationships != null && bnh < ODataWriterBase.O) {
-                for (int j2 = 0; j2 < relationships.GetCount(); ++j2) {
-                    associations = associations + BuildAssociation(relationships.GetItem(j2),
-                                    table, j2);
-                }
             }
 
             type_def = ODataWriterBase.n + "<EntityType Name=\"" + table + "\">\r\n";
