@@ -264,13 +264,13 @@ namespace SqlFunctions
                             navigationProperties += BuildNavigationProperty(relationships.GetElement(index), table, index);
                         }
                     }
-                }
-            }
-            if (relationships != null && Version < FeedWriterBase.Version4)
-            {
-                for (index = 0; index < relationships.GetCount(); index++)
-                {
-                    this.associations += this.BuildAssociation(relationships.GetElement(index), table, index);
+                    if (relationships != null && Version < FeedWriterBase.Version4)
+                    {
+                        for (index = 0; index < relationships.GetCount(); index++)
+                        {
+                            this.associations += this.BuildAssociation(relationships.GetElement(index), table, index);
+                        }
+                    }
                 }
             }
             entityType = FeedWriterBase.IndentLevel3 + "<EntityType Name=\"" + table + "\">\r\n";
