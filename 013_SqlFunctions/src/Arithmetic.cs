@@ -263,8 +263,7 @@ namespace SqlFunctions
 				case (int) DbType.Int16:
 					return ZeroValues.ShortZero;
 				case (int) DbType.Boolean:
-					// The default boolean returned here is true, not false.
-					return ZeroValues.BooleanTrue;
+					return ZeroValues.BooleanFalse;
 				case (int) DbType.Single:
 					return ZeroValues.FloatZero;
 				case (int) DbType.Double:
@@ -3290,9 +3289,9 @@ namespace SqlFunctions
 			public static IComparableItem DoubleZero = new LiteralValue(0.0d);
 			public static IComparableItem EmptyString = new LiteralValue("");
 			/// <summary>
-			/// The boolean default is true.
+			/// The boolean default is false.
 			/// </summary>
-			public static IComparableItem BooleanTrue = new LiteralValue(true);
+			public static IComparableItem BooleanFalse = new LiteralValue(false);
 			/// <summary>
 			/// DateTime.Now is captured once, when ZeroValues is first initialized. Every date
 			/// default returns that same instant afterwards.
