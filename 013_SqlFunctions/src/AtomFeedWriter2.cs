@@ -99,7 +99,7 @@ namespace SqlFunctions
 			//In case Atom/XML metadata is directly requested, generate response header.
 			if (FormatAsEntry && entryAttributes != null)
 			{
-				entryAttributes.uS("xml:base=\"").uS(U()).uS("\"");
+				entryAttributes.uS(" xml:base=\"").uS(U()).uS("\"");
 				entryAttributes.uS(" xmlns=\"http://www.w3.org/2005/Atom\"");
 				entryAttributes.uS(" xmlns:m=\"").uS(f()).uS("\"");
 				entryAttributes.uS(" xmlns:info=\"http://ns.vendor.example/ns?Ops/v2/\"");
