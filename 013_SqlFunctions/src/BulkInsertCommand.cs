@@ -292,7 +292,7 @@ internal class BulkInsertCommand : SnowflakeRequestHandler , IQueryBuilder, IRow
             Context.CallWithOptions( new AsyncQueryCommand(), Parameters, this );
 		}
 
-        for ( index = 0; index < pendingResults.GetCount(); index++ ) {
+        for ( index = 0; pendingResults != null && index < pendingResults.GetCount(); index++ ) {
 			ObjectList result = (ObjectList) pendingResults.GetItem( index );
 			
             Int32 insertedIndex = (int) resultColumns.GetValue( "number of rows inserted" );
