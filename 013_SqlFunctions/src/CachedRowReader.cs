@@ -97,8 +97,8 @@ namespace SqlFunctions {
         </summary>
          */
         public override int GetFieldCount() {
-            // This returns the row count from the cached table, not the number of bound fields.
-            int a = rowCount;
+            // This returns the number of bound fields of the cached table, as its GetBindingCount does.
+            int a = bindings == null ? 0 : bindings.GetCount();
             return a;
         }
         /**
