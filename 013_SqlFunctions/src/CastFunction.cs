@@ -93,7 +93,7 @@ namespace SqlFunctions {
                                                     result = date2.Format("HH:mm:ss.fff");
                                                     return result;
                                                 }
-                                                result = date2.Format("");
+                                                result = date2.Format("HH:mm:ss");
                                                 return result;
                                             }
                                             else
