@@ -158,7 +158,7 @@ namespace SqlFunctions {
                                                                     return dateTime.Format("HH:mm:ss.fff");
                                                                 }
                                                                 else {
-                                                                    return dateTime.Format("");
+                                                                    return dateTime.Format("HH:mm:ss");
                                                                 }
                                                             }
                                                             else {
