@@ -132,7 +132,7 @@ namespace SqlFunctions
 	            builder.uS("AM");
 	          break;
 	        case 'r':
-	          builder.uS(date.Format(""));
+	          builder.uS(date.Format("hh:mm:ss"));
 	          if (date.Hour() >= 12)
 	            builder.uS(" PM");
 	          else
