@@ -143,7 +143,7 @@ namespace SqlFunctions
 	          builder.uS(date.Format("ss"));
 	          break;
 	        case 'T':
-	          builder.uS(date.Format(""));
+	          builder.uS(date.Format("HH:mm:ss"));
 	          break;
 	        case 'U':
 	          builder.uS(string.Format("{0:00}", (object) (date.WeekOfYear() - 1)));
