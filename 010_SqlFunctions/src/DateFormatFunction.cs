@@ -102,7 +102,7 @@ namespace SqlFunctions {
 						sb.Append("PM");
 					break;
 				case 'r':
-					sb.Append(dateTime.Format(""));
+					sb.Append(dateTime.Format("hh:mm:ss"));
 					if(dateTime.GetHour() < 12)
 						sb.Append(" AM");
 					else
