@@ -115,7 +115,7 @@ namespace SqlFunctions {
 					sb.Append(dateTime.Format("ss"));
 					break;
 				case 'T':
-					sb.Append(dateTime.Format(""));
+					sb.Append(dateTime.Format("HH:mm:ss"));
 					break;
 				case 'U':
 					sb.Append(string.Format("{0:00}", dateTime.GetWeekOfYear() - 1));
