@@ -716,8 +716,8 @@ namespace SqlFunctions {
                 SqlCriteria criteria = (SqlCriteria) expr;
 
                 if ((criteria.GetLeft() is SqlFormulaColumn) || (criteria.GetRight() is SqlFormulaColumn)) {
-                    // The built error is not thrown, so evaluation continues for formula columns.
-                    ErrorFactory.O("", "This query expression is not supported.");
+                    // A formula column has no stored value to compare, so the criterion is rejected.
+                    throw ErrorFactory.O("", "This query expression is not supported.");
                 }
 
                 String criteriaValue;
