@@ -283,7 +283,7 @@ namespace SqlFunctions {
                 b=new FileHandle(this.fileName);
                 n= !b.IsPresent();
                 if (!n) {
-                    this.lastModified= new System.DateTime(b.GetLastWriteTimeMillis()).ToString("r");
+                    this.lastModified= new System.DateTime(EpochTime.FromUtcMillis(b.GetLastWriteTimeMillis())).ToString("r");
                     try {
                         c=a.CreateItem();
                         f=new MirorelItem();
