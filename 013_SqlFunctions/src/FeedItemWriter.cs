@@ -103,7 +103,7 @@ namespace SqlFunctions
                                 atomValues.AppendAttr("atom:link@rel", "alternate");
                             }
 
-                            values = sourceItem.FindValues("enclosure@url", false);
+                            values = sourceItem.FindValues("rss:enclosure@url", false);
                             if (values != null)
                             {
                                 for (linkIndex = 0; linkIndex < values.GetCount(); linkIndex++)
